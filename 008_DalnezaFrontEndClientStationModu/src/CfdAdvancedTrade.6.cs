@@ -1,0 +1,56 @@
+using System.Windows.Forms.VisualStyles;
+using DALNEZA.FIX;
+using Dalneza.CommonUtilities;
+using System;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Common.Utils;
+using Dalneza.CfdCalculators;
+using Dalneza.FrontEnd.ClientPrefsCell;
+using Dalneza.FrontEnd.ClientPrefsCell.PrefsWindows;
+using Dalneza.FrontEnd.ClientStation.Modules.BasePrefs;
+using Dalneza.FrontEnd.ClientStation.Modules.ModuleUtils;
+using Dalneza.FrontEnd.ClientStation.Modules.UTM;
+using Dalneza.FrontEnd.ClientStation.UserControls.Grid;
+using Dalneza.FrontEnd.ClientStation.UtilitiesClasses.UTM;
+using Dalneza.FrontEnd.ClientStation.Modules.GridColumns;
+using Dalneza.FrontEnd.ClientStation.Module;
+using Dalneza.FrontEnd.ClientStation.UtilitiesClasses.GridUtils;
+using Dalneza.FrontEnd.Utils;
+using Dalneza.CfdServer.SDK;
+using Dalneza.FrontEnd.ClientStation.Modules.DB;
+using Infragistics.Win;
+using Infragistics.Win.UltraWinGrid;
+using Quote = Dalneza.FrontEnd.DataStructures.DataStructures.QuotingEngine.Quote;
+using DalnezaLogger;
+
+namespace Dalneza.FrontEnd.ClientStation.Modules
+{
+    public partial class CfdAdvancedTrade : ModulePlugIn
+    {
+        /// <summary>
+        /// Context-menu path: flips the stored setting rather than reading a control, so each click
+        /// reverses the previous state. The change is marked as the trader's own choice.
+        /// </summary>
+        private void ContextMenuAddRelatedOrder_OnClick(object sender, EventArgs e)
+        {
+            _moduleProperties.ShowAddRelatedOrders = !_moduleProperties.ShowAddRelatedOrders;
+            _moduleProperties.ShowAddRelatedOrdersSetByUser = true;
+            // Refreshes the window from the new value; without it the display stays out of step
+            // with the stored setting.
+            UpdateAddRelatedOrder();
+        }
+
+        private void checkBoxAddRelatedOrders_CheckedChanged(object sender, EventArgs e)
+        {
+            // Check-box changes are recorded only while EnableAddRelatedOrders is true; otherwise
+            // the box state is not saved.
+            if (EnableAddRelatedOrders)
+            {
+                _moduleProperties.ShowAddRelatedOrders = checkBoxAddRelatedOrders.Checked;
+                // Marks the value as chosen by the trader, as the context-menu path does.
+                _moduleProperties.ShowAddRelatedOrdersSetByUser = true;
+            }
+        }
+    }
+}

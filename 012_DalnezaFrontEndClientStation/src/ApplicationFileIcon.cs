@@ -1,0 +1,12 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+	/// <summary>
+	/// Icon kinds for application files.
+	/// </summary>
+	public enum ApplicationFileIcon
+	{
+		Default,
+		Workspace,
+		WorkspaceTemplate,
+	}
+}

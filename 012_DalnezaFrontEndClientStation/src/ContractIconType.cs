@@ -1,0 +1,19 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+	/// <summary>
+	/// Kinds of icon shown for a contract or instrument.
+	/// </summary>
+	public enum ContractIconType
+	{
+		Symbol,
+		Chart,
+		Analysis,
+		Info,
+		Trade,
+		PlaceOrders,
+		ClosePosition,
+		NotTradableSymbol,
+		TradeOptions,
+		TradeMaker
+	}
+}

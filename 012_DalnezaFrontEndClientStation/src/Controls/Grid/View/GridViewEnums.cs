@@ -1,0 +1,83 @@
+namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
+{
+    /// <summary>
+    /// NotSet is a separate value from None, so "no border" and "unspecified" are distinct.
+    /// </summary>
+    public enum CellBorderStyle
+    {
+        None,
+        Single,
+        NotSet
+    }
+
+    /// <summary>
+    /// The member order fixes the numeric values, so any stored or cast values depend on keeping
+    /// this order.
+    /// </summary>
+    public enum GridViewAutoSizeColumnsMode
+    {
+        None,
+        ColumnHeader,
+        AllCellsExceptHeader,
+        AllCells,
+        DisplayedCellsExceptHeader,
+        DisplayedCells,
+        Fill,
+        AllCellsUntilUserResize
+    }
+
+    /// <summary>
+    /// The member order fixes the numeric values, so any stored or cast values depend on keeping
+    /// this order.
+    /// </summary>
+    public enum GridViewColumnSortMode
+    {
+        AutomaticTriState,
+        AutomaticBiState,
+        ProgrammaticShowGlyph,
+        ProgrammaticNoGlyph
+    }
+
+    /// <summary>
+    /// None is the default value 0, so an unset hit-test result reads as no hit.
+    /// </summary>
+    public enum GridViewHitTestType
+    {
+        None,
+        Cell,
+        ColumnHeader
+    }
+
+    /// <summary>
+    /// Selects how the scroll position is kept when the grid changes.
+    /// </summary>
+    public enum GridViewScrollMode
+    {
+        RetainScrollIndex,
+        KeepFirstDisplayedRowAtTop,
+        KeepFocusRowInView
+    }
+
+    /// <summary>
+    /// FullRowSelection is the default value 0, not None.
+    /// </summary>
+    public enum GridViewSelectionMode
+    {
+        FullRowSelection,
+        SingleFullRowSelection,
+        None
+    }
+
+    /// <summary>
+    /// NotSet is the default value 0, separate from the concrete header types that follow.
+    /// </summary>
+    public enum GroupHeaderType
+    {
+        NotSet,
+        FullWidth,
+        Indented,
+        SummaryData,
+        CustomDrawnFullWidth,
+        CustomDrawnIndented
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
+{
+    /// <summary>
+    /// Selects how a search term is matched for highlighting.
+    /// </summary>
+    public enum HighlightMode
+    {
+        EntireString,
+        PartWord,
+        WholeWord,
+        WholeWordWithTerminatingWildcard
+    }
+}

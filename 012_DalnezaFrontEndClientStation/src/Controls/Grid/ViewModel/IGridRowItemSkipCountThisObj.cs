@@ -1,0 +1,10 @@
+namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
+{
+    public interface IGridRowItemSkipCountThisObj
+    {
+        /// <summary>
+        /// When true, this row is left out of row counts.
+        /// </summary>
+        bool SkipCountThisObj { get; }
+    }
+}

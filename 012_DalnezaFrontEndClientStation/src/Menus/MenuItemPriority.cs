@@ -1,0 +1,12 @@
+namespace Dalneza.FrontEnd.ClientStation.Menus
+{
+    /// <summary>
+    /// Gaps of five leave room for values in between.
+    /// </summary>
+    public enum MenuItemPriority
+    {
+        Low = 0,
+        Normal = 5,
+        High = 10,
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace Dalneza.FrontEnd.ClientStation
+{
+    /// <summary>
+    /// Skips the security stack walk on every native call in this class.
+    /// </summary>
+    [global::System.Security.SuppressUnmanagedCodeSecurity()]
+    internal static class NativeMethods
+    {
+
+        #region Window Messages
+
+        public const int WM_DESTROY = 0x0002;
+        public const int WM_ACTIVATE = 0x0006;
+        public const int WM_SETCURSOR = 0x0020;
+
+        public const int WM_KEYDOWN = 0x0100;
+        public const int WM_KEYUP = 0x0101;
+        public const int WM_SYSKEYDOWN = 0x0104;
+        public const int WM_WINDOWPOSCHANGING = 0x0046;
+
+        public const int WM_PARENTNOTIFY = 0x0210;
+
+        //Mouse clicks
+        public const int WM_NCLBUTTONUP = 0xA2;
+        public const int WM_NCLBUTTONDBLCLK = 0xA3;
+        public const int WM_NCLBUTTONDOWN = 0xA1;
+        public const int WM_NCRBUTTONUP = 0xA5;
+        public const int WM_NCRBUTTONDBLCLK = 0xA6;
+        public const int WM_NCRBUTTONDOWN = 0xA4;
+        public const int WM_NCMBUTTONUP = 0xA8;
+        public const int WM_NCMBUTTONDBLCLK = 0xA9;
+        public const int WM_NCMBUTTONDOWN = 0xA7;
+        public const int WM_LBUTTONDOWN = 0x201;
+        public const int WM_LBUTTONUP = 0x202;
+        public const int WM_LBUTTONDBLCLK = 0x203;
+        public const int WM_RBUTTONDOWN = 0x204;
+        public const int WM_RBUTTONUP = 0x205;
+        public const int WM_RBUTTONDBLCLK = 0x206;
+        public const int WM_MBUTTONDOWN = 0x207;
+        public const int WM_MBUTTONUP = 0x208;
+        public const int WM_MBUTTONDBLCLK = 0x209;
+        public const int WM_XBUTTONDOWN = 0x20B;
+        public const int WM_XBUTTONUP = 0x20C;
+        public const int WM_XBUTTONDBLCLK = 0x20D;
+
+        
+        /// <summary>
+        /// Virtual-key code for Enter, compared against WM_KEYDOWN's WParam.
+        /// </summary>
+        public const int ENTER = 0xD;
+
+        public const int MOUSEACTIVATE_NOACTIVATE = 3; // Do not activate, but do not discard the mouse message.
+
+        #endregion
+
+        #region External Methods
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern bool ReleaseCapture();
+
+        /// <summary>
+        /// String overload; lParam is marshalled as a platform-width string pointer because CharSet
+        /// is Auto.
+        /// </summary>
+        [SuppressUnmanagedCodeSecurity]
+        [DllImportAttribute("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
+        public static extern int SendMessage(IntPtr hWnd, int Message, IntPtr wParam, [MarshalAs(UnmanagedType.LPTStr)] string lParam);
+
+        [SuppressUnmanagedCodeSecurity]
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        public static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
+        [SuppressUnmanagedCodeSecurity]
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        public static extern IntPtr GetForegroundWindow();
+
+        #endregion
+    }
+}

@@ -1,0 +1,14 @@
+using Dalneza.FrontEnd.ClientStation.Resources.ClientStation;
+
+namespace Dalneza.FrontEnd.ClientStation.Keybindings
+{
+  /// <summary>
+  /// Result of checking a stored key action against what is available now.
+  /// </summary>
+  public enum ActionValidationResult
+  {
+    OK,
+    PreviouslyAssignedAccountIsUnavailable,
+    PreviouslyAssignedInstrumentIsUnavailable,
+  } 
+}

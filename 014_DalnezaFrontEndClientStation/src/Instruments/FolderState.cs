@@ -1,0 +1,11 @@
+namespace Dalneza.FrontEnd.ClientStation.Instruments
+{
+    public enum FolderState
+    {
+        /// <summary>
+        /// Collapsed is the default value, 0.
+        /// </summary>
+        Collapsed,
+        Expanded
+    }
+}

@@ -1,0 +1,15 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+    /// <summary>
+    /// Set if instrument is tradeable by board pad (check against Dark Pool and max change)
+    /// </summary>
+    public enum PriceMarketLevel
+    {
+        /// <summary>
+        /// None is the default value, 0.
+        /// </summary>
+        None,
+        Above,
+        Below
+    }
+}

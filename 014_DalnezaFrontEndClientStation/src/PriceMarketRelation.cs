@@ -1,0 +1,12 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+    public enum PriceMarketRelation
+    {
+        /// <summary>
+        /// OK is the default value, 0.
+        /// </summary>
+        OK,
+        TooFarInMarket,
+        TooFarFromMarket
+    }
+}

@@ -1,0 +1,7 @@
+namespace Dalneza.FrontEnd.ClientStation.Statistics
+{
+    public interface IStatisticsService
+    {
+        IStatisticsContext Statistics { get; }
+    }
+}

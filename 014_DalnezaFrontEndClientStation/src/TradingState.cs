@@ -1,0 +1,9 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+    public enum TradingState
+    {
+        None,
+        Enabled,
+        Disabled
+    }
+}

@@ -1,0 +1,13 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+    public enum ValidationStatus
+    {
+        /// <summary>
+        /// The values rise with severity, so an overall status can be taken as the highest one.
+        /// </summary>
+        None,
+        Information,
+        Warning,
+        Error
+    }
+}

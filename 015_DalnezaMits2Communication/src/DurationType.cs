@@ -1,0 +1,42 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Diagnostics.CodeAnalysis;
+
+namespace Dalneza.Mits2.Communication
+{
+    [Serializable]
+    public enum DurationType
+    {
+        [ComAliasName("ClmUnknown")]
+        None = 0,
+        [ComAliasName("ClmGTCOrder")]
+        Gtc = 1,
+        /// <summary>
+        /// GtcOrder shares 1 with Gtc, so the two compare equal and ToString on 1 may give either
+        /// name.
+        /// </summary>
+        [Obsolete("Use Gtc")]
+        GtcOrder = 1,
+        [ComAliasName("ClmDayOrder")]
+        DayOrder = 2,
+        [ComAliasName("ClmFillOrKill")]
+        FillOrKill = 3,
+        [ComAliasName("ClmIOC")]
+        Ioc = 4,
+        [ComAliasName("ClmAtOpening")]
+        AtOpening = 5,
+        [ComAliasName("ClmAtClose")]
+        AtClose = 6,
+        [SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly", MessageId = "Gtd")]
+        [ComAliasName("ClmGTDOrder")]
+        Gtd = 7,
+        /// <summary>
+        /// GoodTillDate shares 7 with Gtd in the same way, so switch statements cannot list both.
+        /// </summary>
+        [Obsolete("Use Gtd")]
+        GoodTillDate = 7,
+        [ComAliasName("ClmGFPOrder")]
+        [Obsolete("Unused/unsupported")]
+        GoodForPeriod = 8,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalneza.Mits2.Communication
+{
+    /// <summary>
+    /// The values are implicit: None 0, ToOpen 1, ToClose 2. Member order sets them.
+    /// </summary>
+    public enum OpenCloseType
+    {
+        None,
+        ToOpen,
+        ToClose
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace Dalneza.Mits2.Communication
+{
+    [Flags]
+    public enum OrderRelationTypes
+    {
+        None        = 0,
+        IfDone      = 0x1,
+        Oco         = 0x2,
+        PositionOco = 0x4,
+        PositionClose = 0x8,
+        IfDoneOco      = IfDone | Oco,
+        /// <summary>
+        /// All is 0x7 and leaves out PositionClose (0x8). IfDoneOco is 0x3.
+        /// </summary>
+        All         = IfDone | Oco | PositionOco,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace Dalneza.Mits2.Communication
+{
+    [Serializable]
+    public enum ProxyDetectionMethod
+    {
+        /// <summary>
+        /// The values are implicit, so Auto is 0 and is the default. Reordering the members changes
+        /// their numbers.
+        /// </summary>
+        Auto,
+        Manual,
+        ProxyDisabled
+    }
+}

@@ -1,0 +1,19 @@
+namespace Dalneza.Mits2.Communication.Clients
+{
+    /// <summary>
+    /// Defines types of client information sharing.
+    /// </summary>
+    [System.Serializable]
+    public enum AccountSharingType : int
+    {
+        /// <summary>
+        /// Client information sharing is not supported.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Client trades are published on the yak feed.
+        /// </summary>
+        TradesPublished = 1,
+    }
+}

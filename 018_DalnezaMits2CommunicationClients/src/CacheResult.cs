@@ -1,0 +1,15 @@
+namespace Dalneza.Mits2.Communication.Clients
+{
+    public enum CacheResult
+    {
+        /// <summary>
+        /// Zero means no result has been set.
+        /// </summary>
+        None = 0,
+        RequestSent = 1,
+        DataAlreadyCached = 2,
+        Error = 3,
+        NoAccess = 4,
+        Postponed = 5,
+    }
+}

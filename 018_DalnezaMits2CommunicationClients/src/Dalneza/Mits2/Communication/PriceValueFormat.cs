@@ -1,0 +1,17 @@
+namespace Dalneza.Mits2.Communication
+{
+    /// <summary>
+    /// Defines the various price value type.
+    /// </summary>
+    public enum PriceValueFormat
+    {
+        /// <summary>
+        /// Zero means no format. The implicit values run Price=1, PipsOrTicks=2, Percentage=3, so
+        /// inserting a member would renumber the ones after it.
+        /// </summary>
+        None = 0,
+        Price,
+        PipsOrTicks,
+        Percentage,
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
+{
+    /// <summary>
+    /// Backed by byte, so values must stay within 0 to 255.
+    /// </summary>
+    [Serializable]
+    public enum BoardField : byte
+    {
+        None = 0,
+        Bid = 1,
+        Ask = 2,
+        VolatilityMid = 3,
+        PriceType = 4,
+        OpenInterest = 5,
+        Delta = 6,
+        Vega = 7,
+        Gamma = 8
+    }
+}

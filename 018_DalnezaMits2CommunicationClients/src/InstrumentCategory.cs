@@ -1,0 +1,35 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+    /// <summary>
+    /// Broad instrument families; the numeric values are part of the contract and must not change.
+    /// </summary>
+    public enum InstrumentCategory
+    {
+        None = 0,
+
+        Forex = 1,
+
+        ForexVanillaOptions = 2,
+
+        ForexExoticOptions = 3,
+
+        CFD = 4,
+
+        Stock = 5,
+
+        StockOption = 6,
+
+        Index = 7,
+
+        Future = 8,
+
+        FuturesStrategy = 9,
+        ContractOptions = 10,
+
+        MutualFund = 11,
+
+        Bond = 12
+    }
+}

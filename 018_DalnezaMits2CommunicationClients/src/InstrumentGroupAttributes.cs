@@ -1,0 +1,18 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+    /// <summary>
+    /// Bit flags; a group can combine several, for example tradable and smart mode.
+    /// </summary>
+    [Flags]
+    public enum InstrumentGroupAttributes
+    {
+
+        None = 0,
+        Group = 0x01,
+        GroupCollection = 0x02,
+        IsTradable = 0x04,
+        IsSmartMode = 0x08
+    }
+}

@@ -1,0 +1,16 @@
+namespace Dalneza.Mits2.Communication.Clients
+{
+
+
+    /// <summary>
+    /// How a group's members are arranged: by exchange, by sector, or both mixed.
+    /// </summary>
+    public enum InstrumentGroupViewState
+    {
+        None = 0,
+        Exchange,
+        Sector,
+        Mixed
+
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+    /// <summary>
+    /// Bit flags combined with |; tested with a bitwise check, not equality.
+    /// </summary>
+    [Flags]
+    public enum InstrumentOptions
+    {
+        None = 0x00,
+        Tradable = 0x01,
+        Dissolve = 0x02,
+        /// <summary>
+        /// SmartMode sets the Tradable bit too, so a test for Tradable also matches SmartMode.
+        /// </summary>
+        SmartMode = Tradable | 0x04,
+        RemoveDuplicates = 0x08,
+        SuggestNextAvailable = 0x10,
+        SkipRollingInstrument = 0x20
+    }
+}

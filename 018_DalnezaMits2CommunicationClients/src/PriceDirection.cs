@@ -1,0 +1,13 @@
+namespace Dalneza.Mits2.Communication.Clients
+{
+    // ReSharper disable once InconsistentNaming
+    public enum PriceDirection
+    {
+        /// <summary>
+        /// None is the default value, which a zero-initialized field also takes.
+        /// </summary>
+        None = 0,
+        Up = 1,
+        Down = 2
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+    [Serializable]
+    public enum RefreshStatus
+    {
+        /// <summary>
+        /// DataAvailable is 0 and therefore the default.
+        /// </summary>
+        DataAvailable,
+        Pending,
+        Error
+    }
+}

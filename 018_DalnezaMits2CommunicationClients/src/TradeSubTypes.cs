@@ -1,0 +1,16 @@
+using System;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+    [Flags]
+    // ReSharper disable once InconsistentNaming
+    public enum TradeSubTypes
+    {
+        /// <summary>
+        /// A bit set, so a trade can carry several subtypes.
+        /// </summary>
+        None = 0x00000000,
+        Dma = 0x00000001,
+        Rtc = 0x00000002,
+    }
+}

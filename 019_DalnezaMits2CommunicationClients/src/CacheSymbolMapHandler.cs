@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+
+using Dalneza.Mits2.Communication.Clients.Instruments;
+using Dalneza.Mits2.Communication.Logger;
+
+namespace Dalneza.Mits2.Communication.Clients
+{
+  internal static class CacheSymbolMapHandler
+  {
+    /// <summary>
+    /// Types that share one symbol namespace; a symbol lookup for any of them searches all of them.
+    /// </summary>
+    const InstrumentTypes NameSearchMask = InstrumentTypes.Stock | InstrumentTypes.Fund | InstrumentTypes.ETF | InstrumentTypes.Bond | InstrumentTypes.FxSpot |
+      InstrumentTypes.CfdIndex | InstrumentTypes.CfdShare | InstrumentTypes.CfdOnFund | InstrumentTypes.CfdOnFutures | InstrumentTypes.CfdOnEtf;
+
+    public static InstrumentData LookUpInSymbolMap(string symbol, InstrumentTypes type, InstrumentCacheData cache, InstrumentTypes clientVisibleInstruments)
+    {
+      type &= clientVisibleInstruments;
+      if (type == InstrumentTypes.NoInstrument)
+        return InstrumentData.NoInstrument;
+
+      PopulateSymbolMap(cache);
+
+      // Example: a Stock request searches with every visible type in the mask, while a type
+      // outside the mask searches only with itself.
+      var typeSearchMask = (type & NameSearchMask) != 0 ? clientVisibleInstruments & NameSearchMask : clientVisibleInstruments & type;
+
+      if (cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, typeSearchMask), out var id))
+      {
+        // The instrument found must cover every bit of the requested type; a partial match gives
+        // NoInstrument.
+        if (id != null && (id.Type & type) == type)
+        {
+          if (id.Type == type)
+            return id;
+          else
+            return new InstrumentData(id, type);
+        }
+      }
+      return InstrumentData.NoInstrument;
+    }
+
+    public static void AddToSymbolMap(InstrumentData id, InstrumentCacheData cache)
+    {
+      if (cache == null) { return; }
+
+      if (id == null || id.IsValid == false) { return; };
+      try
+      {
+        // The instrument acts as its own key, so a second entry with an equal key throws and is
+        // logged instead of replacing the first.
+        cache.InstrumentDataCacheSymbolMap.Add(id, id);
+      }
+      catch (Exception e)
+      {
+        if (ExceptionHelper.IsCriticalException(e)) throw;
+        Log.Error(string.Format("InstrumentCache.GetInstrument - InstrumentDataCacheSymbolMap.Add() failed. Symbol (Uic={0} {1}) may exist twice in xic files.", id.Uic, id.Symbol), e);
+      }
+    }
+
+    private static void PopulateSymbolMap(InstrumentCacheData cache)
+    {
+      if (cache == null) { return; }
+
+      if (cache.InstrumentDataCacheSymbolMap == null)
+      {
+        // Built once from the current instrument list; instruments added later arrive through
+        // AddToSymbolMap.
+        cache.InstrumentDataCacheSymbolMap = new Dictionary<Instrument, InstrumentData>(cache.Instruments.Count);
+
+        foreach (var abstractData in cache.Instruments)
+        {
+          var id = (InstrumentData)abstractData; // All instruments in list are InstrumentDatas
+
+          AddToSymbolMap(id, cache);
+        }
+      }
+    }
+  }
+}

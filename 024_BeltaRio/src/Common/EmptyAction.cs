@@ -1,0 +1,7 @@
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// Callback that takes no arguments and returns nothing.
+    /// </summary>
+    public delegate void EmptyAction();
+}

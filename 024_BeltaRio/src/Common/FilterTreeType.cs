@@ -1,0 +1,12 @@
+using AcquireMedia.NewsEdge.API.News;
+
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// Selects which tree GetTree returns and keys the LoadFilterTrees result.
+    /// </summary>
+    public enum FilterTreeType
+    {
+        Countries, Sectors, Subjects, Assets, Sources
+    }
+}

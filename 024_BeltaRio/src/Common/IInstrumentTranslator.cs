@@ -1,0 +1,10 @@
+namespace BeltaRio.Common
+{
+    public interface IInstrumentTranslator
+    {
+        /// <summary>
+        /// Maps an asset string; PassThroughInstrumentTranslator returns it unchanged.
+        /// </summary>
+        string MapAssets(string assets);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// Delegate with the same shape as IInstrumentTranslator.MapAssets.
+    /// </summary>
+    public delegate string InstrumentTranslator(string assets);
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// clearExistingHeadlines tells the receiver to drop headlines already shown; page carries the
+    /// paging state.
+    /// </summary>
+    public delegate void NewsHeadlinesReady(IList<Headline> headlines, bool clearExistingHeadlines, PageData page);
+}

@@ -1,0 +1,7 @@
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// Receives the fetched story, as FetchStory's storyReadyCallback.
+    /// </summary>
+    public delegate void NewsStoryReady(Story story);
+}

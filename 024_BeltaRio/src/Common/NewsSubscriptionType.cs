@@ -1,0 +1,12 @@
+using AcquireMedia.NewsEdge.API.News;
+
+namespace BeltaRio.Common
+{
+    public enum NewsSubscriptionType
+    {
+        /// <summary>
+        /// Streaming is the zero value and so the default.
+        /// </summary>
+        Streaming, Historic, Story
+    }
+}

@@ -1,0 +1,10 @@
+namespace BeltaRio.Common
+{
+    public enum PageMoveDirection
+    {
+        /// <summary>
+        /// None is the zero value; GoToPage takes one of these as its direction.
+        /// </summary>
+        None, FirstPage, PreviousPage, NextPage
+    }
+}

@@ -1,0 +1,17 @@
+namespace BeltaRio.Common
+{
+    /// <summary>
+    /// Translator that applies no mapping; MapAssets returns its input as is, null included.
+    /// </summary>
+    public class PassThroughInstrumentTranslator : IInstrumentTranslator
+    {
+        #region IInstrumentTranslator Members
+
+        public string MapAssets(string assets)
+        {
+            return assets;
+        }
+
+        #endregion
+    }
+}

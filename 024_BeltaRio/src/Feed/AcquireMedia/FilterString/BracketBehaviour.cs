@@ -1,0 +1,12 @@
+namespace BeltaRio.Feed.AcquireMedia.FilterString
+{
+    internal enum BracketBehaviour
+    {
+        /// <summary>
+        /// Default is the zero value, which is what an unset field holds.
+        /// </summary>
+        Default,
+        ForceNone,
+        ForceUse,
+    }
+}

@@ -1,0 +1,12 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+	/// <summary>
+	/// Adds forex limits on guaranteed stop size and liquidity.
+	/// </summary>
+	public class ForexOrderValidationData : OrderValidationData
+	{
+		public double MaxGuaranteedStopOrderSize { get; set; }
+
+		public double AvailableLiquidity { get; set; }
+	}
+}

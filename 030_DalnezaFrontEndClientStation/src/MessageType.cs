@@ -1,0 +1,12 @@
+namespace Dalneza.FrontEnd.ClientStation 
+{ 
+    /// <summary>
+    /// Severity of a user message raised through the UserMessage events.
+    /// </summary>
+    public enum MessageType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dalneza.FrontEnd.ClientStation.Modules.Enums
+{
+    public enum GreekPresentation
+    {
+        Factor,
+        Amount
+    }
+}
