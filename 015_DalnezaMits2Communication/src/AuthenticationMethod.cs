@@ -13,5 +13,12 @@ namespace Dalneza.Mits2.Communication
 		None = 0,
 		[SuppressMessage("Microsoft.Naming", "CA1704:IdentifiersShouldBeSpelledCorrectly")]
 		SsoToken = 2,
+		NotSet = None,
+		AccessToken = SsoToken,
+		MitsOnly = SsoToken,
+		Pki = SsoToken,
+		Sso = SsoToken,
+		SingleSignOn = SsoToken,
+		CommunicationSecurityVerificationCode = SsoToken,
 	}
 }

@@ -14,5 +14,6 @@ namespace Dalneza.Mits2.Communication
 		ClientNotFound,
 		AccountNotFond,
 		AccountGroupNotFound,
+		NoError = OK,
 	}
 }

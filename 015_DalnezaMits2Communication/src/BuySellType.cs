@@ -30,5 +30,20 @@ namespace Dalneza.Mits2.Communication
         /// A maximum slippage buy/sell.
         /// </summary>
         MaxSlippage = 3,
+        BUY = Buy,
+        BuyTrade = Buy,
+        Bid = Buy,
+        Ask = Sell,
+        Offer = Sell,
+        SellTrade = Sell,
+        NotSet = None,
+        NotApplicable = None,
+        Undefined = None,
+        Unknown = None,
+        Unspecified = None,
+        Empty = None,
+        NoSide = None,
+        InvalidBuySell = None,
+        sNone = None,
     }
 }

@@ -32,5 +32,8 @@ namespace Dalneza.Mits2.Communication
 		/// </summary>
 		[ComAliasName("ClmClientRejected")]
 		Rejected = 3,
+		View = Seen,
+		Acknowledgement = Accepted,
+		TimeoutOccurred = 4,
 	}
 }

@@ -105,6 +105,31 @@ namespace Dalneza.Mits2.Communication
 		///  Standard credit acc types defined here .
 		/// </summary>
 		[ComAliasName("ClmClientAllClients")]
-		AllClients = Normal | Partner | NonLiablePartner | Internet 
+		AllClients = Normal | Partner | NonLiablePartner | Internet,
+		TrialInvestor = Trial,
+		Retail = Normal,
+		PartnerUser = Partner,
+		ProvidingServerDealingOffice = 0x1,
+		ProvidingServerDemo = 0x2,
+		Account = 0x1000,
+		BackOffice = 0x2000,
+		Banking = 0x4000,
+		Corporate = 0x8000,
+		DalnezaUser = 0x10000,
+		DalnezaMasterUser = 0x20000,
+		DalnezaAdministrator = 0x40000,
+		DalnezaDeveloper = 0x80000,
+		DispoNet_GuiClient = 0x100000,
+		FundManager = 0x200000,
+		IB = 0x400000,
+		Ib = IB,
+		IBAccount = 0x800000,
+		IBCompound = 0x1000000,
+		ISB = 0x2000000,
+		MakoUser = 0x4000000,
+		PartnerFund = 0x8000000,
+		PartnerFundForMoneyMarket = 0x10000000,
+		PrimaryBroker = 0x20000000,
+		Professional = 0x40000000, 
 	}
 }

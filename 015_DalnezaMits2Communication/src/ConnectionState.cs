@@ -87,5 +87,20 @@ namespace Dalneza.Mits2.Communication
         /// The authentication challenge response has been sent to the server.
         /// </summary>
         AuthenticationChallengeResponseSent = 18,
+        LoginInitiateSent2 = LogInSent,
+        ConnectionError = CommunicationError,
+        Disconnected = CommunicationError,
+        CertificateAuthenticating = TlsAuthenticating,
+        TlsAuthenticated = Connected,
+        Identifying = Connected,
+        AuthenticationChallengeSent = AuthenticationChallengeResponseSent,
+        Initial = Idle,
+        Closed = Idle,
+        Disconnecting = Idle,
+        Authenticating = 19,
+        Authenticated = 20,
+        Ready = 21,
+        Running = 22,
+        Synchronizing = 23,
     }
 }

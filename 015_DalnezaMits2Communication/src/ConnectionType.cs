@@ -24,5 +24,16 @@ namespace Dalneza.Mits2.Communication
 		/// Connecting with HTTPS via Mits2 Connect Server (WebSockets).
 		/// </summary>
 		Https = 4,
+		Invalid = None,
+		SSLTCPIP = Invalid,
+		JsonRPC = Invalid,
+		TLSTCPIP = Tls,
+		Tcp = Tls,
+		DirectRPC = Tls,
+		HTTPS = Https,
+		HttpsBidirectional = Https,
+		HttpProxy = Https,
+		PushServer = 1,
+		AuthenticationService = 2,
 	}
 }

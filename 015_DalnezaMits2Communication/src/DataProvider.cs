@@ -128,6 +128,7 @@ namespace Dalneza.Mits2.Communication
         UBSExtra1,
         [ComAliasName("ClmUBSExtra2Data")]
         UBSExtra2,
+        Unknown = None,
     }
 
 }

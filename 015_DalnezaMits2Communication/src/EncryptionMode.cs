@@ -11,5 +11,10 @@ namespace Dalneza.Mits2.Communication
         None    = 0,
         MitsRC4 = 1,
         Tls     = 2,
+        NONE = None,
+        SSL = Tls,
+        TLS12 = Tls,
+        TLS = MitsRC4,
+        Standard = MitsRC4,
     }
 }

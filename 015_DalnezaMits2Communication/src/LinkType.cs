@@ -15,6 +15,15 @@ namespace Dalneza.Mits2.Communication
         AgencyExecutionOrder   = 1,
         OriginatingOrder       = 2,
         ResidualOriginatingOrder = 3,
-        MultiLegOrder          = 4
+        MultiLegOrder          = 4,
+        Auto = None,
+        MultiLeg = MultiLegOrder,
+        MultilegOrderRequest = MultiLegOrder,
+        OCO = 5,
+        BO = 6,
+        CombinationOrder = 7,
+        LinkGuid = 8,
+        OrderLink = 9,
+        Synthetic = 10,
     }
 }

@@ -7,6 +7,15 @@ namespace Dalneza.Mits2.Communication
     {
         None,
         ToOpen,
-        ToClose
+        ToClose,
+        Open = ToOpen,
+        Close = ToClose,
+        ClosePositionOnly = ToClose,
+        NotSet = None,
+        Undefined = None,
+        Unspecified = None,
+        InvalidOpenClose = None,
+        OpenCloseAuto = None,
+        Freeway = None,
     }
 }

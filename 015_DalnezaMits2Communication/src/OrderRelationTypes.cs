@@ -15,5 +15,16 @@ namespace Dalneza.Mits2.Communication
         /// All is 0x7 and leaves out PositionClose (0x8). IfDoneOco is 0x3.
         /// </summary>
         All         = IfDone | Oco | PositionOco,
+        Dependent = IfDone,
+        OCO = Oco,
+        OneCancelOrder = Oco,
+        Related = PositionOco,
+        CreateRelatedPositionClose = PositionClose,
+        DependentRelated = 0x10,
+        CreateNew = 0x20,
+        CreateIfDoneIfTouched2 = 0x40,
+        CreateIfDoneOco1TradingBot = 0x80,
+        Exclusive = 0x100,
+        Is = 0x200,
     }
 }

@@ -11,5 +11,7 @@ namespace Dalneza.Mits2.Communication
         NotTaken = 0,
         NotPassed = 1,
         Passed = 2,
+        None = NotTaken,
+        Failed = NotPassed,
     }
 }

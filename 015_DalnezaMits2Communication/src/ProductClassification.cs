@@ -12,5 +12,7 @@ namespace Dalneza.Mits2.Communication
         Retail = 0,
         Professional = 1,
         EligibleCounterpart = 2,
+        Normal = Retail,
+        Bespoke = 3,
     }
 }

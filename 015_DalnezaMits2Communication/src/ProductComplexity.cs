@@ -11,5 +11,6 @@ namespace Dalneza.Mits2.Communication
         None = 0,
         Simple = 1,
         Complex = 2,
+        NonComplex = Simple,
     }
 }

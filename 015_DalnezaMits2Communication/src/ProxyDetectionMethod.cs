@@ -11,6 +11,14 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         Auto,
         Manual,
-        ProxyDisabled
+        ProxyDisabled,
+        Automatic = Auto,
+        IEProxy = Auto,
+        UseIEProxy = Auto,
+        UseProxySettings = Manual,
+        ProvidedProxy = Manual,
+        Disabled = ProxyDisabled,
+        Never = ProxyDisabled,
+        Off = ProxyDisabled,
     }
 }

@@ -15,5 +15,13 @@ namespace Dalneza.Mits2.Communication
         Put = 1,
         [ComAliasName("ClmCall")]
         Call = 2,
+        CALL = Call,
+        PUT = Put,
+        NotSet = None,
+        Undefined = None,
+        Unknown = None,
+        NA = None,
+        Invalid = None,
+        InvalidPutCall = None,
     }
 }

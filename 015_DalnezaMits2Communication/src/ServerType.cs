@@ -16,6 +16,9 @@ namespace Dalneza.Mits2.Communication
         Live = 1,
 
         /// <summary>Simulation server (random locally generated prices).</summary>
-        Simulation = 2
+        Simulation = 2,
+        Trading = 3,
+        AccountManager = 4,
+        Linux = 5,
     }
 }

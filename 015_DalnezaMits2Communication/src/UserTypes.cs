@@ -23,5 +23,7 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         [ComAliasName("ClmUserClient")]
         UserClient = 1,
+        Client = UserClient,
+        NonBroker = UserClient,
     }
 }

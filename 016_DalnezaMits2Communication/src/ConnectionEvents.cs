@@ -16,6 +16,10 @@ namespace Dalneza.Mits2.Communication
         /// <summary>
         /// Events should be posted to client asynchronously.
         /// </summary>
-        Post
+        Post,
+        Synchronous = Send,
+        Normal = Send,
+        Empty = Send,
+        Asynchronous = Post,
     }
 }

@@ -18,6 +18,9 @@ namespace Dalneza.Mits2.Communication
         IncrementalSubscription = 7, 
         IncrementalUpdate = 8,
         AlgorithmicStrategyData = 10,
-        RawAlgorithmicStrategyData = 12         
+        RawAlgorithmicStrategyData = 12,
+        NewInstrumentBasic = NewInstrBasic,
+        OptionsGreeks = Greeks,
+        Algorithmic = AlgorithmicStrategyData,         
     }
 }

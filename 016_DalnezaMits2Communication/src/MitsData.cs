@@ -172,7 +172,23 @@ namespace Dalneza.Mits2.Communication
         /// <summary>
         /// Indicates a long binary value (Parameter object only).
         /// </summary>
-        LongVarBinary = 0xcd
+        LongVarBinary = 0xcd,
+        adTinyInt = TinyInt,
+        adInteger = Integer,
+        adDouble = Double,
+        adDate = Date,
+        adChar = Char,
+        adVarChar = VarChar,
+        adGUID = GUID,
+        String = VarChar,
+        DbString = Char,
+        DbWString = WChar,
+        BigChar = VarWChar,
+        BigVarChar = LongVarWChar,
+        Text = LongVarChar,
+        BigText = BSTR,
+        BinaryString = VarBinary,
+        Guid = GUID,
     }
 
     [Serializable]
@@ -220,7 +236,8 @@ namespace Dalneza.Mits2.Communication
         RowVersion = 0x200,
         CacheDeferred = 0x1000,
         NegativeScale = 0x4000,
-        KeyColumn = 0x8000
+        KeyColumn = 0x8000,
+        Default = None,
     }
 
     [Serializable]
@@ -246,6 +263,7 @@ namespace Dalneza.Mits2.Communication
         ClientStationV1_1 = 2,
         [SuppressMessage("Microsoft.Naming", "CA1707:IdentifiersShouldNotContainUnderscores")]
         [System.Runtime.InteropServices.ComAliasName("ClmClientStationV2_0")]
-        ClientStationV2_0 = 10
+        ClientStationV2_0 = 10,
+        Level10 = ClientStationV2_0,
     }
 }

@@ -170,7 +170,7 @@ namespace Dalneza.Mits2.Communication
 
 		private bool OpenConnection(string hostName, int port)
 		{
-			ClientSocket = new Socket(IsIPv6Supported ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+			ClientSocket = new Socket(IsIPv6Supported ? AddressFamily.InterNetworkV6 : AddressFamily.InterNetwork, SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
 
 			ClientSocket.LingerState = new LingerOption(true, 0);
 			ClientSocket.NoDelay = true;

@@ -26,5 +26,6 @@ namespace Dalneza.Mits2.Communication.Enums
         /// This Message contains a ContractOption Tradable Roots Expansion Message
         /// </summary>
         ContractOptionTradableRoots = 2,
+        RequestByOptionRootId = ContractOptionRootExpansion,
     }
 }

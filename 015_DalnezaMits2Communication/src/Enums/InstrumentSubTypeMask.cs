@@ -130,5 +130,6 @@ namespace Dalneza.Mits2.Communication.Enums
         /// <para>value=2^19</para>
         /// </summary>
         SpanishSicav = 524288,
+        None = Undefined,
     }
 }

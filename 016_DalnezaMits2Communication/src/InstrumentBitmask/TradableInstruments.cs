@@ -63,7 +63,7 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 				readyChanged = _uicBitmask.ReceiveTradableMsg(msg);
 			}
 			else if (msg.Type == MessageTypes.msgContractOptionInstruments
-				&& msg.Data.ReadByte() == (int)ContractOptionInstrumentType.OptionRootTradeable)
+				&& msg.Data.ReadByte() == (int)Enums.ContractOptionMessageSubTypes.ContractOptionTradableRoots)
 			{
 				readyChanged = _optionRootBitmask.ReceiveTradableMsg(msg);
 			}
@@ -95,13 +95,13 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 				stream.WriteByteArray(new byte[16]);
 			}
 
-			return conn.Send(0, MessageTypes.msgTradableInstruments, stream);
+			return conn.Send(0, MessageTypes.msgTradableInstruments, (byte[])stream);
 		}
 
 		private bool RequestOptionRoots(ConnectionBase conn)
 		{
 			var stream = new MsgStream();
-			stream.WriteByte((byte)ContractOptionInstrumentType.OptionRootTradeable);
+			stream.WriteByte((byte)Enums.ContractOptionMessageSubTypes.ContractOptionTradableRoots);
 			if (_optionRootBitmask.Hash.Length != 0)
 			{
 				stream.WriteInt(_optionRootBitmask.Hash.Length);
@@ -113,7 +113,7 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 				stream.WriteByteArray(new byte[16]);
 			}
 
-			return conn.Send(0, MessageTypes.msgContractOptionInstruments, stream);
+			return conn.Send(0, MessageTypes.msgContractOptionInstruments, (byte[])stream);
 		}
 	}
 
