@@ -38,5 +38,19 @@ namespace Dalneza.Mits2.Communication
         [ComAliasName("ClmGFPOrder")]
         [Obsolete("Unused/unsupported")]
         GoodForPeriod = 8,
+        GoodTillCancel = Gtc,
+        Day = DayOrder,
+        ImmediateOrCancel = Ioc,
+        AtTheOpen = AtOpening,
+        AtTheClose = AtClose,
+        Unknown = None,
+        sTrD_Unspecified = None,
+        sTrD_GoodTillCancel = Gtc,
+        sTrD_GoodForDay = DayOrder,
+        sTrD_FillOrKill = FillOrKill,
+        sTrD_ImmOrCancel = Ioc,
+        sTrD_GoodTillDate = Gtd,
+        sTrD_AllNowOrCancel = 9,
+        sTrD_AllOrNone = 10,
     }
 }

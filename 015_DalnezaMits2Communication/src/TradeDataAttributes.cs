@@ -111,6 +111,27 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         [ComAliasName("ClmAttrLargeOrderWarning")]
         LargeOrderError = 32768,
+        JoinRequest = OrderJoinRequest,
+        DelayedPrice = DelayedPrices,
+        PriceDelayed = DelayedPrices,
+        PricesManipulated = ManipulatedPrices,
+        ModifiedPrice = ManipulatedPrices,
+        PriceModified = ManipulatedPrices,
+        AccountIsMMOrDMA = CfdMarketMakingMode,
+        Dma = OrderDma,
+        Direct = OrderDma,
+        PriceDma = OrderDma,
+        IsForexDMA = OrderStp,
+        ExceedsValueLimit = OrderSizeWarning,
+        LargeOrderValueWarning = OrderSizeWarning,
+        ExceedsAmountLimit = LargeOrderError,
+        LargeOrderAmountError = LargeOrderError,
+        CallbackRequest = OrderTradeTicketRequest,
+        ModelPrice = 0x4000,
+        Headstack = 0x10000,
+        LargeIocOrderAmountError = 0x20000,
+        PriceConverting = 0x40000,
+        PriceInvalid = 0x80000,
 
     }
 }

@@ -45,6 +45,21 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>
         /// No market on the underlying pricing instrument (e.g. no market on Reuters).
         /// </summary>
-        NoMarket = 6
+        NoMarket = 6,
+        Unknown = None,
+        NotValid = None,
+        Old = OldIndicative,
+        Live = Tradable,
+        DataWithheld = NoAccess,
+        EOD = 7,
+        SuspendedExchange = 8,
+        Exchange = 9,
+        Hybrid = 10,
+        Stream = 11,
+        BackUpStream = 12,
+        RatioStream = 13,
+        LastTrade = 14,
+        Settlement = 15,
+        UnderlyingCash = 16,
     }
 }
