@@ -553,5 +553,6 @@ namespace Dalneza.Mits2.Communication
 		Strip = FuturesStrategies | ContractFutures,
 		UncoveredArbitrage = Test,
 		Vol = Indices | Test,
+		LimitedIncorporatePart = Shares | Bonds,
 	}
 }
