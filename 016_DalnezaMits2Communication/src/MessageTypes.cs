@@ -25,7 +25,7 @@ namespace Dalneza.Mits2.Communication
         msgPublicKey,
         /// <summary>
         /// Setting this explicitly restarts the count at 9, leaving 8 unused. msgForceInfo then
-        /// takes 10, and the run goes on up to msgAccountList at 26.
+        /// takes 10, and the run goes on up to msgAccountList at 22.
         /// </summary>
         msgDisconnectInfo = 9,
         msgForceInfo,
@@ -43,7 +43,7 @@ namespace Dalneza.Mits2.Communication
         msgAccountList,
         /// <summary>
         /// Each explicit value here restarts the count. msgGenUpdateRs follows msgRequestGenList as
-        /// 32, and the run ends with msgUserAccessInformation at 40.
+        /// 32, and the run ends with msgUserAccessInformation at 39.
         /// </summary>
         msgOpenOrdersList = 27,
         msgRequestGenList = 31,
@@ -100,8 +100,8 @@ namespace Dalneza.Mits2.Communication
         msgLoginResponse2,
         msgConnectData = 142,
         /// <summary>
-        /// The implicit run continues to 147 with msgAccountData2. After the restart at 148, the
-        /// run ends with msgDisclaimerSystem at 154.
+        /// The implicit run continues to 146 with msgAccountData2. After the restart at 148, the
+        /// run ends with msgDisclaimerSystem at 153.
         /// </summary>
         msgClientCalculationEntityList = 144,
         msgForexDmaInstruments,
