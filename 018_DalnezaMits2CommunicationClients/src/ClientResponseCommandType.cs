@@ -34,5 +34,15 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Login-combine-pace response.
         /// </summary>
         LoginPace = 5,
+
+        // Other names of the same commands
+        None = Unknown,
+        Open = Unresolved,
+        LoadModuleFromPanel = Unresolved,
+        Error = Invalid,
+        Undefined = Invalid,
+        NavigationWindow = ShowUrl,
+        LoadModuleFromUrl = Module,
+        SendLoginPace = LoginPace,
     }
 }

@@ -11,5 +11,12 @@ namespace Dalneza.Mits2.Communication.Clients
         None = -1,
         Int = 0,
         String = 1,
+        /// <summary>
+        /// Sent by the server for a stored value it cannot interpret; the entry carries a message.
+        /// </summary>
+        Error = 2,
+        Integer = Int,
+        IntegerValue = Int,
+        StringValue = String,
     }
 }

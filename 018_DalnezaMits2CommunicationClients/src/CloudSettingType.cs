@@ -13,5 +13,9 @@ namespace Dalneza.Mits2.Communication.Clients
         Client = 2,
         Platform = 3,
         ClientsTable = 4,
+        /// <summary>
+        /// Display settings are stored per user (see CloudUserSettingKeys).
+        /// </summary>
+        Display = User,
     }
 }

@@ -9,6 +9,7 @@ namespace Dalneza.Mits2.Communication.Clients
     [Serializable] public enum LogType
     {
         None = 0,
+        NoLog = None,
 
         [ComAliasName("ClmTradeActivity")]      TradeActivity = 1,
 

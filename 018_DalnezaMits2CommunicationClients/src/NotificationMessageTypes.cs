@@ -143,6 +143,16 @@ namespace Dalneza.Mits2.Communication.Clients {
         /// XmlBlobMessage + Confirmed + Discardable
         /// </summary>
         [ComAliasName("ClmNMTBlobConfirmedDiscardable")]
-        XmlBlobMessageConfirmedDiscardable = XmlBlobMessage + Confirmed + Discardable
+        XmlBlobMessageConfirmedDiscardable = XmlBlobMessage + Confirmed + Discardable,
+
+        // Names the connection and the shell test the flags by
+        IsConfirmable = Confirmed,
+        HasTime = ContainsPublishId,
+        ServerEvent = XmlBlobMessage,
+        ClientResponse = JsonBlobMessage,
+        Blocking = BlockingMessage,
+        ForceInfo = Confirmed,
+        RemoteBroadcast = BroadcastMessage,
+        Alart = XmlBlobMessageConfirmed
     }
 }

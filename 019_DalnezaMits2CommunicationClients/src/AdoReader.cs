@@ -1,4 +1,4 @@
-using Dalneza.Mits2.Communication.Logger;
+using static Dalneza.Mits2.Communication.Logger;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -2,7 +2,7 @@ namespace Dalneza.Mits2.Communication.Clients
 {
 using System;
 using Internal;
-using Instruments.InstrumentBuilder;
+using static Instruments.InstrumentBuilder;
 using AlgorithmicOrders;
 
 internal class AlgorithmicOrderStrategiesCache : ConnectionSubObject, IAlgorithmicOrderStrategiesCache

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Dalneza.Mits2.Communication.Clients.Instruments;
-using Dalneza.Mits2.Communication.Logger;
+using static Dalneza.Mits2.Communication.Logger;
 
 namespace Dalneza.Mits2.Communication.Clients
 {

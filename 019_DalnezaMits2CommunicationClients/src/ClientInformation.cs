@@ -8,7 +8,7 @@ using Dalneza.FrontEnd.Utils.Algorithms;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Collections;
 using Dalneza.Mits2.Communication.Interfaces;
-using Dalneza.Mits2.Communication.Logger;
+using static Dalneza.Mits2.Communication.Logger;
 using Strings = Dalneza.Mits2.Communication.Clients.Internal.Strings;
 
 namespace Dalneza.Mits2.Communication.Clients

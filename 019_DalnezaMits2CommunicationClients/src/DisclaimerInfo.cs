@@ -1,7 +1,7 @@
 using System;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Enums;
-using Dalneza.Mits2.Communication.Logger;
+using static Dalneza.Mits2.Communication.Logger;
 
 namespace Dalneza.Mits2.Communication.Clients
 {

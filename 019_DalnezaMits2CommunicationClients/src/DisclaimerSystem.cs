@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Logger;
+using static Dalneza.Mits2.Communication.Logger;
 
 namespace Dalneza.Mits2.Communication.Clients
 {

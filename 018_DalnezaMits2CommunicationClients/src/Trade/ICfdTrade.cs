@@ -4,7 +4,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
     /// Trade ticket for CFDs: quick trades, orders, market depth, interest rates and borrowing
     /// costs.
     /// </summary>
-    public interface ICfdTrade : IOrderTrade, Dalneza.Mits2.Communication.Clients.Trade.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.Trade.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
+    public interface ICfdTrade : IOrderTrade, Dalneza.Mits2.Communication.Clients.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
     {
         event System.EventHandler<Dalneza.Mits2.Communication.Clients.Trade.CfdQuickTradePriceUpdateEventArgs> QuickTradePriceUpdate;
 
@@ -33,6 +33,6 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         /// </summary>
         bool RequestInterestRates(string currency);
 
-        event System.EventHandler<Dalneza.Mits2.Communication.Clients.Trade.TradeExecutedEventArgs> TradeExecuted;
+        event System.EventHandler<Dalneza.Mits2.Communication.Clients.TradeExecutedEventArgs> TradeExecuted;
     }
 }

@@ -3,7 +3,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
     /// <summary>
     /// Trade ticket for contract futures orders.
     /// </summary>
-    public interface IContractFuturesTrade : Dalneza.Mits2.Communication.Clients.Trade.IOrderTrade, Dalneza.Mits2.Communication.Clients.Trade.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.Trade.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
+    public interface IContractFuturesTrade : Dalneza.Mits2.Communication.Clients.IOrderTrade, Dalneza.Mits2.Communication.Clients.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
     {
         /// <summary>
         /// A separate event from OrderPriceUpdate, so subscribers that need the first price and

@@ -4,7 +4,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
     /// Trade ticket for futures strategy orders. It mirrors IContractFuturesTrade but has no
     /// algorithmic strategy parameter.
     /// </summary>
-    public interface IFuturesStrategiesTrade : Dalneza.Mits2.Communication.Clients.Trade.IOrderTrade, Dalneza.Mits2.Communication.Clients.Trade.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.Trade.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
+    public interface IFuturesStrategiesTrade : Dalneza.Mits2.Communication.Clients.IOrderTrade, Dalneza.Mits2.Communication.Clients.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
     {
         event System.EventHandler<Dalneza.Mits2.Communication.Clients.Trade.FuturesStrategiesInitialOrderPriceUpdateEventArgs> InitialOrderPriceUpdate;
 

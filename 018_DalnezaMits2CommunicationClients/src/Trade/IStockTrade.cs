@@ -3,7 +3,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
     /// <summary>
     /// Stock order ticket.
     /// </summary>
-    public interface IStockTrade : Dalneza.Mits2.Communication.Clients.Trade.IOrderTrade, Dalneza.Mits2.Communication.Clients.Trade.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.Trade.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
+    public interface IStockTrade : Dalneza.Mits2.Communication.Clients.IOrderTrade, Dalneza.Mits2.Communication.Clients.IOrderTradeBase, Dalneza.Mits2.Communication.Clients.ITrade, Dalneza.Mits2.Communication.Clients.INotifyConnectionStateChange, System.IDisposable
     {
         event System.EventHandler<Dalneza.Mits2.Communication.Clients.Trade.StockOrderPriceUpdateEventArgs> OrderPriceUpdate;
 

@@ -1,6 +1,6 @@
 using System.Xml;
 using Dalneza.Mits2.Communication.Clients.Instruments;
-using Dalneza.Mits2.Communication.Clients.Instruments.InstrumentBuilder;
+using static Dalneza.Mits2.Communication.Clients.Instruments.InstrumentBuilder;
 
 namespace Dalneza.Mits2.Communication.Clients.AlgorithmicOrders
 {

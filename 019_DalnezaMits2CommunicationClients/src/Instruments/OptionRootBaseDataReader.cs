@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 
-using Dalneza.Mits2.Communication.Clients.Instruments.InstrumentBuilder;
+using static Dalneza.Mits2.Communication.Clients.Instruments.InstrumentBuilder;
 using Dalneza.Mits2.Communication.Clients.Internal;
 
 namespace Dalneza.Mits2.Communication.Clients.Instruments
