@@ -14,6 +14,10 @@ namespace Dalneza.Mits2.Communication.Clients
         None = 0x00,
         Static = 0x01,
         Position = 0x02,
-        General = 0x03
+        General = 0x03,
+
+        // Names the instrument builder uses
+        Regular = Static,
+        InstrumentGroup = General
     }
 }

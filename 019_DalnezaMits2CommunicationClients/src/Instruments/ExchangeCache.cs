@@ -5,7 +5,6 @@ using System.Xml;
 
 using Dalneza.Mits2.Communication.Clients.Internal;
 
-using TimeZoneId = Dalneza.Mits2.Communication.HeadersTypes.Shared.TimeZoneId;
 
 namespace Dalneza.Mits2.Communication.Clients.Instruments
 {
