@@ -2,7 +2,6 @@ using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation
 {
-    using Risk.Mits.Utility;
 
     /// <summary>Represents a <see cref="DalnezaDataProvider"/> contact point.</summary>
     [System.Diagnostics.DebuggerDisplay("ContactType={ContactType}, Location={Location}, Name={Name}")]

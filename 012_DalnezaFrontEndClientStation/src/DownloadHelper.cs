@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Net;
 using Dalneza.Mits2.Communication;
-using Dalneza.Mits2.Communication.Security;
 
 using System.IO.Compression;
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
-using Dalneza.FrontEnd.ClientStation.Commands;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.Mits2.Communication;

@@ -1,5 +1,4 @@
 using System;
-using Dalneza.FrontEnd.ClientStation.Administration;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -1,6 +1,4 @@
 using System;
-using Dalneza.FrontEnd.ClientStation.Trade;
-using Dalneza.FrontEnd.Common;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

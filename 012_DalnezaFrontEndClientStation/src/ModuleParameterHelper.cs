@@ -7,7 +7,6 @@ using Dalneza.FrontEnd.ClientStation.Module;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.Internal.Instrument;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

@@ -1,9 +1,6 @@
 using System.Drawing;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.Messages;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.Subscriptions;
-using Dalneza.Mits2.Communication.Clients.Subscriptions.BasicInfoUpdates;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

@@ -1,7 +1,6 @@
 using System;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.FrontEnd.ClientStation.Prices;
 using Real = System.Double;
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Upgrade;
 using System;
 using System.IO;
 

@@ -19,6 +19,7 @@ namespace Dalneza.FrontEnd.ClientStation
             LogNothing,
             LogWarning,
             LogError,
+            Silent = LogNothing,
         }
 
         public SerializationHandler(SerializationInfo info, StreamingContext c)

@@ -1,5 +1,4 @@
 using Dalneza.FrontEnd.ClientStation.Keybindings;
-using Dalneza.FrontEnd.ClientStation.ViewModels;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using System;

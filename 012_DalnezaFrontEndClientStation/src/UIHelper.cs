@@ -12,7 +12,6 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;

@@ -4,8 +4,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Globalization;
-using Dalneza.Fw.Cs;
-using Dalneza.Fw.UI;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

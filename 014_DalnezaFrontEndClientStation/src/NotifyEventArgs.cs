@@ -1,4 +1,3 @@
-using Dalneza.Fw.Cg;
 using System;
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -9,5 +9,13 @@ namespace Dalneza.FrontEnd.ClientStation
         Normal,
         TakeProfit,
         StopLoss,
+        OpeningOrderToMarket,
+        CloseOrderToMarket,
+        StopOrderToMarket,
+        TrailingStop,
+        ProfitDistance,
+        LossDistance,
+        OrderPriceDistance,
+        Pips,
     }
 }

@@ -5,7 +5,6 @@ namespace Dalneza.FrontEnd.ClientStation.Authentication
 	using System.Text;
 	using System.Windows.Forms;
 
-	using Common;
 
 	using Controls;
 	using Dalneza.Mits2.Communication.Clients.Authentication;

@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml;
 
-using Dalneza.FrontEnd.ClientStation.Common;
 
 
 namespace Dalneza.FrontEnd.ClientStation.Authentication

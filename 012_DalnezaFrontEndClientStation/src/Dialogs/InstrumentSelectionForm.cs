@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Attributes;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.Mits2.Communication;
@@ -10,7 +9,6 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using Dalneza.Mits2.Infrastructure.Utilities;
 using System.Linq;
 using Strings = Dalneza.FrontEnd.ClientStation.Strings;
 

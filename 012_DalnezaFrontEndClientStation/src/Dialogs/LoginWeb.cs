@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Authentication;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.MitsEx;
 using Dalneza.FrontEnd.ClientStation.Scripts;
 
 namespace Dalneza.FrontEnd.ClientStation.Dialogs

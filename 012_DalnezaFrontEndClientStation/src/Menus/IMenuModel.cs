@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.Mits2.Communication.Presentation;
 using System.Drawing;
 using System.Windows.Forms;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace Dalneza.FrontEnd.ClientStation.Services
+namespace Dalneza.FrontEnd.ClientStation
 {
 	/// <summary>
 	/// Services are registered first and then initialized with the shell, and they are disposed

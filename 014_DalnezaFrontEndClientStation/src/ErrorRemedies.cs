@@ -1,0 +1,10 @@
+namespace Dalneza.FrontEnd.ClientStation
+{
+    /// <summary>
+    /// Remedies offered to the user with a <see cref="ClientStationException"/>.
+    /// </summary>
+    public enum ErrorRemedies
+    {
+        None
+    }
+}
