@@ -38,7 +38,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Modules with any of these attribute bits are always removed from the menus, whatever the
         /// caller asks for.
         /// </summary>
-        private const SystemObjectAttributes UnitTestModuleAttributes = (SystemObjectAttributes)67108992;
+        private const ObjectAttributes UnitTestModuleAttributes = (ObjectAttributes)67108992;
 
         #region Context Menu Initialization methods
 

@@ -1,6 +1,6 @@
 namespace Dalneza.FrontEnd.ClientStation.Menus
 {
-    public abstract class DisposableNotifyPropertyChangedBase : Dalneza.FrontEnd.Utils.NotifyPropertyChangedBase,
+    public abstract class DisposableNotifyPropertyChangedBase : System.NotifyPropertyChangedBase,
                                                                 System.IDisposable
     {
 
