@@ -1,0 +1,155 @@
+// Stand-in for the trading server: the price feed (73). Subscriptions by field; every price move
+// is pushed to the sub-object that subscribed, until it unsubscribes.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	internal sealed partial class Session
+	{
+		private const byte PriceUpdate = 2, Suspend = 4, Resume = 5;   // 019 SubscribeSubFunc / SendPriceFeedSubFunc
+
+		private sealed class PriceSubscription
+		{
+			public int Handle;
+			public int Id;
+			public InstrumentData Instrument;
+			public List<ushort> Fields;
+		}
+
+		private readonly Dictionary<int, PriceSubscription> _prices = new Dictionary<int, PriceSubscription>();
+		private bool _pricesSuspended;
+
+		/// <summary>
+		/// Subscribe: u8 function, 00 00, u8 n, n x [i32 type, ustr symbol, ustr account, f64 amount,
+		/// (date for forwards), i32 id, u8 n, u16 fields]. Unsubscribe: u8 function, u8 n, n x [i32 id,
+		/// u8 n (0 = all), u16 fields]. A one-byte body suspends (4), resumes (5) or drops every
+		/// subscription of the sub-object (unsubscribe all, dispose).
+		/// </summary>
+		private void HandlePriceFeed(int handle, MsgStream body)
+		{
+			byte[] bytes = body.GetInternalStream();
+			body.ReadByte();
+			var added = new List<PriceSubscription>();
+			lock (_prices)
+			{
+				if (body.Length == 1)
+				{
+					_pricesSuspended = bytes[0] == Suspend || (bytes[0] != Resume && _pricesSuspended);
+					if (bytes[0] != Suspend && bytes[0] != Resume)
+					{
+						foreach (var s in _prices.Values.Where(p => p.Handle == handle).ToList())
+							_prices.Remove(s.Id);
+					}
+				}
+				else if (bytes[1] == 0 && bytes[2] == 0)
+				{
+					body.SkipBytes(2);
+					for (int n = body.ReadByte(); n > 0; n--)
+					{
+						var type = (InstrumentTypes)body.ReadInt();
+						string symbol = body.ReadUnicodeString();
+						body.ReadUnicodeString();   // account
+						body.ReadDouble();          // amount
+						if (type == InstrumentTypes.ForexForward)
+							body.ReadDateTime();
+						var subscription = new PriceSubscription { Handle = handle, Id = body.ReadInt(), Instrument = Data.FindInstrument(symbol), Fields = new List<ushort>() };
+						for (int f = body.ReadByte(); f > 0; f--)
+							subscription.Fields.Add(body.ReadUShort());
+						_prices[subscription.Id] = subscription;
+						added.Add(subscription);
+					}
+				}
+				else
+				{
+					for (int n = body.ReadByte(); n > 0; n--)
+					{
+						PriceSubscription subscription;
+						int id = body.ReadInt();
+						int fields = body.ReadByte();
+						_prices.TryGetValue(id, out subscription);
+						if (fields == 0)
+							_prices.Remove(id);
+						for (; fields > 0; fields--)
+						{
+							ushort field = body.ReadUShort();
+							if (subscription != null)
+								subscription.Fields.Remove(field);
+						}
+					}
+				}
+			}
+			PushPrices(added);
+
+			// An instrument the server does not know was answered with -1 in every field: rejected.
+			lock (_prices)
+			{
+				foreach (var rejected in added.Where(s => s.Instrument == null))
+					_prices.Remove(rejected.Id);
+			}
+		}
+
+		private void PushPrices()
+		{
+			List<PriceSubscription> all;
+			lock (_prices)
+			{
+				if (_pricesSuspended)
+					return;
+				all = _prices.Values.ToList();
+			}
+			PushPrices(all);
+		}
+
+		/// <summary>Update: u8 2, u8 n, n x [i32 id, u8 n, n x [u16 field, i16 8, f64 value]], one message per sub-object.</summary>
+		private void PushPrices(List<PriceSubscription> subscriptions)
+		{
+			foreach (var group in subscriptions.GroupBy(s => s.Handle))
+			{
+				foreach (var chunk in group.Select((s, i) => new { s, i }).GroupBy(x => x.i / 200, x => x.s))
+				{
+					var update = new MsgStream();
+					update.WriteByte(PriceUpdate);
+					update.WriteByte((byte)chunk.Count());
+					foreach (PriceSubscription s in chunk)
+					{
+						var values = s.Fields.Select(f => new KeyValuePair<ushort, double?>(f, s.Instrument == null ? -1 : FieldValue(s.Instrument, f)))
+							.Where(v => v.Value.HasValue).ToList();
+						update.WriteInt(s.Id);
+						update.WriteByte((byte)values.Count);
+						foreach (var v in values)
+						{
+							update.WriteUShort(v.Key);
+							update.WriteShort(8);
+							update.WriteDouble(v.Value.Value);
+						}
+					}
+					Send(MessageTypes.msgPriceSubscribeEx, group.Key, update);
+				}
+			}
+		}
+
+		/// <summary>The value of a PriceFeedField (018) for an instrument; null for fields the stand-in does not compute.</summary>
+		private static double? FieldValue(InstrumentData i, ushort field)
+		{
+			switch (field)
+			{
+				case 1: return ServerData.Bid(i);                       // Bid
+				case 2: return ServerData.Ask(i);                       // Ask
+				case 3: case 6: return i.Price;                         // Mid, LastTraded
+				case 4: case 5: case 37: return i.Seed;                 // Open, LastClose, Close
+				case 7: return i.Low;                                   // Low
+				case 8: return i.High;                                  // High
+				case 9: return DateTime.UtcNow.ToOADate();              // UpdateTime
+				case 11: return i.Decimals;                             // Decimals
+				case 22: case 57: return 1;                             // Tradeable, IsMarketOpen
+				case 26: return Math.Round(i.Price - i.Seed, i.Decimals);   // NetChange
+				case 27: return Math.Round(100 * (i.Price - i.Seed) / i.Seed, 2);   // PercentChange
+				case 56: return i.Uic;                                  // Uic
+				default: return null;
+			}
+		}
+	}
+}

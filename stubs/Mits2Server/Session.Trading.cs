@@ -1,0 +1,359 @@
+// Stand-in for the trading server: trades and orders (12), trade confirmations (13), open orders
+// (27, 148), positions (150) and margin (109), answered from the state ServerData keeps.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	internal sealed partial class Session
+	{
+		private const byte NetPositions = 1, OpenPositions = 2;   // PositionsAndOrdersCache.PositionsListType
+
+		/// <summary>Trade sub-objects (by handle) that get a PriceUpdate whenever prices move.</summary>
+		private readonly Dictionary<int, TradeData> _trades = new Dictionary<int, TradeData>();
+		private bool _listening;
+
+		private List<string> OwnAccounts
+		{
+			get { return Data.AccountsOf(User.ClientId).Select(a => (string)a.Attribute("AccountID")).ToList(); }
+		}
+
+		private void HandleTrading(MessageTypes type, int handle, MsgStream body)
+		{
+			ListenOnce();
+			switch (type)
+			{
+				case MessageTypes.msgTrade:
+					var trade = new TradeData();
+					trade.FromStream(body);
+					HandleTrade(handle, trade);
+					break;
+				case MessageTypes.msgOpenOrdersList:
+					SendOpenOrders(handle, body);
+					break;
+				case MessageTypes.msgMultiLegOpenOrders:
+					SendMultiLegOrders(handle, body);
+					break;
+				case MessageTypes.msgPositionList:
+					SendPositions(handle, body.ReadByte(), body.ReadUnicodeString());
+					break;
+				case MessageTypes.msgCheckMarginRequirement:
+					SendMargin(handle, body);
+					break;
+				case MessageTypes.msgPriceSubscribeEx:
+					HandlePriceFeed(handle, body);
+					break;
+			}
+		}
+
+		/// <summary>Hooks this session to price moves and fills once, after login.</summary>
+		private void ListenOnce()
+		{
+			if (_listening)
+				return;
+			_listening = true;
+			Data.OnPricesMoved(this, OnPricesMoved);
+			Action<OrderData, PositionData> filled = OnFilled;
+			Data.Filled += filled;
+			_onClose += () => Data.Filled -= filled;
+		}
+
+		private Action _onClose = () => { };
+
+		private void OnPricesMoved()
+		{
+			lock (_trades)
+			{
+				foreach (var trade in _trades)
+					SendTrade(trade.Key, new TradeData(trade.Value), TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+			}
+			PushPrices();
+		}
+
+		/// <summary>TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text.</summary>
+		private void OnFilled(OrderData order, PositionData position)
+		{
+			if (!OwnAccounts.Contains(order.Account))
+				return;
+			var confirmation = new MsgStream();
+			confirmation.WriteUnicodeString(order.Account);
+			confirmation.WriteInt(order.Id);
+			confirmation.WriteUnicodeString(string.Format("{0} {1} {2} at {3}", order.BuySell, ServerData.Text(order.Amount), order.Instrument.Symbol, ServerData.Text(position.OpenPrice)));
+			Send(MessageTypes.msgTradeConfirmation, 0, confirmation);
+		}
+
+		private void HandleTrade(int handle, TradeData trade)
+		{
+			InstrumentData instrument = Data.FindInstrument(trade.Instrument);
+			switch (trade.TradeState)
+			{
+				case TradeMsgStates.InstanceClosed:
+					lock (_trades)
+						_trades.Remove(handle);
+					return;
+
+				case TradeMsgStates.NewInstrument:
+				case TradeMsgStates.NewOrderInstrument:
+					if (instrument == null)
+					{
+						SendTrade(handle, trade, TradeMsgStates.InvalidInstrument, RejectReason.IllegalInstrumentId);
+						return;
+					}
+					lock (_trades)
+						_trades[handle] = new TradeData(trade);
+					SendTrade(handle, trade, TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					return;
+
+				case TradeMsgStates.RequestQuote:
+					SendTrade(handle, trade, instrument == null ? TradeMsgStates.RequestQuoteRejected : TradeMsgStates.DealerQuote,
+						instrument == null ? RejectReason.IllegalInstrumentId : RejectReason.Accepted);
+					return;
+
+				case TradeMsgStates.RequestExecute:
+				case TradeMsgStates.ReqExecuteOnAutoQuote:
+				case TradeMsgStates.RequestExecuteAmount:
+					RejectReason executeError = Check(trade, instrument, false);
+					if (executeError != RejectReason.Accepted)
+					{
+						SendTrade(handle, trade, TradeMsgStates.RequestExecuteRejected, executeError);
+						return;
+					}
+					OrderData deal = NewOrder(trade, instrument);
+					trade.OrderId = deal.Id;
+					trade.Price = Data.Execute(deal).OpenPrice;
+					SendTrade(handle, trade, TradeMsgStates.OrderExecuted, RejectReason.Accepted);
+					return;
+
+				case TradeMsgStates.RequestPlaceOrder:
+					RejectReason placeError = Check(trade, instrument, trade.PlaceOrderType != OrderType.Market);
+					if (placeError != RejectReason.Accepted)
+					{
+						SendTrade(handle, trade, TradeMsgStates.RequestPlaceRejected, placeError);
+						return;
+					}
+					OrderData order = NewOrder(trade, instrument);
+					trade.OrderId = order.Id;
+					SendTrade(handle, trade, TradeMsgStates.OrderPlaced, RejectReason.Accepted);
+					Data.Place(order);
+					return;
+
+				case TradeMsgStates.RequestChangeOrder:
+					OrderData changed = Data.FindOrder(trade.OrderId);
+					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price);
+					SendTrade(handle, trade, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected,
+						change ? RejectReason.Accepted : RejectReason.OrderNotFound);
+					return;
+
+				case TradeMsgStates.RequestCancelOrder:
+					OrderData cancelled = Data.FindOrder(trade.OrderId);
+					bool cancel = cancelled != null && OwnAccounts.Contains(cancelled.Account) && Data.Cancel(trade.OrderId);
+					SendTrade(handle, trade, cancel ? TradeMsgStates.OrderCanceled : TradeMsgStates.RequestCancelRejected,
+						cancel ? RejectReason.Accepted : RejectReason.OrderNotFound);
+					return;
+			}
+		}
+
+		private RejectReason Check(TradeData trade, InstrumentData instrument, bool needsPrice)
+		{
+			if (instrument == null)
+				return RejectReason.IllegalInstrumentId;
+			if (!OwnAccounts.Contains(trade.Account))
+				return RejectReason.IllegalAccount;
+			if (trade.Amount <= 0 || (trade.BuySell != BuySellType.Buy && trade.BuySell != BuySellType.Sell))
+				return RejectReason.IllegalAmount;
+			if (needsPrice && trade.Price <= 0)
+				return RejectReason.IllegalRequest;
+			return RejectReason.Accepted;
+		}
+
+		private OrderData NewOrder(TradeData trade, InstrumentData instrument)
+		{
+			return new OrderData
+			{
+				Id = Data.NextId(),
+				Account = trade.Account,
+				Instrument = instrument,
+				Type = trade.InstrumentType,
+				BuySell = trade.BuySell,
+				Amount = trade.Amount,
+				Price = trade.Price,
+				OrderType = trade.PlaceOrderType,
+				Duration = trade.PlaceOrderDuration,
+				Relation = trade.PlaceOrderRelation,
+				RelatedOrderId = trade.OtherOrderId,
+				Placed = DateTime.Now,
+			};
+		}
+
+		/// <summary>Trade (12) back to the sub-object: the request's TradeData with the new state, the dealer prices and the error.</summary>
+		private void SendTrade(int handle, TradeData trade, TradeMsgStates state, RejectReason error)
+		{
+			InstrumentData instrument = Data.FindInstrument(trade.Instrument);
+			trade.TradeState = state;
+			trade.ErrorCode = error;
+			trade.ServerTime = DateTime.UtcNow;
+			if (instrument != null)
+			{
+				trade.DealerBid = ServerData.Bid(instrument);
+				trade.DealerAsk = ServerData.Ask(instrument);
+				trade.PriceCurrency = instrument.Currency;
+			}
+			var stream = new MsgStream();
+			trade.ToStream(stream);
+			Send(MessageTypes.msgTrade, handle, stream);
+		}
+
+		/// <summary>
+		/// OpenOrdersList: request i32 clientId, bool hierarchy, bool all accounts, [ustr entity];
+		/// reply i32 clientId, u8, bool cancel update (false), ustr account, table OpenOrdersList.
+		/// </summary>
+		private void SendOpenOrders(int handle, MsgStream body)
+		{
+			int clientId = body.ReadInt();
+			body.ReadBoolean();
+			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
+			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
+				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
+				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue);
+			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
+			{
+				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
+					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
+					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
+					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
+			}
+			var reply = new MsgStream();
+			reply.WriteInt(clientId);
+			reply.WriteByte(0);
+			reply.WriteBoolean(false);
+			reply.WriteUnicodeString(account);
+			table.WriteTo(reply);
+			Send(MessageTypes.msgOpenOrdersList, handle, reply);
+		}
+
+		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (none kept).</summary>
+		private void SendMultiLegOrders(int handle, MsgStream body)
+		{
+			int clientId = body.ReadInt();
+			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
+			var reply = new MsgStream();
+			reply.WriteInt(clientId);
+			reply.WriteBoolean(false);
+			reply.WriteUnicodeString(account);
+			reply.WriteBoolean(true);
+			reply.WriteBoolean(false);
+			new AdoTable("LinkID", 0, "OrderID", 0, "AccountID", "").WriteTo(reply);
+			Send(MessageTypes.msgMultiLegOpenOrders, handle, reply);
+		}
+
+		/// <summary>The accounts a calculation entity id names: one account, or all of the client's ("C" + id, or empty).</summary>
+		private List<string> EntityAccounts(string entityId)
+		{
+			List<string> own = OwnAccounts;
+			return own.Contains(entityId) ? new List<string> { entityId } : own;
+		}
+
+		/// <summary>
+		/// PositionList: request u8 list, ustr entity, i32 clientId; reply u8 list, ustr entity,
+		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill) or
+		/// NetPositionsList (one row per account and instrument, amounts summed, prices averaged).
+		/// </summary>
+		private void SendPositions(int handle, byte list, string entityId)
+		{
+			List<PositionData> positions = Data.PositionsOf(EntityAccounts(entityId));
+			AdoTable table;
+			if (list == OpenPositions)
+			{
+				table = new AdoTable("NetPositionID", "", "OrderID", 0, "AccountID", "", "ClientId", 0, "Instrument", "", "InstrumentType", 0,
+					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue);
+				foreach (PositionData p in positions)
+				{
+					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.OrderId, "AccountID", p.Account, "ClientId", User.ClientId,
+						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell.ToString(),
+						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
+						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
+				}
+			}
+			else
+			{
+				table = new AdoTable("NetPositionID", "", "Instrument", "", "InstrumentType", 0, "Amount", 0.0, "OpenPriceAvg", 0.0, "ValueDate", DateTime.MinValue);
+				foreach (var net in positions.GroupBy(NetPositionId))
+				{
+					double amount = net.Sum(p => p.SignedAmount);
+					PositionData first = net.First();
+					table.Add("NetPositionID", net.Key, "Instrument", first.Instrument.Symbol, "InstrumentType", (int)first.Type, "Amount", amount,
+						"OpenPriceAvg", amount == 0 ? 0.0 : net.Sum(p => p.SignedAmount * p.OpenPrice) / amount, "ValueDate", first.Opened.Date);
+				}
+			}
+			var reply = new MsgStream();
+			reply.WriteByte(list);
+			reply.WriteUnicodeString(entityId);
+			reply.WriteInt(0);
+			reply.WriteBoolean(true);
+			reply.WriteBoolean(false);
+			table.WriteTo(reply);
+			Send(MessageTypes.msgPositionList, handle, reply);
+		}
+
+		private static string NetPositionId(PositionData p)
+		{
+			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type;
+		}
+
+		/// <summary>
+		/// CheckMarginRequirement: request i32 session id, i32 clientId, ustr account, i32 type,
+		/// ustr symbol, f64 amount, bid, ask, u8 n + n bytes of contract data, u8 count, i32 keys
+		/// (018 MarginInfoType); reply i32 session id, i32 error, u8 count, i32 keys, f64 values,
+		/// i32 ask error, i32 bid error, ustr currency. Values come from the account's positions
+		/// with the margin rate of each instrument.
+		/// </summary>
+		private void SendMargin(int handle, MsgStream body)
+		{
+			int requestId = body.ReadInt();
+			body.ReadInt();
+			string account = body.ReadUnicodeString();
+			body.ReadInt();
+			InstrumentData instrument = Data.FindInstrument(body.ReadUnicodeString());
+			double amount = body.ReadDouble();
+			body.ReadDouble();
+			body.ReadDouble();
+			body.SkipBytes(body.ReadByte());
+			var keys = new int[body.ReadByte()];
+			body.ReadIntArray(keys, keys.Length);
+
+			var reply = new MsgStream();
+			reply.WriteInt(requestId);
+			if (instrument == null || !OwnAccounts.Contains(account))
+			{
+				reply.WriteInt((int)(instrument == null ? RejectReason.IllegalInstrumentId : RejectReason.IllegalAccount));
+				Send(MessageTypes.msgCheckMarginRequirement, handle, reply);
+				return;
+			}
+			string currency = Data.AccountCurrency(account);
+			ServerData.Balance b = Data.ComputeBalance(new[] { account }, currency);
+			double impact = Data.Convert(Math.Abs(amount) * instrument.Price, instrument.Currency, currency) * Data.MarginRate(instrument);
+			double free = b.Cash + b.ProfitLoss - b.Margin;
+			reply.WriteInt(0);
+			reply.WriteByte((byte)keys.Length);
+			foreach (int key in keys)
+				reply.WriteInt(key);
+			foreach (int key in keys)
+			{
+				switch (key)
+				{
+					case 0x0800: reply.WriteDouble(free); break;                       // InitialNetFreeBalance
+					case 0x020000: case 0x040000: reply.WriteDouble(free - impact); break;   // ...AfterBuy, ...AfterSell
+					case 0x800000: case 0x1000000: reply.WriteDouble(b.Margin); break;     // Initial/MaintenanceCurrentMarginRequired
+					default: reply.WriteDouble(impact); break;                          // buy and sell impact
+				}
+			}
+			reply.WriteInt(0);
+			reply.WriteInt(0);
+			reply.WriteUnicodeString(currency);
+			Send(MessageTypes.msgCheckMarginRequirement, handle, reply);
+		}
+	}
+}
