@@ -214,7 +214,7 @@ namespace Dalneza.Mits2.Communication.Internal
 			{
 				rsa.FromXmlString(keyPair);
 			}
-			catch (CryptographicException ex)
+			catch (Exception ex) when (ex is CryptographicException || ex is System.Security.XmlSyntaxException)
 			{
 				Logger.Log.Warn("Test mode key pair could not be loaded.", ex);
 				rsa.Dispose();

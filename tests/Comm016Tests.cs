@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.InstrumentBitmask;
+using Dalneza.Mits2.Communication.Internal;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>Part 016: message framing and field encodings, the tradable bitmask, TradeData, test-mode signing.</summary>
+    public class Comm016Tests
+    {
+        [Fact]
+        public void FrameIsReadBackOnlyWhenComplete()
+        {
+            var body = new MsgStream();
+            body.WriteUnicodeString("ab");
+            body.WriteANSIString("é");
+            body.WriteInt(-2);
+            byte[] frame = MitsMessage.CreateMessage(3, MessageTypes.msgTrade, body.ToBytes());
+
+            Assert.Equal(new byte[] { 22, 0, 7, 12, 3, 0, 6, 0, 0x61, 0, 0x62, 0, 0, 0, 2, 0, 0xE9, 0, 0xFE, 0xFF, 0xFF, 0xFF }, frame);
+            MitsMessage message;
+            Assert.Equal(0, MitsMessage.ParseBuffer(frame, frame.Length - 1, 0, out message));
+            Assert.Equal(22, MitsMessage.ParseBuffer(frame, frame.Length, 0, out message));
+            Assert.Equal(MessageTypes.Trade, message.Type);
+            Assert.Equal(3, message.SubObjectHandle);
+            Assert.Equal("ab", message.Body.ReadUnicodeString());
+            Assert.Equal("é", message.Body.ReadANSIString());
+            Assert.Equal(-2, message.Body.ReadInt());
+        }
+
+        [Fact]
+        public void TradableBitmaskDecodesIdDifferences()
+        {
+            // ids 3, 10, 100 and 19174065: differences 3 and 7 (no one-bit, a zero-bit, 3 bits),
+            // 90 = 72 + 18 (two one-bits, a zero-bit, 9 bits), 19173965 = 19173960 + 5 (eight
+            // one-bits, no zero-bit, 32 bits).
+            byte[] blob = Bits(0, 1, 3, 3, 0, 1, 7, 3, 6, 3, 18, 9, 255, 8, 5, 32);
+            var body = new MsgStream();
+            body.WriteBoolean(false);
+            body.WriteInt(16);
+            body.WriteByteArray(new byte[16]);
+            body.WriteInt(4);
+            body.WriteInt(blob.Length);
+            body.WriteByteArray(blob);
+
+            var bitmask = new TradableBitmask();
+            Assert.True(bitmask.ReceiveTradableMsg(new MitsMessage(MessageTypes.msgTradableInstruments, 0, body.ToBytes())));
+            Assert.True(new[] { 3, 10, 100, 19174065 }.All(bitmask.IsTradable));
+            Assert.False(bitmask.IsTradable(4));
+        }
+
+        [Fact]
+        public void TradeDataRoundTrips()
+        {
+            var sent = new TradeData
+            {
+                Account = "ACC-1", TradeState = TradeMsgStates.OrderPlaced, InstrumentType = InstrumentTypes.FxSpot,
+                Instrument = "EURUSD", Amount = 100000, BuySell = BuySellType.Buy, Price = 1.105, OrderId = 42,
+                PlaceOrderType = OrderType.Limit, PlaceOrderDuration = DurationType.GoodTillCancel, OrderNote = "n",
+                PlaceOrderRelation = OpenOrderRelation.IfDone, TradableFlags = TradableFlags.TradableStraight,
+                ErrorCode = RejectReason.MarketImpactTooHigh, PriceTypeBid = PriceType.Tradable, PriceTypeAsk = PriceType.Tradable,
+                ValueDate = new DateTime(2024, 5, 6),
+            };
+            var stream = new MsgStream();
+            Assert.True(sent.ToStream(stream));
+            Assert.Equal(392 + 7 + 8 + 3, stream.ToBytes().Length);
+
+            var received = new TradeData();
+            Assert.True(received.FromStream(new MsgStream(stream.ToBytes())));
+            Assert.Equal(
+                new object[] { "ACC-1", TradeMsgStates.OrderPlaced, InstrumentTypes.ForexSpot, "EURUSD", 100000.0, BuySellType.Buy, 1.105, 42, OrderType.Limit, DurationType.Gtc, "n", OpenOrderRelation.IfDone, TradableFlags.TradableStraight, RejectReason.MarketImpactTooHigh, PriceType.Tradable, new DateTime(2024, 5, 6) },
+                new object[] { received.Account, received.TradeState, received.InstrumentType, received.Instrument, received.Amount, received.BuySell, received.Price, received.OrderId, received.PlaceOrderType, received.PlaceOrderDuration, received.OrderNote, received.PlaceOrderRelation, received.TradableFlags, received.ErrorCode, received.PriceTypeBid, received.ValueDate });
+        }
+
+        [Fact]
+        public void TestModeChallengeIsSignedWithTheTestKeyPair()
+        {
+            using (var key = new RSACryptoServiceProvider(1024))
+            {
+                CryptoHelper.LoadTestModeKeyPair(null, "<TEST_MODE_KEY_PAIR>");
+                CryptoHelper.LoadTestModeKeyPair(null, key.ToXmlString(true));
+                byte[] challenge = { 1, 2, 3, 4, 5, 6, 7, 8 };
+
+                var response = new MsgStream(new MsgLoginResponse2(null, AuthenticationVersion.Ignore, challenge, true, 7, 9).ToBytes());
+                Assert.True(response.ReadBoolean());
+                Assert.Equal((byte)AuthenticationVersion.Ignore, response.ReadByte());
+                Assert.Equal((byte)AuthenticationSignatureType.RSASignedSHA1Hash, response.ReadByte());
+                byte[] signature = response.ReadStream(response.ReadInt16());
+
+                byte[] signed = Encoding.Unicode.GetBytes("UserID=9").Concat(BitConverter.GetBytes(9)).Concat(BitConverter.GetBytes(7)).Concat(challenge).ToArray();
+                Assert.True(key.VerifyData(signed, new SHA1CryptoServiceProvider(), signature));
+            }
+        }
+
+        /// <summary>Packs (value, bit count) pairs MSB first into bytes.</summary>
+        private static byte[] Bits(params long[] valueAndCount)
+        {
+            var bits = new List<bool>();
+            for (int i = 0; i < valueAndCount.Length; i += 2)
+                for (int b = (int)valueAndCount[i + 1] - 1; b >= 0; b--)
+                    bits.Add(((valueAndCount[i] >> b) & 1) != 0);
+            var bytes = new byte[(bits.Count + 7) / 8];
+            for (int i = 0; i < bits.Count; i++)
+                if (bits[i])
+                    bytes[i / 8] |= (byte)(0x80 >> (i % 8));
+            return bytes;
+        }
+    }
+}
