@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
+using System.Threading.Tasks;
 using Dalneza.Mits2.Communication.Internal;
 
 namespace Dalneza.Mits2.Communication
@@ -146,7 +147,8 @@ namespace Dalneza.Mits2.Communication
 
 					var state = new AsyncCompletionState<SslStream>(_sslStream, callback);
 
-					_asyncResult = _sslStream.BeginWrite(buffer, 0, buffer.Length, OnStreamWriteCompleted, state);
+					// WriteAsync, not BeginWrite: Mono's SslStream blocks a BeginWrite while the BeginRead is pending.
+					_asyncResult = _sslStream.WriteAsync(buffer, 0, buffer.Length).ContinueWith(OnStreamWriteCompleted, state);
 				}
 			}
 			catch (Exception error)
@@ -332,14 +334,13 @@ namespace Dalneza.Mits2.Communication
 		/// <summary>
 		/// Used for resends.
 		/// </summary>
-		private void OnStreamWriteCompleted(IAsyncResult result)
+		private void OnStreamWriteCompleted(Task result, object asyncState)
 		{
 			try
 			{
-				var args = (AsyncCompletionState<SslStream>)result.AsyncState;
-				var stream = args.Value;
+				var args = (AsyncCompletionState<SslStream>)asyncState;
 				var callback = args.Callback;
-				stream.EndWrite(result);
+				result.GetAwaiter().GetResult();
 
 				if (callback != null)
 					callback();
