@@ -30,6 +30,23 @@ namespace Dalneza.Mits2.Communication.Clients
 
         MutualFund = 11,
 
-        Bond = 12
+        Bond = 12,
+
+        ForexSwap = 13,
+
+        /// <summary>Forex options of both kinds, vanilla and exotic.</summary>
+        ForexOption = 14,
+
+        /// <summary>The continuous instrument of a futures series.</summary>
+        ContinuousFuture = 15,
+
+        // Other names callers use for the categories above.
+        Null = None,
+        Cfd = CFD,
+        Fund = MutualFund,
+        Commodity = Future,
+        StockIndex = Index,
+        FuturesOption = ContractOptions,
+        StockIndexOption = ContractOptions
     }
 }

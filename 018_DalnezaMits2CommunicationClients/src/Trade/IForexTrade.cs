@@ -28,7 +28,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         /// Sets the instrument for direct trades. Prices then come through SpotPriceUpdate,
         /// ForwardPriceUpdate or OptionPriceUpdate.
         /// </summary>
-        bool SetInstrument(string account, Instrument instrument, Dalneza.Mits2.Communication.Clients.Trade.ContractParameters contractParameters, double amount, int closePositionId);
+        bool SetInstrument(string account, Instrument instrument, Dalneza.Mits2.Communication.Clients.ContractParameters contractParameters, double amount, int closePositionId);
 
         /// <summary>
         /// Takes no instrument or amount, so SetInstrument must be called first to define what is
@@ -39,7 +39,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         /// <summary>
         /// Unlike SetInstrument, this takes no closePositionId.
         /// </summary>
-        bool SetOrderInstrument(string account, Instrument instrument, Dalneza.Mits2.Communication.Clients.Trade.ContractParameters contractParameters, Dalneza.Mits2.Communication.BuySellType buySell, Dalneza.Mits2.Communication.OrderType orderType, double amount, double price);
+        bool SetOrderInstrument(string account, Instrument instrument, Dalneza.Mits2.Communication.Clients.ContractParameters contractParameters, Dalneza.Mits2.Communication.BuySellType buySell, Dalneza.Mits2.Communication.OrderType orderType, double amount, double price);
 
         /// <summary>
         /// The result is raised through SpotDateUpdate.
