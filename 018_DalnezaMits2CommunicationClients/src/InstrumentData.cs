@@ -40,6 +40,8 @@ namespace Dalneza.Mits2.Communication.Clients
         private const InstrumentTypes ForexExoticOptionTypes = InstrumentTypes.ForexBarrierOption | InstrumentTypes.ForexTouchOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexBinaryOption;
         private const InstrumentTypes ContractOptionTypes = InstrumentTypes.FuturesOption | InstrumentTypes.StockIndexOption | InstrumentTypes.StockOption;
         private const InstrumentTypes CfdTypes = InstrumentTypes.StockCfd | InstrumentTypes.CfdOnFutures;
+        private const double MaxForexAmount = 100000000000;
+        private const double MaxUnitAmount = 1000000000;
 
         private readonly InstrumentBaseData _baseData;
         private readonly InstrumentTypes _instrumentTypes;
@@ -279,6 +281,30 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _baseData == null ? 0 : _baseData.DisplayDecimals ?? Decimals; }
         }
 
+        /// <summary>The decimals of order prices: one more than Decimals when decimal pips are allowed.</summary>
+        public int OrderDecimals
+        {
+            get { return Decimals + (AllowDecimalPips ? 1 : 0); }
+        }
+
+        /// <summary>The decimals of exchange (DMA) prices: enough for the order tick size.</summary>
+        public int ShareDecimals
+        {
+            get
+            {
+                if (_baseData == null)
+                    return 0;
+                decimal tickSize = (decimal)GetTickSize();
+                int decimals = 0;
+                while (decimals < 10 && tickSize != decimal.Truncate(tickSize))
+                {
+                    tickSize *= 10;
+                    decimals++;
+                }
+                return Math.Max(Decimals, decimals);
+            }
+        }
+
         public bool AllowDecimalPips
         {
             get { return _baseData != null && _baseData.AllowDecimalPips; }
@@ -327,6 +353,43 @@ namespace Dalneza.Mits2.Communication.Clients
         public double MaximumOrderSize
         {
             get { return _baseData == null ? 0 : _baseData.MaximumOrderAmount; }
+        }
+
+        /// <summary>The currency of MinimumOrderValue: the exchange's currency.</summary>
+        public string MinimumOrderValueCurrency
+        {
+            get { return _exchange == null || string.IsNullOrEmpty(_exchange.Currency) ? Currency : _exchange.Currency; }
+        }
+
+        /// <summary>The largest amount that can be entered for this type.</summary>
+        public double MaxAmount
+        {
+            get { return GetMaxAmount(Type); }
+        }
+
+        /// <summary>
+        /// The currency amounts are traded in: the first currency of a forex cross (EUR of EURUSD),
+        /// else the price currency.
+        /// </summary>
+        public string GetTradeCurrency()
+        {
+            if ((Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) != InstrumentTypes.None && Symbol.Length >= 6)
+                return Symbol.Substring(0, 3);
+            return Currency;
+        }
+
+        public AmountInputFormat[] AmountValueFormats
+        {
+            get
+            {
+                AmountValueFormatSupport support = _baseData == null ? null : _baseData.AmountValueFormatSupport;
+                return support == null ? AmountValueFormatSupport.DefaultAmountValueFormats : support.GetAmountValueFormats(Type);
+            }
+        }
+
+        public bool SupportsAmountValueFormat(AmountInputFormat format)
+        {
+            return Array.IndexOf(AmountValueFormats, format) >= 0;
         }
 
         public DateTime ExpiryDate
@@ -450,6 +513,12 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _exchange; }
         }
 
+        /// <summary>Forex is traded over the counter; its exchange record is not shown.</summary>
+        public bool AreExchangeDataPublic
+        {
+            get { return _exchange != null && (Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) == InstrumentTypes.None; }
+        }
+
         public SectorData Sector
         {
             get { return _sector; }
@@ -511,6 +580,18 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _optionInfo == null ? PutCallType.Unknown : _optionInfo.PutCallType; }
         }
 
+        /// <summary>Binary, digital and touch options pay a single fixed result.</summary>
+        public bool IsSingleResultBased
+        {
+            get { return (Type & (InstrumentTypes.ForexBinaryOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexTouchOption)) != InstrumentTypes.None; }
+        }
+
+        /// <summary>Instance form of Instrument.IsForexOption, for callers holding an InstrumentData.</summary>
+        public new bool IsForexOption(InstrumentTypes type)
+        {
+            return Instrument.IsForexOption(type);
+        }
+
         #endregion
 
         #region Trading
@@ -524,6 +605,18 @@ namespace Dalneza.Mits2.Communication.Clients
         public bool IsTradableAs(InstrumentTypes type)
         {
             return _isTradable && (_tradableInstrumentTypes & type) != InstrumentTypes.None;
+        }
+
+        /// <summary>Strategies (spreads) can be priced at zero or below.</summary>
+        public bool CanTradeZeroAndNegativePrices
+        {
+            get { return IsValid && (Type == InstrumentTypes.FuturesStrategy || HasUnderlyingLegs); }
+        }
+
+        /// <summary>An option may also be closed at zero, when it is worthless.</summary>
+        public bool CanCloseOnZeroPrice
+        {
+            get { return CanTradeZeroAndNegativePrices || IsOption || Instrument.IsForexOption(Type); }
         }
 
         public ITickSizeScheme TickSizeScheme
@@ -621,6 +714,24 @@ namespace Dalneza.Mits2.Communication.Clients
             return Array.IndexOf(GetDurationTypes(tradeSubType), durationType) >= 0;
         }
 
+        /// <summary>
+        /// The periods a good-for-period order can run: none unless the type allows such orders,
+        /// up to the contract's end when it expires; a custom date when good-till-date is allowed.
+        /// </summary>
+        public DurationPeriod GetDurationPeriods(TradeSubTypes tradeSubType)
+        {
+            DurationPeriod periods = DurationPeriod.None;
+            if (SupportsDurationType(DurationType.GoodTillDate, tradeSubType))
+                periods |= DurationPeriod.CustomDate;
+            if (SupportsDurationType(DurationType.GoodForPeriod, tradeSubType))
+            {
+                periods |= DurationPeriod.Default & ~DurationPeriod.CustomDate;
+                if (LastTradingDate != DateTime.MinValue || ExpiryDate != DateTime.MinValue)
+                    periods |= DurationPeriod.EndContract;
+            }
+            return periods;
+        }
+
         /// <summary>The order relations the instrument file gives for this type.</summary>
         public OrderRelationTypes GetInstrumentTypeOrderRelationTypes()
         {
@@ -685,6 +796,68 @@ namespace Dalneza.Mits2.Communication.Clients
             return InstrumentCategory.None;
         }
 
+        /// <summary>The largest amount that can be entered: currency amounts for forex, else units.</summary>
+        public static double GetMaxAmount(InstrumentTypes types)
+        {
+            return (types & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) != InstrumentTypes.None ? MaxForexAmount : MaxUnitAmount;
+        }
+
+        /// <summary>Gold, silver, platinum and palladium are traded in ounces.</summary>
+        public static bool IsPreciousMetal(string currency)
+        {
+            return currency == "XAU" || currency == "XAG" || currency == "XPT" || currency == "XPD";
+        }
+
+        /// <summary>
+        /// The contract type code the server uses for a type; the inverse of the instrument cache's
+        /// GetInstrumentTypes(contractType, ...). Empty for a type without one.
+        /// </summary>
+        public static string GetContractType(InstrumentTypes type)
+        {
+            if ((type & InstrumentTypes.SpotFx) != InstrumentTypes.None) return "SF";
+            if ((type & InstrumentTypes.FxForward) != InstrumentTypes.None) return "VT";
+            if ((type & InstrumentTypes.FxVanillaOption) != InstrumentTypes.None) return "VO";
+            if ((type & InstrumentTypes.CompoundAmericanStyleOption) != InstrumentTypes.None) return "BI";
+            if ((type & InstrumentTypes.KnockInOption) != InstrumentTypes.None) return "KI";
+            if ((type & InstrumentTypes.KnockOutOption) != InstrumentTypes.None) return "KO";
+            if ((type & InstrumentTypes.WarrantsOnStocks) != InstrumentTypes.None) return "NT";
+            if ((type & InstrumentTypes.FsbWarrant) != InstrumentTypes.None) return "OT";
+            if ((type & InstrumentTypes.CfdOnIndex) != InstrumentTypes.None) return "CM";
+            if ((type & InstrumentTypes.ContractForDifference) != InstrumentTypes.None) return "FF";
+            if ((type & InstrumentTypes.Share) != InstrumentTypes.None) return "SH";
+            if ((type & InstrumentTypes.MceTradingAccount) != InstrumentTypes.None) return "MF";
+            if ((type & InstrumentTypes.Bond) != InstrumentTypes.None) return "BO";
+            if ((type & InstrumentTypes.Future) != InstrumentTypes.None) return "CF";
+            if ((type & ContractOptionTypes) != InstrumentTypes.None) return "CO";
+            return string.Empty;
+        }
+
+        /// <summary>The strategy a forex option of the given type and direction is.</summary>
+        public static ForexOptionStrategyTypes GetForexOptionStrategyType(InstrumentTypes type, PutCallType putCall)
+        {
+            if ((type & InstrumentTypes.ForexOneTouchOption) != InstrumentTypes.None)
+                return ForexOptionStrategyTypes.OneTouch;
+            if ((type & InstrumentTypes.ForexNoTouchOption) != InstrumentTypes.None)
+                return ForexOptionStrategyTypes.NoTouch;
+            if (Instrument.IsForexOption(type))
+                return putCall == PutCallType.Put ? ForexOptionStrategyTypes.VanillaPut : putCall == PutCallType.Call ? ForexOptionStrategyTypes.VanillaCall : ForexOptionStrategyTypes.Vanilla;
+            return ForexOptionStrategyTypes.None;
+        }
+
+        /// <summary>
+        /// The same instrument, possibly seen through different entries: same Uic and option root
+        /// and a shared type bit; an invalid entry is similar only to another with the same symbol.
+        /// </summary>
+        public static bool AreSimilar(InstrumentData instrument1, InstrumentData instrument2)
+        {
+            if ((object)instrument1 == null || (object)instrument2 == null)
+                return (object)instrument1 == (object)instrument2;
+            if (!instrument1.IsValid || !instrument2.IsValid)
+                return instrument1.IsValid == instrument2.IsValid && instrument1.Symbol == instrument2.Symbol;
+            return instrument1.Uic == instrument2.Uic && instrument1.OptionRootId == instrument2.OptionRootId
+                && (instrument1.Type & instrument2.Type) != InstrumentTypes.None;
+        }
+
         /// <summary>All types of a category.</summary>
         public static InstrumentTypes GetInstrumentTypes(InstrumentCategory category)
         {
@@ -709,7 +882,6 @@ namespace Dalneza.Mits2.Communication.Clients
                 case InstrumentCategory.Index:
                     return InstrumentTypes.StockIndex;
                 case InstrumentCategory.Future:
-                case InstrumentCategory.ContinuousFuture:
                     return InstrumentTypes.Future;
                 case InstrumentCategory.FuturesStrategy:
                     return InstrumentTypes.FuturesStrategy;

@@ -11,6 +11,32 @@ namespace Dalneza.Mits2.Communication.Clients {
         ForexPipSize,
         ForexOptionBarrier,
         ToleranceOrder,
-        MultiLegOrder
+        MultiLegOrder,
+
+        // Other names callers use for the kinds above.
+        Orders = Order,
+        Default = Order,
+        Normal = Order,
+        General = Order,
+        Price = Order,
+        OrderEntry = Order,
+        IncrementsOnEntry = Order,
+        MinOrderPriceIncrement = Order,
+        Unrounded = Order,
+        Undefined = Order,
+        Momentary = Order,
+        ForceOutright = Order,
+        BestPriceGranularity = Display,
+        InPips = ForexPipSize,
+        FxSpotRounding = ForexPipSize,
+        Strike = ForexOptionStrike,
+        OptionStrike = ForexOptionStrike,
+        Barrier = ForexOptionBarrier,
+        Terminal = ForexOptionBarrier,
+        InputSize = ForexOptionBarrier,
+        MaxSlippage = ToleranceOrder,
+        Distances = ToleranceOrder,
+        MultiLegged = MultiLegOrder,
+        MinOrderPriceIncrementMultiLeg = MultiLegOrder
     }
 }

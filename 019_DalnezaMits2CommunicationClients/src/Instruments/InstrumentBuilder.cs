@@ -1022,11 +1022,11 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
     private static InstrumentGroupList GenerateTopLevelGeneralInstrumentGroups(InstrumentGroupViewState viewState)
     {
       InstrumentGroupList instrumentGroupList = new InstrumentGroupList();
-      // One top-level group is made per category except Null, so even empty categories have a
-      // group.
-      foreach (InstrumentCategory category in Enum.GetValues(typeof (InstrumentCategory)))
+      // One top-level group is made per category that has instrument types (each value once,
+      // whatever names it has), so even empty categories have a group.
+      foreach (InstrumentCategory category in Enum.GetValues(typeof (InstrumentCategory)).Cast<InstrumentCategory>().Distinct())
       {
-        if (category != InstrumentCategory.Null)
+        if (InstrumentData.GetInstrumentTypes(category) != InstrumentTypes.Null)
           instrumentGroupList.Add(new InstrumentGroup(new InstrumentGroupBaseData()
           {
             Name = InstrumentGroup.GetInstrumentGroupName(category)
