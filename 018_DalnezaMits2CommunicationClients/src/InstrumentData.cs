@@ -229,7 +229,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>The key under which settings and drag-and-drop keep this entry.</summary>
         public InstrumentPersistData GetPersistData()
         {
-            return _persistData ?? InstrumentPersistData.CreateFromIds(IsOptionRoot ? OptionRootId : -1, Uic, Type);
+            return _persistData ?? InstrumentPersistData.CreateFromInstrumentData(this);
         }
 
         #endregion
@@ -240,8 +240,6 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             get
             {
-                if (_optionInfo != null)
-                    return _optionInfo.Symbol;
                 if (_baseData == null)
                     return string.Empty;
                 string description = _sharedInfo == null ? null : _sharedInfo.GetDescription(Uic, CultureInfo.CurrentUICulture);
