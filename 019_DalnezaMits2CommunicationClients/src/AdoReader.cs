@@ -58,7 +58,7 @@ namespace Dalneza.Mits2.Communication.Clients
             AddDataColumn(columns, name, type, AdoFieldAttributes.Default, size);
         }
 
-        private static void AddDataColumn(Dictionary<string, StreamColumn> columns, string name, AdoDataTypes type,
+        internal static void AddDataColumn(Dictionary<string, StreamColumn> columns, string name, AdoDataTypes type,
             AdoFieldAttributes attribute, int size)
         {
             var col = new StreamColumn(name, type);
@@ -74,7 +74,7 @@ namespace Dalneza.Mits2.Communication.Clients
             columns.Add(col.Name, col);
         }
 
-        private static StreamRow ReadStreamRow(Dictionary<string, StreamColumn> columns, MsgStream stream)
+        internal static StreamRow ReadStreamRow(Dictionary<string, StreamColumn> columns, MsgStream stream)
         {
             StreamRow row = new StreamRow(columns);
 

@@ -4,10 +4,7 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.Utils.Algorithms;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Collections;
-using Dalneza.Mits2.Communication.Interfaces;
 using static Dalneza.Mits2.Communication.Logger;
 using Strings = Dalneza.Mits2.Communication.Clients.Internal.Strings;
 
@@ -76,8 +73,8 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Callbacks waiting for a client's calculation entity list, grouped by the request they
         /// asked for.
         /// </summary>
-        private readonly Dictionary<CalculationEntityIdRequest, List<EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>>>> _pendingCalculationEntityIdRequests 
-            = new Dictionary<CalculationEntityIdRequest, List<EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>>>>();
+        private readonly Dictionary<CalculationEntityIdRequest, List<EventHandler<System.EventArgs<string>>>> _pendingCalculationEntityIdRequests 
+            = new Dictionary<CalculationEntityIdRequest, List<EventHandler<System.EventArgs<string>>>>();
 
         internal enum CalculationEntityIdRequestType : byte
         {
@@ -826,7 +823,7 @@ namespace Dalneza.Mits2.Communication.Clients
             return result;
         }
 
-        public bool RequestCalculationEntityIdForAccount(Account account, EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>> callback, int clientId = -1)
+        public bool RequestCalculationEntityIdForAccount(Account account, EventHandler<System.EventArgs<string>> callback, int clientId = -1)
         {
             return RequestCalculationEntityId(new CalculationEntityIdRequest(account, clientId), callback);
         }
@@ -837,7 +834,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// one server answer carries every entity of that client. An ID already cached is delivered
         /// synchronously and nothing is sent.
         /// </summary>
-        private bool RequestCalculationEntityId(CalculationEntityIdRequest request, EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>> callback)
+        private bool RequestCalculationEntityId(CalculationEntityIdRequest request, EventHandler<System.EventArgs<string>> callback)
         {
             if (callback == null)
             {
@@ -847,7 +844,7 @@ namespace Dalneza.Mits2.Communication.Clients
             string result;
             if (_calculationEntityIds.TryGetValue(request, out result))
             {
-                callback.SafeInvoke(this, new Dalneza.FrontEnd.Utils.EventArgs<string>(result));
+                callback.SafeInvoke(this, new System.EventArgs<string>(result));
                 return true;
             }
 
@@ -858,14 +855,14 @@ namespace Dalneza.Mits2.Communication.Clients
             {
                 if (!_pendingCalculationEntityIdRequests.ContainsKey(request))
                 {
-                    _pendingCalculationEntityIdRequests.Add(request, new List<EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>>>());
+                    _pendingCalculationEntityIdRequests.Add(request, new List<EventHandler<System.EventArgs<string>>>());
                 }
 
                 _pendingCalculationEntityIdRequests[request].Add(callback);
             }
             else
             {
-                _pendingCalculationEntityIdRequests.Add(request, new List<EventHandler<Dalneza.FrontEnd.Utils.EventArgs<string>>>());
+                _pendingCalculationEntityIdRequests.Add(request, new List<EventHandler<System.EventArgs<string>>>());
                 _pendingCalculationEntityIdRequests[request].Add(callback);
 
                 // A failed send leaves the request and its callback queued, so a later request for
@@ -2030,7 +2027,7 @@ namespace Dalneza.Mits2.Communication.Clients
                     {
                         foreach (var handler in handlers.Value)
                         {
-                            handler.SafeInvoke(this, new Dalneza.FrontEnd.Utils.EventArgs<string>(id));
+                            handler.SafeInvoke(this, new System.EventArgs<string>(id));
                         }
                     }
                 }
@@ -2043,7 +2040,7 @@ namespace Dalneza.Mits2.Communication.Clients
                     {
                         foreach (var handler in handlers.Value)
                         {
-                            handler.SafeInvoke(this, new Dalneza.FrontEnd.Utils.EventArgs<string>(id));
+                            handler.SafeInvoke(this, new System.EventArgs<string>(id));
                         }
                     }
                 }

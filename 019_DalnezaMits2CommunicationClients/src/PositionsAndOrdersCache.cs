@@ -12,16 +12,11 @@ namespace Dalneza.Mits2.Communication.Clients
 	using Dalneza.Mits2.Communication.Clients;
 	using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 	using Dalneza.FrontEnd.Utils;
-	using Dalneza.FrontEnd.Utils.Extensions;
 	using Dalneza.Mits2.Communication.Clients.Internal;
-	using Dalneza.Mits2.Communication.Common;
-	using Dalneza.Mits2.Communication.Extensions;
 
 	using Newtonsoft.Json;
 	using Newtonsoft.Json.Converters;
 	using System.Collections;
-	using Dalneza.Mits2.Communication.Clients.Cache;
-	using Dalneza.Mits2.Communication.Extensions.Cache;
 
 	#region PositionsAndOrdersCache
 	internal class PositionsAndOrdersCache : ConnectionSubObject, IPositionsAndOrdersCache

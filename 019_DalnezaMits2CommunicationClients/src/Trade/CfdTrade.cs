@@ -6,8 +6,6 @@ using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Clients.Internal.Extensions;
 using Dalneza.Mits2.Communication.Clients.Trade;
-using Dalneza.Mits2.Communication.Clients.Trade.Types.Cfd;
-using Dalneza.Mits2.Communication.Clients.Trade.Types.MarketDepth;
 
 namespace Dalneza.Mits2.Communication.Clients.Trade
 {
