@@ -69,7 +69,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         public static bool IsTradableInstrumentType(InstrumentTypes type)
         {
-            return type != InstrumentTypes.None && !IsCombinedInstrumentTypes(type) && type != InstrumentTypes.StockIndex;
+            return type != InstrumentTypes.None && !IsCombinedInstrumentTypes(type) && type != InstrumentTypes.Indices;
         }
 
         /// <summary>
@@ -83,12 +83,12 @@ namespace Dalneza.Mits2.Communication.Clients
 
         public static bool IsForexVanillaOption(InstrumentTypes type)
         {
-            return type != InstrumentTypes.None && (type & ~InstrumentTypes.ForexVanillaOption) == InstrumentTypes.None;
+            return type != InstrumentTypes.None && (type & ~InstrumentTypes.ForexSpotOTCOptionEU) == InstrumentTypes.None;
         }
 
         public static bool IsForexExoticOption(InstrumentTypes type)
         {
-            return type != InstrumentTypes.None && (type & ~(InstrumentTypes.ForexBarrierOption | InstrumentTypes.ForexTouchOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexBinaryOption)) == InstrumentTypes.None;
+            return type != InstrumentTypes.None && (type & ~(InstrumentTypes.ForexKnockInOption | InstrumentTypes.ForexKnockOutOption | InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption | InstrumentTypes.ForexBinaryOption)) == InstrumentTypes.None;
         }
 
         public static bool IsForexOption(InstrumentTypes type)
@@ -98,7 +98,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
         public static bool IsForexOptionOrCfd(InstrumentTypes type)
         {
-            return IsForexOption(type) || type == InstrumentTypes.StockCfd || type == InstrumentTypes.CfdOnFutures || type == (InstrumentTypes.StockIndex | InstrumentTypes.StockCfd);
+            return IsForexOption(type) || (type != InstrumentTypes.None && (type & (InstrumentTypes.ContractsForDifference | InstrumentTypes.CfdOnFutures)) != InstrumentTypes.None);
         }
 
         #endregion

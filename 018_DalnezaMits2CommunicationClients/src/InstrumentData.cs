@@ -27,19 +27,21 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         private static readonly InstrumentTypes[] s_preferredTypes =
         {
-            InstrumentTypes.ForexSpot, InstrumentTypes.ForexForward, InstrumentTypes.ForexVanillaOption,
-            InstrumentTypes.ForexBarrierOption, InstrumentTypes.ForexTouchOption, InstrumentTypes.ForexDigitalOption,
-            InstrumentTypes.ForexBinaryOption, InstrumentTypes.ForexSwap, InstrumentTypes.Stock, InstrumentTypes.StockCfd,
-            InstrumentTypes.CfdOnFutures, InstrumentTypes.Future, InstrumentTypes.FuturesStrategy, InstrumentTypes.FuturesOption,
-            InstrumentTypes.StockIndexOption, InstrumentTypes.StockOption, InstrumentTypes.MutualFund, InstrumentTypes.Bond,
-            InstrumentTypes.StockIndex
+            InstrumentTypes.ForexSpot, InstrumentTypes.ForexForward, InstrumentTypes.ForexSpotOTCOptionEU,
+            InstrumentTypes.ForexKnockInOption, InstrumentTypes.ForexKnockOutOption, InstrumentTypes.ForexOneTouchOption,
+            InstrumentTypes.ForexNoTouchOption, InstrumentTypes.ForexBinaryOption, InstrumentTypes.Shares, InstrumentTypes.ContractsForDifference,
+            InstrumentTypes.CfdOnFutures, InstrumentTypes.ContractFutures, InstrumentTypes.FuturesStrategies, InstrumentTypes.FuturesOptions,
+            InstrumentTypes.StockIndexOptions, InstrumentTypes.StockOptions, InstrumentTypes.MutualFunds, InstrumentTypes.Bonds,
+            InstrumentTypes.Indices
         };
 
+        // The single bits of InstrumentTypes the categories are made of.
         private const InstrumentTypes ForexTypes = InstrumentTypes.ForexSpot | InstrumentTypes.ForexForward;
-        private const InstrumentTypes ForexVanillaOptionTypes = InstrumentTypes.ForexVanillaOption;
-        private const InstrumentTypes ForexExoticOptionTypes = InstrumentTypes.ForexBarrierOption | InstrumentTypes.ForexTouchOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexBinaryOption;
-        private const InstrumentTypes ContractOptionTypes = InstrumentTypes.FuturesOption | InstrumentTypes.StockIndexOption | InstrumentTypes.StockOption;
-        private const InstrumentTypes CfdTypes = InstrumentTypes.StockCfd | InstrumentTypes.CfdOnFutures;
+        private const InstrumentTypes ForexVanillaOptionTypes = InstrumentTypes.ForexSpotOTCOptionEU;
+        private const InstrumentTypes ForexExoticOptionTypes = InstrumentTypes.ForexKnockInOption | InstrumentTypes.ForexKnockOutOption | InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption | InstrumentTypes.ForexBinaryOption;
+        private const InstrumentTypes ForexOptionTypes = ForexVanillaOptionTypes | ForexExoticOptionTypes;
+        private const InstrumentTypes ContractOptionTypes = InstrumentTypes.FuturesOptions | InstrumentTypes.StockIndexOptions | InstrumentTypes.StockOptions;
+        private const InstrumentTypes CfdTypes = InstrumentTypes.ContractsForDifference | InstrumentTypes.CfdOnFutures;
         private const double MaxForexAmount = 100000000000;
         private const double MaxUnitAmount = 1000000000;
 
@@ -220,7 +222,7 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             get
             {
-                if (Type == InstrumentTypes.Future && Uic != -1 && Uic == ContinuousInstrumentUic)
+                if (Type == InstrumentTypes.ContractFutures && Uic != -1 && Uic == ContinuousInstrumentUic)
                     return InstrumentCategory.ContinuousFuture;
                 return GetInstrumentCategory(Type);
             }
@@ -371,7 +373,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         public string GetTradeCurrency()
         {
-            if ((Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) != InstrumentTypes.None && Symbol.Length >= 6)
+            if ((Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) != InstrumentTypes.None && Symbol.Length >= 6)
                 return Symbol.Substring(0, 3);
             return Currency;
         }
@@ -514,7 +516,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>Forex is traded over the counter; its exchange record is not shown.</summary>
         public bool AreExchangeDataPublic
         {
-            get { return _exchange != null && (Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) == InstrumentTypes.None; }
+            get { return _exchange != null && (Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) == InstrumentTypes.None; }
         }
 
         public SectorData Sector
@@ -546,7 +548,7 @@ namespace Dalneza.Mits2.Communication.Clients
         public bool IsImpactDiceIndexInstrumentWithChildren(out InstrumentData childInstrument)
         {
             childInstrument = null;
-            if (Type != InstrumentTypes.StockIndex || (_legalInstrumentTypes & InstrumentTypes.StockCfd) == InstrumentTypes.None)
+            if (Type != InstrumentTypes.StockIndex || (_legalInstrumentTypes & InstrumentTypes.StockCfd) != InstrumentTypes.StockCfd)
                 return false;
             childInstrument = new InstrumentData(this, null, InstrumentTypes.StockIndex | InstrumentTypes.StockCfd);
             return true;
@@ -581,7 +583,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>Binary, digital and touch options pay a single fixed result.</summary>
         public bool IsSingleResultBased
         {
-            get { return (Type & (InstrumentTypes.ForexBinaryOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexTouchOption)) != InstrumentTypes.None; }
+            get { return (Type & (InstrumentTypes.ForexBinaryOption | InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption)) != InstrumentTypes.None; }
         }
 
         /// <summary>Instance form of Instrument.IsForexOption, for callers holding an InstrumentData.</summary>
@@ -608,7 +610,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>Strategies (spreads) can be priced at zero or below.</summary>
         public bool CanTradeZeroAndNegativePrices
         {
-            get { return IsValid && (Type == InstrumentTypes.FuturesStrategy || HasUnderlyingLegs); }
+            get { return IsValid && (Type == InstrumentTypes.FuturesStrategies || HasUnderlyingLegs); }
         }
 
         /// <summary>An option may also be closed at zero, when it is worthless.</summary>
@@ -765,21 +767,21 @@ namespace Dalneza.Mits2.Communication.Clients
                 return InstrumentCategory.Forex;
             if ((type & CfdTypes) != InstrumentTypes.None)
                 return InstrumentCategory.CFD;
-            if ((type & InstrumentTypes.Stock) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Shares) != InstrumentTypes.None)
                 return InstrumentCategory.Stock;
-            if ((type & InstrumentTypes.StockIndex) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Indices) != InstrumentTypes.None)
                 return InstrumentCategory.Index;
-            if ((type & InstrumentTypes.Future) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.ContractFutures) != InstrumentTypes.None)
                 return InstrumentCategory.Future;
-            if ((type & InstrumentTypes.FuturesStrategy) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.FuturesStrategies) != InstrumentTypes.None)
                 return InstrumentCategory.FuturesStrategy;
-            if ((type & InstrumentTypes.StockOption) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.StockOptions) != InstrumentTypes.None)
                 return InstrumentCategory.StockOption;
             if ((type & ContractOptionTypes) != InstrumentTypes.None)
                 return InstrumentCategory.ContractOptions;
-            if ((type & InstrumentTypes.MutualFund) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.MutualFunds) != InstrumentTypes.None)
                 return InstrumentCategory.MutualFund;
-            if ((type & InstrumentTypes.Bond) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Bonds) != InstrumentTypes.None)
                 return InstrumentCategory.Bond;
             bool vanilla = (type & ForexVanillaOptionTypes) != InstrumentTypes.None;
             bool exotic = (type & ForexExoticOptionTypes) != InstrumentTypes.None;
@@ -797,7 +799,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>The largest amount that can be entered: currency amounts for forex, else units.</summary>
         public static double GetMaxAmount(InstrumentTypes types)
         {
-            return (types & (ForexTypes | InstrumentTypes.ForexSwap | ForexVanillaOptionTypes | ForexExoticOptionTypes)) != InstrumentTypes.None ? MaxForexAmount : MaxUnitAmount;
+            return (types & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) != InstrumentTypes.None ? MaxForexAmount : MaxUnitAmount;
         }
 
         /// <summary>Gold, silver, platinum and palladium are traded in ounces.</summary>
@@ -808,26 +810,32 @@ namespace Dalneza.Mits2.Communication.Clients
 
         /// <summary>
         /// The contract type code the server uses for a type; the inverse of the instrument cache's
-        /// GetInstrumentTypes(contractType, ...). Empty for a type without one.
+        /// GetInstrumentTypes(contractType, ...), checking the same types (with all their bits)
+        /// except that the index CFD is checked before the plain CFD. Empty for a type without one.
         /// </summary>
         public static string GetContractType(InstrumentTypes type)
         {
-            if ((type & InstrumentTypes.SpotFx) != InstrumentTypes.None) return "SF";
-            if ((type & InstrumentTypes.FxForward) != InstrumentTypes.None) return "VT";
-            if ((type & InstrumentTypes.FxVanillaOption) != InstrumentTypes.None) return "VO";
-            if ((type & InstrumentTypes.CompoundAmericanStyleOption) != InstrumentTypes.None) return "BI";
-            if ((type & InstrumentTypes.KnockInOption) != InstrumentTypes.None) return "KI";
-            if ((type & InstrumentTypes.KnockOutOption) != InstrumentTypes.None) return "KO";
-            if ((type & InstrumentTypes.WarrantsOnStocks) != InstrumentTypes.None) return "NT";
-            if ((type & InstrumentTypes.FsbWarrant) != InstrumentTypes.None) return "OT";
-            if ((type & InstrumentTypes.CfdOnIndex) != InstrumentTypes.None) return "CM";
-            if ((type & InstrumentTypes.ContractForDifference) != InstrumentTypes.None) return "FF";
-            if ((type & InstrumentTypes.Share) != InstrumentTypes.None) return "SH";
-            if ((type & InstrumentTypes.MceTradingAccount) != InstrumentTypes.None) return "MF";
-            if ((type & InstrumentTypes.Bond) != InstrumentTypes.None) return "BO";
-            if ((type & InstrumentTypes.Future) != InstrumentTypes.None) return "CF";
+            if (HasTypes(type, InstrumentTypes.SpotFx)) return "SF";
+            if (HasTypes(type, InstrumentTypes.Share)) return "SH";
+            if (HasTypes(type, InstrumentTypes.FxForward)) return "VT";
+            if (HasTypes(type, InstrumentTypes.FxVanillaOption)) return "VO";
+            if (HasTypes(type, InstrumentTypes.CompoundAmericanStyleOption)) return "BI";
+            if (HasTypes(type, InstrumentTypes.KnockInOption)) return "KI";
+            if (HasTypes(type, InstrumentTypes.KnockOutOption)) return "KO";
+            if (HasTypes(type, InstrumentTypes.WarrantsOnStocks)) return "NT";
+            if (HasTypes(type, InstrumentTypes.FsbWarrant)) return "OT";
+            if (HasTypes(type, InstrumentTypes.MceTradingAccount)) return "MF";
+            if ((type & InstrumentTypes.ContractFutures) != InstrumentTypes.None) return "CF";
+            if (HasTypes(type, InstrumentTypes.Bond)) return "BO";
+            if (HasTypes(type, InstrumentTypes.CfdOnIndex)) return "CM";
+            if (HasTypes(type, InstrumentTypes.ContractForDifference)) return "FF";
             if ((type & ContractOptionTypes) != InstrumentTypes.None) return "CO";
             return string.Empty;
+        }
+
+        private static bool HasTypes(InstrumentTypes type, InstrumentTypes types)
+        {
+            return types != InstrumentTypes.None && (type & types) == types;
         }
 
         /// <summary>The strategy a forex option of the given type and direction is.</summary>
@@ -868,27 +876,27 @@ namespace Dalneza.Mits2.Communication.Clients
                 case InstrumentCategory.ForexExoticOptions:
                     return ForexExoticOptionTypes;
                 case InstrumentCategory.ForexOption:
-                    return ForexVanillaOptionTypes | ForexExoticOptionTypes;
+                    return ForexOptionTypes;
                 case InstrumentCategory.ForexSwap:
                     return InstrumentTypes.ForexSwap;
                 case InstrumentCategory.CFD:
                     return CfdTypes;
                 case InstrumentCategory.Stock:
-                    return InstrumentTypes.Stock;
+                    return InstrumentTypes.Shares;
                 case InstrumentCategory.StockOption:
-                    return InstrumentTypes.StockOption;
+                    return InstrumentTypes.StockOptions;
                 case InstrumentCategory.Index:
-                    return InstrumentTypes.StockIndex;
+                    return InstrumentTypes.Indices;
                 case InstrumentCategory.Future:
-                    return InstrumentTypes.Future;
+                    return InstrumentTypes.ContractFutures;
                 case InstrumentCategory.FuturesStrategy:
-                    return InstrumentTypes.FuturesStrategy;
+                    return InstrumentTypes.FuturesStrategies;
                 case InstrumentCategory.ContractOptions:
-                    return InstrumentTypes.FuturesOption | InstrumentTypes.StockIndexOption;
+                    return InstrumentTypes.FuturesOptions | InstrumentTypes.StockIndexOptions;
                 case InstrumentCategory.MutualFund:
-                    return InstrumentTypes.MutualFund;
+                    return InstrumentTypes.MutualFunds;
                 case InstrumentCategory.Bond:
-                    return InstrumentTypes.Bond;
+                    return InstrumentTypes.Bonds;
                 default:
                     return InstrumentTypes.None;
             }

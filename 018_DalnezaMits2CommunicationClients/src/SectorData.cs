@@ -1,4 +1,5 @@
 using System;
+using Dalneza.Mits2.Communication.Clients.Internal;
 
 namespace Dalneza.Mits2.Communication.Clients
 {
