@@ -8,6 +8,13 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         None = 0,
         Up = 1,
-        Down = 2
+        Down = 2,
+
+        // Other names of the same directions
+        Undecided = None,
+        Unknown = None,
+        NoChange = None,
+        Increase = Up,
+        Decrease = Down
     }
 }

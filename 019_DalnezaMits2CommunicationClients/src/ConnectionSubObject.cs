@@ -40,6 +40,11 @@ namespace Dalneza.Mits2.Communication.Clients
            Connection.MoreDataExpected();
         }
 
+        protected bool Send(MessageTypes type, MsgStream stream)
+        {
+            return Send(type, (byte[])stream);
+        }
+
         protected new IConnectionInternal Connection
         {
             get { return base.Connection as IConnectionInternal; }
