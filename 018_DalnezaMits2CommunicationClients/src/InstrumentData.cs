@@ -66,7 +66,6 @@ namespace Dalneza.Mits2.Communication.Clients
         private InstrumentData()
             : base(string.Empty, InstrumentTypes.None)
         {
-            _legalInstrumentTypes = InstrumentTypes.None;
         }
 
         /// <summary>
