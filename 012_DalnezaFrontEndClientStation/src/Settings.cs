@@ -205,7 +205,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return (_tradeMakerDisclaimerAcceptedUser == userId && 
 				DateTime.Now.Subtract(_tradeMakerDisclaimerLastAcceptedDate).TotalDays <= MaxDaysBetweenTMDisclamerAcceptance);
 		}
-		public DateTime ZenmetroPresentation
+		public DateTime DnbPresentation
 		{
 			get { return _zenmetroPresentation; }
 			set { _zenmetroPresentation = value; }

@@ -10,7 +10,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
-using Strings = Dalneza.FrontEnd.ClientStation.Strings;
 
 namespace Dalneza.FrontEnd.ClientStation.Dialogs
 {
@@ -27,6 +26,9 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
     /// </summary>
     private const InstrumentTypes FXIndexArrayTypes = (InstrumentTypes)253959;
 
+    private static ResourceHandler Resources => ClientStation.Resources;
+    private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
     private bool _instrumentTreeLoaded;
     private readonly InstrumentFilterSettings _settings = new InstrumentFilterSettings();
 
@@ -41,7 +43,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
 
     private System.ComponentModel.IContainer components;
     private DynamicTreeView treeViewInstrument;
-    private SearchBox.SearchTextBox txtFilter;
+    private Controls.SearchBox.SearchTextBox txtFilter;
     private System.Windows.Forms.Button btnCancel;
     private System.Windows.Forms.Button btnSelect;
     private System.Windows.Forms.Timer timer;
