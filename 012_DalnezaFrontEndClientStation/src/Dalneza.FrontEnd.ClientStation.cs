@@ -91,6 +91,13 @@ namespace Dalneza.FrontEnd.ClientStation {
 		RightToolbarLogo,
 		LeftStatusbarLogo,
 		TradeConformationWarning,
+
+		// Further images partners supply.
+		Logo,
+		LogoOne,
+		CompanyLogo,
+		ITGLogo,
+		YellowAlertForm32,
 	}
 
 	/// <summary>Formating of textout.</summary>
@@ -107,6 +114,14 @@ namespace Dalneza.FrontEnd.ClientStation {
 		Label = 4,
 		/// <summary>Removes all non alphanumerical characters</summary>
 		StrippedLabel = 5,
+
+		// Further formats.
+		Normal = None,
+		Correct = 6,
+		Long = 7,
+		ShortName = 8,
+		OrderAmount = 9,
+		UnitQuantity = 10,
 	}
 
 	/// <summary>
@@ -125,6 +140,51 @@ namespace Dalneza.FrontEnd.ClientStation {
 		ActivateExactMatchOrCreateNewInstance = 1,
 		/// <summary>Reuse any existing instance whether or not streaming is currently on, turns on streaming for that instance.</summary>
 		ReuseExisting = 2,
+
+		// Names the callers use for the launch states above.
+		New = NewInstance,
+		NewWindow = NewInstance,
+		NewModule = NewInstance,
+		ForceNew = NewInstance,
+		Create = NewInstance,
+		Modal = NewInstance,
+		RunDialog = NewInstance,
+		RunModalDialog = NewInstance,
+		Prompt = NewInstance,
+		PromptModal = NewInstance,
+		Display = NewInstance,
+		Floating = NewInstance,
+		Docked = NewInstance,
+		DockRight = NewInstance,
+		LeftStacked = NewInstance,
+		Fixed = NewInstance,
+		Maximized = NewInstance,
+		OnTop = NewInstance,
+		Hidden = NewInstance,
+		Hide = NewInstance,
+		Visible = NewInstance,
+		InBg = NewInstance,
+		StartInactive = NewInstance,
+		NoAlert = NewInstance,
+		InformationalOpen = NewInstance,
+		Ok = NewInstance,
+		Ignore = NewInstance,
+		UserSelect = NewInstance,
+		SelectionChanged = NewInstance,
+		Reference = NewInstance,
+		GenericRevision = NewInstance,
+		None = NewInstance,
+		Normal = ActivateExactMatchOrCreateNewInstance,
+		Default = ActivateExactMatchOrCreateNewInstance,
+		NoRestore = ActivateExactMatchOrCreateNewInstance,
+		Activate = ActivateExactMatchOrCreateNewInstance,
+		Activated = ActivateExactMatchOrCreateNewInstance,
+		ForceFocus = ActivateExactMatchOrCreateNewInstance,
+		SingleInstance = ActivateExactMatchOrCreateNewInstance,
+		SingleInstanceSelf = ActivateExactMatchOrCreateNewInstance,
+		Reuse = ReuseExisting,
+		ReuseActive = ReuseExisting,
+		Existing = ReuseExisting,
 	}
 	/// <summary>
 	/// Signature for handlers raised when the locale changes. This is kept separate from the
@@ -153,6 +213,10 @@ namespace Dalneza.FrontEnd.ClientStation {
 		Question = 3,
 		Warning = 4,
 		Information = 5,
+
+		// Names the callers use.
+		Beep = Default,
+		Stop = Error,
 	}
 
 	/// <summary>
@@ -317,6 +381,11 @@ namespace Dalneza.FrontEnd.ClientStation {
 		ComboOrders = 162,
 		/// <summary>Closed Positions</summary>
 		ClosedPositions = 163,
+
+		// Further module icons.
+		BeltaRioSource = 164,
+		NewsUnread = 165,
+		TradeMakerFollower = 166,
 	}
 
 	/// <summary>
@@ -378,6 +447,14 @@ namespace Dalneza.FrontEnd.ClientStation {
 		LightBrown = 3115,
 		/// <summary>Brown module linking icon</summary>
 		Brown = 3116,
+
+		// Further linking icons.
+		Unlinked = Unlink,
+		Groups_B_48x48 = 3117,
+		Groups_C_48x48 = 3118,
+		Groups_D_48x48 = 3119,
+		Groups_E_48x48 = 3120,
+		Groups_G_48x48 = 3121,
 	}
 
 	/// <summary>
@@ -396,6 +473,24 @@ namespace Dalneza.FrontEnd.ClientStation {
 		Hide = 1,
 		/// <summary>Promote the module to the top-level of the module menus.</summary>
 		Promote = 2,
+
+		// Further placements.
+		None = NoChange,
+		Default = NoChange,
+		Normal = NoChange,
+		Undefined = NoChange,
+		DoNotAdd = Hide,
+		OnTop = Promote,
+		AddTop = Promote,
+		TopSection = Promote,
+		PlaceOnRoot = Promote,
+		MainMenuStrip = Promote,
+		OnMenu = 3,
+		Bottom = 4,
+		BottomSection = 4,
+		AfterInstrumentSpecificModules = 5,
+		PlaceOnSubMenu = 6,
+		ToConfiguredPlacementPlus = 7,
 	}
 
 	/// <summary>
@@ -585,6 +680,37 @@ namespace Dalneza.FrontEnd.ClientStation {
 		CancelOrder = 267,
 		AlternativePriceDown = 268,
 		AlternativePriceUp = 269,
+
+		// Further icons.
+		Ask = 270,
+		Bid = 271,
+		BigF = 272,
+		ChartFormatFont = 273,
+		Font16 = Font,
+		FontEditor = 274,
+		ActiveChartsShortDown = 275,
+		ActiveChartsShortUp = 276,
+		ActiveChartsTP = 277,
+		EconomicCalendarDown = 278,
+		EconomicCalendarUp = 279,
+		FilterActivePress = 280,
+		FilterInactivePress = 281,
+		OM_TRADER_MRU = 282,
+		OTHER_ICON_COLLAPSE_TO_EXCHANGE = CollapseToExchanges,
+		OTHER_ICON_COLLAPSE_TO_SECTOR = CollapseToSectors,
+		OTHER_ICON_EXPAND_FULL = ExpandAll,
+		OTHER_ICON_GROUP_BY_EXCHANGE = Exchange,
+		OTHER_ICON_GROUP_BY_MIXED_MODE = SmartMode,
+		OTHER_ICON_GROUP_BY_SECTOR = Sector,
+		OtherIconCollapseToCategory = CollapseToContractTypes,
+		ObjectGeneric = 283,
+		ObjectInstrument = 284,
+		OpenPositionDetailsExchange = 285,
+		PreOpenOrMrktOpenAuction = 286,
+		Search_Small = Magnifier,
+		StopLoss_with_background = 287,
+		TakeProifit_with_background = 288,
+		blue_downarrow_16x16_tr = 289,
 	}
 
 	/// <summary>Icon IDs for partner specific icons.</summary>
@@ -816,6 +942,11 @@ namespace Dalneza.FrontEnd.ClientStation {
 		Information = 306,
 		/// <summary>Complete</summary>
 		Complete = 307,
+
+		// Further status icons.
+		ErrorMember = 308,
+		InfoGray = 309,
+		Keyboard = 310,
 	}
 
 	/// <summary>Icon IDs for system icons.
@@ -929,6 +1060,42 @@ namespace Dalneza.FrontEnd.ClientStation {
 		/// The next free system icon ID is 85.
 		/// </summary>
 		ExportToExcel = 84,
+
+		// Names the callers use, and further system icons.
+		About = HelpAbout,
+		ChangePassword = ToolsChangePassword,
+		Close_16 = WindowClose,
+		Confirmations = ToolsTradeConfirmations,
+		Delete_16 = EditDelete,
+		editdelete = EditDelete,
+		Dock_16 = WindowDockable,
+		Float_16 = WindowFloat,
+		Edit_16 = EditRename,
+		EnableNonTradable = ToolsEnableNonTradableInstruments,
+		EnableTrading = ToolsEnableTrading,
+		Keybindings = ToolsKeyboardShortcuts,
+		Login = FileLogin,
+		Maximize_24 = FullScreenExpand,
+		WindowMaximize = FullScreenExpand,
+		Restore_24 = FullScreenCollapse,
+		WindowRestore = FullScreenCollapse,
+		MinimizeWithApplication_16 = WindowMinimizeWithApp,
+		Options = ToolsCustomize,
+		ShellOptions = ToolsCustomize,
+		PlatformOptions = ToolsTradingSettings,
+		WorkspaceNew = FileNew,
+		Workspace = ViewWorkspaceProperties,
+		FileView = ViewProperties,
+		editcopy = EditCopy,
+		editcut = EditCut,
+		editpaste = EditPaste,
+		editredo = EditRedo,
+		AddressBook = 85,
+		Task_16 = 86,
+		User = 87,
+		Platform = 88,
+		Font_Stretch_16 = 89,
+		seltool = 90,
 	}
 
 	/// <summary>
@@ -949,6 +1116,16 @@ namespace Dalneza.FrontEnd.ClientStation {
 		Winter = 3,
 		/// <summary>Midas Theme Style, using brand guidelines colours.</summary>
 		Midas = 4,
+
+		// Further themes partners use.
+		Modern = 5,
+		Obriro = 6,
+		Fluent = 7,
+		Light = 8,
+		Lite = 9,
+		Dark = 10,
+		Blue = 11,
+		Black = 12,
 	}
 
 	///	<summary>
@@ -972,6 +1149,13 @@ namespace Dalneza.FrontEnd.ClientStation {
 		New,
 		Updated,
 		Deleted,
+
+		// Further update types.
+		Inserted = New,
+		Removed = Deleted,
+		Present = None,
+		Below = 5,
+		IsNotSupported = 6,
 	}
 
 	/// <summary>
@@ -983,6 +1167,11 @@ namespace Dalneza.FrontEnd.ClientStation {
 		/// </summary>
 		None,
 		Flashing,
+
+		// Further animations.
+		Blink = Flashing,
+		Animated = Flashing,
+		ShowAll = 2,
 	}
 
 	/// <summary>
@@ -992,6 +1181,13 @@ namespace Dalneza.FrontEnd.ClientStation {
 		None,
 		CurrentSession,
 		Automatic,
+
+		// Names the callers use.
+		Disable = None,
+		Disabled = None,
+		Manual = CurrentSession,
+		EnableTradingDoNotSave = CurrentSession,
+		EnabledAndAutomaticOnStart = Automatic,
 	}
 
 	/// <summary>
@@ -1094,6 +1290,9 @@ namespace Dalneza.FrontEnd.ClientStation.Authentication {
 		Error = 2,
 		/// <summary>The response contained the requested token.</summary>
 		Token = 3,
+
+		// Names the callers use.
+		Undefined = None,
 	}
 
 	/// <summary>
@@ -1113,6 +1312,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		Basic = 0,
 		/// <summary>Advanced shows the advanced version of the AllocationKeySelector</summary>
 		Advanced = 1,
+
+		// Names the callers use.
+		None = Basic,
+		Label = Basic,
+		Mode1 = Basic,
+		Mode2 = Advanced,
 	}
 
 	/// <summary>
@@ -1125,6 +1330,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		/// </summary>
 		DoubleLine = 0,
 		SingleLine = 1,
+
+		// Names the callers use.
+		Compact = SingleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>
@@ -1199,6 +1407,17 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		AccountCollection = 33,
 		Client = 34,
 		Owner = 35,
+
+		// Further element types.
+		Undefined = None,
+		Forex = ContractGroup,
+		Contract = ContractGroup,
+		InstrumentGroup = InstrumentGroupFolder,
+		FolderBase = 16,
+		FolderFavorites = FavoriteFolder,
+		FolderAlert = 17,
+		AlertInstrument = 18,
+		Organization = 36,
 	}
 
 	/// <summary>
