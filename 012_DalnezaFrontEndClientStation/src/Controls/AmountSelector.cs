@@ -4,7 +4,6 @@ using Dalneza.Mits2.Communication.Clients;
 using System.ComponentModel;
 using System.Drawing;
 using Dalneza.Mits2.Communication;
-using Dalneza.FrontEnd.ClientStation.Shell;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {

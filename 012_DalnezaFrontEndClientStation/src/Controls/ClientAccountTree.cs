@@ -7,7 +7,6 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.Common.Utils;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls {
 	public class ClientAccountTree : UserControl {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.UI;
-using Dalneza.FrontEnd.Core.Util;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {

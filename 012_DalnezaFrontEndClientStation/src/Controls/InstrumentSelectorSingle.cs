@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.Core.Logging;
-using Dalneza.FrontEnd.ClientStation.Core.UI;
 using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.FrontEnd.ClientStation.Resources;
 using Dalneza.FrontEnd.ClientStation.UI;

@@ -11,7 +11,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     using System.Windows.Forms.VisualStyles;
     using Dalneza.FrontEnd.ClientStation.Properties;
     using Dalneza.FrontEnd.ClientStation.UI;
-    using Dalneza.FrontEnd.ClientStation.UserInterface;
 
     // ReSharper disable RedundantToStringCall
     /// <summary>

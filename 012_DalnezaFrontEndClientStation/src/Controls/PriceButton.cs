@@ -1046,23 +1046,4 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         #endregion
     }
-
-    /// <summary>
-    /// Movement type of price.
-    /// </summary>
-    public enum PriceMovement
-    {
-        /// <summary>
-        /// No price movement icon/arrow
-        /// </summary>
-        None,
-        /// <summary>
-        /// Price movement up
-        /// </summary>
-        Up,
-        /// <summary>
-        /// Price movement down
-        /// </summary>
-        Down
-    }
 }

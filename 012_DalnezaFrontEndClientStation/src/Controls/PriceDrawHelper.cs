@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using Dalneza.Fix.Dealing.BusinessLayer;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {

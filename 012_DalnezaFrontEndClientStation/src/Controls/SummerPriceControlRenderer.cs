@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
-using Dalneza.Fix.Dealing.BusinessLayer;
 using System.Drawing.Drawing2D;
-using Dalneza.Fix.FarUtils;
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {
     /// <summary>

@@ -3,6 +3,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.SearchBox
     using System.ComponentModel;
     using System.Windows.Forms;
     using System.Windows.Forms.VisualStyles;
+    using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
     [DefaultEvent("TextChanged")]
     public class SearchTextBox : SearchTextBoxBase
     {

@@ -3,8 +3,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using UILocalization;
 using Dalneza.FrontEnd.ClientStation.UI;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.SearchBox
 {

@@ -1,7 +1,6 @@
 using System;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.PriceFeed;
-using Dalneza.Mits2.Communication.Interfaces;
 using Dalneza.Mits2.Communication;
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.Model
 {

@@ -5,7 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     {
         private readonly string _toolTip;
 
-        public DateTimePersistedValueToolTipFormatter(string toolTip)
+        public DateTimePersistedValueToolTipFormatter(string toolTip = null)
         {
             _toolTip = toolTip;
         }

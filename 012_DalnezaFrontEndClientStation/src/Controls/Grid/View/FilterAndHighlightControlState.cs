@@ -1,5 +1,4 @@
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Filters;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View

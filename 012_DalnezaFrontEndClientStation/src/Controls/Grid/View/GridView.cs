@@ -7,9 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Filtering;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
-using Dalneza.FrontEnd.Utils.Support.Extensions;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {

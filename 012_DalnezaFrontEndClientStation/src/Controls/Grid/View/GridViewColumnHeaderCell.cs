@@ -173,7 +173,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 
             if (GridUtils.IsRenderingContent(args.PaintParts))
             {
-                GridUtils.TextAndImageRender(args.Graphics, args.FormattedValue as string, args.DgvCellStyle.Font, cellBounds, thisColumnHeaderStyle, 2);
+                GridUtils.TextAndImageRender(args.Graphics, args.FormattedValue as string, args.DgvCellStyle.Font, cellBounds, thisColumnHeaderStyle, 2, null);
 
                 if (this.SortGlyphDirection != SortOrder.None)
                 {

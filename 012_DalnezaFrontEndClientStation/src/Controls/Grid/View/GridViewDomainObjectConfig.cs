@@ -480,7 +480,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 ColumnSetting.SortModeProgrammaticNoGlyph |
                 ColumnSetting.NoAutoSizing |
                 ColumnSetting.RightAlignedHeader,new PriceFieldValidDecoratorFormatter(TradeFeedField.LastActivityTime,
-                                                                                     new TimeFormatter()), new DateTimeTooltipFormatter());
+                                                                                     new TimeFormatter()), new DateTimeTooltipFormatter(DateTimeFormatType.DateTime, DateTimeToolTipType.UserLocal));
             // Width is set after the column is built because this CreateColumn overload takes no
             // width argument.
             column.Width = 80;

@@ -35,7 +35,20 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         AutomaticTriState,
         AutomaticBiState,
         ProgrammaticShowGlyph,
-        ProgrammaticNoGlyph
+        ProgrammaticNoGlyph,
+        // Sorted by the view model only; the header shows the glyph.
+        None,
+        NotSortable,
+        Programmatic,
+        ProgrammaticSwitch,
+        Custom,
+        Label,
+        CellValue,
+        IconForeColor,
+        Keep,
+        NumericDescending,
+        // A header click steps None, initial order, reverse order, None.
+        Automatic = AutomaticTriState
     }
 
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.Common;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
-using DalnezaCommon;
 using System.Drawing;
 using System.ComponentModel;
 

@@ -512,7 +512,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             }
             else
             {
-                foreach (var group in _gridView.ViewModel.TopLevelItems)
+                foreach (IGridGroupItem group in _gridView.ViewModel.TopLevelItems)
                 {
                     if (!group.Visible) continue;
                     List<GridViewColumn> groupColumns = new List<GridViewColumn>();

@@ -155,7 +155,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 GridUtils.CellPaint(graphics, clipBounds, cellBounds, rowIndex, cellState, value,
                     formattedValue, errorText, dgvCellStyle, dgvAdvancedBorderStyle,
                     paintParts, this, this /*cancel base cell banding - the border style is already set up*/,
-                    primarySelectionOnRight: true);
+                    checkSpanning: true);
             }
 
             public object GetClipboardContentForCellInternal(int rowIndex, bool firstCell, bool lastCell, bool inFirstRow,

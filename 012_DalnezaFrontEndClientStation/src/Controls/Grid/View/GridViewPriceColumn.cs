@@ -918,7 +918,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     // Initialize the icons
                     if (s_movementNoneImage == null)
                     {
-                        int iconId = UIHelper.GetMovementIconId(PriceMovement.NoChange, false);
+                        int iconId = UIHelper.GetMovementIconId(PriceMovement.None, false);
                         s_movementNoneImage = Resources.Icons.Images[iconId];
                     }
 

@@ -1,4 +1,3 @@
-using Dalneza.Mits2.FEUtils;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {

@@ -11,6 +11,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         /// NotSet is separate from None, so an unset mode can be told apart from an explicit choice
         /// not to scale.
         /// </summary>
-        NotSet, None, Proportional, ProportionalIntegerScale
+        NotSet, None, Proportional, ProportionalIntegerScale,
+        // Drawn at the image's own size, like None.
+        SizeToFit, Center, Icon, StretchImage
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using MireTroCore;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {

@@ -14,5 +14,18 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
         ItemsAdded = 6,
         ItemsRemoved = 7,
         RowOrderChanged = 8,
+        // A property of the view model itself changed; the rows stay as they are.
+        PropertyChanged = 9,
+        All = Refresh,
+        Reset = Refresh,
+        Viewmodel = Refresh,
+        NewViewModel = Refresh,
+        ViewModelCreated = Refresh,
+        SourceDataChanged = Refresh,
+        SortChanged = Sort,
+        GroupsChanged = Group,
+        RowsInserted = ItemsAdded,
+        DisplayListChanged = ItemsAdded,
+        ViewModelRowsUpdated = ItemUpdated,
     }
 }

@@ -56,7 +56,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.Windowed
         /// </summary>
         protected override void ConstructView(System.Action<TModelType, IGridRowItem> preAddAction)
         {
-            IEnumerable<TModelType> items = this.DataSource;
+            var items = this.DataSource;
             this.ConstructTree(preAddAction);
 
             this.ReApplyCollapsedStates();

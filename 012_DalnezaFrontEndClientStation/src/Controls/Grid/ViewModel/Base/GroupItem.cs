@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Descriptors;
  using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
 
  namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
@@ -288,7 +287,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Descriptors;
         {
             if (Collapsed == false)
             {
-                foreach (var item in _childItems)
+                foreach (BaseItem item in _childItems)
                 {
                     item.PopulateDisplayList(flattenedList);
                 }
@@ -319,7 +318,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Descriptors;
         /// </summary>
         public override void Dispose()
         {
-            foreach (var item in _childItems)
+            foreach (BaseItem item in _childItems)
             {
                 item.Dispose();
             }
@@ -337,7 +336,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Descriptors;
             // group is collapsed or requested visible.
             var subtreeVisible = !IsGroupHeaderVisible() || (RequestedVisible && Collapsed == false);
 
-            foreach (var child in ChildItems)
+            foreach (BaseItem child in ChildItems)
             {
                 child.UpdateVisibility(subtreeVisible);
             }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base;
-using DalnezaCsCommInterfaces;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel {
   /// <summary>
