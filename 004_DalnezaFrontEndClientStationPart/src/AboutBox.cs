@@ -17,7 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.Partner
 #if DebugAnyCPU
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Designer generated code")]
 #endif
-    public class AboutBox : ClientStation.AboutBox
+    public class AboutBox : Dalneza.FrontEnd.ClientStation.AboutBox
     {
         #region Constructors and Destructor
 

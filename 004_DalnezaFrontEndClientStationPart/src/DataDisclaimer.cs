@@ -16,7 +16,7 @@ namespace Dalneza.FrontEnd.ClientStation.Partner
 #if DebugAnyCPU
         [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "Designer generated code")]
 #endif
-    public class DataDisclaimer : ClientStation.DataDisclaimer
+    public class DataDisclaimer : Dalneza.FrontEnd.ClientStation.DataDisclaimer
     {
         #region Constructors and Destructor
 

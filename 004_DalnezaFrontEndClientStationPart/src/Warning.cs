@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Partner
     /// <summary>
     /// This class displays a customized warning message.
     /// </summary>
-    public class Warning : ClientStation.Warning
+    public class Warning : Dalneza.FrontEnd.ClientStation.Warning
     {
         /// <summary>
         /// Standard constructor.
