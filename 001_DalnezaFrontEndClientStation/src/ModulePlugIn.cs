@@ -296,7 +296,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
         /// <summary>
         /// Hands the stored defaults to the static PersistedData field of each options page in the
-        /// module's assembly, once per module.
+        /// module's assembly, once per module: before its saved state or else at Initialize.
         /// </summary>
         private void SetPersistedDefaultData()
         {
@@ -758,10 +758,15 @@ namespace Dalneza.FrontEnd.ClientStation
             return persistable.GetModuleSettings();
         }
 
+        /// <summary>
+        /// The options pages' defaults are handed out first, so the saved state overrides them.
+        /// </summary>
         public void SetModuleState(ModuleSettings state)
         {
             if (state != null)
             {
+                SetPersistedDefaultData();
+
                 var persistable = new ModuleSettingsPersistable();
                 persistable.SetModuleSettings(state);
                 ModuleInitializeState(persistable);
