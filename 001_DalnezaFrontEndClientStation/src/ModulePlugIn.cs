@@ -205,17 +205,6 @@ namespace Dalneza.FrontEnd.ClientStation
             }
         }
 
-        /// <summary>
-        /// Relays a linking event to the other modules of this module's linking group.
-        /// </summary>
-        protected void ModuleLinkingNotify(NotifyEventArgs e)
-        {
-            if (Host != null)
-            {
-                Host.ModuleLinkingNotify(this, e);
-            }
-        }
-
         #endregion
 
         #region Default settings of the module's options pages
