@@ -128,7 +128,7 @@ namespace Dalneza.Mits2.Server
 			return order.Relation == OpenOrderRelation.IfDoneSlave && _orders.Any(o => o.Id == order.RelatedOrderId);
 		}
 
-		/// <summary>Called under the lock after prices move: fills every active order the price has crossed.</summary>
+		/// <summary>Called under the lock after prices move: fills every active order the price has crossed, at the market price.</summary>
 		private void FillOrders()
 		{
 			foreach (OrderData order in _orders.ToList())
@@ -154,7 +154,7 @@ namespace Dalneza.Mits2.Server
 						break;
 				}
 				if (crossed)
-					Fill(order);
+					Execute(order);
 			}
 		}
 

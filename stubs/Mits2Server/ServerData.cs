@@ -141,7 +141,7 @@ namespace Dalneza.Mits2.Server
 				var content = new XElement("InstrumentCache", file.Elements());
 				foreach (XElement e in content.Descendants().Where(d => d.Name == "LegalTradeTypes" || d.Name == "UnderlyingType"))
 					e.Value = ((int)ParseTypes(e.Value)).ToString(Invariant);
-				using (var gz = new GZipStream(File.Create(Path.Combine(directory, (string)file.Attribute("Name"))), CompressionMode.Compress))
+				using (var gz = new GZipStream(File.Create(Path.Combine(directory, (string)file.Attribute("ModuleName"))), CompressionMode.Compress))
 					content.Save(gz);
 			}
 		}

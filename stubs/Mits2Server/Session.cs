@@ -15,7 +15,7 @@ namespace Dalneza.Mits2.Server
 
 		private readonly Server _server;
 		private readonly TcpClient _client;
-		private readonly object _writeLock = new object();
+		private readonly System.Collections.Generic.Queue<byte[]> _queue = new System.Collections.Generic.Queue<byte[]>();
 		private SslStream _stream;
 
 		public Session(Server server, TcpClient client)
@@ -41,10 +41,15 @@ namespace Dalneza.Mits2.Server
 				_stream = new SslStream(_client.GetStream(), false);
 				_stream.AuthenticateAsServer(_server.Certificate, false, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
 
+				// Mono's SslStream cannot write while a read is pending, so this one thread both
+				// reads (when the socket has data) and writes the frames other threads queued.
 				var buffer = new byte[70000];
 				int length = 0;
 				while (true)
 				{
+					FlushQueue();
+					if (!_client.Client.Poll(20000, SelectMode.SelectRead))
+						continue;
 					int read = _stream.Read(buffer, length, buffer.Length - length);
 					if (read <= 0)
 						break;
@@ -71,6 +76,10 @@ namespace Dalneza.Mits2.Server
 			catch (ObjectDisposedException)
 			{
 			}
+			catch (Exception error)
+			{
+				Console.Error.WriteLine("Mits2Server session ended: " + error);
+			}
 			finally
 			{
 				Close();
@@ -84,23 +93,25 @@ namespace Dalneza.Mits2.Server
 			_client.Close();
 		}
 
-		/// <summary>Sends one frame; pushes from the price thread and replies share the stream.</summary>
+		/// <summary>Queues one frame; the session thread writes it (replies and pushes from the price thread alike).</summary>
 		public void Send(MessageTypes type, int handle, MsgStream body)
 		{
-			byte[] frame = MitsMessage.CreateMessage(handle, type, body.ToBytes());
-			try
+			lock (_queue)
+				_queue.Enqueue(MitsMessage.CreateMessage(handle, type, body.ToBytes()));
+		}
+
+		private void FlushQueue()
+		{
+			while (true)
 			{
-				lock (_writeLock)
+				byte[] frame;
+				lock (_queue)
 				{
-					_stream.Write(frame, 0, frame.Length);
+					if (_queue.Count == 0)
+						return;
+					frame = _queue.Dequeue();
 				}
-			}
-			catch (IOException)
-			{
-				_client.Close();
-			}
-			catch (ObjectDisposedException)
-			{
+				_stream.Write(frame, 0, frame.Length);
 			}
 		}
 
