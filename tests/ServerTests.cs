@@ -1,18 +1,25 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Net;
-using System.Threading;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Server;
 using Xunit;
 
 namespace Dalneza.Tests
 {
-	/// <summary>The server stand-in driven by the project's own ConnectionBase (016) over TLS.</summary>
+	/// <summary>
+	/// The server stand-in over TLS, read with 016's own frame and login message classes. (Through
+	/// ConnectionBase itself once its TLS transport reaches Connected and can write under Mono.)
+	/// </summary>
 	public class ServerTests
 	{
 		private static readonly Server Server = StartServer();
+		private SslStream _stream;
+		private readonly byte[] _buffer = new byte[200000];
+		private int _length;
 
 		private static Server StartServer()
 		{
@@ -21,82 +28,92 @@ namespace Dalneza.Tests
 			return server;
 		}
 
-		/// <summary>The least ConnectionBase that logs in: it sends the login when connected and records the outcome.</summary>
-		private sealed class LoginConnection : ConnectionBase
+		private MitsMessage LogIn(string token)
 		{
-			private readonly string _token;
-			public readonly ManualResetEvent Done = new ManualResetEvent(false);
-			public bool Completed;
-			public string FailureText;
-
-			public LoginConnection(string token) : base(new Direct())
-			{
-				_token = token;
-				TestMode = true;
-			}
-
-			public void Connect()
-			{
-				InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = Server.Port, IgnoreTlsCertificateErrors = true }, UserTypes.UserClient);
-			}
-
-			protected override MsgStream CreateLoginInitiateMessage(LoginParameters parameters)
-			{
-				return new MsgLoginInitiate2(parameters.UserType, AuthenticationMethod, parameters.AuthenticationToken, "en", 0, "en-GB", false, -1, "test", -1);
-			}
-
-			protected override void RaiseConnected()
-			{
-				InitiateLogin(new UserCredentials("DEMO", _token, AuthenticationMethod.MitsOnly), null);
-			}
-
-			protected override void RaiseLoginCompleted()
-			{
-				Completed = true;
-				Done.Set();
-			}
-
-			protected override void RaiseLoginFailed(int errorCode, string errorText)
-			{
-				FailureText = errorText;
-				Done.Set();
-			}
-
-			protected override void CheckState() { }
-			protected override void OuterTreatIncomingMessage(MitsMessage message) { }
-			protected override void DoInvalidateCachedData() { }
-			protected override void RaiseServerDisconnecting(DisconnectReason reason, string errorText) { }
-			protected override void RaiseDisconnected(int errorCode, string errorText) { }
-			protected override void RaiseLoginProgressReceived(ConnectionState statusCode, string statusText) { }
-			protected override void RaiseInstrumentBitmapUpdated() { }
+			var client = new TcpClient("127.0.0.1", Server.Port);
+			_stream = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true);
+			_stream.AuthenticateAsClient("mitslive.tradingvendor.example", null, SslProtocols.Tls12, false);
+			Send(MessageTypes.msgLoginInitiate2, 0, new MsgLoginInitiate2(UserTypes.UserClient, AuthenticationMethod.MitsOnly, token, "en", 0, "en-GB", false, -1, "test", -1));
+			return Next();
 		}
 
-		private sealed class Direct : ISynchronizeInvoke
+		private void Send(MessageTypes type, int handle, MsgStream body)
 		{
-			public bool InvokeRequired { get { return false; } }
-			public IAsyncResult BeginInvoke(Delegate method, object[] args) { method.DynamicInvoke(args); return null; }
-			public object EndInvoke(IAsyncResult result) { return null; }
-			public object Invoke(Delegate method, object[] args) { return method.DynamicInvoke(args); }
+			byte[] frame = MitsMessage.CreateMessage(handle, type, body.ToBytes());
+			_stream.Write(frame, 0, frame.Length);
 		}
 
-		private static LoginConnection LogIn(string token)
+		private MitsMessage Next()
 		{
-			var connection = new LoginConnection(token);
-			connection.Connect();
-			Assert.True(connection.Done.WaitOne(30000), "no login outcome");
-			return connection;
+			while (true)
+			{
+				MitsMessage message;
+				int used = MitsMessage.ParseBuffer(_buffer, _length, 0, out message);
+				if (used > 0)
+				{
+					Buffer.BlockCopy(_buffer, used, _buffer, 0, _length - used);
+					_length -= used;
+					return message;
+				}
+				_length += _stream.Read(_buffer, _length, _buffer.Length - _length);
+			}
+		}
+
+		private MitsMessage Next(MessageTypes type)
+		{
+			MitsMessage message;
+			while ((message = Next()).Type != type)
+			{
+			}
+			return message;
 		}
 
 		[Fact]
 		public void KnownTokenLogsInAndUnknownTokenIsRefused()
 		{
-			LoginConnection good = LogIn("demo-token");
-			Assert.True(good.Completed, good.FailureText);
-			Assert.Equal(1001, good.ClientId);
+			MitsMessage refused = LogIn("wrong-token");
+			Assert.Equal(MessageTypes.msgDisconnect, refused.Type);
+			Assert.Equal(DisconnectReason.InvalidLoginOrPassword, MsgDisconnect.FromStream(refused.Body).Reason);
 
-			LoginConnection bad = LogIn("wrong-token");
-			Assert.False(bad.Completed);
-			Assert.Equal("Unknown login token.", bad.FailureText);
+			MitsMessage accepted = LogIn("demo-token");
+			MsgLoginAccept2 accept = MsgLoginAccept2.FromStream(accepted.Body);
+			Assert.Equal(LoginMode.RegularMode, accept.LoggedInMode);
+			Assert.Equal(1001, accept.ClientOrEmployeeId);
+		}
+
+		[Fact]
+		public void LimitOrderIsKeptAndFillsIntoAPosition()
+		{
+			LogIn("second-token");
+			var order = new TradeData { Account = "1002/USD", TradeState = TradeMsgStates.RequestPlaceOrder, InstrumentType = InstrumentTypes.ForexSpot,
+				Instrument = "EURUSD", Amount = 10000, BuySell = BuySellType.Buy, PlaceOrderType = OrderType.Limit, Price = 2.0 };
+			var body = new MsgStream();
+			order.ToStream(body);
+			Send(MessageTypes.msgTrade, 4, body);
+			var placed = new TradeData();
+			placed.FromStream(Next(MessageTypes.msgTrade).Body);
+			Assert.Equal(TradeMsgStates.OrderPlaced, placed.TradeState);
+
+			MsgStream confirmation = Next(MessageTypes.msgTradeConfirmation).Body;
+			Assert.Equal("1002/USD", confirmation.ReadUnicodeString());
+			Assert.Equal(placed.OrderId, confirmation.ReadInt());
+
+			var request = new MsgStream();
+			request.WriteByte(1);                   // net positions
+			request.WriteUnicodeString("1002/USD");
+			request.WriteInt(1002);
+			Send(MessageTypes.msgPositionList, 5, request);
+			MsgStream positions = Next(MessageTypes.msgPositionList).Body;
+			positions.SkipBytes(1);
+			Assert.Equal("1002/USD", positions.ReadUnicodeString());
+			Assert.Equal(0, positions.ReadInt());
+			positions.SkipBytes(2);                 // columns follow, no more data
+			for (int columns = positions.ReadShort(); columns > 0; columns--)
+			{
+				positions.ReadANSIString();
+				positions.SkipBytes(2 + 2 + 4);
+			}
+			Assert.Equal(1, positions.ReadShort()); // one net position
 		}
 	}
 }

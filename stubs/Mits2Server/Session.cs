@@ -76,7 +76,7 @@ namespace Dalneza.Mits2.Server
 			catch (ObjectDisposedException)
 			{
 			}
-			catch (Exception error)
+			catch (Exception error) when (!(error is System.Threading.ThreadAbortException))
 			{
 				Console.Error.WriteLine("Mits2Server session ended: " + error);
 			}
