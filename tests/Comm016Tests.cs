@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.InstrumentBitmask;
 using Dalneza.Mits2.Communication.Internal;
+using Dalneza.Mits2.Server;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -95,6 +99,61 @@ namespace Dalneza.Tests
 
                 byte[] signed = Encoding.Unicode.GetBytes("UserID=9").Concat(BitConverter.GetBytes(9)).Concat(BitConverter.GetBytes(7)).Concat(challenge).ToArray();
                 Assert.True(key.VerifyData(signed, new SHA1CryptoServiceProvider(), signature));
+            }
+        }
+
+        [Fact]
+        public void ConnectionLogsInOverTls()
+        {
+            var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
+            server.Start(IPAddress.Loopback, 0);
+            try
+            {
+                using (var connection = new LoginConnection())
+                {
+                    connection.Connect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
+                    Assert.True(connection.Done.Wait(30000));
+                    Assert.Equal(LoginMode.RegularMode, connection.LoggedInMode);
+                    Assert.Equal(1001, connection.ClientId);
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        /// <summary>The least ConnectionBase that logs in as soon as the transport is connected.</summary>
+        private sealed class LoginConnection : ConnectionBase
+        {
+            public readonly System.Threading.ManualResetEventSlim Done = new System.Threading.ManualResetEventSlim();
+
+            public LoginConnection() : base(new Invoker()) { TestMode = true; }
+
+            public void Connect(ConnectionSettings settings) { InitiateConnect(settings, UserTypes.Client); }
+
+            protected override MsgStream CreateLoginInitiateMessage(LoginParameters parameters)
+            {
+                return new MsgLoginInitiate2(parameters.UserType, AuthenticationMethod.Pki, parameters.AuthenticationToken, "en", 0, "en-GB", false, -1, "test", -1);
+            }
+
+            protected override void RaiseConnected() { InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null); }
+            protected override void RaiseLoginCompleted() { Done.Set(); }
+            protected override void RaiseLoginFailed(int errorCode, string errorText) { Done.Set(); }
+            protected override void CheckState() { }
+            protected override void OuterTreatIncomingMessage(MitsMessage message) { }
+            protected override void DoInvalidateCachedData() { }
+            protected override void RaiseServerDisconnecting(DisconnectReason reason, string errorText) { }
+            protected override void RaiseDisconnected(int errorCode, string errorText) { }
+            protected override void RaiseLoginProgressReceived(ConnectionState statusCode, string statusText) { }
+            protected override void RaiseInstrumentBitmapUpdated() { }
+
+            private sealed class Invoker : ISynchronizeInvoke
+            {
+                public bool InvokeRequired { get { return false; } }
+                public IAsyncResult BeginInvoke(Delegate method, object[] args) { method.DynamicInvoke(args); return null; }
+                public object EndInvoke(IAsyncResult result) { return null; }
+                public object Invoke(Delegate method, object[] args) { return method.DynamicInvoke(args); }
             }
         }
 
