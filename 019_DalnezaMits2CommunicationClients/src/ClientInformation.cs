@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication.Clients.Internal;
+using JetBrains.Annotations;
 using static Dalneza.Mits2.Communication.Logger;
 using Strings = Dalneza.Mits2.Communication.Clients.Internal.Strings;
 
@@ -1904,7 +1905,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         private void HandleAllocationRulesReceived(ICollection<TradeAllocationRule> rules)
         {
-            bool allocationRulesDiffer = _ruleSearch == null || !Algorithms.AreEquivalent(_ruleSearch.Rules, rules);
+            bool allocationRulesDiffer = _ruleSearch == null || !Algorithms.AreEquivalent(_ruleSearch.Rules, rules, TradeAllocationRule.SameContent);
             if (allocationRulesDiffer)
             {
                 AllocationRulesReceived = true;
