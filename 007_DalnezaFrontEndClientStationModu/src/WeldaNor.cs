@@ -3372,7 +3372,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 DropDown = {ImageList = menu.ImageList}
             };
 
-            foreach (InstrumentCategory key in Enum.GetValues(typeof(InstrumentCategory)))
+            foreach (InstrumentCategory key in Enum.GetValues(typeof(InstrumentCategory)).Cast<InstrumentCategory>().Distinct())
             {
                 if (key == InstrumentCategory.Forex && (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.AllForex) != InstrumentTypes.None)
                 {

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Drawing;
 using System.Reflection;
 using System.Threading;
@@ -696,7 +697,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 			if (!HasAppropriatenessTest) {
 				// No appropriateness test, always present any customer with any nonprofessional product areas
-				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory))) {
+				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory)).Cast<InstrumentCategory>().Distinct()) {
 					foreach (ClientProductAreaInfo productArea in productAreaList) {
 						InstrumentTypes instrumentsInArea = productArea.InstrumentMask;
 						// Exclude scalars from this test
@@ -717,7 +718,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				result = productAreas.Count != 0;
 			} else {
 				// For modules with an APT, only present customers for product areas in which they have failed the test previously, in any other case don't present
-				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory))) {
+				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory)).Cast<InstrumentCategory>().Distinct()) {
 					foreach (ClientProductAreaInfo productArea in productAreaList) {
 						InstrumentTypes instrumentsInArea = productArea.InstrumentMask;
 						// Exclude scalars from this test
