@@ -27,19 +27,23 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         private static readonly InstrumentTypes[] s_preferredTypes =
         {
-            InstrumentTypes.ForexSpot, InstrumentTypes.ForexForward, InstrumentTypes.ForexVanillaOption,
-            InstrumentTypes.ForexBarrierOption, InstrumentTypes.ForexTouchOption, InstrumentTypes.ForexDigitalOption,
-            InstrumentTypes.ForexBinaryOption, InstrumentTypes.ForexSwap, InstrumentTypes.Stock, InstrumentTypes.StockCfd,
-            InstrumentTypes.CfdOnFutures, InstrumentTypes.Future, InstrumentTypes.FuturesStrategy, InstrumentTypes.FuturesOption,
-            InstrumentTypes.StockIndexOption, InstrumentTypes.StockOption, InstrumentTypes.MutualFund, InstrumentTypes.Bond,
-            InstrumentTypes.StockIndex
+            InstrumentTypes.ForexSpot, InstrumentTypes.ForexForward, InstrumentTypes.ForexSpotOTCOptionEU,
+            InstrumentTypes.ForexKnockInOption, InstrumentTypes.ForexKnockOutOption, InstrumentTypes.ForexOneTouchOption,
+            InstrumentTypes.ForexNoTouchOption, InstrumentTypes.ForexBinaryOption, InstrumentTypes.Shares, InstrumentTypes.ContractsForDifference,
+            InstrumentTypes.CfdOnFutures, InstrumentTypes.ContractFutures, InstrumentTypes.FuturesStrategies, InstrumentTypes.FuturesOptions,
+            InstrumentTypes.StockIndexOptions, InstrumentTypes.StockOptions, InstrumentTypes.MutualFunds, InstrumentTypes.Bonds,
+            InstrumentTypes.Indices
         };
 
+        // The single bits of InstrumentTypes the categories are made of.
         private const InstrumentTypes ForexTypes = InstrumentTypes.ForexSpot | InstrumentTypes.ForexForward;
-        private const InstrumentTypes ForexVanillaOptionTypes = InstrumentTypes.ForexVanillaOption;
-        private const InstrumentTypes ForexExoticOptionTypes = InstrumentTypes.ForexBarrierOption | InstrumentTypes.ForexTouchOption | InstrumentTypes.ForexDigitalOption | InstrumentTypes.ForexBinaryOption;
-        private const InstrumentTypes ContractOptionTypes = InstrumentTypes.FuturesOption | InstrumentTypes.StockIndexOption | InstrumentTypes.StockOption;
-        private const InstrumentTypes CfdTypes = InstrumentTypes.StockCfd | InstrumentTypes.CfdOnFutures;
+        private const InstrumentTypes ForexVanillaOptionTypes = InstrumentTypes.ForexSpotOTCOptionEU;
+        private const InstrumentTypes ForexExoticOptionTypes = InstrumentTypes.ForexKnockInOption | InstrumentTypes.ForexKnockOutOption | InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption | InstrumentTypes.ForexBinaryOption;
+        private const InstrumentTypes ForexOptionTypes = ForexVanillaOptionTypes | ForexExoticOptionTypes;
+        private const InstrumentTypes ContractOptionTypes = InstrumentTypes.FuturesOptions | InstrumentTypes.StockIndexOptions | InstrumentTypes.StockOptions;
+        private const InstrumentTypes CfdTypes = InstrumentTypes.ContractsForDifference | InstrumentTypes.CfdOnFutures;
+        private const double MaxForexAmount = 100000000000;
+        private const double MaxUnitAmount = 1000000000;
 
         private readonly InstrumentBaseData _baseData;
         private readonly InstrumentTypes _instrumentTypes;
@@ -62,7 +66,6 @@ namespace Dalneza.Mits2.Communication.Clients
         private InstrumentData()
             : base(string.Empty, InstrumentTypes.None)
         {
-            _legalInstrumentTypes = InstrumentTypes.None;
         }
 
         /// <summary>
@@ -218,7 +221,7 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             get
             {
-                if (Type == InstrumentTypes.Future && Uic != -1 && Uic == ContinuousInstrumentUic)
+                if (Type == InstrumentTypes.ContractFutures && Uic != -1 && Uic == ContinuousInstrumentUic)
                     return InstrumentCategory.ContinuousFuture;
                 return GetInstrumentCategory(Type);
             }
@@ -227,7 +230,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <summary>The key under which settings and drag-and-drop keep this entry.</summary>
         public InstrumentPersistData GetPersistData()
         {
-            return _persistData ?? InstrumentPersistData.CreateFromIds(IsOptionRoot ? OptionRootId : -1, Uic, Type);
+            return _persistData ?? InstrumentPersistData.CreateFromInstrumentData(this);
         }
 
         #endregion
@@ -238,8 +241,6 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             get
             {
-                if (_optionInfo != null)
-                    return _optionInfo.Symbol;
                 if (_baseData == null)
                     return string.Empty;
                 string description = _sharedInfo == null ? null : _sharedInfo.GetDescription(Uic, CultureInfo.CurrentUICulture);
@@ -277,6 +278,30 @@ namespace Dalneza.Mits2.Communication.Clients
         public int DisplayDecimals
         {
             get { return _baseData == null ? 0 : _baseData.DisplayDecimals ?? Decimals; }
+        }
+
+        /// <summary>The decimals of order prices: one more than Decimals when decimal pips are allowed.</summary>
+        public int OrderDecimals
+        {
+            get { return Decimals + (AllowDecimalPips ? 1 : 0); }
+        }
+
+        /// <summary>The decimals of exchange (DMA) prices: enough for the order tick size.</summary>
+        public int ShareDecimals
+        {
+            get
+            {
+                if (_baseData == null)
+                    return 0;
+                decimal tickSize = (decimal)GetTickSize();
+                int decimals = 0;
+                while (decimals < 10 && tickSize != decimal.Truncate(tickSize))
+                {
+                    tickSize *= 10;
+                    decimals++;
+                }
+                return Math.Max(Decimals, decimals);
+            }
         }
 
         public bool AllowDecimalPips
@@ -327,6 +352,43 @@ namespace Dalneza.Mits2.Communication.Clients
         public double MaximumOrderSize
         {
             get { return _baseData == null ? 0 : _baseData.MaximumOrderAmount; }
+        }
+
+        /// <summary>The currency of MinimumOrderValue: the exchange's currency.</summary>
+        public string MinimumOrderValueCurrency
+        {
+            get { return _exchange == null || string.IsNullOrEmpty(_exchange.Currency) ? Currency : _exchange.Currency; }
+        }
+
+        /// <summary>The largest amount that can be entered for this type.</summary>
+        public double MaxAmount
+        {
+            get { return GetMaxAmount(Type); }
+        }
+
+        /// <summary>
+        /// The currency amounts are traded in: the first currency of a forex cross (EUR of EURUSD),
+        /// else the price currency.
+        /// </summary>
+        public string GetTradeCurrency()
+        {
+            if ((Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) != InstrumentTypes.None && Symbol.Length >= 6)
+                return Symbol.Substring(0, 3);
+            return Currency;
+        }
+
+        public AmountInputFormat[] AmountValueFormats
+        {
+            get
+            {
+                AmountValueFormatSupport support = _baseData == null ? null : _baseData.AmountValueFormatSupport;
+                return support == null ? AmountValueFormatSupport.DefaultAmountValueFormats : support.GetAmountValueFormats(Type);
+            }
+        }
+
+        public bool SupportsAmountValueFormat(AmountInputFormat format)
+        {
+            return Array.IndexOf(AmountValueFormats, format) >= 0;
         }
 
         public DateTime ExpiryDate
@@ -450,6 +512,12 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _exchange; }
         }
 
+        /// <summary>Forex is traded over the counter; its exchange record is not shown.</summary>
+        public bool AreExchangeDataPublic
+        {
+            get { return _exchange != null && (Type & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) == InstrumentTypes.None; }
+        }
+
         public SectorData Sector
         {
             get { return _sector; }
@@ -479,7 +547,7 @@ namespace Dalneza.Mits2.Communication.Clients
         public bool IsImpactDiceIndexInstrumentWithChildren(out InstrumentData childInstrument)
         {
             childInstrument = null;
-            if (Type != InstrumentTypes.StockIndex || (_legalInstrumentTypes & InstrumentTypes.StockCfd) == InstrumentTypes.None)
+            if (Type != InstrumentTypes.StockIndex || (_legalInstrumentTypes & InstrumentTypes.StockCfd) != InstrumentTypes.StockCfd)
                 return false;
             childInstrument = new InstrumentData(this, null, InstrumentTypes.StockIndex | InstrumentTypes.StockCfd);
             return true;
@@ -511,6 +579,18 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _optionInfo == null ? PutCallType.Unknown : _optionInfo.PutCallType; }
         }
 
+        /// <summary>Binary, digital and touch options pay a single fixed result.</summary>
+        public bool IsSingleResultBased
+        {
+            get { return (Type & (InstrumentTypes.ForexBinaryOption | InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption)) != InstrumentTypes.None; }
+        }
+
+        /// <summary>Instance form of Instrument.IsForexOption, for callers holding an InstrumentData.</summary>
+        public new bool IsForexOption(InstrumentTypes type)
+        {
+            return Instrument.IsForexOption(type);
+        }
+
         #endregion
 
         #region Trading
@@ -524,6 +604,18 @@ namespace Dalneza.Mits2.Communication.Clients
         public bool IsTradableAs(InstrumentTypes type)
         {
             return _isTradable && (_tradableInstrumentTypes & type) != InstrumentTypes.None;
+        }
+
+        /// <summary>Strategies (spreads) can be priced at zero or below.</summary>
+        public bool CanTradeZeroAndNegativePrices
+        {
+            get { return IsValid && (Type == InstrumentTypes.FuturesStrategies || HasUnderlyingLegs); }
+        }
+
+        /// <summary>An option may also be closed at zero, when it is worthless.</summary>
+        public bool CanCloseOnZeroPrice
+        {
+            get { return CanTradeZeroAndNegativePrices || IsOption || Instrument.IsForexOption(Type); }
         }
 
         public ITickSizeScheme TickSizeScheme
@@ -621,6 +713,24 @@ namespace Dalneza.Mits2.Communication.Clients
             return Array.IndexOf(GetDurationTypes(tradeSubType), durationType) >= 0;
         }
 
+        /// <summary>
+        /// The periods a good-for-period order can run: none unless the type allows such orders,
+        /// up to the contract's end when it expires; a custom date when good-till-date is allowed.
+        /// </summary>
+        public DurationPeriod GetDurationPeriods(TradeSubTypes tradeSubType)
+        {
+            DurationPeriod periods = DurationPeriod.None;
+            if (SupportsDurationType(DurationType.GoodTillDate, tradeSubType))
+                periods |= DurationPeriod.CustomDate;
+            if (SupportsDurationType(DurationType.GoodForPeriod, tradeSubType))
+            {
+                periods |= DurationPeriod.Default & ~DurationPeriod.CustomDate;
+                if (LastTradingDate != DateTime.MinValue || ExpiryDate != DateTime.MinValue)
+                    periods |= DurationPeriod.EndContract;
+            }
+            return periods;
+        }
+
         /// <summary>The order relations the instrument file gives for this type.</summary>
         public OrderRelationTypes GetInstrumentTypeOrderRelationTypes()
         {
@@ -656,21 +766,21 @@ namespace Dalneza.Mits2.Communication.Clients
                 return InstrumentCategory.Forex;
             if ((type & CfdTypes) != InstrumentTypes.None)
                 return InstrumentCategory.CFD;
-            if ((type & InstrumentTypes.Stock) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Shares) != InstrumentTypes.None)
                 return InstrumentCategory.Stock;
-            if ((type & InstrumentTypes.StockIndex) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Indices) != InstrumentTypes.None)
                 return InstrumentCategory.Index;
-            if ((type & InstrumentTypes.Future) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.ContractFutures) != InstrumentTypes.None)
                 return InstrumentCategory.Future;
-            if ((type & InstrumentTypes.FuturesStrategy) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.FuturesStrategies) != InstrumentTypes.None)
                 return InstrumentCategory.FuturesStrategy;
-            if ((type & InstrumentTypes.StockOption) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.StockOptions) != InstrumentTypes.None)
                 return InstrumentCategory.StockOption;
             if ((type & ContractOptionTypes) != InstrumentTypes.None)
                 return InstrumentCategory.ContractOptions;
-            if ((type & InstrumentTypes.MutualFund) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.MutualFunds) != InstrumentTypes.None)
                 return InstrumentCategory.MutualFund;
-            if ((type & InstrumentTypes.Bond) != InstrumentTypes.None)
+            if ((type & InstrumentTypes.Bonds) != InstrumentTypes.None)
                 return InstrumentCategory.Bond;
             bool vanilla = (type & ForexVanillaOptionTypes) != InstrumentTypes.None;
             bool exotic = (type & ForexExoticOptionTypes) != InstrumentTypes.None;
@@ -685,6 +795,74 @@ namespace Dalneza.Mits2.Communication.Clients
             return InstrumentCategory.None;
         }
 
+        /// <summary>The largest amount that can be entered: currency amounts for forex, else units.</summary>
+        public static double GetMaxAmount(InstrumentTypes types)
+        {
+            return (types & (ForexTypes | InstrumentTypes.ForexSwap | ForexOptionTypes)) != InstrumentTypes.None ? MaxForexAmount : MaxUnitAmount;
+        }
+
+        /// <summary>Gold, silver, platinum and palladium are traded in ounces.</summary>
+        public static bool IsPreciousMetal(string currency)
+        {
+            return currency == "XAU" || currency == "XAG" || currency == "XPT" || currency == "XPD";
+        }
+
+        /// <summary>
+        /// The contract type code the server uses for a type; the inverse of the instrument cache's
+        /// GetInstrumentTypes(contractType, ...), checking the same types (with all their bits)
+        /// except that the index CFD is checked before the plain CFD. Empty for a type without one.
+        /// </summary>
+        public static string GetContractType(InstrumentTypes type)
+        {
+            if (HasTypes(type, InstrumentTypes.SpotFx)) return "SF";
+            if (HasTypes(type, InstrumentTypes.Share)) return "SH";
+            if (HasTypes(type, InstrumentTypes.FxForward)) return "VT";
+            if (HasTypes(type, InstrumentTypes.FxVanillaOption)) return "VO";
+            if (HasTypes(type, InstrumentTypes.CompoundAmericanStyleOption)) return "BI";
+            if (HasTypes(type, InstrumentTypes.KnockInOption)) return "KI";
+            if (HasTypes(type, InstrumentTypes.KnockOutOption)) return "KO";
+            if (HasTypes(type, InstrumentTypes.WarrantsOnStocks)) return "NT";
+            if (HasTypes(type, InstrumentTypes.FsbWarrant)) return "OT";
+            if (HasTypes(type, InstrumentTypes.MceTradingAccount)) return "MF";
+            if ((type & InstrumentTypes.ContractFutures) != InstrumentTypes.None) return "CF";
+            if (HasTypes(type, InstrumentTypes.Bond)) return "BO";
+            if (HasTypes(type, InstrumentTypes.CfdOnIndex)) return "CM";
+            if (HasTypes(type, InstrumentTypes.ContractForDifference)) return "FF";
+            if ((type & ContractOptionTypes) != InstrumentTypes.None) return "CO";
+            return string.Empty;
+        }
+
+        private static bool HasTypes(InstrumentTypes type, InstrumentTypes types)
+        {
+            return types != InstrumentTypes.None && (type & types) == types;
+        }
+
+        /// <summary>The strategy a forex option of the given type and direction is.</summary>
+        public static ForexOptionStrategyTypes GetForexOptionStrategyType(InstrumentTypes type, PutCallType putCall)
+        {
+            if ((type & InstrumentTypes.ForexOneTouchOption) != InstrumentTypes.None)
+                return ForexOptionStrategyTypes.OneTouch;
+            if ((type & InstrumentTypes.ForexNoTouchOption) != InstrumentTypes.None)
+                return ForexOptionStrategyTypes.NoTouch;
+            if (Instrument.IsForexOption(type))
+                return putCall == PutCallType.Put ? ForexOptionStrategyTypes.VanillaPut : putCall == PutCallType.Call ? ForexOptionStrategyTypes.VanillaCall : ForexOptionStrategyTypes.Vanilla;
+            return ForexOptionStrategyTypes.None;
+        }
+
+        /// <summary>
+        /// The same instrument, possibly seen through different entries: same Uic and option root
+        /// and a shared type bit; an invalid entry is similar only to another with the same symbol.
+        /// </summary>
+        public static bool AreSimilar(InstrumentData instrument1, InstrumentData instrument2)
+        {
+            if ((object)instrument1 == null || (object)instrument2 == null)
+                return (object)instrument1 == (object)instrument2;
+            if (!instrument1.IsValid || !instrument2.IsValid)
+                return instrument1.IsValid == instrument2.IsValid && instrument1.Symbol == instrument2.Symbol;
+            return instrument1.Uic == instrument2.Uic && instrument1.OptionRootId == instrument2.OptionRootId
+                && (instrument1.Type & instrument2.Type) != InstrumentTypes.None;
+        }
+
         /// <summary>All types of a category.</summary>
         public static InstrumentTypes GetInstrumentTypes(InstrumentCategory category)
         {
@@ -697,28 +875,27 @@ namespace Dalneza.Mits2.Communication.Clients
                 case InstrumentCategory.ForexExoticOptions:
                     return ForexExoticOptionTypes;
                 case InstrumentCategory.ForexOption:
-                    return ForexVanillaOptionTypes | ForexExoticOptionTypes;
+                    return ForexOptionTypes;
                 case InstrumentCategory.ForexSwap:
                     return InstrumentTypes.ForexSwap;
                 case InstrumentCategory.CFD:
                     return CfdTypes;
                 case InstrumentCategory.Stock:
-                    return InstrumentTypes.Stock;
+                    return InstrumentTypes.Shares;
                 case InstrumentCategory.StockOption:
-                    return InstrumentTypes.StockOption;
+                    return InstrumentTypes.StockOptions;
                 case InstrumentCategory.Index:
-                    return InstrumentTypes.StockIndex;
+                    return InstrumentTypes.Indices;
                 case InstrumentCategory.Future:
-                case InstrumentCategory.ContinuousFuture:
-                    return InstrumentTypes.Future;
+                    return InstrumentTypes.ContractFutures;
                 case InstrumentCategory.FuturesStrategy:
-                    return InstrumentTypes.FuturesStrategy;
+                    return InstrumentTypes.FuturesStrategies;
                 case InstrumentCategory.ContractOptions:
-                    return InstrumentTypes.FuturesOption | InstrumentTypes.StockIndexOption;
+                    return InstrumentTypes.FuturesOptions | InstrumentTypes.StockIndexOptions;
                 case InstrumentCategory.MutualFund:
-                    return InstrumentTypes.MutualFund;
+                    return InstrumentTypes.MutualFunds;
                 case InstrumentCategory.Bond:
-                    return InstrumentTypes.Bond;
+                    return InstrumentTypes.Bonds;
                 default:
                     return InstrumentTypes.None;
             }
