@@ -15,5 +15,9 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Client trades are published on the yak feed.
         /// </summary>
         TradesPublished = 1,
+
+        // Other names the connection uses
+        Normal = None,
+        AllAccess = TradesPublished
     }
 }

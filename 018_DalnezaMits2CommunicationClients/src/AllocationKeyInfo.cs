@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Dalneza.Mits2.Communication.Clients.Internal;
 
 namespace Dalneza.Mits2.Communication.Clients
 {

@@ -30,5 +30,6 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Indicates that the allocation status is related.
         /// </summary>
         Related = 4,
+        Unknown = -1
     }
 }

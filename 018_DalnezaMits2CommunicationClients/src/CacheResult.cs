@@ -11,5 +11,15 @@ namespace Dalneza.Mits2.Communication.Clients
         Error = 3,
         NoAccess = 4,
         Postponed = 5,
+
+        // Other names the caches use
+        Pending = RequestSent,
+        UpdateCall = RequestSent,
+        AlreadyUpToDate = DataAlreadyCached,
+        CachedAndUpToDate = DataAlreadyCached,
+        CommandError = Error,
+        RequestRejected = NoAccess,
+        RequestPostponed = Postponed,
+        NeedToLoad = 6
     }
 }

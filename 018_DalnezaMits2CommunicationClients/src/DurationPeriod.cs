@@ -57,5 +57,6 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Orders with mixed expiry dates.
         /// </summary>
         Default = 0x3f,
+        Day = 0x80
     }
 }

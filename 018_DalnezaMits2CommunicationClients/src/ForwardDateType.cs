@@ -28,5 +28,13 @@ namespace Dalneza.Mits2.Communication.Clients
         Imm2               = 10,
         Imm3               = 11,
         Imm4               = 12,
+        Spot               = 13,
+        SpotDate           = Spot,
+        TOD                = 14,
+        TOM                = 15,
+        OvernightSpot      = 16,
+        Option             = 17,
+        ImmPerp1           = 18,
+        ImmPerp2           = 19
     }
 }

@@ -18,7 +18,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <param name="promote">true to promote this request to any parent service containers; otherwise, false.</param>
         /// <param name="lifetime">The lifetime (singleton or transient) of the service object. </param>
         /// <typeparam name="T">The type of service to add.</typeparam>
-        void AddService<T>(ServiceCreatorCallback callback, bool promote, ServiceLifetime lifetime) where T : class;
+        void AddService<T>(ServiceCreatorCallback callback, bool promote = false, ServiceLifetime lifetime = ServiceLifetime.Session) where T : class;
 
         /// <summary>Adds the specified service to the service container.</summary>
         /// <param name="serviceType">The type of service to add.</param>

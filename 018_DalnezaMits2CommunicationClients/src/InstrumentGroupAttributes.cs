@@ -13,6 +13,14 @@ namespace Dalneza.Mits2.Communication.Clients
         Group = 0x01,
         GroupCollection = 0x02,
         IsTradable = 0x04,
-        IsSmartMode = 0x08
+        IsSmartMode = 0x08,
+
+        // Other names of the same flags
+        IsInstrumentGroup = Group,
+        IsInstrumentGroupCollection = GroupCollection,
+        FilterTradable = IsTradable,
+        FilterSmartMode = IsSmartMode,
+        SetFilterIsTradable = IsTradable,
+        SetFilterIsSmartMode = IsSmartMode
     }
 }

@@ -10,7 +10,12 @@ namespace Dalneza.Mits2.Communication.Clients
         None = 0,
         Exchange,
         Sector,
-        Mixed
+        Mixed,
 
+        // Names the instrument builder uses
+        Static = None,
+        FullByExchange = Exchange,
+        WithoutExchangeButWithSector = Sector,
+        Full = Mixed
     }
 }

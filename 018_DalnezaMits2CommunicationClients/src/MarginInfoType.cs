@@ -35,6 +35,15 @@ namespace Dalneza.Mits2.Communication.Clients
 
         MaintenanceBuyImpactMarginRequired = 0x4000000,
 
-        MaintenanceSellImpactMarginRequired = 0x10000000
+        MaintenanceSellImpactMarginRequired = 0x10000000,
+        TypeSecurityMargin = 0x0001,
+        TypeCfdMargin = 0x0002,
+        TypeEquity = 0x0004,
+        TypeBuyOverrideAction = 0x0008,
+        TypeBuyOverrideDiff = 0x0010,
+        TypeBuyOverrideMarkPrice = 0x0020,
+        TypeSellOverrideAction = 0x0040,
+        TypeSellOverrideDiff = 0x0080,
+        TypeSellOverrideMarkPrice = 0x0100
     }
 }

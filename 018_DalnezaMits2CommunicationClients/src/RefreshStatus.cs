@@ -10,6 +10,9 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         DataAvailable,
         Pending,
-        Error
+        Error,
+        UpToDate = DataAvailable,
+        RefreshRequested = Pending,
+        SendFailed = Error
     }
 }

@@ -7,6 +7,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         Session,
         Application,
-        External
+        External,
+        Transient = External
     }
 }

@@ -12,5 +12,6 @@ namespace Dalneza.Mits2.Communication.Clients {
         NoSubscriptionUpdate = 0x0001,
 
         Tradable = 0x0002,
+        Mid = 0x0004
     }
 }

@@ -7,7 +7,8 @@ namespace Dalneza.Mits2.Communication.Clients {
         /// Open is 0 and therefore the default.
         /// </summary>
         Open,
-        Closed
+        Closed,
+        Active = Open
     }
 
     /// <summary>

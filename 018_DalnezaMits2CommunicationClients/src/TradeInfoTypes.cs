@@ -12,6 +12,8 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Kept so the value 0x02 stays reserved.
         /// </summary>
         [Obsolete("Not supported by FEDS")]
-        Orders = 0x00000002
+        Orders = 0x00000002,
+        FillTradeInfo = Trades,
+        Balance = 0x00000004
     }
 }

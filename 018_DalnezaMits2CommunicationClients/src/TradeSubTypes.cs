@@ -12,5 +12,8 @@ namespace Dalneza.Mits2.Communication.Clients
         None = 0x00000000,
         Dma = 0x00000001,
         Rtc = 0x00000002,
+        DirectMarketAccess = Dma,
+        RequestForStream = Rtc,
+        Cfd = 0x00000004
     }
 }

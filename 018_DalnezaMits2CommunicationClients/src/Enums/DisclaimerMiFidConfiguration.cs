@@ -11,6 +11,7 @@ namespace Dalneza.Mits2.Communication.Clients.Enums
         None = 0x0000,
         Classification_Retail = 0x0001,
         Classification_Professional = 0x0002,
-        Classification_EligibleCounterpart = 0x0004
+        Classification_EligibleCounterpart = 0x0004,
+        Nothing = None
     }
 }

@@ -14,6 +14,10 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
         Expiry2 = 0x00000002, // !Intentionally not used, in the future this will allow for a 2D layout.
         Strike = 0x00000100,
         Strike2 = 0x00000200, // !Intentionally not used, in the future this will allow for a 2D layout.
-        Barrier = 0x00000400
+        Barrier = 0x00000400,
+        ExpirationDate = Expiry,
+        DealDate = 0x00000004,
+        StrikePrice = Strike,
+        Volatility = 0x00000800
     }
 }

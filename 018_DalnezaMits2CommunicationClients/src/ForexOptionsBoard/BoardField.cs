@@ -16,6 +16,16 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
         OpenInterest = 5,
         Delta = 6,
         Vega = 7,
-        Gamma = 8
+        Gamma = 8,
+        BidPrice = Bid,
+        AskPrice = Ask,
+        Volatility = VolatilityMid,
+        BidQuantity = 9,
+        AskQuantity = 10,
+        Barrier = 11,
+        Premium = 12,
+        Pnl = 13,
+        PerContractPnl = 14,
+        PositionRisk = 15
     }
 }

@@ -17,7 +17,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// Adapts a DataRow to IDataRow so the IDataRow overloads can read it. A null row is
         /// accepted, and every read from it then yields null.
         /// </summary>
-        public static IDataRow Wrap(DataRow row)
+        public static IDataRow Wrap(this DataRow row)
         {
             return new DataRowWrapper(row);
         }
@@ -48,7 +48,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// <summary>
         /// False for a null row, an unknown column, or a stored DBNull.
         /// </summary>
-        public static bool HasValue(DataRow row, string columnName)
+        public static bool HasValue(this DataRow row, string columnName)
         {
             var obj = SafeGetValue(row, columnName);
             return obj != null && !Convert.IsDBNull(obj);
@@ -82,7 +82,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// values. Bad data still throws FormatException, InvalidCastException or
         /// OverflowException.
         /// </summary>
-        public static bool SafeGetValue(DataRow row, string columnName, bool defaultValue)
+        public static bool SafeGetValue(this DataRow row, string columnName, bool defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -96,7 +96,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// Values out of range throw. For example, a stored long 3000000000 raises
         /// OverflowException. A double is rounded to even, so 2.5 gives 2 and 3.5 gives 4.
         /// </summary>
-        public static int SafeGetValue(DataRow row, string columnName, int defaultValue)
+        public static int SafeGetValue(this DataRow row, string columnName, int defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -106,7 +106,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static long SafeGetValue(DataRow row, string columnName, long defaultValue)
+        public static long SafeGetValue(this DataRow row, string columnName, long defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -119,7 +119,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// <summary>
         /// The default may itself be null, and it is what a missing or DBNull value yields.
         /// </summary>
-        public static bool? SafeGetValue(IDataRow row, string columnName, bool? defaultValue)
+        public static bool? SafeGetValue(this IDataRow row, string columnName, bool? defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -129,7 +129,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static int? SafeGetValue(IDataRow row, string columnName, int? defaultValue)
+        public static int? SafeGetValue(this IDataRow row, string columnName, int? defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -139,7 +139,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static long? SafeGetValue(IDataRow row, string columnName, long? defaultValue)
+        public static long? SafeGetValue(this IDataRow row, string columnName, long? defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -154,12 +154,12 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// The stored number is cast without checking that it is a defined InstrumentTypes value or
         /// combination.
         /// </summary>
-        public static InstrumentTypes SafeGetValue(DataRow row, string columnName, InstrumentTypes defaultValue)
+        public static InstrumentTypes SafeGetValue(this DataRow row, string columnName, InstrumentTypes defaultValue)
         {
             return ((InstrumentTypes)SafeGetValue(row, columnName, (int)defaultValue));
         }
 
-        public static double SafeGetValue(DataRow row, string columnName, double defaultValue)
+        public static double SafeGetValue(this DataRow row, string columnName, double defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -169,7 +169,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static byte SafeGetValue(DataRow row, string columnName, byte defaultValue)
+        public static byte SafeGetValue(this DataRow row, string columnName, byte defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -179,7 +179,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static short SafeGetValue(DataRow row, string columnName, short defaultValue)
+        public static short SafeGetValue(this DataRow row, string columnName, short defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -193,7 +193,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// Non-string values are formatted with the table locale. A double 1.5 under a culture with
         /// a comma decimal separator becomes "1,5".
         /// </summary>
-        public static string SafeGetValue(DataRow row, string columnName, string defaultValue)
+        public static string SafeGetValue(this DataRow row, string columnName, string defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -203,7 +203,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static DateTime SafeGetValue(DataRow row, string columnName, DateTime defaultValue)
+        public static DateTime SafeGetValue(this DataRow row, string columnName, DateTime defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -213,7 +213,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static DateTime? SafeGetValue(IDataRow row, string columnName, DateTime? defaultValue)
+        public static DateTime? SafeGetValue(this IDataRow row, string columnName, DateTime? defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -223,7 +223,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
         
-        public static bool SafeGetValue(IDataRow row, string columnName, bool defaultValue)
+        public static bool SafeGetValue(this IDataRow row, string columnName, bool defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -233,7 +233,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static int SafeGetValue(IDataRow row, string columnName, int defaultValue)
+        public static int SafeGetValue(this IDataRow row, string columnName, int defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -243,7 +243,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static long SafeGetValue(IDataRow row, string columnName, long defaultValue)
+        public static long SafeGetValue(this IDataRow row, string columnName, long defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -259,7 +259,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// high half of 0x80000000 or more yields a negative result. Each half must fit a uint, or
         /// OverflowException is thrown.
         /// </summary>
-        public static long SafeGetValue(IDataRow row, string columnNameLow, string columnNameHigh, long defaultValue)
+        public static long SafeGetValue(this IDataRow row, string columnNameLow, string columnNameHigh, long defaultValue)
         {
             var obj = SafeGetValue(row, columnNameLow);
             if (!Convert.IsDBNull(obj))
@@ -283,12 +283,12 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         }
 
 
-        public static InstrumentTypes SafeGetValue(IDataRow row, string columnName, InstrumentTypes defaultValue)
+        public static InstrumentTypes SafeGetValue(this IDataRow row, string columnName, InstrumentTypes defaultValue)
         {
             return ((InstrumentTypes)SafeGetValue(row, columnName, (int)defaultValue));
         }
 
-        public static double SafeGetValue(IDataRow row, string columnName, double defaultValue)
+        public static double SafeGetValue(this IDataRow row, string columnName, double defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -298,7 +298,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static byte SafeGetValue(IDataRow row, string columnName, byte defaultValue)
+        public static byte SafeGetValue(this IDataRow row, string columnName, byte defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -308,7 +308,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static short SafeGetValue(IDataRow row, string columnName, short defaultValue)
+        public static short SafeGetValue(this IDataRow row, string columnName, short defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -318,7 +318,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static string SafeGetValue(IDataRow row, string columnName, string defaultValue)
+        public static string SafeGetValue(this IDataRow row, string columnName, string defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -328,7 +328,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             return (defaultValue);
         }
 
-        public static DateTime SafeGetValue(IDataRow row, string columnName, DateTime defaultValue)
+        public static DateTime SafeGetValue(this IDataRow row, string columnName, DateTime defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -342,7 +342,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// Only a value already boxed as Guid is returned. A string column is not parsed and falls
         /// back to the default.
         /// </summary>
-        public static Guid SafeGetValue(IDataRow row, string columnName, Guid defaultValue)
+        public static Guid SafeGetValue(this IDataRow row, string columnName, Guid defaultValue)
         {
             var obj = SafeGetValue(row, columnName);
             if (!Convert.IsDBNull(obj))
@@ -359,7 +359,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// Two-letter codes are matched case-insensitively. An unknown, empty or missing code gives
         /// the default.
         /// </summary>
-        public static ExpirationCut SafeGetValue(IDataRow row, string columnName, ExpirationCut defaultValue)
+        public static ExpirationCut SafeGetValue(this IDataRow row, string columnName, ExpirationCut defaultValue)
         {
             string tempString = SafeGetValue(row, columnName, "");
             if (String.Compare(tempString, "ny", StringComparison.InvariantCultureIgnoreCase) == 0)
@@ -386,7 +386,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// <summary>
         /// For a non-enum T the row is never read and the default comes back.
         /// </summary>
-        public static T SafeGetEnumValue<T>(IDataRow row, string columnName, T defaultValue) where T : struct, IConvertible, IComparable, IFormattable
+        public static T SafeGetEnumValue<T>(this IDataRow row, string columnName, T defaultValue) where T : struct, IConvertible, IComparable, IFormattable
         {
             var enumType = typeof(T);
             var ret = defaultValue;
@@ -427,12 +427,25 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         }
 
         /// <summary>
+        /// The value converted to T, or the default for a missing or null value.
+        /// </summary>
+        public static T SafeGetValue<T>(this IDataRow row, string columnName, T defaultValue = default(T))
+        {
+            var obj = SafeGetValue(row, columnName);
+            if (!Convert.IsDBNull(obj))
+            {
+                return (T)Convert.ChangeType(obj, typeof(T), CultureInfo.InvariantCulture);
+            }
+            return (defaultValue);
+        }
+
+        /// <summary>
         /// Get a value by a specified column from a row.
         /// </summary>
         /// <param name="row"></param>
         /// <param name="columnName"></param>
         /// <returns>A value, or DBNull if the column is not present</returns>
-        public static object SafeGetValue(IDataRow row, string columnName)
+        public static object SafeGetValue(this IDataRow row, string columnName)
         {
             // Folds null and DBNull into DBNull.Value, so every typed overload tests IsDBNull
             // only.
@@ -451,7 +464,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
         /// <summary>
         /// Unlike the DataRow version, this calls the row directly, so the row must not be null.
         /// </summary>
-        public static bool HasValue(IDataRow row, string columnName)
+        public static bool HasValue(this IDataRow row, string columnName)
         {
             var obj = row.GetValue(columnName);
             return obj != null && !Convert.IsDBNull(obj);

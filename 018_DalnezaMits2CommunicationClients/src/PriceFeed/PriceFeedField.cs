@@ -662,6 +662,48 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
         /// 32768 + 57 = 32825, which is 32768 added to 57, the value of IsMarketOpen. Masking off
         /// 32768 therefore yields 57 again.
         /// </summary>
-        DisplayExchangeId = 32768 + 57
+        DisplayExchangeId = 32768 + 57,
+
+        // Fields the price feed subscribes to
+        ActualPrice = 195,
+        AskTime = 196,
+        BuyMarginAmount = 197,
+        Currency1 = 198,
+        Currency2 = 199,
+        DefaultLots = 200,
+        FxSpotAsk = 201,
+        FxSpotBid = 202,
+        InstrumentName = 203,
+        LotSizeStep = 204,
+        MarkToMarketBookId = 205,
+        MarketCode = 206,
+        MaxLimitStopMarkupValue = 207,
+        MaxLots = 208,
+        MinLots = 209,
+        MinQuoteLifeTime = 210,
+        NonEstablishedPeriod = 211,
+        PriceConversionFactor = 212,
+        PriceLastTradeTime = 213,
+        Quality = 214,
+        SellMarginAmount = 215,
+        SpotExposurePrimary = 216,
+        SpotExposureSecondary = 217,
+        StepLots = 218,
+        SupportedOrderTypes = 219,
+        Symbol = 220,
+        TickId = 221,
+        TradingFrozen = 222,
+        TradingFrozenReason = 223,
+        UseReceiveTime = 224,
+        PriceTypeHigh = 32768 + 512 + 3,
+        PriceTypeLow = 32768 + 512 + 4,
+        PriceTypeLastPrice = 32768 + 512 + 5,
+        PriceTypeHistOpen = 32768 + 512 + 6,
+        PriceTypeHistHigh = 32768 + 512 + 7,
+        PriceTypeHistLow = 32768 + 512 + 8,
+        PriceTypeHistClose = 32768 + 512 + 9,
+        PriceTypeMasterBid = 32768 + 512 + 10,
+        PriceTypeMasterAsk = 32768 + 512 + 11,
+        PriceTypeMasterLastPrice = 32768 + 512 + 12
     }
 }

@@ -18,7 +18,11 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 		UnSubscribeAll = 10,
 		SubscribeMulti2 = 14,
 		UnSubscribeMulti2 = 15,
-		TradeMulti2 = 16
+		TradeMulti2 = 16,
+		SubscribeEx = SubscribeMulti2,
+		Unsubscribe = UnSubscribeMulti2,
+		DisposePriceFeed = Close,
+		PriceFeedTrade = Trade2
 	}
 
 

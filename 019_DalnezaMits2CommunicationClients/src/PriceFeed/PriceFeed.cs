@@ -52,7 +52,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                     // Send disposed Message
                     MsgStream streamLogOutUk = new MsgStream(1);
-                    streamLogOutUk.WriteByte((byte)SendPriceFeedSubFunc.DisposePriceFeed);
+                    streamLogOutUk.WriteByte((byte)SubscribeSubFunc.DisposePriceFeed);
                     Send(MessageTypes.sTmPriceFeed, streamLogOutUk);
                 }
 
@@ -1097,7 +1097,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                 // Send the trade request
                 MsgStream priceFeedTradeMsg = new MsgStream();
-                priceFeedTradeMsg.WriteByte(((byte)SendPriceFeedSubFunc.PriceFeedTrade));
+                priceFeedTradeMsg.WriteByte(((byte)SubscribeSubFunc.PriceFeedTrade));
                 priceFeedTradeMsg.WriteInt(subscription.ServerSubscriptionId);
                 // A send failure only returns false; rejections from the server come back later
                 // through TreatTradeResponseMessage.
@@ -1214,7 +1214,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
                 return; //already disposed - no need to send Suspend.
 
             MsgStream suspendUk = new MsgStream(1);
-            suspendUk.WriteByte((byte)SendPriceFeedSubFunc.Suspend);
+            suspendUk.WriteByte((byte)SubscribeSubFunc.Suspend);
             Send(MessageTypes.sTmPriceFeed, suspendUk);
         }
 
@@ -1227,7 +1227,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             CheckState();
 
             MsgStream resumeUk = new MsgStream(1);
-            resumeUk.WriteByte((byte)SendPriceFeedSubFunc.Resume);
+            resumeUk.WriteByte((byte)SubscribeSubFunc.Resume);
             Send(MessageTypes.sTmPriceFeed, resumeUk);
         }
 
@@ -1249,7 +1249,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                 // Build unsubscribe all message
                 MsgStream unsubscribeAll = new MsgStream(1);
-                unsubscribeAll.WriteByte((byte)SendPriceFeedSubFunc.UnSubscribeAll);
+                unsubscribeAll.WriteByte((byte)SubscribeSubFunc.UnSubscribeAll);
                 Send(MessageTypes.sTmPriceFeed, unsubscribeAll);
             }
         }

@@ -23,6 +23,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 		TradeSupCfdBorrowingCost = 4,
 		TradeSupChangeCashSettled = 5,
 		TradeSupCurrencyCut = 6,
+		TradeSupCfdInterestRatesRequestEx = TradeSupCfdIrEx
 	}
 
 

@@ -496,8 +496,8 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 
         public override bool IsMessageTypeSupported(MessageTypes type)
         {
-            return type == MessageTypes.Trade || type == MessageTypes.TradeExt
-                   || type == MessageTypes.TradeSupport || type == MessageTypes.MarketDepth;
+            return type == MessageTypes.Trade || type == MessageTypes.msgTradeExt
+                   || type == MessageTypes.TradeSupport || type == MessageTypes.msgMarketDepth;
         }
 
         public override bool TreatMessage(MitsMessage message)
@@ -512,7 +512,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                     TraceHelper.TraceLog(Log, SubObjectHandle, msgTradeData, true);
                     TreatTradeData(msgTradeData, tradeDataExt);
                     return true;
-                case MessageTypes.TradeExt:
+                case MessageTypes.msgTradeExt:
                     if (message.Body.ReadByte() != (byte)MsgTradeExtSubFunc.TradeDataExt)
                         return false;
                     var ext = new TradeDataExt();
@@ -524,7 +524,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                     return true;
                 case MessageTypes.TradeSupport:
                     return OnTradeSupportMessage(message);
-                case MessageTypes.MarketDepth:
+                case MessageTypes.msgMarketDepth:
                     var marketDepthData = new MarketDepthData();
                     if (!marketDepthData.FromStream(message.Body, message.Body.Length - message.Body.Position))
                         return false;

@@ -15,5 +15,6 @@ namespace Dalneza.Mits2.Communication
         /// Dismissed.
         /// </summary>
         Count,
+        Undefined = Unknown
     }
 }

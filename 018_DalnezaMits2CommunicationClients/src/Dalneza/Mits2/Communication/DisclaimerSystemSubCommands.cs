@@ -11,5 +11,8 @@ namespace Dalneza.Mits2.Communication
         Unknown = 0,
         Request = 1,
         Response = 2,
+        DisclaimerData = Request,
+        Respond = Response,
+        ResponseAcknowledge = 3
     }
 }

@@ -13,5 +13,6 @@ namespace Dalneza.Mits2.Communication
         PreTrade = 2,
         Other = 3,
         Simple = 4,
+        Undefined = Unknown
     }
 }

@@ -22,5 +22,7 @@ namespace Dalneza.Mits2.Communication
         /// meaning.
         /// </summary>
         Unknown = -1,
+        Netting = Intraday,
+        IntradayNetting = Intraday
     }
 }
