@@ -84,11 +84,16 @@ namespace Dalneza.Mits2.Communication.Clients
             }
         }
 
+        public static T GetFieldValue<T>(this DataRow row, string columnName, DateTimeKind kind = DateTimeKind.Unspecified)
+        {
+            return GetFieldValue(row, columnName, default(T), kind);
+        }
+
         /// <summary>
         /// The value of a column converted to T, or the default when the column is missing or
         /// null. DateTime values are marked with the given kind.
         /// </summary>
-        public static T GetFieldValue<T>(DataRow row, string columnName, T defaultValue, DateTimeKind kind)
+        public static T GetFieldValue<T>(this DataRow row, string columnName, T defaultValue, DateTimeKind kind)
         {
             if (row == null || !row.Table.Columns.Contains(columnName) || row.IsNull(columnName))
             {

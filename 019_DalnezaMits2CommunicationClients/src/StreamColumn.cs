@@ -33,7 +33,8 @@ namespace Dalneza.Mits2.Communication.Clients
 
         /// <summary>
         /// The .NET type of an ADO type code. Every string type maps to string, whatever its
-        /// encoding on the wire; codes with no counterpart map to object.
+        /// encoding on the wire (VarBinary is the binary string); codes with no counterpart map
+        /// to object.
         /// </summary>
         private static Type GetDataType(AdoDataTypes adoDataType)
         {
@@ -75,7 +76,6 @@ namespace Dalneza.Mits2.Communication.Clients
                 case AdoDataTypes.GUID:
                     return typeof(Guid);
                 case AdoDataTypes.Binary:
-                case AdoDataTypes.VarBinary:
                 case AdoDataTypes.LongVarBinary:
                     return typeof(byte[]);
                 case AdoDataTypes.BSTR:
@@ -85,15 +85,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 case AdoDataTypes.LongVarChar:
                 case AdoDataTypes.VarWChar:
                 case AdoDataTypes.LongVarWChar:
-                case AdoDataTypes.String:
-                case AdoDataTypes.DbString:
-                case AdoDataTypes.DbWString:
-                case AdoDataTypes.BigChar:
-                case AdoDataTypes.Text:
-                case AdoDataTypes.BigText:
-                case AdoDataTypes.BigVarChar:
-                case AdoDataTypes.BinaryString:
-                case AdoDataTypes.Guid:
+                case AdoDataTypes.VarBinary:
                     return typeof(string);
                 default:
                     return typeof(object);

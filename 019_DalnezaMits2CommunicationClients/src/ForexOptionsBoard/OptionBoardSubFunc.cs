@@ -21,7 +21,14 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
         Suspend = 10,
         Resume = 11,
         Close = 12,
-        Trade = 13
+        Trade = 13,
+
+        // Names of the requests the feed sends
+        Activate = SchemaSubscribe,
+        Dectivate = SchemaUnsubscribe,
+        ChangeWindow = PriceResubscribe,
+        Subscribe = PriceSubscribe,
+        Unsubscribe = PriceUnsubscribe
     }
 
     #endregion

@@ -174,7 +174,7 @@ namespace Dalneza.FrontEnd.Utils
             return res;
         }
 
-        public static bool ArrayEquals<T>(IList<T> array1, IList<T> array2)
+        public static bool ArrayEquals<T>(this IList<T> array1, IList<T> array2)
         {
             // Reference equality, so two nulls count as equal.
             if (array1 == array2)
@@ -220,6 +220,16 @@ namespace Dalneza.FrontEnd.Utils
             // list1 is always the first argument.
             if (list2.Any(t => !list1.Any(t2 => equivalent(t2, t)))) return false;
             return list1.All(t => list2.Any(t2 => equivalent(t2, t)));
+        }
+
+        /// <summary>
+        /// As the overload above, with items compared by Equals; usable as an extension.
+        /// </summary>
+        public static bool AreEquivalent<T>(this ICollection<T> list1, ICollection<T> list2)
+        {
+            if (list1 == null && list2 == null) return true;
+            if (list1 == null || list2 == null) return false;
+            return list2.All(list1.Contains) && list1.All(list2.Contains);
         }
 
         public static int Min(params int[] values)
