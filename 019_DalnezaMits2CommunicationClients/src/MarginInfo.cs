@@ -499,7 +499,7 @@ namespace Dalneza.Mits2.Communication.Clients
             stream.WriteDouble(cid.AskPrice);
 
             // The test passes if any of the listed option flags is set.
-            if ((cid.Instrument.Type & (InstrumentType.OptOnSynthFut | InstrumentType.OptionOnQuotedSpread | InstrumentType.OptionOnFuture | InstrumentType.OptionOnCFD)) != 0)
+            if ((cid.Instrument.Type & (InstrumentTypes.OptOnSynthFut | InstrumentTypes.OptionOnQuotedSpread | InstrumentTypes.OptionOnFuture | InstrumentTypes.OptionOnCFD)) != 0)
             {
                 stream.WriteByte(0x25);
                 stream.WriteByte((byte)cid.Contract.PutCallType);
@@ -509,7 +509,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 stream.WriteDouble(cid.Contract.LowerBarrier);
                 stream.WriteDouble(cid.Contract.UpperBarrier);
             }
-            else if ((cid.Instrument.Type & (InstrumentType.OptionOnFuture | InstrumentType.OptOnSynthFut)) != 0)
+            else if ((cid.Instrument.Type & (InstrumentTypes.OptionOnFuture | InstrumentTypes.OptOnSynthFut)) != 0)
             {
                 stream.WriteByte(0x08);
                 stream.WriteDateTime(cid.Contract.ForwardDate.Date);
