@@ -8,13 +8,13 @@ namespace Dalneza.Mits2.Communication.Clients
 	[Serializable]
 	public class InitialOptionPriceFields
 	{
-		public InitialOptionPriceFields(double maxInMarket, double maxFromMarket)
+		public InitialOptionPriceFields(PriceFactors maxInMarket, PriceFactors maxFromMarket)
 		{
 			MaxInMarket = maxInMarket;
 			MaxFromMarket = maxFromMarket;
 		}
 
-		public double MaxInMarket { get; private set; }
-		public double MaxFromMarket { get; private set; }
+		public PriceFactors MaxInMarket { get; private set; }
+		public PriceFactors MaxFromMarket { get; private set; }
 	}
 }

@@ -17,6 +17,13 @@ namespace Dalneza.Mits2.Communication.Clients
         SmartMode = Tradable | 0x04,
         RemoveDuplicates = 0x08,
         SuggestNextAvailable = 0x10,
-        SkipRollingInstrument = 0x20
+        SkipRollingInstrument = 0x20,
+
+        // Names the instrument cache tests
+        FilterOnlyTradableInstruments = Tradable,
+        AllowTradableInstAlternativeWhenNotTradable = SmartMode,
+        AllowAlternativeInstrumentOnMiss = SuggestNextAvailable,
+        DoNotUseSmartModeForInstrumentLookup = SkipRollingInstrument,
+        GetRelatedInstrumentIfNoActiveMarket = 0x40
     }
 }

@@ -164,7 +164,7 @@ namespace Dalneza.Mits2.Communication.Clients
 		/// </summary>
 		public PositionInfo(DataRow row, IInstrumentCache instrumentCache, AlgorithmicOrderInfoList<AlgorithmicOrderStrategyInfo> algorithmicOrderStrategies) : this(row.Wrap(), instrumentCache, algorithmicOrderStrategies) { }
 
-		public PositionInfo(IDataRow row, IInstrumentCache instrumentCache, AlgorithmicOrderInfoList<AlgorithmicOrderStrategyInfo> algorithmicOrderStrategies)
+		public PositionInfo(IDataRow row, IInstrumentCache instrumentCache, AlgorithmicOrderInfoList<AlgorithmicOrderStrategyInfo> algorithmicOrderStrategies = null)
 		{
 			// A missing order id gives -1 for the position id, while the separate ContractId field
 			// below defaults to 0 and the contract's own id defaults to -1.

@@ -46,7 +46,7 @@ namespace Dalneza.Mits2.Communication.Clients
             }
 
             var bytes = new byte[message.Body.Length - 2];
-            Array.Copy(message.Body, bytes, bytes.Length);
+            message.Body.Read(bytes, 0, bytes.Length);
 
             // The text is decoded as UTF-16 little-endian, which matches the encoding Send uses.
             RaiseChatReceived(Encoding.Unicode.GetString(bytes, 0, bytes.Length));

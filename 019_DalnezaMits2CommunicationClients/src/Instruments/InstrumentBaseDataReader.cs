@@ -298,7 +298,7 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
                     ibd.ContinuousUic = XmlConvert.ToInt32(reader.ReadElementContentAsString());
                     break;
                 case "InstrumentSubType":
-                    ibd.InstrumentSubType = (Enums.InstrumentSubTypes)XmlConvert.ToInt32(reader.ReadElementContentAsString());
+                    ibd.InstrumentSubType = (Communication.Enums.InstrumentSubTypes)XmlConvert.ToInt32(reader.ReadElementContentAsString());
                     break;
                 case "CFD_ShortTradeDisabled":
                     ibd.CfdShortTradeDisabled = XmlConvert.ToBoolean(reader.ReadElementContentAsString());

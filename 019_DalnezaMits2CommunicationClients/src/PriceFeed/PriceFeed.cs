@@ -596,7 +596,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             subscribeMsg.WriteByte(0x00); // Reserved fields. Must be zero!
             subscribeMsg.WriteByte(0x00);
             subscribeMsg.WriteByte((byte)noOfSubscriptions);
-            subscribeMsg.WriteStream(sendSubscriptions);
+            subscribeMsg.WriteStream((byte[])sendSubscriptions);
 
             return Send(MessageTypes.sTmPriceFeed, subscribeMsg);
         }
@@ -607,7 +607,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             MsgStream unsubscribeMsg = new MsgStream();
             unsubscribeMsg.WriteByte((byte)SubscribeSubFunc.Unsubscribe);
             unsubscribeMsg.WriteByte((byte)noOfSubscriptions);
-            unsubscribeMsg.WriteStream(sendSubscriptions);
+            unsubscribeMsg.WriteStream((byte[])sendSubscriptions);
 
             return Send(MessageTypes.sTmPriceFeed, unsubscribeMsg);
         }
@@ -1553,9 +1553,9 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
                 {
                     PriceFeedField[] fields = new PriceFeedField[_priceFields.Keys.Count];
                     int i = 0;
-                    foreach (PriceFeedField field in _priceFields.Keys)
+                    foreach (PriceFeedField @field in _priceFields.Keys)
                     {
-                        fields[i++] = field;
+                        fields[i++] = @field;
                     }
 
                     return fields;

@@ -274,11 +274,11 @@ public bool SetOrderInstrument(string account, Instrument instrument, int contra
             {
                 // The delayed-price flag and the initial reject reason are kept here and cleared
                 // again by DoResetInstrumentInfo.
-                _delayedPrices = (TradeData.InstrSpecFlags & (int)InstrSpecFlags.DelayedPrices) != 0;
+                _delayedPrices = (TradeData.InstrSpecFlags & (int)InstrSpecificationFlags.DelayedPrices) != 0;
                 _initialRejectReason = TradeData.ErrorCode;
                 RaiseInitialOrderPriceUpdate(TradeData.DealerBid, TradeData.DealerAsk, 0, 0, TradeData.CommissionIfFilled, TradeData.PriceCurrency, TradeData.ExpiryDate,
                     DateTimeHelper.FromOADate(TradeData.Strike), TradeData.MarketPriceToContractPrice, InitialMargin, MaintenanceMargin, TradeData.SpotDate.ToOADate(), 
-                    TradeData.HasMarketDepthAccess(), (TradeData.InstrSpecFlags & (int)InstrSpecFlags.PitTrade) != 0, _delayedPrices, TradeData.PriceTypeBid, TradeData.PriceTypeAsk, TradeData.DisplayExchangeId);
+                    TradeData.HasMarketDepthAccess(), (TradeData.InstrSpecFlags & (int)InstrSpecificationFlags.PitTrade) != 0, _delayedPrices, TradeData.PriceTypeBid, TradeData.PriceTypeAsk, TradeData.DisplayExchangeId);
             }
             else
             {

@@ -67,12 +67,18 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         protected TradeFeedSubscriptionOptions SubscriptionOptions { get; private set; }
 
         // Instrument details sent with the first price of an instrument (TradeDataExt
-        // NewInstrumentBasic); NaN until then.
+        // NewInstrumentBasic); NaN (invalid factors) until then.
         protected double InitialMargin { get; private set; }
         protected double MaintenanceMargin { get; private set; }
-        protected double MaxInMarket { get; private set; }
-        protected double MaxFromMarket { get; private set; }
+        protected PriceFactors MaxInMarket { get; private set; }
+        protected PriceFactors MaxFromMarket { get; private set; }
         protected DataProvider DataProvider { get; private set; }
+
+        /// <summary>
+        /// Set by the subclass when it sets an instrument; the next order price update then
+        /// carries the instrument's initial data, after which it is cleared.
+        /// </summary>
+        protected bool InitialData { get; set; }
 
         #endregion Properties
 
@@ -221,7 +227,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                 Instrument = TradeData.Instrument
             };
             if (keepOtherRelatedOrder)
-                tradeData.InstrSpecFlags |= TradeData.TradeInstrSpecFlags.DoNotCancelRelatedOrder;
+                tradeData.InstrSpecFlags |= TradeData.ISF_KEEP_OTHER_RELATED_ORDER;
             return SendTradeMessage(TradeMsgStates.CancelOrder, tradeData);
         }
 
@@ -374,7 +380,8 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 
         protected void ResetInstrumentInfo()
         {
-            InitialMargin = MaintenanceMargin = MaxInMarket = MaxFromMarket = double.NaN;
+            InitialMargin = MaintenanceMargin = double.NaN;
+            MaxInMarket = MaxFromMarket = new PriceFactors();
             DataProvider = (DataProvider)(-1);
             DoResetInstrumentInfo();
         }
@@ -474,13 +481,17 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                     var basic = tradeDataExt.NewInstrumentBasic;
                     InitialMargin = basic.InitialMarginReq;
                     MaintenanceMargin = basic.MaintenanceMarginReq;
-                    MaxInMarket = basic.MaxInMarket;
-                    MaxFromMarket = basic.MaxFromMarket;
+                    MaxInMarket = new PriceFactors(basic.MaxInMarket, basic.MaxInMarketInTicks,
+                        basic.UseMaxInMarketInTicks ? PriceValueFormat.PipsOrTicks : PriceValueFormat.Percentage);
+                    MaxFromMarket = new PriceFactors(basic.MaxFromMarket, basic.MaxFromMarketInTicks,
+                        basic.UseMaxFromMarketInTicks ? PriceValueFormat.PipsOrTicks : PriceValueFormat.Percentage);
                     DataProvider = basic.DataProvider;
                     updates.Add(new FeedData(TradeFeedField.InitialMargin, InitialMargin));
                     updates.Add(new FeedData(TradeFeedField.MaintenanceMargin, MaintenanceMargin));
-                    updates.Add(new FeedData(TradeFeedField.MaxInMarket, MaxInMarket));
-                    updates.Add(new FeedData(TradeFeedField.MaxFromMarket, MaxFromMarket));
+                    updates.Add(new FeedData(TradeFeedField.MaxInMarket, basic.MaxInMarket));
+                    updates.Add(new FeedData(TradeFeedField.MaxFromMarket, basic.MaxFromMarket));
+                    updates.Add(new FeedData(TradeFeedField.MaxInMarketInTicks, basic.MaxInMarketInTicks));
+                    updates.Add(new FeedData(TradeFeedField.MaxFromMarketInTicks, basic.MaxFromMarketInTicks));
                     return true;
                 case ExtTradeDataTypes.PriceInfo:
                     DataProvider = tradeDataExt.PriceInformation.DataProvider;
@@ -628,6 +639,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             {
                 TradeInstanceState = TradeStates.ValidOrderInstrument;
                 OnOrderPriceUpdate();
+                InitialData = false;
             }
             else
             {
