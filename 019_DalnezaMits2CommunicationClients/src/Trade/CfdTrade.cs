@@ -112,7 +112,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 			// When set, the server is asked not to cancel the orders related to this one.
 			if ( keepOtherRelatedOrder )
 			{
-				msgTradeData.InstrSpecFlags |= TradeData.TradeInstrSpecFlags.DoNotCancelRelatedOrder;
+				msgTradeData.InstrSpecFlags |= TradeData.ISF_KEEP_OTHER_RELATED_ORDER;
 			}
 
 			return SendTradeMessage( TradeMsgStates.CancelOrder, msgTradeData );
