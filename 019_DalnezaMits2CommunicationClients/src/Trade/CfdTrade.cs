@@ -492,7 +492,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 			msgStream.WriteByte( ( byte )MsgTradeSupportSubFunc.TradeSupCfdInterestRatesRequestEx );
 			msgStream.WriteUnicodeString( currency );
 
-			return Send( MessageTypes.Trade, msgStream );
+			return Send( MessageTypes.TradeSupport, msgStream );
 		}
 
 		public event EventHandler<CfdQuickTradePriceUpdateEventArgs> QuickTradePriceUpdate;
