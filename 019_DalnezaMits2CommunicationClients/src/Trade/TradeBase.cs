@@ -169,11 +169,9 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         protected bool SendTradeMessage<T>(TradeMsgStates tradeState, T tradeData, TradeDataExt tradeDataExt = null) where T : TradeData
         {
             tradeData.TradeState = tradeState;
-            if (tradeState == TradeMsgStates.NewInstrument || tradeState == TradeMsgStates.NewOrderInstrument)
+            if (EnableMarketDepth && (tradeState == TradeMsgStates.NewInstrument || tradeState == TradeMsgStates.NewOrderInstrument))
             {
-                tradeData.MarketDepthState = MarketDepthStates.NoAccess;
-                if (EnableMarketDepth)
-                    tradeData.SetEnableMarketDepth();
+                tradeData.SetEnableMarketDepth();
             }
             var stream = new MsgStream();
             if (!tradeData.ToStream(stream, tradeDataExt))
