@@ -8,5 +8,8 @@ namespace Dalneza.FrontEnd.ClientStation
 		Default,
 		Workspace,
 		WorkspaceTemplate,
+
+		// Further members the callers use.
+		ApplicationTemplate = WorkspaceTemplate,
 	}
 }

@@ -299,6 +299,17 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// Last reserved chart icon id; new values must stay below the study range at 2200.
 		/// </summary>
 		TiReserved1 = 2174,
+
+		// Further members the callers use.
+		Annotations_Group = 2230,
+		AnnotationsMouseBind = 2231,
+		AnnotationsStudies = 2232,
+		AnnotationsStudySettings = 2233,
+		BBA_Chart = 2234,
+		BBA_HistoryChart = 2235,
+		DALNEZA = 2236,
+		Strike_Thru = 2237,
+		ToolStrip = 2238,
 	}
 
 	/// <summary>

@@ -14,6 +14,20 @@ namespace Dalneza.FrontEnd.ClientStation
 		ClosePosition,
 		NotTradableSymbol,
 		TradeOptions,
-		TradeMaker
+		TradeMaker,
+
+		// Further members the callers use.
+		Bond,
+		ContractCreateOrder,
+		ContractCreateOrderState0,
+		ContractDetailsExt,
+		Icon,
+		IntentAlert,
+		None,
+		Normal,
+		Small,
+		Tradable,
+		TradeIdea,
+		TradeMakerAlert,
 	}
 }

@@ -1410,11 +1410,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Further element types.
 		Undefined = None,
-		Forex = ContractGroup,
-		Contract = ContractGroup,
-		InstrumentGroup = InstrumentGroupFolder,
+		Forex = 19,
+		Contract = 20,
+		InstrumentGroup = 21,
 		FolderBase = 16,
-		FolderFavorites = FavoriteFolder,
+		FolderFavorites = 22,
 		FolderAlert = 17,
 		AlertInstrument = 18,
 		Organization = 36,

@@ -11,6 +11,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		Simulation,
 
-		Custom
+		Custom,
+
+		// Further members the callers use.
+		Server,
 	}
 }

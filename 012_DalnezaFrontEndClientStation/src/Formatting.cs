@@ -14,7 +14,36 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// Formats the date in UTC instead of local time.
         /// </summary>
-        UTCTimeZone = 0x01
+        UTCTimeZone = 0x01,
+
+        // Further members the callers use.
+        ABSOLUTE_MARKET_TIME = 0x2,
+        Cet = 0x4,
+        DateHideCurrentYear = 0x8,
+        DateLongMonthAndDay = 0x10,
+        DateOnly = 0x20,
+        Default = None,
+        Expiration = 0x40,
+        ForceRegional = 0x80,
+        Full = 0x100,
+        IncludeTimeZoneIndicator = 0x200,
+        LocalDateAndTime = 0x400,
+        LocalTime = 0x800,
+        LocalTimeZone = 0x1000,
+        MediumDateFormat = 0x2000,
+        NoContext = 0x4000,
+        NoConversion = 0x8000,
+        NoDateTimeKind = 0x10000,
+        NoTimeZoneConversion = 0x20000,
+        NumericDateOnly = 0x40000,
+        RELATIVE = 0x80000,
+        ShortDate = 0x100000,
+        ShortMonthName = 0x200000,
+        ShowDateOnly = 0x400000,
+        StandardTimeZone = 0x800000,
+        UseCheckTime = 0x1000000,
+        Utc = UTCTimeZone,
+        UtcTimeZone = UTCTimeZone,
     }
 
     /// <summary>

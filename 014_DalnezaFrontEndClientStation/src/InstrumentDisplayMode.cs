@@ -10,6 +10,28 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         Tradable,
         SmartMode,
-        All
+        All,
+
+        // Further members the callers use.
+        AllInstruments,
+        Both,
+        Code,
+        CompositeSymbol,
+        Default,
+        DefaultFromMenu,
+        IncludeAccountTypes,
+        IncludeInstrumentTypes,
+        InstrumentTag,
+        ListView,
+        NameOnly,
+        NearFutureOnlyWithWeeklies,
+        None,
+        Standard,
+        Symbol,
+        TradableInstruments,
+        TradableInstrumentsOnly,
+        TradableWithPositionsInstruments,
+        Use_AppSettings,
+        Used_Only,
     }
 }

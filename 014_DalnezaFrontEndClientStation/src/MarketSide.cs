@@ -8,5 +8,21 @@ namespace Dalneza.FrontEnd.ClientStation
         None,
         Bid,
         Ask,
+
+        // Further members the callers use.
+        ASK = Ask,
+        BID = Bid,
+        Both,
+        Buy,
+        BuyingSelling,
+        Default = None,
+        LastTraded,
+        Mid,
+        NA = None,
+        Offer,
+        Sell,
+        SellingBuying,
+        Undecided = None,
+        Undefined = None,
     }
 }

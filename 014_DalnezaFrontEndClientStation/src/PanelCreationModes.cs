@@ -74,6 +74,14 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// The panel will be docked on bottom with knowledge that it is already "Docked"
         /// </summary>
-        Docked_Bottom = 80
+        Docked_Bottom = 80,
+
+        // Further members the callers use.
+        DockDown = DockBottom,
+        DockNone = 0,
+        DockUp = DockTop,
+        Document = DockAsDocument,
+        Temporary = 0x100,
+        WithoutSecondaryIcon = 0x200,
     }
 }

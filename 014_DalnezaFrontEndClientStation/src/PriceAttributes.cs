@@ -27,6 +27,30 @@ namespace Dalneza.FrontEnd.ClientStation
         
         MarketClosed = 1 << 12,
         Rtc = 1 << 13,
-        PotentiallyManipulated = 1 << 10
+        PotentiallyManipulated = 1 << 10,
+
+        // Further members the callers use.
+        Normal = None,
+        Valid = None,
+        DMA = Dma,
+        NotTradable = NonTradable,
+        CfdRtc = Rtc,
+        Converting = 1 << 5,
+        DefaultMarket = 1 << 6,
+        FxOptionMarket = 1 << 7,
+        Indicative = 1 << 8,
+        Invalid = 1 << 9,
+        IsNotActiveCfdMarket = 1 << 11,
+        MarketQuoted = 1 << 14,
+        Mots = 1 << 15,
+        Perfect = 1 << 16,
+        Pinned = 1 << 17,
+        ShareMarket = 1 << 18,
+        SuppressLastSize = 1 << 19,
+        Tradable = 1 << 20,
+        /// <summary>
+        /// The attributes that tell how a price was made.
+        /// </summary>
+        PriceIndicatorTypes = Delayed | Modified | Indicative | Dma | Rtc,
     }
 }

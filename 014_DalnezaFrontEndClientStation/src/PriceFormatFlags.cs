@@ -91,5 +91,26 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         /// <remarks>Prints a minimal precision of "&lt;number of decimals&gt;" e.g. 3 (ignores trailing 0).</remarks>
         FullPrecisionWithMinimum = 1 << 26,
+
+        // Further members the callers use.
+        AllowDeciPips = 1 << 4,
+        Custom2 = 1 << 5,
+        Default = None,
+        EmptyValueForZero = 1 << 6,
+        FractionForLastDigit = 1 << 7,
+        FuturesFraction = 1 << 11,
+        FuturesPrice = 1 << 14,
+        InsufficientPrecision = 1 << 15,
+        MarketOrder = 1 << 16,
+        NoColumnSeparator = 1 << 17,
+        NoDecimalRounding = NoRounding,
+        NoOptions = 1 << 18,
+        OptionsInPoints = 1 << 19,
+        Per100 = 1 << 20,
+        ReducedPartRightAlign = 1 << 21,
+        ShowPips = 1 << 22,
+        Truncated = 1 << 23,
+        Unpriced = 1 << 27,
+        WithDeciPips = 1 << 28,
     }
 }

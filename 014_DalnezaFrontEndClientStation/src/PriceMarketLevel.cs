@@ -10,6 +10,12 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None,
         Above,
-        Below
+        Below,
+
+        // Further members the callers use.
+        AboveMarket,
+        First,
+        Max,
+        Second,
     }
 }

@@ -7,6 +7,14 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         OK,
         TooFarInMarket,
-        TooFarFromMarket
+        TooFarFromMarket,
+
+        // Further members the callers use.
+        InRangeAggressive,
+        MarketEventBeforeOrder,
+        None,
+        OrderBeforeMarketEvent,
+        Outside,
+        TooCloseToMarket,
     }
 }

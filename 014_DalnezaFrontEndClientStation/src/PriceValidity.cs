@@ -12,6 +12,24 @@ namespace Dalneza.FrontEnd.ClientStation
         Invalid,
         NoAccess,
         NoMarket,
-        Pending
+        Pending,
+
+        // Further members the callers use.
+        Actual,
+        BestPriceAllowed,
+        Correct,
+        Executable,
+        IsValid,
+        Live,
+        NoValidPrice,
+        None,
+        Normal,
+        NotApplicable,
+        OK,
+        PriceOk,
+        Suspend,
+        Tradeable,
+        Undefined,
+        Unknown,
     }
 }

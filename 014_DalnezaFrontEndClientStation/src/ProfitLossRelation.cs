@@ -16,6 +16,14 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// The base value is positions value.
         /// </summary>
-        Position
+        Position,
+
+        // Further members the callers use.
+        Between,
+        EntryOrderProfitLoss,
+        FromOrder,
+        FromParent,
+        Nothing,
+        PositionProfitLoss,
     }
 }

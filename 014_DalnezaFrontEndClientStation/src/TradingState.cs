@@ -4,6 +4,22 @@ namespace Dalneza.FrontEnd.ClientStation
     {
         None,
         Enabled,
-        Disabled
+        Disabled,
+
+        // Further members the callers use.
+        Allowed,
+        Blocked,
+        NonTradable,
+        Normal,
+        NotAllowed,
+        NotTradeable,
+        Off,
+        On,
+        Open,
+        PriceTradable,
+        Tradable,
+        TradingAvailable,
+        Undefined,
+        Unknown,
     }
 }

@@ -11,6 +11,9 @@ namespace Dalneza.FrontEnd.ClientStation
         None,
         Information,
         Warning,
-        Error
+        Error,
+
+        // Further members the callers use.
+        Info,
     }
 }

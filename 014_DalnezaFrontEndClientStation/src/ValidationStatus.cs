@@ -8,6 +8,18 @@ namespace Dalneza.FrontEnd.ClientStation
         None,
         Information,
         Warning,
-        Error
+        Error,
+
+        // Further members the callers use.
+        Deactivated,
+        Failed,
+        Info,
+        Invalid,
+        Low,
+        NotRequested,
+        OK,
+        Success,
+        Valid,
+        Yellow,
     }
 }

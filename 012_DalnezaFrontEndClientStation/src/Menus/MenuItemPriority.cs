@@ -8,5 +8,8 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         Low = 0,
         Normal = 5,
         High = 10,
+
+        // Further members the callers use.
+        RibbonTab = 15,
     }
 }

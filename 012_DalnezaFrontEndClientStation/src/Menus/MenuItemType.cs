@@ -16,6 +16,21 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         System = 8,
         MruItem = 9,
         MruViewItem = 10,
-        Trading = 11
+        Trading = 11,
+
+        // Further members the callers use.
+        CheckButtonsFlow = 12,
+        Command = 13,
+        CommandButtonsFlow = 14,
+        FileMruItem = 15,
+        Label = 16,
+        MRU = 17,
+        MRUItem = 18,
+        MRUList = 19,
+        Menu = 20,
+        ModuleItemDiag = 21,
+        MruWorkspace = 22,
+        ReiteratedMenuItem = 23,
+        SystemMenuItem = 24,
     }
 }

@@ -7,6 +7,12 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
     {
         Separator = 0,
         MenuItem = 1,
-        SubMenuItem = 2
+        SubMenuItem = 2,
+
+        // Further members the callers use.
+        Menu = MenuItem,
+        Command = MenuItem,
+        SubMenu = SubMenuItem,
+        WorkspaceItem = 3,
     }
 }

@@ -6,6 +6,13 @@ namespace Dalneza.FrontEnd.ClientStation.Services
     /// </summary>
     public enum AlertType {
         News2Alert,
-        TradeMakerAlert
+        TradeMakerAlert,
+
+        // Further members the callers use.
+        News = News2Alert,
+        TradeMaker = TradeMakerAlert,
+        Instrument = 2,
+        InstrumentGroup = 3,
+        RecommendationSent = 4,
     }
 }

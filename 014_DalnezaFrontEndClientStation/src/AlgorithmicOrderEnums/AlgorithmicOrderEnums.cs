@@ -7,7 +7,12 @@ namespace Dalneza.FrontEnd.ClientStation.AlgorithmicOrderEnums
     {
         None,
         IWould,
-        Passive
+        Passive,
+
+        // Further members the callers use.
+        Normal,
+        ParticipateWithHoldback,
+        Working,
     }
 
     /// <summary>
@@ -114,7 +119,12 @@ namespace Dalneza.FrontEnd.ClientStation.AlgorithmicOrderEnums
         /// </summary>
         AMOpen = 1,
         PMOpen = 3,
-        PMClose = 4
+        PMClose = 4,
+
+        // Further members the callers use.
+        Close = 5,
+        CloseBeforeOpen = 6,
+        Open = 7,
     }
 
     public enum VolumeReference
@@ -124,7 +134,15 @@ namespace Dalneza.FrontEnd.ClientStation.AlgorithmicOrderEnums
         /// </summary>
         None = 0,
         Primary = 1,
-        PrimaryAndAlternate = 2
+        PrimaryAndAlternate = 2,
+
+        // Further members the callers use.
+        Adv60 = 3,
+        PercentOfVolume = 4,
+        PrimaryAndAlternateCurrency = 5,
+        PrimaryCurrency = 6,
+        Ticker = 7,
+        TickerUnit = 8,
     }
 
     public enum AlgorithmicOrderStrategyUrgency
@@ -137,6 +155,16 @@ namespace Dalneza.FrontEnd.ClientStation.AlgorithmicOrderEnums
         Low = 2,
         Neutral = 3,
         High = 4,
-        Highest = 5
+        Highest = 5,
+
+        // Further members the callers use.
+        AboveNormal = 6,
+        Active = 7,
+        Aggressive = 8,
+        BelowNormal = 9,
+        Defensive = 10,
+        Normal = 11,
+        Passive = 12,
+        Uncoached = 13,
     }
 }

@@ -6,6 +6,9 @@ namespace Dalneza.FrontEnd.ClientStation.Instruments
         /// Collapsed is the default value, 0.
         /// </summary>
         Collapsed,
-        Expanded
+        Expanded,
+
+        // Further members the callers use.
+        Closed,
     }
 }

@@ -7,6 +7,18 @@ namespace Dalneza.FrontEnd.ClientStation.Instruments
         /// </summary>
         MixedView,
         ExchangeView,
-        SectorView
+        SectorView,
+
+        // Names the callers use, and further views.
+        Mixed = MixedView,
+        SelectExchangeForPreciousMetalsSectorForBasicMaterials = MixedView,
+        ByExchange = ExchangeView,
+        SelectOnExchanges = ExchangeView,
+        BySector = SectorView,
+        SelectOnSectors = SectorView,
+        All = 3,
+        Chart = 4,
+        FXRates = 5,
+        InstrumentList = 6,
     }
 }

@@ -7,6 +7,21 @@ namespace Dalneza.FrontEnd.ClientStation.Types
         /// </summary>
         TradeMaker = 0,
         MarginPreview = 1,
-        NonOptionBoardForexOptions = 2
+        NonOptionBoardForexOptions = 2,
+
+        // Further members the callers use.
+        AllocationKeyPreview = 3,
+        AllowTradingDisabling = 4,
+        ClientAllocations = 5,
+        CurrentOrderPreview = 6,
+        EnableTac = 7,
+        OldMarketMaker = 8,
+        OptionParameters = 9,
+        OptionTradeMaker = 10,
+        OptionsEnabled = 11,
+        PreAllocation = 12,
+        PreviewPositionBuildUp = 13,
+        TradeMakerAdvertising = 14,
+        TradeProps = 15,
     }
 }
