@@ -25,7 +25,7 @@ namespace Dalneza.Mits2.Communication
         msgPublicKey,
         /// <summary>
         /// Setting this explicitly restarts the count at 9, leaving 8 unused. msgForceInfo then
-        /// takes 10, and the run goes on up to msgAccountList at 26.
+        /// takes 10, and the run goes on up to msgAccountList at 22.
         /// </summary>
         msgDisconnectInfo = 9,
         msgForceInfo,
@@ -43,7 +43,7 @@ namespace Dalneza.Mits2.Communication
         msgAccountList,
         /// <summary>
         /// Each explicit value here restarts the count. msgGenUpdateRs follows msgRequestGenList as
-        /// 32, and the run ends with msgUserAccessInformation at 40.
+        /// 32, and the run ends with msgUserAccessInformation at 39.
         /// </summary>
         msgOpenOrdersList = 27,
         msgRequestGenList = 31,
@@ -100,8 +100,8 @@ namespace Dalneza.Mits2.Communication
         msgLoginResponse2,
         msgConnectData = 142,
         /// <summary>
-        /// The implicit run continues to 147 with msgAccountData2. After the restart at 148, the
-        /// run ends with msgDisclaimerSystem at 154.
+        /// The implicit run continues to 146 with msgAccountData2. After the restart at 148, the
+        /// run ends with msgDisclaimerSystem at 153.
         /// </summary>
         msgClientCalculationEntityList = 144,
         msgForexDmaInstruments,
@@ -112,5 +112,54 @@ namespace Dalneza.Mits2.Communication
         msgTrade2,
         msgCheckMarginReqMultiLegOrder,
         msgDisclaimerSystem,
+        Disconnect = msgDisconnect,
+        ConnectData = msgConnectData,
+        DisconnectInfo = msgDisconnectInfo,
+        ForceInfoMessage = msgForceInfo,
+        ChatReceived = msgChat,
+        DataCommandExt = msgChat,
+        Trade = msgTrade,
+        TradeConfirmation = msgTradeConfirmation,
+        TradeConfirmationRequest = msgTradeConfirmation,
+        TradeSupport = msgTradeSupport,
+        ForceInfoExtMessage = msgForceInfoExt,
+        NotificationMessageRequest = msgForceInfoExt,
+        SetLanguageRequest = msgSetLanguage,
+        ClientMessage = msgForceLogClientAction,
+        ClientMessageResponse = msgForceLogClientAction,
+        Recommendation = msgRecommendation,
+        RecommendationList = msgRecommendationList,
+        OpenOrdersList = msgOpenOrdersList,
+        DataCommand = msgRequestGenList,
+        ModuleList = msgRequestModuleList,
+        RejectReasonList = msgRejectReasonsList,
+        ReleaseNotePublish = msgReleaseNotes,
+        CultureInfoRequest = msgSetCulture,
+        ClientProductAreaData = msgClientProductAreaData,
+        ClientProductAreaDataUpdate = msgClientProductAreaData,
+        TradeBlotterSubscribe = msgTradeBlotterSubscr,
+        OTS_PROGRAM_DATA = msgTradeBlotterSubscr,
+        UserAccessInformation = msgUserAccessInformation,
+        AppCustomizeData = msgAppCustomizeData,
+        MenuStructureUpdate = msgRequestMenuStructure,
+        sTmPriceFeed = msgPriceSubscribeEx,
+        CashCurrencies = msgGetCashCurrencies,
+        CashValidatePayment = msgCashCheckTransaction,
+        ExecuteCashExtPayment = msgCashReserveTransaction,
+        ExecuteCashIntPayment = msgCashExecuteTransaction,
+        CashGetFxRate = msgCashGetExchangeRate,
+        CashGetMaxWithdrawal = msgCashGetMaxWithdrawal,
+        MarginReqValues = msgCheckMarginRequirement,
+        OptionBoard = msgOptionBoard,
+        msgNewsAccessRights = msgNewsAccess,
+        CONTRACT_OPTION_MESSAGE = msgContractOptionInstruments,
+        ExerciseRequest = msgContractOptionExercise,
+        msgAlgorithmicOrderEnabledInstrumentTypes = msgAlgoEnabledInstrumentTypes,
+        ForexDmaInstruments = msgForexDmaInstruments,
+        MultiLegOpenOrdersList = msgMultiLegOpenOrders,
+        CloudSettings = msgCloudSettings,
+        MSG_TR_POSITIONTABLE_REQUEST = msgPositionList,
+        MarginReqValuesMultiLeg = msgCheckMarginReqMultiLegOrder,
+        Disclaimers = msgDisclaimerSystem,
     }
 }
