@@ -26,7 +26,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// 0xF0 contains the bits of every other value except the 0x01 bit.
         /// </summary>
-        TopFallback = 0x000000F0 // If nothing can be identified - contact for all these issues,
+        TopFallback = 0x000000F0, // If nothing can be identified - contact for all these issues
 
         // Further members the callers use.
         Home = ClientServices,

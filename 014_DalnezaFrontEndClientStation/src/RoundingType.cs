@@ -7,7 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation
     public enum RoundingType
     {
         AwayFromZero,  // 0.5x => 1, -0.5x => -1
-        TowardsZero    // 0.5x => 0, -0.5x => 0,
+        TowardsZero,   // 0.5x => 0, -0.5x => 0
 
         // Further members the callers use.
         Up,
