@@ -1,0 +1,9 @@
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Dalneza.FrontEnd.ClientStation.Controls
+{
+    public class CollapsiblePanelBase : MinSizePanel
+    {
+    }
+}
