@@ -7,6 +7,25 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     {
         Shaded,
         Divider,
-        Blank
+        Blank,
+        // Shaded like Shaded:
+        Flat,
+        Header,
+        HeaderFooter,
+        Popup,
+        WindowsXp,
+        // Underlined like Divider:
+        Collapsible,
+        LabelAndArrow,
+        Secondary,
+        // Caption only, like Blank:
+        Bold,
+        Light,
+        Link,
+        NoLines,
+        Normal,
+        Simple,
+        Small,
+        Text
     }
 }
