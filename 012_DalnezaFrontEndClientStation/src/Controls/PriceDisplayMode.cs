@@ -14,6 +14,15 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         DeciPipsHigh = 2,
         PipsFirst = 4,
         PipsFirstDeciPipsHigh = PipsFirst | DeciPipsHigh,
-        PipsOnNextLine = 8
+        PipsOnNextLine = 8,
+        // Named layouts of the price controls. PriceDrawHelper draws them like Normal.
+        PriceButton = 16,
+        SmallPrice = 32,
+        LargePrice = 64,
+        PointsSplit = 128,
+        PointsSplitAndDeci = 256,
+        UncommonPrice = 512,
+        ForexOpt = 1024,
+        Bars = 2048
     }
 }
