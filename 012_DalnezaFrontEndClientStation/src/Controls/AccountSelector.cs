@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [DebuggerDisplay("AccountSelector. Selected Account Id: {SelectedAccountId}")]
     public class AccountSelector : ItemSelector, IAccountSelectorInternal
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         private IClientInformation _clientInformation;
         private InstrumentTypes _instrumentTypes;
         /// <summary>

@@ -10,6 +10,7 @@ using Dalneza.FrontEnd.ClientStation.Helpers;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls {
 	public class ClientAccountTree : UserControl {
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private enum ExpandLevel {
 			Undefined = -1,
 			CollapsedAll,

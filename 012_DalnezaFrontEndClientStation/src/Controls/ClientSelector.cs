@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DebuggerDisplay("ClientSelector. Selected Client Id: {SelectedClientId}")]
 	public class ClientSelector : ItemSelector
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private IClientInformation _clientInformation;
 
 		private InstrumentTypes _instrumentTypes;

@@ -10,6 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     /// </summary>
     public class ClientSelectorBehaviour : ItemSelectorBehaviourBase
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         private ClientSelector _clientSelector;
 
         public override string GetItemToolTipForSelection(object item)

@@ -5,6 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 {
 	public partial class DateRangeSelectionPopup : Form
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		/// <summary>
 		/// Carrier date for the pickers; only the TimeOfDay of their values is read, so this date
 		/// never reaches the result.

@@ -327,7 +327,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             cac.Increment = info.Increment;
             cac.UseIncrement = info.UseIncrement;
             // The default amount can be edited only when the DefaultTicket safety flag is clear.
-            cac.DefaultAmountEnabled = (ClientStation.Shell.Settings.TradingSafetySettings & TradingSafetySettingsFlags.DefaultTicket) == 0;
+            cac.DefaultAmountEnabled = (ClientStation.Shell.Settings.TradingSafetySettings & TradingSafetyFlags.DefaultTicket) == 0;
         }
 
         private void HideDefaultFormatPanel()

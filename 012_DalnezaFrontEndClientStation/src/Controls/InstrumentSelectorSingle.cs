@@ -370,7 +370,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void OnInstrumentAlertOver(object sender, EventArgs e)
         {
-            _toolTipAlertText = ClientStation.Strings.Empty;
+            _toolTipAlertText = string.Empty;
             // The alert icon index is reset together with the text, and the item's own icon is
             // restored only when something is selected.
             _alertIconIndex = -1;

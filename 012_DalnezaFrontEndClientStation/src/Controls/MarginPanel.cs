@@ -13,6 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     /// </summary>
     public class MarginPanel : UserControl, IMinSizePanel, IDisposable
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         #region Fields
 
         private MarginPanelViewModel _viewModel;

@@ -13,6 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DefaultEvent("MarketDepthClicked")]
 	public class MarketDepth : UserControl
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		#region Consts
 
 		public static class PrivateConsts

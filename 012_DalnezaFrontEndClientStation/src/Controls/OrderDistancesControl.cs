@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     /// </summary>
     public class OrderDistancesControl : UserControl
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         private const int DefaultPips = 50;
 
         private const int DefaultTicks = 50;

@@ -13,6 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DefaultEvent("SelectionChanged")]
 	public class TradeTypeSelector : System.Windows.Forms.UserControl
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		#region TradeTypeItem
 		/// <summary>
 		/// List item that carries the instrument-type flags it stands for and, when nested, the

@@ -11,6 +11,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {
 	public class ColumnSelector : UserControl
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		public class ColumnStateCollection : BindingList< ColumnState >
 		{
             public ColumnStateCollection()

@@ -6,6 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     /// </summary>
     internal sealed class GridViewExpiryDateConfiguration : GridViewDomainObjectConfig
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         /// <summary>
         /// Creates Expiry Date column.
         /// </summary>

@@ -6,6 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     /// </summary>
     internal sealed class GridViewLastTradingDateConfiguration : GridViewDomainObjectConfig
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         /// <summary>
         /// Creates Last Trading Date column.
         /// </summary>

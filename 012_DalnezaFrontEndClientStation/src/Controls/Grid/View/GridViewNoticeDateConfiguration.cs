@@ -6,6 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     /// </summary>
     internal sealed class GridViewNoticeDateConfiguration : GridViewDomainObjectConfig
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         /// <summary>
         /// Creates Notice Date column.
         /// </summary>

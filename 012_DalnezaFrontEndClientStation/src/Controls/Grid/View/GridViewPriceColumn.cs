@@ -10,6 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {
     public class GridViewPriceColumn : GridViewButtonColumn
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         #region Properties
 
         /// <summary>

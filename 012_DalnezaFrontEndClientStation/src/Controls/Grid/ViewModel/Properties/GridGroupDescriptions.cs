@@ -7,6 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties
 
     public class GridGroupDescription : ICloneable
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         /// <summary>
         /// Label shown for the group of items whose value is null.
         /// </summary>
