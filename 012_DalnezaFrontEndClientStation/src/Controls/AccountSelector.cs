@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [DebuggerDisplay("AccountSelector. Selected Account Id: {SelectedAccountId}")]
     public class AccountSelector : ItemSelector, IAccountSelectorInternal
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
         private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         private IClientInformation _clientInformation;
         private InstrumentTypes _instrumentTypes;

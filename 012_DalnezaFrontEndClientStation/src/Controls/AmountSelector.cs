@@ -349,7 +349,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void SetAmountFormatMode()
         {
-            if (_amountFormatProvider != null && _amountFormatProvider.Mode != AmountFormatMode.Standard)
+            if (_amountFormatProvider != null && _amountFormatProvider.Mode != AdvancedAmountSelectorMode.Basic)
                 this.UseAdvancedAmountFormats = true;
             else
                 this.UseAdvancedAmountFormats = false;

@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DebuggerDisplay("ClientSelector. Selected Client Id: {SelectedClientId}")]
 	public class ClientSelector : ItemSelector
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
 		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private IClientInformation _clientInformation;
 

@@ -16,6 +16,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DefaultEvent("InstrumentSelected")]
 	public class ForexCrossSelector : UserControl, IInstrumentSelector
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
 		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		/// <summary>
 		/// This is the default instrument type mask, shared with the designer DefaultValue below.

@@ -17,6 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     public class InstrumentSelectorSingleBehavior : ItemSelectorBehaviourBase,
                                                     IInstrumentSelectorSingleBehavior
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
         private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         #region private fields
 

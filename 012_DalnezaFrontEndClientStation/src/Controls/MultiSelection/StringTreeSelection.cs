@@ -12,6 +12,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 	/// </summary>
 	public class StringTreeSelection : TreeSelectionBase
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
 		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		protected MultiSelectionStringTreeNode OriginalTree
 		{

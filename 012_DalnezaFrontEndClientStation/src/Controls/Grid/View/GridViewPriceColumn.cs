@@ -10,6 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {
     public class GridViewPriceColumn : GridViewButtonColumn
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
         private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         #region Properties
 
@@ -432,7 +433,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     (price.Delay > 0 && column.ShowPriceDelay && validity == PriceValidity.PriceOk))
                 {
                     var cellImage = view.GetImageForCell(args.RowIndex, this.ColumnIndex, style, ButtonCellState.None);
-                    var iconSize = cellImage != null ? cellImage.Size : Resources.GetIcon(Resources.GetIconId(DalnezaIconId.NoAccess)).Size;
+                    var iconSize = cellImage != null ? cellImage.Size : Resources.GetIcon((int)OtherIcon.NoAccess).Size;
                     actualSupplementaryImageBounds = GetSupplementaryIconLocation(args, price, iconSize);
 
                     // A delay marker sits left of the price, so the price text starts at the
