@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using Dalneza.Fibertest.DalnezaModulePlugin;
 
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -7,11 +7,11 @@ namespace Dalneza.FrontEnd.ClientStation
     /// Presents the program's log manager through the communication library's ILogManager, so that
     /// library logs into the same log4net setup.
     /// </summary>
-    internal class CSLogManagerAdapter : ILogManager
+    internal class CSLogManagerAdapter : Mits2.Communication.ILogManager
     {
-        private readonly DalnezaCsComm.Interfaces.ILogManager _adaptee;
+        private readonly ILogManager _adaptee;
 
-        public CSLogManagerAdapter(DalnezaCsComm.Interfaces.ILogManager adaptee)
+        public CSLogManagerAdapter(ILogManager adaptee)
         {
             _adaptee = adaptee;
         }
@@ -20,7 +20,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Each call wraps a new adapter around whatever logger the adaptee returns; no instances
         /// are cached.
         /// </summary>
-        public ILog GetLogger(string name) => new CSLogAdapter(_adaptee.GetLogger(name));
+        public Mits2.Communication.ILog GetLogger(string name) => new CSLogAdapter(_adaptee.GetLogger(name));
 
         public string BaseName => _adaptee.BaseName;
 
@@ -30,11 +30,11 @@ namespace Dalneza.FrontEnd.ClientStation
     /// Forwards every call unchanged to the program's ILog; format strings and arguments pass
     /// through as given, so culture handling is left to the adaptee.
     /// </summary>
-    internal class CSLogAdapter : ILog
+    internal class CSLogAdapter : Mits2.Communication.ILog
     {
-        private readonly DalnezaCsComm.Interfaces.ILog _adaptee;
+        private readonly ILog _adaptee;
 
-        public CSLogAdapter(DalnezaCsComm.Interfaces.ILog adaptee)
+        public CSLogAdapter(ILog adaptee)
         {
             _adaptee = adaptee;
         }

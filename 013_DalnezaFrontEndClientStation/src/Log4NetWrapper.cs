@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation
     /// Adapts a log4net logger to the program's own ILog interface; format calls always use the
     /// invariant culture so numbers and dates read the same on every workstation.
     /// </summary>
-    public sealed class Log4NetWrapper : DalnezaCsComm.Interfaces.ILog
+    public sealed class Log4NetWrapper : ILog
     {
         readonly log4net.ILog _log;
 

@@ -7,7 +7,7 @@ using log4net.Config;
 using log4net.Core;
 using log4net.Layout;
 using log4net.Repository.Hierarchy;
-using DalnezaCom = DalnezaCsComm.Interfaces;
+using DalnezaCom = Dalneza.FrontEnd.ClientStation;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

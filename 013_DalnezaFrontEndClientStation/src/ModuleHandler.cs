@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Dalneza.FrontEnd.ClientStation.REST;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 

@@ -8,36 +8,19 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-using ClientStation = Dalneza.FrontEnd.ClientStation.DalnezaClientStation;
+using ClientStation = Dalneza.FrontEnd.ClientStation.ClientStation;
 
 using Syncfusion.Windows.Forms.Tools;
 
-using Dalneza.Mits2.Comm;
-using Dalneza.Mits2.Comm.Internal;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.Services;
-using Dalneza.Mits2.Communication.Extensions;
 using Dalneza.Mits2.Communication.Internal;
-using Dalneza.Mits2.Communication.Orders;
-using Dalneza.Mits2.Framework.ModuleLoader;
 
-using Dalneza.Component.Client.ClientStationCore;
-using Dalneza.Component.Xml;
 
-using Dalneza.FrontEnd.ClientStation.AcceptanceTests;
-using Dalneza.FrontEnd.ClientStation.CloudSettings;
-using Dalneza.FrontEnd.ClientStation.CommandLine;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menu;
-using Dalneza.FrontEnd.ClientStation.OrderList;
-using Dalneza.FrontEnd.ClientStation.Preferences;
-using Dalneza.FrontEnd.ClientStation.Primitives;
-using Dalneza.FrontEnd.ClientStation.Utils;
-using Dalneza.FrontEnd.ClientStation.Workspaces;
 using Dalneza.FrontEnd.ClientStation.ShellExtensions;
 using Dalneza.FrontEnd.ClientStation.ShellStateHandlers;
 

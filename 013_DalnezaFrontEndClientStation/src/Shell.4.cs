@@ -6,14 +6,11 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Authentication;
-using Dalneza.FrontEnd.ClientStation.Plugin.Configurator;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.Mits2.Client.ClientStation.FrontEnd.Customization;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Version;
 using log4net;
 using IConnection=Dalneza.Mits2.Communication.Clients.IConnection;
 
@@ -398,27 +395,6 @@ namespace Dalneza.FrontEnd.ClientStation
                     // An empty preferred size leaves the current client size unchanged.
                     parent.ClientSize = SizeMatters.ToSize(socket.ModulePreferredSize);
         }
-            }
-        }
-
-        private class WebModuleItem
-        {
-            public string ModuleName { get; private set; }
-            public bool Succeeded { get; set; }
-            public bool Failed { get; set; }
-            public bool Launched { get; set; }
-            public WebModuleItem(string moduleName)
-            {
-                this.ModuleName = moduleName;
-                this.Succeeded = false;
-                this.Failed = false;
-            }
-
-            public void ResetState()
-            {
-                this.Succeeded = false;
-                this.Failed = false;
-                this.Launched = false;
             }
         }
 

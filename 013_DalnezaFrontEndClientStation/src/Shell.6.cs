@@ -13,7 +13,6 @@ using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.EventArgs;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Syncfusion.Windows.Forms.Tools;
 

@@ -1,12 +1,9 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.Collections;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Model;
 using Dalneza.FrontEnd.ClientStation.Properties;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.FrontEnd.ClientStation.Utility;
 using Syncfusion.Windows.Forms.Tools;
 
 namespace Dalneza.FrontEnd.ClientStation {

@@ -14,26 +14,18 @@ using System.Windows.Forms;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
-using Dalneza.FrontEnd.ClientStation.Applications;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.Menus.MruMenus;
-using Dalneza.FrontEnd.ClientStation.ModuleExtensions;
 using Dalneza.FrontEnd.ClientStation.Modules;
-using Dalneza.FrontEnd.ClientStation.Modules.Args;
-using Dalneza.FrontEnd.ClientStation.SERS;
 using Dalneza.FrontEnd.ClientStation.ShellExtensions;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.FrontEnd.ClientStation.Logging;
 using Dalneza.FrontEnd.Utils;
 using log4net;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using Constants=Dalneza.FrontEnd.Utils.Constants;
-using Dalneza.FrontEnd.ClientStation.Utils;
 namespace Dalneza.FrontEnd.ClientStation
 {
     internal partial class Shell : Form, IShellMethods, IShell

@@ -6,7 +6,6 @@ using Dalneza.Mits2.Communication.Clients;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Globalization;
-using Dalneza.Mits2.Communication.Clients.Commands;
 using Dalneza.Mits2.Communication.Clients.Enums;
 
 namespace Dalneza.FrontEnd.ClientStation

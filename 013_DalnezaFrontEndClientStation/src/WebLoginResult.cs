@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using Dalneza.FrontEnd.ClientStation.Resources.ClientStation;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

@@ -11,8 +11,6 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Windows.Forms;
 using System.Xml;
-using Dalneza.Fix.Dictionary;
-using Dalneza.FrontEndUtils;
 using Dalneza.Mits2.Communication;
 using log4net;
 using Syncfusion.Runtime.Serialization;
@@ -20,7 +18,6 @@ using ToolStrip = System.Windows.Forms.ToolStrip;
 using Syncfusion.Windows.Forms.Tools;
 using Dalneza.FrontEnd;
 using Dalneza.FrontEnd.ClientStation;
-using Dalneza.FrontEnd.ClientStation.Resources.Core;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -1,12 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.ClientStation;
 using Dalneza.FrontEnd.ClientStation.DialogsLogic;
 using Dalneza.FrontEnd.ClientStation.ExtensionMethods;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 using Dalneza.FrontEnd.ClientStation.ShellExtensions;
-using Dalneza.FrontEnd.ClientStation.UIHelpers;
 
 namespace Dalneza.FrontEnd.ClientStation.Dialogs
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Xml;
-using Dalneza.FrontEnd.ClientStation.ClientStation.Strings.Dialog;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Dialogs

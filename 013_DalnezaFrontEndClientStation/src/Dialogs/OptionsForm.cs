@@ -13,7 +13,6 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
     using System.Threading;
     using System.Windows.Forms;
     using System.Reflection;
-    using Dalneza.Fh.FrontEndUtils.Interfaces.CustomDataTypes;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
     using Dalneza.FrontEnd.ClientStation.Controls;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.ApplicationStrings;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 

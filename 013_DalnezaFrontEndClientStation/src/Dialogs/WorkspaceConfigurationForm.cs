@@ -1,5 +1,4 @@
 using Dalneza.FrontEnd.ClientStation;
-using Dalneza.FrontEnd.ClientStation.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 using Dalneza.Mits2.Communication;

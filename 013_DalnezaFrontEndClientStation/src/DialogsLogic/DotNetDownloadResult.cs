@@ -1,7 +1,5 @@
 using Microsoft.Win32;
 
-using Dalneza.FrontEnd.ClientStation.Resources.DotNetUpdater;
-using Strings = Dalneza.FrontEnd.ClientStation.Resources.ClientStation.Strings;
 
 namespace Dalneza.FrontEnd.ClientStation.DialogsLogic
 {

@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Resources.ClientStation;
 
 namespace Dalneza.FrontEnd.ClientStation.Keybindings
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
 using System.Xml.XPath;
-using Dalneza.FrontEnd.ClientStation.Shell;
 
 namespace Dalneza.FrontEnd.ClientStation.Keybindings
 {

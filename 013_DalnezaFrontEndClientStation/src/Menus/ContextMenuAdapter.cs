@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.Extensions;
 
 namespace Dalneza.FrontEnd.ClientStation.Menus
 {

@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.ClientStation.Menus.SystemMenus;
 using Dalneza.Mits2.Communication.Clients;
 using System;

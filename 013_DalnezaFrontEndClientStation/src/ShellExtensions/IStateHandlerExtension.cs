@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Resources.WindowsApplication;
 
 namespace Dalneza.FrontEnd.ClientStation.ShellExtensions
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
-using Dalneza.FrontEnd.ClientStation.AnnotationInterface;
 using Dalneza.FrontEnd.ClientStation.IO;
 
 namespace Dalneza.FrontEnd.ClientStation.Statistics
