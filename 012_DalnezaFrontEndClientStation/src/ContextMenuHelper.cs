@@ -18,6 +18,9 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public static class ContextMenuHelper
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
+        private static IShell Shell => ClientStation.Shell;
+
         /// <summary>
         /// Modules named here open as dialogs; GetModules drops them unless the caller passes
         /// includeDialogModules.

@@ -18,6 +18,8 @@ namespace Dalneza.FrontEnd.ClientStation {
 	/// IO errors
 	/// </summary>
 	public static class FileHelper {
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
 		/// <summary>
 		/// 	<para> Copies an existing file to a new file.  Overwriting a file of the same name is allowed.</para>
 		/// </summary>

@@ -14,6 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation {
 	/// </summary>
 	public partial class HtmlMessageBaseForm : Form {
 		#region fields
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		/// <summary>
 		/// Address of the blank page loaded into the browser
 		/// </summary>

@@ -11,6 +11,8 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public static class PriceHelper
     {
+		private static IShell Shell => ClientStation.Shell;
+
 		// StopLimitPriceTickDistance used to calculate default StopLimitPrice for stop-limit orders
         private const int StopLimitPriceTickDistance = 10;
         private const int FuturesStopLimitPriceTickDistance = 3;

@@ -7,6 +7,9 @@ namespace Dalneza.FrontEnd.ClientStation
     /// <summary>   Handler, used when deserializing.  </summary>
     public class SerializationHandler
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+        private static ILog Log => ClientStation.Log;
+
         public enum ErrorLevel
         {
             NoError         = 0,

@@ -13,6 +13,8 @@ namespace Dalneza.FrontEnd.ClientStation
 	/// </summary>
 	public static class TimeZoneHelper
 	{
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
 		#region Private members
 
 		/// <summary>

@@ -11,6 +11,8 @@ namespace Dalneza.FrontEnd.ClientStation
 	[SuppressMessage("Microsoft.StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Legacy use if this class prohibits the protected fields to be private")]
 	public class TradingDisabledWarning : ShellDialogBase
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
+
 		#region member variables
 
 		/// <summary>

@@ -23,6 +23,8 @@ namespace Dalneza.FrontEnd.ClientStation
 {
     public static class UIHelper
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
+
         /// <summary>
         /// This is a sentinel word used by StripAcceleratorKeys to protect "&amp;&amp;" while
         /// single ampersands are removed. It must be text that never appears in a real label.

@@ -8,6 +8,8 @@ namespace Dalneza.FrontEnd.ClientStation.Netting
     /// <summary>    Net orders alerter. </summary>
     public class NetOrdersAlerter : NetAlerterBase<NetOrdersDetails>, INetOrdersAlerter
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
         readonly PositionsAndOrdersNetter _netter;
 
         /// <summary>    An integer containing order identifier to exclude. </summary>
