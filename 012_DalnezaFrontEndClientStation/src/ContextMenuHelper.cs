@@ -20,6 +20,7 @@ namespace Dalneza.FrontEnd.ClientStation
     {
         private static ResourceHandler Resources => ClientStation.Resources;
         private static IShell Shell => ClientStation.Shell;
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 
         /// <summary>
         /// Modules named here open as dialogs; GetModules drops them unless the caller passes

@@ -19,6 +19,7 @@ namespace Dalneza.FrontEnd.ClientStation {
 	/// </summary>
 	public static class FileHelper {
 		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+		private static ILog Log => ClientStation.Log;
 
 		/// <summary>
 		/// 	<para> Copies an existing file to a new file.  Overwriting a file of the same name is allowed.</para>
