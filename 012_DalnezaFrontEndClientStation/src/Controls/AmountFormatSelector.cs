@@ -172,7 +172,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 				if (desc == null)
 				{
 					// No format selected, so fall back to the instrument's default amount label.
-					UIHelper.SetAmountLabel(amountLabel, _instrument, string.Empty, plural: false);
+					UIHelper.SetAmountLabel(amountLabel, _instrument, string.Empty, false);
 				}
 				else
 				{

@@ -188,7 +188,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 return;
             }
 
-            var accounts = _clientInformation.GetAccounts(client.ClientId);
+            IEnumerable<Account> accounts = _clientInformation.GetAccounts(client.ClientId);
             var accountGroups = accounts.Select(a => a.AccountGroup).Distinct().OrderBy(o => o, new GroupComparer()).ToList();
             // Groups are split into folders only when there are two or more; one group is shown
             // flat unless a folder is forced, then as the All group.
@@ -235,7 +235,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
             // Filtering on account id happens before narrowing by group; the All group and a null
             // group keep every account.
-            var accounts = _clientInformation.GetAccounts(client.ClientId);
+            IEnumerable<Account> accounts = _clientInformation.GetAccounts(client.ClientId);
             if (!String.IsNullOrEmpty(txtFilter))
             {
                 accounts = accounts.Where(a => AllowByTextFilter(a, txtFilter)).ToList();

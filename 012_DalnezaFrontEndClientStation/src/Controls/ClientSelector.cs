@@ -18,6 +18,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DebuggerDisplay("ClientSelector. Selected Client Id: {SelectedClientId}")]
 	public class ClientSelector : ItemSelector
 	{
+		private static IShell Shell => ClientStation.Shell;
 		private static ResourceHandler Resources => ClientStation.Resources;
 		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private IClientInformation _clientInformation;
@@ -52,7 +53,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// <param name="itemSelectorBehavior">The behaviour object for the item selector.</param>
 		/// <param name="uiControlHelper">A helper for simplifying UI controls declaration.</param>
 		public ClientSelector(IItemSelectorBehavior itemSelectorBehavior, IUIControlHelper uiControlHelper)
-			: base(itemSelectorBehavior, uiControlHelper, true)
+			: base(itemSelectorBehavior, uiControlHelper, true, null)
 		{
 			TrimInputText = false;
 			ShowItemIcons = true;

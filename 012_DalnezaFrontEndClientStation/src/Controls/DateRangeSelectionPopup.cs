@@ -175,11 +175,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             // 00:00 and 23:59 show the date alone; other times add hours and minutes.
             if ((date.Hour == 0 && date.Minute == 0) || (date.Hour == 23 && date.Minute == 59))
             {
-                labelText = String.Format(formatWrapper, date.FormatDate(DateTimeFormatFlags.LocalTime));
+                labelText = String.Format(formatWrapper, Formatting.FormatDate(date, DateTimeFormatFlags.LocalTime));
             }
 		    else
 		    {
-		        labelText = String.Format(formatWrapper, date.FormatDateTimeWithoutSeconds(DateTimeFormatFlags.LocalTime));
+		        labelText = String.Format(formatWrapper, Formatting.FormatDateTimeWithoutSeconds(date, DateTimeFormatFlags.LocalTime));
 		    }
 		    label.Text = labelText;
         }

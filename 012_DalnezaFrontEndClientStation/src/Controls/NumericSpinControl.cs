@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             {
                 if (control is TextBox)
                     continue;
-                control.SetDoubleBufferOnControl(true);
+                UIHelper.SetDoubleBufferOnControl(control, true);
             }
         }
 

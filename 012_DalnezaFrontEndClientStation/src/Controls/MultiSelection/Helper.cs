@@ -7,6 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
     /// </summary>
     class Helper
     {
+        private static IShell Shell => ClientStation.Shell;
         public static void ParseInstrumentPersistData(InstrumentPersistData instrumentPersistData,
             out InstrumentData instrumentData,
             out InstrumentGroup instrumentGroup,

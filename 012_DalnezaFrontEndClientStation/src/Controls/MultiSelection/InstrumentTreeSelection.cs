@@ -11,6 +11,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
     // Tree view with custom multi-selection ability
     public class InstrumentTreeSelection : TreeSelectionBase
     {
+        private static IShell Shell => ClientStation.Shell;
         private static ResourceHandler Resources => ClientStation.Resources;
         private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         private const int InstrumentTypesWithoutExchangeLevel = 253959;

@@ -12,6 +12,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 {
     public static class ExportUtils
     {
+        private static IShell Shell => ClientStation.Shell;
+        private static ILog Log => ClientStation.Log;
         private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
         public const string DefaultCsvColumnSeparator = ";";
         private const string CSVExtension = ".csv";
