@@ -50,6 +50,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             get { return _args.CellBounds; }
         }
 
+        public object FormattedValue
+        {
+            get { return _args.FormattedValue; }
+        }
+
         public DataGridViewPaintParts PaintParts
         {
             get { return _args.PaintParts; }

@@ -8,6 +8,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         EntireString,
         PartWord,
         WholeWord,
-        WholeWordWithTerminatingWildcard
+        WholeWordWithTerminatingWildcard,
+        CaseInsensitive
     }
 }
