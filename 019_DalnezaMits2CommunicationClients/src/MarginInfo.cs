@@ -498,8 +498,10 @@ namespace Dalneza.Mits2.Communication.Clients
             stream.WriteDouble(cid.BidPrice);
             stream.WriteDouble(cid.AskPrice);
 
-            // The test passes if any of the listed option flags is set.
-            if ((cid.Instrument.Type & (InstrumentTypes.OptOnSynthFut | InstrumentTypes.OptionOnQuotedSpread | InstrumentTypes.OptionOnFuture | InstrumentTypes.OptionOnCFD)) != 0)
+            // The test passes if any of the listed option flags is set. 015's InstrumentTypes has
+            // options on futures (FuturesOptions) and on CFDs (CfdOnIndexOptions), but no members for
+            // options on synthetic futures or on quoted spreads.
+            if ((cid.Instrument.Type & (InstrumentTypes.FuturesOptions | InstrumentTypes.CfdOnIndexOptions)) != 0)
             {
                 stream.WriteByte(0x25);
                 stream.WriteByte((byte)cid.Contract.PutCallType);
@@ -509,7 +511,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 stream.WriteDouble(cid.Contract.LowerBarrier);
                 stream.WriteDouble(cid.Contract.UpperBarrier);
             }
-            else if ((cid.Instrument.Type & (InstrumentTypes.OptionOnFuture | InstrumentTypes.OptOnSynthFut)) != 0)
+            else if ((cid.Instrument.Type & InstrumentTypes.FuturesOptions) != 0)
             {
                 stream.WriteByte(0x08);
                 stream.WriteDateTime(cid.Contract.ForwardDate.Date);

@@ -1,0 +1,312 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.Instruments;
+using Dalneza.Mits2.Communication.Clients.Internal;
+using Dalneza.Mits2.Communication.Clients.Trade;
+using Dalneza.Mits2.Server;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>Parts 018/019: ADO tables, the trade sub-objects on TradeBase, allocation rules, tick size schemes.</summary>
+    public class ClientsTests
+    {
+        /// <summary>Columns: name (astr2), type, size, attributes; rows: count, then the values in column order.</summary>
+        private static void WriteTable(MsgStream stream, bool withColumns, params object[][] rows)
+        {
+            if (withColumns)
+            {
+                stream.WriteShort(4);
+                foreach (var column in new[] { Tuple.Create("AccountID", AdoDataTypes.String), Tuple.Create("Name", AdoDataTypes.BigVarChar),
+                             Tuple.Create("Balance", AdoDataTypes.Double), Tuple.Create("Active", AdoDataTypes.Boolean) })
+                {
+                    stream.WriteANSIString(column.Item1);
+                    stream.WriteShort((short)column.Item2);
+                    stream.WriteShort(20);
+                    stream.WriteInt(0);
+                }
+            }
+            stream.WriteShort((short)rows.Length);
+            foreach (var row in rows)
+            {
+                stream.WriteANSIString((string)row[0]);
+                stream.WriteUnicodeString((string)row[1]);
+                stream.WriteDouble((double)row[2]);
+                stream.WriteAdoBoolean((bool)row[3]);
+                stream.WriteByte(0);
+            }
+        }
+
+        private static MsgStream Readable(MsgStream stream)
+        {
+            return new MsgStream(stream.ToBytes());
+        }
+
+        [Fact]
+        public void AdoRowsAreReadByColumnNameWhateverTheirEncoding()
+        {
+            var stream = new MsgStream();
+            WriteTable(stream, true, new object[] { "A1", "Ünïcode", 12.5, true }, new object[] { "A2", "Second", -1.0, false });
+            var rows = new List<string>();
+
+            Assert.True(AdoReader.ReadStreamFromAdoFormat(Readable(stream), rows, row =>
+                row.SafeGetValue("accountid", "") + "|" + row.SafeGetValue("Name", "") + "|" + row.SafeGetValue("Balance", 0.0) + "|" + row.SafeGetValue("Active", false) + "|" + row.SafeGetValue("Missing", "none")));
+
+            Assert.Equal(new[] { "A1|Ünïcode|12.5|True|none", "A2|Second|-1|False|none" }, rows);
+        }
+
+        [Fact]
+        public void ChunkedAdoTableCollectsRowsUntilTheLastChunk()
+        {
+            var first = new MsgStream();
+            WriteTable(first, true, new object[] { "A1", "One", 1.0, true });
+            var next = new MsgStream();
+            WriteTable(next, false, new object[] { "A2", "Two", 2.0, false });
+
+            DataTable table = AdoHelper.ReadDataTableFromAdoFormat(null, Readable(first), "Accounts", true);
+            table = AdoHelper.ReadDataTableFromAdoFormat(table, Readable(next), "Accounts", false);
+
+            Assert.Equal(2, table.Rows.Count);
+            Assert.Equal("Two", table.Rows[1]["Name"]);
+            Assert.Equal(false, table.Rows[1]["Active"]);
+            Assert.Null(AdoHelper.ReadDataTableFromAdoFormat(null, Readable(next), "Accounts", false));
+            Assert.Null(AdoHelper.ReadDataTableFromAdoFormat(new MsgStream(new byte[] { 1 }), "Broken"));
+        }
+
+        private static IConnectionInternal NewConnection()
+        {
+            return (IConnectionInternal)ConnectionFactory.GetConnection(new SynchronizationContext());
+        }
+
+        private static MitsMessage TradeMessage(TradeData tradeData)
+        {
+            var body = new MsgStream();
+            tradeData.ToStream(body);
+            byte[] frame = MitsMessage.CreateMessage(1, MessageTypes.msgTrade, body.ToBytes());
+            MitsMessage message;
+            MitsMessage.ParseBuffer(frame, frame.Length, 0, out message);
+            return message;
+        }
+
+        private static TradeData Reply(TradeMsgStates state, string symbol)
+        {
+            return new TradeData
+            {
+                Account = "ACC1", Instrument = symbol, InstrumentType = InstrumentTypes.Forex, Amount = 100000,
+                TradeState = state, DealerBid = 1.1, DealerAsk = -1.2, OrderId = 77, BuySell = BuySellType.Buy, Price = 1.15,
+                PlaceOrderType = OrderType.Limit, PriceCurrency = "USD"
+            };
+        }
+
+        [Fact]
+        public void ForexTradeReportsPricesOfItsInstrumentOnly()
+        {
+            var trade = new ForexTrade(NewConnection());
+            var spotPrices = new List<ForexSpotPriceUpdateEventArgs>();
+            var feedUpdates = new List<TradeFeedUpdateEventArgs>();
+            trade.SpotPriceUpdate += (sender, e) => spotPrices.Add(e);
+            trade.TradeFeedUpdate += (sender, e) => feedUpdates.Add(e);
+            // Not logged in: nothing is sent, but the subscription is set up.
+            Assert.False(trade.SetInstrument("ACC1", new Instrument("EURUSD", InstrumentTypes.Forex, false), null, 100000, 0));
+
+            Assert.True(trade.TreatMessage(TradeMessage(Reply(TradeMsgStates.PriceUpdate, "GBPUSD"))));
+            Assert.Empty(spotPrices);
+
+            Assert.True(trade.TreatMessage(TradeMessage(Reply(TradeMsgStates.PriceUpdate, "EURUSD"))));
+            Assert.Equal(1.1, spotPrices[0].DealerBid);
+            Assert.Equal(1.2, spotPrices[0].DealerAsk);
+            FeedData dealerAsk;
+            Assert.True(feedUpdates[0].GetFieldData(TradeFeedField.DealerAsk, out dealerAsk));
+            Assert.Equal(-1.2, dealerAsk.Value);
+        }
+
+        [Fact]
+        public void OrderRepliesBecomeOrderEventsAndRejectionsKeepTheirReason()
+        {
+            var trade = new CfdTrade(NewConnection());
+            var placed = new List<OrderPlacedEventArgs>();
+            var rejected = new List<RequestPlaceOrderRejectedEventArgs>();
+            trade.OrderPlaced += (sender, e) => placed.Add(e);
+            trade.RequestPlaceOrderRejected += (sender, e) => rejected.Add(e);
+
+            TradeData reply = Reply(TradeMsgStates.OrderPlaced, "EURUSD");
+            reply.InstrumentType = InstrumentTypes.CFD;
+            trade.TreatMessage(TradeMessage(reply));
+            reply.TradeState = TradeMsgStates.RequestPlaceRejected;
+            reply.ErrorCode = RejectReason.IllegalAmount;
+            trade.TreatMessage(TradeMessage(reply));
+
+            Assert.Equal(77, placed[0].OrderId);
+            Assert.Equal(OrderType.Limit, placed[0].OrderType);
+            Assert.Equal(RejectReason.IllegalAmount, rejected[0].Reason);
+        }
+
+        [Fact]
+        public void AllocationKeyComesFromTheFirstMatchingRule()
+        {
+            Func<int, string, int, int, IDataRow> rule = (id, account, condition, amount) => new DictionaryRow(new Dictionary<string, object>
+            {
+                { "RuleID", id }, { "KeysSettingsID", id * 10 }, { "BrokerAccountID", account }, { "AmountCondition", condition }, { "Amount", amount }
+            });
+            var search = new TradeAllocationRuleSearch(new List<TradeAllocationRule>
+            {
+                new TradeAllocationRule(rule(2, "", (int)TradeAllocationAmountCondition.None, 0)),
+                new TradeAllocationRule(rule(1, "ACC1", (int)TradeAllocationAmountCondition.GreaterOrEqual, 1000)),
+            });
+
+            Assert.Equal(10, search.FindAllocationKey("ACC1", 1000, InstrumentTypes.Forex, 21));
+            Assert.Equal(20, search.FindAllocationKey("ACC1", 999, InstrumentTypes.Forex, 21));
+            Assert.Equal(20, search.FindAllocationKey("ACC2", 5000, InstrumentTypes.Forex, 21));
+        }
+
+        private class DictionaryRow : IDataRow
+        {
+            private readonly Dictionary<string, object> _values;
+            public DictionaryRow(Dictionary<string, object> values) { _values = values; }
+            public object GetValue(string columnName) { object value; return _values.TryGetValue(columnName, out value) ? value : null; }
+        }
+
+        [Fact]
+        public void TickSizeFollowsThePriceBandAndDirection()
+        {
+            var scheme = new TickSizeScheme(7, new[]
+            {
+                new TickSizeSchemeBaseData { SchemeId = 7, HighPrice = 10, TickSize = 0.01 },
+                new TickSizeSchemeBaseData { SchemeId = 7, HighPrice = 100, TickSize = 0.05 },
+                new TickSizeSchemeBaseData { SchemeId = 8, HighPrice = 5, TickSize = 1 },
+            });
+            double low, high;
+
+            Assert.Equal(0.01, scheme.GetTickSize(10));
+            Assert.Equal(0.05, scheme.GetTickSizeRange(10, PriceDirection.Up, out low, out high));
+            Assert.Equal(10, low);
+            Assert.Equal(100, high);
+            Assert.Equal(0.05, scheme.GetTickSize(500));
+        }
+
+        [Fact]
+        public void ConnectionLogsInAndReadsClientsAndAccounts()
+        {
+            var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
+            server.Start(IPAddress.Loopback, 0);
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                try
+                {
+                    var loggedIn = new ManualResetEventSlim();
+                    string failure = null;
+                    ui.Run(() =>
+                    {
+                        // The connection is created and driven on one thread, as on a UI thread.
+                        connection = ConnectionFactory.GetConnection(ui);
+                        connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                        connection.LoginCompleted += (s, e) => loggedIn.Set();
+                        connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode; loggedIn.Set(); };
+                        connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode; loggedIn.Set(); };
+                        connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
+                    });
+                    Assert.True(loggedIn.Wait(30000));
+                    Assert.Null(failure);
+
+                    var clientsRead = new ManualResetEventSlim();
+                    var accountsRead = new ManualResetEventSlim();
+                    IClientInformation clientInformation = null;
+                    ui.Run(() =>
+                    {
+                        Assert.True(connection.IsLoggedIn);
+                        clientInformation = connection.GetService<IClientInformation>();
+                        clientInformation.RefreshClients((s, e) => clientsRead.Set(), true);
+                        clientInformation.RefreshAccounts((s, e) => accountsRead.Set());
+                    });
+                    Assert.True(clientsRead.Wait(30000));
+                    Assert.True(accountsRead.Wait(30000));
+
+                    ui.Run(() =>
+                    {
+                        Assert.Equal("Demo Client", clientInformation.GetClient(1001).Name);
+                        Assert.Equal("1001/EUR", clientInformation.GetClient(1001).DefaultAccountId);
+                        Assert.Equal(new[] { "1001/EUR", "1001/USD" }, clientInformation.Accounts.Select(a => a.AccountId).OrderBy(a => a).ToArray());
+                        Assert.Equal("USD", clientInformation.GetAccount("1001/USD").BaseCurrency);
+                    });
+
+                    // The balance goes through the account's calculation entity (144), then AccountData2 (146).
+                    BalanceReceivedEventArgs balance = null;
+                    var balanceRead = new ManualResetEventSlim();
+                    ui.Run(() => Assert.True(clientInformation.RequestBalance(clientInformation.GetAccount("1001/EUR"), (s, e) => { balance = e; balanceRead.Set(); })));
+                    Assert.True(balanceRead.Wait(30000));
+                    Assert.Equal("1001/EUR", balance.CalculationEntityId);
+                    Assert.Equal(100000, balance.Balance.CashBalance);
+                }
+                finally
+                {
+                    if (connection != null)
+                        ui.Run(connection.Dispose);
+                    server.Stop();
+                }
+            }
+        }
+
+        /// <summary>A thread that runs queued delegates one after the other, standing in for a UI thread.</summary>
+        private sealed class UiThread : ISynchronizeInvoke, IDisposable
+        {
+            private readonly System.Collections.Concurrent.BlockingCollection<Action> _queue = new System.Collections.Concurrent.BlockingCollection<Action>();
+            private readonly Thread _thread;
+
+            public UiThread()
+            {
+                _thread = new Thread(() => { foreach (Action action in _queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public bool InvokeRequired { get { return Thread.CurrentThread != _thread; } }
+
+            public IAsyncResult BeginInvoke(Delegate method, object[] args)
+            {
+                _queue.Add(() => method.DynamicInvoke(args));
+                return null;
+            }
+
+            public object EndInvoke(IAsyncResult result) { return null; }
+
+            public object Invoke(Delegate method, object[] args)
+            {
+                object result = null;
+                Run(() => result = method.DynamicInvoke(args));
+                return result;
+            }
+
+            /// <summary>Runs the action on the thread and waits for it; its exception is thrown here.</summary>
+            public void Run(Action action)
+            {
+                if (!InvokeRequired)
+                {
+                    action();
+                    return;
+                }
+                Exception error = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    _queue.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                    done.Wait();
+                }
+                if (error != null)
+                    throw new System.Reflection.TargetInvocationException(error);
+            }
+
+            public void Dispose()
+            {
+                _queue.CompleteAdding();
+                _thread.Join(5000);
+            }
+        }
+    }
+}
