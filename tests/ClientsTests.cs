@@ -192,46 +192,59 @@ namespace Dalneza.Tests
             Assert.Equal(0.05, scheme.GetTickSize(500));
         }
 
-        [Fact]
-        public void ConnectionLogsInAndReadsClientsAndAccounts()
+        /// <summary>Creates the connection on the UI thread, logs in as the demo user and reads the clients and accounts.</summary>
+        private static IConnectionControl LogIn(UiThread ui, Server server)
+        {
+            IConnectionControl connection = null;
+            var loggedIn = new ManualResetEventSlim();
+            string failure = null;
+            ui.Run(() =>
+            {
+                connection = ConnectionFactory.GetConnection(ui);
+                connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                connection.LoginCompleted += (s, e) => loggedIn.Set();
+                connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode; loggedIn.Set(); };
+                connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode; loggedIn.Set(); };
+                connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
+            });
+            Assert.True(loggedIn.Wait(30000));
+            Assert.Null(failure);
+
+            var clientsRead = new ManualResetEventSlim();
+            var accountsRead = new ManualResetEventSlim();
+            ui.Run(() =>
+            {
+                Assert.True(connection.IsLoggedIn);
+                var clientInformation = connection.GetService<IClientInformation>();
+                clientInformation.RefreshClients((s, e) => clientsRead.Set(), true);
+                clientInformation.RefreshAccounts((s, e) => accountsRead.Set());
+            });
+            Assert.True(clientsRead.Wait(30000));
+            Assert.True(accountsRead.Wait(30000));
+            return connection;
+        }
+
+        private static Server StartServer()
         {
             var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
             server.Start(IPAddress.Loopback, 0);
+            return server;
+        }
+
+        [Fact]
+        public void ConnectionLogsInAndReadsClientsAndAccounts()
+        {
+            Server server = StartServer();
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
                 try
                 {
-                    var loggedIn = new ManualResetEventSlim();
-                    string failure = null;
-                    ui.Run(() =>
-                    {
-                        // The connection is created and driven on one thread, as on a UI thread.
-                        connection = ConnectionFactory.GetConnection(ui);
-                        connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
-                        connection.LoginCompleted += (s, e) => loggedIn.Set();
-                        connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode; loggedIn.Set(); };
-                        connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode; loggedIn.Set(); };
-                        connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
-                    });
-                    Assert.True(loggedIn.Wait(30000));
-                    Assert.Null(failure);
-
-                    var clientsRead = new ManualResetEventSlim();
-                    var accountsRead = new ManualResetEventSlim();
+                    connection = LogIn(ui, server);
                     IClientInformation clientInformation = null;
                     ui.Run(() =>
                     {
-                        Assert.True(connection.IsLoggedIn);
                         clientInformation = connection.GetService<IClientInformation>();
-                        clientInformation.RefreshClients((s, e) => clientsRead.Set(), true);
-                        clientInformation.RefreshAccounts((s, e) => accountsRead.Set());
-                    });
-                    Assert.True(clientsRead.Wait(30000));
-                    Assert.True(accountsRead.Wait(30000));
-
-                    ui.Run(() =>
-                    {
                         Assert.Equal("Demo Client", clientInformation.GetClient(1001).Name);
                         Assert.Equal("1001/EUR", clientInformation.GetClient(1001).DefaultAccountId);
                         Assert.Equal(new[] { "1001/EUR", "1001/USD" }, clientInformation.Accounts.Select(a => a.AccountId).OrderBy(a => a).ToArray());
@@ -245,6 +258,89 @@ namespace Dalneza.Tests
                     Assert.True(balanceRead.Wait(30000));
                     Assert.Equal("1001/EUR", balance.CalculationEntityId);
                     Assert.Equal(100000, balance.Balance.CashBalance);
+                }
+                finally
+                {
+                    if (connection != null)
+                        ui.Run(connection.Dispose);
+                    server.Stop();
+                }
+            }
+        }
+
+        [Fact]
+        public void ForexTradePlacesAnOrderThatTheOrdersCacheThenLists()
+        {
+            Server server = StartServer();
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                try
+                {
+                    connection = LogIn(ui, server);
+                    IForexTrade trade = null;
+                    ForexSpotPriceUpdateEventArgs price = null;
+                    OrderPlacedEventArgs placed = null;
+                    RequestPlaceOrderRejectedEventArgs rejected = null;
+                    var priced = new ManualResetEventSlim();
+                    var answered = new ManualResetEventSlim();
+                    ui.Run(() =>
+                    {
+                        trade = connection.GetService<IForexTrade>();
+                        trade.SpotPriceUpdate += (s, e) => { price = price ?? e; priced.Set(); };
+                        trade.OrderPlaced += (s, e) => { placed = e; answered.Set(); };
+                        trade.RequestPlaceOrderRejected += (s, e) => { rejected = e; answered.Set(); };
+                        Assert.True(trade.SetInstrument("1001/EUR", new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), null, 100000, 0));
+                    });
+                    Assert.True(priced.Wait(30000));
+                    Assert.True(price.DealerBid > 1 && price.DealerBid < price.DealerAsk);
+
+                    ui.Run(() => Assert.True(trade.RequestPlaceOrder(
+                        new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Limit, new OrderDuration(DurationType.GoodTillCancel), 100000, 0, 1.05, 0, 0, 0),
+                        null, false, false)));
+                    Assert.True(answered.Wait(30000));
+                    Assert.Null(rejected);
+                    Assert.True(placed.OrderId > 0);
+
+                    // The open orders of the account (OpenOrdersList) hold the new order.
+                    var ordersRead = new ManualResetEventSlim();
+                    IPositionsAndOrdersCache cache = null;
+                    ui.Run(() =>
+                    {
+                        cache = connection.GetService<IPositionsAndOrdersCache>();
+                        cache.RefreshOrdersList("1001/EUR", (s, e) => ordersRead.Set());
+                    });
+                    Assert.True(ordersRead.Wait(30000));
+                    ui.Run(() =>
+                    {
+                        OrderInfo order = cache.GetOrderInfo(placed.OrderId, "1001/EUR");
+                        Assert.NotNull(order);
+                        Assert.Equal("EURUSD", order.Instrument.Symbol);
+                        Assert.Equal(BuySellType.Buy, order.BuySell);
+                        Assert.Equal(OrderType.Limit, order.OrderType);
+                        Assert.Equal(100000, order.Amount);
+                        Assert.Equal(1.05, order.Price);
+                    });
+
+                    // A market order fills at once; the net positions of the account (PositionList, list 1) hold the fill.
+                    placed = null;
+                    answered.Reset();
+                    ui.Run(() => Assert.True(trade.RequestPlaceOrder(
+                        new OrderParameters(BuySellType.Sell, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 50000, 0, 0, 0, 0, 0),
+                        null, false, false)));
+                    Assert.True(answered.Wait(30000));
+                    Assert.Null(rejected);
+                    var positionsRead = new ManualResetEventSlim();
+                    ui.Run(() => cache.RefreshNetPositionsList("1001/EUR", (s, e) => positionsRead.Set()));
+                    Assert.True(positionsRead.Wait(30000));
+                    ui.Run(() =>
+                    {
+                        int errorCode;
+                        NetPositionInfo position = cache.GetNetPositionInfoList("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot, out errorCode).Single();
+                        Assert.Equal(-50000, position.Amount);
+                        Assert.InRange(position.AverageOpenPrice, price.DealerBid - 0.01, price.DealerBid + 0.01);   // the stand-in's prices walk
+                        trade.Dispose();
+                    });
                 }
                 finally
                 {
