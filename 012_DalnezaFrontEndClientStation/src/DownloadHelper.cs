@@ -3,6 +3,7 @@ using System.Configuration.Assemblies;
 using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Web;
 using Dalneza.Mits2.Communication;
 
 using System.IO.Compression;

@@ -96,7 +96,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             get
             {
-                if(InstrumentData.Type == InstrumentType.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
+                if(InstrumentData.Type == InstrumentTypes.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
                     return InstrumentData.ShareDecimals;
                 return InstrumentData.Decimals;
             }
@@ -106,7 +106,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             get
             {
-                if(InstrumentData.Type == InstrumentType.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
+                if(InstrumentData.Type == InstrumentTypes.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
                     return InstrumentData.ShareDecimals;
                 return InstrumentData.DisplayDecimals;
             }

@@ -528,6 +528,24 @@ namespace Dalneza.FrontEnd.ClientStation
             return result;
         }
 
+        /// <summary>
+        /// A URL candidate is not a link when nothing but special characters follows its
+        /// "http://", "https://" or "www." start, e.g. "www.," at the end of a sentence.
+        /// </summary>
+        private static bool IsInvalidUrl(string url, char[] specialCharacters)
+        {
+            string rest = url;
+            foreach (var prefix in new[] { PrivateConsts.Https, PrivateConsts.Http, PrivateConsts.Www })
+            {
+                if (rest.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                {
+                    rest = rest.Substring(prefix.Length);
+                    break;
+                }
+            }
+            return rest.All(c => specialCharacters.Contains(c));
+        }
+
         private static string PrepareEscapedUrl(string url, char[] specialCharacters, TextLinkToken currentToken, ref int numberOfRemovedCharacters)
         {
             string result = url;

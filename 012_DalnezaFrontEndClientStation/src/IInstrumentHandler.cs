@@ -165,8 +165,8 @@ namespace Dalneza.FrontEnd.ClientStation
         PriceDistanceData GetPriceDistanceData(InstrumentTypes instrumentType);
         PriceDistanceData GetPriceDistanceData(InstrumentData instrument);
         InstrumentDataList GetDerivedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
-        InstrumentDataList GetBaseInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
-        InstrumentDataList GetRelatedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
+        InstrumentDataList GetBaseInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter = InstrumentTypes.All, InstrumentOptions options = InstrumentOptions.None);
+        InstrumentDataList GetRelatedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter = InstrumentTypes.All, InstrumentOptions options = InstrumentOptions.None);
 
         bool IsInstrumentGroup(InstrumentPersistData persistData);
         bool IsInstrumentGroupOrCollection(InstrumentPersistData persistData);

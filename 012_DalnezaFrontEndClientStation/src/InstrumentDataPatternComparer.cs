@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Enums;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

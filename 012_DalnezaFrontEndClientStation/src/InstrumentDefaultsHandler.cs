@@ -198,7 +198,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             // The safety setting clears the prefilled amount but keeps increments, so the user
             // always has to enter a size.
-            if ((_shell.Settings.TradingSafetySettings & TradingSafetySettings.SuppressPrefilledAmount) != 0)
+            if ((_shell.Settings.TradingSafetySettings & TradingSafetyFlags.SuppressPrefilledAmount) != 0)
             {
                 result.SetDefaultAmount(DefaultAmount);
             }

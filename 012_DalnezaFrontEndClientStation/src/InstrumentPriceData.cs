@@ -436,7 +436,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 // Modified only when all three hold: a DMA account, the manipulated flag from the
                 // feed, and an equity or future type.
-                return IsDmaAccount && _manipulatedPrices && (InstrumentData.Type & InstrumentType.EquitiesAndFutures) != 0;
+                return IsDmaAccount && _manipulatedPrices && (InstrumentData.Type & (InstrumentTypes.Equities | InstrumentTypes.Futures)) != 0;
             }
         }
 
@@ -469,14 +469,14 @@ namespace Dalneza.FrontEnd.ClientStation
                     priceAttributes |= PriceAttributes.NotTradable;
                 }
 
-                if (IsDmaAccount && InstrumentData != null && InstrumentData.Type == InstrumentType.CfdOnStock)
+                if (IsDmaAccount && InstrumentData != null && InstrumentData.Type == InstrumentTypes.CfdOnStock)
                 {
                     priceAttributes |= PriceAttributes.Indicative;
                 }
 
                 if(InstrumentData != null)
                 {
-                    if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                    if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                     {
                         priceAttributes |= PriceAttributes.SuppressLastSize;
                     }
@@ -485,12 +485,12 @@ namespace Dalneza.FrontEnd.ClientStation
                 // The two forex rules are exclusive on IsForexDmaPrice: a forex or forex metal
                 // instrument is either Indicative (DMA price) or has its last size suppressed,
                 // never both from these lines.
-                if (IsForexDmaPrice && InstrumentData != null && (InstrumentData.Type & (InstrumentType.Forex | InstrumentType.ForexMetal)) != 0)
+                if (IsForexDmaPrice && InstrumentData != null && (InstrumentData.Type & (InstrumentTypes.Forex | InstrumentTypes.PreciousMetal)) != 0)
                 {
                     priceAttributes |= PriceAttributes.Indicative;
                 }
 
-                if (!IsForexDmaPrice && InstrumentData != null && (InstrumentData.Type & (InstrumentType.Forex | InstrumentType.ForexMetal)) != 0)
+                if (!IsForexDmaPrice && InstrumentData != null && (InstrumentData.Type & (InstrumentTypes.Forex | InstrumentTypes.PreciousMetal)) != 0)
                 {
                     priceAttributes |= PriceAttributes.SuppressLastSize;
                 }
@@ -662,7 +662,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         _netChanged = val;
                         break;
                     case PriceFeedField.LastPrice:
-                        if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                        if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                         {
                             // don't set last for cfd or crypto
                             _lastPrice.Clear();
@@ -737,7 +737,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                         break;
                     case PriceFeedField.LastPriceUpdateTime:
-                        if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                        if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                         {
                             // don't set as cfd trades don't have trades...just a price and time of price
                             _lastPriceUpdated = DateTime.MinValue;
@@ -786,7 +786,7 @@ namespace Dalneza.FrontEnd.ClientStation
                             // Only CFD-on-futures instruments and synthetic types are taken as
                             // given; the lines near the end of this method then skip recalculating
                             // the side that was set here.
-                            if (InstrumentData.Type == InstrumentType.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
+                            if (InstrumentData.Type == InstrumentTypes.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
                             {
                                 PriceTypeBid = priceType;
                                 bidPriceTypeUpdatedFeds = true;
@@ -808,7 +808,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         {
                             var priceType = (PriceType) askPriceTypeCode;
 
-                            if (InstrumentData.Type == InstrumentType.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
+                            if (InstrumentData.Type == InstrumentTypes.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
                             {
                                 PriceTypeBid = priceType;
                                 bidPriceTypeUpdatedFeds = true;
@@ -826,7 +826,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         {
                             var priceType = (PriceType) askPriceTypeCFD;
 
-                            if (InstrumentData.Type == InstrumentType.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
+                            if (InstrumentData.Type == InstrumentTypes.CfdOnFutures || priceType == PriceType.CFDSynthetic || priceType == PriceType.CFDSyntheticFixedSpread)  // keep cfd and synthetics synthetic
                             {
                                 PriceTypeAsk = priceType;
                                 askPriceTypeUpdatedFeds = true;
@@ -848,8 +848,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
                     case PriceFeedField.SuppressSizeTriangle:
                         // CFD and crypto instruments always get -1 here, whatever the feed sends.
-                        _displayExchangeId = InstrumentData.Type == InstrumentType.Crypto
-                        || InstrumentData.Type == InstrumentType.ContractFor ? -1 : (int)d.Value;
+                        _displayExchangeId = InstrumentData.Type == InstrumentTypes.CryptoCurrency
+                        || InstrumentData.Type == InstrumentTypes.ContractForDifference ? -1 : (int)d.Value;
                         break;
 
                     case PriceFeedField.ImpliedVolatilityBid:
@@ -905,7 +905,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             // For CFD-on-futures instruments the price types come only from the feed and are never
             // recalculated here.
-            if (InstrumentData.Type != InstrumentType.CfdOnFutures)
+            if (InstrumentData.Type != InstrumentTypes.CfdOnFutures)
             {
                 if (!bidPriceTypeUpdatedFeds)
                 {
@@ -964,7 +964,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         break;
 
                     case TradeFeedField.LastTraded:
-                        if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                        if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                         {
                             // don't set lasttraded for cfd or crypto
                             _lastTraded.Clear();
@@ -976,7 +976,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                         break;
                     case TradeFeedField.LastPrice:
-                        if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                        if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                         {
                             // don't set last for cfd or crypto
                             _lastPrice.Clear();
@@ -1062,7 +1062,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                         break;
                     case TradeFeedField.LastTradedTime:
-                        if (InstrumentData.Type == InstrumentType.ContractFor || InstrumentData.Type == InstrumentType.Crypto)
+                        if (InstrumentData.Type == InstrumentTypes.ContractForDifference || InstrumentData.Type == InstrumentTypes.CryptoCurrency)
                         {
                             // don't set as cfd trades don't have trades...just a price and time of price
                             _lastPriceUpdated = DateTime.MinValue;
@@ -1244,7 +1244,7 @@ namespace Dalneza.FrontEnd.ClientStation
         private double GetDefaultDelay()
         {
             // We're getting FEDS values, but if that doesn't include delay values use the following values
-            if (_instrumentData == null || (_instrumentData.Type & (InstrumentType.Forex | InstrumentType.ForexMetal | InstrumentType.ForexOptions)) == 0)
+            if (_instrumentData == null || (_instrumentData.Type & (InstrumentTypes.Forex | InstrumentTypes.PreciousMetal | InstrumentTypes.ForexAnyOption)) == 0)
             {
                 return -1;
             }
@@ -1292,8 +1292,8 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Flags are tested with bitwise AND, so a type combining several flags can set both
             // states.
-            _isContractOption = (_instrumentData.Type & (InstrumentType.CallOption | InstrumentType.PutOption)) != 0;
-            _isForexOption = (_instrumentData.Type & InstrumentType.ForexOptions) != 0;
+            _isContractOption = (_instrumentData.Type & (InstrumentTypes.ContractOptionsAll)) != 0;
+            _isForexOption = (_instrumentData.Type & InstrumentTypes.ForexAnyOption) != 0;
         }
 
         #endregion

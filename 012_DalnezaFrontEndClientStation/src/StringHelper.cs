@@ -1178,11 +1178,11 @@ namespace Dalneza.FrontEnd.ClientStation
 			string caption = mitsEnvironment;
 			// Known environment hosts are matched case-insensitively and replaced by a localized
 			// caption. Any other value is shown as given, and a null value returns null.
-			if( string.Compare( caption, "live.server.example", StringComparison.OrdinalIgnoreCase ) == 0 )
+			if( string.Compare( caption, Settings.Constants.LiveServer, StringComparison.OrdinalIgnoreCase ) == 0 )
 			{
 				caption = ClientStation.Strings.StatusLiveServer;
 			}
-			else if( string.Compare( caption, "simulation.server.example", StringComparison.OrdinalIgnoreCase ) == 0 )
+			else if( string.Compare( caption, Settings.Constants.SimulationServer, StringComparison.OrdinalIgnoreCase ) == 0 )
 			{
 				caption = ClientStation.Strings.StatusSimulationServer;
 			}

@@ -7,7 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public class UserGroupingEventArgs : EventArgs
     {
-        public UserGroupingEventArgs(string groupName, bool remove)
+        public UserGroupingEventArgs(string groupName, bool remove = false)
         {
             Remove = remove;
             GroupName = groupName;

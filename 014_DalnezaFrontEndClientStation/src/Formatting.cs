@@ -650,13 +650,13 @@ namespace Dalneza.FrontEnd.ClientStation
             // DMA stock prices use the share decimals and not the instrument decimals.
             int decimals = (flags & PriceFormatFlags.Percentage) > 0
                 ? PercentageDecimals
-                : instrument.Type == InstrumentType.Stock && isDmaPrice
+                : instrument.Type == InstrumentTypes.Stock && isDmaPrice
                     ? instrument.ShareDecimals
                     : instrument.Decimals;
 
             int displayDecimals = (flags & PriceFormatFlags.Percentage) > 0
                 ? PercentageDecimals
-                : instrument.Type == InstrumentType.Stock && isDmaPrice
+                : instrument.Type == InstrumentTypes.Stock && isDmaPrice
                     ? instrument.ShareDecimals
                     : instrument.DisplayDecimals;
 
@@ -679,13 +679,13 @@ namespace Dalneza.FrontEnd.ClientStation
             PriceFormatFlags flags = PriceAid.GetFormatFlagsFromInstrumentData(instrument);
             int decimals = (flags & PriceFormatFlags.Percentage) > 0
                 ? PercentageDecimals
-                : instrument.Type == InstrumentType.Stock && isDmaPrice
+                : instrument.Type == InstrumentTypes.Stock && isDmaPrice
                     ? instrument.ShareDecimals
                     : instrument.Decimals;
 
             int displayDecimals = (flags & PriceFormatFlags.Percentage) > 0
                 ? PercentageDecimals
-                : instrument.Type == InstrumentType.Stock && isDmaPrice
+                : instrument.Type == InstrumentTypes.Stock && isDmaPrice
                     ? instrument.ShareDecimals
                     : instrument.DisplayDecimals;
 
@@ -722,7 +722,7 @@ namespace Dalneza.FrontEnd.ClientStation
             if (instrument == null)
                 return "-";
 
-            if (instrument.Type == InstrumentType.Stock)
+            if (instrument.Type == InstrumentTypes.Stock)
                 return FormatPrice(value,
                     instrument.ShareDecimals,
                     instrument.ShareDecimals,
@@ -1452,7 +1452,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (!inst.IsValid)
                     hasInvalidInstrument = true;
 
-                if (typesEqual && (inst.Type & (InstrumentType.Opt | InstrumentType.FutOpt | InstrumentType.Fut)) == 0)
+                if (typesEqual && (inst.Type & (InstrumentTypes.ContractOptionsAll | InstrumentTypes.FuturesOption | InstrumentTypes.Fut)) == 0)
                     typesEqual = false;
 
                 // Each exchange id is compared with the previous leg's. Because of the chain, legs

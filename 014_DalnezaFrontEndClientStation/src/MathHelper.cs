@@ -11,7 +11,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// True when a and b are at most maxUlps representable doubles apart; for example 1.0 and
         /// the next double above it differ by 1. NaN equals nothing; infinities only themselves.
         /// </summary>
-        public static bool AlmostEqual2(double a, double b, int maxUlps)
+        public static bool AlmostEqual2(double a, double b, int maxUlps = 2)
         {
             if (maxUlps < 0)
                 throw new ArgumentOutOfRangeException("maxUlps", "Parameter must be non-negative");
@@ -43,6 +43,15 @@ namespace Dalneza.FrontEnd.ClientStation
         public static bool DoublesDiffer(double v1, double v2)
         {
             return v1 != v2 && !(double.IsNaN(v1) && double.IsNaN(v2));
+        }
+
+        /// <summary>
+        /// Like <see cref="DoublesDiffer(double, double)"/> for the values rounded to
+        /// <paramref name="decimals"/> decimals.
+        /// </summary>
+        public static bool DoublesDiffer(double v1, double v2, int decimals)
+        {
+            return DoublesDiffer(Math.Round(v1, decimals), Math.Round(v2, decimals));
         }
 
         /// <summary>

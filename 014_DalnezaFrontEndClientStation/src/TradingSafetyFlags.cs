@@ -3,7 +3,7 @@ using System;
 namespace Dalneza.FrontEnd.ClientStation
 {
     /// <summary>
-    /// ApproveOrderInteractions is 7, the three approval bits. Bits 3, 5 to 7 and above 13 are
+    /// ApproveOrderInteractions is 7, the three approval bits. Bits 3, 5 to 7 and above 14 are
     /// unused.
     /// </summary>
     [Flags]
@@ -24,6 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation
         TradingHaltsAllTrading = 2048,
         TradingReleasesAllTrading = 4096,
         LargeOrderAccessOnly = 8192,
+        ClearOrderSizeAfterFail = 16384,
 
         // Names the callers use for the settings above.
         ConfirmOrder = ApproveOrder,
@@ -42,6 +43,14 @@ namespace Dalneza.FrontEnd.ClientStation
         ResetAmountToZero = UseZeroAsDefaultAmount,
         EnableOrders = EnableOrderInteractions,
         EnableBeforeOrder = EnableOrderInteractions,
+        ConfirmAllTrades = ApproveOrder,
+        OrderConfirmation = ApproveOrder,
+        OrderSignOff = ApproveOrderChange,
+        ClearOrderSizeAfterOK = ResetAfterTrade,
+        SuppressPrefilledAmount = UseZeroAsDefaultAmount,
+        NoBuySell = EnableQuickTrade,
+        NoBuySellAtMarket = EnableQuickTrade,
+        NoBuySellAtLimit = EnableOrderInteractions,
 
         /// <summary>
         /// The settings the order windows pass on to their trade logic: all but the approvals and

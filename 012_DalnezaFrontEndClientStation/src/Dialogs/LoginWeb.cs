@@ -357,7 +357,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
         {
             // Toggles the environment. A host equal to the simulation host, ignoring case, becomes
             // live. Any other value, including null, becomes simulation.
-            TargetEnvironment = string.Compare(TargetEnvironment, MitsEnv.MitsSimulHost, StringComparison.OrdinalIgnoreCase) == 0 ? MitsEnv.MitsLiveHost : MitsEnv.MitsSimulHost;
+            TargetEnvironment = string.Compare(TargetEnvironment, Settings.Constants.SimulationServer, StringComparison.OrdinalIgnoreCase) == 0 ? Settings.Constants.LiveServer : Settings.Constants.SimulationServer;
             Settings.Host = TargetEnvironment;
             Settings.MitsEnvironmentHasBeenSwitched = true;
 
@@ -704,7 +704,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
         string ILoginScriptObject.Environment
         {
             // This is an exact, case-sensitive match. Any other value reports live.
-            get { return TargetEnvironment == MitsEnv.MitsSimulHost ? ScriptReturnSimEnvironment : ScriptReturnLiveEnvironment; }
+            get { return TargetEnvironment == Settings.Constants.SimulationServer ? ScriptReturnSimEnvironment : ScriptReturnLiveEnvironment; }
         }
 
         bool ILoginScriptObject.HideChangeConnectionSettingsPanel()
