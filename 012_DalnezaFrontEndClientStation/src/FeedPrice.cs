@@ -1,5 +1,6 @@
 #region Using Directives
 
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 #endregion

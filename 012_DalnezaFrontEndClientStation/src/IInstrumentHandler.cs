@@ -152,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation
         void DeletePriceDistanceData(InstrumentData instrument);
         PriceDistanceData GetDefaultPriceDistanceData(InstrumentTypes instrumentType);
         PriceDistanceData GetDefaultPriceDistanceData(InstrumentData instrument);
-        InstrumentData GetInstrument(InstrumentPersistData instrumentPersistData, InstrumentTypes types, InstrumentOptions options);
+        InstrumentData GetInstrument(InstrumentPersistData instrumentPersistData, InstrumentTypes types, InstrumentOptions options = InstrumentOptions.None);
         /// <summary>
         /// Returns the option root when the id refers to one, otherwise the instrument with the
         /// given uic.

@@ -55,6 +55,32 @@ namespace Dalneza.FrontEnd.ClientStation
 
         public const int MOUSEACTIVATE_NOACTIVATE = 3; // Do not activate, but do not discard the mouse message.
 
+        /// <summary>
+        /// Sets the grey hint text an empty edit control shows.
+        /// </summary>
+        public const int EM_SETCUEBANNER = 0x1501;
+
+        /// <summary>
+        /// The parts of a combo box; hwndItem is its edit control.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct COMBOBOXINFO
+        {
+            public int cbSize;
+            public RECT rcItem;
+            public RECT rcButton;
+            public int stateButton;
+            public IntPtr hwndCombo;
+            public IntPtr hwndItem;
+            public IntPtr hwndList;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        public struct RECT
+        {
+            public int Left, Top, Right, Bottom;
+        }
+
         #endregion
 
         #region External Methods
@@ -73,6 +99,18 @@ namespace Dalneza.FrontEnd.ClientStation
         [SuppressUnmanagedCodeSecurity]
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
+        [SuppressUnmanagedCodeSecurity]
+        [DllImportAttribute("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
+        public static extern int SendMessage(HandleRef hWnd, int Message, IntPtr wParam, [MarshalAs(UnmanagedType.LPTStr)] string lParam);
+
+        [SuppressUnmanagedCodeSecurity]
+        [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        public static extern IntPtr SendMessage(HandleRef hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
+        [SuppressUnmanagedCodeSecurity]
+        [DllImport("user32.dll")]
+        public static extern bool GetComboBoxInfo(IntPtr hWnd, ref COMBOBOXINFO pcbi);
 
         [SuppressUnmanagedCodeSecurity]
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]

@@ -23,5 +23,13 @@ namespace Dalneza.FrontEnd.ClientStation
         public bool IsDma { get; set; }
 
         public OpenCloseType OpenClose { get; set; }
+
+        /// <summary>
+        /// A copy that later changes of this object do not reach.
+        /// </summary>
+        public OrderTradeInfo AsReadOnly()
+        {
+            return (OrderTradeInfo)MemberwiseClone();
+        }
     }
 }

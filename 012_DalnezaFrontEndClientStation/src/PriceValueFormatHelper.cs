@@ -9,6 +9,8 @@ namespace Dalneza.FrontEnd.ClientStation
 {
     public static class PriceValueFormatHelper
     {
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
         /// <summary>
         /// Bit mask over instrument type values; a nonzero AND with the type marks the instrument
         /// as spot, which selects FX spot rounding and enables pips or ticks formats.

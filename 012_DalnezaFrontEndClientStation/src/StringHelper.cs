@@ -1,6 +1,7 @@
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Enums;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -764,7 +764,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             switch ( errorCode )
             {
-                case ((int) ReturnCode.NoAccount):
+                case ((int) ServerErrorCode.NoAccess):
                     return string.Format(Strings.ErrorServerErrorCode1, Strings.ServerCodeNoAccess);
             }
             // Only NoAccount has its own text. Every other code is shown as its number.

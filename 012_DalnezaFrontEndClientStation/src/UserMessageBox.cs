@@ -266,7 +266,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// </summary>
 		public static DialogResult Show(string message, 
 			MessageBoxButtons buttons, MessageBoxIcon icon, 
-			string linkMessage, string linkUrl, Func<DialogResult> linkDelegate)
+			string linkMessage, string linkUrl, Func<DialogResult> linkDelegate = null)
 		{
 			return Show(null, message, buttons, icon, linkMessage, linkUrl, linkDelegate);
 		}

@@ -210,6 +210,11 @@ namespace Dalneza.FrontEnd.ClientStation
             return FileVersionInfo.GetVersionInfo(assembly.Location).FileVersion ?? assembly.GetName().Version.ToString();
         }
 
+        public static bool Is64BitProcess
+        {
+            get { return Environment.Is64BitProcess; }
+        }
+
         public static string GetProcessBitInfo()
         {
             return Environment.Is64BitProcess ? ClientStation.Strings.Process64Bit : ClientStation.Strings.Process32Bit;
