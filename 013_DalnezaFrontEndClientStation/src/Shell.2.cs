@@ -3,41 +3,25 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Drawing;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-using ClientStation = Dalneza.FrontEnd.ClientStation.DalnezaClientStation;
+using ClientStation = Dalneza.FrontEnd.ClientStation.ClientStation;
 
 using Syncfusion.Windows.Forms.Tools;
 
-using Dalneza.Mits2.Comm;
-using Dalneza.Mits2.Comm.Internal;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.Services;
-using Dalneza.Mits2.Communication.Extensions;
 using Dalneza.Mits2.Communication.Internal;
-using Dalneza.Mits2.Communication.Orders;
-using Dalneza.Mits2.Framework.ModuleLoader;
 
-using Dalneza.Component.Client.ClientStationCore;
-using Dalneza.Component.Xml;
 
-using Dalneza.FrontEnd.ClientStation.AcceptanceTests;
-using Dalneza.FrontEnd.ClientStation.CloudSettings;
-using Dalneza.FrontEnd.ClientStation.CommandLine;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menu;
-using Dalneza.FrontEnd.ClientStation.OrderList;
-using Dalneza.FrontEnd.ClientStation.Preferences;
-using Dalneza.FrontEnd.ClientStation.Primitives;
-using Dalneza.FrontEnd.ClientStation.Utils;
-using Dalneza.FrontEnd.ClientStation.Workspaces;
 using Dalneza.FrontEnd.ClientStation.ShellExtensions;
 using Dalneza.FrontEnd.ClientStation.ShellStateHandlers;
 
@@ -696,7 +680,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 			if (!HasAppropriatenessTest) {
 				// No appropriateness test, always present any customer with any nonprofessional product areas
-				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory))) {
+				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory)).Cast<InstrumentCategory>().Distinct()) {
 					foreach (ClientProductAreaInfo productArea in productAreaList) {
 						InstrumentTypes instrumentsInArea = productArea.InstrumentMask;
 						// Exclude scalars from this test
@@ -717,7 +701,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				result = productAreas.Count != 0;
 			} else {
 				// For modules with an APT, only present customers for product areas in which they have failed the test previously, in any other case don't present
-				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory))) {
+				foreach (InstrumentCategory category in Enum.GetValues(typeof(InstrumentCategory)).Cast<InstrumentCategory>().Distinct()) {
 					foreach (ClientProductAreaInfo productArea in productAreaList) {
 						InstrumentTypes instrumentsInArea = productArea.InstrumentMask;
 						// Exclude scalars from this test

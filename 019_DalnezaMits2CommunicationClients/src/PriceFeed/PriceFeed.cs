@@ -52,7 +52,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                     // Send disposed Message
                     MsgStream streamLogOutUk = new MsgStream(1);
-                    streamLogOutUk.WriteByte((byte)SendPriceFeedSubFunc.DisposePriceFeed);
+                    streamLogOutUk.WriteByte((byte)SubscribeSubFunc.DisposePriceFeed);
                     Send(MessageTypes.sTmPriceFeed, streamLogOutUk);
                 }
 
@@ -596,7 +596,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             subscribeMsg.WriteByte(0x00); // Reserved fields. Must be zero!
             subscribeMsg.WriteByte(0x00);
             subscribeMsg.WriteByte((byte)noOfSubscriptions);
-            subscribeMsg.WriteStream(sendSubscriptions);
+            subscribeMsg.WriteStream((byte[])sendSubscriptions);
 
             return Send(MessageTypes.sTmPriceFeed, subscribeMsg);
         }
@@ -607,7 +607,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             MsgStream unsubscribeMsg = new MsgStream();
             unsubscribeMsg.WriteByte((byte)SubscribeSubFunc.Unsubscribe);
             unsubscribeMsg.WriteByte((byte)noOfSubscriptions);
-            unsubscribeMsg.WriteStream(sendSubscriptions);
+            unsubscribeMsg.WriteStream((byte[])sendSubscriptions);
 
             return Send(MessageTypes.sTmPriceFeed, unsubscribeMsg);
         }
@@ -1097,7 +1097,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                 // Send the trade request
                 MsgStream priceFeedTradeMsg = new MsgStream();
-                priceFeedTradeMsg.WriteByte(((byte)SendPriceFeedSubFunc.PriceFeedTrade));
+                priceFeedTradeMsg.WriteByte(((byte)SubscribeSubFunc.PriceFeedTrade));
                 priceFeedTradeMsg.WriteInt(subscription.ServerSubscriptionId);
                 // A send failure only returns false; rejections from the server come back later
                 // through TreatTradeResponseMessage.
@@ -1214,7 +1214,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
                 return; //already disposed - no need to send Suspend.
 
             MsgStream suspendUk = new MsgStream(1);
-            suspendUk.WriteByte((byte)SendPriceFeedSubFunc.Suspend);
+            suspendUk.WriteByte((byte)SubscribeSubFunc.Suspend);
             Send(MessageTypes.sTmPriceFeed, suspendUk);
         }
 
@@ -1227,7 +1227,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
             CheckState();
 
             MsgStream resumeUk = new MsgStream(1);
-            resumeUk.WriteByte((byte)SendPriceFeedSubFunc.Resume);
+            resumeUk.WriteByte((byte)SubscribeSubFunc.Resume);
             Send(MessageTypes.sTmPriceFeed, resumeUk);
         }
 
@@ -1249,7 +1249,7 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
 
                 // Build unsubscribe all message
                 MsgStream unsubscribeAll = new MsgStream(1);
-                unsubscribeAll.WriteByte((byte)SendPriceFeedSubFunc.UnSubscribeAll);
+                unsubscribeAll.WriteByte((byte)SubscribeSubFunc.UnSubscribeAll);
                 Send(MessageTypes.sTmPriceFeed, unsubscribeAll);
             }
         }
@@ -1553,9 +1553,9 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
                 {
                     PriceFeedField[] fields = new PriceFeedField[_priceFields.Keys.Count];
                     int i = 0;
-                    foreach (PriceFeedField field in _priceFields.Keys)
+                    foreach (PriceFeedField @field in _priceFields.Keys)
                     {
-                        fields[i++] = field;
+                        fields[i++] = @field;
                     }
 
                     return fields;
