@@ -24,6 +24,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         private Size _originalSize = Size.Empty;
         private Control _previousParent;
         private const int DoubleRowPadding = 4;
+        /// <summary>Account group id that selects all accounts (see <see cref="Initialize"/>).</summary>
+        public const int AllAccountsId = -1;
+        /// <summary>Account group id for no group: the default account is selected.</summary>
+        public const int NoGroup = -3;
+        /// <summary>Client id of the all-clients entry (<see cref="Client.None"/>).</summary>
+        public const int AllClientsId = -1;
         private int _deferChanges;
         private Client _preBeginClient;
         private Account _preBeginAccount;
@@ -521,7 +527,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         /// <param name="defaultClientId">default client id to select, or -1 to default to the first client.</param>
         /// <param name="defaultAccountGroupId">the account group id to select on initialisation this can be set to -1 to select all accounts or -3 to select the default account.</param>
         /// <exception cref="System.ArgumentNullException">clientInformation</exception>
-        public void Initialize(IClientInformation clientInformation, InstrumentTypes instrumentTypes, string defaultAccountId, int defaultClientId, int defaultAccountGroupId = -3)
+        public void Initialize(IClientInformation clientInformation, InstrumentTypes instrumentTypes, string defaultAccountId, int defaultClientId = -1, int defaultAccountGroupId = -3)
         {
             // Returns silently on a second call, so the defaults passed on later calls are
             // ignored.

@@ -67,6 +67,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         public override int MinimumHeight
         {
             get { return HeaderHeight + (_collapsed ? 0 : MinimumPanelHeight); }
+            set { MinimumPanelHeight = Math.Max(0, value - HeaderHeight); }
         }
 
         /// <summary>

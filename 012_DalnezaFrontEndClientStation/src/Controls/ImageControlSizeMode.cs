@@ -7,6 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     public enum ImageControlSizeMode
     {
         Proportional,
-        ProportionalIntegerFactored
+        ProportionalIntegerFactored,
+        StretchImage = Proportional
     }
 }

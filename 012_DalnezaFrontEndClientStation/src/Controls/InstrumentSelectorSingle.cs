@@ -185,7 +185,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         #region Intializing and current selection.
 
-        public void Initialize(IShell shell, IInstrumentStateProvider instrumentStateProvider, IInstrumentHandler instrumentHandler, InstrumentTypes instrumentTypes, ForexOptionStrategyTypes strategyTypes, InstrumentDisplayMode displayMode, InstrumentDataList instruments)
+        public void Initialize(IShell shell, IInstrumentStateProvider instrumentStateProvider, IInstrumentHandler instrumentHandler, InstrumentTypes instrumentTypes, ForexOptionStrategyTypes strategyTypes = ForexOptionStrategyTypes.None, InstrumentDisplayMode displayMode = InstrumentDisplayMode.Tradable, InstrumentDataList instruments = null)
         {
             if (shell == null) 
                 throw new ArgumentNullException("shell");

@@ -18,7 +18,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// <summary>
 		/// The link is broken.
 		/// </summary>
-		LinkBroken
+		LinkBroken,
+
+		// Names the order forms use.
+		Normal = Linked, Connect = Linked, LinkEstablished = Linked,
+		UnLinked = LinkBroken, Disconnect = LinkBroken, NoLink = LinkBroken, Locked = LinkBroken, Pressed = LinkBroken
 	}
 
 	/// <summary>

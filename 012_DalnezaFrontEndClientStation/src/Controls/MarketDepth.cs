@@ -46,7 +46,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			None = 0,
 			Count = 1,
 			Size = 2,
-			Accumulated = 4
+			Accumulated = 4,
+			All = Count | Size | Accumulated,
+			// Names the order forms use. The price column is always shown; order details show as the count.
+			Price = None, PriceColumn = None,
+			Time = Count, Type = Count, Traders = Count, TraderColumn = Count, AccountColumn = Count,
+			Default = Size, BidSizeTitleColAskSize = Size, BidSizeBidColTitleColAskColAskSize = Size,
+			SizeAndDate = Size | Count, BidSideTitleColAskSide = All, AllDma = All, AllExceptDma = All
 		}
 
 		private readonly Dictionary<MarketSide, MarketInfo> _marketInfos = new Dictionary<MarketSide, MarketInfo>();

@@ -18,10 +18,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         [DefaultValue(0)]
         public int MinimumPanelHeight { get; set; }
 
-        [Browsable(false)]
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public virtual int MinimumHeight
         {
             get { return MinimumPanelHeight; }
+            set { MinimumPanelHeight = value; }
         }
     }
 }

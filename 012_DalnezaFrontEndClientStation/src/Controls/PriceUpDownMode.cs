@@ -6,6 +6,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     public enum PriceUpDownMode
     {
         Normal,
-        Distance
+        Distance,
+        // Names the order forms use: stepping by the increment, or a distance from the base price.
+        Regular = Normal, Manual = Normal, FreeStepping = Normal, InAbsoluteValue = Normal, UnsignedSeparateButtons = Normal,
+        Pips = Distance, Offset = Distance
     }
 }

@@ -29,6 +29,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 
         public int DefaultImageIndex { get; set; }
 
+        /// <summary>Read by the tree side only: items moved out of a list always leave it.</summary>
+        [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public bool ElementsRemovable { get; set; }
+
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         protected ListView ListView { get; set; }
 

@@ -26,17 +26,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 			set { _currentTree = value; }
 		}
 
-		public ImageList ImageList
-		{
-			get { return TreeView.ImageList; }
-			set { TreeView.ImageList = value; }
-		}
-
-		public int DefaultImageIndex
-		{
-			get { return TreeView.ImageIndex; }
-			set { TreeView.SelectedImageIndex = TreeView.ImageIndex = value; }
-		}
 		
 		
 		/// <summary>

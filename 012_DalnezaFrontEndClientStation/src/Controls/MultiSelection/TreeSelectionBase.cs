@@ -111,6 +111,23 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection {
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         public bool ElementsRemovable { get; set; }
 
+        public ImageList ImageList
+        {
+            get { return TreeView.ImageList; }
+            set { TreeView.ImageList = value; }
+        }
+
+        public int DefaultImageIndex
+        {
+            get { return TreeView.ImageIndex; }
+            set { TreeView.SelectedImageIndex = TreeView.ImageIndex = value; }
+        }
+
+        /// <summary>Read by the list side only.</summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string NoItemsSelectedItemText { get; set; }
+
         #endregion 
 
         #region Constructors

@@ -59,7 +59,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             /// <summary/>
             ShowImage = 4,
             /// <summary/>
-            All = 7
+            All = 7,
+            /// <summary>Names the module grids use.</summary>
+            HasButton = UseButton, CanActOn = UseButton, Split = ShowValue, Hidden = None, Normal = All,
+            /// <summary>Value and image without a button.</summary>
+            Enabled = ShowValue | ShowImage, Disabled = Enabled, NoEntry = Enabled
         }
 
         /// <summary/>

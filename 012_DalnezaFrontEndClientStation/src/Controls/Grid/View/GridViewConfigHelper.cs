@@ -176,7 +176,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 Visible = (properties & ColumnSetting.NotVisible) != ColumnSetting.NotVisible,
                 CellStyle = new GridViewCellStyle
                 {
-                    Alignment = (properties & ColumnSetting.RightAligned) == ColumnSetting.RightAligned ? DataGridViewContentAlignment.MiddleRight : DataGridViewContentAlignment.MiddleLeft
+                    Alignment = (properties & ColumnSetting.RightAligned) == ColumnSetting.RightAligned ? DataGridViewContentAlignment.MiddleRight : (properties & ColumnSetting.CenterAligned) != 0 ? DataGridViewContentAlignment.MiddleCenter : DataGridViewContentAlignment.MiddleLeft
                 },
                 SortFormattedValues = (properties & ColumnSetting.SortFormattedValues) == ColumnSetting.SortFormattedValues,
                 IsAutoSized = (properties & ColumnSetting.NoAutoSizing) != ColumnSetting.NoAutoSizing

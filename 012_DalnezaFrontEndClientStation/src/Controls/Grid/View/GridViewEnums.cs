@@ -7,7 +7,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     {
         None,
         Single,
-        NotSet
+        NotSet,
+        Empty = None
     }
 
     /// <summary>
@@ -68,7 +69,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     {
         RetainScrollIndex,
         KeepFirstDisplayedRowAtTop,
-        KeepFocusRowInView
+        KeepFocusRowInView,
+        // The position is not restored after a refresh.
+        Immediate = KeepFocusRowInView
     }
 
     /// <summary>
@@ -78,7 +81,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
     {
         FullRowSelection,
         SingleFullRowSelection,
-        None
+        None,
+        FullRowSelect = FullRowSelection,
+        CellSelect = FullRowSelection,
+        Single = SingleFullRowSelection
     }
 
     /// <summary>
@@ -91,6 +97,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         Indented,
         SummaryData,
         CustomDrawnFullWidth,
-        CustomDrawnIndented
+        CustomDrawnIndented,
+        Custom = CustomDrawnFullWidth,
+        Icon = CustomDrawnIndented
     }
 }

@@ -67,7 +67,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
         /// notifyChanges lets a caller add ids without raising change events, for example during a
         /// batch.
         /// </summary>
-        void AddItemIdsToUserGroup(System.Collections.IEnumerable modelItemIds, string groupName, bool notifyChanges);
+        void AddItemIdsToUserGroup(System.Collections.IEnumerable modelItemIds, string groupName, bool notifyChanges = true);
 
         void ClearAllUserGroups();
 

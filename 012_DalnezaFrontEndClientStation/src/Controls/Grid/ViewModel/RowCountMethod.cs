@@ -10,5 +10,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
         NotLinkedParents = 1,
         NotLinkedChildren = 2,
         NotLinkedParentsIfTheySaySo = 3,
+        // Names the module grids use.
+        SHOW_ALL = All,
+        IncludeDescendentSiblingGroups = All,
+        GridStyle = NotLinkedParentsIfTheySaySo,
+        ComplexRowCount = NotLinkedParents,
     }
 }

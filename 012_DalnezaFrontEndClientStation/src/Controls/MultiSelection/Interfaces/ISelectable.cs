@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.MultiSelection.Interfaces.Items;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection.Interfaces
@@ -21,6 +22,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection.Interfaces
         /// Sets a text filter on the items shown.
         /// </summary>
         void SetFilter(string filter);
+
+        ImageList ImageList { get; set; }
+        int DefaultImageIndex { get; set; }
+        bool ElementsRemovable { get; set; }
+        string NoItemsSelectedItemText { get; set; }
 
         event EventHandler<EventArgs> MoveItems;
         event EventHandler<SelectionChangedEventArgs> SelectionChanged;

@@ -1300,7 +1300,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
 			OnViewModelChanged(new ViewModelChangedEventArgs(ViewModelChangeType.Refresh));
 		}
 
-		public void AddItemIdsToUserGroup(IEnumerable modelItemIds, string groupName, bool notifyChanges)
+		public void AddItemIdsToUserGroup(IEnumerable modelItemIds, string groupName, bool notifyChanges = true)
 		{
 			ProcessAddItemsToUserGroup(modelItemIds, groupName, o => o);
 

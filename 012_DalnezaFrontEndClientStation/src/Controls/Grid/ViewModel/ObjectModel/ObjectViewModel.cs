@@ -32,7 +32,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel
         /// action runs for each row as the view is built, so callers can decorate rows before they
         /// show.
         /// </summary>
-        public void SetDatasource(IEnumerable dataSource, System.Action<TModelType, IGridRowItem> preAddAction)
+        public void SetDatasource(IEnumerable dataSource, System.Action<TModelType, IGridRowItem> preAddAction = null)
         {
             _dataSource = dataSource;
             ConstructView(preAddAction);
@@ -112,7 +112,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel
         /// </summary>
         /// <param name="obj"></param>
         /// <param name="propertyName"></param>
-        public void ItemPropertyChanged(TModelType obj, string propertyName)
+        public void ItemPropertyChanged(TModelType obj, string propertyName = null)
         {
             // An item that was never added, or is already removed, is logged and ignored rather
             // than thrown on.
