@@ -368,7 +368,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     // Singletons are created at once and registered with Session lifetime, so they
                     // must be IDisposable or registration throws; other types are created on first
                     // request.
-                    if ((moduleItem.ObjectAttributes & ModuleObjectAttributes.SingleObject) != 0)
+                    if ((moduleItem.ObjectAttributes & ObjectAttributes.SingleObject) != 0)
                     {
                         // Create an instance only when it is a singleton.
                         IClientStationService service = (IClientStationService)asmb.CreateInstance(typeName, false);

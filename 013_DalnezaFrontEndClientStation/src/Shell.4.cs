@@ -533,7 +533,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 foreach (var module in modules)
                 {
                     // Only Protective modules that launch as shell modules are pre-launched.
-                    if ((module.ModuleTypeId == Plugin.ClientModuleType.Protective) && module.LaunchAsShellModule())
+                    if ((module.ModuleTypeId == ClientModuleType.Protective) && module.LaunchAsShellModule())
                     {
                         // Single sign-on modules are added only when the connection authenticates
                         // with a communication security verification code. Other modules in the

@@ -333,7 +333,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// coordinates before hit-testing the tab headers.
 			Point pt = tabViews.PointToClient(new Point(e.X, e.Y));
 
-			TabPageAdv pageHit = UIHater.GetTabPageAdvByPoint(tabViews, pt);
+			TabPageAdv pageHit = tabViews.GetTabPageAdvByPoint(pt);
 
 			if (pageHit != null)
 			{
@@ -354,7 +354,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				// Mouse event coordinates are already client-relative, so no conversion is needed
 				// here, unlike in DragOver.
 				Point pt = new Point(e.X, e.Y);
-				TabPageAdv pageHit = UIHater.GetTabPageAdvByPoint(tabViews, pt);
+				TabPageAdv pageHit = tabViews.GetTabPageAdvByPoint(pt);
 				if (pageHit != null)
 				{
 					pageHit.Closing -= new TabPageAdvClosingEventHandler(tabPage_Closing);

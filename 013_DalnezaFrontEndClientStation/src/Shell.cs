@@ -524,7 +524,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // a live server connection. The appropriateness test counts only when the MiFID
                 // flag is set and both related modules are present.
                 var mifidConfig = ((IConnection)_serverConnection).PartnerInfo.MifidConfiguration;
-                if (!mifidConfig.HasFlag(MifidConfigurations.AppropriatenessTestEnabled))
+                if (!mifidConfig.HasFlag(MifidConfigurationFlags.AppropriatenessTestEnabled))
                     return false;
 
                 return (IsModulePresent("Client.ClientProfile.Status", true)) &&

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.FrontEnd.ClientStation.Dialogs;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Globalization;

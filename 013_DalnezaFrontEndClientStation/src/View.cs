@@ -159,8 +159,8 @@ namespace Dalneza.FrontEnd.ClientStation
 			InitializeComponent();
 			Text = Title.Text = Resources.Shell.Strings.ViewNewView;
             Statistics = CreateViewStatistics();
-			dockingManager.ImageList = Resources.Icons;
-			tabDocument.ImageList = Resources.Icons;
+			dockingManager.ImageList = ClientStation.Resources.Icons;
+			tabDocument.ImageList = ClientStation.Resources.Icons;
 			InitializeView();
 			
 			IsReady = true;
@@ -182,8 +182,8 @@ namespace Dalneza.FrontEnd.ClientStation
             ImageIndex = -1;
             InitializeComponent();
             Statistics = CreateViewStatistics();
-            dockingManager.ImageList = Resources.Icons;
-            tabDocument.ImageList = Resources.Icons;
+            dockingManager.ImageList = ClientStation.Resources.Icons;
+            tabDocument.ImageList = ClientStation.Resources.Icons;
             _serializationHandler = new SerializationHandler(info, c);
             _plugInHostHelper = new PluginHostHelper(this);
             _docPlugInHostHelper = new DocumentPluginHostHelper(this);
@@ -237,7 +237,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				{
 					imageId = 2000;
 				}
-				ImageIndex = Resources.GetIconIndex(imageId);
+				ImageIndex = ClientStation.Resources.GetIconIndex(imageId);
 			}
 			else
 			{
@@ -1925,7 +1925,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				if (moduleItem != null)
 				{
 					dockingManager.SetCloseButtonVisibility(panel, moduleItem.CheckOA(ObjectAttributes.LocalShellCommand));
-					dockingManager.SetDockIcon(panel, Resources.GetIconIndex(Math.Abs(moduleItem.IconId)));
+					dockingManager.SetDockIcon(panel, ClientStation.Resources.GetIconIndex(Math.Abs(moduleItem.IconId)));
 					dockingManager.SetAutoHideButtonVisibility(panel, moduleItem.CheckOA(ObjectAttributes.LocalShellCommand));
 				}
 
@@ -2045,7 +2045,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			{
 				fullScreenButton = new Syncfusion.Windows.Forms.Tools.CaptionButton
 				                   	{
-				                   	    ImageIndex = Resources.GetIconIndex(SystemIcon.Font_Stretch_16),
+				                   	    ImageIndex = ClientStation.Resources.GetIconIndex(SystemIcon.Font_Stretch_16),
 				                   	    Name = "Full Screen Button",
 				                   	    Type = CaptionButtonType.Custom,
 				                   	    TransparentImageColor = Color.Transparent,
@@ -2098,7 +2098,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 modLinkingButton = new Syncfusion.Windows.Forms.Tools.CaptionButton
                 {
-                    ImageIndex = Resources.GetIconIndex(iconId),
+                    ImageIndex = ClientStation.Resources.GetIconIndex(iconId),
                     Name = "Module Linking Button",
                     Type = CaptionButtonType.Custom,
                     TransparentImageColor = Color.Transparent,
@@ -2109,7 +2109,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             else
             {
-                modLinkingButton.ImageIndex = Resources.GetIconIndex(iconId);
+                modLinkingButton.ImageIndex = ClientStation.Resources.GetIconIndex(iconId);
                 var dockHost = panel.Parent as DockHost;
                 if (dockHost == null) return;
 
@@ -2237,7 +2237,7 @@ namespace Dalneza.FrontEnd.ClientStation
         internal List<IWindowMenuItemModel> GetWindowsMenu()
         {
             var contextMenu = new List<IWindowMenuItemModel>();
-            var menuItemCloseAll = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuCloseAll, Resources.GetIconIndex(SystemIcon.Close_16), WindowMenuItemType.Command, ContextMenu_CloseAll_Click);
+            var menuItemCloseAll = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuCloseAll, ClientStation.Resources.GetIconIndex(SystemIcon.Close_16), WindowMenuItemType.Command, ContextMenu_CloseAll_Click);
             contextMenu.Add(menuItemCloseAll);
 
             var sep1 = new WindowMenuItemModel(WindowMenuItemType.Separator);
@@ -2250,7 +2250,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 var group = ClientStation.Shell.ModuleLinkingGroups.GetGroup(socket.PlugIn);
                 if (@group != null)
                 {
-                    item.SetGroup(@group.Name, Resources.GetIconIndex(@group.IconId));
+                    item.SetGroup(@group.Name, ClientStation.Resources.GetIconIndex(@group.IconId));
                 }
                 contextMenu.Add(item);
                 i++;
@@ -2659,7 +2659,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		                var tab = new TabPageAdv { Text = doc.ModuleName };
 		                if (doc.IconId != 0)
 		                {
-		                    tab.ImageIndex = Resources.GetIconIndex(Math.Abs(doc.IconId));
+		                    tab.ImageIndex = ClientStation.Resources.GetIconIndex(Math.Abs(doc.IconId));
 		                }
 		                tab.TabVisible = !doc.Hidden;
 
@@ -2714,7 +2714,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		    newTabPage.Text = caption;
 		    if (socket.ModuleItem.IconId != 0)
 		    {
-		        newTabPage.ImageIndex = Resources.GetIconIndex(Math.Abs(socket.ModuleItem.IconId));
+		        newTabPage.ImageIndex = ClientStation.Resources.GetIconIndex(Math.Abs(socket.ModuleItem.IconId));
 		    }
 		    socket.Dock = DockStyle.Fill;
 		    newTabPage.Closing += DocumentTabPage_Closing;
@@ -3081,7 +3081,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (moduleItem.CheckOA(ObjectAttributes.DocumentCapable))
             {
-                var panelMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuPanel, Resources.GetIconIndex(SystemIcon.Dock_16), 
+                var panelMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuPanel, ClientStation.Resources.GetIconIndex(SystemIcon.Dock_16), 
                     WindowMenuItemType.Command, 0) {Checked = socket.Parent is DockingPanel, Enabled = !fullScreen};
                 if (panel == null)
                 {
@@ -3096,7 +3096,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (socket.PlugIn.DisplayComponent.ModuleResizable)
             {
-                var fs = new WindowMenuItemModel(fullScreen ? ClientStation.Strings.ContextMenuFullScreenCollapse : ClientStation.Strings.ContextMenuFullScreen, Resources.GetIconIndex(fullScreen ? SystemIcon.Restore_24 : SystemIcon.Maximize_24), WindowMenuItemType.Command, ContextMenu_FullScreen_Click)
+                var fs = new WindowMenuItemModel(fullScreen ? ClientStation.Strings.ContextMenuFullScreenCollapse : ClientStation.Strings.ContextMenuFullScreen, ClientStation.Resources.GetIconIndex(fullScreen ? SystemIcon.Restore_24 : SystemIcon.Maximize_24), WindowMenuItemType.Command, ContextMenu_FullScreen_Click)
                 {
                     Enabled = true,
                     ShortcutKeys = Keys.F11
@@ -3106,19 +3106,19 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (floatable)
             {
-                var autoHideMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuAutoHide, Resources.GetIconIndex(SystemIcon.Task_16), 
+                var autoHideMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuAutoHide, ClientStation.Resources.GetIconIndex(SystemIcon.Task_16), 
                     WindowMenuItemType.Command, ContextMenu_AutoHide_Click) 
                   { Checked = autoHideMode, Enabled = !isFloating & autoHideButtonVisibility };
                 topLevelContextMenuItems.Add(autoHideMenu);
             }
             
-            var alwaysFloat = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuAlwaysFloat, Resources.GetIconIndex(SystemIcon.Float_16), 
+            var alwaysFloat = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuAlwaysFloat, ClientStation.Resources.GetIconIndex(SystemIcon.Float_16), 
                     WindowMenuItemType.Command, ContextMenu_AlwaysFloat_Click) { Checked = floatOnly || !floatable, Enabled = isFloating & floatable };
             topLevelContextMenuItems.Add(alwaysFloat);
             
             if (socket.PlugIn != null && socket.PlugIn.ModuleCanRename())
 	        {
-                var renameButton = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuChangeTitle, Resources.GetIconIndex(SystemIcon.Edit_16),
+                var renameButton = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuChangeTitle, ClientStation.Resources.GetIconIndex(SystemIcon.Edit_16),
                     WindowMenuItemType.Command, 0);
 	            if (panel == null)
 	            {
@@ -3132,7 +3132,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 topLevelContextMenuItems.Add(renameButton);
 	        }
 
-            var minDockMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuMinimizeWithApplication, Resources.GetIconIndex(SystemIcon.MinimizeWithApplication_16), 
+            var minDockMenu = new WindowMenuItemModel(Resources.Shell.Strings.ContextMenuMinimizeWithApplication, ClientStation.Resources.GetIconIndex(SystemIcon.MinimizeWithApplication_16), 
                     WindowMenuItemType.Command, ContextMenu_MinimizeWithApplication_Click) { Checked = !isFloating | minimizeWithApplication, Enabled = isFloating };
             topLevelContextMenuItems.Add(minDockMenu);
 
@@ -3147,7 +3147,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
                     var modGroup = ClientStation.Shell.ModuleLinkingGroups.GetGroup(activeModule);
                     var modIcon = modGroup != null ? modGroup.IconId : ModuleLinkingIcon.Unlinked;
-                    var modLinkingContextMenu = new WindowMenuItemModel(ClientStation.Strings.ContextMenuModuleLinking, Resources.GetIconIndex(modIcon),
+                    var modLinkingContextMenu = new WindowMenuItemModel(ClientStation.Strings.ContextMenuModuleLinking, ClientStation.Resources.GetIconIndex(modIcon),
                         WindowMenuItemType.SubMenu, 0);
                     var entries = BuildModuleLinkingSubMenu(activeModule);
                     foreach (var item in entries)
@@ -3160,7 +3160,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (moduleItem.CheckOA(ObjectAttributes.LocalShellCommand))
             {
-                var closeMenu = new WindowMenuItemModel(ClientStation.Strings.ContextMenuClose, Resources.GetIconIndex(SystemIcon.Delete_16),
+                var closeMenu = new WindowMenuItemModel(ClientStation.Strings.ContextMenuClose, ClientStation.Resources.GetIconIndex(SystemIcon.Delete_16),
                     WindowMenuItemType.Command, 0);
                 var sep2 = new WindowMenuItemModel(WindowMenuItemType.Separator);
                 if (panel == null)
@@ -3201,7 +3201,7 @@ namespace Dalneza.FrontEnd.ClientStation
             var groups = ClientStation.Shell.ModuleLinkingGroups.Groups;
 
             #region Module Linking Unlink option
-            var gmItem = new WindowMenuItemModel(ClientStation.Strings.ContextMenuModuleLinkingUnlink, Resources.GetIconIndex(ModuleLinkingIcon.Unlinked), WindowMenuItemType.Command, -1);
+            var gmItem = new WindowMenuItemModel(ClientStation.Strings.ContextMenuModuleLinkingUnlink, ClientStation.Resources.GetIconIndex(ModuleLinkingIcon.Unlinked), WindowMenuItemType.Command, -1);
             gmItem.Enabled = moduleLinkingGroupId.HasValue;
             gmItem.Execute += ContextMenu_ModuleGroups_Click;
             menuItems.Add(gmItem);
@@ -3215,7 +3215,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 foreach (var group in groups)
                 {
-                    var item = new WindowMenuItemModel(group.Name, Resources.GetIconIndex(group.IconId), WindowMenuItemType.Command, group.GroupId)
+                    var item = new WindowMenuItemModel(group.Name, ClientStation.Resources.GetIconIndex(group.IconId), WindowMenuItemType.Command, group.GroupId)
                     {
                         Checked = moduleLinkingGroupId.HasValue && moduleLinkingGroupId == group.GroupId
                     };
@@ -4074,7 +4074,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 Title.Serialize("Title_", info);
                 Description.Serialize("Description_", info);
 
-                info.AddValue("ImageId", Resources.GetIconId(ImageIndex));
+                info.AddValue("ImageId", ClientStation.Resources.GetIconId(ImageIndex));
                 info.AddValue("ViewID", ViewID);
                 info.AddValue("Version", Version);
                 

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Globalization;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using TextBox = System.Windows.Forms.TextBox;
 

@@ -135,7 +135,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
             if (templates == null)
             {
                 // Passing null means the caller wants the suitable templates looked up here.
-                templates = ClientStation.WorkSpace.GetSuitableWorkspaceTemplates();
+                templates = WorkSpace.GetSuitableWorkspaceTemplates();
             }
 
             filename = "";
@@ -151,7 +151,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                     ImageList imageList = new ImageList();
                     imageList.ImageSize = new System.Drawing.Size(32, 32);
 
-                    System.Drawing.Icon icon = ClientStation.ClientStation.Resources.GetApplicationIcon(ApplicationFileIcon.ApplicationTemplate);
+                    System.Drawing.Icon icon = ClientStation.Resources.GetApplicationIcon(ApplicationFileIcon.ApplicationTemplate);
 
                     // Index 0 in both lists must be the template icon, because PopulateList gives
                     // every item image index 0. Keep both lists in the same order, since the view
@@ -159,8 +159,8 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                     imageSmall.Images.Add(icon);
                     imageList.Images.Add(icon);
 
-                    imageSmall.Images.Add(ClientStation.ClientStation.Resources.GetApplicationIcon(16));
-                    imageList.Images.Add(ClientStation.ClientStation.Resources.GetApplicationIcon(32));
+                    imageSmall.Images.Add(ClientStation.Resources.GetApplicationIcon(16));
+                    imageList.Images.Add(ClientStation.Resources.GetApplicationIcon(32));
 
                     welcomeForm.ImageListSmall = imageSmall;
                     welcomeForm.ImageListLarge = imageList;
@@ -194,7 +194,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
             // loaded.
             if (!DesignMode)
             {
-                this.Icon = ClientStation.ClientStation.Resources.GetApplicationIcon();
+                this.Icon = ClientStation.Resources.GetApplicationIcon();
 
                 list.SmallImageList = _imageListSmall;
                 list.LargeImageList = _imageListLarge;

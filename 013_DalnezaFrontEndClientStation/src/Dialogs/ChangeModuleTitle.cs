@@ -73,7 +73,7 @@ public class ChangeModuleTitle : Form {
         // Reads the field, not the property, so the editor gets exactly what MultilingualTitle was
         // given.
         multiLanguageTextBoxTitle.MultiLanguageString = _multilingualTitle;
-        UIHelper.SetMultiLanguageStringControl(multiLanguageTextBoxTitle, _multilingualTitle, (IEnumerable<string>)null, ClientStation.ClientStation.Shell.EditMode);
+        UIHelper.SetMultiLanguageStringControl(multiLanguageTextBoxTitle, _multilingualTitle, (IEnumerable<string>)null, ClientStation.Shell.EditMode);
 
         Cursor.Current = Cursors.Default;
     }

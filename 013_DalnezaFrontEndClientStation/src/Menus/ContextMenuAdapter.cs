@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation.Extensions;
 
 namespace Dalneza.FrontEnd.ClientStation.Menus
 {

@@ -1,3 +1,4 @@
+using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.ClientStation.Menus.SystemMenus;
 using Dalneza.Mits2.Communication.Clients;
 using System;
@@ -119,6 +120,16 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
                 // Set after the add, so it goes to the model that was already registered.
                 menuItemModel.ModuleItemId = menuItem.ModuleItemId;
             }
+        }
+
+        /// <summary>
+        /// A standalone entry (its own root and parent) in the given sorting group, placed by its
+        /// position; used for entries outside the menu tree such as the recently used workspaces.
+        /// </summary>
+        public static IMenuItemModel CreateMenuItemModel(int id, string text, string longText, int iconIndex, int sortingGroup, int order, int position, MenuItemType menuType)
+        {
+            return CreateMenuItemModel(id, text, longText, sortingGroup, order, id, position, menuType, ClientStation.Resources.Icons,
+              ClientStation.Resources.LargeIcons, iconIndex, true, iconIndex >= 0, false, MenuItemSize.Small, MenuItemPriority.Normal);
         }
 
         public static IMenuItemModel CreateMenuItemModel(int menuItemId, string text, string longText, int menuLevel,

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
+using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.Utils;
 
 namespace Dalneza.FrontEnd.ClientStation.Menus

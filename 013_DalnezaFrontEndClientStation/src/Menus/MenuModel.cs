@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation.Extensions;
 
 namespace Dalneza.FrontEnd.ClientStation.Menus
 {

@@ -1,4 +1,5 @@
 using System;using Dalneza.FrontEnd.ClientStation.Resources.Shell;
+using Dalneza.FrontEnd.ClientStation.Extensions;
 using StringResources=Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
 using ShellStringResources=Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
 
