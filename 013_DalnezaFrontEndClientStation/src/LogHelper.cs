@@ -60,7 +60,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             // Assumes the Logger property holds a log4net ILog, as Log4NetWrapper returns; any
             // other object throws InvalidCastException.
-            ILog iLog = (ILog)log.Logger;
+            log4net.ILog iLog = (log4net.ILog)log.Logger;
 
             // The level can only be set on the Hierarchy Logger type; if the repository gives
             // another ILogger, logger is null and the next line throws.
@@ -73,7 +73,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         public static void ConfigureLoggingFramework() {
             // Fetched only so the base logger exists in the repository before configuration.
-            ILog log = LogManager.GetLogger(BaseLoggerName);
+            log4net.ILog log = LogManager.GetLogger(BaseLoggerName);
 
             // Size rolling with 2 backups keeps at most three files of about 1 MB each, roughly 3
             // MB on disk; the file is named after the executing assembly.

@@ -40,6 +40,16 @@ namespace Dalneza.FrontEnd.ClientStation
             Application.SetCompatibleTextRenderingDefault(false);
 
             var arguments = new CommandLineArguments(args);
+            // -Report clientId X userId Y workspace Z only collects a problem report.
+            if (arguments.ProblemReport.Enabled)
+            {
+                if (arguments.ProblemReport.Valid)
+                {
+                    Application.Run(new ProblemReportForm(arguments.ProblemReport.ClientId, arguments.ProblemReport.UserId, arguments.ProblemReport.Workspace));
+                }
+                return;
+            }
+
             var settings = new Settings();
             LogHelper.SetExtendedLogging(ClientStation.Log, settings.ExtendedLogging);
             // The switches only turn things on; without them the stored settings stay.

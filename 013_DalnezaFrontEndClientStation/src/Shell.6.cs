@@ -8,6 +8,7 @@ using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Resources;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
+using Strings = Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
 using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.Utils;

@@ -72,6 +72,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		#endregion event
 
 		#region properties
+        private static ILog Log
+        {
+            get { return ClientStation.Log; }
+        }
+
         public Statistics.IStatisticsContext Statistics { get; private set; }
 
 		public MultiLanguageString Title

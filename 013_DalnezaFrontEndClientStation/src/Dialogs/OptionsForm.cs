@@ -19,6 +19,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
     using Dalneza.FrontEnd.ClientStation.Resources;
 
     using Dalneza.FrontEnd.ClientStation.Resources.Shell;
+    using Strings = Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
     using Dalneza.FrontEnd.ClientStation.Types;
     using Syncfusion.Windows.Forms.Tools;
     using Dalneza.FrontEnd.ClientStation.Modules.Common.Controls;

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.DialogsLogic;
+using UpdateStatus = Dalneza.FrontEnd.ClientStation.DialogsLogic.UpdateStatus;
 
 namespace Dalneza.FrontEnd.ClientStation.Dialogs
 {

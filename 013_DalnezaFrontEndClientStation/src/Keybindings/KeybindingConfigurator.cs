@@ -1401,7 +1401,7 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
       }
       else if (eventType == BindingType.ModuleLaunch.ToString())
       {
-        IClientConnection connection = _shell.Connection;
+        IConnection connection = _shell.Connection;
         var menuItemInfoList = connection.MenuItemList;
         var scratchList = new List<MenuItemInfo>();
 

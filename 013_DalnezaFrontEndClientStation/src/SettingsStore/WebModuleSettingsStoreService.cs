@@ -5,7 +5,7 @@ using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 
 namespace Dalneza.FrontEnd.ClientStation.SettingsStore
 {
-public class WebModuleSettingsStoreService : IWebModuleSettingsProvider
+public class WebModuleSettingsStoreService : IWebModuleSettingsProvider, IClientStationService, IDisposable, ISettingsStoreConsumer
 {
     private ISerializableWebModuleSettingsDictionary _settings;
     private ISettingsStore _settingsStoreService;
