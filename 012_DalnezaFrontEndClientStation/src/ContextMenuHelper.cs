@@ -18,6 +18,10 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public static class ContextMenuHelper
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
+        private static IShell Shell => ClientStation.Shell;
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+
         /// <summary>
         /// Modules named here open as dialogs; GetModules drops them unless the caller passes
         /// includeDialogModules.

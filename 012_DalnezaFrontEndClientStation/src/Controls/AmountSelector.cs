@@ -4,7 +4,6 @@ using Dalneza.Mits2.Communication.Clients;
 using System.ComponentModel;
 using System.Drawing;
 using Dalneza.Mits2.Communication;
-using Dalneza.FrontEnd.ClientStation.Shell;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {
@@ -350,7 +349,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void SetAmountFormatMode()
         {
-            if (_amountFormatProvider != null && _amountFormatProvider.Mode != AmountFormatMode.Standard)
+            if (_amountFormatProvider != null && _amountFormatProvider.Mode != AdvancedAmountSelectorMode.Basic)
                 this.UseAdvancedAmountFormats = true;
             else
                 this.UseAdvancedAmountFormats = false;

@@ -7,10 +7,10 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.Common.Utils;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls {
 	public class ClientAccountTree : UserControl {
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private enum ExpandLevel {
 			Undefined = -1,
 			CollapsedAll,

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.UI;
-using Dalneza.FrontEnd.Core.Util;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {
@@ -19,6 +18,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 	[DebuggerDisplay("ClientSelector. Selected Client Id: {SelectedClientId}")]
 	public class ClientSelector : ItemSelector
 	{
+		private static IShell Shell => ClientStation.Shell;
+		private static ResourceHandler Resources => ClientStation.Resources;
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		private IClientInformation _clientInformation;
 
 		private InstrumentTypes _instrumentTypes;
@@ -51,7 +53,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// <param name="itemSelectorBehavior">The behaviour object for the item selector.</param>
 		/// <param name="uiControlHelper">A helper for simplifying UI controls declaration.</param>
 		public ClientSelector(IItemSelectorBehavior itemSelectorBehavior, IUIControlHelper uiControlHelper)
-			: base(itemSelectorBehavior, uiControlHelper, true)
+			: base(itemSelectorBehavior, uiControlHelper, true, null)
 		{
 			TrimInputText = false;
 			ShowItemIcons = true;

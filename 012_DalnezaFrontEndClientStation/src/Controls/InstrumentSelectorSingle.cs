@@ -2,8 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.Core.Logging;
-using Dalneza.FrontEnd.ClientStation.Core.UI;
 using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.FrontEnd.ClientStation.Resources;
 using Dalneza.FrontEnd.ClientStation.UI;
@@ -372,7 +370,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void OnInstrumentAlertOver(object sender, EventArgs e)
         {
-            _toolTipAlertText = ClientStation.Strings.Empty;
+            _toolTipAlertText = string.Empty;
             // The alert icon index is reset together with the text, and the item's own icon is
             // restored only when something is selected.
             _alertIconIndex = -1;
