@@ -3,7 +3,6 @@ using System.Linq;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Trade;
-using Dalneza.Mits2.Utils;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation;
 

@@ -1,6 +1,3 @@
-using Dalneza.Fix.Trading.Enums;
-using Dalneza.Fix.Trading.Instruments;
-using Dalneza.Fix.Trading.Orders;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;

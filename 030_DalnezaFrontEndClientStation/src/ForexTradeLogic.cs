@@ -182,15 +182,15 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// <summary>
 		/// Gets the price-related attributes.
 		/// </summary>
-		public override Dalneza.Mits2.Communication.PriceAttributes PriceAttributes
+		public override PriceAttributes PriceAttributes
 		{
 			get
 			{
-				Dalneza.Mits2.Communication.PriceAttributes attributes = base.PriceAttributes;
+				PriceAttributes attributes = base.PriceAttributes;
 				if (IsDmaPrice)
-					attributes |= Dalneza.Mits2.Communication.PriceAttributes.Direct;
+					attributes |= PriceAttributes.Direct;
 				if (HasForexRtcPrices)
-					attributes |= Dalneza.Mits2.Communication.PriceAttributes.ForexBfd;
+					attributes |= PriceAttributes.ForexBfd;
 				return attributes;
 			}
 		}

@@ -3,7 +3,6 @@ using System.Globalization;
 
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Mot;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

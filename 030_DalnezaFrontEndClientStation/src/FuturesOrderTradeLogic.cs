@@ -1,5 +1,3 @@
-using Dalneza.Fix.Trading;
-using Dalneza.Fix.Trading.Enums;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.DL;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

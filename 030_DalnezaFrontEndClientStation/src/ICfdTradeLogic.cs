@@ -1,7 +1,6 @@
 using System;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Trade;
-using Dalneza.Mits2.Communication.Clients.TradeSpecific;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

@@ -1,5 +1,4 @@
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.TradeSpecific;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

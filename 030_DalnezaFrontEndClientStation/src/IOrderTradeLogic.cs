@@ -4,7 +4,6 @@ using Dalneza.Mits2.Communication.Clients;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using EventArgs = Dalneza.FrontEnd.Utils.EventArgs;
 
 
 namespace Dalneza.FrontEnd.ClientStation

@@ -1,7 +1,6 @@
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication.Clients;
 using System;
-using EventArgs = Dalneza.FrontEnd.Utils.EventArgs;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

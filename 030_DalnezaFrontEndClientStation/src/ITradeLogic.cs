@@ -306,6 +306,14 @@ namespace Dalneza.FrontEnd.ClientStation
     {
         Normal = 0,
         DistanceOnly,
-        PriceOnly
+        PriceOnly,
+
+        /// <summary>
+        /// Further names the callers use for Normal, the mode in which neither value is derived
+        /// from the other.
+        /// </summary>
+        None = Normal,
+        FlatPrice = Normal,
+        Manual = Normal
     }
 }

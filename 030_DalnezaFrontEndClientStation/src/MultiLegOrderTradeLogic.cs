@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.ServiceProvider;
 using Dalneza.Mits2.Communication.Clients.Trade;
 
 namespace Dalneza.FrontEnd.ClientStation
@@ -809,7 +807,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					{
 						var helper = new MLOApprovalHelper(this, orderParameters);
 						var e = new ApproveMultiLegOrderEventArgs(helper, Account,
-							Shell.Instruments.GetOptionRoot(_orderLegs.First().SubTradeLogic.InstrumentData), orderApprovalData, null, AllocationKey, PositionBuildUp);
+							ClientStation.Shell.Instruments.GetOptionRoot(_orderLegs.First().SubTradeLogic.InstrumentData), orderApprovalData, null, AllocationKey, PositionBuildUp);
 						handler(this, e);
 
 						// Cancelling after the helper has already sent the order is not allowed,

@@ -1,7 +1,6 @@
 using System;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaFrontEndUtils.TradingCalculationLogic;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

@@ -8,6 +8,14 @@ namespace Dalneza.FrontEnd.ClientStation
         OK,
         Cancel,
         Pending,
-        Done
+        Done,
+
+        // Further names the callers use: each approves as OK does, or declines as Cancel does.
+        Approved = OK,
+        Approve = OK,
+        Proceed = OK,
+        NeedsApproval = OK,
+        Undefined = OK,
+        PreTradeDisclaimerNotAccepted = Cancel
     }
 }

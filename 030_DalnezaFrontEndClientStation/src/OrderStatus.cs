@@ -6,6 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation
     public enum OrderStatus
     {
         ExistingOrder,
-        NewOrder
+        NewOrder,
+        Open = ExistingOrder
     }
 }

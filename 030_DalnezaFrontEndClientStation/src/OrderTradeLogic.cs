@@ -9,11 +9,10 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.Utils.Clients;
 
 #endregion
 
-using EventArgs = Dalneza.FrontEnd.Utils.EventArgs<int>;
+using EventArgs = System.EventArgs<int>;
 
 namespace Dalneza.FrontEnd.ClientStation
 {
@@ -362,7 +361,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             catch (Exception ex)
             {
-                if (Utils.Util.IsCriticalException(ex))
+                if (Util.IsCriticalException(ex))
                 {
                     throw;
                 }
@@ -2986,7 +2985,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
         protected virtual void SetOrderCommon()
         {
-            TradeLogic.TradeMode = Mits2.Communication.Clients.TradeMode.Orders;
+            TradeLogic.TradeMode = TradeMode.Orders;
             // The trading state is taken from the shell on every push.
             TradeLogic.IsTradingEnabled = ClientStation.Shell!.IsTradingEnabled;
             TradeLogic.Account = Account;

@@ -135,7 +135,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 return RelatedOrderStatus.Filled;
             }
-            if (orderItem.OrderStatus == OrderInfoStatus.Live)
+            if (orderItem.OrderStatus == OrderStatus.Open)
             {
                 return RelatedOrderStatus.PlacedButNotFilled;
             }

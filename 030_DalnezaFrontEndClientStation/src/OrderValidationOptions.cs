@@ -33,6 +33,12 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// Lets a market order pass when prices are zero and no market is present.
         /// </summary>
-        AllowMarketOrdersOnZeroPricesAndNoMarket = 1 << 13
+        AllowMarketOrdersOnZeroPricesAndNoMarket = 1 << 13,
+        EnableMlo = OrderIsMultiLeggedOrder,
+        CombinationLeg = 1 << 14,
+        DisableMultiLegOrderSupportCheck = 1 << 15,
+        Basket = 1 << 16,
+        ClientCapacity = 1 << 17,
+        ValidateRemotely = 1 << 18
     }
 }

@@ -378,13 +378,13 @@ namespace Dalneza.FrontEnd.ClientStation
 				}
 				else if (_errorCode != 0)
 				{
-					ShellShowMessage(UIHelper.GetServerErrorCodeText(_errorCode), MessageDisplaySeverity.Alert);
+					ShellShowMessage(UIHelper.GetServerErrorCodeText(_errorCode), UserMessageType.Error);
 				}
 			}
 			catch (ClientStationException ex)
 			{
 				_log.Warn("OrdersFormBase.EndPAndOInitialize() - initialization failed", ex);
-				ShellShowMessage(ex.Message, MessageDisplaySeverity.Alert);
+				ShellShowMessage(ex.Message, UserMessageType.Error);
 			}
 			catch (Exception ex)
 			{
@@ -808,7 +808,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				case CacheResult.CachedPositionsListIsBeingRefreshed:
 					break;
 				default:
-					ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, MessageDisplaySeverity.Alert);
+					ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
 					ClientStation.Log.Warn("OrderFormBase:RefreshPositionsList(): Unable to refresh position list. Cache result = " + result);
 					break;
 			}
@@ -1131,7 +1131,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		private void NetOrdersAlerterUserError(object sender, ErrorMessageEventArgs e)
 		{
-			ShellShowMessage(e.Message, MessageDisplaySeverity.Alert);
+			ShellShowMessage(e.Message, UserMessageType.Error);
 		}
 
 		private void InitializeValidation()
@@ -1149,7 +1149,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A null or empty ErrorMessage parameter shows nothing.
 			if ((Parameters["ErrorMessage"] != null) && (Parameters["ErrorMessage"] != ""))
 			{
-				ShellShowMessage(Parameters["ErrorMessage"], MessageDisplaySeverity.Alert);
+				ShellShowMessage(Parameters["ErrorMessage"], UserMessageType.Error);
 			}
 		}
 		
@@ -1482,7 +1482,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					if (ModuleProperties.OrderId == 0 && Controller.Items.Instrument != null && ModuleProperties.OrderMode == OrderTradeLogicMode.Primary)
 					{
 						PriceDistanceData pdd = ((IShell)Shell).Instruments.GetPriceDistanceData(Controller.Items.Instrument);
-						bool prefillRealtedOrders = pdd != null && pdd.PrefillRelatedOrdersForOrders && Controller.Items.Instrument.GetOrderRelationTypes(Controller.Items.TradeSubType).IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+						bool prefillRealtedOrders = pdd != null && pdd.PrefillRelatedOrdersForOrders && Controller.Items.Instrument.GetOrderRelationTypes(Controller.Items.TradeSubType).HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 						Controller.Items.Mode = ModuleProperties.OrderMode = prefillRealtedOrders
 						                                                     	? OrderTradeLogicMode.IfDoneOco
 						                                                     	: OrderTradeLogicMode.Primary;
@@ -1640,7 +1640,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		private void ShowUnsupportedInstrumentErrorMessage(string symbol)
 		{
 			string text = string.Format(ClientStation.Strings.ErrorUnsupportedInstrument1, symbol);
-			ShellShowMessage(text, MessageDisplaySeverity.Alert);
+			ShellShowMessage(text, UserMessageType.Error);
 		}
 
 		private void CreateRemainingOrders()
@@ -1726,7 +1726,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				item.OrderDuration = ModuleProperties.OrderPrimary.OrderDuration;
 			if (item.OrderType == OrderType.StopLimitOrder && !PriceHelper.IsNaNOrAutoSuggestPriceValue(ModuleProperties.OrderPrimary.StopLimitPrice))
 				item.PriceLevel2 = ModuleProperties.OrderPrimary.StopLimitPrice;
-			if (item.OrderType.IsSet(OrderType.IsTrailingStopOrderType))
+			if (item.OrderType.HasFlag(OrderType.IsTrailingStopOrderType))
 			{
 				if (!PriceHelper.IsNaNOrAutoSuggestPriceValue(ModuleProperties.OrderPrimary.TrailingStopPriceChangeThreshold))
 					item.TrailingStopPriceChangeThreshold = ModuleProperties.OrderPrimary.TrailingStopPriceChangeThreshold;
@@ -1850,7 +1850,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				else
 				{
 					_positionCacheHelper.StopTimer();
-					ShellShowMessage(errorMessage, MessageDisplaySeverity.Alert);
+					ShellShowMessage(errorMessage, UserMessageType.Error);
 				}
 				UpdateTradeSummary();
 				ForceDisable();
@@ -2048,7 +2048,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					if (((IShell)Shell).IsFeatureEnabled(ClientStationFeature.OptionTradeMaker))
 						TradeMakerRelated = true;
 
-					ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, MessageDisplaySeverity.Warning);
+					ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, UserMessageType.Warning);
 				}
 
 				// The position item is activated last, after all its fields and related orders are
@@ -2082,7 +2082,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (((IShell)Shell).IsFeatureEnabled(ClientStationFeature.OptionTradeMaker))
 					TradeMakerRelated = true;
 
-				ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, MessageDisplaySeverity.Warning);
+				ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, UserMessageType.Warning);
 			}
 			int relatedOrderId = orderInfo.RelatedOrderId;
 			int relatedSecondOrderId = orderInfo.RelatedSecondOrderId;
@@ -2283,7 +2283,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		                if (!FindAndValidatePosition(Controller.Items.Position.OrderId, out errorMessage))
 		                {
 		                    ForceDisable();
-		                    ShellShowMessage(errorMessage, MessageDisplaySeverity.Alert);
+		                    ShellShowMessage(errorMessage, UserMessageType.Error);
 		                    _positionCacheHelper.StartTimer();
 		                }
 		                else
@@ -2489,8 +2489,8 @@ namespace Dalneza.FrontEnd.ClientStation
 				// For a position, the take-profit relation comes from CreateRelatedPositionClose
 				// and the stop relation holds unless the owner uses intraday netting. For a new
 				// order, both come from the if-done relation flags.
-				bool updateRelatedLimit = isPosition ? supportedOrderRelations.IsSet(OrderRelationTypes.CreateRelatedPositionClose) : supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneIfTouched2);
-				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+				bool updateRelatedLimit = isPosition ? supportedOrderRelations.HasFlag(OrderRelationTypes.CreateRelatedPositionClose) : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneIfTouched2);
+				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 
 				bool instrumentSupportsTakeProfit = Controller.Items.Instrument != null ? Controller.Items.Instrument.SupportsOrderType(OrderType.Limit, Controller.Items.TradeLogic.TradeSubType) : false;
 				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType).IncludeStopOrders() : false;
@@ -2753,8 +2753,8 @@ namespace Dalneza.FrontEnd.ClientStation
 			bool primaryMarketOrder = Controller.Items.OrderPrimary != null && Controller.Items.OrderPrimary.OrderType.IsMarketOrder();
 
 			showNoRelatedOrders &= Controller.Items.Instrument != null && !OrderModeLocked;
-            showRelatedProfitsOrders &= Controller.Items.Instrument != null && !OrderModeLocked && supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
-			showRelatedToCoverOrders &= Controller.Items.Instrument != null && !OrderModeLocked && !primaryMarketOrder && supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneIfTouched2);
+            showRelatedProfitsOrders &= Controller.Items.Instrument != null && !OrderModeLocked && supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+			showRelatedToCoverOrders &= Controller.Items.Instrument != null && !OrderModeLocked && !primaryMarketOrder && supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneIfTouched2);
 
 			// An algorithmic primary order turns off every related-order choice. This runs after
 			// the other rules, so it overrides them.
@@ -2782,7 +2782,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					break;
 				case OrderTradeLogicMode.IfDoneOco:
 					relatedOrderSelection = RelatedOrderSelection.LimitAndStop;
-					showPanelIfDoneOrders = supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot) && showRelatedOrders;
+					showPanelIfDoneOrders = supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot) && showRelatedOrders;
 					showPanelOcoOrder = false;
 					break;
 				case OrderTradeLogicMode.Oco:

@@ -2,15 +2,9 @@ using System;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation.Core;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.Interfaces.Client;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Collections;
-using Dalneza.Mits2.CommunicationContracts;
-using Dalneza.Mits2.CommunicationContracts.Clients;
-using Dalneza.Mits2.CommunicationContracts.Events;
-using Dalneza.Mits2.CommunicationContracts.Messages;
 
 namespace Dalneza.FrontEnd.ClientStation
 {
@@ -461,13 +455,13 @@ namespace Dalneza.FrontEnd.ClientStation
 
             switch (e.MessageType)
             {
-                case ServerCommunication.MessageType.Info:
+                case MessageType.Info:
                     messageType = MessageType.Info;
                     break;
-                case ServerCommunication.MessageType.Warning:
+                case MessageType.Warning:
                     messageType = MessageType.Warning;
                     break;
-                case ServerCommunication.MessageType.Error:
+                case MessageType.Error:
                     messageType = MessageType.Error;
                     break;
                 default:

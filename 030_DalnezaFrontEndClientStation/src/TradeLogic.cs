@@ -880,10 +880,10 @@ namespace Dalneza.FrontEnd.ClientStation
 				// The next price update is forced to suggest a fresh order price for the new
 				// instrument.
 				_forceOrderPriceUpdate = true;
-				_orderPrice = PriceHelper.AutoSuggestOrderPriceValue;
-				_trailingStopPriceDistance = PriceHelper.AutoSuggestOrderPriceValue;
-				_trailingStopPriceChangeThreshold = PriceHelper.AutoSuggestOrderPriceValue;
-				_priceLevel2 = PriceHelper.AutoSuggestOrderPriceValue;
+				_orderPrice = PriceHelper.AutoSuggestPriceValue;
+				_trailingStopPriceDistance = PriceHelper.AutoSuggestPriceValue;
+				_trailingStopPriceChangeThreshold = PriceHelper.AutoSuggestPriceValue;
+				_priceLevel2 = PriceHelper.AutoSuggestPriceValue;
 				_maxFromMarket = new PriceFactors();
 				_maxInMarket = new PriceFactors();
 				_maxOrderAmount = Instrument != null ? Instrument.MaximumOrderSize : double.NaN;
@@ -972,9 +972,9 @@ namespace Dalneza.FrontEnd.ClientStation
 		internal bool DisableTimerForTest { get; set; }
 
 		private OrderDuration _orderDuration = new OrderDuration(DurationType.None, DateTime.MinValue, DurationPeriod.None);
-		private double _orderPrice = PriceHelper.AutoSuggestOrderPriceValue;
-		private double _priceLevel2 = PriceHelper.AutoSuggestOrderPriceValue;
-		private double _trailingStopPriceDistance = PriceHelper.AutoSuggestOrderPriceValue;
+		private double _orderPrice = PriceHelper.AutoSuggestPriceValue;
+		private double _priceLevel2 = PriceHelper.AutoSuggestPriceValue;
+		private double _trailingStopPriceDistance = PriceHelper.AutoSuggestPriceValue;
 		private double _pricesDelay = double.NaN;
 		private DateTime _lastUpdated = DateTime.MinValue;
 		private double _amountIncrement = 1.0;
@@ -1069,10 +1069,10 @@ namespace Dalneza.FrontEnd.ClientStation
 			// Uses the OrderType property, not the orderType parameter, to decide on market
 			// orders; the parameter is only passed on to the suggestion.
 			if (TradeHelper.IsMarketOrder(OrderType))
-				return PriceHelper.AutoSuggestOrderPriceValue;
+				return PriceHelper.AutoSuggestPriceValue;
 
-			double mo = PriceHelper.AutoSuggestOrderPriceValue;
-			double mdo = PriceHelper.AutoSuggestOrderPriceValue;
+			double mo = PriceHelper.AutoSuggestPriceValue;
+			double mdo = PriceHelper.AutoSuggestPriceValue;
 			PriceDistanceData priceDistance = ClientStation.Shell.Instruments.GetPriceDistanceData(Instrument);
 			PriceHelper.GetOrSuggestOrderPriceAndDistance(Instrument, buySell, orderType, bidPrice, askPrice, 0f, ProfitLossRelation.Between,
 				OrderDistanceType.Pips,
@@ -2401,7 +2401,7 @@ namespace Dalneza.FrontEnd.ClientStation
 						else if (_trailingStopMode == TrailingStopMode.DistanceOnly && !IsTradeDataValid && OrderPrice == 0)
 						{
 							// clear order price if it's zero and new mode is distance only
-							SetOrderPriceInternal(PriceHelper.AutoSuggestOrderPriceValue);
+							SetOrderPriceInternal(PriceHelper.AutoSuggestPriceValue);
 						}
 						OnPropertyChanged(PropertyNameTrailingStopMode);
 						PerformActions(Actions.BasicPropertyActions);
@@ -2426,9 +2426,9 @@ namespace Dalneza.FrontEnd.ClientStation
 				if (IsTradeDataValid)
 				{
 					double mo = (TrailingStopMode == TrailingStopMode.DistanceOnly || forceOrderPriceUpdate) ?
-						PriceHelper.AutoSuggestOrderPriceValue : OrderPrice;
+						PriceHelper.AutoSuggestPriceValue : OrderPrice;
 					double mdo = (TrailingStopMode == TrailingStopMode.PriceOnly) ?
-						PriceHelper.AutoSuggestOrderPriceValue : TrailingStopPriceDistance;
+						PriceHelper.AutoSuggestPriceValue : TrailingStopPriceDistance;
 					PriceDistanceData priceDistance = ClientStation.Shell.Instruments.GetPriceDistanceData(Instrument);
 					PriceHelper.GetOrSuggestOrderPriceAndDistance(Instrument, BuySell, OrderType, MarketBidPrice, MarketAskPrice, 0,
 						ProfitLossRelation.Between, OrderDistanceType.Pips, priceDistance, ref mo, ref mdo);
@@ -2443,7 +2443,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				{
 					if (!PriceHelper.IsNaNOrAutoSuggestPriceValue(TrailingStopPriceDistance))
 					{
-						TrailingStopPriceDistance = PriceHelper.AutoSuggestOrderPriceValue;
+						TrailingStopPriceDistance = PriceHelper.AutoSuggestPriceValue;
 					}
 					SetOrderPriceInternal(0);
 				}
@@ -2483,7 +2483,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				if (IsTradeDataValid && Instrument != null)
 				{
 					double mo = (TrailingStopMode == TrailingStopMode.DistanceOnly) ?
-						PriceHelper.AutoSuggestOrderPriceValue : OrderPrice;
+						PriceHelper.AutoSuggestPriceValue : OrderPrice;
 					PriceDistanceData priceDistance = ClientStation.Shell.Instruments.GetPriceDistanceData(Instrument);
 					PriceHelper.GetOrSuggestOrderPriceAndDistance(Instrument, BuySell, OrderType, MarketBidPrice,
 						MarketAskPrice, 0, ProfitLossRelation.Between,
@@ -2501,7 +2501,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				else if (OrderPrice == 0)
 				{
 					// also clear order price if it was zero
-					SetOrderPriceInternal(PriceHelper.AutoSuggestOrderPriceValue);
+					SetOrderPriceInternal(PriceHelper.AutoSuggestPriceValue);
 				}
 				OnPropertyChanged(PropertyNameTrailingStopPriceDistance);
 				PerformActions(Actions.OnPropertyChanged | Actions.Validate | Actions.RaiseTradeStateUpdated);
@@ -3054,7 +3054,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// </summary>
 		public double GetCurrentPrice()
 		{
-			double result = PriceHelper.AutoSuggestOrderPriceValue;
+			double result = PriceHelper.AutoSuggestPriceValue;
 			if (TradeMode == TradeMode.Advanced)
 			{
 				if (ArePricesValidForTrade)

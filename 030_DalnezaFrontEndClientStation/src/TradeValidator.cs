@@ -5,7 +5,6 @@ using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Logging;
 using Boolean = System.Boolean;
 
 namespace Dalneza.FrontEnd.ClientStation
