@@ -307,7 +307,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			catch (Exception e)
 			{
 				targetTimeDate = DateTime.UtcNow.AddHours(-5);
-				Log.Error(String.Format("ForexTradeLogic - TimeZone missing from Windows Registry: '{0}'.", targetTimeZoneId), e);
+				ClientStation.Log.Error(String.Format("ForexTradeLogic - TimeZone missing from Windows Registry: '{0}'.", targetTimeZoneId), e);
 			}
 
 			// If East time 5 o'clock pm or later, return Date value:  the next day date.
@@ -1136,7 +1136,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					// contract ID before the ID is cleared below.
 					if (_contractParameters.ContractId > 0)
 					{
-						Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID {0} changed from {1} to {2}", _contractParameters.ContractId,
+						ClientStation.Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID {0} changed from {1} to {2}", _contractParameters.ContractId,
 							_contractParameters.ExpiryDate, value);
 					}
 					_contractParameters.ExpiryDate = value;
@@ -1379,7 +1379,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			{
 				if (_contractParameters.ContractId > 0)
 				{
-					Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID: {0} changed by DS from: {1} to: {2}",
+					ClientStation.Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID: {0} changed by DS from: {1} to: {2}",
 						_contractParameters.ContractId, _contractParameters.ExpiryDate, expiryDate);
 				}
 				_contractParameters.ExpiryDate = expiryDate;

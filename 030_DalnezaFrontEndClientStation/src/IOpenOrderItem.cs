@@ -60,8 +60,6 @@ namespace Dalneza.FrontEnd.ClientStation
 
     bool LimitPriceEnabled { get; }
 
-    bool AmountEnabled { get; }
-
     bool BuySellEnabled { get; }
 
     bool OrderTypeEnabled { get; }

@@ -537,7 +537,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A single leg is validated with the multi-leg support check turned off, and the error
 			// below is reported instead. Zero legs still use EnableMlo.
 			var additionalOptions = _orderLegs == null || _orderLegs.Count != 1 ? OrderValidationOptions.EnableMlo : OrderValidationOptions.DisableMultiLegOrderSupportCheck;//EnableMlo cannot be used with empty instrument because some OrderValidationOptions will fail - see ValidateEntityId
-			var validationOptions = CreateDefaultOrderValidationOptions(additionalOptions);
+			var validationOptions = CreateDefaultOrderValidationOptions(additionalOptions, TrailingStopMode);
 			ValidateOrder(orderParameters, validationOptions, result, null, null);
 
 			// A multi-leg order needs at least two legs. Zero legs are reported by other checks,

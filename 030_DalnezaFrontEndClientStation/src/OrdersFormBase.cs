@@ -329,6 +329,26 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
+		/// <summary>
+		/// Starts the positions and orders part of the initialization: asks the cache for the open
+		/// orders, and PositionsAndOrdersCacheOrdersListUpdated carries on with EndPAndOInitialize
+		/// once they are there.
+		/// </summary>
+		protected void BeginPAndOInitialization()
+		{
+			if (_positionsAndOrdersCache == null)
+				return;
+
+			CacheResult result = !string.IsNullOrEmpty(_cacheAccount?.AccountId)
+				? _positionsAndOrdersCache.RefreshOrdersList(_cacheAccount.AccountId, PositionsAndOrdersCacheOrdersListUpdated)
+				: _positionsAndOrdersCache.RefreshOrdersList(ServerConnection.ClientId, PositionsAndOrdersCacheOrdersListUpdated);
+			if (result == CacheResult.Error || result == CacheResult.NoAccess)
+			{
+				ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
+				ClientStation.Log.Warn("OrderFormBase:BeginPAndOInitialization(): Unable to refresh order list. Cache result = " + result);
+			}
+		}
+
 		protected virtual void EndPAndOInitialize()
 		{
 			// Cancelling stops initialization. The cancel handler sets CancelInProgress before
@@ -2493,7 +2513,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 
 				bool instrumentSupportsTakeProfit = Controller.Items.Instrument != null ? Controller.Items.Instrument.SupportsOrderType(OrderType.Limit, Controller.Items.TradeLogic.TradeSubType) : false;
-				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType).IncludeStopOrders() : false;
+				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? OrderTradeLogic.IncludeStopOrders(Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType)) : false;
 
 				bool takeProfitExisting = (OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.OrderId != 0);
 				bool takeProfitIsClosePosition = takeProfitExisting && OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.CorrelationType == CorrelationTypes.CloseOut;

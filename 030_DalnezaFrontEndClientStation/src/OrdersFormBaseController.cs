@@ -387,7 +387,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 // (mask & X) == X holds only when every bit of X is set, not just one of them.
                 if (_items.IsOwnerInIntradayNettingMode == false && 
-                    (_items.SupportedOrderRelations & OrderRelationMask.TakeProfitStopLoss) == OrderRelationMask.TakeProfitStopLoss)
+                    (_items.SupportedOrderRelations & OrderRelationTypes.IfDoneOco) == OrderRelationTypes.IfDoneOco)
                 {
                     // BeginInit is paired with the state change so that the positions-list refresh
                     // is handled as a fresh initialization.
@@ -396,7 +396,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     _owner.Parameters.Account = _items.Account;
                     _owner.RefreshPositionsList(_owner.Parameters.Account);
                 }
-                else if((_items.SupportedOrderRelations & OrderRelationMask.OCO) == OrderRelationMask.OCO)
+                else if((_items.SupportedOrderRelations & OrderRelationTypes.OCO) == OrderRelationTypes.OCO)
                 {
                     _owner.Parameters.OrderId = 0;
                     _owner.ModuleProperties.OrderMode = OrderTradeLogicMode.Oco;

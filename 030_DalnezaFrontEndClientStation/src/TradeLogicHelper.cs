@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using ClientProductAreaItem = Dalneza.Mits2.Communication.Clients.ClientProductAreaItem;
 using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
 
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.FrontEnd.ClientStation.Types;
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation
@@ -148,7 +148,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 interestText = Formatting.FormatInterestCurrency(interest, currency, decimals, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textBoxInterest.Text = interestText;
             textBoxInterest.TextAlign = align;
@@ -223,7 +223,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 strBorrowingCost = Formatting.FormatBorrowingCostCurrency(borrowingCost, currency, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxBorrowingCost.Text = strBorrowingCost;
             textboxBorrowingCost.TextAlign = align;
@@ -292,7 +292,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // The boolean argument is true here but false for nominal value and cost, so
                 // margin is formatted differently.
                 strMargin = Formatting.FormatCurrency(margin, currency, true, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxMargin.Text = strMargin;
             textboxMargin.TextAlign = align;
@@ -348,7 +348,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 strNominalValue = Formatting.FormatCurrency(nominalValue, currency, false, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxNominalValue.Text = strNominalValue;
             textboxNominalValue.TextAlign = align;
@@ -414,7 +414,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 costToDisplay = Formatting.FormatCurrency(cost, currency, false, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textBoxCost.Text = costToDisplay;
             textBoxCost.TextAlign = align;
