@@ -1029,7 +1029,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // A fill smaller than the requested amount shows a partial-fill message before the
             // trade is passed on and the form is reset.
             if (e.Amount < Amount)
-                OnUserMessage(string.Format(Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
+                OnUserMessage(string.Format(ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
             OnTradeExecuted(e);
             ResetAfterTrade();
         }

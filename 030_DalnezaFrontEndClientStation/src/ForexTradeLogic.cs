@@ -2758,7 +2758,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A fill below the requested amount is reported as a partial fill before the trade
 			// result is passed on.
 			if (e.Amount < Amount)
-				OnUserMessage(String.Format(Dalneza.FrontEnd.ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
+				OnUserMessage(String.Format(ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
 			OnTradeExecuted(e);
 			ResetAfterTrade();
 		}

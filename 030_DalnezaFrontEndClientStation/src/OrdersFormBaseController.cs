@@ -408,7 +408,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             
             _moduleHost.ShowMessage(null,
-                string.Format(Strings.OrderWasClosed1, e.Value), MessageType.Info);
+                string.Format(Core.Strings.OrderWasClosed1, e.Value), MessageType.Info);
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (!_moduleHost.IsShowingMessage(null))
             {
-                _moduleHost.ShowMessage(null, Strings.OrdersWereChanged, MessageType.Info);
+                _moduleHost.ShowMessage(null, Core.Strings.OrdersWereChanged, MessageType.Info);
             }
             RaiseUpdateUI();
             RaisePopulateFields();

@@ -126,40 +126,40 @@ namespace Dalneza.FrontEnd.ClientStation
                     switch (key.Status)
                     {
                         case AllocationKeyStatus.Active:
-                            summary += string.Format(CultureInfo.CurrentCulture, Strings.AllocationKeySummary1, key.Name);
+                            summary += string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.AllocationKeySummary1, key.Name);
                             break;
                         case AllocationKeyStatus.Inactive:
-                            summary += string.Format(CultureInfo.CurrentCulture, Strings.AllocationKeySummary2, key.Name, Strings.AllocationKeyStatusInactive);
+                            summary += string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.AllocationKeySummary2, key.Name, ClientStation.Strings.AllocationKeyStatusInactive);
                             break;
                         case AllocationKeyStatus.OneTime:
-                            summary += string.Format(CultureInfo.CurrentCulture, Strings.AllocationKeySummary2, key.Name, Strings.AllocationKeyStatusOneTime);
+                            summary += string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.AllocationKeySummary2, key.Name, ClientStation.Strings.AllocationKeyStatusOneTime);
                             break;
                         case AllocationKeyStatus.Deleted:
-                            summary += string.Format(CultureInfo.CurrentCulture, Strings.AllocationKeySummary2, key.Name, Strings.AllocationKeyStatusDeleted);
+                            summary += string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.AllocationKeySummary2, key.Name, ClientStation.Strings.AllocationKeyStatusDeleted);
                             break;
                         default:
-                            summary += string.Format(CultureInfo.CurrentCulture, Strings.AllocationKeySummary2, key.Name, Strings.AllocationKeyStatusUnknown);
+                            summary += string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.AllocationKeySummary2, key.Name, ClientStation.Strings.AllocationKeyStatusUnknown);
                             break;
                     }
                 }
                 else
                 {
-                    summary += Strings.AllocationKeyStatusInactiveLong;
+                    summary += ClientStation.Strings.AllocationKeyStatusInactiveLong;
                 }
                 if (positionBuildUp)
                 {
                     summary += Environment.NewLine;
-                    summary += Strings.AllocationKeySummaryPositionBuildUp;
+                    summary += ClientStation.Strings.AllocationKeySummaryPositionBuildUp;
                 }
             }
             else if (((long)correlationType & (long)CorrelationTypes.TreatAsAllocationKey) > 0)
             {
-                summary += " " + Strings.AllocationKeySummary;
+                summary += " " + ClientStation.Strings.AllocationKeySummary;
 
                 if (positionBuildUp)
                 {
                     summary += Environment.NewLine;
-                    summary += Strings.AllocationKeySummaryPositionBuildUp;
+                    summary += ClientStation.Strings.AllocationKeySummaryPositionBuildUp;
                 }
             }
         }
