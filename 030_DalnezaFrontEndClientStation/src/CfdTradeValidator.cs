@@ -135,7 +135,7 @@ namespace Dalneza.FrontEnd.ClientStation
             switch (inputFormat)
             {
                 case AmountInputFormat.Integer:
-                    format = string.Format(Strings.ValidationErrorAmountIsBelowMinimumSize2, Formatting.FormatAmount(minAmount), UIHelper.GetUnitText(instrument));
+                    format = string.Format(Strings.ValidationErrorAmountIsBelowMinimumSize2, Formatting.FormatAmount(minAmount), UIHelper.GetUnitText(instrument, string.Empty, LabelFormat.None, false));
                     break;
                 case AmountInputFormat.Tick:
                     var min = GetMinimum(minAmount, inputFormat, priceFactor, tickSize, price);
@@ -179,9 +179,9 @@ namespace Dalneza.FrontEnd.ClientStation
                 case AmountInputFormat.Tick:
                     // Rounded up so the shown minimum, once entered, is not below the real one:
                     // 12.3 per tick is shown as 13.
-                    return Math.Ceiling(AmountHelper.Convert(minAmount, AmountInputFormat.Integer, inputFormat, priceFactor, tickSize, price));
+                    return Math.Ceiling(AmountHelper.Convert(minAmount, AmountInputFormat.Integer, inputFormat, priceFactor, tickSize, price, false));
                 case AmountInputFormat.Nominal:
-                    return Math.Ceiling(AmountHelper.Convert(minAmount, AmountInputFormat.Integer, inputFormat, priceFactor, tickSize, price));
+                    return Math.Ceiling(AmountHelper.Convert(minAmount, AmountInputFormat.Integer, inputFormat, priceFactor, tickSize, price, false));
                 default:
                     return Double.NaN;
             }

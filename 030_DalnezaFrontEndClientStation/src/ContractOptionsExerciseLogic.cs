@@ -840,7 +840,7 @@ namespace Dalneza.FrontEnd.ClientStation
                             IsExercise = true
                         };
 
-                    var orderDetails = new ApproveOrderTradeEventArgs(approvalHelper, Account, Instrument, null, tradeData, null, null);
+                    var orderDetails = new ApproveOrderTradeEventArgs(approvalHelper, Account, Instrument, null, tradeData, null, null, false);
 
                     // Handlers run synchronously, and their choices are read from orderDetails and
                     // the helper afterwards.

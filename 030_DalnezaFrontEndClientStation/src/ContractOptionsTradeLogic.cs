@@ -172,7 +172,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		{
 			// Only data for this ticket's instrument and account is taken; updates for other
 			// subscriptions are ignored.
-			if ((e.Data != null) && NetOrdersAlerter.NetOrdersMatches(e.Data, Instrument, null, Account))
+			if ((e.Data != null) && Netting.NetOrdersAlerter.NetOrdersMatches(e.Data, Instrument, null, Account))
 				NetOrders = e.Data.NetOrders;
 		}
 

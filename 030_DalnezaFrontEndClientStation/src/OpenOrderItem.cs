@@ -1900,7 +1900,7 @@ namespace Dalneza.FrontEnd.ClientStation
       bool changed = false;
 
       if (result == null)
-        result = ClientStation.ValidationResult.Empty;
+        result = Dalneza.FrontEnd.ClientStation.ValidationResult.Empty;
 
       if (_validationResult != result)
       {
@@ -2199,7 +2199,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
     public IValidationResult ValidationResult
     {
-      get { return _validationResult ?? ClientStation.ValidationResult.Empty; }
+      get { return _validationResult ?? Dalneza.FrontEnd.ClientStation.ValidationResult.Empty; }
     }
 
     #endregion   

@@ -1309,7 +1309,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			string tooltip = UIHelper.GetSourceAttributionDescriptionTooltip(Controller.Items.TradeLogic.DisplayExchangeId).Replace(Environment.NewLine, string.Empty);
 			_infomationDetails.SetToolTip("BidAsk", tooltip);
 
-		    IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+		    IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
 		    if (primary != null)
 		    {
 		        _infomationDetails.SetCurrency("CostIfFilled", primary.Cost, 2, 2);
@@ -1321,7 +1321,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		protected virtual void SetEstimatedTotalAndNominal()
 		{
-            IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+            IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
             if (primary != null)
             {
                 // An invalid primary price shows a placeholder text instead of amounts.
@@ -2344,13 +2344,13 @@ namespace Dalneza.FrontEnd.ClientStation
 		    {
 		        case nameof(tradeLogic.Instrument):
 		            if (_labelAmount != null)
-		                _uiHelper.SetAmountLabel(_labelAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedLimitOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedLimitOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedLimitOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedStopOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedStopOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedStopOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedOcoOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedOcoOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedOcoOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            break;
 		        case nameof(tradeLogic.PositionBuildUp):
 		        case nameof(tradeLogic.AllocationKey):
@@ -2513,7 +2513,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 
 				bool instrumentSupportsTakeProfit = Controller.Items.Instrument != null ? Controller.Items.Instrument.SupportsOrderType(OrderType.Limit, Controller.Items.TradeLogic.TradeSubType) : false;
-				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? OrderTradeLogic.IncludeStopOrders(Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType)) : false;
+				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? Dalneza.FrontEnd.ClientStation.OrderTradeLogic.IncludeStopOrders(Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType)) : false;
 
 				bool takeProfitExisting = (OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.OrderId != 0);
 				bool takeProfitIsClosePosition = takeProfitExisting && OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.CorrelationType == CorrelationTypes.CloseOut;
@@ -2884,7 +2884,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		        case "Instrument":
 		            break;
                 case "TotalOrNomialValue":
-                   IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+                   IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
                    if (primary != null)
                    {
                        _infomationDetails.SetCurrency("EstimatedNominalValue", primary.TotalOrNominalValue, 2, 2);
@@ -3159,7 +3159,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		private void ContextMenuModule_OnClick(object sender, System.EventArgs e)
 		{
-            UIHelper.LaunchModule(sender as ToolStripMenuItem, Controller.Items.Instrument, Controller.Items.AllocationKey, Controller.Items.Account, 0, ModuleStatistics, Helpers.ModuleLaunchHelper.LocationOf(this), selectedClientId: _accountSelector.SelectedClientId);
+            UIHelper.LaunchModule(sender as ToolStripMenuItem, Controller.Items.Instrument, Controller.Items.AllocationKey, Controller.Items.Account, 0, ModuleStatistics, Helpers.ModuleLaunchHelper.LocationOf(this), clientId: _accountSelector.SelectedClientId);
         }
 
 		private void ContextMenuSelectInstrument_OnClick(object sender, System.EventArgs e)
