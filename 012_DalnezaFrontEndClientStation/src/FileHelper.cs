@@ -18,6 +18,9 @@ namespace Dalneza.FrontEnd.ClientStation {
 	/// IO errors
 	/// </summary>
 	public static class FileHelper {
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
+		private static ILog Log => ClientStation.Log;
+
 		/// <summary>
 		/// 	<para> Copies an existing file to a new file.  Overwriting a file of the same name is allowed.</para>
 		/// </summary>
