@@ -329,6 +329,26 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
+		/// <summary>
+		/// Starts the positions and orders part of the initialization: asks the cache for the open
+		/// orders, and PositionsAndOrdersCacheOrdersListUpdated carries on with EndPAndOInitialize
+		/// once they are there.
+		/// </summary>
+		protected void BeginPAndOInitialization()
+		{
+			if (_positionsAndOrdersCache == null)
+				return;
+
+			CacheResult result = !string.IsNullOrEmpty(_cacheAccount?.AccountId)
+				? _positionsAndOrdersCache.RefreshOrdersList(_cacheAccount.AccountId, PositionsAndOrdersCacheOrdersListUpdated)
+				: _positionsAndOrdersCache.RefreshOrdersList(ServerConnection.ClientId, PositionsAndOrdersCacheOrdersListUpdated);
+			if (result == CacheResult.Error || result == CacheResult.NoAccess)
+			{
+				ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
+				ClientStation.Log.Warn("OrderFormBase:BeginPAndOInitialization(): Unable to refresh order list. Cache result = " + result);
+			}
+		}
+
 		protected virtual void EndPAndOInitialize()
 		{
 			// Cancelling stops initialization. The cancel handler sets CancelInProgress before
@@ -378,13 +398,13 @@ namespace Dalneza.FrontEnd.ClientStation
 				}
 				else if (_errorCode != 0)
 				{
-					ShellShowMessage(UIHelper.GetServerErrorCodeText(_errorCode), MessageDisplaySeverity.Alert);
+					ShellShowMessage(UIHelper.GetServerErrorCodeText(_errorCode), UserMessageType.Error);
 				}
 			}
 			catch (ClientStationException ex)
 			{
 				_log.Warn("OrdersFormBase.EndPAndOInitialize() - initialization failed", ex);
-				ShellShowMessage(ex.Message, MessageDisplaySeverity.Alert);
+				ShellShowMessage(ex.Message, UserMessageType.Error);
 			}
 			catch (Exception ex)
 			{
@@ -808,7 +828,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				case CacheResult.CachedPositionsListIsBeingRefreshed:
 					break;
 				default:
-					ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, MessageDisplaySeverity.Alert);
+					ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
 					ClientStation.Log.Warn("OrderFormBase:RefreshPositionsList(): Unable to refresh position list. Cache result = " + result);
 					break;
 			}
@@ -1131,7 +1151,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		private void NetOrdersAlerterUserError(object sender, ErrorMessageEventArgs e)
 		{
-			ShellShowMessage(e.Message, MessageDisplaySeverity.Alert);
+			ShellShowMessage(e.Message, UserMessageType.Error);
 		}
 
 		private void InitializeValidation()
@@ -1149,7 +1169,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A null or empty ErrorMessage parameter shows nothing.
 			if ((Parameters["ErrorMessage"] != null) && (Parameters["ErrorMessage"] != ""))
 			{
-				ShellShowMessage(Parameters["ErrorMessage"], MessageDisplaySeverity.Alert);
+				ShellShowMessage(Parameters["ErrorMessage"], UserMessageType.Error);
 			}
 		}
 		
@@ -1289,7 +1309,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			string tooltip = UIHelper.GetSourceAttributionDescriptionTooltip(Controller.Items.TradeLogic.DisplayExchangeId).Replace(Environment.NewLine, string.Empty);
 			_infomationDetails.SetToolTip("BidAsk", tooltip);
 
-		    IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+		    IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
 		    if (primary != null)
 		    {
 		        _infomationDetails.SetCurrency("CostIfFilled", primary.Cost, 2, 2);
@@ -1301,7 +1321,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		protected virtual void SetEstimatedTotalAndNominal()
 		{
-            IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+            IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
             if (primary != null)
             {
                 // An invalid primary price shows a placeholder text instead of amounts.
@@ -1482,7 +1502,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					if (ModuleProperties.OrderId == 0 && Controller.Items.Instrument != null && ModuleProperties.OrderMode == OrderTradeLogicMode.Primary)
 					{
 						PriceDistanceData pdd = ((IShell)Shell).Instruments.GetPriceDistanceData(Controller.Items.Instrument);
-						bool prefillRealtedOrders = pdd != null && pdd.PrefillRelatedOrdersForOrders && Controller.Items.Instrument.GetOrderRelationTypes(Controller.Items.TradeSubType).IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+						bool prefillRealtedOrders = pdd != null && pdd.PrefillRelatedOrdersForOrders && Controller.Items.Instrument.GetOrderRelationTypes(Controller.Items.TradeSubType).HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 						Controller.Items.Mode = ModuleProperties.OrderMode = prefillRealtedOrders
 						                                                     	? OrderTradeLogicMode.IfDoneOco
 						                                                     	: OrderTradeLogicMode.Primary;
@@ -1640,7 +1660,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		private void ShowUnsupportedInstrumentErrorMessage(string symbol)
 		{
 			string text = string.Format(ClientStation.Strings.ErrorUnsupportedInstrument1, symbol);
-			ShellShowMessage(text, MessageDisplaySeverity.Alert);
+			ShellShowMessage(text, UserMessageType.Error);
 		}
 
 		private void CreateRemainingOrders()
@@ -1726,7 +1746,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				item.OrderDuration = ModuleProperties.OrderPrimary.OrderDuration;
 			if (item.OrderType == OrderType.StopLimitOrder && !PriceHelper.IsNaNOrAutoSuggestPriceValue(ModuleProperties.OrderPrimary.StopLimitPrice))
 				item.PriceLevel2 = ModuleProperties.OrderPrimary.StopLimitPrice;
-			if (item.OrderType.IsSet(OrderType.IsTrailingStopOrderType))
+			if (item.OrderType.HasFlag(OrderType.IsTrailingStopOrderType))
 			{
 				if (!PriceHelper.IsNaNOrAutoSuggestPriceValue(ModuleProperties.OrderPrimary.TrailingStopPriceChangeThreshold))
 					item.TrailingStopPriceChangeThreshold = ModuleProperties.OrderPrimary.TrailingStopPriceChangeThreshold;
@@ -1850,7 +1870,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				else
 				{
 					_positionCacheHelper.StopTimer();
-					ShellShowMessage(errorMessage, MessageDisplaySeverity.Alert);
+					ShellShowMessage(errorMessage, UserMessageType.Error);
 				}
 				UpdateTradeSummary();
 				ForceDisable();
@@ -2048,7 +2068,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					if (((IShell)Shell).IsFeatureEnabled(ClientStationFeature.OptionTradeMaker))
 						TradeMakerRelated = true;
 
-					ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, MessageDisplaySeverity.Warning);
+					ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, UserMessageType.Warning);
 				}
 
 				// The position item is activated last, after all its fields and related orders are
@@ -2082,7 +2102,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (((IShell)Shell).IsFeatureEnabled(ClientStationFeature.OptionTradeMaker))
 					TradeMakerRelated = true;
 
-				ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, MessageDisplaySeverity.Warning);
+				ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, UserMessageType.Warning);
 			}
 			int relatedOrderId = orderInfo.RelatedOrderId;
 			int relatedSecondOrderId = orderInfo.RelatedSecondOrderId;
@@ -2283,7 +2303,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		                if (!FindAndValidatePosition(Controller.Items.Position.OrderId, out errorMessage))
 		                {
 		                    ForceDisable();
-		                    ShellShowMessage(errorMessage, MessageDisplaySeverity.Alert);
+		                    ShellShowMessage(errorMessage, UserMessageType.Error);
 		                    _positionCacheHelper.StartTimer();
 		                }
 		                else
@@ -2324,13 +2344,13 @@ namespace Dalneza.FrontEnd.ClientStation
 		    {
 		        case nameof(tradeLogic.Instrument):
 		            if (_labelAmount != null)
-		                _uiHelper.SetAmountLabel(_labelAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedLimitOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedLimitOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedLimitOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedStopOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedStopOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedStopOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            if (_labelRelatedOcoOrderAmount != null)
-		                _uiHelper.SetAmountLabel(_labelRelatedOcoOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText);
+		                _uiHelper.SetAmountLabel(_labelRelatedOcoOrderAmount, tradeLogic.Instrument, _labelAmountDefaultText, false);
 		            break;
 		        case nameof(tradeLogic.PositionBuildUp):
 		        case nameof(tradeLogic.AllocationKey):
@@ -2489,11 +2509,11 @@ namespace Dalneza.FrontEnd.ClientStation
 				// For a position, the take-profit relation comes from CreateRelatedPositionClose
 				// and the stop relation holds unless the owner uses intraday netting. For a new
 				// order, both come from the if-done relation flags.
-				bool updateRelatedLimit = isPosition ? supportedOrderRelations.IsSet(OrderRelationTypes.CreateRelatedPositionClose) : supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneIfTouched2);
-				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+				bool updateRelatedLimit = isPosition ? supportedOrderRelations.HasFlag(OrderRelationTypes.CreateRelatedPositionClose) : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneIfTouched2);
+				bool updateRelatedStop = isPosition ? !Controller.Items.IsOwnerInIntradayNettingMode : supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
 
 				bool instrumentSupportsTakeProfit = Controller.Items.Instrument != null ? Controller.Items.Instrument.SupportsOrderType(OrderType.Limit, Controller.Items.TradeLogic.TradeSubType) : false;
-				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType).IncludeStopOrders() : false;
+				bool instrumentSupportsStopLoss = Controller.Items.Instrument != null ? Dalneza.FrontEnd.ClientStation.OrderTradeLogic.IncludeStopOrders(Controller.Items.Instrument.GetOrderTypes(Controller.Items.TradeLogic.TradeSubType)) : false;
 
 				bool takeProfitExisting = (OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.OrderId != 0);
 				bool takeProfitIsClosePosition = takeProfitExisting && OrdersFormBaseUIAdapters.OrderSecondaryTakeProfitUIAdapter.OpenOrderItem.CorrelationType == CorrelationTypes.CloseOut;
@@ -2753,8 +2773,8 @@ namespace Dalneza.FrontEnd.ClientStation
 			bool primaryMarketOrder = Controller.Items.OrderPrimary != null && Controller.Items.OrderPrimary.OrderType.IsMarketOrder();
 
 			showNoRelatedOrders &= Controller.Items.Instrument != null && !OrderModeLocked;
-            showRelatedProfitsOrders &= Controller.Items.Instrument != null && !OrderModeLocked && supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot);
-			showRelatedToCoverOrders &= Controller.Items.Instrument != null && !OrderModeLocked && !primaryMarketOrder && supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneIfTouched2);
+            showRelatedProfitsOrders &= Controller.Items.Instrument != null && !OrderModeLocked && supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot);
+			showRelatedToCoverOrders &= Controller.Items.Instrument != null && !OrderModeLocked && !primaryMarketOrder && supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneIfTouched2);
 
 			// An algorithmic primary order turns off every related-order choice. This runs after
 			// the other rules, so it overrides them.
@@ -2782,7 +2802,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					break;
 				case OrderTradeLogicMode.IfDoneOco:
 					relatedOrderSelection = RelatedOrderSelection.LimitAndStop;
-					showPanelIfDoneOrders = supportedOrderRelations.IsSet(OrderRelationTypes.CreateIfDoneOco1TradingBot) && showRelatedOrders;
+					showPanelIfDoneOrders = supportedOrderRelations.HasFlag(OrderRelationTypes.CreateIfDoneOco1TradingBot) && showRelatedOrders;
 					showPanelOcoOrder = false;
 					break;
 				case OrderTradeLogicMode.Oco:
@@ -2864,7 +2884,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		        case "Instrument":
 		            break;
                 case "TotalOrNomialValue":
-                   IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, isPosition: false);
+                   IOpenOrderItem primary = Controller.Items.Get(OrderItemType.Primary, create: false);
                    if (primary != null)
                    {
                        _infomationDetails.SetCurrency("EstimatedNominalValue", primary.TotalOrNominalValue, 2, 2);
@@ -3139,7 +3159,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		private void ContextMenuModule_OnClick(object sender, System.EventArgs e)
 		{
-            UIHelper.LaunchModule(sender as ToolStripMenuItem, Controller.Items.Instrument, Controller.Items.AllocationKey, Controller.Items.Account, 0, ModuleStatistics, Helpers.ModuleLaunchHelper.LocationOf(this), selectedClientId: _accountSelector.SelectedClientId);
+            UIHelper.LaunchModule(sender as ToolStripMenuItem, Controller.Items.Instrument, Controller.Items.AllocationKey, Controller.Items.Account, 0, ModuleStatistics, Helpers.ModuleLaunchHelper.LocationOf(this), clientId: _accountSelector.SelectedClientId);
         }
 
 		private void ContextMenuSelectInstrument_OnClick(object sender, System.EventArgs e)
