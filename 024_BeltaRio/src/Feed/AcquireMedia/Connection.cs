@@ -48,7 +48,7 @@ namespace BeltaRio.Feed.AcquireMedia
 
             // An account is only required for password authentication. Session authentication
             // takes its ids from the settings.
-            if (connectionSettings.AuthenticationType == SecuritySessionType.PasswordSecurityType)
+            if (connectionSettings.AuthenticationType == SessionTokenAuthType.None)
             {
                 if (connectionAccount == null)
                 {
@@ -113,7 +113,7 @@ namespace BeltaRio.Feed.AcquireMedia
             string userId = string.Empty;
             string password = string.Empty;
 
-            if(_connectionSettings.AuthenticationType == SecuritySessionType.PasswordSecurityType)
+            if(_connectionSettings.AuthenticationType == SessionTokenAuthType.None)
             {
                 userId = _connectionAccount.UserName;
                 password = _connectionAccount.Password;
@@ -295,7 +295,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 // five alerts give 9 < 10, so one more is allowed. AlertsCount is read live from
                 // the session each time.
                 retValue = HistoricSubscriptionAndStoryCount + AlertsCount < _connectionSettings.MaxNumberOfObjectsPerConnection;
-                if(retValue && NewsSubscriptionType.DalnezaAlerts == newsSubscriptionType)
+                if(retValue && NewsSubscriptionType.Streaming == newsSubscriptionType)
                 {
                     // Alert subscriptions must also stay below the server's alert limit, taken
                     // from TotalAllowed during Connect.

@@ -75,7 +75,7 @@ namespace BeltaRio.Feed.AcquireMedia
         {
             // Only username/password authentication opens one connection per credential. The token
             // modes open a single connection, hence the logged count of 1.
-            ServiceLocator.Instance.GetService<ILog>().Info(NewsLogEventId.NewsFeedProviderInitialConnectionCreation, "ConnectionManager is trying to create {0} connections to the News server.", _connectionSettings.AuthenticationType == AMAuthenticationType.UsernamePassword ? _connectionAccountList.Count : 1);
+            ServiceLocator.Instance.GetService<ILog>().Info(NewsLogEventId.NewsFeedProviderInitialConnectionCreation, "ConnectionManager is trying to create {0} connections to the News server.", _connectionSettings.AuthenticationType == SessionTokenAuthType.None ? _connectionAccountList.Count : 1);
             CreateConnections(null);
             // Throws when this pass connected nothing. That includes having no credentials
             // configured, and a timer pass already holding the creation lock so that this call
@@ -278,7 +278,7 @@ namespace BeltaRio.Feed.AcquireMedia
             try
             {
                 int connectionCreatedCount = 0;
-                if (_connectionSettings.AuthenticationType == AMAuthenticationType.UsernamePassword)
+                if (_connectionSettings.AuthenticationType == SessionTokenAuthType.None)
                 {
                     List<AMCredential> availableCredentials;
                     lock (_syncRoot)

@@ -5,7 +5,7 @@ namespace BeltaRio.Feed.AcquireMedia
     using System.Globalization;
     using System.Threading;
 
-    using AcquireMedia.NewsEdge.API.News;
+    using global::AcquireMedia.NewsEdge.API.News;
     using BeltaRio.Common;
     using Exception = BeltaRio.Feed.Common.Exception;
 
