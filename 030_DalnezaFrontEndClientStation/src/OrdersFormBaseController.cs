@@ -2,15 +2,9 @@ using System;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation.Core;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.Interfaces.Client;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Collections;
-using Dalneza.Mits2.CommunicationContracts;
-using Dalneza.Mits2.CommunicationContracts.Clients;
-using Dalneza.Mits2.CommunicationContracts.Events;
-using Dalneza.Mits2.CommunicationContracts.Messages;
 
 namespace Dalneza.FrontEnd.ClientStation
 {
@@ -393,7 +387,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 // (mask & X) == X holds only when every bit of X is set, not just one of them.
                 if (_items.IsOwnerInIntradayNettingMode == false && 
-                    (_items.SupportedOrderRelations & OrderRelationMask.TakeProfitStopLoss) == OrderRelationMask.TakeProfitStopLoss)
+                    (_items.SupportedOrderRelations & OrderRelationTypes.IfDoneOco) == OrderRelationTypes.IfDoneOco)
                 {
                     // BeginInit is paired with the state change so that the positions-list refresh
                     // is handled as a fresh initialization.
@@ -402,7 +396,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     _owner.Parameters.Account = _items.Account;
                     _owner.RefreshPositionsList(_owner.Parameters.Account);
                 }
-                else if((_items.SupportedOrderRelations & OrderRelationMask.OCO) == OrderRelationMask.OCO)
+                else if((_items.SupportedOrderRelations & OrderRelationTypes.OCO) == OrderRelationTypes.OCO)
                 {
                     _owner.Parameters.OrderId = 0;
                     _owner.ModuleProperties.OrderMode = OrderTradeLogicMode.Oco;
@@ -414,7 +408,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             
             _moduleHost.ShowMessage(null,
-                string.Format(Strings.OrderWasClosed1, e.Value), MessageType.Info);
+                string.Format(Core.Strings.OrderWasClosed1, e.Value), MessageType.Info);
         }
 
         /// <summary>
@@ -431,7 +425,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (!_moduleHost.IsShowingMessage(null))
             {
-                _moduleHost.ShowMessage(null, Strings.OrdersWereChanged, MessageType.Info);
+                _moduleHost.ShowMessage(null, Core.Strings.OrdersWereChanged, MessageType.Info);
             }
             RaiseUpdateUI();
             RaisePopulateFields();
@@ -461,13 +455,13 @@ namespace Dalneza.FrontEnd.ClientStation
 
             switch (e.MessageType)
             {
-                case ServerCommunication.MessageType.Info:
+                case MessageType.Info:
                     messageType = MessageType.Info;
                     break;
-                case ServerCommunication.MessageType.Warning:
+                case MessageType.Warning:
                     messageType = MessageType.Warning;
                     break;
-                case ServerCommunication.MessageType.Error:
+                case MessageType.Error:
                     messageType = MessageType.Error;
                     break;
                 default:
