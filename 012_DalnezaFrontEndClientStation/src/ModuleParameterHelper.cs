@@ -922,7 +922,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     symbol = parameters.Symbol;
                 }
 
-                instrumentTypes = instruments.GetInstrumentTypes(parameters.ContractType, symbol, checkCompatible: true);
+                instrumentTypes = instruments.GetInstrumentTypes(parameters.ContractType, symbol, onlyReturnPrimaryType: true);
             }
 
             return instrumentTypes;
@@ -1009,11 +1009,11 @@ namespace Dalneza.FrontEnd.ClientStation
                     InstrumentTypes instrumentType = InstrumentTypes.NoTypes;
                     if (parameters.IsSymbolValid)
                     {
-                        instrumentType = shell.Instruments.GetInstrumentTypes(parameters.ContractType, parameters.Symbol, checkCompatible: true);
+                        instrumentType = shell.Instruments.GetInstrumentTypes(parameters.ContractType, parameters.Symbol, onlyReturnPrimaryType: true);
                     }
                     else
                     {
-                        instrumentType = shell.Instruments.GetInstrumentTypes(parameters.ContractType, null, checkCompatible: true);
+                        instrumentType = shell.Instruments.GetInstrumentTypes(parameters.ContractType, null, onlyReturnPrimaryType: true);
                     }
 
                     if (instrumentType != InstrumentTypes.NoTypes)

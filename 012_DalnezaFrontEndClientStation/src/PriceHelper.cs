@@ -1,4 +1,5 @@
 using System;
+using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Real = System.Double;

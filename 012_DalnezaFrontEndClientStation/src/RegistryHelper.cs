@@ -1026,7 +1026,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			{
 				// A 64-bit process is pointed at Wow6432Node so it reads and writes the same
 				// machine settings that a 32-bit process sees under Software.
-				if (Util.Is64BitProcess())
+				if (Util.Is64BitProcess)
 				{
 					return LocalMachineMainKey64;
 				}

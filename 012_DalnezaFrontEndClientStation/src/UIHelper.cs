@@ -14,6 +14,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.Utils;
+using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
@@ -24,6 +25,7 @@ namespace Dalneza.FrontEnd.ClientStation
     public static class UIHelper
     {
         private static ResourceHandler Resources => ClientStation.Resources;
+        private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 
         /// <summary>
         /// This is a sentinel word used by StripAcceleratorKeys to protect "&amp;&amp;" while
@@ -1070,7 +1072,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 			else if (orderParameters.OrderType == OrderType.Market)
 			{
-				tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyMarketButtonDuration1 : Strings.TooltipSellMarketButtonDuration1, StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, useDurationNameIfAvailable: true));
+				tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyMarketButtonDuration1 : Strings.TooltipSellMarketButtonDuration1, StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, longGtdFormat: true));
 			}
 			else if (orderParameters.OrderType == OrderType.Limit)
 			{
@@ -1079,11 +1081,11 @@ namespace Dalneza.FrontEnd.ClientStation
 				// check is exact, not tolerant.
 				if (double.IsNaN(estimatedCfdPrice) || estimatedCfdPrice == orderParameters.OrderPrice)
 				{
-					tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyLimitButtonDuration2 : Strings.TooltipSellLimitButtonDuration2, Formatting.FormatOrderPrice(orderParameters.OrderPrice, instrument), StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, useDurationNameIfAvailable: true));
+					tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyLimitButtonDuration2 : Strings.TooltipSellLimitButtonDuration2, Formatting.FormatOrderPrice(orderParameters.OrderPrice, instrument), StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, longGtdFormat: true));
 				}
 				else
 				{
-					tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyLimitButtonDuration3 : Strings.TooltipSellLimitButtonDuration3, Formatting.FormatOrderPrice(orderParameters.OrderPrice, instrument), StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, useDurationNameIfAvailable: true), Formatting.FormatMarketPrice(estimatedCfdPrice, instrument, isDmaPrice));
+					tooltip = string.Format(CultureInfo.CurrentCulture, (buySell == BuySellType.Buy) ? Strings.TooltipBuyLimitButtonDuration3 : Strings.TooltipSellLimitButtonDuration3, Formatting.FormatOrderPrice(orderParameters.OrderPrice, instrument), StringHelper.GetString(orderParameters.OrderDuration.Duration, orderParameters.OrderDuration.ExpiryDate, longGtdFormat: true), Formatting.FormatMarketPrice(estimatedCfdPrice, instrument, isDmaPrice));
 				}
 			}
 			else
@@ -2161,10 +2163,9 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                         break;
 
+                    // ExchangeTradedFund already includes the Stock (Shares) bit, so the
+                    // combination with Stock is this same case.
                     case InstrumentTypes.ExchangeTradedFund:
-                    // The switch uses exact values, so ExchangeTradedFund combined with Stock must
-                    // be listed on its own to get the fund icon.
-                    case InstrumentTypes.ExchangeTradedFund | InstrumentTypes.Stock:
                         resIconId = 1800;
                         break;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Core;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Types;
+using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

@@ -10,16 +10,19 @@ namespace Dalneza.FrontEnd.ClientStation
         Warning,
         Error,
 
-        // Further members the callers use.
-        Deactivated,
-        Failed,
-        Info,
-        Invalid,
-        Low,
-        NotRequested,
-        OK,
-        Success,
-        Valid,
-        Yellow,
+        // Further names the callers use. Names for "nothing wrong" are None, names for the
+        // three levels are aliases of them, so the highest-status rule keeps working.
+        Valid = None,
+        OK = None,
+        Success = None,
+        Info = Information,
+        Yellow = Warning,
+        Failed = Error,
+        Invalid = Error,
+
+        // Conditions that block an action like an error does; they rank above Error.
+        Deactivated = 4,
+        Low = 5,
+        NotRequested = 6,
     }
 }

@@ -56,6 +56,11 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
         /// <summary>
         /// Used to create an illusion of dynamically fast loading subscription destinations in a grid list etc.
         /// </summary>
+        private static ICollection<T> AsCollection(IEnumerable<T> items)
+        {
+            return items == null ? null : items as ICollection<T> ?? new List<T>(items);
+        }
+
         public virtual IEnumerable<T> ItemsInView
         {
             get
@@ -67,7 +72,7 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
             {
                 // Skips the assignment and the notice when the new sequence is equivalent to the
                 // current one.
-                if (Algorithms.AreEquivalent(_itemsInView, value)) { return; }
+                if (Algorithms.AreEquivalent(AsCollection(_itemsInView), AsCollection(value))) { return; }
                 _itemsInView = value;
                 //Tell the PropertyChanged delegate that we've just changed the collection to point somewhere else
                 //This doesn't mean the objects contained within the part of the list in view have all changed, 

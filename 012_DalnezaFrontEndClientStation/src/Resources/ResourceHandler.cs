@@ -166,6 +166,11 @@ namespace Dalneza.FrontEnd.ClientStation
             return GetIconAtIndex(GetIconIndex(iconId));
         }
 
+        public Icon GetIcon(IconId iconId)
+        {
+            return GetIcon((int)iconId);
+        }
+
         public Icon GetIconAtIndex(int index)
         {
             lock (_syncLock)

@@ -1079,5 +1079,8 @@ namespace Dalneza.FrontEnd.ClientStation.Resources
 		public string TooltipMaintenanceMarginImpactSell { get { return GetStringInternal("TooltipMaintenanceMarginImpactSell"); } }
 
 		public string MarginBasedOnMarketPrice { get { return GetStringInternal("MarginBasedOnMarketPrice"); } }
+
+		public string WhatIndexCaption { get { return GetStringInternal("WhatIndexCaption"); } }
+		public string WhatIndexPrompt { get { return GetStringInternal("WhatIndexPrompt"); } }
 	}
 }
