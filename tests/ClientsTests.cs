@@ -251,6 +251,36 @@ namespace Dalneza.Tests
                         Assert.Equal("USD", clientInformation.GetAccount("1001/USD").BaseCurrency);
                     });
 
+                    // Every service the connection registers is created on request; shared ones once.
+                    ui.Run(() =>
+                    {
+                        foreach (Type type in new[]
+                        {
+                            typeof(IChat), typeof(ITradeInfoSupport), typeof(IInstrumentCache), typeof(IPositionsAndOrdersCache), typeof(IMarginInfo),
+                            typeof(ITradeMakerSupport), typeof(IClientInformation), typeof(Dalneza.Mits2.Communication.Clients.ExchangeRates.IExchangeRateManager),
+                            typeof(Dalneza.Mits2.Communication.Clients.ExchangeRates.IExchangeRateCutPercentageManager), typeof(IOptionCache),
+                            typeof(IAlgorithmicOrderStrategiesCache), typeof(IDisclaimerSystem),
+                        })
+                        {
+                            object service = connection.GetService(type);
+                            Assert.True(type.IsInstanceOfType(service), type.Name);
+                            Assert.Same(service, connection.GetService(type));
+                        }
+                        foreach (Type type in new[]
+                        {
+                            typeof(Dalneza.Mits2.Communication.Clients.PriceFeed.IPriceFeed), typeof(IForexTrade),
+                            typeof(Dalneza.Mits2.Communication.Clients.ForexOptionsBoard.IForexOptionsBoardFeed), typeof(IContractFuturesTrade),
+                            typeof(IOptionTrade), typeof(IMutualFundsTrade), typeof(IStockTrade), typeof(ICfdTrade),
+                            typeof(Dalneza.Mits2.Communication.Clients.CashManagement.ICashManagement), typeof(Dalneza.Mits2.Communication.Clients.ExchangeRates.IExchangeRateFeed),
+                            typeof(IFuturesStrategiesTrade), typeof(IMultiLegOrderTrade), typeof(ICloudSettings),
+                        })
+                        {
+                            object service = connection.GetService(type);
+                            Assert.True(type.IsInstanceOfType(service), type.Name);
+                            Assert.NotSame(service, connection.GetService(type));
+                        }
+                    });
+
                     // The balance goes through the account's calculation entity (144), then AccountData2 (146).
                     BalanceReceivedEventArgs balance = null;
                     var balanceRead = new ManualResetEventSlim();
