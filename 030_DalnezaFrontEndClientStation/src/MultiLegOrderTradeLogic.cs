@@ -796,7 +796,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			var result = OrderApprovalResult.OK;
 			// Approval runs only when ConfirmAllTrades is set and a handler is attached; otherwise
 			// the order goes out at once.
-			if ((TradingSafetySettings & TradingSafetySettings.ConfirmAllTrades) != 0)
+			if ((TradingSafetySettings & TradingSafetyFlags.ConfirmAllTrades) != 0)
 			{
 				var handler = ApproveOrder;
 				if (handler != null)

@@ -55,7 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // Interest is hidden, not just blanked, for CFD instruments and for missing or invalid
             // instruments. The label is optional and may be null. tradeLogic itself must be
             // non-null.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -86,7 +86,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Same hiding rule as the order variant. Here validity always comes from the dealer
             // bid price type, whatever the order type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -112,7 +112,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Same hiding rule. Buy interest always takes its validity from the dealer ask price
             // type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -170,7 +170,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // Borrowing cost applies only to valid ExtBinary instruments on a Sell, when the
             // account has borrowing cost enabled and short trading is not disabled. Otherwise the
             // box and optional label are hidden. account must be non-null.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentType.ExtBinary ||
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentTypes.ExtBinary ||
                 tradeLogic.BuySell != BuySellType.Sell || !account.IsBorrowingCostEnabled || tradeLogic.Instrument.IsShortTradeDisabled)
             {
                 textboxBorrowingCost.Text = "-";
@@ -194,7 +194,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Unlike the order variant, this does not check BuySell, because it is always the sell
             // side. Validity comes from the dealer bid price type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentType.ExtBinary ||
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentTypes.ExtBinary ||
                 !account.IsBorrowingCostEnabled || tradeLogic.Instrument.IsShortTradeDisabled)
             {
                 textboxBorrowingCost.Text = "-";
