@@ -152,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation
         void DeletePriceDistanceData(InstrumentData instrument);
         PriceDistanceData GetDefaultPriceDistanceData(InstrumentTypes instrumentType);
         PriceDistanceData GetDefaultPriceDistanceData(InstrumentData instrument);
-        InstrumentData GetInstrument(InstrumentPersistData instrumentPersistData, InstrumentTypes types, InstrumentOptions options);
+        InstrumentData GetInstrument(InstrumentPersistData instrumentPersistData, InstrumentTypes types, InstrumentOptions options = InstrumentOptions.None);
         /// <summary>
         /// Returns the option root when the id refers to one, otherwise the instrument with the
         /// given uic.
@@ -165,8 +165,8 @@ namespace Dalneza.FrontEnd.ClientStation
         PriceDistanceData GetPriceDistanceData(InstrumentTypes instrumentType);
         PriceDistanceData GetPriceDistanceData(InstrumentData instrument);
         InstrumentDataList GetDerivedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
-        InstrumentDataList GetBaseInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
-        InstrumentDataList GetRelatedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter, InstrumentOptions options);
+        InstrumentDataList GetBaseInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter = InstrumentTypes.All, InstrumentOptions options = InstrumentOptions.None);
+        InstrumentDataList GetRelatedInstruments(InstrumentData instrument, InstrumentTypes instrumentTypesFilter = InstrumentTypes.All, InstrumentOptions options = InstrumentOptions.None);
 
         bool IsInstrumentGroup(InstrumentPersistData persistData);
         bool IsInstrumentGroupOrCollection(InstrumentPersistData persistData);
