@@ -13,7 +13,7 @@ namespace Dalneza.FrontEnd.Utils
         /// 2. Дубликаты будут удалены
         /// 3. Нулевые коллекции считаются пустыми
         /// </summary>
-        public static T[] Intersection<T>(ICollection<T> collection1, ICollection<T> collection2)
+        public static T[] Intersection<T>(this ICollection<T> collection1, ICollection<T> collection2)
         {
             List<T> res = new List<T>();
 
@@ -68,7 +68,7 @@ namespace Dalneza.FrontEnd.Utils
         /// A null collection1 gives an empty array and a null collection2 removes nothing; repeats
         /// are dropped, e.g. {1,2,2,3} minus {2} gives [1,3].
         /// </summary>
-        public static T[] Subtraction<T>(ICollection<T> collection1, ICollection<T> collection2)
+        public static T[] Subtraction<T>(this ICollection<T> collection1, ICollection<T> collection2)
         {
             List<T> res = new List<T>();
 
