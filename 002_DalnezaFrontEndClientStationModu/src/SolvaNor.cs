@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Dalneza.Fix.Dictionary.Enums.V4_2;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
@@ -15,7 +14,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
-using Strings = Dalneza.FrontEnd.ClientStation.Modules.TradeBlotterStrings;
+using Strings = Dalneza.FrontEnd.ClientStation.Modules.Strings;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -79,6 +78,22 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         public SolvaNor()
             : this(ClientStation.Services.GetService<IClientInformation>(), ClientStation.Services.GetService<ITradeInfoSupport>())
         {
+        }
+
+        public SolvaNor(IClientInformation clientInformation, ITradeInfoSupport tradeInfoSupport)
+        {
+            InitializeComponent();
+
+            _clientInformation = clientInformation;
+            _tradeInfoSupport = tradeInfoSupport;
+            _tradeDictionary = new Dictionary<string, TradeInfo>();
+            _elementInstruments = new Dictionary<int, InstrumentData>();
+            _moduleProperties = (ModuleProperties)Properties;
+
+            _datePeriodSelectorSimple.Initialize();
+            _tradeBlotterView.SetupFilterHighlightControl(_filterHighlightControl);
+            _tradeBlotterView.EditSettingsRequested += TradeBlotterView_EditSettingsRequested;
+            _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
         }
         protected override void Dispose(bool disposing)
         {
@@ -217,7 +232,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ClientStation.Strings.ContextMenuSettingsSubMenu + "...", ClientStation.Resources.GetIcon(20).ToBitmap(), ContextMenuDefaultSettings_OnClick
             );
             ToolStripMenuItem applySettings = new ToolStripMenuItem_WithClickCleanup(
-                TradeBlotterStrings.TradeBlotterApplySettingsToAll, null, ContextMenuApplySettingsToAll_OnClick
+                Strings.TradeBlotterApplySettingsToAll, null, ContextMenuApplySettingsToAll_OnClick
             );
             settingsSubMenu.DropDown.ImageList = menu.ImageList;
             settingsSubMenu.DropDownItems.AddRange(new ToolStripItem[] { settings, applySettings });
@@ -579,7 +594,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
 
             // The history request is capped at MaxRowCount rows.
-            _tradeInfoSupport.RefreshTradeInfoList(TradeInfoTypes.TradeHistory, fromDate, toDate, MaxRowCount, TradeInfo_TradeInfoUpdated);
+            _tradeInfoSupport.RefreshTradeInfoList(TradeInfoTypes.Trades, fromDate, toDate, MaxRowCount, TradeInfo_TradeInfoUpdated);
         }
 
         private InstrumentData GetInstrument(int key, Instrument instrument)
@@ -650,7 +665,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
 
             if (_clientAccountSelector.IsMultipleAccounts)
-                sb.AppendFormat(Strings.AccountFilterCaption1, _clientAccountSelector.SelectedAccount.GetString());
+                sb.AppendFormat(Strings.AccountFilterCaption1, StringHelper.GetString(_clientAccountSelector.SelectedAccount));
 
             // Data period.
             DateTime fromPeriod;
@@ -1002,7 +1017,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // 
             this._tradeBlotterView.CurrentFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             resources.ApplyResources(this._tradeBlotterView, "_tradeBlotterView");
-            this._tradeBlotterView.HighlightDuration = Controls.Grid.View.Formatter.ItemHighlightDuration.Medium;
+            this._tradeBlotterView.HighlightDuration = Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter.ItemHighlightDuration.Medium;
             this._tradeBlotterView.HighlightFade = true;
             this._tradeBlotterView.Name = "_tradeBlotterView";
             // 
@@ -1070,7 +1085,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             private const string FromCustomDatePersistKey = "FromDate";
             private const string ToCustomDatePersistKey = "ToDate";
             private const string SelectedDatesRangePersistKey = "SelectedDatesRange";
-            private const Controls.Grid.View.Formatter.ItemHighlightDuration DefaultHighlightDuration = Controls.Grid.View.Formatter.ItemHighlightDuration.Medium;
+            private const Controls.Grid.View.Formatter.ItemHighlightDuration DefaultHighlightDuration = Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter.ItemHighlightDuration.Medium;
             //------------------------------- PERSISTED VALUES (and Defaults)////////////////////////////
             private int _clientId;
             private string _account;

@@ -1,6 +1,4 @@
-using Dalneza.FrontEnd.ClientStation.Host;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
-using Dalneza.FrontEnd.ClientStation.Modules.TradeBlotter;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -101,7 +99,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 {
                     opt = new ContractParameters(
                         TradeInfo.PutCallType, TradeInfo.ExpiryDate, TradeInfo.StrikePrice,
-                        (ExpirationCut)InstrumentCutTypeIndex.NewYork, TradeInfo.LowerBarrier, TradeInfo.UpperBarrier,
+                        ExpirationCut.NewYork, TradeInfo.LowerBarrier, TradeInfo.UpperBarrier,
                         0, InstrumentData.GetForexOptionStrategyType(InstrumentType, TradeInfo.PutCallType));
                 }
                 else if (InstrumentType == InstrumentTypes.Forward)
@@ -216,7 +214,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             {
                 // Position and order numbers apply only to trade rows. Other trade info types
                 // always yield null here.
-                if (_tradeInfo.Type != TradeInfoTypes.Trade)
+                if (_tradeInfo.Type != TradeInfoTypes.Trades)
                     return null;
                 // The trade Id doubles as the position number. 0 and -1 are treated as unset.
                 if (_tradeInfo.Id == 0 || _tradeInfo.Id == -1)
@@ -230,7 +228,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         {
             get
             {
-                if (_tradeInfo.Type != TradeInfoTypes.Trade)
+                if (_tradeInfo.Type != TradeInfoTypes.Trades)
                     return null;
                 if (_tradeInfo.SourceOrderId == 0 || _tradeInfo.SourceOrderId == -1)
                     return null;
@@ -375,7 +373,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             if (_instrumentData == null || !_instrumentData.IsValid)
                 return _tradeInfo.Price;
             if ((PriceAid.GetFormatFlagsFromInstrumentData(_instrumentData) &
-                InstrumentFormatFlags.ShowInPercent) > 0)
+                PriceFormatFlags.Percentage) > 0)
                 return _tradeInfo.Price / 100.0;
             return _tradeInfo.Price;
         }

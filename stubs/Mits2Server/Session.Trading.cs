@@ -46,6 +46,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgPriceSubscribeEx:
 					HandlePriceFeed(handle, body);
 					break;
+				case MessageTypes.msgTradeBlotterSubscr:
+					HandleBlotter(body);
+					break;
 			}
 		}
 

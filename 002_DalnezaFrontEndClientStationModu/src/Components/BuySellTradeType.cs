@@ -53,7 +53,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         }
 
         /// <summary>
-        /// With TradeType None only the sides are compared. Otherwise only the trade types are
+        /// With TradeType Normal only the sides are compared. Otherwise only the trade types are
         /// compared, and the side is ignored.
         /// </summary>
         public bool Equals(BuySellTradeType other)
@@ -63,7 +63,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 return false;
             }
 
-            if (TradeType == TradeType.None)
+            if (TradeType == TradeType.Normal)
             {
                 return BuySellType == other.BuySellType;
             }

@@ -132,10 +132,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 var buySellTradeType = (BuySellTradeType)propertyValue;
                 switch (buySellTradeType.TradeType)
                 {
-                    case TradeType.Trade:
+                    case TradeType.Normal:
                         return StringHelper.GetStringPastTense(buySellTradeType.BuySellType);
                     case TradeType.Exercise:
-                    case TradeType.Assign:
+                    case TradeType.Assigned:
                         return StringHelper.GetStringPastTense(buySellTradeType.TradeType);
                     default:
                         return null;
@@ -168,11 +168,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 var buySellTradeType = (BuySellTradeType)propertyValue;
                 switch (buySellTradeType.TradeType)
                 {
-                    case TradeType.Trade:
+                    case TradeType.Normal:
                         var buySellDetailFormatter = new BuySellDetailFormatter();
                         return buySellDetailFormatter.FormatValue(buySellTradeType.BuySellType, tradeBlotterItem);
                     case TradeType.Exercise:
-                    case TradeType.Assign:
+                    case TradeType.Assigned:
                         var assignedExercisedDetailFormatter = new AssignedExercisedDetailFormatter();
                         return assignedExercisedDetailFormatter.FormatValue(buySellTradeType.TradeType, tradeBlotterItem);
                     default:
