@@ -2163,9 +2163,10 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                         break;
 
-                    // ExchangeTradedFund already includes the Stock (Shares) bit, so the
-                    // combination with Stock is this same case.
                     case InstrumentTypes.ExchangeTradedFund:
+                    // The switch uses exact values, so ExchangeTradedFund combined with Stock must
+                    // be listed on its own to get the fund icon.
+                    case InstrumentTypes.ExchangeTradedFund | InstrumentTypes.Stock:
                         resIconId = 1800;
                         break;
 
