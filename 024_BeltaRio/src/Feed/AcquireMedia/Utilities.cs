@@ -210,7 +210,7 @@ namespace BeltaRio.Feed.AcquireMedia
 
         /// <summary>
         /// First adds the mapped value of every ForexMap key found anywhere in the headline. It
-        /// then treats each six-character word, or seven-character word with '/' or '-' in position
+        /// then treats each upper-case six-character word, or seven-character word with '/' or '-' in position
         /// 3, as a pair, so "EUR/USD," yields EURUSD.
         /// </summary>
         static string RetrieveForexAssets(string headline)
@@ -228,7 +228,7 @@ namespace BeltaRio.Feed.AcquireMedia
             }
 
             // foreach not yet known assets
-            string[] headlineWords = headlineUpperCase.Split(' ');
+            string[] headlineWords = headline.Split(' ');
             foreach (string word in headlineWords)
             {
                 // Trailing punctuation is stripped so that words such as "EURUSD," still have

@@ -47,7 +47,7 @@
         </xsl:choose>
       </xsl:if>
       <xsl:if test="$showDate"><div class="date"><xsl:value-of select="concat(translate(xn:date, 'T', ' '), ' ', xn:wire)" /></div></xsl:if>
-      <xsl:if test="$showBody"><div class="body"><xsl:copy-of select="xn:body/node()" /></div></xsl:if>
+      <xsl:if test="$showBody"><div class="body"><xsl:apply-templates select="xn:body/node()" mode="body" /></div></xsl:if>
       <xsl:if test="$showOpenReportLink and helper:HasReportLink()">
         <a class="report" href="{helper:GetReportLink()}"><xsl:value-of select="helper:GetString('OpenReportLinkText')" /></a>
       </xsl:if>
@@ -129,6 +129,11 @@
         </div>
       </xsl:if>
     </div>
+  </xsl:template>
+
+  <!-- The body's markup, copied without the story's namespace declarations. -->
+  <xsl:template match="*" mode="body">
+    <xsl:element name="{local-name()}"><xsl:copy-of select="@*" /><xsl:apply-templates mode="body" /></xsl:element>
   </xsl:template>
 
   <xsl:template name="section">
