@@ -1,4 +1,5 @@
 using System;
+using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Real = System.Double;
@@ -11,6 +12,8 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public static class PriceHelper
     {
+		private static IShell Shell => ClientStation.Shell;
+
 		// StopLimitPriceTickDistance used to calculate default StopLimitPrice for stop-limit orders
         private const int StopLimitPriceTickDistance = 10;
         private const int FuturesStopLimitPriceTickDistance = 3;

@@ -6,14 +6,11 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Authentication;
-using Dalneza.FrontEnd.ClientStation.Plugin.Configurator;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.Mits2.Client.ClientStation.FrontEnd.Customization;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Version;
 using log4net;
 using IConnection=Dalneza.Mits2.Communication.Clients.IConnection;
 
@@ -401,27 +398,6 @@ namespace Dalneza.FrontEnd.ClientStation
             }
         }
 
-        private class WebModuleItem
-        {
-            public string ModuleName { get; private set; }
-            public bool Succeeded { get; set; }
-            public bool Failed { get; set; }
-            public bool Launched { get; set; }
-            public WebModuleItem(string moduleName)
-            {
-                this.ModuleName = moduleName;
-                this.Succeeded = false;
-                this.Failed = false;
-            }
-
-            public void ResetState()
-            {
-                this.Succeeded = false;
-                this.Failed = false;
-                this.Launched = false;
-            }
-        }
-
         /// <summary>
         /// Runs after each pre-launch web module reports back. It returns early while any item has
         /// neither succeeded nor failed, so the login result is set only once every item has
@@ -557,7 +533,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 foreach (var module in modules)
                 {
                     // Only Protective modules that launch as shell modules are pre-launched.
-                    if ((module.ModuleTypeId == Plugin.ClientModuleType.Protective) && module.LaunchAsShellModule())
+                    if ((module.ModuleTypeId == ClientModuleType.Protective) && module.LaunchAsShellModule())
                     {
                         // Single sign-on modules are added only when the connection authenticates
                         // with a communication security verification code. Other modules in the

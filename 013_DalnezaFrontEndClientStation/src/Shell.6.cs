@@ -8,12 +8,12 @@ using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Resources;
 using Dalneza.FrontEnd.ClientStation.Resources.Shell;
+using Strings = Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
 using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.EventArgs;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Syncfusion.Windows.Forms.Tools;
 

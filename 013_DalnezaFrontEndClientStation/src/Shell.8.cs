@@ -8,12 +8,10 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
-using Dalneza.FrontEnd.ClientStation.LoginFlow;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication;
-using Dalneza.Mits2.Communication.ClientServices;
 using Syncfusion.Windows.Forms.Tools;
 using log4net;
 using ShellStrings = Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
@@ -335,7 +333,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// coordinates before hit-testing the tab headers.
 			Point pt = tabViews.PointToClient(new Point(e.X, e.Y));
 
-			TabPageAdv pageHit = UIHater.GetTabPageAdvByPoint(tabViews, pt);
+			TabPageAdv pageHit = tabViews.GetTabPageAdvByPoint(pt);
 
 			if (pageHit != null)
 			{
@@ -356,7 +354,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				// Mouse event coordinates are already client-relative, so no conversion is needed
 				// here, unlike in DragOver.
 				Point pt = new Point(e.X, e.Y);
-				TabPageAdv pageHit = UIHater.GetTabPageAdvByPoint(tabViews, pt);
+				TabPageAdv pageHit = tabViews.GetTabPageAdvByPoint(pt);
 				if (pageHit != null)
 				{
 					pageHit.Closing -= new TabPageAdvClosingEventHandler(tabPage_Closing);

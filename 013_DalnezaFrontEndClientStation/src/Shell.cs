@@ -14,26 +14,18 @@ using System.Windows.Forms;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
-using Dalneza.FrontEnd.ClientStation.Applications;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.Menus.MruMenus;
-using Dalneza.FrontEnd.ClientStation.ModuleExtensions;
 using Dalneza.FrontEnd.ClientStation.Modules;
-using Dalneza.FrontEnd.ClientStation.Modules.Args;
-using Dalneza.FrontEnd.ClientStation.SERS;
 using Dalneza.FrontEnd.ClientStation.ShellExtensions;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.FrontEnd.ClientStation.Logging;
 using Dalneza.FrontEnd.Utils;
 using log4net;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using Constants=Dalneza.FrontEnd.Utils.Constants;
-using Dalneza.FrontEnd.ClientStation.Utils;
 namespace Dalneza.FrontEnd.ClientStation
 {
     internal partial class Shell : Form, IShellMethods, IShell
@@ -532,7 +524,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // a live server connection. The appropriateness test counts only when the MiFID
                 // flag is set and both related modules are present.
                 var mifidConfig = ((IConnection)_serverConnection).PartnerInfo.MifidConfiguration;
-                if (!mifidConfig.HasFlag(MifidConfigurations.AppropriatenessTestEnabled))
+                if (!mifidConfig.HasFlag(MifidConfigurationFlags.AppropriatenessTestEnabled))
                     return false;
 
                 return (IsModulePresent("Client.ClientProfile.Status", true)) &&

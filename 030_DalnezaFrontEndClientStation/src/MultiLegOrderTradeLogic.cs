@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.ServiceProvider;
 using Dalneza.Mits2.Communication.Clients.Trade;
 
 namespace Dalneza.FrontEnd.ClientStation
@@ -539,7 +537,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A single leg is validated with the multi-leg support check turned off, and the error
 			// below is reported instead. Zero legs still use EnableMlo.
 			var additionalOptions = _orderLegs == null || _orderLegs.Count != 1 ? OrderValidationOptions.EnableMlo : OrderValidationOptions.DisableMultiLegOrderSupportCheck;//EnableMlo cannot be used with empty instrument because some OrderValidationOptions will fail - see ValidateEntityId
-			var validationOptions = CreateDefaultOrderValidationOptions(additionalOptions);
+			var validationOptions = CreateDefaultOrderValidationOptions(additionalOptions, TrailingStopMode);
 			ValidateOrder(orderParameters, validationOptions, result, null, null);
 
 			// A multi-leg order needs at least two legs. Zero legs are reported by other checks,
@@ -798,7 +796,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			var result = OrderApprovalResult.OK;
 			// Approval runs only when ConfirmAllTrades is set and a handler is attached; otherwise
 			// the order goes out at once.
-			if ((TradingSafetySettings & TradingSafetySettings.ConfirmAllTrades) != 0)
+			if ((TradingSafetySettings & TradingSafetyFlags.ConfirmAllTrades) != 0)
 			{
 				var handler = ApproveOrder;
 				if (handler != null)
@@ -809,7 +807,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					{
 						var helper = new MLOApprovalHelper(this, orderParameters);
 						var e = new ApproveMultiLegOrderEventArgs(helper, Account,
-							Shell.Instruments.GetOptionRoot(_orderLegs.First().SubTradeLogic.InstrumentData), orderApprovalData, null, AllocationKey, PositionBuildUp);
+							ClientStation.Shell.Instruments.GetOptionRoot(_orderLegs.First().SubTradeLogic.InstrumentData), orderApprovalData, null, AllocationKey, PositionBuildUp);
 						handler(this, e);
 
 						// Cancelling after the helper has already sent the order is not allowed,

@@ -185,7 +185,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         #region Intializing and current selection.
 
-        public void Initialize(IShell shell, IInstrumentStateProvider instrumentStateProvider, IInstrumentHandler instrumentHandler, InstrumentTypes instrumentTypes, ForexOptionStrategyTypes strategyTypes, InstrumentDisplayMode displayMode, InstrumentDataList instruments)
+        public void Initialize(IShell shell, IInstrumentStateProvider instrumentStateProvider, IInstrumentHandler instrumentHandler, InstrumentTypes instrumentTypes, ForexOptionStrategyTypes strategyTypes = ForexOptionStrategyTypes.None, InstrumentDisplayMode displayMode = InstrumentDisplayMode.Tradable, InstrumentDataList instruments = null)
         {
             if (shell == null) 
                 throw new ArgumentNullException("shell");
@@ -370,7 +370,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void OnInstrumentAlertOver(object sender, EventArgs e)
         {
-            _toolTipAlertText = ClientStation.Strings.Empty;
+            _toolTipAlertText = string.Empty;
             // The alert icon index is reset together with the text, and the item's own icon is
             // restored only when something is selected.
             _alertIconIndex = -1;

@@ -13,13 +13,13 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
     using System.Threading;
     using System.Windows.Forms;
     using System.Reflection;
-    using Dalneza.Fh.FrontEndUtils.Interfaces.CustomDataTypes;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
     using Dalneza.FrontEnd.ClientStation.Controls;
     using Dalneza.FrontEnd.ClientStation.Resources;
 
     using Dalneza.FrontEnd.ClientStation.Resources.Shell;
+    using Strings = Dalneza.FrontEnd.ClientStation.Resources.Shell.Strings;
     using Dalneza.FrontEnd.ClientStation.Types;
     using Syncfusion.Windows.Forms.Tools;
     using Dalneza.FrontEnd.ClientStation.Modules.Common.Controls;

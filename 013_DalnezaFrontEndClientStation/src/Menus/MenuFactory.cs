@@ -122,6 +122,16 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
             }
         }
 
+        /// <summary>
+        /// A standalone entry (its own root and parent) in the given sorting group, placed by its
+        /// position; used for entries outside the menu tree such as the recently used workspaces.
+        /// </summary>
+        public static IMenuItemModel CreateMenuItemModel(int id, string text, string longText, int iconIndex, int sortingGroup, int order, int position, MenuItemType menuType)
+        {
+            return CreateMenuItemModel(id, text, longText, sortingGroup, order, id, position, menuType, ClientStation.Resources.Icons,
+              ClientStation.Resources.LargeIcons, iconIndex, true, iconIndex >= 0, false, MenuItemSize.Small, MenuItemPriority.Normal);
+        }
+
         public static IMenuItemModel CreateMenuItemModel(int menuItemId, string text, string longText, int menuLevel,
           int level0MenuItemId, int parentMenuItemId, int sortOrder, MenuItemType type, ImageList imageList,
           ImageList imageLargeList, int imageIndex, bool visible, bool iconVisible, bool isCheckable, MenuItemSize size, MenuItemPriority priority)

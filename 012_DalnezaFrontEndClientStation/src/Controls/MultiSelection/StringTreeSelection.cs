@@ -12,6 +12,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 	/// </summary>
 	public class StringTreeSelection : TreeSelectionBase
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
+		private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;
 		protected MultiSelectionStringTreeNode OriginalTree
 		{
 			get { return _originalTree; }
@@ -24,17 +26,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 			set { _currentTree = value; }
 		}
 
-		public ImageList ImageList
-		{
-			get { return TreeView.ImageList; }
-			set { TreeView.ImageList = value; }
-		}
-
-		public int DefaultImageIndex
-		{
-			get { return TreeView.ImageIndex; }
-			set { TreeView.SelectedImageIndex = TreeView.ImageIndex = value; }
-		}
 		
 		
 		/// <summary>

@@ -13,7 +13,7 @@ namespace Dalneza.FrontEnd.Utils
         /// 2. Дубликаты будут удалены
         /// 3. Нулевые коллекции считаются пустыми
         /// </summary>
-        public static T[] Intersection<T>(ICollection<T> collection1, ICollection<T> collection2)
+        public static T[] Intersection<T>(this ICollection<T> collection1, ICollection<T> collection2)
         {
             List<T> res = new List<T>();
 
@@ -68,7 +68,7 @@ namespace Dalneza.FrontEnd.Utils
         /// A null collection1 gives an empty array and a null collection2 removes nothing; repeats
         /// are dropped, e.g. {1,2,2,3} minus {2} gives [1,3].
         /// </summary>
-        public static T[] Subtraction<T>(ICollection<T> collection1, ICollection<T> collection2)
+        public static T[] Subtraction<T>(this ICollection<T> collection1, ICollection<T> collection2)
         {
             List<T> res = new List<T>();
 
@@ -174,7 +174,7 @@ namespace Dalneza.FrontEnd.Utils
             return res;
         }
 
-        public static bool ArrayEquals<T>(IList<T> array1, IList<T> array2)
+        public static bool ArrayEquals<T>(this IList<T> array1, IList<T> array2)
         {
             // Reference equality, so two nulls count as equal.
             if (array1 == array2)
@@ -220,6 +220,16 @@ namespace Dalneza.FrontEnd.Utils
             // list1 is always the first argument.
             if (list2.Any(t => !list1.Any(t2 => equivalent(t2, t)))) return false;
             return list1.All(t => list2.Any(t2 => equivalent(t2, t)));
+        }
+
+        /// <summary>
+        /// As the overload above, with items compared by Equals; usable as an extension.
+        /// </summary>
+        public static bool AreEquivalent<T>(this ICollection<T> list1, ICollection<T> list2)
+        {
+            if (list1 == null && list2 == null) return true;
+            if (list1 == null || list2 == null) return false;
+            return list2.All(list1.Contains) && list1.All(list2.Contains);
         }
 
         public static int Min(params int[] values)
