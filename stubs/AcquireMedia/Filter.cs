@@ -86,7 +86,8 @@ namespace AcquireMedia.NewsEdge.API.News
 
         private static IEnumerable<string> Words(StoredStory story)
         {
-            return Text(story).Split(Text(story).Where(c => !char.IsLetterOrDigit(c)).Distinct().ToArray(), StringSplitOptions.RemoveEmptyEntries);
+            string text = Text(story);
+            return text.Split(text.Where(c => !char.IsLetterOrDigit(c)).Distinct().ToArray(), StringSplitOptions.RemoveEmptyEntries);
         }
 
         public bool Matches(StoredStory story)
