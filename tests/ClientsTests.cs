@@ -381,6 +381,54 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void PriceFeedDeliversSubscribedFieldsAndRejectsUnknownInstruments()
+        {
+            Server server = StartServer();
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                try
+                {
+                    connection = LogIn(ui, server);
+                    var updates = new List<Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedUpdateEventArgs>();
+                    Dalneza.Mits2.Communication.Clients.PriceFeed.SubscriptionRejectedEventArgs rejected = null;
+                    var updated = new ManualResetEventSlim();
+                    var wasRejected = new ManualResetEventSlim();
+                    int eurusd = 0;
+                    ui.Run(() =>
+                    {
+                        var feed = connection.GetService<Dalneza.Mits2.Communication.Clients.PriceFeed.IPriceFeed>();
+                        feed.PriceFeedUpdate += (s, e) => { lock (updates) updates.Add(e); updated.Set(); };
+                        feed.SubscriptionRejected += (s, e) => { rejected = e; wasRejected.Set(); };
+                        var fields = new[] { Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedField.Bid, Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedField.Ask };
+                        eurusd = feed.Subscribe(new Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedSubscriptionParameters(new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), "1001/EUR"), fields);
+                        feed.Subscribe(new Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedSubscriptionParameters(new Instrument("NOSUCH", InstrumentTypes.ForexSpot, false), "1001/EUR"), fields);
+                    });
+                    Assert.True(updated.Wait(30000));
+                    Assert.True(wasRejected.Wait(30000));
+
+                    Assert.Equal("NOSUCH", rejected.Instrument.Symbol);
+                    Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedUpdateEventArgs update;
+                    lock (updates)
+                        update = updates.First();
+                    Assert.Equal(eurusd, update.SubscriptionId);
+                    Assert.Equal("EURUSD", update.Instrument.Symbol);
+                    Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedData bid, ask;
+                    Assert.True(update.GetFieldData(Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedField.Bid, out bid));
+                    Assert.True(update.GetFieldData(Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedField.Ask, out ask));
+                    Assert.InRange(bid.Value, 0.8, 1.4);
+                    Assert.True(bid.Value < ask.Value);
+                }
+                finally
+                {
+                    if (connection != null)
+                        ui.Run(connection.Dispose);
+                    server.Stop();
+                }
+            }
+        }
+
         /// <summary>A thread that runs queued delegates one after the other, standing in for a UI thread.</summary>
         private sealed class UiThread : ISynchronizeInvoke, IDisposable
         {

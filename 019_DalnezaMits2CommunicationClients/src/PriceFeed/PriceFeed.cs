@@ -113,6 +113,11 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
         /// <returns>A <see cref="bool"/> value indicating whether the specified field is allowed for subscription.</returns>
         private static bool IsSubscriptionAllowed(PriceFeedField fieldId)
         {
+            // The plain market-data fields (Bid, Ask, Mid, ...; ids below the 32768 flag bit) are
+            // what the price modules subscribe to; the list below adds the special ids allowed here.
+            if ((int)fieldId > 0 && (int)fieldId < 32768 && Enum.IsDefined(typeof(PriceFeedField), fieldId))
+                return true;
+
             switch (fieldId)
             {
                 case PriceFeedField.PriceTypeBid:
