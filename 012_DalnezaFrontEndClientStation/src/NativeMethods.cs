@@ -14,6 +14,11 @@ namespace Dalneza.FrontEnd.ClientStation
         #region Window Messages
 
         public const int WM_DESTROY = 0x0002;
+        public const int WM_SETFOCUS = 0x0007;
+        public const int WM_KILLFOCUS = 0x0008;
+        public const int WM_ACTIVATEAPP = 0x001C;
+        public const int WM_NCACTIVATE = 0x0086;
+        public const int WM_SYSCOMMAND = 0x0112;
         public const int WM_ACTIVATE = 0x0006;
         public const int WM_SETCURSOR = 0x0020;
 
@@ -115,6 +120,39 @@ namespace Dalneza.FrontEnd.ClientStation
         [SuppressUnmanagedCodeSecurity]
         [DllImport("user32.dll", CharSet = CharSet.Auto, SetLastError = true)]
         public static extern IntPtr GetForegroundWindow();
+
+        #endregion
+
+        #region Sounds, icons, regional settings
+
+        /// <summary>
+        /// The Win32 sound kinds MessageBeep plays (the MB_ICON* values).
+        /// </summary>
+        public enum MessageBeepType : uint
+        {
+            Default = 0xFFFFFFFF,
+            Ok = 0x00000000,
+            Error = 0x00000010,
+            Question = 0x00000020,
+            Warning = 0x00000030,
+            Information = 0x00000040,
+        }
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool MessageBeep(MessageBeepType type);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool DestroyIcon(IntPtr handle);
+
+        /// <summary>
+        /// The list separator of the user's regional settings (as exported CSV files use it).
+        /// </summary>
+        public static string GetSystemListSeparator()
+        {
+            return System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+        }
 
         #endregion
     }

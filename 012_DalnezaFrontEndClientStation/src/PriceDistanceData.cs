@@ -19,7 +19,7 @@ namespace Dalneza.FrontEnd.ClientStation
         private bool _isReadOnly;
         private bool _prefillRelatedOrdersForOrders;
         private bool _prefillRelatedOrdersForTrades;
-        private readonly OrderType _defaultStopType;
+        private OrderType _defaultStopType;
 
         public PriceDistanceData(DistanceFormat entryDistanceFormat, double entryDistance,
             DistanceFormat takeProfitDistanceFormat, double takeProfitDistance,
@@ -62,21 +62,170 @@ namespace Dalneza.FrontEnd.ClientStation
         {
         }
 
-        public DistanceFormat EntryDistanceFormat { get; private set; }
-        public double EntryDistance { get; private set; }
-        public DistanceFormat TakeProfitDistanceFormat { get; private set; }
-        public double TakeProfitDistance { get; private set; }
-        public DistanceFormat StopLossDistanceFormat { get; private set; }
-        public double StopLossDistance { get; private set; }
-        public DistanceFormat StopLimitPriceDistanceFormat { get; private set; }
-        public double StopLimitPriceDistance { get; private set; }
-        public DistanceFormat TrailingStepSizeFormat { get; private set; }
-        public double TrailingStepSize { get; private set; }
-        public DistanceFormat TrailingStopPriceThresholdFormat { get; private set; }
-        public double TrailingStopPriceThreshold { get; private set; }
-        public DistanceFormat MaxSlippageFormat { get; private set; }
-        public double MaxSlippage { get; private set; }
-        public bool UseMaxSlippage { get; private set; }
+        private DistanceFormat _entryDistanceFormat;
+        public DistanceFormat EntryDistanceFormat
+        {
+            get { return _entryDistanceFormat; }
+            set
+            {
+                CheckWritable();
+                _entryDistanceFormat = value;
+            }
+        }
+
+        private double _entryDistance;
+        public double EntryDistance
+        {
+            get { return _entryDistance; }
+            set
+            {
+                CheckWritable();
+                _entryDistance = value;
+            }
+        }
+
+        private DistanceFormat _takeProfitDistanceFormat;
+        public DistanceFormat TakeProfitDistanceFormat
+        {
+            get { return _takeProfitDistanceFormat; }
+            set
+            {
+                CheckWritable();
+                _takeProfitDistanceFormat = value;
+            }
+        }
+
+        private double _takeProfitDistance;
+        public double TakeProfitDistance
+        {
+            get { return _takeProfitDistance; }
+            set
+            {
+                CheckWritable();
+                _takeProfitDistance = value;
+            }
+        }
+
+        private DistanceFormat _stopLossDistanceFormat;
+        public DistanceFormat StopLossDistanceFormat
+        {
+            get { return _stopLossDistanceFormat; }
+            set
+            {
+                CheckWritable();
+                _stopLossDistanceFormat = value;
+            }
+        }
+
+        private double _stopLossDistance;
+        public double StopLossDistance
+        {
+            get { return _stopLossDistance; }
+            set
+            {
+                CheckWritable();
+                _stopLossDistance = value;
+            }
+        }
+
+        private DistanceFormat _stopLimitPriceDistanceFormat;
+        public DistanceFormat StopLimitPriceDistanceFormat
+        {
+            get { return _stopLimitPriceDistanceFormat; }
+            set
+            {
+                CheckWritable();
+                _stopLimitPriceDistanceFormat = value;
+            }
+        }
+
+        private double _stopLimitPriceDistance;
+        public double StopLimitPriceDistance
+        {
+            get { return _stopLimitPriceDistance; }
+            set
+            {
+                CheckWritable();
+                _stopLimitPriceDistance = value;
+            }
+        }
+
+        private DistanceFormat _trailingStepSizeFormat;
+        public DistanceFormat TrailingStepSizeFormat
+        {
+            get { return _trailingStepSizeFormat; }
+            set
+            {
+                CheckWritable();
+                _trailingStepSizeFormat = value;
+            }
+        }
+
+        private double _trailingStepSize;
+        public double TrailingStepSize
+        {
+            get { return _trailingStepSize; }
+            set
+            {
+                CheckWritable();
+                _trailingStepSize = value;
+            }
+        }
+
+        private DistanceFormat _trailingStopPriceThresholdFormat;
+        public DistanceFormat TrailingStopPriceThresholdFormat
+        {
+            get { return _trailingStopPriceThresholdFormat; }
+            set
+            {
+                CheckWritable();
+                _trailingStopPriceThresholdFormat = value;
+            }
+        }
+
+        private double _trailingStopPriceThreshold;
+        public double TrailingStopPriceThreshold
+        {
+            get { return _trailingStopPriceThreshold; }
+            set
+            {
+                CheckWritable();
+                _trailingStopPriceThreshold = value;
+            }
+        }
+
+        private DistanceFormat _maxSlippageFormat;
+        public DistanceFormat MaxSlippageFormat
+        {
+            get { return _maxSlippageFormat; }
+            set
+            {
+                CheckWritable();
+                _maxSlippageFormat = value;
+            }
+        }
+
+        private double _maxSlippage;
+        public double MaxSlippage
+        {
+            get { return _maxSlippage; }
+            set
+            {
+                CheckWritable();
+                _maxSlippage = value;
+            }
+        }
+
+        private bool _useMaxSlippage;
+        public bool UseMaxSlippage
+        {
+            get { return _useMaxSlippage; }
+            set
+            {
+                CheckWritable();
+                _useMaxSlippage = value;
+            }
+        }
 
         public bool PrefillRelatedOrdersForOrders
         {
@@ -99,11 +248,26 @@ namespace Dalneza.FrontEnd.ClientStation
         }
 
         /// <summary>
-        /// The order type a stop loss order gets by default.
+        /// The order type a stop loss order gets by default. One type serves both sides, so
+        /// <paramref name="buySell"/> does not change the result.
         /// </summary>
-        public OrderType DefaultStopType()
+        public OrderType DefaultStopType(BuySellType buySell = BuySellType.None)
         {
             return _defaultStopType;
+        }
+
+        public void SetDefaultStopType(OrderType orderType)
+        {
+            CheckWritable();
+            _defaultStopType = orderType;
+        }
+
+        /// <summary>
+        /// A writable copy.
+        /// </summary>
+        public PriceDistanceData Clone()
+        {
+            return new PriceDistanceData(this);
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return dateString;
 		}
 
-		public static string GetString( ForwardDate forwardDate )
+		public static string GetString( this ForwardDate forwardDate )
 		{
 			return GetString( forwardDate.Date, forwardDate.Type );
 		}
@@ -152,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( OrderBuySellType orderBuySell )
+		public static string GetString( this OrderBuySellType orderBuySell )
 		{
 			string result = "";
 			// Open or close qualifies the side. Any other OpenClose value gives the plain Buy or
@@ -191,7 +191,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( BuySellType buySell )
+		public static string GetString( this BuySellType buySell )
 		{
 			string result = "";
 			switch( buySell )
@@ -210,7 +210,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( TradeType tradeType )
+		public static string GetString( this TradeType tradeType )
 		{
 			string result = "";
 			switch( tradeType )
@@ -247,7 +247,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( OpenCloseType openCloseType )
+		public static string GetString( this OpenCloseType openCloseType )
 		{
 			string result = "";
 			switch( openCloseType )
@@ -262,7 +262,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( SettlementStyle settlementStyle )
+		public static string GetString( this SettlementStyle settlementStyle )
 		{
 			string result = "";
 
@@ -279,7 +279,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return result;
 		}
 
-		public static string GetString( ContractOptionExerciseStyle exerciseStyle )
+		public static string GetString( this ContractOptionExerciseStyle exerciseStyle )
 		{
 			string result = "";
 
@@ -427,7 +427,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( DurationType durationType )
+		public static string GetString( this DurationType durationType )
 		{
 			switch( durationType )
 			{
@@ -486,7 +486,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( DurationPeriod durationPeriod, DateTime date )
+		public static string GetString( this DurationPeriod durationPeriod, DateTime date )
 		{
 			switch( durationPeriod )
 			{
@@ -522,7 +522,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return "";
 		}
 
-		public static string GetString( PutCallType putCall )
+		public static string GetString( this PutCallType putCall )
 		{
 			switch( putCall )
 			{
@@ -535,7 +535,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( OptionType optionType )
+		public static string GetString( this OptionType optionType )
 		{
 			switch( optionType )
 			{
@@ -575,7 +575,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( ForexOptionStrategyTypes forexOptionBoardStrategyType )
+		public static string GetString( this ForexOptionStrategyTypes forexOptionBoardStrategyType )
 		{
 			switch( forexOptionBoardStrategyType )
 			{
@@ -598,7 +598,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 		
-		public static string GetString(InstrumentCategory category)
+		public static string GetString(this InstrumentCategory category)
 		{
 			switch(category)
 			{
@@ -657,7 +657,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 		
-		public static string GetString(ExpirationCut expirationCut)
+		public static string GetString(this ExpirationCut expirationCut)
 		{
 			// Unlisted cuts return empty text. Unknown has its own label.
 			string result = string.Empty;
@@ -946,7 +946,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return ClientStation.Strings.Pips;
 		}
 
-		public static string GetString( OpenOrderRelation orderRelation )
+		public static string GetString( this OpenOrderRelation orderRelation )
 		{			
 			switch( orderRelation )
 			{
@@ -971,7 +971,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString(InstrumentTypes instrumentType )
+		public static string GetString(this InstrumentTypes instrumentType )
 		{	
 			// Matches exact enum values only. A combined flag value falls to the default and gives
 			// empty text. ForexAll and ForexAllInstruments share one label.
@@ -1050,7 +1050,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( ProductClassification productClasification )
+		public static string GetString( this ProductClassification productClasification )
 		{
 			switch( productClasification )
 			{
@@ -1068,7 +1068,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return productClasification.ToString();
 		}
 
-		public static string GetString( ConnectionType connectionType )
+		public static string GetString( this ConnectionType connectionType )
 		{
 			switch( connectionType )
 			{
@@ -1084,7 +1084,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return connectionType.ToString();
 		}
 
-		public static string GetString( TradingAction action )
+		public static string GetString( this TradingAction action )
 		{
 			switch( action )
 			{
@@ -1137,7 +1137,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
-		public static string GetString( Account account)
+		public static string GetString( this Account account)
 		{
 			// A null account gives empty text. The Account.None sentinel, when it is not a group,
 			// means the all-accounts choice. Any other single account shows its id.

@@ -1453,7 +1453,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
         }
 
-        public static string GetUnitText(InstrumentData instrument, string fallback, LabelFormat format, bool useFallbackAsDefault)
+        public static string GetUnitText(InstrumentData instrument, string fallback, LabelFormat format, bool useFallbackAsDefault = false)
         {
             if (instrument == null)
             {
@@ -2083,7 +2083,7 @@ namespace Dalneza.FrontEnd.ClientStation
             return GetInstrumentIconId(instrumentData.Type, instrumentData.SubType, optionType);
         }
 
-        public static int GetInstrumentIconId(InstrumentTypes type, InstrumentSubTypes subType, ContractIconType iconType)
+        public static int GetInstrumentIconId(InstrumentTypes type, InstrumentSubTypes subType = InstrumentSubTypes.None, ContractIconType iconType = ContractIconType.Normal)
         {
             int resIconId = 0;
 

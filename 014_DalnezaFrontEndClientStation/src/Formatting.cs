@@ -761,6 +761,11 @@ namespace Dalneza.FrontEnd.ClientStation
             return FormatPrice(value, decimals, 0, PriceFormatFlags.None, null, null, PriceValidity.Valid);
         }
 
+        public static string FormatPrice(double value, int decimals, int displayDecimals)
+        {
+            return FormatPrice(value, decimals, displayDecimals, PriceFormatFlags.None, null, null, PriceValidity.Valid);
+        }
+
         public static string FormatPrice(double value, int decimals, int displayDecimals, PriceFormatFlags formatFlags, PriceValidity validity = PriceValidity.Valid)
         {
             return FormatPrice(value, decimals, displayDecimals, formatFlags, null, null, validity);
@@ -769,7 +774,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// Formats a price 
         /// </summary>
-        public static string FormatPrice(double value, int decimals, int displayDecimals, PriceFormatFlags formatFlags, PriceParts parts, CultureInfo culture, PriceValidity validity)
+        public static string FormatPrice(double value, int decimals, int displayDecimals, PriceFormatFlags formatFlags, PriceParts parts, CultureInfo culture, PriceValidity validity = PriceValidity.Valid)
         {
             if (culture == null)
                 culture = CultureInfo.CurrentCulture;

@@ -48,6 +48,8 @@ namespace Dalneza.FrontEnd.ClientStation
         OrderSignOff = ApproveOrderChange,
         ClearOrderSizeAfterOK = ResetAfterTrade,
         SuppressPrefilledAmount = UseZeroAsDefaultAmount,
+        // The default ticket amount is zero and cannot be edited.
+        DefaultTicket = UseZeroAsDefaultAmount,
         NoBuySell = EnableQuickTrade,
         NoBuySellAtMarket = EnableQuickTrade,
         NoBuySellAtLimit = EnableOrderInteractions,

@@ -55,5 +55,9 @@ namespace Dalneza.Mits2.Communication.Clients
         ValueInInstrumentCurrency = 45,
         ValueInTicks = 46,
         Volume = 47,
+
+        // The amount in units of the traded instrument, and the amount in the base currency.
+        TradedInstrument = BaseUnits,
+        Base = AmountInBaseCurrency,
     }
 }

@@ -1082,5 +1082,7 @@ namespace Dalneza.FrontEnd.ClientStation.Resources
 
 		public string WhatIndexCaption { get { return GetStringInternal("WhatIndexCaption"); } }
 		public string WhatIndexPrompt { get { return GetStringInternal("WhatIndexPrompt"); } }
+		public string ClientStationEditAmountStrategySingle { get { return GetStringInternal("ClientStationEditAmountStrategySingle"); } }
+		public string ClientStationEditAmountStrategyDed { get { return GetStringInternal("ClientStationEditAmountStrategyDed"); } }
 	}
 }
