@@ -1037,7 +1037,7 @@ namespace Dalneza.FrontEnd.ClientStation
                             // CashCfd instruments as client visible. This flag changes the outcome
                             // of the category check.
                             bool clientVisibleInstrument = viewState == ViewStates.Chart
-                                                            && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                            && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                             && instrumentData.InstrumentCategory == InstrumentCategory.CashCfd;
                             if (!treeFilters.AllowByCategory(instrumentData, clientVisibleInstrument))
                             {
@@ -1104,7 +1104,7 @@ namespace Dalneza.FrontEnd.ClientStation
                                 continue;
                             }
                             bool clientVisibleInstrument = viewState == ViewStates.Chart
-                                                            && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                            && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                             && instrumentData.InstrumentCategory == InstrumentCategory.CashCfd;
                             if (!treeFilters.AllowByCategory(instrumentData, clientVisibleInstrument))
                             {
@@ -1350,7 +1350,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 {
                     InstrumentCategory categoryOfInstrumentGroup = InstrumentData.GetInstrumentCategory(instrumentGroup.Type);
                     bool clientVisibleInstrument = viewState == ViewStates.Chart
-                                                   && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                   && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                    && categoryOfInstrumentGroup == InstrumentCategory.CashCfd;
                     // Without treeFilters every group is skipped, and the counts stay at zero.
                     if (treeFilters == null)
@@ -1397,7 +1397,7 @@ namespace Dalneza.FrontEnd.ClientStation
                             continue;
                         }
                         clientVisibleInstrument = viewState == ViewStates.Chart
-                                                               && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                               && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                                && instrument.InstrumentCategory == InstrumentCategory.CashCfd;
                         if (!treeFilters.AllowByCategory(instrument, clientVisibleInstrument))
                         {
@@ -1470,9 +1470,9 @@ namespace Dalneza.FrontEnd.ClientStation
                     // in any view.
                     bool clientVisibleInstrument =
                         viewState == ViewStates.Chart
-                        && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                        && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                         && igCategory == InstrumentCategory.CashCfd
-                        || (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForSpot) != 0
+                        || ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForSpot) != 0
                         && igCategory == InstrumentCategory.ForexSpot;
 
                     if ((igCategory == InstrumentCategory.None || treeFilters.AllowCategory(igCategory, clientVisibleInstrument)))
@@ -1707,7 +1707,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     continue;
                 }
                 bool clientVisibleInstrument = viewState == ViewStates.Chart
-                                                && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                 && instrument.InstrumentCategory == InstrumentCategory.CashCfd;
                 if (!treeFilters.AllowByCategory(instrument, clientVisibleInstrument))
                 {
@@ -1801,7 +1801,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (isChildFolderOfTopLevel)
                 {
                     bool clientVisibleInstrument = viewState == ViewStates.Chart
-                                                   && (_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
+                                                   && ((InstrumentGroupAttributes)_connection.ClientVisibleInstruments & InstrumentGroupAttributes.DefaultForOption) != 0
                                                    && instrumentCategory == InstrumentCategory.CashCfd;
                     if (instrumentCategory == InstrumentCategory.None || treeFilters.AllowCategory(instrumentCategory, clientVisibleInstrument))
                     {
