@@ -182,15 +182,15 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// <summary>
 		/// Gets the price-related attributes.
 		/// </summary>
-		public override Dalneza.Mits2.Communication.PriceAttributes PriceAttributes
+		public override PriceAttributes PriceAttributes
 		{
 			get
 			{
-				Dalneza.Mits2.Communication.PriceAttributes attributes = base.PriceAttributes;
+				PriceAttributes attributes = base.PriceAttributes;
 				if (IsDmaPrice)
-					attributes |= Dalneza.Mits2.Communication.PriceAttributes.Direct;
+					attributes |= PriceAttributes.Direct;
 				if (HasForexRtcPrices)
-					attributes |= Dalneza.Mits2.Communication.PriceAttributes.ForexBfd;
+					attributes |= PriceAttributes.ForexBfd;
 				return attributes;
 			}
 		}
@@ -307,7 +307,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			catch (Exception e)
 			{
 				targetTimeDate = DateTime.UtcNow.AddHours(-5);
-				Log.Error(String.Format("ForexTradeLogic - TimeZone missing from Windows Registry: '{0}'.", targetTimeZoneId), e);
+				ClientStation.Log.Error(String.Format("ForexTradeLogic - TimeZone missing from Windows Registry: '{0}'.", targetTimeZoneId), e);
 			}
 
 			// If East time 5 o'clock pm or later, return Date value:  the next day date.
@@ -1136,7 +1136,7 @@ namespace Dalneza.FrontEnd.ClientStation
 					// contract ID before the ID is cleared below.
 					if (_contractParameters.ContractId > 0)
 					{
-						Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID {0} changed from {1} to {2}", _contractParameters.ContractId,
+						ClientStation.Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID {0} changed from {1} to {2}", _contractParameters.ContractId,
 							_contractParameters.ExpiryDate, value);
 					}
 					_contractParameters.ExpiryDate = value;
@@ -1379,7 +1379,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			{
 				if (_contractParameters.ContractId > 0)
 				{
-					Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID: {0} changed by DS from: {1} to: {2}",
+					ClientStation.Log.WarnFormat("ForexTradeLogic - Option expiry date for contract ID: {0} changed by DS from: {1} to: {2}",
 						_contractParameters.ContractId, _contractParameters.ExpiryDate, expiryDate);
 				}
 				_contractParameters.ExpiryDate = expiryDate;
@@ -2758,7 +2758,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			// A fill below the requested amount is reported as a partial fill before the trade
 			// result is passed on.
 			if (e.Amount < Amount)
-				OnUserMessage(String.Format(Dalneza.FrontEnd.ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
+				OnUserMessage(String.Format(ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
 			OnTradeExecuted(e);
 			ResetAfterTrade();
 		}

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using ClientProductAreaItem = Dalneza.Mits2.Communication.Clients.ClientProductAreaItem;
 using HorizontalAlignment = System.Windows.Forms.HorizontalAlignment;
 
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.FrontEnd.ClientStation.Types;
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation
@@ -55,7 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // Interest is hidden, not just blanked, for CFD instruments and for missing or invalid
             // instruments. The label is optional and may be null. tradeLogic itself must be
             // non-null.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -86,7 +86,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Same hiding rule as the order variant. Here validity always comes from the dealer
             // bid price type, whatever the order type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -112,7 +112,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Same hiding rule. Buy interest always takes its validity from the dealer ask price
             // type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentType.Cfd)
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type == InstrumentTypes.Cfd)
             {
                 textBoxInterest.Text = "-";
                 textBoxInterest.TextAlign = HorizontalAlignment.Center;
@@ -148,7 +148,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 interestText = Formatting.FormatInterestCurrency(interest, currency, decimals, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textBoxInterest.Text = interestText;
             textBoxInterest.TextAlign = align;
@@ -170,7 +170,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // Borrowing cost applies only to valid ExtBinary instruments on a Sell, when the
             // account has borrowing cost enabled and short trading is not disabled. Otherwise the
             // box and optional label are hidden. account must be non-null.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentType.ExtBinary ||
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentTypes.ExtBinary ||
                 tradeLogic.BuySell != BuySellType.Sell || !account.IsBorrowingCostEnabled || tradeLogic.Instrument.IsShortTradeDisabled)
             {
                 textboxBorrowingCost.Text = "-";
@@ -194,7 +194,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             // Unlike the order variant, this does not check BuySell, because it is always the sell
             // side. Validity comes from the dealer bid price type.
-            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentType.ExtBinary ||
+            if (tradeLogic.Instrument == null || !tradeLogic.Instrument.IsValid || tradeLogic.Instrument.Type != InstrumentTypes.ExtBinary ||
                 !account.IsBorrowingCostEnabled || tradeLogic.Instrument.IsShortTradeDisabled)
             {
                 textboxBorrowingCost.Text = "-";
@@ -223,7 +223,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 strBorrowingCost = Formatting.FormatBorrowingCostCurrency(borrowingCost, currency, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxBorrowingCost.Text = strBorrowingCost;
             textboxBorrowingCost.TextAlign = align;
@@ -292,7 +292,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // The boolean argument is true here but false for nominal value and cost, so
                 // margin is formatted differently.
                 strMargin = Formatting.FormatCurrency(margin, currency, true, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxMargin.Text = strMargin;
             textboxMargin.TextAlign = align;
@@ -348,7 +348,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 strNominalValue = Formatting.FormatCurrency(nominalValue, currency, false, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textboxNominalValue.Text = strNominalValue;
             textboxNominalValue.TextAlign = align;
@@ -414,7 +414,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 Types.HorizontalAlignment formattedAlign;
                 costToDisplay = Formatting.FormatCurrency(cost, currency, false, null, validity, out formattedAlign);
-                align = formattedAlign;
+                align = (HorizontalAlignment)formattedAlign;
             }
             textBoxCost.Text = costToDisplay;
             textBoxCost.TextAlign = align;
