@@ -519,7 +519,7 @@ namespace Dalneza.FrontEnd.ClientStation
 							} else {
 								// Abort returns before trade confirmations are resumed, so they
 								// stay suspended.
-								if (_settings.ShowTradingDisabledWarning && EnsureTradingEnabled(true, TradingEnabledSetting.Manual) == DialogResult.Abort) {
+								if (_settings.ShowTradingDisabledWarning && EnsureTradingEnabled(true, TradingEnabledSetting.Manual, true) == DialogResult.Abort) {
 									return;
 								}
 							}
