@@ -1,5 +1,6 @@
 #region Using Directives
 
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 #endregion
@@ -96,7 +97,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             get
             {
-                if(InstrumentData.Type == InstrumentType.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
+                if(InstrumentData.Type == InstrumentTypes.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
                     return InstrumentData.ShareDecimals;
                 return InstrumentData.Decimals;
             }
@@ -106,7 +107,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             get
             {
-                if(InstrumentData.Type == InstrumentType.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
+                if(InstrumentData.Type == InstrumentTypes.Equity && (_priceData.IsDmaAccount || _useBaseDecimals))
                     return InstrumentData.ShareDecimals;
                 return InstrumentData.DisplayDecimals;
             }

@@ -3,7 +3,6 @@ using System.Linq;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Trade;
-using Dalneza.Mits2.Utils;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation;
 
@@ -1030,7 +1029,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // A fill smaller than the requested amount shows a partial-fill message before the
             // trade is passed on and the form is reset.
             if (e.Amount < Amount)
-                OnUserMessage(string.Format(Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
+                OnUserMessage(string.Format(ClientStation.Strings.MessagePartialFill2, Formatting.FormatAmount(e.Amount), Formatting.FormatAmount(Amount)), MessageType.Info);
             OnTradeExecuted(e);
             ResetAfterTrade();
         }
