@@ -70,7 +70,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Both arguments are passed on to every Group created here, so a null is rejected up front
         /// rather than when the first group is built.
         /// </summary>
-        public ModuleLinkingHandler(IShell shell, params IEnumerable<ClientStationEvent> supportedEvents)
+        public ModuleLinkingHandler(IShell shell, params ClientStationEvent[] supportedEvents)
         {
             if (shell == null)
             {

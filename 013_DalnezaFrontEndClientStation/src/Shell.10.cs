@@ -251,6 +251,8 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (result != DialogResult.OK)
                 {
                     DisposeLoginForm();
+                    _state.LoginInProgress = false;
+                    UpdateStatusBar();
                     return DialogResult.Cancel;
                 }
 
