@@ -53,8 +53,8 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
             {
                 if (menuItem.ParentMenuItemID == menuItem.MenuItemId)
                 {
-                    // Only level 0 roots become top level menus.
-                    if (menuItem.MenuLevel == 0)
+                    // Only level 0 roots with a text become top level menus.
+                    if (menuItem.MenuLevel == 0 && !string.IsNullOrEmpty(menuItem.Text))
                     {
                         var root = new ToolStripMenuItemAdapter(menuItem);
                         _menuItemAdapterList.Add(root);
