@@ -276,7 +276,7 @@ ModuleItem mi;
 if (ms != null && !ms.ModuleItem.CheckOA(ObjectAttributes.Singleton))
 {
 mi = ms.ModuleItem;
-panel = new DockingPanel(new ModuleSocket(mi, ms.Host, ClientStation.Shell));
+panel = new DockingPanel(new ModuleSocket(mi, ms.Host, Shell.Instance));
 }
 else
 {

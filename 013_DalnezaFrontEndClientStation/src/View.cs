@@ -472,7 +472,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		                {
 		                    try
 		                    {
-		                        socket = new ModuleSocket(moduleItem, _plugInHostHelper, ClientStation.Shell);
+		                        socket = new ModuleSocket(moduleItem, _plugInHostHelper, Shell.Instance);
 		                    }
 		                    catch (Exception e)
 		                    {
@@ -585,7 +585,7 @@ namespace Dalneza.FrontEnd.ClientStation
                                 }
                                 else if (should != ModuleShould.BeTransferred)
                                 {
-                                    socket = new ModuleSocket(moduleItem, _plugInHostHelper, ClientStation.Shell);
+                                    socket = new ModuleSocket(moduleItem, _plugInHostHelper, Shell.Instance);
                                 }
 
                                 if (socket != null)
@@ -2606,7 +2606,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		                try
 		                {
-		                    socket = new ModuleSocket(moduleItem, _plugInHostHelper, ClientStation.Shell);
+		                    socket = new ModuleSocket(moduleItem, _plugInHostHelper, Shell.Instance);
 		                }
 		                catch (Exception e)
 		                {
