@@ -13,7 +13,8 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
   {
     ModifyAll,
     ModifyParameters,
-    ReadOnly
+    ReadOnly,
+    Modifiable = ModifyAll
   }
 
   /// <summary>
