@@ -5,7 +5,6 @@ using System.Xml;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
-using Dalneza.Mits2.Communication.Formaters;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -63,9 +62,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         public ChatMessage(TradeIdea recommendation)
         {
-            // Only ideas in the New state are turned into text; for any other state the message
+            // Only ideas in the Active state are turned into text; for any other state the message
             // stays with null text and default fields.
-            if (recommendation.State == TradeIdeaState.New)
+            if (recommendation.State == TradeIdeaState.Active)
             {
                 var instrument = ClientStation.Shell.Instruments.GetInstrument(recommendation.Instrument);
                 // The cast assumes the lookup returns an Instrument; any other type throws

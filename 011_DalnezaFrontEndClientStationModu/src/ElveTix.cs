@@ -1,8 +1,6 @@
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-	using Dalneza.Fe.Commands;
 	using Dalneza.FrontEnd.ClientStation.Controls;
-	using Dalneza.FrontEnd.ClientStation.Controls.WebBrowser;
 	using Dalneza.FrontEnd.ClientStation.Types;
 	using Dalneza.FrontEnd.Utils;
 	using Dalneza.Mits2.Communication.Clients;
@@ -19,6 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	using System.Windows.Forms;
 	using System.Xml;
 	using System.Xml.Xsl;
+	using Formatting = Dalneza.FrontEnd.ClientStation.Formatting;
 
 	/// <summary>
 	/// Class with a main functionality to chat.
@@ -842,7 +841,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		{
 			if (ServerConnection != null && ServerConnection.PartnerInfo != null)
 			{
-				if ((ServerConnection.PartnerInfo.MifidConfiguration & MifidIntegrationSettings.ChatDisclaimerDisplayed) != 0)
+				if ((ServerConnection.PartnerInfo.MifidConfiguration & Dalneza.Mits2.Communication.MifidConfigurationFlags.ShowChatDisclaimer) != 0)
 				{
 					SetMifidDisclaimerPanelText();
 					pnlMifidDisclaimer.Visible = true;

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Dalneza.FrontEnd.ClientStation.Modules
+namespace mshtml
 {
 	#region MSHTML interfaces
     /// <summary>

@@ -1,7 +1,4 @@
 using System.Windows.Forms;
-using DalnezaFrontEndUtils;
-using DalnezaClientStation;
-using DalnezaComm.Interfaces;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -49,6 +49,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgTradeBlotterSubscr:
 					HandleBlotter(body);
 					break;
+				case MessageTypes.msgChat:
+					HandleChat(body);
+					break;
 			}
 		}
 
