@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     private FlowLayoutPanel panelToolBar;
     private Panel panelInstrument;
     private Label labelInstrument;
-    private ClientStation.Controls.InstrumentSelectorSingle instrumentSelector;
+    private InstrumentSelectorSingle instrumentSelector;
     /// <summary>
     /// Required method for Designer support - do not modify
     /// the contents of this method with the code editor.
@@ -25,7 +25,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       panelToolBar = new FlowLayoutPanel();
       panelInstrument = new Panel();
       labelInstrument = new Label();
-      instrumentSelector = new ClientStation.Controls.InstrumentSelectorSingle();
+      instrumentSelector = new InstrumentSelectorSingle();
       panelToolBar.SuspendLayout();
       panelInstrument.SuspendLayout();
       this.SuspendLayout();

@@ -3,13 +3,10 @@ using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Modules.ContextMenuProcessing;
-using Dalneza.FrontEnd.ClientStation.PropertySettings;
-using Dalneza.FrontEnd.ClientStation.PropertySettings.AppStore;
 using Dalneza.FrontEnd.ClientStation.Properties;
 using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaClientStationInterface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -140,7 +137,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     #endregion
 
     #region Public properties
-    public ClientStation.Controls.WebBrowserEx InternalBrowser { get { return webBrowser; } }
+    public WebBrowserEx InternalBrowser { get { return webBrowser; } }
 
     public bool IsHelpModule
     {
@@ -150,11 +147,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         // changes the cached value, so a later first read can still run the name check.
         if( _isHelpModuleDetermined==false && ModuleItem!=null )
         {
-          if( string.Compare(ModuleItem.ModuleName, ModuleName.HelpContentDisplayModuleName, true, CultureInfo.InvariantCulture)==0
-           || string.Compare(ModuleItem.ModuleName, ModuleName.HelpContentListDisplayModuleName, true, CultureInfo.InvariantCulture)==0
-           || string.Compare(ModuleItem.ModuleName, ModuleName.HelpIndexDisplayModuleName, true, CultureInfo.InvariantCulture)==0
-           || string.Compare(ModuleItem.ModuleName, ModuleName.HelpSearchDisplayModuleName, true, CultureInfo.InvariantCulture)==0
-           || string.Compare(ModuleItem.ModuleName, ModuleName.HelpGlossaryDisplayModuleName, true, CultureInfo.InvariantCulture)==0 )
+          if( string.Compare(ModuleItem.ModuleName, ModuleNames.HelpContents, true, CultureInfo.InvariantCulture)==0
+           || string.Compare(ModuleItem.ModuleName, ModuleNames.HelpContentList, true, CultureInfo.InvariantCulture)==0
+           || string.Compare(ModuleItem.ModuleName, ModuleNames.HelpIndex, true, CultureInfo.InvariantCulture)==0
+           || string.Compare(ModuleItem.ModuleName, ModuleNames.HelpSearch, true, CultureInfo.InvariantCulture)==0
+           || string.Compare(ModuleItem.ModuleName, ModuleNames.HelpGlossary, true, CultureInfo.InvariantCulture)==0 )
           {
             _isHelpModule = true;
           }
@@ -500,7 +497,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             break;
           case ClientStationEvent.NotifyRefresh:
             if((ModuleItem.CompatibleParameters & (CompatibleParameters.Account | CompatibleParameters.ClientAccount | CompatibleParameters.Instrument)) != 0  ||
-               string.Compare(ModuleItem.ModuleName,ModuleName.AccountOverviewDisplayModuleName, true, CultureInfo.InvariantCulture) == 0)
+               string.Compare(ModuleItem.ModuleName,ModuleNames.AccountOverview, true, CultureInfo.InvariantCulture) == 0)
             {
               // RefreshHandled sets the flag from inside the script call. Without it, the whole
               // page is reloaded.
@@ -757,7 +754,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             newModuleName = moduleUrl;
             // Only the prefix is replaced by the trade module name. Any path text after it is kept
             // in the module name.
-            newModuleName = newModuleName.Replace("IITCFDTrade10.ocx", ModuleName.TradeCFDsPreferredModuleName);
+            newModuleName = newModuleName.Replace("IITCFDTrade10.ocx", ModuleNames.TradeCfdsPreferred);
             var moduleParameters = ModuleParameterHelper.CreateModuleParameters(queryString, ModuleItem);
             var symbol = moduleParameters.Symbol;
             if (symbol.Length > 0)
@@ -777,7 +774,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 else
                 {
-                    ShellShowMessage("Only London Stock Exchange is supported for Level2 module", Verbosity.Warning);
+                    ShellShowMessage("Only London Stock Exchange is supported for Level2 module", UserMessageType.Warning);
                     symbol = "";
                 }
 
@@ -825,42 +822,42 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         // A link aimed at a help frame opens or reuses the matching help module, unless that
         // module is this one, in which case it navigates in place.
-        if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleName.HelpContentDisplayModuleName) &&
+        if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleNames.HelpContents) &&
             StringHelper.AreEqual(targetFrameName, "content"))
         {
-          Shell.LaunchModule(ModuleName.HelpContentDisplayModuleName, 
+          Shell.LaunchModule(ModuleNames.HelpContents, 
             ModuleParameterHelper.CreateModuleParameters(queryString,ModuleItem),
             LaunchState.ReuseExisting, ModuleStatistics);
           e.Cancel = true;
         }
-        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleName.HelpContentListDisplayModuleName) &&
+        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleNames.HelpContentList) &&
             StringHelper.AreEqual(targetFrameName, "toc"))
         {
-          Shell.LaunchModule(ModuleName.HelpContentListDisplayModuleName,
+          Shell.LaunchModule(ModuleNames.HelpContentList,
             ModuleParameterHelper.CreateModuleParameters(queryString,ModuleItem),
             LaunchState.ReuseExisting, ModuleStatistics);
           e.Cancel = true;
         }
-        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleName.HelpIndexDisplayModuleName) &&
+        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleNames.HelpIndex) &&
             StringHelper.AreEqual(targetFrameName, "index"))
         {
-          Shell.LaunchModule(ModuleName.HelpIndexDisplayModuleName, 
+          Shell.LaunchModule(ModuleNames.HelpIndex, 
             ModuleParameterHelper.CreateModuleParameters(queryString,ModuleItem), 
             LaunchState.ReuseExisting, ModuleStatistics);
           e.Cancel = true;
         }
-        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleName.HelpSearchDisplayModuleName) &&
+        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleNames.HelpSearch) &&
             StringHelper.AreEqual(targetFrameName, "search"))
         {
-          Shell.LaunchModule(ModuleName.HelpSearchDisplayModuleName, 
+          Shell.LaunchModule(ModuleNames.HelpSearch, 
             ModuleParameterHelper.CreateModuleParameters(queryString,ModuleItem), 
             LaunchState.ReuseExisting, ModuleStatistics);
           e.Cancel = true;
         }
-        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleName.HelpGlossaryDisplayModuleName) &&
+        else if (!StringHelper.AreEqual(ModuleItem.ModuleName, ModuleNames.HelpGlossary) &&
             StringHelper.AreEqual(targetFrameName, "glossary"))
         {
-          Shell.LaunchModule(ModuleName.HelpGlossaryDisplayModuleName, 
+          Shell.LaunchModule(ModuleNames.HelpGlossary, 
             ModuleParameterHelper.CreateModuleParameters(queryString,ModuleItem), 
             LaunchState.ReuseExisting, ModuleStatistics);
           e.Cancel = true;
@@ -890,7 +887,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
     private void DisplayUrlErrorMessage()
     {
-      ShellShowMessage(ClientStation.Strings.BrowserUrlError,Verbosity.Warning);
+      ShellShowMessage(ClientStation.Strings.BrowserUrlError,UserMessageType.Warning);
     }
     private void DisplayErrorMessage(
       WebBrowserNavigateErrorEventArgs e)
@@ -899,7 +896,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       if(errorcode == 404)
       {
         // Invalid webpage chosen by user; use message specific to this problem
-        ShellShowMessage(ClientStation.Strings.BrowserPage404Error,Verbosity.Warning);
+        ShellShowMessage(ClientStation.Strings.BrowserPage404Error,UserMessageType.Warning);
       }
       else
       {
@@ -914,7 +911,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         // * 451 Unavailable for legal reasons (retrieved from https://httpstatuses.com/4xx)
 
         // * 302 Some date problem? (Workitem 110080)
-        ShellShowMessage(ClientStation.Strings.BrowserPageError, Verbosity.Warning);
+        ShellShowMessage(ClientStation.Strings.BrowserPageError, UserMessageType.Warning);
       }
     }
 
@@ -1398,7 +1395,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       // translate accelerators as ClientStation hot keys
       // only WM_KEYDOWN message (WPARALL is a virtual code)
 
-      if(Constants.WM_KEYDOWN != lpMsg.message)
+      if(Interop.WM_KEYDOWN != lpMsg.message)
       {
         // Messages other than WM_KEYDOWN are never translated.
         return 1; // let the IE use msg

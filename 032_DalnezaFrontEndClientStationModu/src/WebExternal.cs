@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Diagnostics.CodeAnalysis;
-using Dalneza.FrontEnd.ClientStation.Common;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

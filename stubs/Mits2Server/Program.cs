@@ -18,6 +18,7 @@ namespace Dalneza.Mits2.Server
 
 			var server = new Server(ServerData.Load(args[2]));
 			server.Start(IPAddress.Parse(args[0]), int.Parse(args[1]));
+			WebPages.Start(server.Data);
 			Console.WriteLine("Mits2Server stand-in listening on {0}:{1}", args[0], server.Port);
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
