@@ -3,17 +3,9 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
-using Dalneza.FrontEnd.ClientStation.Markets;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.ClientStation.ToolBoxes;
-using Dalneza.FrontEnd.ClientStation.TradeSupport;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Common;
-using Dalneza.Mits2.Communication.Controller;
-using Dalneza.Mits2.Communication.Markets;
-using Dalneza.Mits2.Communication.Portfolio;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -7,13 +7,85 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Data;
+using TradeLogicOrders = Dalneza.FrontEnd.ClientStation.StockTradeLogic;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
     public partial class StockAdvancedTrade : ModulePlugIn
     {
         #region Event Handlers
+
+        /// <summary>
+        /// Keeps the instant trade panel, the module properties and the net orders subscription in
+        /// step with the trade logic of that panel.
+        /// </summary>
+        void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case TradeLogic.PropertyNameInstrument:
+                case TradeLogic.PropertyNameAccount:
+
+                    _moduleProperties.Instrument = _tradeLogic.Instrument;
+                    _moduleProperties.Account = _tradeLogic.Account;
+                    instrumentSelector.SetSelectedInstrumentData(_tradeLogic.Instrument);
+                    // Net orders are followed for the instrument and account both panels share.
+                    _netOrdersAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+
+                    UpdateAccountInstrumentText();
+                    UpdateCostLabels();
+                    UpdatePriceButtonTooltips();
+
+                    break;
+
+                case TradeLogic.PropertyNameAmount:
+
+                    _moduleProperties.Amount = _tradeLogic.Amount;
+                    amountAdv.Maximum = _tradeLogic.MaxAmount;
+                    amountAdv.Amount = _tradeLogic.Amount;
+                    UpdatePriceButtonTooltips();
+
+                    break;
+
+                case TradeLogic.PropertyNameOrderDuration:
+
+                    _moduleProperties.AdvancedTradeOrderDuration = _tradeLogic.OrderDuration.Duration;
+
+                    break;
+
+                case TradeLogic.PropertyNameAllocationKey:
+
+                    allocationKeySelector.SelectedAllocationKey = _tradeLogic.AllocationKey;
+
+                    break;
+
+                case TradeLogic.PropertyNameNetPosition:
+
+                    // Without a net position the box is empty and both amounts are NaN.
+                    textBoxNetPosition.Text = _tradeLogic.NetPosition == null ? string.Empty : Formatting.FormatAmount(_tradeLogic.NetPosition.Overall);
+                    amountAdv.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? Double.NaN;
+                    amountAdv.ToCoverAmount = (_currentNetOrders?.ToCover ?? Double.NaN) +
+                        (_tradeLogic.NetPosition?.Overall ?? Double.NaN);
+
+                    break;
+
+                case TradeLogic.PropertyNameUseMaxSlippage:
+
+                    _moduleProperties.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+                    maxSlippage.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+
+                    break;
+
+                case TradeLogic.PropertyNameMaxSlippageFormat:
+                case TradeLogic.PropertyNameMaxSlippageValue:
+
+                    _moduleProperties.MaxSlippageFormat = _tradeLogic.MaxSlippageFormat;
+                    _moduleProperties.MaxSlippageValue = _tradeLogic.MaxSlippageValue;
+                    maxSlippage.SetFormatAndValue(_tradeLogic.MaxSlippageFormat, _tradeLogic.MaxSlippageValue);
+
+                    break;
+            }
+        }
 
         void TradeLogicOrders_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
@@ -89,7 +161,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                     break;
                 case nameof(TradeLogicOrders.SupportedOrderDurations):
-                case nameof(TradeLogicOrders.SupportedOrderDurationPeriodEndDateTimes):
+                case TradeLogic.PropertyNameSupportedOrderDurationPeriodEndDateTimes:
 
                     TradeLogicHelper.PopulateOrderDurationSelector(orderDurationSelector, _tradeLogicOrders);
 
@@ -131,7 +203,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     break;
 
                 case nameof(TradeLogicOrders.SupportedOrderTypes):
-                case nameof(TradeLogicOrders.PriceType):
+                case TradeLogic.PropertyNamePriceType:
 
                     // The supported types are replaced inside BeginUpdate/EndUpdate, and the
                     // current type is reapplied afterwards, because resetting the list can drop
@@ -216,7 +288,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
 
         private bool IsTradeLogicPropertyChangeAllowed =>
-            TradeLogicHelper.IsTradeLogicPropertyChangeAllowed(_tradeLogic, _tradeLogicOrders);
+            TradeLogicHelper.IsTradeLogicPropertyChangeAllowed(new ITradeLogic[] { _tradeLogic, _tradeLogicOrders });
 
         void TradeLogicOrders_MarketInfoUpdated(object sender, EventArgs e)
         {

@@ -2,24 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Dalneza.Comm.Objects.Base;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.DataService;
-using Dalneza.Mits2.Communication.Clients.DecisionService.v2;
-using Dalneza.Mits2.Communication.Clients.Mp;
-using Dalneza.Mits2.Communication.Clients.OrderChildService;
-using Dalneza.Mits2.Communication.Clients.Render;
-using Dalneza.Mits2.Communication.Clients.Sp;
-using Dalneza.Mits2.Communication.Clients.TradeAllocation;
-using Dalneza.Mits2.Communication.Clients.TradeService;
-using Dalneza.Mits2.Communication.Clients.ValueService;
-using Dalneza.Mits2.Shared.Common.ErrorCodes;
-using Dalneza.Mits2.Shared.Common.MessageBox;
-using Dalneza.Mits2.Shared.Common.Utils;
-using Dalneza.Mits2.Shared.Common.Utils.Culture;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -222,6 +208,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (_tradeLogic.Instrument != null)
                 Shell.Instruments.AddInstrumentToFavorite(_tradeLogic.Instrument);
+        }
+
+        private void ContextMenuEditAmounts_OnClick(object sender, EventArgs e)
+        {
+            // The menu item exists only while an instrument is selected.
+            using (var form = new EditAmountsForm(_tradeLogic.Instrument, _tradeLogic.TradeSubType, _tradeLogic.IsSupportedOrderType))
+            {
+                form.ShowDialog();
+            }
         }
 
         private void ContextMenuEditCopy_OnClick(object sender, EventArgs e)

@@ -1,31 +1,11 @@
 using System;
-using Dalneza.Fx.Controls.Interfaces;
-using Dalneza.Fx.Controls.Shared.Menu;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.Contracts;
-using Dalneza.Mits2.Communication.Clients.Orders;
-using Dalneza.Mits2.CsComm.Core;
-using Dalneza.Mits2.CsComm.Client.FxTypes;
-using Dalneza.Mits2.CsComm.Client.FxTypes.Context;
-using Dalneza.Mits2.CsComm.Core.FxTypes;
-using Dalneza.Mits2.CsComm.Core.FxTypes.Converters;
-using Dalneza.Mits2.CsComm.Core.FxTypes.Instruments;
-using Dalneza.Mits2.TradeLogic;
-using Dalneza.Tlm.Comm.Contracts.Gateway.Responses;
-using Dalneza.FrontEnd.ClientStation.PreferencesControls;
-using Dalneza.FrontEnd.ClientStation.Utilities;
-using Dalneza.FrontEnd.ClientStation.Utilities.PriceServerDataModel;
-using Dalneza.FrontEnd.CommonDialogs;
-using Dalneza.FrontEnd.Ctrls;
-using Dalneza.FrontEnd.Ctrls.Graphics;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.Utils.TypedDataGrid;
-using Dalneza.FrontEnd.CSCPlugins;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-   public class StockAdvancedTrade : ModulePlugIn
+   public partial class StockAdvancedTrade : ModulePlugIn
    {
       /// <summary>
       /// Holds the settings of the advanced stock ticket. They are persisted through

@@ -2,15 +2,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 {
 	partial class StockAdvancedTrade
 	{
-		/// <summary>
-		/// Designer variable used to keep track of non-visual components.
-		/// </summary>
-		private System.ComponentModel.IContainer components = null;
-		private System.Windows.Forms.Label labelPlaceholder;
-		private System.Windows.Forms.Panel panelAaopInfo;
-		private System.Windows.Forms.TextBox textBoxNetPosition;
-		private System.Windows.Forms.Label labelNetPosition;
-
 		#region Designer
 
 		/// <summary>

@@ -332,7 +332,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#region NetOrders alerter
 
-		private void NetOrdersAlerter_SomethingChanged(object sender, Dalneza.Mits2.Common.InstrumentAlerterEventArgs<NetOrdersDetails, Dalneza.Mits2.Communication.Clients.InstrumentContract> e)
+		private void NetOrdersAlerter_SomethingChanged(object sender, InstrumentAlerterEventArgs<NetOrdersDetails, Dalneza.Mits2.Communication.Clients.InstrumentContract> e)
 		{
 			// Net orders are kept only when they match the current instrument and account and the
 			// instrument supports orders for the trade sub type. Any other alert clears them, so a
@@ -357,7 +357,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			amountOrder.ToCoverAmount = (_currentNetOrders?.ToCover ?? double.NaN) + (_tradeLogicOrders?.NetPosition?.Overall ?? double.NaN);
 		}
 
-		private void NetOrdersAlerter_UserError(object sender, Dalneza.Mits2.Common.ErrorMessageEventArgs e)
+		private void NetOrdersAlerter_UserError(object sender, ErrorMessageEventArgs e)
 		{
 			base.ShellShowMessage(e.Message, (int)StationMessage.Error);
 		}

@@ -6,10 +6,8 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Types;
-using Dalneza.FrontEnd.ClientStation.Utilities;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaModulePlugin.ClientStation;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -116,6 +114,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private bool AllocationPanelVisible => clientAccountSelector.SelectedAccount.IsPreAllocationAccount;
 
         private double _previousDefaultAmount = -1d;
+
+        private static ResourceHandler Resources => ClientStation.Resources;
 
         public StockAdvancedTrade()
         {

@@ -6,13 +6,9 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Dalneza.Fix.ClientStation;
-using Dalneza.Fix.ClientStation.ObmeTor;
-using Dalneza.Fix.FrontEnd.Utils;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.InformationDetails;
-using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Prices;
@@ -44,6 +40,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		private PriceFormatFlags _priceFormat;
 
 		private readonly ClosePositionModuleProperties _moduleProperties;
+
+		private static ResourceHandler Resources => ClientStation.Resources;
 
 		private readonly OrderType[] _supportedOrderTypes = new[] { OrderType.Stop, OrderType.Market };
 
@@ -533,8 +531,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			if (_netPositionData.IsValid)
 			{
 				string positionText = _netPositionData.BuySell == BuySellType.Buy
-					? ClientStation.ObmeTor.PublicStrings.LongPosition2
-					: ClientStation.ObmeTor.PublicStrings.ShortPosition2;
+					? ObmeTor.PublicStrings.LongPosition2
+					: ObmeTor.PublicStrings.ShortPosition2;
 				string formattedPositionText = string.Format(CultureInfo.CurrentCulture, positionText,
 					Formatting.FormatAmount(_netPositionData.Amount), Formatting.FormatMarketPrice(_netPositionData.AverageOpenPrice, instrument));
 
@@ -543,11 +541,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				{
 					// Until the net order totals arrive, placeholders are shown in place of the
 					// long and short amounts.
-					formattedOrders = string.Format(CultureInfo.CurrentCulture, ClientStation.ObmeTor.PublicStrings.NetOrders2, "...", "...");
+					formattedOrders = string.Format(CultureInfo.CurrentCulture, ObmeTor.PublicStrings.NetOrders2, "...", "...");
 				}
 				else
 				{
-					formattedOrders = string.Format(CultureInfo.CurrentCulture, ClientStation.ObmeTor.PublicStrings.NetOrders2, Formatting.FormatAmount(_netOrders.Long),
+					formattedOrders = string.Format(CultureInfo.CurrentCulture, ObmeTor.PublicStrings.NetOrders2, Formatting.FormatAmount(_netOrders.Long),
 						Formatting.FormatAmount(_netOrders.Short));
 				}
 
@@ -575,8 +573,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			else
 			{
 				string positionText = _positionData.BuySell == BuySellType.Buy
-					? ClientStation.ObmeTor.PublicStrings.LongPosition3
-					: ClientStation.ObmeTor.PublicStrings.ShortPosition3;
+					? ObmeTor.PublicStrings.LongPosition3
+					: ObmeTor.PublicStrings.ShortPosition3;
 				string formattedPositionText = string.Format(CultureInfo.CurrentCulture, positionText,
 					Formatting.FormatAmount(_positionData.Amount), _positionData.Instrument.Symbol, Formatting.FormatMarketPrice(_positionData.OpenPrice, instrument));
 
@@ -953,7 +951,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 				// The instrument has to allow the TradeClose order relation. Otherwise closing by
 				// trade is rejected here, before any trade logic is set up.
-				if (((instrument.GetInstrumentTypeOrderRelationTypes() & InstrumentTypeOrderRelationTypes.TradeClose) == 0)
+				if (((instrument.GetInstrumentTypeOrderRelationTypes() & OrderRelationTypes.PositionClose) == 0)
 				)
 				{
 					throw new ClientStationException(ClientStation.Strings.ErrorClosePositionNotSupported);
@@ -1176,8 +1174,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		private void ShowUserMessage(MessageEventArgs e)
 		{
-			// An unknown message type is passed on as -1.
-			int messageType = -1;
+			// An unknown message type is passed on as None, which shows no icon.
+			UserMessageType messageType = UserMessageType.None;
 			switch (e.MessageType)
 			{
 				case MessageType.Information:
@@ -1288,7 +1286,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		#region Helper events
 
 		private void NetOrderAlerterOnSomethingChanged(object sender,
-			Dalneza.FrontEnd.ClientStation.Netting.InstrumentAlerterEventArgs<Dalneza.FrontEnd.ClientStation.Netting.NetOrdersDetails,
+			InstrumentAlerterEventArgs<Dalneza.FrontEnd.ClientStation.Netting.NetOrdersDetails,
 				Dalneza.Mits2.Communication.Clients.InstrumentContract> eventArgs)
 		{
 			if (_tradeLogic == null || _tradeLogic.Instrument == null || !_tradeLogic.Instrument.IsValid || _tradeLogic.Account == null)
@@ -1343,7 +1341,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			amountSelectorOrder.ToCoverAmount = amountSelector.ToCoverAmount = toCover;
 		}
 
-		private void NetOrderAlerterOnUserError(object sender, Dalneza.FrontEnd.ClientStation.Netting.ErrorMessageEventArgs e)
+		private void NetOrderAlerterOnUserError(object sender, ErrorMessageEventArgs e)
 		{
 			ShellShowMessage(e.Message, UserMessageType.Error);
 		}
@@ -1501,6 +1499,76 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			}
 		}
 
+		private void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			switch (e.PropertyName)
+			{
+				// The validation mappings, default buttons, price texts and size all depend on the
+				// tab, so they are refreshed together.
+				case TradeLogic.PropertyNameTradeMode:
+					validationProvider.ClearMapping();
+					InitializeValidationMappings();
+					UpdateParentFormButtons();
+					UpdateUIData();
+					UpdatePreferredSize();
+					break;
+
+				case TradeLogic.PropertyNameInstrument:
+					// A new instrument re-enables the one-time check made on the first usable price.
+					_isFirstPriceUpdate = true;
+					UIHelper.SetupPriceUpDownData(priceUpDownOrderPrice, _tradeLogic.Instrument, false);
+					InitializeInformationControl(infoDetails);
+					InitializeInformationControl(infoDetailsOrder);
+					_netOrderAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+					RefreshExchangeRates();
+					break;
+
+				case TradeLogic.PropertyNameAccount:
+					_netOrderAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+					RefreshExchangeRates();
+					break;
+
+				case TradeLogic.PropertyNameAmount:
+					amountSelectorOrder.Amount = amountSelector.Amount = _tradeLogic.Amount;
+					UpdateActionButtonText();
+					break;
+
+				case TradeLogic.PropertyNameNetPosition:
+					amountSelectorOrder.NetPositionAmount = amountSelector.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+					PopulateToCover();
+					break;
+
+				// A position is closed by a stop or a market order only.
+				case TradeLogic.PropertyNameSupportedOrderTypes:
+					orderTypeSelector.SupportedOrderTypes = _tradeLogic.SupportedOrderTypes.Intersect(_supportedOrderTypes).ToArray();
+					orderTypeSelector.OrderType = _tradeLogic.OrderType;
+					break;
+
+				case TradeLogic.PropertyNameOrderType:
+					orderTypeSelector.OrderType = _tradeLogic.OrderType;
+					break;
+
+				case TradeLogic.PropertyNameSupportedOrderDurations:
+				case TradeLogic.PropertyNameSupportedOrderDurationPeriodEndDateTimes:
+				case TradeLogic.PropertyNameOrderDuration:
+					TradeLogicHelper.PopulateOrderDurationSelector(orderDurationSelector, _tradeLogic);
+					break;
+
+				case TradeLogic.PropertyNameOrderPrice:
+					priceUpDownOrderPrice.Price = _tradeLogic.OrderPrice;
+					break;
+
+				case TradeLogic.PropertyNameUseMaxSlippage:
+					maxSlippage.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+					break;
+
+				case TradeLogic.PropertyNameMaxSlippageFormat:
+				case TradeLogic.PropertyNameMaxSlippageValue:
+					maxSlippage.SetFormatAndValue(_tradeLogic.MaxSlippageFormat, _tradeLogic.MaxSlippageValue);
+					break;
+			}
+		}
+
 		private void TradeObject_OrderPlaced(object sender, OrderPlacedEventArgs e)
 		{
 			Cursor = Cursors.Default;
@@ -1553,7 +1621,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		}
 
 
-		private void TradeLogic_ShowPreTradeDisclaimer(object sender, Dalneza.Fix.ClientStation.ObmeTor.ShowPreTradeDisclaimerEventArgs e)
+		private void TradeLogic_ShowPreTradeDisclaimer(object sender, ShowPreTradeDisclaimerEventArgs e)
 		{
 			TradeUIHelper.ShowPreTradeDisclaimers(Shell, e);
 		}

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
-using Dalneza.FrontEnd.ClientStation.Modules.TradeAllocation.PositionBuilder;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.ClientStation.TradeCore;
 using Dalneza.FrontEnd.ClientStation.UI;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -154,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// logic and once for the base class.
         /// </summary>
         public StockOrders()
-            : this(new StockOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), null), new PositionCacheHelper(), ClientStation.Log,
+            : this(new StockOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), (ISynchronizeInvoke)null), new PositionCacheHelper(), ClientStation.Log,
                    new NetOrdersAlerter(ClientStation.Services, true), ClientStation.Services.GetService<IPositionsAndOrdersCache>(), ClientStation.Services.GetService<IClientInformation>())
         {
         }
@@ -478,7 +476,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // key replaces the one the selector reports.
                 if (Parameters.IsOrderIdValid && Controller.Items.AllocationKeyId > 0) //update allocation
                 {
-                    allocationKeyInfo = GetAllocationKey(Controller.Items.AllocationKeyId);
+                    allocationKeyInfo = GetAllocationKey(Controller.Items.AllocationKeyId, true);
                 }
 
                 // This may set a null key when the selector has none.

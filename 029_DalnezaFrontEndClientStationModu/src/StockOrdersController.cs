@@ -1,4 +1,3 @@
-using DALNEZA.Essentials.TradeLogic;
 using Dalneza.FrontEnd.ClientStation.Netting;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules

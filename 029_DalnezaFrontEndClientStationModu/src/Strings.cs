@@ -30,6 +30,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		public static string StockCloseAllocDetailedPositions => GetStringInternal("StockCloseAllocDetailedPositions");
 
+		public static string MarketDepthTitle => GetStringInternal("MarketDepthTitle");
+
+		public static string MarketDepthTitleWithCurrency1 => GetStringInternal("MarketDepthTitleWithCurrency1");
+
+		public static string ErrorUnsupportedInstrument1 => GetStringInternal("ErrorUnsupportedInstrument1");
+
+		public static string ToolTipTrailingStopLinkIndicator => GetStringInternal("ToolTipTrailingStopLinkIndicator");
+
+		public static string TooltipNetPosition => GetStringInternal("TooltipNetPosition");
+
 		private Strings()
 			: base(typeof(Strings))
 		{
