@@ -554,5 +554,8 @@ namespace Dalneza.Mits2.Communication
 		UncoveredArbitrage = Test,
 		Vol = Indices | Test,
 		LimitedIncorporatePart = Shares | Bonds,
+		Crypto = CryptoCurrency,
+		Bullion = Commodity,
+		TermDeposit = Cash,
 	}
 }

@@ -26,5 +26,7 @@ namespace Dalneza.Mits2.Communication
         CreateIfDoneOco1TradingBot = 0x80,
         Exclusive = 0x100,
         Is = 0x200,
+        PositionCloseOpposite = PositionClose,
+        PositionOppositeStop = PositionOco,
     }
 }

@@ -32,7 +32,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 optionsInPoints ? 2 : price.Decimals, 
                 optionsInPoints ? 2 : price.DisplayDecimals, 
                 formatFlags, 
-                price.PriceType.PriceTypeToPriceValidity()
+                PriceAid.PriceTypeToPriceValidity(price.PriceType)
             );
         }
 

@@ -9,10 +9,10 @@ namespace Dalneza.FrontEnd.ClientStation
             switch (propertyValue)
             {
                 case ExerciseMethodType.Cash:
-                    return Strings.ExerciseMethodTypeCash;
+                    return ClientStation.Strings.ExerciseMethodTypeCash;
 
                 case ExerciseMethodType.Spot:
-                    return Strings.ExerciseMethodTypeSpot;
+                    return ClientStation.Strings.ExerciseMethodTypeSpot;
 
                 default:
                     // Exercise methods other than Cash and Spot show an empty cell.

@@ -130,5 +130,8 @@ namespace Dalneza.Mits2.Communication.Clients
         TradableCross = 64,
         Unreliable = 65,
         WebBookLockPriceInProgress = 66,
+        Manual = 67,
+        MarketClosed = 68,
+        MarketOpen = 69,
     }
 }

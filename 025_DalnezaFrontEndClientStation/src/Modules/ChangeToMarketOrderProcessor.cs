@@ -145,7 +145,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 return false;
             }
             // Flag test: any order already carrying this allocation bit is rejected.
-            if ((order.CorrelationType & OrderAllocationTypes.StopWarsPartyPlayed) != 0)
+            if ((order.CorrelationType & CorrelationTypes.Allocation) != 0)
             {
                 HandleOrderAlreadyAllocated(order, allowStart);
                 return false;

@@ -25,6 +25,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	/// </summary>
 	public class ClosedPositions : ModulePlugIn
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
 		#region Fields
 
         private const int GridRefreshWaitingPeriod      = 1000;     // wait for adjacent events for this period
@@ -464,7 +465,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 case CacheResult.Error:
                 case CacheResult.AccessDenied:
                 case CacheResult.InvalidParameters:
-                    ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)Image_indexes.icon_exclamation);
+                    ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)IconId.Warning);
                     Log.Warn("ClosedPositions.Subscribe(): Unable to refresh position list. Cache result = " + positionsRetrievalResult);
 
                     _errorRefreshTimer.Start();
@@ -489,7 +490,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 case CacheResult.Error:
                 case CacheResult.AccessDenied:
                 case CacheResult.InvalidParameters:
-                    ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)Image_indexes.icon_exclamation);
+                    ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)IconId.Warning);
                     Log.Warn("ClosedPositions.Subscribe(): Unable to retrieve NettingDetails list. Cache result = " + nettingDetailsResult);
                     _errorRefreshTimer.Start();
                     break;
@@ -789,7 +790,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (e.ErrorCode != (int)ErrorCodes.All_Succesfull)
             {
-                ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)Image_indexes.icon_exclamation);
+                ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)IconId.Warning);
                 Log.Warn("ClosedPositions.Cache_PositionsCacheUpdated(): Unable to handle netting position list update notification. Error code=" + e.ErrorCode);
                 return;
             }
@@ -806,7 +807,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (e.ErrorCode != (int)ErrorCodes.All_Succesfull)
             {
-                ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)Image_indexes.icon_exclamation);
+                ShellShowMessage(Strings.ErrorRetrievingPositionData, (int)IconId.Warning);
                 Log.Warn("ClosedPositions.Cache_NettingDetailsCacheUpdated(): Unable to handle netting details list update notification. Error code=" + e.ErrorCode);
                 return;
             }

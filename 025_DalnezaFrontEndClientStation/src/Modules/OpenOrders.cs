@@ -16,12 +16,14 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.PriceManager;
+using Dalneza.FrontEnd.ClientStation.Modules.Common;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
     public partial class OpenOrders : ModulePlugIn
     {
+        private static ResourceHandler Resources => ClientStation.Resources;
         #region Private Members
 
         private IClientInformation _clientInformation;
@@ -402,23 +404,23 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             var isOrderGridViewSender = sender == _orderGridView;
 
-            var exportSubMenu = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuExportSubMenu);
-            var settingsSubMenu = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuSettingsSubMenu);
+            var exportSubMenu = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuExportSubMenu);
+            var settingsSubMenu = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuSettingsSubMenu);
 
             var chooseMenuItem = new ToolStripMenuItem_WithClickCleanup(
-                Strings.ColumnAndGroupSelectorTitle + "...", null, ContextMenuChooseColumns_OnClick);
+                ClientStation.Strings.ColumnAndGroupSelectorTitle + "...", null, ContextMenuChooseColumns_OnClick);
 
-            var editFontMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuFont, null, ContextMenuFont_OnClick);
+            var editFontMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuFont, null, ContextMenuFont_OnClick);
             editFontMenuItem.ImageIndex = Resources.GetIconIndex(OtherIcon.Search_Small);
 
             var hlDurationMenu = ContextMenuHelper.GetHighlightDurationMenuSection(_orderGridView.HighlightDuration,
                 ContextMenuHighlightDuration_OnClick, _orderGridView.HighlightFade);
 
-            var headerPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowHeaderPanel, null,
+            var headerPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowHeaderPanel, null,
                 ContextMenuHeaderPanel_OnClick);
             headerPanelMenuItem.Checked = _moduleProperties.HeaderPanelVisible;
 
-            var buttonPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowButtonPanel, null,
+            var buttonPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowButtonPanel, null,
                 ContextMenuButtonPanel_OnClick);
             buttonPanelMenuItem.Checked = _moduleProperties.ButtonPanelVisible;
 
@@ -502,9 +504,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     copyMenuItem.Enabled = HasSelection;
 
                     var exportSelectedMenuItem =
-                        new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuExportSelectedToCSV, null, ContextMenuExportToCSV_OnClick);
+                        new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuExportSelectedToCSV, null, ContextMenuExportToCSV_OnClick);
                     exportSelectedMenuItem.Enabled = HasSelection;
-                    var exportAllMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuExportAllToCSV,
+                    var exportAllMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuExportAllToCSV,
                         Resources.GetIcon(84).ToBitmap(), ContextMenuExportAllToCSV_OnClick);
 
                     // Export menu
@@ -1032,7 +1034,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void ContextMenuChooseColumns_OnClick(object sender, EventArgs e)
         {
-            _orderGridView.ShowColumnAndGroupSelector(Strings.SettingsTabVisibleColumns);
+            _orderGridView.ShowColumnAndGroupSelector(ClientStation.Strings.SettingsTabVisibleColumns);
         }
 
         private void ContextMenuHeaderPanel_OnClick(object sender, EventArgs e)
@@ -1474,7 +1476,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             // Exit-correlated orders, grouped allocation keys, algorithmic orders and
             // non-modifiable orders are never opened for editing.
-            if ((modelItem.CorrelationType & CorrelationType.Exit) != 0)
+            if ((modelItem.CorrelationType & CorrelationTypes.Exit) != 0)
             {
                 return;
             }
@@ -1765,7 +1767,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 _btnCreate.Enabled = _moduleProperties.Instrument.IsValid &&
                     (_moduleProperties.Instrument.Type != InstrumentTypes.Forward);
                 _btnCreateOco.Enabled = _moduleProperties.Instrument.IsValid &&
-                    (_moduleProperties.Instrument.GetOrderRelationTypes() & OrderRelationType.OCO) == OrderRelationType.OCO;
+                    (_moduleProperties.Instrument.GetOrderRelationTypes() & OrderRelationTypes.OCO) == OrderRelationTypes.OCO;
 
                 // This layout has no arming step. Cancel All is enabled whenever the list has
                 // items.

@@ -5,7 +5,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Common;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DALNEZA.CommonWinLib;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

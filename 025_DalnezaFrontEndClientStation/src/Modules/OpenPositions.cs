@@ -22,6 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	/// </summary>
 	public partial class OpenPositions : ModulePlugIn
 	{
+		private static ResourceHandler Resources => ClientStation.Resources;
 		#region Private consts
 
 		/// <summary>
@@ -909,7 +910,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				foreach (NetPositionInfo positionInfo in netPositions)
 				{
 					var instrumentData = GetInstrumentData(positionInfo.NetPositionId, positionInfo.Instrument);
-					var netOrdersDetails = netOrdersCache.FirstOrDefault(no => NetOrdersAlerter.NetOrdersMatches(no, instrumentData, positionInfo.Contract));
+					var netOrdersDetails = netOrdersCache.FirstOrDefault(no => NetOrdersAlerter.NetOrdersMatches(no, instrumentData, positionInfo.Contract, positionInfo.AccountId));
 					var viewItem = new NetPositionModelItem(positionInfo, instrumentData, account, GetClientBaseCurrency(), ((IShell)Shell).UseSidedProfitLossCalculations, netOrdersDetails?.NetOrders);
 					var positionAccount = _clientInformation.GetAccount(positionInfo.AccountId);
 					result.Add(viewItem);
@@ -933,7 +934,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 					var account = _clientInformation.GetAccount(positionInfo.Account);
 					var allocationKey = positionInfo.AllocationKeyId > 0 ? _clientInformation.GetAllocationKey(positionInfo.AllocationKeyId) : null;
 
-					var netOrdersDetails = netOrdersCache.FirstOrDefault(no => NetOrdersAlerter.NetOrdersMatches(no, instrumentData, positionInfo.Contract));
+					var netOrdersDetails = netOrdersCache.FirstOrDefault(no => NetOrdersAlerter.NetOrdersMatches(no, instrumentData, positionInfo.Contract, positionInfo.Account));
 					var viewItem = new PositionModelItem(positionInfo, instrumentData, account, allocationKey, GetClientBaseCurrency(), ((IShell)Shell).UseSidedProfitLossCalculations, netOrdersDetails?.NetOrders);
 
 					if (positionInfo.RelatedOrderId != 0)
@@ -2495,7 +2496,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		{
 			foreach (var entry in map)
 			{
-				_positionsGridView.GridView.ViewModel.AddItemIdsToUserGroup(entry.Value, entry.Key, notifyUser: false);
+				_positionsGridView.GridView.ViewModel.AddItemIdsToUserGroup(entry.Value, entry.Key, notifyChanges: false);
 			}
 		}
 

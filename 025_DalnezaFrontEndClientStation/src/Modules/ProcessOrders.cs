@@ -186,7 +186,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 {
                     if (e.Orders.Any(o => o.OrderType == OrderType.Limit))
                     {
-                        ShellShowMessage(Strings.RelatedOrderWarningsText, ShellMessageType.Warning);
+                        ShellShowMessage(Strings.RelatedOrderWarningsText, UserMessageType.Warning);
                     }
                 }
             }
@@ -214,11 +214,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // literal gets the cancel wording, every other gets the modify wording.
                 if ("Trade.All.CancelOrders".Contains(GetType().Name))
                 {
-                    ShellShowMessage(ClientStation.Strings.TradeMakerOrderCancelWarning, ShellMessageType.Warning);
+                    ShellShowMessage(ClientStation.Strings.TradeMakerOrderCancelWarning, UserMessageType.Warning);
                 }
                 else
                 {
-                    ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, ShellMessageType.Warning);
+                    ShellShowMessage(ClientStation.Strings.TradeMakerOrderModifyWarning, UserMessageType.Warning);
                 }
             }
 

@@ -1,4 +1,3 @@
-using Dalneza.Fes.Common;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

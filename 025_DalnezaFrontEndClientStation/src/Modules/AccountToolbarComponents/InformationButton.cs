@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AccountToolbarComponents
             }
             else
             {
-                int imageIndex = ClientStation.Resources.GetIconIndex(IconName.InformationSmall);
+                int imageIndex = ClientStation.Resources.GetIconIndex(StatusIcon.Information);
                 // A negative index means the icon was not found, and the button is then left
                 // without an image.
                 if(imageIndex >= 0)

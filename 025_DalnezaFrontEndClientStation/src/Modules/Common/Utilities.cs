@@ -5,7 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
     /// <summary>
     /// Utility class for Algorithmic Orders modules.
     /// </summary>
-    public class Utilities
+    public static class Utilities
     {
         /// <summary>
         /// Get a textual representation of the <param id="type"/> parameter.
@@ -74,7 +74,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
         /// <param id="a">the first value</param>
         /// <param id="b">the second value</param>
         /// <returns>true, if the values are equal, false otherwise.</returns>
-        public static bool AreEqual(double a, double b)
+        public static bool AreEqual(this double a, double b)
         {
             // Two NaN values, or two infinite values, count as equal here, although == is false
             // for NaN. Because && binds tighter than ||, the NaN pair and the infinity pair are

@@ -128,7 +128,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
                 // A zero strike on the contract is reported as NaN, so the grid shows an empty
                 // cell rather than 0.
-                if (ContractParameters?.Strike.AlmostEqual2(0) == true)
+                if (ContractParameters != null && MathHelper.AlmostEqual2(ContractParameters.Strike, 0))
                     return double.NaN;
 
                 return ContractParameters?.Strike ?? double.NaN;

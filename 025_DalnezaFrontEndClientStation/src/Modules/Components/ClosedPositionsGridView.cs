@@ -10,9 +10,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
     using Dalneza.FrontEnd.ClientStation.Controls.Grid;
     using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
-    using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
+    using static Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
     using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
-    using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.GroupSelector;
+    using static Dalneza.FrontEnd.ClientStation.Controls.Grid.View.GroupSelector;
     using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
     using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
     using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;

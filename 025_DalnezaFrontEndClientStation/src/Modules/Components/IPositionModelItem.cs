@@ -1,5 +1,4 @@
 using System;
-using Dalneza.Fe.Ui.Grid.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

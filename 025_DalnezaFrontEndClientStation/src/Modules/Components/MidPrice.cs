@@ -2,6 +2,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 {
     using System;
     using System.Globalization;
+    using Dalneza.Mits2.Communication;
 
     using Dalneza.Mits2.Communication.Clients;
 
@@ -124,7 +125,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             {
                 // Crypto on a DMA account uses ShareDecimals for model and display alike.
                 // InstrumentData must be an Instrument here, or the cast throws.
-                if (((Instrument)this.InstrumentData).Type == InstrumentType.Crypto && this._priceData.IsDmaAccount)
+                if (((Instrument)this.InstrumentData).Type == InstrumentTypes.Crypto && this._priceData.IsDmaAccount)
                 {
                     return this.InstrumentData.ShareDecimals;
                 }
@@ -136,7 +137,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         {
             get
             {
-                if (((Instrument)this.InstrumentData).Type == InstrumentType.Crypto && this._priceData.IsDmaAccount)
+                if (((Instrument)this.InstrumentData).Type == InstrumentTypes.Crypto && this._priceData.IsDmaAccount)
                 {
                     return this.InstrumentData.ShareDecimals;
                 }

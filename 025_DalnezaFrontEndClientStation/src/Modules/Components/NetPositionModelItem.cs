@@ -7,7 +7,6 @@ using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.FrontEndUtils;
 
 using ContractParameters = Dalneza.Mits2.Communication.Clients.ContractParameters;
 using NetPositionInfo = Dalneza.Mits2.Communication.Clients.NetPositionInfo;
@@ -222,7 +221,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
 				// A closed net that values profit or loss at mid uses the mid price rather than
 				// the side price.
-				if (!IsOpen && ProfitLossPrice == ProfitLossPrice.Mid)
+				if (!IsOpen && ProfitLossPrice == ProfitLossPriceType.Mid)
                 {
 					return MidPrice;
 				}

@@ -1,18 +1,6 @@
-using Dalneza.Fe.Ui.FormAux;
-using Dalneza.Fe.Ui.Grid;
-using Dalneza.Fe.Ui.TableHeader;
-using Dalneza.Fe.Ui.Utilities;
-using Dalneza.FrontEnd.ClientStation.Modules.Components.Dialogs;
-using Dalneza.FrontEnd.ClientStation.Modules.Components.SnapShotList;
-using Dalneza.FrontEnd.ClientStation.Modules.Forms;
 using Dalneza.FrontEnd.ClientStation.Services;
-using Dalneza.Fe.ClientStation.Commons;
-using Dalneza.FrontEnd.ClientStation.Localization;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.FrontEnd.ClientStation.Context;
 using Dalneza.Mits2.Communication;
-using Dalneza.FrontEnd.ClientStation.Services.ReportData;
-using Dalneza.Mits2.Communication.Text;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 {

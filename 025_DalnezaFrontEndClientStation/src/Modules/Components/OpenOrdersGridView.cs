@@ -7,8 +7,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Extensibility;
+using static Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base;
@@ -1439,7 +1438,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
 				// A trade allocation order gets the allocation suffix appended after whichever
 				// status text was chosen.
-				var tradeAllocationStatus = (openOrder.CorrelationType & OrderCorrelationType.TradeAllocation) != 0;
+				var tradeAllocationStatus = (openOrder.CorrelationType & CorrelationTypes.Allocation) != 0;
 
 				string statusString;
 				// A status missing from both tables falls back to its enum name rather than

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Dalneza.FrontEnd.ClientStation.DataManager;
 
-using Dalneza.FrontEnd.ClientStation.Modules.Controls;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -19,6 +17,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         /// </summary>
         public override IEnumerable<OpenOrdersModelItem> AllItems => _items.Values.OfType<OpenOrdersModelItem>();
         public IEnumerable<IOpenOrdersModelItem> AllItemsAndLinkItems => _items.Values;
+
+        /// <summary>
+        /// The bid and ask (with their price types) the distance to market is measured from.
+        /// </summary>
+        public override TradeFeedField[] DataFieldSubscriptions { get; } =
+        {
+            TradeFeedField.Bid, TradeFeedField.Ask, TradeFeedField.PriceTypeBid, TradeFeedField.PriceTypeAsk,
+            TradeFeedField.LastTraded, TradeFeedField.Delay
+        };
 
         private readonly Dictionary<string, IOpenOrdersModelItem> _items = new Dictionary<string, IOpenOrdersModelItem>();
 

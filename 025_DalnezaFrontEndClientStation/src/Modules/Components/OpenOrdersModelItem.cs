@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using Dalneza.FrontEnd.ClientStation.DataManager;
-using Dalneza.FrontEnd.ClientStation.Modules.Controls;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;

@@ -1,3 +1,4 @@
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 
@@ -9,7 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         {
             var model = (IPositionModelItem)modelObject;
             // No delay icon for rows without a close price, closed positions or term deposits.
-            if (model.ClosePrice == null || model.Status == PositionStatus.Closed || model.InstrumentType == InstrumentType.TermDeposit)
+            if (model.ClosePrice == null || model.Status == PositionStatus.Closed || model.InstrumentType == InstrumentTypes.TermDeposit)
             {
                 priceType = PriceType.None;
                 return false;

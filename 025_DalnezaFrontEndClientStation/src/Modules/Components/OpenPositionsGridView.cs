@@ -7,7 +7,7 @@ using System.Text;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
+using static Dalneza.FrontEnd.ClientStation.Controls.Grid.View.ColumnSelector;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base;
@@ -715,7 +715,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                     throw new ArgumentNullException("resourceHandler");
                 }
 
-                var socialTradeIconIndex = resourceHandler.GetIconIndex((int) ModuleIconIndex.SocialTrade);
+                var socialTradeIconIndex = resourceHandler.GetIconIndex((int) SystemIcon.CorrelationSocialTrade);
                 SocialTradeIcon = resourceHandler.Icons.Images[socialTradeIconIndex];
 
                 var tradeMakerIconIndex = resourceHandler.GetIconIndex(ModuleIcon.TradeMaker);

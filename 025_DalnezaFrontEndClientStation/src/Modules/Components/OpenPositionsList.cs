@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalneza.FrontEnd.ClientStation.PriceManager;
+using Dalneza.Mits2.Communication;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 {
@@ -16,6 +17,19 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         }
 
         public override IEnumerable<PositionModelItemBase> AllItems => _items.Values;
+
+        /// <summary>
+        /// The prices, the market status and the forex option figures the position rows read in
+        /// UpdatePrice.
+        /// </summary>
+        public override TradeFeedField[] DataFieldSubscriptions { get; } =
+        {
+            TradeFeedField.Bid, TradeFeedField.Ask, TradeFeedField.PriceTypeBid, TradeFeedField.PriceTypeAsk,
+            TradeFeedField.LastTraded, TradeFeedField.LastPrice, TradeFeedField.Delay, TradeFeedField.BoxedPrice,
+            TradeFeedField.TradeDataAttributes, TradeFeedField.ForexOptionGamma, TradeFeedField.ForexOptionDelta,
+            TradeFeedField.ForexOptionTheta, TradeFeedField.ForexOptionVega, TradeFeedField.ForexOptionMidVol, TradeFeedField.SpotBid,
+            TradeFeedField.SpotAsk
+        };
 
         public void Update(IEnumerable<PositionModelItemBase> positionItems, bool highlightItems)
         {

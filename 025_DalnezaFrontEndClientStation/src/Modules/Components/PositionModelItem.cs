@@ -48,7 +48,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             // Only cash positions get a manual price. It wraps Close, which for open cash
             // positions is the market value held on the position.
             if (_positionInfo.Instrument.Type == InstrumentTypes.Cash)
-                _manualPrice = new DoublePriceWrapper<PositionModelItemBase>(this, (itemBase) => itemBase.Close, (itemBase) => PriceTypes.Manual);
+                _manualPrice = new DoublePriceWrapper<PositionModelItemBase>(this, (itemBase) => itemBase.Close, (itemBase) => PriceType.Manual);
 
             // Runs last, after every field the calculation may read has been set.
             CalculateMarketSide();
@@ -313,8 +313,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 // at most one of the two is offered.
                 return IsOpen
                         && CurrentPrice != null
-                        && CurrentPrice.PriceType != PriceTypes.MarketClosed
-                        && CurrentPrice.PriceType != PriceTypes.MarketOpen
+                        && CurrentPrice.PriceType != PriceType.MarketClosed
+                        && CurrentPrice.PriceType != PriceType.MarketOpen
                         && !PriceOverride
                         && !HasRelatedPosition
                         && InstrumentData.IsTradable
@@ -322,7 +322,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         && !HasRelatedOrder
                         && PositionAmountIsClosable
                         && ContractParameters.IsTradableAs(InstrumentData.Type)
-                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypesFlags.PositionCloseOpposite) == 0 || IsOwnerInIntradayNettingMode)
+                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypes.PositionCloseOpposite) == 0 || IsOwnerInIntradayNettingMode)
                         && (ParentPosition == null || ParentPosition.RelatedPositions == null || ParentPosition.RelatedPositions.Count == 1);
             }
         }
@@ -335,8 +335,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 // take-profit or stop-loss orders do not.
                 return IsOpen
                         && CurrentPrice != null
-                        && CurrentPrice.PriceType != PriceTypes.MarketClosed
-                        && CurrentPrice.PriceType != PriceTypes.MarketOpen
+                        && CurrentPrice.PriceType != PriceType.MarketClosed
+                        && CurrentPrice.PriceType != PriceType.MarketOpen
                         && !PriceOverride
                         && !HasRelatedPosition
                         && InstrumentData.IsTradable
@@ -344,7 +344,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         && !HasRelatedMarketOrder
                         && PositionAmountIsClosable
                         && ContractParameters.IsTradableAs(InstrumentData.Type)
-                        && (InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypesFlags.PositionCloseOpposite) != 0
+                        && (InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypes.PositionCloseOpposite) != 0
                         && !IsOwnerInIntradayNettingMode;
             }
         }
@@ -376,7 +376,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 // Take-profit needs either relation flag, limit order support, and a non-synthetic
                 // instrument.
                 return CanPlacePositionRelatedOrder
-                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & (OrderRelationTypesFlags.PositionCloseOpposite | OrderRelationTypesFlags.PositionOppositeStop)) != 0)
+                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & (OrderRelationTypes.PositionCloseOpposite | OrderRelationTypes.PositionOppositeStop)) != 0)
                         && InstrumentData.SupportsOrderType(OrderType.Limit, TradeSubType)
                         && InstrumentData.Type != InstrumentTypes.Synthetic;
             }
@@ -388,7 +388,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             {
                 // Stop-loss needs the opposite-stop relation and at least one stop order type.
                 return CanPlacePositionRelatedOrder
-                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypesFlags.PositionOppositeStop) != 0)
+                        && ((InstrumentData.GetOrderRelationTypes(TradeSubType) & OrderRelationTypes.PositionOppositeStop) != 0)
                         && InstrumentData.GetOrderTypes(TradeSubType).Any(TradeHelper.IsStopOrder);
             }
         }

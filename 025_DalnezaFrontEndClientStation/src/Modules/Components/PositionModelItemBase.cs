@@ -3,11 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Dalneza.Fix.FrontEnd.Utilities;
 using Dalneza.FrontEnd.ClientStation.Modules.Common;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.PriceManager;
-using Dalneza.FrontEnd.ClientStation.Public;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
@@ -1342,7 +1340,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 {
                     switch (feedData.Field)
                     {
-                        case TradeFeedField.TradingAbilitiesCurrentMarketStatus:
+                        case TradeFeedField.TradeDataAttributes:
                             // The feed value carries flag bits and is cast through int to the
                             // attribute flags.
                             var attributes = (TradeDataAttributes) (int) feedData.Value;
@@ -1357,7 +1355,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                                 IsDmaPrice = (attributes & TradeDataAttributes.Headstack) != 0;
                             }
                             break;
-                        case TradeFeedField.FxoGamma:
+                        case TradeFeedField.ForexOptionGamma:
                             // Invalid option fields are ignored, so the last valid greek or spot
                             // value stays in place.
                             if (feedData.IsValid)
@@ -1365,37 +1363,37 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                                 _forexOptionInfo.SetRawGamma(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoDelta:
+                        case TradeFeedField.ForexOptionDelta:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetDelta(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoTheta:
+                        case TradeFeedField.ForexOptionTheta:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetTheta(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoVega:
+                        case TradeFeedField.ForexOptionVega:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetRawVega(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoVolMid:
+                        case TradeFeedField.ForexOptionMidVol:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetMidVol(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoSpotBid:
+                        case TradeFeedField.SpotBid:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetSpotBid(feedData.Value);
                             }
                             break;
-                        case TradeFeedField.FxoSpotOfr:
+                        case TradeFeedField.SpotAsk:
                             if (feedData.IsValid)
                             {
                                 _forexOptionInfo.SetSpotAsk(feedData.Value);

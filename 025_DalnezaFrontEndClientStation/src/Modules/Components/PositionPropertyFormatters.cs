@@ -1,6 +1,5 @@
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Labs.Shared;
 using System;
 using System.Linq;
 using System.Text;
@@ -23,9 +22,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
             // Flags test: any type that includes the FX or Bullion bit gets the FX wording, all
             // others the vanilla wording.
-            if ((modelItem.InstrumentType & InstrumentType.FX) > 0)
+            if ((modelItem.InstrumentType & InstrumentTypes.FX) > 0)
                 formatString = Strings.ToolTipPipsDifferenceFXCalculation4;
-            else if ((modelItem.InstrumentType & InstrumentType.Bullion) > 0)
+            else if ((modelItem.InstrumentType & InstrumentTypes.Bullion) > 0)
                 formatString = Strings.ToolTipPipsDifferenceFXCalculation4;
             else
                 formatString = Strings.ToolTipPipsDifferenceFXVanillaCalculation4;

@@ -6,21 +6,17 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
-using DalnezaCsComm.Client.Interfaces;
-using DalnezaCsComm.Client.Plugins.Internal;
-using DalnezaCsComm.Application.Enums;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.Model;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
-using Dalneza.FrontEnd.ClientStation.Modules.OpenOrders.Settings;
-using Dalneza.FrontEnd.ClientStation.Features.Common;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 
 	public sealed class PositionDetailsForm : Controls.DropDownBase {
+		private static ResourceHandler Resources => ClientStation.Resources;
 		private const string NAString = "";
 		private const string IncorrectString = " - ";
 		
@@ -289,7 +285,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 
 			lblInstrumentDescription.BackColor = pbxInstrumentIcon.BackColor = lblPositionTitle.BackColor = Resources.GetColor(ColorType.PopUpHeaderPanel);
 
-			UIHelper.SetToolTip(toolTip, lblAaopYearlyExpensePercent, Strings.AaopInfoControlTooltip);
+			UIHelper.SetToolTip(toolTip, lblAaopYearlyExpensePercent, ClientStation.Strings.AaopInfoControlTooltip);
 		}
 		
 		/// <summary>
@@ -383,7 +379,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 
 			// Bond positions always show the bonds market caption, even when an exchange is set.
 			if ((mi.InstrumentType & InstrumentTypes.ProductMarginForexBond) != 0) {
-				lblExchangeName.Text = Strings.MarketBonds;
+				lblExchangeName.Text = ClientStation.Strings.MarketBonds;
 			} else if (mi.Exchange != null) {
 				if (mi.Exchange.Description != mi.Exchange.ShortDescription) {
 					lblExchangeName.Text = string.Format("{0} - {1}", mi.Exchange.ShortDescription, mi.Exchange.Description);

@@ -3,7 +3,7 @@ using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
-namespace Dalneza.FrontEnd.ClientStation.PositionComponents.Formatters
+namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 {
     internal class LongShortFormatter : PositionPropertyFormatter<BuySellType>
     {

@@ -1,6 +1,6 @@
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 
-namespace Dalneza.FrontEnd.ClientStation.PositionComponents.Formatters
+namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 {
     internal class StatusFormatter : PositionPropertyFormatter<PositionStatus>
     {
