@@ -22,6 +22,7 @@ namespace Dalneza.Mits2.Server
 		public DurationType Duration;
 		public OpenOrderRelation Relation;
 		public int RelatedOrderId;
+		public int ClosePositionId;
 		public DateTime Placed;
 	}
 
@@ -177,6 +178,8 @@ namespace Dalneza.Mits2.Server
 				Opened = DateTime.Now,
 			};
 			_positions.Add(position);
+			if (order.ClosePositionId > 0)
+				Close(position, order.ClosePositionId);
 			var filled = Filled;
 			if (filled != null)
 				filled(order, position);

@@ -38,7 +38,11 @@ namespace Dalneza.Mits2.Server
 					SendMultiLegOrders(handle, body);
 					break;
 				case MessageTypes.msgPositionList:
-					SendPositions(handle, body.ReadByte(), body.ReadUnicodeString());
+					byte list = body.ReadByte();
+					if (list == NettingDetails)
+						SendNettingDetails(handle, body.ReadUnicodeString());
+					else
+						SendPositions(handle, list, body.ReadUnicodeString());
 					break;
 				case MessageTypes.msgCheckMarginRequirement:
 					SendMargin(handle, body);
@@ -190,6 +194,7 @@ namespace Dalneza.Mits2.Server
 				Duration = trade.PlaceOrderDuration,
 				Relation = trade.PlaceOrderRelation,
 				RelatedOrderId = trade.OtherOrderId,
+				ClosePositionId = trade.OtherPositionId,
 				Placed = DateTime.Now,
 			};
 		}

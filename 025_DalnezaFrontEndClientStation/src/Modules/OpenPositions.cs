@@ -248,7 +248,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 					menu.Items.Add(new ToolStripSeparator());
 				}
 				menu.Items.Add(new ToolStripMenuItem_WithClickCleanup(
-					Strings.ContextMenuShowDetails, Resources.Icons.Images[Resources.GetIconIndex(Resources.AppIcon.Info)], ContextMenuShowDetails_OnClick));
+					Strings.ContextMenuShowDetails, Resources.Icons.Images[Resources.GetIconIndex(OtherIcon.OpenPositionDetails)], ContextMenuShowDetails_OnClick));
 			}
 
 			if (selectedItemsHighlightedOnly.Count == 1)
@@ -271,7 +271,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 			if (selectedItemsHighlightedOnly.Count == 1 && selectedItemsHighlightedOnly[0].IsOpen && selectedItemsHighlightedOnly[0].CanExercise)
 			{
-				var icon = Resources.GetIcon(Resources.AppIcon.Exercise);
+				var icon = Resources.GetIcon((int)SystemIcon.Exercise);
 				menu.Items.Add(new ToolStripMenuItem_WithClickCleanup(Strings.ExercisePosition, icon.ToBitmap(), MnuExercisePosition_Click));
 			}
 
@@ -325,7 +325,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				var mnuExport = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuExportSelectedToCSV, null, ContextMenuExportToCSV_OnClick);
 				mnuExport.Enabled = HasSelection;
 				var mnuExportAll = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuExportAllToCSV,
-					(Bitmap)Resources.GetIcon(Resources.AppIcon.ExportToCSV).ToBitmap(), 
+					(Bitmap)Resources.GetIcon((int)SystemIcon.ExportToExcel).ToBitmap(), 
 					ContextMenuExportAllToCSV_OnClick);
 
 				menu.Items.AddRange(new ToolStripItem[] { mnuCopy, new ToolStripSeparator(), mnuSelectAll, new ToolStripSeparator() });

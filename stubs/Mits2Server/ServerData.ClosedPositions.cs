@@ -1,0 +1,50 @@
+// Stand-in for the trading server: closing positions. A trade that names an open position
+// (TradeData.OtherPositionId) closes that position by the traded amount, up to its size; each
+// closing is kept as a netting detail (opening and closing position, amount, prices, realized
+// profit/loss), and the realized profit/loss is booked to the account's cash.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	public sealed class NettingData
+	{
+		public PositionData Opening;
+		public PositionData Closing;
+		public double Amount;
+		public double ProfitLoss;
+		public DateTime Closed;
+	}
+
+	public sealed partial class ServerData
+	{
+		private readonly List<NettingData> _nettings = new List<NettingData>();
+
+		public List<NettingData> NettingsOf(ICollection<string> accounts)
+		{
+			lock (this)
+				return _nettings.Where(n => accounts.Contains(n.Opening.Account)).ToList();
+		}
+
+		/// <summary>
+		/// Called under the lock by Fill: nets the new position against the open position it names
+		/// (same account and instrument, other side). Positions left with no amount are removed.
+		/// </summary>
+		private void Close(PositionData closing, int openingId)
+		{
+			PositionData opening = _positions.FirstOrDefault(p => p.Id == openingId && p != closing && p.Account == closing.Account
+				&& p.Instrument == closing.Instrument && p.BuySell != closing.BuySell);
+			if (opening == null)
+				return;
+			double amount = Math.Min(opening.Amount, closing.Amount);
+			double profitLoss = (opening.BuySell == BuySellType.Buy ? 1 : -1) * amount * (closing.OpenPrice - opening.OpenPrice);
+			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now });
+			_cash[closing.Account] += Convert(profitLoss, closing.Instrument.Currency, AccountCurrency(closing.Account));
+			opening.Amount -= amount;
+			closing.Amount -= amount;
+			_positions.RemoveAll(p => p.Amount <= 0);
+		}
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the trading server: the closed positions list (PositionList with list type
+// NettingDetails), one row per closing kept by ServerData.
+using System.Collections.Generic;
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	internal sealed partial class Session
+	{
+		private const byte NettingDetails = 4;   // PositionsAndOrdersCache.PositionsListType
+
+		/// <summary>
+		/// PositionList reply for NettingDetails: u8 list, ustr entity, i32 error, bool columns,
+		/// bool more, table NettingDetailsList.
+		/// </summary>
+		private void SendNettingDetails(int handle, string entityId)
+		{
+			var table = new AdoTable("AccountId", "", "InstrumentName", "", "InstrumentType", 0, "ValueDate", System.DateTime.MinValue,
+				"OpeningPositionId", 0, "OpeningExecutionTime", System.DateTime.MinValue, "OpeningPrice", 0.0,
+				"ClosingPositionId", 0, "ClosingExecutionTime", System.DateTime.MinValue, "ClosingPrice", 0.0,
+				"IsExplicitClose", false, "AmountClosed", 0.0, "ClosedProfitLoss", 0.0, "ClosedValue", 0.0, "TradeDate", System.DateTime.MinValue);
+			foreach (NettingData n in Data.NettingsOf(EntityAccounts(entityId)))
+			{
+				table.Add("AccountId", n.Opening.Account, "InstrumentName", n.Opening.Instrument.Symbol, "InstrumentType", (int)n.Opening.Type,
+					"ValueDate", n.Opening.Opened.Date, "OpeningPositionId", n.Opening.Id, "OpeningExecutionTime", n.Opening.Opened,
+					"OpeningPrice", n.Opening.OpenPrice, "ClosingPositionId", n.Closing.Id, "ClosingExecutionTime", n.Closed,
+					"ClosingPrice", n.Closing.OpenPrice, "IsExplicitClose", true, "AmountClosed", n.Amount, "ClosedProfitLoss", n.ProfitLoss,
+					"ClosedValue", n.Amount * n.Closing.OpenPrice, "TradeDate", n.Closed.Date);
+			}
+			var reply = new MsgStream();
+			reply.WriteByte(NettingDetails);
+			reply.WriteUnicodeString(entityId);
+			reply.WriteInt(0);
+			reply.WriteBoolean(true);
+			reply.WriteBoolean(false);
+			table.WriteTo(reply);
+			Send(MessageTypes.msgPositionList, handle, reply);
+		}
+	}
+}
