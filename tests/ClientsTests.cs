@@ -203,8 +203,8 @@ namespace Dalneza.Tests
                 connection = ConnectionFactory.GetConnection(ui);
                 connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
                 connection.LoginCompleted += (s, e) => loggedIn.Set();
-                connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode; loggedIn.Set(); };
-                connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode; loggedIn.Set(); };
+                connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode + " " + e.Text + " " + e.Exception; loggedIn.Set(); };
+                connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode + " " + e.Text + " " + e.Exception; loggedIn.Set(); };
                 connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
             });
             Assert.True(loggedIn.Wait(30000));
@@ -224,17 +224,32 @@ namespace Dalneza.Tests
             return connection;
         }
 
+        /// <summary>One stand-in for the tests of this class; each test logs in on its own connection.</summary>
+        private static readonly Lazy<Server> s_server = new Lazy<Server>(StartServer);
+
         private static Server StartServer()
         {
             var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
-            server.Start(IPAddress.Loopback, 0);
-            return server;
+            // Every stand-in writes its instrument files into the same folder before it listens;
+            // a server started by a test of another class at the same moment makes that fail.
+            for (int attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    server.Start(IPAddress.Loopback, 0);
+                    return server;
+                }
+                catch (IOException) when (attempt < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
         }
 
         [Fact]
         public void ConnectionLogsInAndReadsClientsAndAccounts()
         {
-            Server server = StartServer();
+            Server server = s_server.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
@@ -293,7 +308,6 @@ namespace Dalneza.Tests
                 {
                     if (connection != null)
                         ui.Run(connection.Dispose);
-                    server.Stop();
                 }
             }
         }
@@ -301,7 +315,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ForexTradePlacesAnOrderThatTheOrdersCacheThenLists()
         {
-            Server server = StartServer();
+            Server server = s_server.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
@@ -376,7 +390,6 @@ namespace Dalneza.Tests
                 {
                     if (connection != null)
                         ui.Run(connection.Dispose);
-                    server.Stop();
                 }
             }
         }
@@ -384,7 +397,7 @@ namespace Dalneza.Tests
         [Fact]
         public void PriceFeedDeliversSubscribedFieldsAndRejectsUnknownInstruments()
         {
-            Server server = StartServer();
+            Server server = s_server.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
@@ -424,7 +437,6 @@ namespace Dalneza.Tests
                 {
                     if (connection != null)
                         ui.Run(connection.Dispose);
-                    server.Stop();
                 }
             }
         }
