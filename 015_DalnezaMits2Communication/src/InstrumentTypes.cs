@@ -299,8 +299,8 @@ namespace Dalneza.Mits2.Communication
 		SharePrice = Shares | Cash,
 		DeliverableSharePrice = Shares | Cash | ForexSpot,
 		UndecidableShare = Shares,
-		ETF = Shares,
-		ExchangeTradedFund = Shares | MutualFunds,
+		ETF = ExchangeTradedFund,
+		ExchangeTradedFund = 1 << 31,
 		StockOption = StockOptions,
 		ShareOption = StockOptions,
 		EquityOption = StockOptions,
@@ -336,7 +336,7 @@ namespace Dalneza.Mits2.Communication
 		CfdIndex = IndexCfd,
 		IndexCFD = IndexCfd,
 		CfdOnIndex = IndexCfd,
-		StockCfd = Shares | ContractsForDifference,
+		StockCfd = ContractsForDifference,
 		CfdShare = Shares | ContractsForDifference,
 		CfdOnStock = Shares | ContractsForDifference,
 		CFDEquity = Shares | ContractsForDifference,
@@ -554,5 +554,8 @@ namespace Dalneza.Mits2.Communication
 		UncoveredArbitrage = Test,
 		Vol = Indices | Test,
 		LimitedIncorporatePart = Shares | Bonds,
+		Crypto = CryptoCurrency,
+		Bullion = Commodity,
+		TermDeposit = Cash,
 	}
 }
