@@ -17,7 +17,11 @@ namespace Dalneza.Mits2.Server
 		public Server(ServerData data)
 		{
 			Data = data;
-			Certificate = CreateCertificate();
+			// Mono.Security writes the key's numbers without a leading zero byte, and such a key does not
+			// import (about one key in seventy): the certificate is made again until it holds its private key.
+			do
+				Certificate = CreateCertificate();
+			while (!Certificate.HasPrivateKey);
 		}
 
 		public ServerData Data { get; private set; }
@@ -29,12 +33,15 @@ namespace Dalneza.Mits2.Server
 			get { return ((IPEndPoint)_listener.LocalEndpoint).Port; }
 		}
 
-		/// <summary>Listens on the address and port (0 = any free port) and accepts clients on a background thread.</summary>
+		/// <summary>
+		/// Listens on the address and port (0 = any free port) and accepts clients on a background thread.
+		/// The instrument cache files go to InstrumentCache/&lt;port&gt; beside the program, one folder per server.
+		/// </summary>
 		public void Start(IPAddress address, int port)
 		{
-			Data.WriteInstrumentCache(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstrumentCache"));
 			_listener = new TcpListener(address, port);
 			_listener.Start();
+			Data.WriteInstrumentCache(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "InstrumentCache", Port.ToString()));
 			new Thread(AcceptLoop) { IsBackground = true, Name = "Mits2Server accept" }.Start();
 			Data.StartPriceWalk();
 		}
