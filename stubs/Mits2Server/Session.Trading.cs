@@ -269,7 +269,8 @@ namespace Dalneza.Mits2.Server
 
 		/// <summary>
 		/// PositionList: request u8 list, ustr entity, i32 clientId; reply u8 list, ustr entity,
-		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill) or
+		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill; its OrderID
+		/// is the position id, as 018's PositionInfo reads it and as closing trades and netting details name it) or
 		/// NetPositionsList (one row per account and instrument, amounts summed, prices averaged).
 		/// </summary>
 		private void SendPositions(int handle, byte list, string entityId)
@@ -282,7 +283,7 @@ namespace Dalneza.Mits2.Server
 					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue);
 				foreach (PositionData p in positions)
 				{
-					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.OrderId, "AccountID", p.Account, "ClientId", User.ClientId,
+					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
 						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell.ToString(),
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
