@@ -148,7 +148,8 @@ namespace Dalneza.Mits2.Communication
 					var state = new AsyncCompletionState<SslStream>(_sslStream, callback);
 
 					// WriteAsync, not BeginWrite: Mono's SslStream blocks a BeginWrite while the BeginRead is pending.
-					_asyncResult = _sslStream.WriteAsync(buffer, 0, buffer.Length).ContinueWith(OnStreamWriteCompleted, state);
+					// The callback runs as soon as the write is done (it sets the state the server's reply is read in).
+					_asyncResult = _sslStream.WriteAsync(buffer, 0, buffer.Length).ContinueWith(OnStreamWriteCompleted, state, TaskContinuationOptions.ExecuteSynchronously);
 				}
 			}
 			catch (Exception error)
