@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Threading;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -17,6 +15,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>Parts 018/019: ADO tables, the trade sub-objects on TradeBase, allocation rules, tick size schemes.</summary>
+    [Collection(StandIn.Collection)]
     public class ClientsTests
     {
         /// <summary>Columns: name (astr2), type, size, attributes; rows: count, then the values in column order.</summary>
@@ -224,32 +223,10 @@ namespace Dalneza.Tests
             return connection;
         }
 
-        /// <summary>One stand-in for the tests of this class; each test logs in on its own connection.</summary>
-        private static readonly Lazy<Server> s_server = new Lazy<Server>(StartServer);
-
-        private static Server StartServer()
-        {
-            var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
-            // Every stand-in writes its instrument files into the same folder before it listens;
-            // a server started by a test of another class at the same moment makes that fail.
-            for (int attempt = 1; ; attempt++)
-            {
-                try
-                {
-                    server.Start(IPAddress.Loopback, 0);
-                    return server;
-                }
-                catch (IOException) when (attempt < 50)
-                {
-                    Thread.Sleep(100);
-                }
-            }
-        }
-
         [Fact]
         public void ConnectionLogsInAndReadsClientsAndAccounts()
         {
-            Server server = s_server.Value;
+            Server server = StandIn.Started.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
@@ -315,7 +292,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ForexTradePlacesAnOrderThatTheOrdersCacheThenLists()
         {
-            Server server = s_server.Value;
+            Server server = StandIn.Started.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;
@@ -385,6 +362,16 @@ namespace Dalneza.Tests
                         Assert.InRange(position.AverageOpenPrice, price.DealerBid - 0.01, price.DealerBid + 0.01);   // the stand-in's prices walk
                         trade.Dispose();
                     });
+
+                    // The open positions (list 2, fetched with the netting details, list 4) hold it too.
+                    var openRead = new ManualResetEventSlim();
+                    ui.Run(() => cache.RefreshPositionsList("1001/EUR", (s, e) => openRead.Set()));
+                    Assert.True(openRead.Wait(30000));
+                    ui.Run(() =>
+                    {
+                        int errorCode;
+                        Assert.Equal(-50000, cache.GetPositionInfoList("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot, out errorCode).Single().Amount);
+                    });
                 }
                 finally
                 {
@@ -397,7 +384,7 @@ namespace Dalneza.Tests
         [Fact]
         public void PriceFeedDeliversSubscribedFieldsAndRejectsUnknownInstruments()
         {
-            Server server = s_server.Value;
+            Server server = StandIn.Started.Value;
             using (var ui = new UiThread())
             {
                 IConnectionControl connection = null;

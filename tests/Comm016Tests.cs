@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
-using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Dalneza.Mits2.Communication;
@@ -16,6 +14,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>Part 016: message framing and field encodings, the tradable bitmask, TradeData, test-mode signing.</summary>
+    [Collection(StandIn.Collection)]
     public class Comm016Tests
     {
         [Fact]
@@ -105,21 +104,12 @@ namespace Dalneza.Tests
         [Fact]
         public void ConnectionLogsInOverTls()
         {
-            var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
-            server.Start(IPAddress.Loopback, 0);
-            try
+            using (var connection = new LoginConnection())
             {
-                using (var connection = new LoginConnection())
-                {
-                    connection.Connect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
-                    Assert.True(connection.Done.Wait(30000));
-                    Assert.Equal(LoginMode.RegularMode, connection.LoggedInMode);
-                    Assert.Equal(1001, connection.ClientId);
-                }
-            }
-            finally
-            {
-                server.Stop();
+                connection.Connect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+                Assert.True(connection.Done.Wait(30000));
+                Assert.Equal(LoginMode.RegularMode, connection.LoggedInMode);
+                Assert.Equal(1001, connection.ClientId);
             }
         }
 

@@ -11,22 +11,32 @@ using Xunit;
 namespace Dalneza.Tests
 {
 	/// <summary>
-	/// The server stand-in over TLS, read with 016's own frame and login message classes. (Through
-	/// ConnectionBase itself once its TLS transport reaches Connected and can write under Mono.)
+	/// The one server stand-in of the test classes that log in to it. Those classes share this
+	/// collection, so xunit runs them one after the other.
 	/// </summary>
-	public class ServerTests
+	internal static class StandIn
 	{
-		private static readonly Server Server = StartServer();
-		private SslStream _stream;
-		private readonly byte[] _buffer = new byte[200000];
-		private int _length;
+		public const string Collection = "Server stand-in";
 
-		private static Server StartServer()
+		public static readonly Lazy<Server> Started = new Lazy<Server>(() =>
 		{
 			var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
 			server.Start(IPAddress.Loopback, 0);
 			return server;
-		}
+		});
+	}
+
+	/// <summary>
+	/// The server stand-in over TLS, read with 016's own frame and login message classes. (Through
+	/// ConnectionBase itself once its TLS transport reaches Connected and can write under Mono.)
+	/// </summary>
+	[Collection(StandIn.Collection)]
+	public class ServerTests
+	{
+		private static readonly Server Server = StandIn.Started.Value;
+		private SslStream _stream;
+		private readonly byte[] _buffer = new byte[200000];
+		private int _length;
 
 		private MitsMessage LogIn(string token)
 		{
