@@ -164,11 +164,15 @@ namespace Dalneza.FrontEnd.ClientStation
 
         /// <summary>
         /// Connects to the server named in the connection settings; the Connected event then logs
-        /// in.
+        /// in. Without a server (first start) the connection settings are asked for first.
         /// </summary>
         private void Connect(bool closeApplicationOnLoginFailed)
         {
             CheckThread();
+            if (string.IsNullOrEmpty(_settings.Host) && ShowSettingsDialog(OptionsForm.OptionTab.Connection, null) != DialogResult.OK)
+            {
+                return;
+            }
             var connectionSettings = new ConnectionSettings
             {
                 Host = _settings.Host,
@@ -179,7 +183,11 @@ namespace Dalneza.FrontEnd.ClientStation
                 CloseApplicationOnLoginFailed = closeApplicationOnLoginFailed
             };
             _serverConnection.LanguageCode = _settings.LanguageCode;
-            _serverConnection.CultureCode = _settings.LocaleCode;
+            // No locale is chosen until the options dialog sets one; the connection refuses an empty code.
+            if (!string.IsNullOrEmpty(_settings.LocaleCode))
+            {
+                _serverConnection.CultureCode = _settings.LocaleCode;
+            }
             _serverConnection.LastReleaseNoteId = _settings.LastReleaseNoteId;
 
             LogConnectionEvent("Connect to " + connectionSettings.Host + ":" + connectionSettings.Port);

@@ -1596,7 +1596,15 @@ namespace Dalneza.FrontEnd.ClientStation
                 return control.Parent as ModuleSocket;
             }
 
-            var uiElement = plugIn.DisplayComponent as System.Windows.UIElement;
+            return GetElementHostModuleSocket(plugIn.DisplayComponent);
+        }
+
+        /// <summary>
+        /// The WPF half of GetModuleSocket, apart so that WinForms modules never load WPF.
+        /// </summary>
+        static private ModuleSocket GetElementHostModuleSocket(object displayComponent)
+        {
+            var uiElement = displayComponent as System.Windows.UIElement;
             if (uiElement != null)
             {
                 var hwndSource = (HwndSource)System.Windows.PresentationSource.FromDependencyObject(uiElement);
