@@ -18,6 +18,10 @@ namespace Dalneza.Mits2.Communication.Clients
 
         // Other names the connection uses
         Normal = None,
-        AllAccess = TradesPublished
+        AllAccess = TradesPublished,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        TFLOOR = 10,
     }
 }

@@ -30,6 +30,11 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Indicates that the allocation status is related.
         /// </summary>
         Related = 4,
-        Unknown = -1
+        Unknown = -1,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Invalid = Unknown,
+        Valid = Active,
     }
 }

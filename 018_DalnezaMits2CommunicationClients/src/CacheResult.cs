@@ -20,6 +20,16 @@ namespace Dalneza.Mits2.Communication.Clients
         CommandError = Error,
         RequestRejected = NoAccess,
         RequestPostponed = Postponed,
-        NeedToLoad = 6
+        NeedToLoad = 6,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        InvalidArgs = 20,
+        ItemFound = DataAlreadyCached,
+        ItemNotFoundFromUpdate = 21,
+        NoItemFound = 22,
+        SubscribedToBannerAndAwaitingUpdate = 23,
+        SubscribedToBannerAndNoItemReturned = 24,
+        TransmitToServerFailed = 25,
     }
 }

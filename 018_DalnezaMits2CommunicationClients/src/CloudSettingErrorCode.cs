@@ -15,5 +15,12 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Value 10 is assigned directly, which leaves 3 to 9 unused.
         /// </summary>
         NettingModeRemoveOrdersFirst = 10,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        KeyDoesNotExists = CloudSettingKeyDoesNotExist,
+        None = OK,
+        SameValueAlreadyPersists = SameValueAlreadyPersistInDb,
+        UnspecifiedError = Unspecified,
     }
 }

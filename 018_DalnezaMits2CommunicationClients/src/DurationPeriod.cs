@@ -57,6 +57,26 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Orders with mixed expiry dates.
         /// </summary>
         Default = 0x3f,
-        Day = 0x80
+        Day = 0x80,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        CurrentDay = Day,
+        CurrentMonth = 0x100,
+        CurrentWeek = 0x200,
+        Custom = CustomDate,
+        EndOfHalfYear = 0x400,
+        EndOfMonth = EndMonth,
+        EndOfQuarter = 0x800,
+        EndOfSession = 0x1000,
+        EndOfWeek = EndWeek,
+        EndOfYear = EndYear,
+        GoodMonth = OneMonth,
+        GoodWeek = OneWeek,
+        Month = 0x2000,
+        Tenor = 0x4000,
+        Today = 0x8000,
+        Tomorrow = 0x10000,
+        Week = 0x20000,
     }
 }

@@ -35,6 +35,13 @@ namespace Dalneza.Mits2.Communication.Clients
         OvernightSpot      = 16,
         Option             = 17,
         ImmPerp1           = 18,
-        ImmPerp2           = 19
+        ImmPerp2           = 19,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Custom = SelectedDate,
+        ImmFirst = Imm1,
+        ImmSecond = Imm2,
+        Specific = SelectedDate,
     }
 }

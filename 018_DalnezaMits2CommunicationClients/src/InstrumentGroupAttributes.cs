@@ -21,6 +21,13 @@ namespace Dalneza.Mits2.Communication.Clients
         FilterTradable = IsTradable,
         FilterSmartMode = IsSmartMode,
         SetFilterIsTradable = IsTradable,
-        SetFilterIsSmartMode = IsSmartMode
+        SetFilterIsSmartMode = IsSmartMode,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        DefaultForOption = 0x10,
+        DefaultForSpot = 0x20,
+        DefaultUserAdded = 0x40,
+        SourceBased = 0x80,
     }
 }

@@ -18,6 +18,16 @@ namespace Dalneza.Mits2.Communication.Clients
 
         // Names the instrument builder uses
         Regular = Static,
-        InstrumentGroup = General
+        InstrumentGroup = General,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Category = 16,
+        Instrument = 17,
+        InstrumentPairsCollection = 18,
+        InstrumentsCollection = 19,
+        Positions = Position,
+        PositionsSourceBased = 20,
+        SourceBased = 21,
     }
 }

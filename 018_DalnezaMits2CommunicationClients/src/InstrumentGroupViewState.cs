@@ -16,6 +16,12 @@ namespace Dalneza.Mits2.Communication.Clients
         Static = None,
         FullByExchange = Exchange,
         WithoutExchangeButWithSector = Sector,
-        Full = Mixed
+        Full = Mixed,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Chart = 10,
+        InstrumentList = 11,
+        Standard = 12,
     }
 }

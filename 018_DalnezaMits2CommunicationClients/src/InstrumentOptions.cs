@@ -24,6 +24,16 @@ namespace Dalneza.Mits2.Communication.Clients
         AllowTradableInstAlternativeWhenNotTradable = SmartMode,
         AllowAlternativeInstrumentOnMiss = SuggestNextAvailable,
         DoNotUseSmartModeForInstrumentLookup = SkipRollingInstrument,
-        GetRelatedInstrumentIfNoActiveMarket = 0x40
+        GetRelatedInstrumentIfNoActiveMarket = 0x40,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        ActiveOnly = 0x80,
+        AllTradable = Tradable,
+        AllowDuplicates = 0x100,
+        DisplayPositionInstruments = 0x200,
+        ExchangeToTraderTime = 0x400,
+        GetSuggestedInstrument = SuggestNextAvailable,
+        TradableInstrumentOnly = Tradable,
     }
 }

@@ -32,6 +32,36 @@ namespace Dalneza.Mits2.Communication.Clients
         Atlantic = 130,
         America_La_Paz = 147,
         Asia_Kolkata = 256,
-        Azores = 298
+        Azores = 298,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        AtlanticTimeCanada = Atlantic,
+        AustralianEasterTime = Sydney,
+        AustralianWestTime = GMTPlus8,
+        Berlin = CentralEuropean,
+        BoliviaTime = America_La_Paz,
+        BrasilliaTime = Brazil,
+        CentralTimeUsaCanada = USCentral,
+        ChinaTime = HongKong,
+        EastAfricaTime = GMTPlus3,
+        EastEuropeTime = EasternEuropean,
+        EasterTime = USEastern,
+        EgyptTime = Egypt,
+        GreenwichTime = Utc,
+        GuamPortMoresbyTime = GMTPlus10,
+        IndiaTime = Asia_Kolkata,
+        IndochinaTime = GMTPlus7,
+        JapanTime = GMTPlus9,
+        MalayaTime = Singapore,
+        MidAtlanticTimeCanada = Azores,
+        MoscowTime = RussiaZone2,
+        NewZealandTime = NewZealand,
+        PacificTime = USPacific,
+        SouthernAfricaTime = SouthAfrican,
+        UnitedArabEmiratiesTime = GMTPlus4,
+        UnitedKingdom = British,
+        UsHawaii = Hawaii,
+        VenezuelaTime = Venezuela,
    }
 }

@@ -12,6 +12,10 @@ namespace Dalneza.Mits2.Communication.Clients {
         NoSubscriptionUpdate = 0x0001,
 
         Tradable = 0x0002,
-        Mid = 0x0004
+        Mid = 0x0004,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Updated = 0x8,
     }
 }

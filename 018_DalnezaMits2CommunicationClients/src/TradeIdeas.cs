@@ -21,6 +21,12 @@ namespace Dalneza.Mits2.Communication.Clients {
         Read = 0x0001,
         Active = 0x0002,
         Taken = 0x0004,
-        ReadWhileActive = Read + Active
+        ReadWhileActive = Read + Active,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Favorite = 0x8,
+        Hidden = 0x10,
+        Seen = Read,
     }
 }

@@ -14,6 +14,13 @@ namespace Dalneza.Mits2.Communication.Clients
         Rtc = 0x00000002,
         DirectMarketAccess = Dma,
         RequestForStream = Rtc,
-        Cfd = 0x00000004
+        Cfd = 0x00000004,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Arbitrage = 0x8,
+        Forward = 0x10,
+        Normal = None,
+        Spot = 0x20,
     }
 }

@@ -8,6 +8,10 @@ namespace Dalneza.Mits2.Communication.Clients
         Normal = 0,
         Exercise = 1,
         Assigned = 2,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Assignment = Assigned,
     }
 
 }

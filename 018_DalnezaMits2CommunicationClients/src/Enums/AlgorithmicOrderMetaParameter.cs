@@ -25,6 +25,24 @@ namespace Dalneza.Mits2.Communication.Clients.Enums
         NighthawkAllocationRate = 18,
         IncludeAuctions = 19,
 
-        ExecutionStyle = 27
+        ExecutionStyle = 27,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        DarkBlockCross = 40,
+        DarkPosting = 41,
+        DisplayQuantityDepth = MaxFloorPercent,
+        DisplayQuantityShares = MaxFloor,
+        EndTime = ExpireTime,
+        Excluded = 42,
+        IWouldLevels = 43,
+        LimitPrice = Price,
+        MinQuantity = MinQty,
+        MinVolume = MinVolumeProportion,
+        StartTime = EffectiveTime,
+        TargetSchedule = TighterToTargetSchedule,
+        Urgency = StrategyUrgency,
+        VolumeLimit = ParticipationRate,
+        VolumeReference = TargetVolumeReference,
     }
 }

@@ -23,6 +23,10 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         Unknown = -1,
         Netting = Intraday,
-        IntradayNetting = Intraday
+        IntradayNetting = Intraday,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        Net = Intraday,
     }
 }

@@ -13,5 +13,11 @@ namespace Dalneza.Mits2.Communication
         Price,
         PipsOrTicks,
         Percentage,
+
+        // Further names the ClientStation framework (012) uses; the aliases share the value of
+        // the member they name, the others have values of their own.
+        PricePercentage = Percentage,
+        Ticks = PipsOrTicks,
+        UnitPrice = Price,
     }
 }
