@@ -979,8 +979,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			}
 
 			// Builds single-level books with order count 0, which leaves the count column blank.
-			var bidMarketInfo = new MarketInfo(new MarketLevelInfo(bidValue, sizeValue(MarketSide.Bid, bidSize), 0));
-			var askMarketInfo = new MarketInfo(new MarketLevelInfo(askValue, sizeValue(MarketSide.Ask, askSize), 0));
+			var bidMarketInfo = new MarketInfo(new[] { new MarketLevelInfo(bidValue, sizeValue(MarketSide.Bid, bidSize), 0) });
+			var askMarketInfo = new MarketInfo(new[] { new MarketLevelInfo(askValue, sizeValue(MarketSide.Ask, askSize), 0) });
 
 			Update(bidMarketInfo, askMarketInfo, bidPriceType, askPriceType, displayExchangeId);
 		}

@@ -9,7 +9,7 @@ using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
-using TickSizeScheme = Dalneza.Mits2.Communication.Clients.TickSizeScheme;
+using TickSizeScheme = Dalneza.FrontEnd.ClientStation.ConstantTickSizeScheme;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls
 {

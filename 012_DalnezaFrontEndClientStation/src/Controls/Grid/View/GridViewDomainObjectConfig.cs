@@ -5,7 +5,6 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
 
-using StringHelper = Dalneza.Mits2.Communication.Clients.StringHelper;
 using System.Drawing;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
