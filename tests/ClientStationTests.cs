@@ -1,0 +1,115 @@
+using System.Globalization;
+using System.IO;
+using System.Xml;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.Mits2.Communication;
+using Xunit;
+using Formatting = Dalneza.FrontEnd.ClientStation.Formatting;
+
+namespace Dalneza.Tests
+{
+    /// <summary>Parts 012/014: price and amount texts, module parameters, validation results, string resources.</summary>
+    public class ClientStationTests
+    {
+        private static readonly CultureInfo En = CultureInfo.GetCultureInfo("en-US");
+
+        [Fact]
+        public void AmountsAreGroupedAndShortenedFromOneHundredThousand()
+        {
+            Assert.Equal("99,999", Formatting.FormatAmount(99999d, true, En));
+            Assert.Equal("250 k", Formatting.FormatAmount(250999.7, true, En));
+            Assert.Equal("250 k", Formatting.FormatAmount(250999L, true, En));
+            Assert.Equal("-250,000", Formatting.FormatAmount(-250000d, true, En));
+            Assert.Equal("1.50", Formatting.FormatAmount(1.5, 2, 4, En));
+            Assert.Equal("1,234.40 USD", Formatting.FormatCurrency(1234.4, "USD", false, En, PriceValidity.Valid));
+            Assert.Equal("1,234", Formatting.FormatCurrency(1234.4, null, true, En, PriceValidity.Valid));
+            Assert.Equal("...", Formatting.FormatCurrency(1234.4, "USD", false, En, PriceValidity.Pending));
+        }
+
+        [Fact]
+        public void PricesShowTheirDecimalsDeciPipsAndPlaceholders()
+        {
+            Assert.Equal("1.23457", Formatting.FormatPrice(1.234567, 5, 5, PriceFormatFlags.None, null, En, PriceValidity.Valid));
+
+            // The deci-pip digit is the one beyond the instrument decimals; the two before it are the pips.
+            var parts = new PriceParts();
+            Assert.Equal("1.23456", Formatting.FormatPrice(1.23456, 4, 4, PriceFormatFlags.DeciPipsDigit, parts, En, PriceValidity.Valid));
+            Assert.Equal("1.23", parts.First);
+            Assert.Equal("45", parts.Pips);
+            Assert.Equal("6", parts.DeciPips);
+
+            Assert.Equal("1.2345½", Formatting.FormatPrice(1.23455, 4, 4, PriceFormatFlags.DeciPipsFraction, null, En, PriceValidity.Valid));
+            Assert.StartsWith("12.35", Formatting.FormatPrice(0.12345, 2, 2, PriceFormatFlags.Percentage, null, En, PriceValidity.Valid));
+            Assert.Equal("-", Formatting.FormatPrice(double.NaN, 4, 4, PriceFormatFlags.None, null, En, PriceValidity.Valid));
+            Assert.Equal("...", Formatting.FormatPrice(1.2, 4, 4, PriceFormatFlags.None, null, En, PriceValidity.Pending));
+        }
+
+        [Fact]
+        public void ModuleParametersTravelThroughUrlsAndXmlWithinTheCompatibleFilter()
+        {
+            var parameters = new ModuleParameters();
+            ModuleParameterHelper.PopulateFromUrlOrQuery("trade.htm?Amount=25000&BuySell=Buy&Price=1.2345&Layout=wide", parameters, null);
+            Assert.Equal(25000, parameters.Amount);
+            Assert.Equal(BuySellType.Buy, parameters.BuySell);
+            Assert.Equal("trade.htm", parameters.UrlPath);
+            Assert.Equal("wide", parameters.ExtendedParameters["Layout"]);
+
+            string url = ModuleParameterHelper.GetUrlPathOrQuery(parameters);
+            var again = new ModuleParameters();
+            ModuleParameterHelper.PopulateFromUrlOrQuery(url, again, null);
+            Assert.True(ModuleParameterHelper.AreSerializableEqual(parameters, again));
+
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text))
+                ModuleParameterHelper.WriteToXml(writer, parameters);
+            var read = new ModuleParameters();
+            using (var reader = XmlReader.Create(new StringReader(text.ToString())))
+                ModuleParameterHelper.ReadFromXml(reader, read);
+            Assert.Equal(1.2345, read.OrderPrice);
+            Assert.True(ModuleParameterHelper.AreSerializableEqual(parameters, read));
+
+            // A module that takes no amount sees none, and none is written for it.
+            parameters.CompatibleParametersFilter = CompatibleParameters.All & ~CompatibleParameters.Amount;
+            Assert.False(parameters.IsAmountValid);
+            Assert.True(parameters.IsOrderPriceValid);
+            Assert.DoesNotContain("Amount=", ModuleParameterHelper.GetUrlPathOrQuery(parameters));
+        }
+
+        [Fact]
+        public void ValidationResultTakesTheMostSevereStatusAndLocks()
+        {
+            var result = new ValidationResult();
+            Assert.Equal(ValidationStatus.None, result.Status);
+            result.AddEntry(ValidationStatus.Warning, "Amount", "Small");
+            result.AddEntry(ValidationStatus.Information, "Price", "Far from market");
+            Assert.Equal(ValidationStatus.Warning, result.Status);
+            result.AddEntry(ValidationStatus.Error, "Price", "No price");
+            Assert.Equal(ValidationStatus.Error, result.Status);
+
+            result.MakeReadOnly();
+            Assert.Throws<System.InvalidOperationException>(() => result.AddEntry(ValidationStatus.Error, "x", "y"));
+        }
+
+        [Fact]
+        public void StringResourcesAreFoundByTheirKey()
+        {
+            Assert.Equal("Process 64 bit", ClientStation.Strings.Process64Bit);
+            Assert.Contains("{0}", ClientStation.Strings.ErrorServerErrorCode1);
+        }
+
+        [Fact]
+        public void DialogsBuildFromTheirResources()
+        {
+            var forms = new System.Windows.Forms.Form[]
+            {
+                new AboutBox(), new ShellDialogBase(), new TradingDisabledWarning("Trading is disabled"),
+                new Dalneza.FrontEnd.ClientStation.Dialogs.OrderApprovalForm(), new Dalneza.FrontEnd.ClientStation.Dialogs.EditCustomEnvironmentsForm(),
+            };
+            foreach (var form in forms)
+            {
+                Assert.True(form.ClientSize.Width > 0 && form.Controls.Count > 0, form.GetType().Name);
+                form.Dispose();
+            }
+        }
+    }
+}
