@@ -711,6 +711,10 @@ namespace Dalneza.FrontEnd.ClientStation {
 		StopLoss_with_background = 287,
 		TakeProifit_with_background = 288,
 		blue_downarrow_16x16_tr = 289,
+		blue_downarrow_16x16_transparent = blue_downarrow_16x16_tr,
+		spot_category = 290,
+		grey_cross_24x24 = 291,
+		eosfinance_44x44 = 292,
 	}
 
 	/// <summary>Icon IDs for partner specific icons.</summary>

@@ -159,6 +159,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
         // Names the callers use for the attributes above.
         IsGlobalSingleton = Singleton,
+        SingleObject = Singleton,
         CS_CM_TV_MUSTEXIST = MustExist,
         Visible = VisibleOnUserCreate,
         NotifyOnHide = UserCanHide,

@@ -48,6 +48,8 @@ namespace Dalneza.FrontEnd.ClientStation
         ShareMarket = 1 << 18,
         SuppressLastSize = 1 << 19,
         Tradable = 1 << 20,
+        Direct = 1 << 21,
+        ForexBfd = 1 << 22,
         /// <summary>
         /// The attributes that tell how a price was made.
         /// </summary>

@@ -7,6 +7,10 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None,
         Up,
-        Down
+        Down,
+
+        // Names the callers use where no movement is shown (unchanged, or not known).
+        Same = None,
+        Unknown = None,
     }
 }
