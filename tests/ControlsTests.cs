@@ -1,0 +1,69 @@
+using System.Linq;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>The grid framework of the order-entry controls (part 012, Controls).</summary>
+    public class ControlsTests
+    {
+        public class Row
+        {
+            public string Name { get; set; }
+            public double Amount { get; set; }
+        }
+
+        private static GridView CreateGrid(params Row[] rows)
+        {
+            var viewModel = new ObjectViewModel<Row>();
+            var grid = new GridView { ViewModel = viewModel };
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Name", "Name"));
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Amount", "Amount", ColumnSetting.NumericField));
+            viewModel.SetDatasource(rows);
+            return grid;
+        }
+
+        [Fact]
+        public void CsvExportWritesHeadersAndRowsInColumnOrder()
+        {
+            var grid = CreateGrid(new Row { Name = "a;b", Amount = 2 }, new Row { Name = "c\"d", Amount = 10 });
+            string csv = grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";");
+            var lines = csv.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal(new[] { "Name;Amount", "\"a;b\";2", "\"c\"\"d\";10" }, lines);
+        }
+
+        [Fact]
+        public void HiddenColumnsStayOutOfTheExport()
+        {
+            var grid = CreateGrid(new Row { Name = "x", Amount = 1 });
+            grid.Columns["Amount"].Visible = false;
+            string csv = grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";");
+            Assert.StartsWith("Name" + System.Environment.NewLine + "x", csv);
+        }
+
+        [Fact]
+        public void SortDescriptionsOrderTheDisplayList()
+        {
+            var grid = CreateGrid(new Row { Name = "b", Amount = 2 }, new Row { Name = "a", Amount = 10 }, new Row { Name = "c", Amount = 9 });
+            grid.ViewModel.ApplySorts(new GridSortDescriptions("Amount Desc"));
+            Assert.Equal(new[] { "a", "c", "b" }, grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
+            grid.ViewModel.ApplySorts(new GridSortDescriptions("Name Asc"));
+            Assert.Equal(new[] { "a", "b", "c" }, grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
+            Assert.Throws<System.ArgumentException>(() => new GridSortDescriptions("Name"));
+        }
+
+        [Fact]
+        public void NumericColumnsAlignRightAndSortDescendingFirst()
+        {
+            var column = GridViewConfigHelper.CreateColumn("Amount", "Amount", ColumnSetting.NumericField);
+            Assert.Equal(DataGridViewContentAlignment.MiddleRight, column.CellStyle.Alignment);
+            Assert.Equal(SortOrder.Descending, column.InitialSortOrder);
+            Assert.False(column.AppearsInGroupSelector);
+            Assert.True(column.AppearsInColumnSelector);
+        }
+    }
+}
