@@ -28,21 +28,14 @@ namespace Dalneza.Tests
         }
 
         [Fact]
-        public void CsvExportWritesHeadersAndRowsInColumnOrder()
+        public void CsvExportQuotesFieldsAndLeavesOutHiddenColumns()
         {
             var grid = CreateGrid(new Row { Name = "a;b", Amount = 2 }, new Row { Name = "c\"d", Amount = 10 });
             string csv = grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";");
-            var lines = csv.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(new[] { "Name;Amount", "\"a;b\";2", "\"c\"\"d\";10" }, lines);
-        }
+            Assert.Equal(new[] { "Name;Amount", "\"a;b\";2", "\"c\"\"d\";10" }, csv.Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.RemoveEmptyEntries));
 
-        [Fact]
-        public void HiddenColumnsStayOutOfTheExport()
-        {
-            var grid = CreateGrid(new Row { Name = "x", Amount = 1 });
             grid.Columns["Amount"].Visible = false;
-            string csv = grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";");
-            Assert.StartsWith("Name" + System.Environment.NewLine + "x", csv);
+            Assert.StartsWith("Name" + System.Environment.NewLine + "\"a;b\"" + System.Environment.NewLine, grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";"));
         }
 
         [Fact]
