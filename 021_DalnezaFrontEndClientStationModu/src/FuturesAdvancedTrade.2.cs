@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using Dalneza.Fix.Dictionary.Enums;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Properties;
@@ -11,9 +10,8 @@ using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.Mits2.Communication.Trading;
-using AdvancedTradeType = Dalneza.Mits2.Communication.AdvancedTradeType;
-using OrderType = Dalneza.Mits2.Communication.Orders.OrderType;
+using AdvancedTradeType = Dalneza.FrontEnd.ClientStation.AdvancedTradeType;
+using OrderType = Dalneza.Mits2.Communication.OrderType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -388,6 +386,43 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // left set.
             _updateingPanelUIState = false;
             UpdatePanelUIState();
+        }
+
+        private bool SelectInstrument(InstrumentData instrument, bool updateAmounts)
+        {
+            bool selected = false;
+            try
+            {
+                // Both logics batch the change and always get the same instrument; the finally
+                // block ends the batch even when a setter throws.
+                _tradeLogic.BeginChanges();
+                _tradeLogicOrders.BeginChanges();
+                if (instrument != null)
+                {
+                    // A type the logic cannot trade is looked up again as a tradable futures
+                    // contract; an invalid or untradable result clears the selection.
+                    if (!_tradeLogic.IsSupportedInstrumentType(instrument.Type))
+                        instrument = Shell.Instruments.GetInstrument(instrument, _tradeLogic.SupportedInstrumentTypes, InstrumentOptions.SmartMode);
+                    instrument = instrument.IsValid && instrument.IsTradable ? instrument : null;
+                }
+                _tradeLogic.Instrument = _tradeLogicOrders.Instrument = instrument;
+                if (updateAmounts)
+                    UpdateAmounts();
+                selected = true;
+            }
+            catch (ArgumentException ex)
+            {
+                // The selector and the orders logic go back to the instrument the trade logic kept.
+                instrumentSelector.SetSelectedInstrumentData(_tradeLogic.Instrument);
+                _tradeLogicOrders.Instrument = _tradeLogic.Instrument;
+                ShellShowMessage(ex.Message, 304);
+            }
+            finally
+            {
+                _tradeLogic.EndChanges();
+                _tradeLogicOrders.EndChanges();
+            }
+            return selected;
         }
 
         private void SelectAllocationKey(AllocationKeyInfo allocationKey)

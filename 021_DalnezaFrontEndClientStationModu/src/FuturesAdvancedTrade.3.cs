@@ -2,21 +2,12 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using Dalneza.Fix.DataDictionary;
-using Dalneza.Fix.DataDictionary.Dialects.Dalneza41sp1;
-using Dalneza.Fix.FieldTypes;
-using Dalneza.FrontEnd.ClientStation.Constants;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.FrontEnd.ClientStation.Local;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.ClientStation.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using System.ComponentModel;
-using Dalneza.FrontEnd.ClientStation.Utils.Export;
-using Strings = Dalneza.FrontEnd.ClientStation.Strings;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -271,12 +262,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			if (onlySizeCol)
 			{
 				marketDepth.ShowSubscriptionRequiredLink = true;
-				marketDepth.Columns = OrderColumns.Size;
+				marketDepth.Columns = MarketDepth.OrderColumns.Size;
 			}
 			else
 			{
 				marketDepth.ShowSubscriptionRequiredLink = false;
-				marketDepth.Columns = OrderColumns.SizeAndDate;
+				marketDepth.Columns = MarketDepth.OrderColumns.SizeAndDate;
 			}
 		}
 
@@ -431,6 +422,71 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				cost,
 				initialMargin,
 				maintenanceMargin);
+		}
+
+		private void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			switch (e.PropertyName)
+			{
+				case "Instrument":
+				case "Account":
+					// save
+					_moduleProperties.Instrument = _tradeLogic.Instrument;
+					_moduleProperties.Account = _tradeLogic.Account;
+
+					// the selector shows what the logic holds; net orders follow instrument and account
+					instrumentSelector.SetSelectedInstrumentData(_tradeLogic.Instrument);
+					_netOrdersAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+
+					// expiry and notice dates, lot size of the contract
+					var instrument = _tradeLogic.Instrument;
+					textBoxExpiryDate.Text = instrument != null && instrument.ExpiryDate != DateTime.MinValue ? Formatting.FormatDate(instrument.ExpiryDate) : string.Empty;
+					textBoxNoticeDate.Text = instrument != null && instrument.NoticeDate != DateTime.MinValue ? Formatting.FormatDate(instrument.NoticeDate) : string.Empty;
+					textBoxLotSize.Text = instrument != null ? Formatting.FormatAmount(instrument.LotSize) : string.Empty;
+
+					UpdateAccountInstrumentText();
+					UpdateCostLabels();
+					UpdatePriceButtonTooltips();
+					break;
+
+				case "Amount":
+					// save
+					_moduleProperties.Amount = _tradeLogic.Amount;
+
+					// The maximum is set before the amount so the new amount is not clamped
+					// against an outdated limit.
+					amountAdv.Maximum = _tradeLogic.MaxAmount;
+					amountAdv.Amount = _tradeLogic.Amount;
+
+					// update tooltips
+					UpdatePriceButtonTooltips();
+					break;
+
+				case "AllocationKey":
+					allocationKeySelector.SelectedAllocationKey = _tradeLogic.AllocationKey;
+					break;
+
+				case "NetPosition":
+					// Without a net position the box is empty and both amounts are NaN.
+					textBoxNetPosition.Text = _tradeLogic.NetPosition == null ? string.Empty : Formatting.FormatAmount(_tradeLogic.NetPosition.Overall);
+					amountAdv.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+					amountAdv.ToCoverAmount = (_currentNetOrders?.ToCover ?? double.NaN) + (_tradeLogic.NetPosition?.Overall ?? double.NaN);
+					break;
+
+				case "UseMaxSlippage":
+					// save
+					_moduleProperties.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+					maxSlippage.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+					break;
+
+				case "MaxSlippageFormat":
+				case "MaxSlippageValue":
+					// save
+					_moduleProperties.MaxSlippageFormat = _tradeLogic.MaxSlippageFormat;
+					_moduleProperties.MaxSlippageValue = _tradeLogic.MaxSlippageValue;
+					maxSlippage.SetFormatAndValue(_tradeLogic.MaxSlippageFormat, _tradeLogic.MaxSlippageValue);
+					break;
+			}
 		}
 
 		private void TradeLogic_TradeStateUpdated(object sender, EventArgs e)

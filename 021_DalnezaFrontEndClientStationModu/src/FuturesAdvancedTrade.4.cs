@@ -26,7 +26,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			{
 				// Whether trade logic properties may be changed is decided jointly by the advanced
 				// and the orders trade logic.
-				return TradeLogicHelper.IsTradeLogicPropertyChangeAllowed(_tradeLogic, _tradeLogicOrders);
+				return TradeLogicHelper.IsTradeLogicPropertyChangeAllowed(new ITradeLogic[] { _tradeLogic, _tradeLogicOrders });
 			}
 		}
 
@@ -940,6 +940,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		/// <summary>
 		/// Module context menu Edit-Copy onclick handler.
 		/// </summary>
+		private void ContextMenuEditAmounts_OnClick(object sender, EventArgs e)
+		{
+			// The menu item exists only while an instrument is selected.
+			using (var form = new EditAmountsForm(_tradeLogic.Instrument, _tradeLogic.TradeSubType, _tradeLogic.IsSupportedOrderType))
+			{
+				form.ShowDialog();
+			}
+		}
+
 		private void ContextMenuEditCopy_OnClick(object sender, EventArgs e)
 		{
 			if (_tradeLogic.Instrument != null)
@@ -960,7 +969,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			InstrumentDataList instruments;
 
 			// Only the first futures instrument on the clipboard is selected.
-			if (UIHelper.GetInstrumentsFromDataObject(Clipboard.GetDataObject(), InstrumentTypes.Futures, out instruments)
+			if (UIHelper.GetInstrumentsFromDataObject(Clipboard.GetDataObject(), InstrumentTypes.Futures, InstrumentOptions.None, out instruments)
 				&& instruments.Count >= 1)
 			{
 				SelectInstrument(instruments[0], true);

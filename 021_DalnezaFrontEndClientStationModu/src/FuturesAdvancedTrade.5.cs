@@ -3,7 +3,6 @@ using System;
 using Dalneza.FrontEnd.ClientStation.UI;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Trading.Logic;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

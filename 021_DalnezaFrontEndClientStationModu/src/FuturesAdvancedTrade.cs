@@ -271,29 +271,29 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             validationProvider.Validator = _tradeLogic;
 
             UIHelper.InitializeValidationProvider(validationProvider);
-            validationProvider.AddMapping(TradeLogicPropertyNames.Account, (Control)clientAccountSelector.AccountSelector);
-            validationProvider.AddMapping(TradeLogicPropertyNames.AllocationKey, (Control)allocationKeySelector);
-            validationProvider.AddMapping(TradeLogicPropertyNames.PositionBuildUp, (Control)allocationKeySelector);
-            validationProvider.AddMapping(TradeLogicPropertyNames.Instrument, instrumentSelector);
-            validationProvider.AddMapping(TradeLogicPropertyNames.Amount, amountAdv);
-            validationProvider.AddMapping(TradeLogicPropertyNames.MarketPrice, panelPriceAndButtons); //used for market orders only!
+            validationProvider.AddMapping(TradeLogic.PropertyNameAccount, (Control)clientAccountSelector.AccountSelector);
+            validationProvider.AddMapping(TradeLogic.PropertyNameAllocationKey, (Control)allocationKeySelector);
+            validationProvider.AddMapping(TradeLogic.PropertyNamePositionBuildUp, (Control)allocationKeySelector);
+            validationProvider.AddMapping(TradeLogic.PropertyNameInstrument, instrumentSelector);
+            validationProvider.AddMapping(TradeLogic.PropertyNameAmount, amountAdv);
+            validationProvider.AddMapping(TradeLogic.PropertyNameMarketPrice, panelPriceAndButtons); //used for market orders only!
             // An empty property name catches errors not tied to a specific field and shows them on
             // the amount control.
             validationProvider.AddMapping(string.Empty, amountAdv);
 
             validationProviderOrders.Validator = _tradeLogicOrders;
             UIHelper.InitializeValidationProvider(validationProviderOrders);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.Account, (Control)clientAccountSelector.AccountSelector);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.AllocationKey, (Control)allocationKeySelectorOrders);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.PositionBuildUp, (Control)allocationKeySelectorOrders);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.Instrument, instrumentSelector);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.Amount, amountOrder);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.BuySell, buySellSelector);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.OrderType, orderTypeSelector);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.OrderDuration, orderDurationSelector);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.OrderPrice, priceUpDownOrderPrice);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.TrailingStopPriceDistance, priceUpDownOrderPriceDistance);
-            validationProviderOrders.AddMapping(TradeLogicPropertyNames.TrailingStopPriceChangeThreshold, priceUpDownTrailingStep);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameAccount, (Control)clientAccountSelector.AccountSelector);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameAllocationKey, (Control)allocationKeySelectorOrders);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNamePositionBuildUp, (Control)allocationKeySelectorOrders);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameInstrument, instrumentSelector);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameAmount, amountOrder);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameBuySell, buySellSelector);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameOrderType, orderTypeSelector);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameOrderDuration, orderDurationSelector);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameOrderPrice, priceUpDownOrderPrice);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameTrailingStopPriceDistance, priceUpDownOrderPriceDistance);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameTrailingStopPriceChangeThreshold, priceUpDownTrailingStep);
             // General order errors are shown on the place order button.
             validationProviderOrders.AddMapping( string.Empty, buttonPlaceOrder );
             validationProviderOrders.AddMapping("PriceLevel2", priceUpDownStopLimit);

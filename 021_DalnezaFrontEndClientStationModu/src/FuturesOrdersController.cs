@@ -1,8 +1,4 @@
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.ClientStation.OrderFormBase;
-using DALNEZA.FrontEnd.ClientStation.Orders;
-using DALNEZA.FrontEnd.ClientStation.Services;
-using DALNEZA.FrontEnd.ClientStation.OrderFormInterfaces;
 using System.Windows.Forms;
 
 // ReSharper disable CheckNamespace

@@ -57,6 +57,48 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         } 
         }
 
+        public static string TooltipJoinBidButtonDuration1 
+        { 
+            get { return GetStringInternal ("TooltipJoinBidButtonDuration1");
+                        } 
+        }
+
+        public static string TooltipJoinOfferButtonDuration1 
+        { 
+            get { return GetStringInternal ("TooltipJoinOfferButtonDuration1");
+                        } 
+        }
+
+        public static string TooltipSellBidButtonDuration1 
+        { 
+            get { return GetStringInternal ("TooltipSellBidButtonDuration1");
+                        } 
+        }
+
+        public static string TooltipBuyOfferButtonDuration1 
+        { 
+            get { return GetStringInternal ("TooltipBuyOfferButtonDuration1");
+                        } 
+        }
+
+        public static string MarketDepthTitle 
+        { 
+            get { return GetStringInternal ("MarketDepthTitle");
+                        } 
+        }
+
+        public static string MarketDepthTitleWithCurrency1 
+        { 
+            get { return GetStringInternal ("MarketDepthTitleWithCurrency1");
+                        } 
+        }
+
+        public static string ErrorUnsupportedInstrument1 
+        { 
+            get { return GetStringInternal ("ErrorUnsupportedInstrument1");
+                        } 
+        }
+
         private Strings() : base( typeof(Strings))
         {
         }
