@@ -249,7 +249,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             validationProvider.AddMapping("Amount", amountAdv);
             validationProvider.AddMapping("MarketPrice", panelPriceAndButtons);
             // Also display bubbles for errors that has no mapped Controls
-            validationProvider.AddMapping(TradeLogic.Validation.FieldSpot, amountAdv);
+            validationProvider.AddMapping(TradeLogic.PropertyNameDefault, amountAdv);
 
             // StockOrdersMaintenance
             validationProviderOrders.Validator = _tradeLogicOrders;
@@ -267,7 +267,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             validationProviderOrders.AddMapping("TrailingStopPriceDistance", priceUpDownOrderPriceDistance);
             validationProviderOrders.AddMapping("TrailingStopPriceChangeThreshold", priceUpDownTrailingStep);
             // Also display bubbles for errors that has no mapped Controls
-            validationProviderOrders.AddMapping(TradeLogic.Validation.FieldSpot, buttonPlaceOrder);
+            validationProviderOrders.AddMapping(TradeLogic.PropertyNameDefault, buttonPlaceOrder);
             // Stop limit order validation
             validationProviderOrders.AddMapping("PriceLevel2", priceUpDownStopLimit);
         }
