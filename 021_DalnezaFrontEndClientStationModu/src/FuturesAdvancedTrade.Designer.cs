@@ -187,7 +187,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvNominalValue
 			// 
 			this.textBoxAdvNominalValue.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvNominalValue, "textBoxAdvNominalValue");
 			this.textBoxAdvNominalValue.Name = "textBoxAdvNominalValue";
@@ -217,7 +217,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvMaintenanceMargin
 			// 
 			this.textBoxAdvMaintenanceMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvMaintenanceMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvMaintenanceMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvMaintenanceMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvMaintenanceMargin, "textBoxAdvMaintenanceMargin");
 			this.textBoxAdvMaintenanceMargin.Name = "textBoxAdvMaintenanceMargin";
@@ -227,7 +227,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvInitialMargin
 			// 
 			this.textBoxAdvInitialMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvInitialMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvInitialMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvInitialMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvInitialMargin, "textBoxAdvInitialMargin");
 			this.textBoxAdvInitialMargin.Name = "textBoxAdvInitialMargin";
@@ -237,7 +237,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvCost
 			// 
 			this.textBoxAdvCost.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvCost, "textBoxAdvCost");
 			this.textBoxAdvCost.Name = "textBoxAdvCost";
@@ -253,7 +253,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxNetPosition
 			//
 			this.textBoxNetPosition.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxNetPosition.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxNetPosition, "textBoxNetPosition");
 			this.textBoxNetPosition.Name = "textBoxNetPosition";
@@ -462,7 +462,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderNominalValue
 			// 
 			this.textBoxOrderNominalValue.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderNominalValue, "textBoxOrderNominalValue");
 			this.textBoxOrderNominalValue.Name = "textBoxOrderNominalValue";
@@ -482,7 +482,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderMaintenanceMargin
 			// 
 			this.textBoxOrderMaintenanceMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderMaintenanceMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderMaintenanceMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderMaintenanceMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderMaintenanceMargin, "textBoxOrderMaintenanceMargin");
 			this.textBoxOrderMaintenanceMargin.Name = "textBoxOrderMaintenanceMargin";
@@ -492,7 +492,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderInitialMargin
 			// 
 			this.textBoxOrderInitialMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderInitialMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderInitialMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderInitialMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderInitialMargin, "textBoxOrderInitialMargin");
 			this.textBoxOrderInitialMargin.Name = "textBoxOrderInitialMargin";
@@ -508,7 +508,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderCost
 			// 
 			this.textBoxOrderCost.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderCost, "textBoxOrderCost");
 			this.textBoxOrderCost.Name = "textBoxOrderCost";
@@ -518,7 +518,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBox2
 			//
 			this.textBox2.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBox2, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBox2, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBox2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBox2, "textBox2");
 			this.textBox2.Name = "textBox2";
@@ -653,7 +653,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxStopLimit
 			// 
 			this.textBoxStopLimit.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxStopLimit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxStopLimit, "textBoxStopLimit");
 			this.textBoxStopLimit.Name = "textBoxStopLimit";
@@ -670,7 +670,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderPrice
 			// 
 			this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
 			this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -680,7 +680,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderPriceDistance
 			// 
 			this.textBoxOrderPriceDistance.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderPriceDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderPriceDistance, "textBoxOrderPriceDistance");
 			this.textBoxOrderPriceDistance.Name = "textBoxOrderPriceDistance";
@@ -761,7 +761,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxNoticeDate
 			// 
 			this.textBoxNoticeDate.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxNoticeDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxNoticeDate, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxNoticeDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxNoticeDate, "textBoxNoticeDate");
 			this.textBoxNoticeDate.Name = "textBoxNoticeDate";
@@ -771,7 +771,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxLotSize
 			// 
 			this.textBoxLotSize.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxLotSize, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxLotSize, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxLotSize.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxLotSize, "textBoxLotSize");
 			this.textBoxLotSize.Name = "textBoxLotSize";
@@ -781,7 +781,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxLastTraded
 			// 
 			this.textBoxLastTraded.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxLastTraded.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxLastTraded, "textBoxLastTraded");
 			this.textBoxLastTraded.Name = "textBoxLastTraded";
@@ -791,7 +791,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxExpiryDate
 			//
 			this.textBoxExpiryDate.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxExpiryDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxExpiryDate, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxExpiryDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxExpiryDate, "textBoxExpiryDate");
 			this.textBoxExpiryDate.Name = "textBoxExpiryDate";
@@ -842,7 +842,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// FuturesAdvancedTrade
 			// 
 			this.AllowDrop = true;
-			colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ControlPanel);
+			colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.ControlPanel);
 			this.Controls.Add(this.panelInformation);
 			this.Controls.Add(this.panelOrders);
 			this.Controls.Add(this.panelMarketDepth);

@@ -177,7 +177,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxNetPosition
             // 
             this.textBoxNetPosition.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxNetPosition.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxNetPosition, "textBoxNetPosition");
             this.textBoxNetPosition.Name = "textBoxNetPosition";
@@ -193,7 +193,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxAdvTotalAsk
             // 
             this.textBoxAdvTotalAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxAdvTotalAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxAdvTotalAsk, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxAdvTotalAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxAdvTotalAsk, "textBoxAdvTotalAsk");
             this.textBoxAdvTotalAsk.Name = "textBoxAdvTotalAsk";
@@ -203,7 +203,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxAdvCostAsk
             // 
             this.textBoxAdvCostAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxAdvCostAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxAdvCostAsk, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxAdvCostAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxAdvCostAsk, "textBoxAdvCostAsk");
             this.textBoxAdvCostAsk.Name = "textBoxAdvCostAsk";
@@ -213,7 +213,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxAdvTotalBid
             // 
             this.textBoxAdvTotalBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxAdvTotalBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxAdvTotalBid, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxAdvTotalBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxAdvTotalBid, "textBoxAdvTotalBid");
             this.textBoxAdvTotalBid.Name = "textBoxAdvTotalBid";
@@ -234,7 +234,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxAdvCostBid
             // 
             this.textBoxAdvCostBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxAdvCostBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxAdvCostBid, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxAdvCostBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxAdvCostBid, "textBoxAdvCostBid");
             this.textBoxAdvCostBid.Name = "textBoxAdvCostBid";
@@ -469,7 +469,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderTotal
             // 
             this.textBoxOrderTotal.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderTotal, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxOrderTotal, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxOrderTotal.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderTotal, "textBoxOrderTotal");
             this.textBoxOrderTotal.Name = "textBoxOrderTotal";
@@ -490,7 +490,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderCost
             // 
             this.textBoxOrderCost.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxOrderCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderCost, "textBoxOrderCost");
             this.textBoxOrderCost.Name = "textBoxOrderCost";
@@ -525,7 +525,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxStopLimit
             // 
             this.textBoxStopLimit.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxStopLimit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLimit, "textBoxStopLimit");
             this.textBoxStopLimit.Name = "textBoxStopLimit";
@@ -574,7 +574,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderPrice
             // 
             this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
             this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -584,7 +584,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderPriceDistance
             // 
             this.textBoxOrderPriceDistance.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxOrderPriceDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPriceDistance, "textBoxOrderPriceDistance");
             this.textBoxOrderPriceDistance.Name = "textBoxOrderPriceDistance";
@@ -712,7 +712,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxPercentChange
             // 
             this.textBoxPercentChange.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxPercentChange.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxPercentChange, "textBoxPercentChange");
             this.textBoxPercentChange.Name = "textBoxPercentChange";
@@ -727,7 +727,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDayLowAsk
             // 
             this.textBoxDayLowAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxDayLowAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayLowAsk, "textBoxDayLowAsk");
             this.textBoxDayLowAsk.Name = "textBoxDayLowAsk";
@@ -742,7 +742,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxLastTraded
             // 
             this.textBoxLastTraded.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxLastTraded.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxLastTraded, "textBoxLastTraded");
             this.textBoxLastTraded.Name = "textBoxLastTraded";
@@ -757,7 +757,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDayHighBid
             // 
             this.textBoxDayHighBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Default);
+            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.ColorType.Default);
             this.textBoxDayHighBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayHighBid, "textBoxDayHighBid");
             this.textBoxDayHighBid.Name = "textBoxDayHighBid";
@@ -795,7 +795,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // 
             this.AllowDrop = true;
             resources.ApplyResources(this, "$this");
-            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Window);
+            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.Window);
             this.Controls.Add(this.panelAaopInfo);
             this.Controls.Add(this.panelInformation);
             this.Controls.Add(this.panelOrders);
