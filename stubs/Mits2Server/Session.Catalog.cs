@@ -50,6 +50,7 @@ namespace Dalneza.Mits2.Server
 			customize.WriteUnicodeString("");               // description server
 			customize.WriteInt(0);                          // MiFID configuration
 			customize.WriteInt((int)ServerData.ParseTypes((string)client.Attribute("LegalInstruments")));
+			customize.WriteUnicodeString((string)Data.Root.Elements("PriceAlerts").Attributes("ManagementService").FirstOrDefault() ?? "");   // price alerter server (Session.Alerts.cs)
 			Send(MessageTypes.msgAppCustomizeData, 0, customize);
 
 			SendTradableBitmasks(true, true);

@@ -181,6 +181,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgLoginAccept2, 0, accept);
 
 			PushCatalog();
+			WatchAlerts();
 		}
 	}
 }
