@@ -374,15 +374,30 @@ namespace Dalneza.FrontEnd.ClientStation
                 return;
             }
 
-            if (module.DisplayComponent is System.Windows.UIElement element)
+            if (HostWpfElement(module.DisplayComponent))
             {
-                PlugInDisplayControl = new ElementHost { Child = element };
                 return;
             }
 
             ClientStation.Log.ErrorFormat("ModuleSocket.GetDisplayControl() - Class does not implement a UI: '{0}', assembly: '{1}'", module.GetType(), _plugInAssembly.FullName);
             throw new ClientStationException(
                 string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorLaunchingModule1, module.GetType()));
+        }
+
+        /// <summary>
+        /// Hosts a WPF element in an ElementHost. Kept apart so that WinForms modules load where the
+        /// WPF assemblies are absent (Mono): only a WPF module then fails to load.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool HostWpfElement(object displayComponent)
+        {
+            if (displayComponent is System.Windows.UIElement element)
+            {
+                PlugInDisplayControl = new ElementHost { Child = element };
+                return true;
+            }
+
+            return false;
         }
 
         /// <summary>

@@ -17,9 +17,9 @@ namespace Dalneza.FrontEnd.ClientStation
             Height = height;
         }
 
-        public int Width { get; private set; }
+        public int Width { get; set; }
 
-        public int Height { get; private set; }
+        public int Height { get; set; }
 
         public bool Equals(ModuleSize other)
         {

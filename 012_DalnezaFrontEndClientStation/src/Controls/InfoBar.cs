@@ -65,7 +65,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// when Text is null. The full text goes only to the tooltip.
 		/// </summary>
 		private string _message;
-		private string _text;
+		private string _text = string.Empty; // Mono cannot create a window whose text is null.
 		/// <summary>
 		/// Colours restored after hover and flashing. Only the BackColor and ForeColor setters
 		/// change them; hover and flash write the base properties directly so these stay intact.
