@@ -224,7 +224,9 @@ namespace Dalneza.FrontEnd.ClientStation
             foreach (Type type in _services.Keys)
             {
                 ServiceInfo service = _services[type];
-                if( allServices || service.Lifetime == ServiceLifetime.Session )
+                // Per-request (transient) registrations go with the session too: the connection
+                // offers them again, with its session services, for the next session.
+                if( allServices || service.Lifetime != ServiceLifetime.Application )
                 {
                     services.Add(type, _services[type]);
                 }

@@ -1602,6 +1602,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <summary>
         /// The WPF half of GetModuleSocket, apart so that WinForms modules never load WPF.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         static private ModuleSocket GetElementHostModuleSocket(object displayComponent)
         {
             var uiElement = displayComponent as System.Windows.UIElement;

@@ -57,7 +57,11 @@ namespace Dalneza.FrontEnd.ClientStation
            { ClientStationEvent.BroadcastReceived, "BroadcastMessage"},
             {ClientStationEvent.ChatReceived,"ChatReceived"},
             {ClientStationEvent.MarginCallReceived,"MarginCall"},
-            {ClientStationEvent.TradeConfirmationsReceived, "TradeConfirmation"}};
+            {ClientStationEvent.TradeConfirmationsReceived, "TradeConfirmation"},
+            {ClientStationEvent.NotificationEventChildOrderFilled, "ChildOrderFilled"},
+            {ClientStationEvent.NotificationEventChildOrderAccepted, "ChildOrderAccepted"},
+            {ClientStationEvent.NotificationEventParentOrderDone, "ParentOrderDone"},
+            {ClientStationEvent.NotificationEventParentOrderRejected, "ParentOrderRejected"}};
 
         /// <summary>
         /// Values are sound names; for the built-in sounds they match event names instead of the

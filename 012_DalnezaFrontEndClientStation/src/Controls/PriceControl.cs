@@ -77,7 +77,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             _linkLabel.LinkClicked += (sender, e) => LinkLabelClicked.SafeInvoke(this, EventArgs.Empty);
 
             _cancelButton = new CloseButton();
-            _cancelButton.BackColor = Color.Transparent;
             _cancelButton.Visible = false;
             _cancelButton.Click += (sender, e) => CancelButtonClicked.SafeInvoke(this, EventArgs.Empty);
 

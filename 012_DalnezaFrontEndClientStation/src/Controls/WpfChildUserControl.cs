@@ -10,7 +10,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [DefaultValue(null)]
-    public HwndHost WpfHost { get; set; }
+    public HwndHost WpfHost { get { return (HwndHost) _wpfHost; } set { _wpfHost = value; } }
+
+    // Held as object, and the WPF key handling kept in a method of its own, so that the WinForms
+    // controls deriving from this class load where the WPF assemblies are absent (Mono).
+    private object _wpfHost;
 
     protected override bool ProcessDialogKey(Keys keyData)
     {
@@ -18,8 +22,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
       // content.
       if (base.ProcessDialogKey(keyData))
         return true;
-      if (WpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0)
-      {
+      return _wpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0 && ProcessWpfDialogKey(keyData);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private bool ProcessWpfDialogKey(Keys keyData)
+    {
         switch (keyData & Keys.KeyCode)
         {
           case Keys.Tab:
@@ -32,7 +40,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             this.WpfHost.Focus();
             break;
         }
-      }
       return false;
     }
   }

@@ -1949,12 +1949,12 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
             SimpleComboItem selectedItem = null;
             // Display names of the two built-in entries are replaced with localized text on every
             // load.
-            _settings.MitsEnvironments["live.trading.example"].TradeServer = ClientStation.Strings.StatusLiveServer;
-            _settings.MitsEnvironments["simulation.trading.example"].TradeServer = ClientStation.Strings.StatusSimulationServer;
+            _settings.MitsEnvironments[Settings.Constants.LiveServer].TradeServer = ClientStation.Strings.StatusLiveServer;
+            _settings.MitsEnvironments[Settings.Constants.SimulationServer].TradeServer = ClientStation.Strings.StatusSimulationServer;
             foreach (KeyValuePair<string, EnvironmentInfo> environment in _settings.MitsEnvironments)
             {
                 SimpleComboItem item = new SimpleComboItem(environment.Value.TradeServer, environment.Key);
-                if (string.Compare(environment.Key, "live.trading.example", StringComparison.OrdinalIgnoreCase) == 0)
+                if (string.Compare(environment.Key, Settings.Constants.LiveServer, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     if (cbxEnvironment.Items.Count > 0)
                     {
@@ -1965,7 +1965,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                         cbxEnvironment.Items.Add(item);
                     }
                 }
-                else if (string.Compare(environment.Key, "simulation.trading.example", StringComparison.OrdinalIgnoreCase) == 0)
+                else if (string.Compare(environment.Key, Settings.Constants.SimulationServer, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     if (cbxEnvironment.Items.Count > 1)
                     {
@@ -1995,7 +1995,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                 cbxEnvironment.SelectedItem = selectedItem;
                 if (string.IsNullOrEmpty(_settings.Host))
                 {
-                    _host = "simulation.trading.example";
+                    _host = Settings.Constants.SimulationServer;
                     _hasChanged = true;
                 }
             }
@@ -2490,8 +2490,8 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                 {
                     // The two built-in environments cannot be edited here. For the current host,
                     // the authentication URL comes from _settings.
-                    if (string.Compare(environment.Key, "live.trading.example", StringComparison.OrdinalIgnoreCase) != 0
-                        && string.Compare(environment.Key, "simulation.trading.example", StringComparison.OrdinalIgnoreCase) != 0)
+                    if (string.Compare(environment.Key, Settings.Constants.LiveServer, StringComparison.OrdinalIgnoreCase) != 0
+                        && string.Compare(environment.Key, Settings.Constants.SimulationServer, StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         EnvironmentInfo item;
                         if (string.Compare(environment.Key, _settings.Host, StringComparison.OrdinalIgnoreCase) == 0)
@@ -2711,10 +2711,10 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
 
             ArrayList events = new ArrayList()
             {
-                new SimpleComboItem(Strings.EventMarginCall, ClientStationConstants.BuiltInNotifications[ClientStationEvent.MarginCall]),
-                new SimpleComboItem(Strings.EventTradeConfirmation, ClientStationConstants.BuiltInNotifications[ClientStationEvent.TradeConfirmation]),
+                new SimpleComboItem(Strings.EventMarginCall, ClientStationConstants.BuiltInNotifications[ClientStationEvent.MarginCallReceived]),
+                new SimpleComboItem(Strings.EventTradeConfirmation, ClientStationConstants.BuiltInNotifications[ClientStationEvent.TradeConfirmationsReceived]),
                 new SimpleComboItem(Strings.EventChatReceived, ClientStationConstants.BuiltInNotifications[ClientStationEvent.ChatReceived]),
-                new SimpleComboItem(Strings.EventBroadcastMessage, ClientStationConstants.BuiltInNotifications[ClientStationEvent.BroadcastMessage])
+                new SimpleComboItem(Strings.EventBroadcastMessage, ClientStationConstants.BuiltInNotifications[ClientStationEvent.BroadcastReceived])
             };
             if (_shell.IsModulePresent("Alert.Price.Details", true))
             {

@@ -30,6 +30,11 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
                                        { ClientStationConstants.BuiltInNotifications[ClientStationEvent.NotificationEventParentOrderDone], new NotificationSetting(BuiltInOrSystemSound.BulltInOrderDoneSound, null) },
                                        // Order error 
                                        { ClientStationConstants.BuiltInNotifications[ClientStationEvent.NotificationEventParentOrderRejected], new NotificationSetting(BuiltInOrSystemSound.BuiltInAlertSound, null) },
+                                       // The events of the options dialog's sound list
+                                       { ClientStationConstants.BuiltInNotifications[ClientStationEvent.MarginCallReceived], new NotificationSetting(BuiltInOrSystemSound.MarginCall, null) },
+                                       { ClientStationConstants.BuiltInNotifications[ClientStationEvent.TradeConfirmationsReceived], new NotificationSetting(BuiltInOrSystemSound.TradeConfirmation, null) },
+                                       { ClientStationConstants.BuiltInNotifications[ClientStationEvent.ChatReceived], new NotificationSetting(BuiltInOrSystemSound.ChatReceived, null) },
+                                       { ClientStationConstants.BuiltInNotifications[ClientStationEvent.BroadcastReceived], new NotificationSetting(BuiltInOrSystemSound.BroadcastMessage, null) },
                                        // Custom price alert
                                        { "CustomPriceAlert", new NotificationSetting(BuiltInOrSystemSound.SystemSoundNotification, null) }
                                    };
