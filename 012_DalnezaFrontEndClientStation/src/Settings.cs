@@ -634,6 +634,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		public Boolean ForceFallbackAuthenticationServiceUrl { get; set; }
 
 		/// <summary>
+		/// For development against servers with self-signed certificates; only read, never written.
+		/// </summary>
+		public Boolean IgnoreTlsCertificateErrors { get; private set; }
+
+		/// <summary>
 		/// Only custom hosts need an authentication URL. Live and simulation always get a constant.
 		/// </summary>
 		public Boolean AuthenticationServiceUrlRequired
@@ -1335,6 +1340,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			string host = this._registryHelper.GetStringSetting("Connection Settings", "Host");
 
 			this.PortNumber = this._registryHelper.GetIntegerSetting("Connection Settings", "Port Number", this.PortNumber);
+			this.IgnoreTlsCertificateErrors = this._registryHelper.GetBooleanSetting("Connection Settings", "Ignore TLS Certificate Errors", false);
 
 			if (String.IsNullOrEmpty(host))
 			{

@@ -178,6 +178,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 Host = _settings.Host,
                 Port = _settings.PortNumber,
                 ConnectionType = _settings.ConnectionType,
+                IgnoreTlsCertificateErrors = _settings.IgnoreTlsCertificateErrors,
                 HttpProxyDetectionMethod = _settings.HttpProxyDetectionMethod,
                 HttpProxy = new ProxyInfo(_settings.HttpProxy),
                 CloseApplicationOnLoginFailed = closeApplicationOnLoginFailed

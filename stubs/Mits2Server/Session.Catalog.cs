@@ -1,6 +1,7 @@
 // Stand-in for the trading server: the catalog pushed after login with handle 0 (application
 // customisation and languages, tradable-instrument bitmasks, module list naming the instrument
-// cache files, menu structure, reject reason texts, user access information).
+// cache files, menu structure, reject reason texts, user access information, release notes and
+// product areas, the login pace).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,8 @@ namespace Dalneza.Mits2.Server
 		private const byte OptionRootTradable = 2;  // ContractOptionInstrumentType.OptionRootTradeable
 		private static readonly int[] BlockSize = { 3, 6, 9, 12, 15, 18, 21, 24, 32 };
 		private static readonly int[] BlockBase = { 0, 8, 72, 584, 4680, 37448, 299592, 2396744, 19173960 };
+
+		private const int ClientResponseMessage = 0x4000;  // 018 NotificationMessageTypes.ClientResponse (JsonBlobMessage)
 
 		private DateTime _lastLogin = DateTime.Now;
 
@@ -88,6 +91,34 @@ namespace Dalneza.Mits2.Server
 			new AdoTable().Add("LastLoginDate", _lastLogin, "LastLoginAttemptSuccessful", true, "AutoLogoutCanBeOff", true,
 				"AutoLogoutMinMinutes", 0, "AutoLogoutMaxMinutes", 0, "AutoLogoutDefaultMinutes", 0, "ExpireDays", 0.0).WriteTo(access);
 			Send(MessageTypes.msgUserAccessInformation, 0, access);
+
+			// No release notes newer than the client's last one and no product areas: empty lists,
+			// which the Shell's start sequence waits for.
+			SendEmptyList(MessageTypes.msgReleaseNotes);
+			SendEmptyList(MessageTypes.msgClientProductAreaData);
+
+			// A client response with empty text: the login pace, after which the Shell goes on to
+			// the disclaimers and the workspace.
+			var pace = new MsgStream();
+			pace.WriteInt(ClientResponseMessage);
+			pace.WriteInt(0);                               // message id
+			pace.WriteInt(User.UserId);
+			pace.WriteInt(User.ClientId);
+			pace.WriteInt(0);                               // order id
+			pace.WriteUnicodeString("");                    // account
+			pace.WriteUnicodeString("");                    // time
+			pace.WriteUnicodeString("");                    // text
+			Send(MessageTypes.msgForceInfoExt, 0, pace);
+		}
+
+		/// <summary>A list in the chunked ADO format (first chunk, no more data) without rows.</summary>
+		private void SendEmptyList(MessageTypes type)
+		{
+			var list = new MsgStream();
+			list.WriteBoolean(true);
+			list.WriteBoolean(false);
+			new AdoTable().WriteTo(list);
+			Send(type, 0, list);
 		}
 
 		/// <summary>

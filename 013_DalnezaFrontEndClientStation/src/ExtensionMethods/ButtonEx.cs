@@ -10,7 +10,8 @@ namespace Dalneza.FrontEnd.ClientStation.ExtensionMethods
 
         private static bool SystemSupportsUserAccountControl()
         {
-            return Environment.OSVersion.Version >= s_vista;
+            // The version is Windows' own only on Windows NT; elsewhere it is the kernel's.
+            return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version >= s_vista;
         }
 
         public static void ElevationRequired(this Button button)

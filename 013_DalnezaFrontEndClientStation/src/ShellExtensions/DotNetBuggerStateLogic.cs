@@ -117,8 +117,8 @@ namespace Dalneza.FrontEnd.ClientStation.ShellExtensions
         public bool IsDotNet462Installed()
         {
             const string dotNetSubKey = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full";
-            // An empty machine name opens the local machine's registry.
-            using (RegistryKey reg = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, "").OpenSubKey(dotNetSubKey))
+            // The local machine's registry (Mono has no remote registry, not even for "this machine").
+            using (RegistryKey reg = Registry.LocalMachine.OpenSubKey(dotNetSubKey))
             {
                 if (reg != null)
                 {
