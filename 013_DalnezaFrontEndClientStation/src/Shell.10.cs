@@ -621,6 +621,12 @@ namespace Dalneza.FrontEnd.ClientStation
             SetMenuItemText((int)SystemMenuItem.FileEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
             SetMenuItemText((int)SystemMenuItem.ToolsEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
 
+            // Menu entries are made disabled; all are usable but those below.
+            foreach (IMenuItemModel menuItem in _menuModel.MenuItemList)
+            {
+                menuItem.Enabled = true;
+            }
+
             foreach (SystemMenuItem itemId in s_menuItemsNeedingWorkspace)
             {
                 IMenuItemModel menuItem = _menuModel.Search(itemId);
