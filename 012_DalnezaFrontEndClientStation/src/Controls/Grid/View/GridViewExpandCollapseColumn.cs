@@ -98,10 +98,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 					// No groups or indents. Do not show expand/collapse column
 					Visible = false;
 
-					// Width 0 sits below the minimum of 2. The grid normally raises a width set
-					// under MinimumWidth, so the minimum is what caps the hidden column.
-					DataGridViewColumn.Width = 0;
+					// The hidden column takes the minimum width of 2: a width under MinimumWidth is
+					// raised to it by .NET and refused by Mono.
 					DataGridViewColumn.MinimumWidth = 2;
+					DataGridViewColumn.Width = DataGridViewColumn.MinimumWidth;
 				}
 				else
 				{
