@@ -11,6 +11,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     {
         private VisualStyleRenderer _renderer;
 
+        /// <summary>
+        /// Headers and price controls give it a transparent back colour.
+        /// </summary>
+        public CloseButton()
+        {
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
+        }
+
         protected override void OnPaint(PaintEventArgs pevent)
         {
             bool pressed = InternalButtonState != InternalButtonStates.Released;

@@ -17,9 +17,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
         }
 
+        /// <summary>
+        /// Some forms pass their components container before creating it; the provider then
+        /// belongs to no container.
+        /// </summary>
         public ColorProvider(IContainer container)
         {
-            container.Add(this);
+            if (container != null)
+                container.Add(this);
         }
 
         public bool CanExtend(object extendee)

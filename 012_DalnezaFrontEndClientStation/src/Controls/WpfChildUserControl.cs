@@ -10,7 +10,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [DefaultValue(null)]
-    public HwndHost WpfHost { get; set; }
+    public HwndHost WpfHost { get { return (HwndHost) _wpfHost; } set { _wpfHost = value; } }
+
+    // Held as object, and read as HwndHost only in ProcessWpfDialogKey, so that the control
+    // loads where the WPF assemblies are absent (Mono).
+    private object _wpfHost;
 
     protected override bool ProcessDialogKey(Keys keyData)
     {
@@ -18,7 +22,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
       // content.
       if (base.ProcessDialogKey(keyData))
         return true;
-      if (WpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0)
+      return _wpfHost != null && ProcessWpfDialogKey(keyData);
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private bool ProcessWpfDialogKey(Keys keyData)
+    {
+      if ((keyData & (Keys.Control | Keys.Alt)) == 0)
       {
         switch (keyData & Keys.KeyCode)
         {
