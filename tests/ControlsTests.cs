@@ -38,23 +38,43 @@ namespace Dalneza.Tests
             Assert.StartsWith("Name" + System.Environment.NewLine + "\"a;b\"" + System.Environment.NewLine, grid.GetExportViewForCSV().GetCSV(grid.ViewModel.DisplayList, ";"));
         }
 
-        [Fact]
-        public void SortDescriptionsOrderTheDisplayList()
+        private class ClickableGrid : GridView
         {
-            var grid = CreateGrid(new Row { Name = "b", Amount = 2 }, new Row { Name = "a", Amount = 10 }, new Row { Name = "c", Amount = 9 });
-            grid.ViewModel.ApplySorts(new GridSortDescriptions("Amount Desc"));
-            Assert.Equal(new[] { "a", "c", "b" }, grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
-            grid.ViewModel.ApplySorts(new GridSortDescriptions("Name Asc"));
-            Assert.Equal(new[] { "a", "b", "c" }, grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
-            Assert.Throws<System.ArgumentException>(() => new GridSortDescriptions("Name"));
+            public void ClickHeader(string name)
+            {
+                var grid = Controls.OfType<DataGridView>().Single();
+                HandleColumnHeaderClick(grid.Columns.Cast<DataGridViewColumn>().Single(c => c.Tag == Columns[name]).Index);
+            }
         }
 
         [Fact]
-        public void NumericColumnsAlignRightAndSortDescendingFirst()
+        public void HeaderClicksStepTheSortFromTheColumnsInitialOrder()
+        {
+            var viewModel = new ObjectViewModel<Row>();
+            var grid = new ClickableGrid { ViewModel = viewModel };
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Name", "Name", ColumnSetting.SortModeAutomaticTriState));
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Amount", "Amount", ColumnSetting.NumericField));
+            viewModel.SetDatasource(new[] { new Row { Name = "b", Amount = 2 }, new Row { Name = "a", Amount = 10 }, new Row { Name = "c", Amount = 9 } });
+            System.Func<string> names = () => string.Concat(grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
+
+            grid.ClickHeader("Amount");
+            Assert.Equal("acb", names());
+            grid.ClickHeader("Amount");
+            Assert.Equal("bca", names());
+
+            grid.ClickHeader("Name");
+            Assert.Equal("abc", names());
+            grid.ClickHeader("Name");
+            Assert.Equal("cba", names());
+            grid.ClickHeader("Name");
+            Assert.True(grid.ViewModel.SortDescriptions == null || grid.ViewModel.SortDescriptions.Count == 0);
+        }
+
+        [Fact]
+        public void NumericColumnsAlignRightAndStayOutOfTheGroupSelector()
         {
             var column = GridViewConfigHelper.CreateColumn("Amount", "Amount", ColumnSetting.NumericField);
             Assert.Equal(DataGridViewContentAlignment.MiddleRight, column.CellStyle.Alignment);
-            Assert.Equal(SortOrder.Descending, column.InitialSortOrder);
             Assert.False(column.AppearsInGroupSelector);
             Assert.True(column.AppearsInColumnSelector);
         }
