@@ -92,7 +92,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl
 			protected override void OnResize(EventArgs e)
 			{
 				base.OnResize(e);
-				if (_chart._settings.options.GeneralSettings.AutoSize && Width > AxisWidth)
+				if (_chart != null && _chart._settings.options.GeneralSettings.AutoSize && Width > AxisWidth)
 				{
 					_chart.SetInitialPointsNumber();
 				}
