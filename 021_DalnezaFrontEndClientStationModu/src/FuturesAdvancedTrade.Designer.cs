@@ -8,98 +8,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	{
 		#region WinFormsDesigner
 
-		private System.ComponentModel.Container components = null;
 
-		private System.Windows.Forms.Panel panelPriceAndButtons;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceControl priceBid;
-		private System.Windows.Forms.Button buttonJoinBid;
-		private System.Windows.Forms.Button buttonBuyOffer;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceControl priceAsk;
-		private System.Windows.Forms.Button buttonSellBid;
-		private System.Windows.Forms.Button buttonJoinOffer;
-		private Dalneza.FrontEnd.ClientStation.Controls.MinSizePanel panelAllocationKey;
-		private System.Windows.Forms.Label labelAllocationKey;
-		private System.Windows.Forms.Panel panelAmount;
-		private AmountSelector amountOrder;
-		private AmountSelector amountAdv;
-		private System.Windows.Forms.Label labelSpotAmount;
-		private Dalneza.FrontEnd.ClientStation.Controls.CollapsiblePanel panelOrders;
-		private Dalneza.FrontEnd.ClientStation.Controls.CollapsiblePanel panelInformation;
 		private System.Windows.Forms.Panel panelInstrument;
 		private System.Windows.Forms.Panel panelClient;
-		private Dalneza.FrontEnd.ClientStation.Controls.CollapsiblePanel panelMarketDepth;
-		private Dalneza.FrontEnd.ClientStation.Controls.MarketDepth marketDepth;
-		private Dalneza.FrontEnd.ClientStation.Controls.AllocationKeySelector allocationKeySelector;
-		private System.Windows.Forms.Label labelAllocationKeyOrders;
-		private Dalneza.FrontEnd.ClientStation.Controls.MinSizePanel panelOrderAllocationKey;
-		private Dalneza.FrontEnd.ClientStation.Controls.AllocationKeySelector allocationKeySelectorOrders;
-		private Dalneza.FrontEnd.ClientStation.Controls.SummaryPanel panelTradeSummary;
-		private System.Windows.Forms.Label labelAdvTotal;
-		private System.Windows.Forms.Label labelMaintenanceMargin;
-		private System.Windows.Forms.Label labelInitialMargin;
-		private System.Windows.Forms.TextBox textBoxAdvNominalValue;
-		private System.Windows.Forms.TextBox textBoxAdvMaintenanceMargin;
-		private System.Windows.Forms.TextBox textBoxAdvInitialMargin;
-		private System.Windows.Forms.TextBox textBoxAdvCost;
-		private System.Windows.Forms.LinkLabel labelAdvCost;
-		private System.Windows.Forms.TextBox textBoxNetPosition;
-		private System.Windows.Forms.Label labelNetPosition;
-		private Dalneza.FrontEnd.ClientStation.Controls.ColorProvider colorProvider;
-		private System.Windows.Forms.Panel panelAdvTradeControls;
-		private System.Windows.Forms.Panel panelPriceAndButtonsOuter;
-		private System.Windows.Forms.Label labelPlaceholder;
-		private System.Windows.Forms.Panel panelOrderButton;
-		private System.Windows.Forms.Button buttonPlaceOrder;
-		private Dalneza.FrontEnd.ClientStation.Controls.SummaryPanel panelAccountInstrument;
-		private Dalneza.FrontEnd.ClientStation.Controls.OrderTypeSelector orderTypeSelector;
-		private System.Windows.Forms.Label labelOrderType;
-		private Dalneza.FrontEnd.ClientStation.Controls.InstrumentSelectorSingle instrumentSelector;
-		private System.Windows.Forms.Label labelInstrument;
-		private Dalneza.FrontEnd.ClientStation.Controls.ValidationProvider validationProvider;
-		private Dalneza.FrontEnd.ClientStation.Controls.ValidationProvider validationProviderOrders;
-		private Dalneza.FrontEnd.ClientStation.Controls.OrderDurationSelector orderDurationSelector;
-		private System.Windows.Forms.Label labelBuySell;
-		private System.Windows.Forms.Label labelOrderAmount;
-		private System.Windows.Forms.Label labelOrderDuration;
-		private System.Windows.Forms.Label labelOrderPrice;
-		private Dalneza.FrontEnd.ClientStation.Controls.BuySellSelector buySellSelector;
-		private System.Windows.Forms.Label labelOrderPriceDistance;
-		private System.Windows.Forms.Label labelTrailingStep;
-		private System.Windows.Forms.TextBox textBoxStopLimit;
-		private System.Windows.Forms.Label labelStopLimit;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceUpDown priceUpDownOrderPriceDistance;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceUpDown priceUpDownStopLimit;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceUpDown priceUpDownOrderPrice;
-		private Dalneza.FrontEnd.ClientStation.Controls.PriceUpDown priceUpDownTrailingStep;
-		private Dalneza.FrontEnd.ClientStation.Controls.LinkIndicator linkIndicatorOrderPrices;
-		private Dalneza.FrontEnd.ClientStation.Controls.CollapsiblePanel panelOrderSummary;
-		private System.Windows.Forms.Label labelOrderTotal;
-		private System.Windows.Forms.TextBox textBoxOrderNominalValue;
-		private System.Windows.Forms.Label labelOrderMaintenanceMargin;
-		private System.Windows.Forms.Label labelOrderInitialMargin;
-		private System.Windows.Forms.TextBox textBoxOrderMaintenanceMargin;
-		private System.Windows.Forms.TextBox textBoxOrderInitialMargin;
-		private System.Windows.Forms.LinkLabel labelOrderCost;
-		private System.Windows.Forms.TextBox textBoxOrderCost;
-		private System.Windows.Forms.TextBox textBoxOrderPrice;
-		private System.Windows.Forms.TextBox textBoxOrderPriceDistance;
-		private System.Windows.Forms.Panel panelOrderControls;
 		private System.Windows.Forms.Panel panelInformationContents;
-		private System.Windows.Forms.Label labelLastTraded;
-		private System.Windows.Forms.Label labelLotSize;
-		private System.Windows.Forms.Label labelExpiryDate;
-		private System.Windows.Forms.Label labelNoticeDate;
-		private System.Windows.Forms.TextBox textBoxNoticeDate;
-		private System.Windows.Forms.TextBox textBoxLotSize;
-		private System.Windows.Forms.TextBox textBoxLastTraded;
-		private System.Windows.Forms.TextBox textBoxExpiryDate;
 		private System.Windows.Forms.Panel panelInstrumentContents;
-		private ClientAccountSelector clientAccountSelector;
-		private System.Windows.Forms.TextBox textBox2;
-		private Controls.MaxSlippageSelector maxSlippage;
-		private Controls.MinSizePanel panelTrading;
-		private Button buttonEnable;
-		private Panel panelPriceButtonsBackground;
 
 		private void InitializeComponent()
 		{
@@ -274,7 +187,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvNominalValue
 			// 
 			this.textBoxAdvNominalValue.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvNominalValue, "textBoxAdvNominalValue");
 			this.textBoxAdvNominalValue.Name = "textBoxAdvNominalValue";
@@ -304,7 +217,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvMaintenanceMargin
 			// 
 			this.textBoxAdvMaintenanceMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvMaintenanceMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvMaintenanceMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvMaintenanceMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvMaintenanceMargin, "textBoxAdvMaintenanceMargin");
 			this.textBoxAdvMaintenanceMargin.Name = "textBoxAdvMaintenanceMargin";
@@ -314,7 +227,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvInitialMargin
 			// 
 			this.textBoxAdvInitialMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvInitialMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvInitialMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvInitialMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvInitialMargin, "textBoxAdvInitialMargin");
 			this.textBoxAdvInitialMargin.Name = "textBoxAdvInitialMargin";
@@ -324,7 +237,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxAdvCost
 			// 
 			this.textBoxAdvCost.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxAdvCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxAdvCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxAdvCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxAdvCost, "textBoxAdvCost");
 			this.textBoxAdvCost.Name = "textBoxAdvCost";
@@ -340,7 +253,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxNetPosition
 			//
 			this.textBoxNetPosition.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxNetPosition.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxNetPosition, "textBoxNetPosition");
 			this.textBoxNetPosition.Name = "textBoxNetPosition";
@@ -549,7 +462,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderNominalValue
 			// 
 			this.textBoxOrderNominalValue.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderNominalValue, "textBoxOrderNominalValue");
 			this.textBoxOrderNominalValue.Name = "textBoxOrderNominalValue";
@@ -569,7 +482,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderMaintenanceMargin
 			// 
 			this.textBoxOrderMaintenanceMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderMaintenanceMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderMaintenanceMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderMaintenanceMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderMaintenanceMargin, "textBoxOrderMaintenanceMargin");
 			this.textBoxOrderMaintenanceMargin.Name = "textBoxOrderMaintenanceMargin";
@@ -579,7 +492,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderInitialMargin
 			// 
 			this.textBoxOrderInitialMargin.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderInitialMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderInitialMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderInitialMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderInitialMargin, "textBoxOrderInitialMargin");
 			this.textBoxOrderInitialMargin.Name = "textBoxOrderInitialMargin";
@@ -595,7 +508,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderCost
 			// 
 			this.textBoxOrderCost.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderCost, "textBoxOrderCost");
 			this.textBoxOrderCost.Name = "textBoxOrderCost";
@@ -605,7 +518,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBox2
 			//
 			this.textBox2.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBox2, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBox2, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBox2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBox2, "textBox2");
 			this.textBox2.Name = "textBox2";
@@ -740,7 +653,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxStopLimit
 			// 
 			this.textBoxStopLimit.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxStopLimit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxStopLimit, "textBoxStopLimit");
 			this.textBoxStopLimit.Name = "textBoxStopLimit";
@@ -757,7 +670,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderPrice
 			// 
 			this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
 			this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -767,7 +680,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderPriceDistance
 			// 
 			this.textBoxOrderPriceDistance.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxOrderPriceDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderPriceDistance, "textBoxOrderPriceDistance");
 			this.textBoxOrderPriceDistance.Name = "textBoxOrderPriceDistance";
@@ -848,7 +761,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxNoticeDate
 			// 
 			this.textBoxNoticeDate.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxNoticeDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxNoticeDate, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxNoticeDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxNoticeDate, "textBoxNoticeDate");
 			this.textBoxNoticeDate.Name = "textBoxNoticeDate";
@@ -858,7 +771,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxLotSize
 			// 
 			this.textBoxLotSize.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxLotSize, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxLotSize, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxLotSize.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxLotSize, "textBoxLotSize");
 			this.textBoxLotSize.Name = "textBoxLotSize";
@@ -868,7 +781,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxLastTraded
 			// 
 			this.textBoxLastTraded.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxLastTraded.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxLastTraded, "textBoxLastTraded");
 			this.textBoxLastTraded.Name = "textBoxLastTraded";
@@ -878,7 +791,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxExpiryDate
 			//
 			this.textBoxExpiryDate.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxExpiryDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadonlyText);
+			this.colorProvider.SetBackColorType(this.textBoxExpiryDate, Dalneza.FrontEnd.ClientStation.ColorType.ReadonlyText);
 			this.textBoxExpiryDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxExpiryDate, "textBoxExpiryDate");
 			this.textBoxExpiryDate.Name = "textBoxExpiryDate";
@@ -929,7 +842,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// FuturesAdvancedTrade
 			// 
 			this.AllowDrop = true;
-			colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ControlPanel);
+			colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.ControlPanel);
 			this.Controls.Add(this.panelInformation);
 			this.Controls.Add(this.panelOrders);
 			this.Controls.Add(this.panelMarketDepth);
