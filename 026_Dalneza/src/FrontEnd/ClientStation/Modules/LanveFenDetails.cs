@@ -10,7 +10,6 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Menu;
 using Dalneza.FrontEnd.ClientStation.Modules.Common;
-using Dalneza.FrontEnd.ClientStation.Modules.Common.Accounting;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.PriceManager;
 using Dalneza.FrontEnd.ClientStation.Services;
@@ -22,7 +21,6 @@ using Dalneza.PriceAlerter.SharedCommon;
 using Dalneza.PriceAlerter.SharedCommon.LanguageParser;
 using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Condition;
 using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Exceptions;
-using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Expression;
 
 using AlertDefinition = Dalneza.FrontEnd.ClientStation.Services.PriceAlerter.AlertDefinition;
 
@@ -424,7 +422,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 pudPrice.Price = baseCondition.Value;
 
                 var instrumentData = PriceAlerterUtils.GetUsedInstrument(baseCondition);
-                var instrumentCondition = PriceAlerterUtils.GetConditionValueType(baseCondition);
+                var instrumentCondition = Utility.GetConditionValueType(baseCondition);
 
                 try
                 {
@@ -550,7 +548,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void AlertDetailsModelItem_SubscriptionRejectionsSent(object sender, PriceFeedRejectionEventArgs e)
         {
-            ShellShowMessage(e.Reason);
+            ShellShowMessage(Shell.Connection.GetRejectReasonText(e.Reason));
         }
 
         private void AlertDetailsList_PriceChanged(object sender, ItemUpdatedEventArgs<InstrumentPriceSubscriptionModelItem> e)
@@ -1127,7 +1125,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                                 baseCondition = Language.ParseExpression(alertDefinition.TriggerCondition);
                                 instrumentData = PriceAlerterUtils.GetUsedInstrument(baseCondition);
-                                instrumentCondition = PriceAlerterUtils.GetConditionValueType(baseCondition);
+                                instrumentCondition = Utility.GetConditionValueType(baseCondition);
 
                                 // Marking the stored value as manually set keeps incoming live
                                 // prices from overwriting the loaded threshold. Only the field

@@ -605,14 +605,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
                     if (e.Data != null) {
                         modelItem.TradeMakerRecommendationCount = e.Data.TradeIdeaList.Count;
-                        modelItem.TradeMakerToolTipText = UIHelper.GetInstrumentTypeTooltipText(e.Data, saveOutOfSync: true);
+                        modelItem.TradeMakerToolTipText = UIHelper.GetInstrumentTypeTooltipText(e.Data, true);
                         // The unseen flag is reset here and is raised again only when advertising
-                        // is enabled and at least one idea lacks the Looked state.
+                        // is enabled and at least one idea lacks the Read state.
                         modelItem.TradeMakerRecommendationInAlert = false;
 
                         if (Shell.Settings.IsTradeMakerAdvertisingEnabled) {
                             foreach (TradeIdea idea in e.Data.TradeIdeaList) {
-                                if ((idea.UserState & TradeIdeaUserState.Looked) == 0) {
+                                if ((idea.UserState & TradeIdeaUserState.Read) == 0) {
                                     modelItem.TradeMakerRecommendationInAlert = true;
                                     break;
                                 }

@@ -5,7 +5,7 @@ using Dalneza.PriceAlerter.SharedCommon.LanguageParser.LexicalAnalyzer;
 
 using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Condition;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.FrontEnd.ClientStation.Modules.Common.PriceAlerterUtils;
+using static Dalneza.FrontEnd.ClientStation.Modules.Common.PriceAlerterUtils;
 using System.Text.RegularExpressions;
 using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Exceptions;
 using Dalneza.FrontEnd.ClientStation.Modules.SharedCommon.LanguageParser;

@@ -229,7 +229,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
 
             switch (connectionStatus)
             {
-                case ConnectionStatus.Connected:
+                case ConnectionStatus.Online:
                     DownloadUserSettings();
                     break;
                 default:

@@ -7,8 +7,6 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.Common.Exceptions;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.MitsCommunication;
-using Dalneza.Mits2.Communication.Common;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Common
 {
@@ -433,6 +431,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
         public static void Warning(ModulePlugIn modulePlugin, UIMessageUtils.DisplayMethod displayAs, string message, Exception ex, params object[] descriptionParams)
         {
             DoMessage(modulePlugin, displayAs, MessageType.Warning, message, ex, descriptionParams);
+        }
+
+        /// <summary>
+        /// Warning messages common implementation 
+        /// </summary>
+        /// <param name="modulePlugin">Calling module. This</param>
+        /// <param name="displayAs">How the message should be displayed</param>
+        /// <param name="message">Base message to be displayed</param>
+        public static void Warning(ModulePlugIn modulePlugin, UIMessageUtils.DisplayMethod displayAs, string message)
+        {
+            DoMessage(modulePlugin, displayAs, MessageType.Warning, message, null);
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         {
             get
             {
-                foreach (var modelObject in _gridViewModel.SelectedModelObjects)
+                foreach (PriceAlerterModelItem modelObject in _gridViewModel.SelectedModelObjects)
                 {
                     yield return modelObject;
                 }
@@ -399,7 +399,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             column = activeColumn;
             GridView.Columns.Add(column);
 
-            var commentColumn = new GridViewTextBoxPopupColumn(Resources.ShowComment, Resources.ShowComment, Resources.NoComment, Resources.NoComment);
+            var commentColumn = new GridViewTextBoxPopupColumn(Properties.Resources.ShowComment, Properties.Resources.ShowComment, Properties.Resources.NoComment, Properties.Resources.NoComment);
             commentColumn.HeaderText = Strings.GridColumnComment;
             commentColumn.Name = Strings.GridColumnComment;
             commentColumn.AppearsInGroupSelector = false;

@@ -1,5 +1,4 @@
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
-using Dalneza.Mits2.Common;
 using System;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Components
@@ -43,16 +42,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         }
     }
 
-    internal class TypeFormatter : PriceAlerterPropertyFormatter<PriceAlerter.SharedCommon.InstrumentPropertyType>
+    internal class TypeFormatter : PriceAlerterPropertyFormatter<Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType>
     {
-        protected override object FormatValue(PriceAlerter.SharedCommon.InstrumentPropertyType propertyValue, PriceAlerterModelItem alert)
+        protected override object FormatValue(Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType propertyValue, PriceAlerterModelItem alert)
         {
             switch (propertyValue)
             {
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.Ask:              return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeAsk;
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.Bid:              return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeBid;
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:    return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypePercentChange;
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.Traded:           return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeTraded;
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.Ask:              return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeAsk;
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.Bid:              return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeBid;
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:    return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypePercentChange;
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.Traded:           return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumPriceTypeTraded;
                 // Property types without a display text show as an empty cell.
                 default:                                                return "";
             }
@@ -61,15 +60,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
     }
 
-    internal class ConditionFormatter : PriceAlerterPropertyFormatter<PriceAlerter.SharedCommon.LanguageParser.Language.Operator>
+    internal class ConditionFormatter : PriceAlerterPropertyFormatter<Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.Operator>
     {
-        protected override object FormatValue(PriceAlerter.SharedCommon.LanguageParser.Language.Operator propertyValue, PriceAlerterModelItem alert)
+        protected override object FormatValue(Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.Operator propertyValue, PriceAlerterModelItem alert)
         {
             switch (propertyValue)
             {
-                case PriceAlerter.SharedCommon.LanguageParser.Language.Operator.GreaterOrEqual:
+                case Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.Operator.GreaterOrEqual:
                     return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumOperatorGreaterOrEqual;
-                case PriceAlerter.SharedCommon.LanguageParser.Language.Operator.LessOrEqual:
+                case Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.Operator.LessOrEqual:
                     return Dalneza.FrontEnd.ClientStation.Modules.Common.Strings.EnumOperatorLessOrEqual;
                 default:
                     // Only the two comparison operators have display text; any other shows as
@@ -102,7 +101,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             if (propertyValue < 0)
                 return null;
 
-            return Resources.Icons.Images[propertyValue];
+            return ClientStation.Resources.Icons.Images[propertyValue];
         }
     }
 
@@ -113,7 +112,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             var type = modelItem.Type;
             switch (type)
             {
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
                     // The stored number is in percent units, so it is divided by 100 before
                     // formatting, e.g. 2.5 becomes 0.025 and shows as 2.5%.
                     return Formatting.FormatPercent(price.Value / 100);
@@ -136,7 +135,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
              var type = modelItem.Type;
             switch (type)
             {
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
                     return Formatting.FormatPercent(price.Value / 100);
 
                 default:
@@ -154,7 +153,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             {
                 // Percent values are exported formatted even when invalid; only market prices turn
                 // into null when their value is invalid.
-                case PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
+                case Dalneza.PriceAlerter.SharedCommon.InstrumentPropertyType.PercentChange:
                     return Formatting.FormatPercent(price.Value / 100);
                 default:
                     {

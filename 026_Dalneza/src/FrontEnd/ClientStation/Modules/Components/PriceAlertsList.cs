@@ -27,7 +27,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
     public class PriceAlerterModelItem : PriceManager.PriceSubscriptionModelItem, IInstrumentPriceFormattingAware
     {
         #region private fields
-        private LanguageParser.Condition.BaseCondition _condition;
+        private Dalneza.PriceAlerter.SharedCommon.LanguageParser.Condition.BaseCondition _condition;
         private InstrumentPropertyType _instrumentPropertyType;
         private bool _commentWasModified;
         private int _flashCounter;
@@ -49,8 +49,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             // check below.
             SetInstrumentData(instrumentData);
             AlertDefinition = definition;
-            _condition = PriceAlerter.SharedCommon.LanguageParser.Language.ParseExpression(definition.TriggerCondition);
-            _instrumentPropertyType = PriceAlerterUtils.GetConditionValueType(_condition);
+            _condition = Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.ParseExpression(definition.TriggerCondition);
+            _instrumentPropertyType = Dalneza.PriceAlerter.SharedCommon.LanguageParser.Utility.GetConditionValueType(_condition);
             // Without a valid instrument there is no price, so DistanceToMarket stays null.
             if (CurrentInstrumentPrice != null)
             {
@@ -101,7 +101,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
         public InstrumentPropertyType Type { get { return _instrumentPropertyType; } }
 
-        public LanguageParser.Language.Operator Condition { get { return _condition.ConditionOperator; } }
+        public Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language.Operator Condition { get { return _condition.ConditionOperator; } }
 
         public bool Repeat
         {
@@ -120,7 +120,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             {
                 // Enabled is changed through State, not set directly.
                 if (AlertDefinition.Enabled != value)
-                    AlertDefinition.State = value ? AlertState.Active : AlertState.InActive;
+                    AlertDefinition.State = value ? AlertState.Enabled : AlertState.Disabled;
             }
         }
 
@@ -295,7 +295,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
             bool changed = !Equals(updatedState);
             _condition = updatedState._condition;
             // The value type is worked out again from the new condition so Type follows it.
-            _instrumentPropertyType = PriceAlerterUtils.GetConditionValueType(_condition);
+            _instrumentPropertyType = Dalneza.PriceAlerter.SharedCommon.LanguageParser.Utility.GetConditionValueType(_condition);
             SetInstrumentData(updatedState.InstrumentData);
             AlertDefinition = updatedState.AlertDefinition;
             _commentWasModified = false;
@@ -477,6 +477,18 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         #endregion
 
         #region Properties
+
+        /// <summary>
+        /// The prices an alert row compares with its value: bid, ask, last traded and the percent
+        /// change, with their validity and delay.
+        /// </summary>
+        public override Mits2.Communication.TradeFeedField[] DataFieldSubscriptions { get; } =
+        {
+            Mits2.Communication.TradeFeedField.Bid, Mits2.Communication.TradeFeedField.Ask,
+            Mits2.Communication.TradeFeedField.PriceTypeBid, Mits2.Communication.TradeFeedField.PriceTypeAsk,
+            Mits2.Communication.TradeFeedField.LastTraded, Mits2.Communication.TradeFeedField.PercentChanged,
+            Mits2.Communication.TradeFeedField.Delay
+        };
 
         /// <summary>
         /// Gets all items, even those that are not currently in the view.

@@ -623,7 +623,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter
 
         private string CreateSymbolImage(InstrumentData instrument, bool isTradableInstrument)
         {
-            string id = UIHelper.GetInstrumentIconId(instrument);
+            int id = UIHelper.GetInstrumentIconId(instrument);
 
             return UIHelper.WriteResourceIconToFile(id);
         }
@@ -701,7 +701,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter
                 conditionParams[2] = instrument.Symbol;
                 conditionParams[3] = Utility.GetConditionValueType(condition).ToString();
                 // Every operator other than GreaterOrEqual is reported as "<=".
-                conditionParams[4] = condition.ConditionOperator == BaseCondition.Operator.GreaterOrEqual ? ">=" : "<=";
+                conditionParams[4] = condition.ConditionOperator == Language.Operator.GreaterOrEqual ? ">=" : "<=";
                 bool triggeredValueIsNaN = Double.IsNaN(ati.AlertTriggerInfo.TriggeredValue);
 
                 if (Utility.GetConditionValueType(condition) == InstrumentPropertyType.PercentChange)
@@ -721,7 +721,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter
 
                 if (Shell != null)
                 {
-                    Shell.Connection.ServerEventMessageSeen(ati.AlertTriggerInfo.ServerMessage, LogType.PriceAlerterAlertTriggered, conditionParams);
+                    Shell.Connection.ServerEventMessageSeen(ati.AlertTriggerInfo.ServerMessage, LogType.PriceAlertNotificationConfirmed, conditionParams);
                 }
 
                 // A null IsRecurring sends no deletion notice; only an explicit false does.

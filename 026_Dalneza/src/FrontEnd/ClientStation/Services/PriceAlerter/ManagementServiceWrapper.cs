@@ -4,7 +4,7 @@ using System.Net;
 using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Modules.Common;
-using Dalneza.FrontEnd.ClientStation.Modules.Common.PriceAlerterUtils;
+using static Dalneza.FrontEnd.ClientStation.Modules.Common.PriceAlerterUtils;
 using Dalneza.FrontEnd.ClientStation.Services.PriceAlerter;
 using Dalneza.FrontEnd.Utils;
 
@@ -203,7 +203,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services.PriceAlerter
 		{
 			CheckAndUpdateSessionId();
 
-			s_managementService.DeleteAlertDefinitionBulkAsync(_userInfo, Formatting.FormatIntArrrayToString(alertDefinitionIds), new CustomUserState(alertDefinitionIds, MaxAttemptNumber));
+			s_managementService.DeleteAlertDefinitionBulkAsync(_userInfo, PriceAlerterUtils.Formatting.FormatIntArrrayToString(alertDefinitionIds), new CustomUserState(alertDefinitionIds, MaxAttemptNumber));
 		}
 
 		/// <summary>
@@ -764,7 +764,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services.PriceAlerter
 				{
 					if (s_managementService != null)
 					{
-						s_managementService.DeleteAlertDefinitionBulkAsync(_userInfo, Formatting.FormatIntArrrayToString(alertDefinitionIds), e.UserState);
+						s_managementService.DeleteAlertDefinitionBulkAsync(_userInfo, PriceAlerterUtils.Formatting.FormatIntArrrayToString(alertDefinitionIds), e.UserState);
 					}
 				});
 				if (RetryOperation(methodInvoker, e, Strings.DeleteAlertDefinitionBulkOperation))

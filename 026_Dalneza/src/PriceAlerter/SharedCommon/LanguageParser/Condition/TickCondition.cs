@@ -1,4 +1,4 @@
-using System;using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language;
+using System;using static Dalneza.PriceAlerter.SharedCommon.LanguageParser.Language;
 
 namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser.Condition
 {

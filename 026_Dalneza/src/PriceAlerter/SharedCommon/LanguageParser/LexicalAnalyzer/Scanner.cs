@@ -17,6 +17,8 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser.LexicalAnalyzer
 		private const char Space = ' ';
 		private const char Tab = '\t';
 		public const string InstrumentUICPattern = @"#[0-9]+#[0-9]+";
+		public const string TokenString_GreaterOrEqulat = ">=";
+		public const string TokenString_LessOrEqual = "<=";
 		#region Public Methods
 
 		/// <summary>
