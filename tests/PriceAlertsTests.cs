@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Dalneza.FrontEnd.ClientStation.Services;
+using Dalneza.FrontEnd.ClientStation.Services.PriceAlerter;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Server;
+using Dalneza.PriceAlerter.Server;
+using Dalneza.PriceAlerter.SharedCommon;
+using Dalneza.PriceAlerter.SharedCommon.LanguageParser;
+using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Condition;
+using Dalneza.PriceAlerter.SharedCommon.LanguageParser.Exceptions;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>
+    /// The price alerter (part 026): its condition language, its ManagementService client against the
+    /// alerts service stand-in, and a triggered alert arriving as the server event the client reads.
+    /// </summary>
+    public class PriceAlertsTests
+    {
+        private static string StartAlertService()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string url = "http://127.0.0.1:" + port + "/ManagementService.asmx";
+            new SoapEndpoint(new AlertStore(null)).Start(url);
+            return url;
+        }
+
+        private static ManagementServiceWrapper Connect(string url, int userId, int clientId)
+        {
+            var wrapper = new ManagementServiceWrapper(null);
+            wrapper.InitializeConnection(new PriceAlerterCommunicationSettings(new Uri(url)), new UserInfo { UserId = userId, ClientId = clientId, AccountId = clientId + "/EUR" });
+            return wrapper;
+        }
+
+        /// <summary>Starts an operation and waits for the completion it raises.</summary>
+        private static T Await<T>(Action<Action<T>> subscribe, Action start)
+        {
+            var done = new TaskCompletionSource<T>();
+            subscribe(result => done.TrySetResult(result));
+            start();
+            Assert.True(done.Task.Wait(30000));
+            return done.Task.Result;
+        }
+
+        private static AlertDefinition Alert(int uic, double level, int userId)
+        {
+            return new AlertDefinition
+            {
+                UserID = userId, ClientId = 1001, AccountId = "1001/EUR", State = AlertState.Enabled, Description = "EURUSD above " + level, ExpiryDate = DateTime.UtcNow.AddDays(7),
+                TriggerCondition = Language.ConstructExpression(uic, (int)InstrumentType.Forex, Language.PriceType.Bid, Language.InstrumentFunction.Tick, Language.Operator.GreaterOrEqual, level),
+            };
+        }
+
+        [Fact]
+        public void ConditionsReadBackAsTheFunctionInstrumentOperatorAndValueTheyWereBuiltFrom()
+        {
+            var tick = (TickCondition)Language.ParseExpression(Language.ConstructExpression(21, (int)InstrumentType.Forex, Language.PriceType.Ask, Language.InstrumentFunction.Tick, Language.Operator.LessOrEqual, 1.0825));
+            Assert.Equal(new object[] { 21, InstrumentType.Forex, Language.PriceType.Ask, Language.Operator.LessOrEqual, 1.0825 },
+                new object[] { tick.InstrumentUIC, tick.InstrumentType, tick.PriceType, tick.ConditionOperator, tick.Value });
+
+            Assert.IsType<PercentChangeCondition>(Language.ParseExpression("@1 PercentChange(#211#1) >= -2.5"));
+            Assert.Equal(InstrumentPropertyType.PercentChange, Utility.GetConditionValueType(Language.ParseExpression("@1 PercentChange(#211#1) >= -2.5")));
+            // An index CFD has no traded price: its traded condition watches the ask.
+            Assert.Equal(InstrumentPropertyType.Ask, Utility.GetConditionValueType(Language.ParseExpression("@1 Traded(#4912#13) >= 18000")));
+        }
+
+        [Fact]
+        public void UnreadableConditionsAreRefusedWithTheParserErrors()
+        {
+            Assert.Equal("The input expression is empty.", Assert.Throws<LanguageParserException>(() => Language.ParseExpression("")).Message);
+            Assert.Equal("Cannot find language version.", Assert.Throws<UnknownLanguageVersionException>(() => Language.ParseExpression("Tick(#21#3, Bid) >= 1")).Message);
+            Assert.Equal(2, Assert.Throws<UnknownLanguageVersionException>(() => Language.ParseExpression("@2 Tick(#21#3, Bid) >= 1")).LanguageVersion);
+            Assert.Equal(25, Assert.Throws<ScannerException>(() => Language.ParseExpression("@1 Tick(#21#3, Bid) >= 1 $")).Index);
+        }
+
+        [Fact]
+        public void AnAlertCreatedThroughTheServiceIsListedBackAndDeleted()
+        {
+            using (var service = Connect(StartAlertService(), 601, 1001))
+            {
+                AlertDefinition added = Await<AlertDefinition>(done => service.AlertAdded += (r, a, c, e) => done(e == null ? a : null), () => service.AddAlertDefinition(Alert(21, 1.25, 601)));
+                Assert.True(added.AlertDefinitionID > 0);
+
+                AlertDefinition[] listed = Await<AlertDefinition[]>(done => service.AlertsListUpdated += (a, c, e) => done(a), service.GetUserAlertDefinitions);
+                Assert.Equal(added.TriggerCondition, listed.Single(a => a.AlertDefinitionID == added.AlertDefinitionID).TriggerCondition);
+                Assert.Equal("EURUSD above 1.25", listed.Single().Description);
+
+                Await<int>(done => service.AlertDeletedBulk += (r, ids, c, e) => done(r), () => service.DeleteAlertDefinitionBulk(new[] { added.AlertDefinitionID }));
+                Assert.Empty(Await<AlertDefinition[]>(done => service.AlertsListUpdated += (a, c, e) => done(a), service.GetUserAlertDefinitions));
+            }
+        }
+
+        [Fact]
+        public void AnAlertThePriceMeetsArrivesAsAPriceAlertEventAndIsUsedUp()
+        {
+            string url = StartAlertService();
+            var server = new Server(ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")));
+            server.Data.Root.Element("PriceAlerts").SetAttributeValue("ManagementService", url);
+            server.Start(IPAddress.Loopback, 0);
+            using (var service = Connect(url, 501, 1001))
+            using (var ui = new UiThread())
+            {
+                var events = new BlockingCollection<ServerEventMessage>();
+                IConnectionControl connection = null;
+                ui.Invoke((Action)(() =>
+                {
+                    connection = ConnectionFactory.GetConnection(ui);
+                    connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                    connection.LoginCompleted += (s, e) => connection.ReleaseServerEventMessages();
+                    connection.ServerEventMessageReceived += (s, e) => events.Add(e.Message);
+                    connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
+                }), null);
+                try
+                {
+                    // The bid is always above zero, so the alert triggers at the server's next check.
+                    AlertDefinition added = Await<AlertDefinition>(done => service.AlertAdded += (r, a, c, e) => done(a), () => service.AddAlertDefinition(Alert(21, 0, 501)));
+
+                    ServerEventMessage message;
+                    Assert.True(events.TryTake(out message, 30000));
+                    AlertTriggerInfo trigger = AlertNotificationParser.ParseTriggerInfoXml(message);
+                    Assert.Equal(AlertNotificationParser.PublicConsts.OperationTriggered, trigger.AlertOperation);
+                    Assert.Equal(added.AlertDefinitionID, trigger.AlertDefinition.AlertDefinitionID);
+                    Assert.Equal(added.TriggerCondition, trigger.AlertDefinition.TriggerCondition);
+                    Assert.True(trigger.IsPopupRequired);
+                    Assert.InRange(trigger.TriggeredValue, 0.8, 1.4);
+
+                    // A one-time alert is gone from the user's alerts once triggered.
+                    Assert.Empty(Await<AlertDefinition[]>(done => service.AlertsListUpdated += (a, c, e) => done(a), service.GetUserAlertDefinitions));
+                }
+                finally
+                {
+                    ui.Invoke((Action)(() => connection.Dispose()), null);
+                    server.Stop();
+                }
+            }
+        }
+
+        /// <summary>A thread that runs the connection's calls and events one after the other, as a UI thread does.</summary>
+        private sealed class UiThread : ISynchronizeInvoke, IDisposable
+        {
+            private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+            private readonly Thread _thread;
+
+            public UiThread()
+            {
+                _thread = new Thread(() => { foreach (Action action in _queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public bool InvokeRequired { get { return Thread.CurrentThread != _thread; } }
+
+            public IAsyncResult BeginInvoke(Delegate method, object[] args)
+            {
+                _queue.Add(() => method.DynamicInvoke(args));
+                return null;
+            }
+
+            public object EndInvoke(IAsyncResult result) { return null; }
+
+            public object Invoke(Delegate method, object[] args)
+            {
+                if (!InvokeRequired)
+                    return method.DynamicInvoke(args);
+                object result = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    _queue.Add(() => { try { result = method.DynamicInvoke(args); } finally { done.Set(); } });
+                    done.Wait();
+                }
+                return result;
+            }
+
+            public void Dispose()
+            {
+                _queue.CompleteAdding();
+            }
+        }
+    }
+}
