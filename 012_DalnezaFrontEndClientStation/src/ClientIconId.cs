@@ -7,5 +7,6 @@ namespace Dalneza.FrontEnd.ClientStation
 	{
 		Help = SystemIcon.Help,
 		InfoTrading = 291,
+		dalneza_icon_money = SystemIcon.CashPosition,
 	}
 }

@@ -152,6 +152,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// </summary>
 		public bool NotifyOnUpdateToo { get; set; }
 
+		/// <summary>
+		/// Defines whether an instrument seen for the first time sends an event too
+		/// </summary>
+		public bool SendUpdateWhenAdding { get; set; }
+
 	    /// <summary>
 		/// Opens the tradeMaker module 
 		/// </summary>
@@ -257,11 +262,13 @@ namespace Dalneza.FrontEnd.ClientStation
 				}
 
 			}
-			// Instruments seen for the first time get updateTypeOnNew and raise no update event.
+			// Instruments seen for the first time get updateTypeOnNew and raise an update event
+			// only when SendUpdateWhenAdding is set.
 			if (!foundOurInfo)
 			{
                 TradeMakerInfo info = new TradeMakerInfo(instrument, ourIdeaList, updateTypeOnNew);
 				_infoCollection.Add(info);
+                sendUpdate = SendUpdateWhenAdding;
 			}
             if (sendUpdate)
             {

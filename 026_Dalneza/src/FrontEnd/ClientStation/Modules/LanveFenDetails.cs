@@ -123,7 +123,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _updatingPercentField = false;
             _alertDetailsModelItem = null;
 
-            eprMain.Icon = UIHelper.GetResourceIcon(IconType.dalneza_icon_money);
+            eprMain.Icon = UIHelper.GetResourceIcon((int)ClientIconId.dalneza_icon_money);
 
             pnlAccount.SizeChanged += PnlAccountOnSizeChanged;
 

@@ -924,7 +924,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         private void GridView_DragDrop(object sender, DragEventArgs e) {
             InstrumentDataList instruments;
             if (UIHelper.GetInstrumentsFromDataObject(e.Data, AllowedInstrumentTypes, InstrumentOptions.None,
-                    PersistenceOption.FindOnly, out instruments) && instruments.Count > 0) {
+                    out instruments) && instruments.Count > 0) {
                 var parameters = new ModuleParameters();
                 parameters.InstrumentPersistDataList.Add(instruments[0].GetPersistData());
                 parameters.Account = _priceAlerterCommunication.UserInfo.AccountId;
