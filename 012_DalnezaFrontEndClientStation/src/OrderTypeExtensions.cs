@@ -22,5 +22,15 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             return TradeHelper.IsAlgorithmicStopOrder(orderType);
         }
+
+        public static bool IsMarketOrder(this OrderType orderType)
+        {
+            return TradeHelper.IsMarketOrder(orderType);
+        }
+
+        public static bool IsAlgorithmicOrder(this OrderType orderType)
+        {
+            return TradeHelper.IsAlgorithmicOrder(orderType);
+        }
     }
 }

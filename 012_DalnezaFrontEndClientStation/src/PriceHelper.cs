@@ -1216,7 +1216,7 @@ namespace Dalneza.FrontEnd.ClientStation
             return direction;
         }
 
-		public static bool IsNaNOrAutoSuggestPriceValue( Real value )
+		public static bool IsNaNOrAutoSuggestPriceValue( this Real value )
 		{
 			return PriceAid.IsNaNOrAutoSuggestPriceValue( value );
 		}

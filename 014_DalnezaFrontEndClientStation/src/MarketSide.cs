@@ -9,19 +9,19 @@ namespace Dalneza.FrontEnd.ClientStation
         Bid,
         Ask,
 
-        // Further members the callers use.
-        ASK = Ask,
-        BID = Bid,
+        // Further members the callers use (the aliases last, so that no implicit value repeats one above).
         Both,
         Buy,
         BuyingSelling,
-        Default = None,
         LastTraded,
         Mid,
-        NA = None,
         Offer,
         Sell,
         SellingBuying,
+        ASK = Ask,
+        BID = Bid,
+        Default = None,
+        NA = None,
         Undecided = None,
         Undefined = None,
     }

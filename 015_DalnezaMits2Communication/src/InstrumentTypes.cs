@@ -105,6 +105,7 @@ namespace Dalneza.Mits2.Communication
 		Cds = 1<<27,
 		CryptoCurrency = 1<<28,
 		Binary = 1<<29,
+		ExtBinary = Binary,
 		Test = 1<<30,
 		None = NoInstrument,
 		NotSet = NoInstrument,

@@ -44,6 +44,33 @@ namespace Dalneza.Mits2.Communication.Clients
         }
 
         /// <summary>
+        /// The UTC date moved back to the working day on or before it (the instrument's trading
+        /// week runs Monday to Friday), so that a good-till date never falls on a weekend.
+        /// </summary>
+        public static DateTime AlignDate(DateTime date, InstrumentData instrument)
+        {
+            return DateTime.SpecifyKind(date.Date, DateTimeKind.Utc).AdjustToWorkingDay(true);
+        }
+
+        /// <summary>
+        /// The Friday on or after the date.
+        /// </summary>
+        public static DateTime GetAlignedEndofWeek(DateTime date, InstrumentData instrument)
+        {
+            return AlignDate(date.AddDays(((int)DayOfWeek.Friday - (int)date.DayOfWeek + 7) % 7), instrument);
+        }
+
+        public static DateTime GetAlignedEndofMonth(DateTime date, InstrumentData instrument)
+        {
+            return AlignDate(new DateTime(date.Year, date.Month, DateTime.DaysInMonth(date.Year, date.Month)), instrument);
+        }
+
+        public static DateTime GetAlignedEndofYear(DateTime date, InstrumentData instrument)
+        {
+            return AlignDate(new DateTime(date.Year, 12, 31), instrument);
+        }
+
+        /// <summary>
         /// Checks made in debug builds only.
         /// </summary>
         public static class AssertionCheck

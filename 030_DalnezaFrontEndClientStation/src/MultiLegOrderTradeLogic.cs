@@ -7,6 +7,7 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Clients.Trade;
+using Dalneza.FrontEnd.ClientStation.Prices;
 
 namespace Dalneza.FrontEnd.ClientStation
 {

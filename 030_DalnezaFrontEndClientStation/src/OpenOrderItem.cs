@@ -1601,7 +1601,7 @@ namespace Dalneza.FrontEnd.ClientStation
           return new PercentSnappingTickSizeSchemeBase(this);
 
         case PriceValueFormat.PriceDistance:
-          return new TickSizeScheme(1);
+          return new ConstantTickSizeScheme(1);
 
         default:
           return null;
