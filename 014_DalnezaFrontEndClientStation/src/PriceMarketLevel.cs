@@ -12,10 +12,10 @@ namespace Dalneza.FrontEnd.ClientStation
         Above,
         Below,
 
-        // Further members the callers use.
-        AboveMarket,
-        First,
-        Max,
-        Second,
+        // Further members the callers use: the price helper's first level is above the market.
+        AboveMarket = Above,
+        First = Above,
+        Max = Above,
+        Second = Below,
     }
 }

@@ -10,11 +10,12 @@ namespace Dalneza.FrontEnd.ClientStation
         TooFarFromMarket,
 
         // Further members the callers use.
-        InRangeAggressive,
-        MarketEventBeforeOrder,
-        None,
-        OrderBeforeMarketEvent,
-        Outside,
         TooCloseToMarket,
+        // The same relations under the names the price helper and the option validator use.
+        InRangeAggressive = TooFarFromMarket,
+        MarketEventBeforeOrder = TooFarFromMarket,
+        None = OK,
+        OrderBeforeMarketEvent = TooCloseToMarket,
+        Outside = TooCloseToMarket,
     }
 }
