@@ -25,7 +25,7 @@ namespace Dalneza.Tests
                 if (call.MethodName == "IsModulePresent")
                     result = (string)call.Args[0] == "Account.TradeBlotter.List";
                 else if (call.MethodName == "LaunchModule")
-                    Launched.Add(call.Args[0] + " " + call.Args[2]);
+                    Launched.Add(call.Args[0] + " " + (int)call.Args[2]);   // LaunchState has aliases: compare values
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
@@ -34,22 +34,21 @@ namespace Dalneza.Tests
         public void PageScriptsAskForModulesAndLaunchThemThroughWindowExternal()
         {
             var shell = new ShellRecorder();
-            using (var module = new ValsaLix())
-            {
-                module.ModuleItem = new ModuleItem(ClientModuleType.Url, 11321, 0, "http://127.0.0.1/web/start.htm", "Web page", "", "http://127.0.0.1/web/start.htm", "",
-                    ObjectAttributes.None, default(CompatibleParameters), default(InstrumentTypes), 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
-                module.Shell = (IShellMethods)shell.GetTransparentProxy();
-                var external = new WebExternal(module);
+            // Not disposed: its Dispose notifies the static ClientStation.Shell, which only the running program sets.
+            var module = new ValsaLix();
+            module.ModuleItem = new ModuleItem(ClientModuleType.Url, 11321, 0, "http://127.0.0.1/web/start.htm", "Web page", "", "http://127.0.0.1/web/start.htm", "",
+                ObjectAttributes.None, default(CompatibleParameters), default(InstrumentTypes), 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
+            module.Shell = (IShellMethods)shell.GetTransparentProxy();
+            var external = new WebExternal(module);
 
-                Assert.True(external.IsModulePresent("Account.TradeBlotter.List"));
-                Assert.False(external.IsModulePresent("Other.Modules.Chat"));
-                external.LaunchModule("Account.TradeBlotter.List", "", true);
-                external.LaunchModule("Other.Modules.Chat", "", false);
-                Assert.Equal(new[] { "Account.TradeBlotter.List ReuseExisting", "Other.Modules.Chat LeftStacked" }, shell.Launched);
+            Assert.True(external.IsModulePresent("Account.TradeBlotter.List"));
+            Assert.False(external.IsModulePresent("Other.Modules.Chat"));
+            external.LaunchModule("Account.TradeBlotter.List", "", true);
+            external.LaunchModule("Other.Modules.Chat", "", false);
+            Assert.Equal(new[] { "Account.TradeBlotter.List " + (int)LaunchState.ReuseExisting, "Other.Modules.Chat " + (int)LaunchState.NewInstance }, shell.Launched);
 
-                external.Dispose();
-                Assert.False(external.IsModulePresent("Account.TradeBlotter.List"));
-            }
+            external.Dispose();
+            Assert.False(external.IsModulePresent("Account.TradeBlotter.List"));
         }
     }
 }

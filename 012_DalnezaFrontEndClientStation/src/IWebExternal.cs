@@ -33,5 +33,6 @@ namespace Dalneza.FrontEnd.ClientStation
         bool SetSize(int width, int height, bool centerToParent);
         void DialogAccepted();
         void DialogRejected();
+        void DialogDismissed();
     }
 }

@@ -2287,7 +2287,7 @@ namespace Dalneza.FrontEnd.ClientStation
             return false;
         }
 
-        public static bool HasInstruments(IDataObject data, InstrumentTypes types, InstrumentOptions options, ForexOptionStrategyTypes strategyTypes = ForexOptionStrategyTypes.None)
+        public static bool HasInstruments(IDataObject data, InstrumentTypes types, InstrumentOptions options = InstrumentOptions.None, ForexOptionStrategyTypes strategyTypes = ForexOptionStrategyTypes.None)
         {
             IList<InstrumentPersistData> dragInstruments;
             InstrumentDataList filteredInstruments;

@@ -51,7 +51,18 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private IWebBrowser2 Browser
         {
-            get { return ActiveXInstance as IWebBrowser2; }
+            get
+            {
+                try
+                {
+                    return ActiveXInstance as IWebBrowser2;
+                }
+                catch (NotSupportedException)
+                {
+                    // Mono's WebBrowser is no ActiveX control: there is no IWebBrowser2 to reach.
+                    return null;
+                }
+            }
         }
 
         /// <summary>

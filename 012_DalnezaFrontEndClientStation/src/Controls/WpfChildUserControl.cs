@@ -10,7 +10,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [Browsable(false)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [DefaultValue(null)]
-    public HwndHost WpfHost { get; set; }
+    public HwndHost WpfHost { get { return (HwndHost) _wpfHost; } set { _wpfHost = value; } }
+
+    // Held as object and used in a method of its own: a field or a call typed HwndHost keeps the
+    // selectors from loading where WPF is absent (Mono), though no WPF host is set there.
+    private object _wpfHost;
 
     protected override bool ProcessDialogKey(Keys keyData)
     {
@@ -18,7 +22,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
       // content.
       if (base.ProcessDialogKey(keyData))
         return true;
-      if (WpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0)
+      return _wpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0 && ProcessWpfDialogKey(keyData);
+    }
+
+    private bool ProcessWpfDialogKey(Keys keyData)
+    {
       {
         switch (keyData & Keys.KeyCode)
         {
