@@ -12,8 +12,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [DefaultValue(null)]
     public HwndHost WpfHost { get { return (HwndHost) _wpfHost; } set { _wpfHost = value; } }
 
-    // Held as object, and read as HwndHost only in ProcessWpfDialogKey, so that the control
-    // loads where the WPF assemblies are absent (Mono).
+    // Held as object, and the WPF key handling kept in a method of its own, so that the WinForms
+    // controls deriving from this class load where the WPF assemblies are absent (Mono).
     private object _wpfHost;
 
     protected override bool ProcessDialogKey(Keys keyData)
@@ -22,14 +22,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
       // content.
       if (base.ProcessDialogKey(keyData))
         return true;
-      return _wpfHost != null && ProcessWpfDialogKey(keyData);
+      return _wpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0 && ProcessWpfDialogKey(keyData);
     }
 
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private bool ProcessWpfDialogKey(Keys keyData)
     {
-      if ((keyData & (Keys.Control | Keys.Alt)) == 0)
-      {
         switch (keyData & Keys.KeyCode)
         {
           case Keys.Tab:
@@ -42,7 +40,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             this.WpfHost.Focus();
             break;
         }
-      }
       return false;
     }
   }
