@@ -605,14 +605,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
                     if (e.Data != null) {
                         modelItem.TradeMakerRecommendationCount = e.Data.TradeIdeaList.Count;
-                        modelItem.TradeMakerToolTipText = UIHelper.GetInstrumentTypeTooltipText(e.Data, saveOutOfSync: true);
+                        modelItem.TradeMakerToolTipText = UIHelper.GetInstrumentTypeTooltipText(e.Data, true);
                         // The unseen flag is reset here and is raised again only when advertising
-                        // is enabled and at least one idea lacks the Looked state.
+                        // is enabled and at least one idea lacks the Read state.
                         modelItem.TradeMakerRecommendationInAlert = false;
 
                         if (Shell.Settings.IsTradeMakerAdvertisingEnabled) {
                             foreach (TradeIdea idea in e.Data.TradeIdeaList) {
-                                if ((idea.UserState & TradeIdeaUserState.Looked) == 0) {
+                                if ((idea.UserState & TradeIdeaUserState.Read) == 0) {
                                     modelItem.TradeMakerRecommendationInAlert = true;
                                     break;
                                 }
@@ -924,7 +924,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         private void GridView_DragDrop(object sender, DragEventArgs e) {
             InstrumentDataList instruments;
             if (UIHelper.GetInstrumentsFromDataObject(e.Data, AllowedInstrumentTypes, InstrumentOptions.None,
-                    PersistenceOption.FindOnly, out instruments) && instruments.Count > 0) {
+                    out instruments) && instruments.Count > 0) {
                 var parameters = new ModuleParameters();
                 parameters.InstrumentPersistDataList.Add(instruments[0].GetPersistData());
                 parameters.Account = _priceAlerterCommunication.UserInfo.AccountId;
