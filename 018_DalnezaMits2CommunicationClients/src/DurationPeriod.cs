@@ -57,6 +57,38 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Orders with mixed expiry dates.
         /// </summary>
         Default = 0x3f,
-        Day = 0x80
+        Day = 0x80,
+
+        // Names the client modules use: the periods above, and new periods with their own bits
+        CurrentDay = 0x100,
+        Tomorrow = 0x200,
+        GoodWeek = 0x400,
+        GoodMonth = 0x800,
+        CurrentWeek = 0x1000,
+        CurrentMonth = 0x2000,
+        Tenor = 0x4000,
+        EndOfQuarter = 0x8000,
+        EndOfHalfYear = 0x10000,
+        EndOfSession = 0x20000,
+        Unknown = None,
+        Unspecified = None,
+        Invalid = None,
+        Infinity = None,
+        Custom = CustomDate,
+        Daily = CustomDate,
+        GoodTillAnotherDate = CustomDate,
+        LastTradingDate = CustomDate,
+        Week = OneWeek,
+        NextWeek = OneWeek,
+        Month = OneMonth,
+        NextMonth = OneMonth,
+        EndOfWeek = EndWeek,
+        EndOfMonth = EndMonth,
+        EndOfYear = EndYear,
+        ExpiryDate = EndContract,
+        Today = Day,
+        OneDay = Day,
+        GoodForDay = Day,
+        DeadlineTime = Day
     }
 }

@@ -137,5 +137,27 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         [System.Runtime.InteropServices.ComAliasName(@"DalnezaEosManualActionRequired")]
         ManualActionRequired = 17,                  // IpoExternalStatus
+
+        // Names the open orders list uses for the states above
+        Unknown = FindOut,
+        None = InternalOrder,
+        WaitingForPriceToMove = InternalOrder,
+        LockedFromPlacing = ExtMustBePlaced,
+        LockedPlacePending = ExtPlacePending,
+        PartFilled = ExtWorking,
+        Working = ExtWorkingMustBeChanged,
+        LockedChanging = ExtWorkingChangePending,
+        LockedCancelling = ExtWorkingMustBeCanceled,
+        LockedCancelPending = ExtWorkingCancelPending,
+        PlacePending = ExtMustBePlacedNextSession,
+        Done = ExtFilledChangePending,
+        AddingToExchange = ExtMustBeRouted,
+        HeldBySessionManager = ExtDoneForDayPending,
+        ChangingOnExchange = ExtWorkingMustBeChangedDelayed,
+        StaleBuySideCancelled = ExtUnsolicitedCancelPending,
+        StalePlacePending = ExtPlaceRejected,
+        LockedForEsCheck = Internalized,
+        LockedForExchangeResponse = WorkingCancelExternalPending,
+        Weird = ManualActionRequired,
     }
 }

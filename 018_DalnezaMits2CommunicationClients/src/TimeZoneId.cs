@@ -32,6 +32,35 @@ namespace Dalneza.Mits2.Communication.Clients
         Atlantic = 130,
         America_La_Paz = 147,
         Asia_Kolkata = 256,
-        Azores = 298
+        Azores = 298,
+
+        // Names the client's time zone lists use for the zones above
+        GreenwichTime = Utc,
+        UnitedKingdom = British,
+        MalayaTime = Singapore,
+        EasterTime = USEastern,
+        Berlin = CentralEuropean,
+        CentralTimeUsaCanada = USCentral,
+        PacificTime = USPacific,
+        ChinaTime = HongKong,
+        AustralianEasterTime = Sydney,
+        NewZealandTime = NewZealand,
+        JapanTime = GMTPlus9,
+        IndochinaTime = GMTPlus7,
+        MoscowTime = RussiaZone2,
+        AustralianWestTime = GMTPlus8,
+        EastEuropeTime = EasternEuropean,
+        UsHawaii = Hawaii,
+        SouthernAfricaTime = SouthAfrican,
+        GuamPortMoresbyTime = GMTPlus10,
+        EastAfricaTime = GMTPlus3,
+        UnitedArabEmiratiesTime = GMTPlus4,
+        BrasilliaTime = Brazil,
+        EgyptTime = Egypt,
+        VenezuelaTime = Venezuela,
+        AtlanticTimeCanada = Atlantic,
+        BoliviaTime = America_La_Paz,
+        IndiaTime = Asia_Kolkata,
+        MidAtlanticTimeCanada = Azores
    }
 }

@@ -14,6 +14,23 @@ namespace Dalneza.Mits2.Communication.Clients
         Rtc = 0x00000002,
         DirectMarketAccess = Dma,
         RequestForStream = Rtc,
-        Cfd = 0x00000004
+        Cfd = 0x00000004,
+
+        // Names the client modules use: the subtypes above, and the order settings' own subtypes
+        Spot = 0x00000008,
+        Forward = 0x00000010,
+        Arbitrage = 0x00000020,
+        Normal = None,
+        NotSet = None,
+        Unspecified = None,
+        StandardTrade = None,
+        Regular = None,
+        NonDeal = None,
+        MaxVDealing = None,
+        Direct = Dma,
+        ForexDMA = Dma,
+        Bfd = Rtc,
+        ForexRTC = Rtc,
+        CfdRtc = Rtc
     }
 }

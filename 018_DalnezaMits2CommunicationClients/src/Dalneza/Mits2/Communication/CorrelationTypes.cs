@@ -52,5 +52,21 @@ namespace Dalneza.Mits2.Communication
         /// Only for internal use on prod when gateways perform order explosion
         /// </summary>
         PartiallyFilledAndExploded = 1L << 24,
+
+        // Names the client modules use: the flags above, and new flags from bit 25
+        Exit = 1L << 25,
+        Linked = 1L << 26,
+        HasStopLossCorrelationPart = 1L << 27,
+        IsStopLossOrder = 1L << 28,
+        HasTakeProfitCorrelationPart = 1L << 29,
+        IsTakeProfitOrder = 1L << 30,
+        PreTradeRisk = 1L << 31,
+        FXOptAlgoOrder = 1L << 32,
+        Unknown = None,
+        Allocator = Allocation,
+        TreatAsAllocationKey = Allocation,
+        FromLinkedOrder = SocialTrade,
+        HasSocialTradeCorrelationPart = SocialTrade,
+        CloseOut = ClosingTrade,
     }
 }

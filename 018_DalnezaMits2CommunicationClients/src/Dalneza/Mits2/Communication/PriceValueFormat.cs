@@ -13,5 +13,22 @@ namespace Dalneza.Mits2.Communication
         Price,
         PipsOrTicks,
         Percentage,
+
+        // Names the order forms use: the formats above, and the forex forms' further formats
+        PiPointDays = 4,
+        Xau = 5,
+        Xag = 6,
+        NotDefined = None,
+        Absolute = Price,
+        AbsolutePrice = Price,
+        UnitPrice = Price,
+        Standard = Price,
+        PipsInTerms = PipsOrTicks,
+        Points = PipsOrTicks,
+        Ticks = PipsOrTicks,
+        PriceDistance = PipsOrTicks,
+        PiPipette = PipsOrTicks,
+        Percentile = Percentage,
+        PricePercentage = Percentage,
     }
 }
