@@ -30,6 +30,22 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Indicates that the allocation status is related.
         /// </summary>
         Related = 4,
-        Unknown = -1
+        Unknown = -1,
+
+        // Names the client modules and AllocationKeyInfo use: the states above, and new states
+        Terminated = 5,
+        Open = 6,
+        Locked = 7,
+        Grouped = 8,
+        Inherit = 9,
+        PrimarySide = 10,
+        Oversubscribed = 11,
+        Undersubscribed = 12,
+        Both = 13,
+        Valid = Active,
+        Free = Active,
+        Invalid = Inactive,
+        Archived = Deleted,
+        OneTimeInactive = OneTime
     }
 }

@@ -8,7 +8,8 @@ namespace Dalneza.Mits2.Communication.Clients {
         /// </summary>
         Open,
         Closed,
-        Active = Open
+        Active = Open,
+        New = Open
     }
 
     /// <summary>
@@ -21,6 +22,19 @@ namespace Dalneza.Mits2.Communication.Clients {
         Read = 0x0001,
         Active = 0x0002,
         Taken = 0x0004,
-        ReadWhileActive = Read + Active
+        ReadWhileActive = Read + Active,
+
+        // Names the client modules use: the states above, and new flags
+        Favorite = 0x0008,
+        Hidden = 0x0010,
+        ClosedNew = None,
+        OpenNew = Active,
+        ClosedRead = Read,
+        OpenRead = ReadWhileActive,
+        RemoveNew = Read,
+        Seen = Read,
+        Looked = Read,
+        Handled = Read,
+        Workedon = Taken
     }
 }

@@ -13,5 +13,7 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         None = 0,
         DrawnBond = 1,
+        RedemptionRequestPending = 2,
+        Redemption = DrawnBond,
     }
 }

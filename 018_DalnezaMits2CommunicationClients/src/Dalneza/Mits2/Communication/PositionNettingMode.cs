@@ -23,6 +23,19 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         Unknown = -1,
         Netting = Intraday,
-        IntradayNetting = Intraday
+        IntradayNetting = Intraday,
+
+        // Names the client modules use: the modes above, and new modes
+        AverageCost = 2,
+        Account = 3,
+        PerInstrument = 4,
+        Exposure = 5,
+        Source = 6,
+        Net = Intraday,
+        NetPosition = Intraday,
+        RealTime = Intraday,
+        RealtimeNetting = Intraday,
+        DelayedNetting = EndOfDay,
+        Consolidated = EndOfDay
     }
 }
