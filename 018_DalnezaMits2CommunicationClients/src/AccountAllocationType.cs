@@ -25,5 +25,6 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Trade allocation is supported on trade execution.
         /// </summary>
         PostAllocate = 4,
+        Passthrough = 8,
     }
 }

@@ -18,6 +18,10 @@ namespace Dalneza.Mits2.Communication.Clients
 
         // Other names the connection uses
         Normal = None,
-        AllAccess = TradesPublished
+        AllAccess = TradesPublished,
+        TradingFloor = 2,
+        TFLOOR = TradingFloor,
+        No = None,
+        ReadOnly = TradesPublished
     }
 }

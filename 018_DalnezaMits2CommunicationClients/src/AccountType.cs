@@ -105,5 +105,6 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Account for MTM
         /// </summary>
         VariationMargin = 19,
+        GeneralPublic = 20,
     }
 }

@@ -59,5 +59,7 @@ namespace Dalneza.Mits2.Communication.Clients
         // The amount in units of the traded instrument, and the amount in the base currency.
         TradedInstrument = BaseUnits,
         Base = AmountInBaseCurrency,
+        WholeAmount = Amount,
+        Wind = Amount,
     }
 }

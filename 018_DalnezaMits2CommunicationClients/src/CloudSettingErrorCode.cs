@@ -15,5 +15,11 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Value 10 is assigned directly, which leaves 3 to 9 unused.
         /// </summary>
         NettingModeRemoveOrdersFirst = 10,
+        None = OK,
+        Success = OK,
+        UnspecifiedError = Unspecified,
+        KeyDoesNotExist = CloudSettingKeyDoesNotExist,
+        KeyDoesNotExists = CloudSettingKeyDoesNotExist,
+        SameValueAlreadyPersists = SameValueAlreadyPersistInDb,
     }
 }

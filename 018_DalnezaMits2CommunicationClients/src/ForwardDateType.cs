@@ -35,6 +35,15 @@ namespace Dalneza.Mits2.Communication.Clients
         OvernightSpot      = 16,
         Option             = 17,
         ImmPerp1           = 18,
-        ImmPerp2           = 19
+        ImmPerp2           = 19,
+        TwelveMonths       = 20,
+        Undefined          = None,
+        Custom             = SelectedDate,
+        Specific           = SelectedDate,
+        FromValueDate      = SelectedDate,
+        ImmFirst           = Imm1,
+        ImmSecond          = Imm2,
+        Default            = Spot,
+        Today              = TOD
     }
 }

@@ -21,6 +21,10 @@ namespace Dalneza.Mits2.Communication.Clients
         FilterTradable = IsTradable,
         FilterSmartMode = IsSmartMode,
         SetFilterIsTradable = IsTradable,
-        SetFilterIsSmartMode = IsSmartMode
+        SetFilterIsSmartMode = IsSmartMode,
+        DefaultForOption = 0x10,
+        DefaultForSpot = 0x20,
+        SourceBased = Group,
+        DefaultUserAdded = GroupCollection
     }
 }

@@ -18,6 +18,16 @@ namespace Dalneza.Mits2.Communication.Clients
 
         // Names the instrument builder uses
         Regular = Static,
-        InstrumentGroup = General
+        InstrumentGroup = General,
+
+        // Names the instrument tree and news use
+        InstrumentPairsCollection = 0x04,
+        SourceBased = Static,
+        InstrumentsCollection = Static,
+        Positions = Position,
+        PositionsSourceBased = Position,
+        Category = General,
+        Instrument = General,
+        StocksAndContracts = General
     }
 }

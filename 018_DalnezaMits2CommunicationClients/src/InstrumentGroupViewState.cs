@@ -16,6 +16,11 @@ namespace Dalneza.Mits2.Communication.Clients
         Static = None,
         FullByExchange = Exchange,
         WithoutExchangeButWithSector = Sector,
-        Full = Mixed
+        Full = Mixed,
+
+        // Names the instrument tree uses for its views
+        Standard = Exchange,
+        Chart = Sector,
+        InstrumentList = Mixed
     }
 }

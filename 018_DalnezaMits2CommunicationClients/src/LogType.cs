@@ -22,6 +22,7 @@ namespace Dalneza.Mits2.Communication.Clients
                                                 /// <summary>
                                                 /// Has no COM alias, unlike the other values.
                                                 /// </summary>
-                                                PriceAlertNotificationConfirmed = 8024
+                                                PriceAlertNotificationConfirmed = 8024,
+                                                PriceAlerterAlertTriggered = PriceAlertNotificationConfirmed
     }
 }

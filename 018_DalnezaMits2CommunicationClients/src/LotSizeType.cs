@@ -7,6 +7,9 @@ namespace Dalneza.Mits2.Communication.Clients
     {
         NotUsed = 0,
         OddLotsNotAllowed = 1,
-        OddLotsAllowed = 2
+        OddLotsAllowed = 2,
+        Norm = OddLotsNotAllowed,
+        Time = OddLotsNotAllowed,
+        Univ = OddLotsAllowed
     }
 }

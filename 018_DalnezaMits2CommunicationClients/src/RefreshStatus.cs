@@ -13,6 +13,9 @@ namespace Dalneza.Mits2.Communication.Clients
         Error,
         UpToDate = DataAvailable,
         RefreshRequested = Pending,
-        SendFailed = Error
+        SendFailed = Error,
+        Loaded = DataAvailable,
+        NotInProgress = DataAvailable,
+        Unchanged = DataAvailable
     }
 }

@@ -6,6 +6,8 @@ namespace Dalneza.Mits2.Communication.Clients
         /// CashSettled is 0, so a zero default means cash settled rather than unset.
         /// </summary>
         CashSettled = 0,
-        PhysicalDelivery = 1
+        PhysicalDelivery = 1,
+        Cash = CashSettled,
+        Physical = PhysicalDelivery
     }
 }

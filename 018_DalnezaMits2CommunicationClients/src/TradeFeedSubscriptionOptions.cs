@@ -12,6 +12,9 @@ namespace Dalneza.Mits2.Communication.Clients {
         NoSubscriptionUpdate = 0x0001,
 
         Tradable = 0x0002,
-        Mid = 0x0004
+        Mid = 0x0004,
+        TradeFeedForceReconnection = 0x0008,
+        TradeFeed = Tradable,
+        Updated = None
     }
 }

@@ -26,6 +26,9 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
         Premium = 12,
         Pnl = 13,
         PerContractPnl = 14,
-        PositionRisk = 15
+        PositionRisk = 15,
+        Buy = Bid,
+        Sell = Ask,
+        MidVolatility = VolatilityMid
     }
 }

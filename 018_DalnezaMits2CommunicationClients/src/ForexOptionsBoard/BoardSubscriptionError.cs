@@ -17,6 +17,7 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
         InvalidAccount = 5,
         InvalidAmount = 6,
         PriceFailure = 7,
-        PriceSubscriptionFallout = 8
+        PriceSubscriptionFallout = 8,
+        BestExecutionFallout = PriceSubscriptionFallout
     }
 }

@@ -34,5 +34,8 @@ namespace Dalneza.Mits2.Communication
         /// Unlike the members above, this one has no COM alias.
         /// </summary>
         PostponeActivityDisclaimer = 16384,
+        ChangeSetting = TradeConfirmationMultiLang,
+        MiFidRiskWarning = MifidRiskWarning,
+        TradeMaker = TradeMakerDisclaimer,
     }
 }

@@ -15,6 +15,7 @@ namespace Dalneza.Mits2.Communication
         /// Dismissed.
         /// </summary>
         Count,
-        Undefined = Unknown
+        Undefined = Unknown,
+        Trade = Accepted
     }
 }

@@ -13,6 +13,9 @@ namespace Dalneza.Mits2.Communication
         PreTrade = 2,
         Other = 3,
         Simple = 4,
-        Undefined = Unknown
+        Undefined = Unknown,
+        GeneralDisclaimer = PreTrade,
+        PreTradeSubmission = PreTrade,
+        RuleEngineMessages = Other
     }
 }

@@ -16,5 +16,7 @@ namespace Dalneza.Mits2.Communication
         ShowRiskWarning = 0x1,
         ShowChatDisclaimer = 0x2,
         ShowReclassificationNotifications = 0x4,
+        AppropriatenessTestEnabled = 0x8,
+        RequireMifidRiskWarning = ShowRiskWarning,
     }
 }
