@@ -36,7 +36,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// The only extra feed field subscribed; it drives the delayed-prices flag.
 		/// </summary>
 		private static readonly TradeFeedField[] s_tradeFeedFields = new[] {
-			Mits2.Communication.TradeFeedField.DelayedPricesMarket };
+			Mits2.Communication.TradeFeedField.PriceDelay };
 
 		public ContractOptionsTradeLogic(IServiceProviderExt serviceProvider, ISynchronizeInvoke control)
 			: base(serviceProvider, control)
@@ -146,7 +146,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		{
 			FeedData feedData;
 
-			if (eventArgs.GetFieldData(Mits2.Communication.TradeFeedField.DelayedPricesMarket, out feedData))
+			if (eventArgs.GetFieldData(Mits2.Communication.TradeFeedField.PriceDelay, out feedData))
 			{
 				// Delayed means the field is valid and its value is above zero; an invalid field
 				// or a value of zero or less clears the flag.
