@@ -18,10 +18,9 @@ namespace Dalneza.Mits2.Communication.Clients
         WithoutExchangeButWithSector = Sector,
         Full = Mixed,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Chart = 10,
-        InstrumentList = 11,
-        Standard = 12,
+        // Names the instrument tree uses for its views
+        Standard = Exchange,
+        Chart = Sector,
+        InstrumentList = Mixed
     }
 }

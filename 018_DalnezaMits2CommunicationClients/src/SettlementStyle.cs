@@ -7,10 +7,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// </summary>
         CashSettled = 0,
         PhysicalDelivery = 1,
-
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
         Cash = CashSettled,
-        Physical = PhysicalDelivery,
+        Physical = PhysicalDelivery
     }
 }

@@ -14,10 +14,21 @@ namespace Dalneza.Mits2.Communication
         PipsOrTicks,
         Percentage,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        PricePercentage = Percentage,
-        Ticks = PipsOrTicks,
+        // Names the order forms use: the formats above, and the forex forms' further formats
+        PiPointDays = 4,
+        Xau = 5,
+        Xag = 6,
+        NotDefined = None,
+        Absolute = Price,
+        AbsolutePrice = Price,
         UnitPrice = Price,
+        Standard = Price,
+        PipsInTerms = PipsOrTicks,
+        Points = PipsOrTicks,
+        Ticks = PipsOrTicks,
+        PriceDistance = PipsOrTicks,
+        PiPipette = PipsOrTicks,
+        Percentile = Percentage,
+        PricePercentage = Percentage,
     }
 }
