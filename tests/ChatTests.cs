@@ -9,6 +9,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>The chat (part 011): received messages rendered through Chat.xsl; the history file's XML.</summary>
+    [Collection("WinForms")]
     public class ChatTests
     {
         [Fact]

@@ -11,6 +11,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>The trade blotter (part 002): its grid of trades, partial fills and CSV export.</summary>
+    [Collection("WinForms")]
     public class TradeBlotterTests
     {
         private static TradeBlotterModelItem Trade(int id, string key, BuySellType buySell, double amount, double price, int minute)

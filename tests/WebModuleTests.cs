@@ -9,6 +9,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>The web page module (part 032): what page scripts reach through window.external.</summary>
+    [Collection("WinForms")]
     public class WebModuleTests
     {
         /// <summary>A shell that knows one module and records the launches asked of it.</summary>

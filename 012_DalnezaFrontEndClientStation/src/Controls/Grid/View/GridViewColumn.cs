@@ -117,7 +117,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         public int Width
         {
             get { return _dgvColumn.Width; }
-            set { _dgvColumn.Width = value; }
+            // Less than the minimum width is taken as the minimum, as .NET's DataGridView does (Mono's throws).
+            set { _dgvColumn.Width = Math.Max(value, _dgvColumn.MinimumWidth); }
         }
 
         public int MinimumWidth

@@ -57,10 +57,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         /// </summary>
         /// <param name="field"></param>
         /// <param name="properties"></param>
-        /// <param name="formatter"></param>
-        /// <param name="tooltipFormatter"></param>
+        /// <param name="format"></param>
+        /// <param name="tooltip"></param>
         /// <returns></returns>
-        public static GridViewImageColumn CreateImageColumn(object field, ColumnSetting properties, IGridItemPropertyFormatter formatter, IGridItemPropertyFormatter tooltipFormatter)
+        public static GridViewImageColumn CreateImageColumn(object field, ColumnSetting properties = ColumnSetting.None, IGridItemPropertyFormatter format = null, IGridItemPropertyFormatter tooltip = null)
         {
             // Narrow fixed-width icon column without header text; sorting is only programmatic and
             // shows no glyph.
@@ -71,8 +71,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 SortMode = GridViewColumnSortMode.ProgrammaticNoGlyph,
                 Width = 20,
                 IsAutoSized = false,
-                Formatter = formatter,
-                TooltipTextFormatter = tooltipFormatter,
+                Formatter = format,
+                TooltipTextFormatter = tooltip,
                 DataPropertyName = field.ToString(),
                 AppearsInColumnSelector = (properties & ColumnSetting.HiddenInColumnSelector) != ColumnSetting.HiddenInColumnSelector, // do not appear in column selector
                 AppearsInGroupSelector = (properties & ColumnSetting.HiddenInGroupSelector) != ColumnSetting.HiddenInGroupSelector // allow to group by this column
@@ -142,10 +142,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         /// <param name="headerText"></param>
         /// <param name="field"></param>
         /// <param name="properties"></param>
-        /// <param name="formatter"></param>
-        /// <param name="tooltipFormatter"></param>
+        /// <param name="format"></param>
+        /// <param name="tooltip"></param>
         /// <returns></returns>
-        public static GridViewColumn CreateColumn(string headerText, object field, ColumnSetting properties, IGridItemPropertyFormatter formatter, IGridItemPropertyFormatter tooltipFormatter)
+        public static GridViewColumn CreateColumn(string headerText, object field, ColumnSetting properties = ColumnSetting.None, IGridItemPropertyFormatter format = null, IGridItemPropertyFormatter tooltip = null)
         {
             // Bi-state automatic sorting is the default; if both tri-state and programmatic flags
             // are given, tri-state wins because it is tested first.
@@ -169,8 +169,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 InitialSortOrder = (properties & ColumnSetting.InitialSortDesc) != ColumnSetting.InitialSortDesc ? SortOrder.Ascending : SortOrder.Descending, // this affects the order of sorting when the user first clickes on a column. 
                 SortMode = sortMode,
                 DataPropertyName = field.ToString(),
-                Formatter = formatter,
-                TooltipTextFormatter = tooltipFormatter,
+                Formatter = format,
+                TooltipTextFormatter = tooltip,
                 AppearsInColumnSelector = (properties & ColumnSetting.HiddenInColumnSelector) != ColumnSetting.HiddenInColumnSelector, // do not appear in column selector
                 AppearsInGroupSelector = (properties & ColumnSetting.HiddenInGroupSelector) != ColumnSetting.HiddenInGroupSelector, // allow to group by this column
                 Visible = (properties & ColumnSetting.NotVisible) != ColumnSetting.NotVisible,
