@@ -20,14 +20,14 @@ namespace Dalneza.Mits2.Communication.Clients
         Regular = Static,
         InstrumentGroup = General,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Category = 16,
-        Instrument = 17,
-        InstrumentPairsCollection = 18,
-        InstrumentsCollection = 19,
+        // Names the instrument tree and news use
+        InstrumentPairsCollection = 0x04,
+        SourceBased = Static,
+        InstrumentsCollection = Static,
         Positions = Position,
-        PositionsSourceBased = 20,
-        SourceBased = 21,
+        PositionsSourceBased = Position,
+        Category = General,
+        Instrument = General,
+        StocksAndContracts = General
     }
 }

@@ -8,7 +8,8 @@ namespace Dalneza.Mits2.Communication.Clients {
         /// </summary>
         Open,
         Closed,
-        Active = Open
+        Active = Open,
+        New = Open
     }
 
     /// <summary>
@@ -23,10 +24,17 @@ namespace Dalneza.Mits2.Communication.Clients {
         Taken = 0x0004,
         ReadWhileActive = Read + Active,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Favorite = 0x8,
-        Hidden = 0x10,
+        // Names the client modules use: the states above, and new flags
+        Favorite = 0x0008,
+        Hidden = 0x0010,
+        ClosedNew = None,
+        OpenNew = Active,
+        ClosedRead = Read,
+        OpenRead = ReadWhileActive,
+        RemoveNew = Read,
         Seen = Read,
+        Looked = Read,
+        Handled = Read,
+        Workedon = Taken
     }
 }

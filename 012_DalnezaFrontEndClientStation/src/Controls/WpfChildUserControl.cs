@@ -12,8 +12,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
     [DefaultValue(null)]
     public HwndHost WpfHost { get { return (HwndHost) _wpfHost; } set { _wpfHost = value; } }
 
-    // Held as object and used in a method of its own: a field or a call typed HwndHost keeps the
-    // selectors from loading where WPF is absent (Mono), though no WPF host is set there.
+    // Held as object, and the WPF key handling kept in a method of its own, so that the WinForms
+    // controls deriving from this class load where the WPF assemblies are absent (Mono).
     private object _wpfHost;
 
     protected override bool ProcessDialogKey(Keys keyData)
@@ -25,9 +25,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
       return _wpfHost != null && (keyData & (Keys.Control | Keys.Alt)) == 0 && ProcessWpfDialogKey(keyData);
     }
 
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     private bool ProcessWpfDialogKey(Keys keyData)
     {
-      {
         switch (keyData & Keys.KeyCode)
         {
           case Keys.Tab:
@@ -40,7 +40,6 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             this.WpfHost.Focus();
             break;
         }
-      }
       return false;
     }
   }
