@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation
         Module = 3,
         /// <summary>Internet pages.</summary>
         Url = 4,
-        Web = 5,
+        Web = Url,
         WebIE = 6,
         WebClient = 7,
         WebBrowser = 8,
