@@ -164,22 +164,31 @@ namespace Dalneza.FrontEnd.ClientStation
 
         /// <summary>
         /// Connects to the server named in the connection settings; the Connected event then logs
-        /// in.
+        /// in. Without a server (first start) the connection settings are asked for first.
         /// </summary>
         private void Connect(bool closeApplicationOnLoginFailed)
         {
             CheckThread();
+            if (string.IsNullOrEmpty(_settings.Host) && ShowSettingsDialog(OptionsForm.OptionTab.Connection, null) != DialogResult.OK)
+            {
+                return;
+            }
             var connectionSettings = new ConnectionSettings
             {
                 Host = _settings.Host,
                 Port = _settings.PortNumber,
                 ConnectionType = _settings.ConnectionType,
+                IgnoreTlsCertificateErrors = _settings.IgnoreTlsCertificateErrors,
                 HttpProxyDetectionMethod = _settings.HttpProxyDetectionMethod,
                 HttpProxy = new ProxyInfo(_settings.HttpProxy),
                 CloseApplicationOnLoginFailed = closeApplicationOnLoginFailed
             };
             _serverConnection.LanguageCode = _settings.LanguageCode;
-            _serverConnection.CultureCode = _settings.LocaleCode;
+            // No locale is chosen until the options dialog sets one; the connection refuses an empty code.
+            if (!string.IsNullOrEmpty(_settings.LocaleCode))
+            {
+                _serverConnection.CultureCode = _settings.LocaleCode;
+            }
             _serverConnection.LastReleaseNoteId = _settings.LastReleaseNoteId;
 
             LogConnectionEvent("Connect to " + connectionSettings.Host + ":" + connectionSettings.Port);
@@ -611,6 +620,12 @@ namespace Dalneza.FrontEnd.ClientStation
             SetMenuItemText((int)SystemMenuItem.TradingLogin, _state.LoginCompleted ? Strings.SystemMenuFileLogout : Strings.SystemMenuFileLogin);
             SetMenuItemText((int)SystemMenuItem.FileEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
             SetMenuItemText((int)SystemMenuItem.ToolsEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
+
+            // Menu entries are made disabled; all are usable but those below.
+            foreach (IMenuItemModel menuItem in _menuModel.MenuItemList)
+            {
+                menuItem.Enabled = true;
+            }
 
             foreach (SystemMenuItem itemId in s_menuItemsNeedingWorkspace)
             {
