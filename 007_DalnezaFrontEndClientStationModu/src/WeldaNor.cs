@@ -504,7 +504,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // The indices button needs the Bond flag, the client's ShowShareIndices right, and
                 // a view other than Mixed; the search variant below leaves out the view check.
                 tsbShowStockIndices.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Bond) != 0
-                                              && (Shell.Connection.ClientVisibleInstruments & Service.Interface.VisibleInstruments.ShowShareIndices) != 0
+                                              && (Shell.Connection.ClientVisibleInstruments & InstrumentTypes.Indices) != 0
                                               && _viewStateInstrument != ViewStates.Mixed;
                 tsbShowFutures.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Futures) != 0;
                 tsbShowFunds.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.MutualFund) != 0;
@@ -518,7 +518,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 tsbShowStocks_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Stocks) != 0;
                 tsbShowStockOptions_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.StockOption) != 0;
                 tsbShowStockIndices_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Bond) != 0
-                                                     && (Shell.Connection.ClientVisibleInstruments & Service.Interface.VisibleInstruments.ShowShareIndices) != 0;
+                                                     && (Shell.Connection.ClientVisibleInstruments & InstrumentTypes.Indices) != 0;
                 tsbShowFutures_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Futures) != 0;
                 tsbShowFunds_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.MutualFund) != 0;
                 tsbShowBonds_Search.Visible = (_handler.InstrumentListLegalTradeTypes & InstrumentTypes.Bonds) != 0;
@@ -736,7 +736,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 case SearchTabIndex:
                     if (lviSearch.SelectedIndices.Count > 0)
                     {
-                        List<InstrumentData> list = GetSelectedSearchInstruments();
+                        list = GetSelectedSearchInstruments();
                         ContextMenuAddModules(menu, list);
                         ContextMenuAddCopyPaste(menu, list);
                     }
@@ -3439,7 +3439,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 // The indices item is hidden in Mixed view when the client can see share indices,
                 // in line with the toolbar rule.
-                if (_viewStateInstrument != ViewStates.Mixed || (Shell.Connection.ClientVisibleInstruments & Service.Interface.VisibleInstruments.ShowShareIndices) == 0)
+                if (_viewStateInstrument != ViewStates.Mixed || (Shell.Connection.ClientVisibleInstruments & InstrumentTypes.Indices) == 0)
                 {
                     if (key == InstrumentCategory.ShareIndices && (_handler.InstrumentListLegalTradeTypes & (InstrumentTypes.AllShareIndices)) != InstrumentTypes.None)
                     {
