@@ -2129,7 +2129,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             Cursor = Cursors.WaitCursor;
 
-            lviSearch.Items.Clear();
+            lviSearch.VirtualListSize = 0; // a virtual list's Items cannot be cleared (Mono throws)
             Refresh();
 
             lviSearch.SuspendLayout();
@@ -2137,8 +2137,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             lviSearch.Sorting = SortOrder.None;
 
             List<DynamicStoreInstrumentTreeElement> elements = _handler.BuildSearchElements(txtFilterSearch.Text, _treeFilters);
-            // The array is replaced before VirtualListSize is updated; the Items.Clear above runs
-            // first so the list does not read indexes from the old array.
+            // The array is replaced before VirtualListSize is updated; the list is emptied above
+            // first so it does not read indexes from the old array.
             _searchListViewItems = new ListViewItem[elements.Count];
 
             if (elements.Count > 0)

@@ -1412,13 +1412,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		Client = 34,
 		Owner = 35,
 
-		// Further element types.
+		// Further element types; the favourites tree names its top folder, folders and instruments by these.
 		Undefined = None,
 		Forex = 19,
-		Contract = 20,
+		Contract = FavoriteInstrument,
 		InstrumentGroup = 21,
-		FolderBase = 16,
-		FolderFavorites = 22,
+		FolderBase = FavoriteTopFolder,
+		FolderFavorites = FavoriteFolder,
 		FolderAlert = 17,
 		AlertInstrument = 18,
 		Organization = 36,
