@@ -178,6 +178,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 Host = _settings.Host,
                 Port = _settings.PortNumber,
                 ConnectionType = _settings.ConnectionType,
+                IgnoreTlsCertificateErrors = _settings.IgnoreTlsCertificateErrors,
                 HttpProxyDetectionMethod = _settings.HttpProxyDetectionMethod,
                 HttpProxy = new ProxyInfo(_settings.HttpProxy),
                 CloseApplicationOnLoginFailed = closeApplicationOnLoginFailed
@@ -619,6 +620,12 @@ namespace Dalneza.FrontEnd.ClientStation
             SetMenuItemText((int)SystemMenuItem.TradingLogin, _state.LoginCompleted ? Strings.SystemMenuFileLogout : Strings.SystemMenuFileLogin);
             SetMenuItemText((int)SystemMenuItem.FileEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
             SetMenuItemText((int)SystemMenuItem.ToolsEnableTrading, IsTradingEnabled ? Strings.SystemMenuToolsDisableTrading : Strings.SystemMenuToolsEnableTrading);
+
+            // Menu entries are made disabled; all are usable but those below.
+            foreach (IMenuItemModel menuItem in _menuModel.MenuItemList)
+            {
+                menuItem.Enabled = true;
+            }
 
             foreach (SystemMenuItem itemId in s_menuItemsNeedingWorkspace)
             {
