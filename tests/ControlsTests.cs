@@ -9,6 +9,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>The grid framework of the order-entry controls (part 012, Controls).</summary>
+    [Collection("WinForms")]
     public class ControlsTests
     {
         public class Row

@@ -25,6 +25,7 @@ namespace Dalneza.Tests
     }
 
     /// <summary>ModuleSocket (part 001) loading a module and driving it through the shell's calls.</summary>
+    [Collection("WinForms")]
     public class ModuleHostTests
     {
         /// <summary>Answers every interface call with a default; interface-typed results are proxies too, events are kept.</summary>
