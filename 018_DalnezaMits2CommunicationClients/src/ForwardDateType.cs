@@ -44,6 +44,8 @@ namespace Dalneza.Mits2.Communication.Clients
         ImmFirst           = Imm1,
         ImmSecond          = Imm2,
         Default            = Spot,
-        Today              = TOD
+        Today              = TOD,
+        Imm                = Imm1,
+        Date               = ThreeMonths
     }
 }

@@ -387,6 +387,7 @@ namespace Dalneza.Mits2.Communication
         CumulatedVolume = Volume,
         MarketOpenInterest = OpenInterest,
         PriceDelay = Delay,
+        DelayedPricesMarket = Delay,
         BidSizeValue = BidSize,
         MarketBidSize = BidSize,
         AskSizeValue = AskSize,
