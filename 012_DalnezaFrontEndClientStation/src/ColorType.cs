@@ -283,5 +283,8 @@ namespace Dalneza.FrontEnd.ClientStation
 		ValidationError,
 		ValueMightyBad,
 		WindowColor,
+
+		/// <summary>Background of read-only fields the user may still select and copy from</summary>
+		ActiveReadOnlyField = ReadOnlyTextBoxBack,
 	}
 }

@@ -52,7 +52,13 @@ namespace Dalneza.FrontEnd.ClientStation
             _pendingHtml = null;
             webBrowser.Document.OpenNew(true);
             webBrowser.Document.Write(html);
+            DocumentDisplayed = true;
         }
+
+        /// <summary>
+        /// True once the HTML given to ShowHtml is in the browser.
+        /// </summary>
+        protected bool DocumentDisplayed { get; private set; }
 
         private void webBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {

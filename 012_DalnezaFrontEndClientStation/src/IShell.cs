@@ -258,7 +258,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Launches the named module in the given launch state. The optional caller location places
         /// the new module relative to the caller.
         /// </summary>
-        IModule LaunchModule(string moduleName, ModuleParameters moduleParameters, LaunchState launchState,
+        IModule LaunchModule(string moduleName, ModuleParameters moduleParameters, LaunchState launchState = LaunchState.Default,
                              IStatisticsContext stats = null, ControlLocation callerLocation = null);
         /// <summary>
         /// Shows a module as a modal dialog and returns the dialog's result once it closes.

@@ -23,6 +23,20 @@ namespace Dalneza.FrontEnd.ClientStation
         }
 
         /// <summary>
+        /// The values with their keys, for listing them.
+        /// </summary>
+        public IEnumerable<SettingItem> SettingItems
+        {
+            get
+            {
+                foreach (var pair in _data)
+                {
+                    yield return new SettingItem(pair.Key, pair.Value);
+                }
+            }
+        }
+
+        /// <summary>
         /// The value stored under <paramref name="key"/>, or null.
         /// </summary>
         public object GetData(string key)
@@ -47,6 +61,22 @@ namespace Dalneza.FrontEnd.ClientStation
                 clone._data.Add(pair.Key, pair.Value);
             }
             return clone;
+        }
+
+        /// <summary>
+        /// A value stored in the settings, with its key as Id.
+        /// </summary>
+        public sealed class SettingItem
+        {
+            public SettingItem(string id, object data)
+            {
+                Id = id;
+                Data = data;
+            }
+
+            public string Id { get; private set; }
+
+            public object Data { get; private set; }
         }
     }
 }

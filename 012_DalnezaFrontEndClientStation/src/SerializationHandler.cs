@@ -15,6 +15,8 @@ namespace Dalneza.FrontEnd.ClientStation
             NoError         = 0,
             Warning        = 1,
             Error     = 2,
+            // The workspace's name for the failed state, where the error list tells what failed.
+            Exception = Error,
         }
 
         public enum MissingValueLogAction
@@ -23,6 +25,8 @@ namespace Dalneza.FrontEnd.ClientStation
             LogWarning,
             LogError,
             Silent = LogNothing,
+            Ignore = LogNothing,
+            DoNotLogMissingValue = LogNothing,
         }
 
         public SerializationHandler(SerializationInfo info, StreamingContext c)

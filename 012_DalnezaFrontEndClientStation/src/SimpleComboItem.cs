@@ -107,7 +107,11 @@ namespace Dalneza.FrontEnd.ClientStation
             /// <summary>
             /// Items are sorted by the data value
             /// </summary>
-            ByData
+            ByData,
+            /// <summary>
+            /// For lists kept in the order the items are added; sorted anyway, they compare by data
+            /// </summary>
+            Unsorted
         };
         #endregion
 

@@ -145,6 +145,20 @@ namespace Dalneza.FrontEnd.ClientStation
             return new ArrayList(items.Cast<object>().ToList());
         }
 
+        /// <summary>
+        /// A copy of what <paramref name="items"/> has still to give (the docking manager hands out
+        /// its controls as an enumerator), so that the collection may change during the loop.
+        /// </summary>
+        public static IEnumerable Enumerate(IEnumerator items)
+        {
+            var copy = new ArrayList();
+            while (items.MoveNext())
+            {
+                copy.Add(items.Current);
+            }
+            return copy;
+        }
+
         #endregion
 
         #region Prices

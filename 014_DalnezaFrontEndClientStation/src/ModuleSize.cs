@@ -21,6 +21,11 @@ namespace Dalneza.FrontEnd.ClientStation
 
         public int Height { get; set; }
 
+        public bool IsEmpty
+        {
+            get { return this == Empty; }
+        }
+
         public bool Equals(ModuleSize other)
         {
             return Width == other.Width && Height == other.Height;

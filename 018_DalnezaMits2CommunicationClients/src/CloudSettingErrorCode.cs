@@ -22,5 +22,8 @@ namespace Dalneza.Mits2.Communication.Clients
         None = OK,
         SameValueAlreadyPersists = SameValueAlreadyPersistInDb,
         UnspecifiedError = Unspecified,
+        // The Shell's (013) names.
+        Success = OK,
+        KeyDoesNotExist = CloudSettingKeyDoesNotExist,
     }
 }

@@ -44,5 +44,11 @@ namespace Dalneza.Mits2.Communication.Clients.Enums
         Urgency = StrategyUrgency,
         VolumeLimit = ParticipationRate,
         VolumeReference = TargetVolumeReference,
+        // The Shell (013) matches these by name in trade confirmation texts, so they have values
+        // of their own.
+        VolRef = 44,
+        ExcludedAuctions = 45,
+        DisplayQuantity = 46,
+        IWouldPrice = 47,
     }
 }

@@ -34,5 +34,9 @@ namespace Dalneza.Mits2.Communication
         /// Unlike the members above, this one has no COM alias.
         /// </summary>
         PostponeActivityDisclaimer = 16384,
+        // The Shell's (013) names: the risk warning, and the change of the trade confirmation
+        // pop-up setting, logged under the trade confirmation category.
+        MiFidRiskWarning = MifidRiskWarning,
+        ChangeSetting = TradeConfirmationMultiLang,
     }
 }

@@ -15,6 +15,8 @@ namespace Dalneza.Mits2.Communication
         /// Dismissed.
         /// </summary>
         Count,
-        Undefined = Unknown
+        Undefined = Unknown,
+        // The Shell's (013) answer to a rule already signed off: the trade goes ahead.
+        Trade = Accepted
     }
 }

@@ -13,6 +13,11 @@ namespace Dalneza.Mits2.Communication
         PreTrade = 2,
         Other = 3,
         Simple = 4,
-        Undefined = Unknown
+        Undefined = Unknown,
+        // The Shell's (013) names: it asks for the pre-trade disclaimers and builds its pre-trade
+        // rules from them; the rule engine's messages are the other disclaimers.
+        PreTradeSubmission = PreTrade,
+        GeneralDisclaimer = PreTrade,
+        RuleEngineMessages = Other
     }
 }

@@ -16,5 +16,8 @@ namespace Dalneza.Mits2.Communication
         ShowRiskWarning = 0x1,
         ShowChatDisclaimer = 0x2,
         ShowReclassificationNotifications = 0x4,
+        AppropriatenessTestEnabled = 0x8,
+        // The Shell's (013) name for the risk warning flag.
+        RequireMifidRiskWarning = ShowRiskWarning,
     }
 }

@@ -28,5 +28,7 @@ namespace Dalneza.Mits2.Communication
         // Further names the ClientStation framework (012) uses; the aliases share the value of
         // the member they name, the others have values of their own.
         Net = Intraday,
+        // The Shell's (013) name for netting during the day, the other choice to EndOfDay.
+        RealTime = Intraday,
     }
 }
