@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Menus;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>Part 013: the Shell's menu model on the WinForms menu bar it uses when the ribbon cannot load.</summary>
+    public class ShellTests
+    {
+        private static IEnumerable<ToolStripMenuItem> AllItems(ToolStripItemCollection items)
+        {
+            foreach (var item in items.OfType<ToolStripMenuItem>())
+            {
+                yield return item;
+                foreach (var child in AllItems(item.DropDownItems))
+                {
+                    yield return child;
+                }
+            }
+        }
+
+        [Fact]
+        public void EntryTheShellEnablesIsClickableOnTheMenuBarAndExecutesInTheModel()
+        {
+            var settings = new Settings();
+            IMenuModel menu = new MenuFactory().CreateMenu(settings, false, null, null);
+            IMenuItemModel executed = null;
+            menu.MenuItemExecute += (sender, e) => executed = e.MenuItem;
+
+            using (var adapter = new MenuStripAdapter())
+            {
+                adapter.Init(menu, null, settings);
+                var strip = adapter.MenuUI.Controls.OfType<MenuStrip>().Single();
+                IMenuItemModel login = menu.Search(SystemMenuItem.FileLogin);
+                // The platform menu has a login entry of the same text.
+                var loginItems = AllItems(strip.Items).Where(item => item.Text == login.Text).ToList();
+
+                // Entries are made disabled; the Shell enables them once the menu is built.
+                loginItems.ForEach(item => item.PerformClick());
+                Assert.Null(executed);
+
+                login.Enabled = true;
+                loginItems.ForEach(item => item.PerformClick());
+
+                Assert.Equal((int)SystemMenuItem.FileLogin, executed.MenuItemId);
+            }
+        }
+    }
+}
