@@ -8,6 +8,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>Part 013: the Shell's menu model on the WinForms menu bar it uses when the ribbon cannot load.</summary>
+    [Collection("WinForms")]
     public class ShellTests
     {
         private static IEnumerable<ToolStripMenuItem> AllItems(ToolStripItemCollection items)

@@ -32,9 +32,20 @@ namespace Dalneza.Mits2.Communication.Clients
         Related = 4,
         Unknown = -1,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Invalid = Unknown,
+        // Names the client modules and AllocationKeyInfo use: the states above, and new states
+        Terminated = 5,
+        Open = 6,
+        Locked = 7,
+        Grouped = 8,
+        Inherit = 9,
+        PrimarySide = 10,
+        Oversubscribed = 11,
+        Undersubscribed = 12,
+        Both = 13,
         Valid = Active,
+        Free = Active,
+        Invalid = Inactive,
+        Archived = Deleted,
+        OneTimeInactive = OneTime
     }
 }

@@ -13,9 +13,8 @@ namespace Dalneza.Mits2.Communication.Clients {
 
         Tradable = 0x0002,
         Mid = 0x0004,
-
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Updated = 0x8,
+        TradeFeedForceReconnection = 0x0008,
+        TradeFeed = Tradable,
+        Updated = None
     }
 }

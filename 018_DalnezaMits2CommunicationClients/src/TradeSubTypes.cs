@@ -16,11 +16,21 @@ namespace Dalneza.Mits2.Communication.Clients
         RequestForStream = Rtc,
         Cfd = 0x00000004,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
-        Arbitrage = 0x8,
-        Forward = 0x10,
+        // Names the client modules use: the subtypes above, and the order settings' own subtypes
+        Spot = 0x00000008,
+        Forward = 0x00000010,
+        Arbitrage = 0x00000020,
         Normal = None,
-        Spot = 0x20,
+        NotSet = None,
+        Unspecified = None,
+        StandardTrade = None,
+        Regular = None,
+        NonDeal = None,
+        MaxVDealing = None,
+        Direct = Dma,
+        ForexDMA = Dma,
+        Bfd = Rtc,
+        ForexRTC = Rtc,
+        CfdRtc = Rtc
     }
 }

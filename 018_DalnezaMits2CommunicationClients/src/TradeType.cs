@@ -9,8 +9,14 @@ namespace Dalneza.Mits2.Communication.Clients
         Exercise = 1,
         Assigned = 2,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
+        // Names the client modules use: the types above, and the positions list's own types
+        StopLoss = 3,
+        TakeProfit = 4,
+        DivTrade = 5,
+        InvalidTradeType = -1,
+        None = Normal,
+        NewOrder = Normal,
+        Assign = Assigned,
         Assignment = Assigned,
     }
 

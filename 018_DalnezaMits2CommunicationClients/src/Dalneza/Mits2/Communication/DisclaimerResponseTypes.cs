@@ -16,7 +16,6 @@ namespace Dalneza.Mits2.Communication
         /// </summary>
         Count,
         Undefined = Unknown,
-        // The Shell's (013) answer to a rule already signed off: the trade goes ahead.
         Trade = Accepted
     }
 }

@@ -25,10 +25,17 @@ namespace Dalneza.Mits2.Communication
         Netting = Intraday,
         IntradayNetting = Intraday,
 
-        // Further names the ClientStation framework (012) uses; the aliases share the value of
-        // the member they name, the others have values of their own.
+        // Names the client modules use: the modes above, and new modes
+        AverageCost = 2,
+        Account = 3,
+        PerInstrument = 4,
+        Exposure = 5,
+        Source = 6,
         Net = Intraday,
-        // The Shell's (013) name for netting during the day, the other choice to EndOfDay.
+        NetPosition = Intraday,
         RealTime = Intraday,
+        RealtimeNetting = Intraday,
+        DelayedNetting = EndOfDay,
+        Consolidated = EndOfDay
     }
 }
