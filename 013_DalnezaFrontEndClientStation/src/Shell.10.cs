@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
@@ -1158,14 +1159,23 @@ namespace Dalneza.FrontEnd.ClientStation
                 view.AddNewModule(socket, hidden || launchState == LaunchState.Hidden, "", true, callerLocation);
                 return module;
             }
-            catch (ClientStationException ex)
+            catch (Exception ex)
             {
-                if (throwOnError)
+                // A module file that cannot be loaded fails the launch like any other error.
+                if (throwOnError || Util.IsCriticalException(ex))
                 {
                     throw;
                 }
                 ClientStation.Log.Error("Shell.LaunchModule() - failed to launch '" + moduleItem.ModuleName + "'.", ex);
-                UserMessage.Error(ex);
+                var clientStationException = ex as ClientStationException;
+                if (clientStationException != null)
+                {
+                    UserMessage.Error(clientStationException);
+                }
+                else
+                {
+                    UserMessage.Error(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorLoadingModule1, moduleItem.DisplayName), ex);
+                }
                 return null;
             }
         }
