@@ -286,5 +286,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		/// <summary>Background of a tile's information box (SummerTile)</summary>
+		Temp = WindowColor + 1,
 	}
 }

@@ -1337,6 +1337,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Names the callers use.
 		Compact = SingleLine,
+		Normal = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
-using Dalneza.Fx.Controls.Grid;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -9,12 +9,9 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.FrontEnd.ClientStation.Modules.Support;
-using Dalneza.FrontEnd.ClientStation.Modules.Support.Interactions;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.Grids;
 using Dalneza.Mits2.Communication.Clients.PriceFeed;
 using Dalneza.FrontEnd.ClientStation.Netting;
 
@@ -231,7 +228,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			SetupAccounts();
 			allocationKeySelector.ClientInformation = ServiceProvider.GetService<IClientInformation>();
 
-			if (Shell.Settings.TradeMakerAdvertisingAnimation == TradeMakerAdvertisingAnimation.Animated)
+			if (Shell.Settings.TradeMakerAdvertisingAnimation == FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.Animated)
 			{
 				StartFlashTimer();
 			}
@@ -321,7 +318,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 					switch (e.Data.ToString())
 					{
 						case "TradeMakerAdvertisingAnimation":
-							if (Shell.Settings.TradeMakerAdvertisingAnimation == TradeMakerAdvertisingAnimation.Animated)
+							if (Shell.Settings.TradeMakerAdvertisingAnimation == FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.Animated)
 							{
 								foreach (PriceListInstrument instrument in InstrumentList)
 								{
@@ -602,9 +599,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		{
 			// The amount is reset only when the safety setting asks for it. A zero amount takes
 			// priority over the default amount.
-			if ((Shell.Settings.TradingSafetySettings & TradingSafetySettings.ResetAmountAfterTrade) != 0)
+			if ((Shell.Settings.TradingSafetySettings & TradingSafetyFlags.ResetAmountAfterTrade) != 0)
 			{
-				if ((Shell.Settings.TradingSafetySettings & TradingSafetySettings.ResetAmountToZero) != 0)
+				if ((Shell.Settings.TradingSafetySettings & TradingSafetyFlags.ResetAmountToZero) != 0)
 				{
 					instrument.Amount = 0;
 				}
@@ -2317,7 +2314,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		private void StartFlashTimer()
 		{
-			if ((Shell.Settings.TradeMakerAdvertisingAnimation == TradeMakerAdvertisingAnimation.Animated)
+			if ((Shell.Settings.TradeMakerAdvertisingAnimation == FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.Animated)
 			    && (!_timerFlashSubscribed))
 			{
 				Shell.TimerFlash += Shell_TimerFlash;

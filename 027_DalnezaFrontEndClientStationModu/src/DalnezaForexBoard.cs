@@ -9,14 +9,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     using System.Linq;
     using System.Windows.Forms;
 
-    using Dalneza.Fh.Commons.Middle.ClientDataStore;
-    using Dalneza.Fh.Commons.Middle.MarketOverview;
     using Dalneza.FrontEnd.ClientStation.Controls;
     using Dalneza.FrontEnd.ClientStation.Helpers;
     using Dalneza.FrontEnd.ClientStation.Netting;
     using Dalneza.FrontEnd.ClientStation.Services;
     using Dalneza.FrontEnd.Utils;
-    using Dalneza.FrontEnd.Utils.Storage;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
     using Dalneza.Mits2.Communication.Clients.PriceFeed;
@@ -148,7 +145,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private readonly ForexBoardModuleProperties _moduleProperties;
 
         // Controls...
-        private ClientStation.Controls.SummaryPanel pnlHeader;
+        private Controls.SummaryPanel pnlHeader;
         private ColorProvider colorProvider;
         private System.Windows.Forms.Panel pnlDisplay;
         private System.Windows.Forms.Label lblInstrument;
@@ -166,12 +163,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private System.Windows.Forms.Splitter splitterNetPosition;
         private System.Windows.Forms.Splitter splitterDisplay;
         private IContainer components = null;
-        private ClientStation.Controls.InstrumentSelectorSingle instrumentCombo2;
-        private ClientStation.Controls.ClientAccountSelector clientAccountSelector;
+        private Controls.InstrumentSelectorSingle instrumentCombo2;
+        private Controls.ClientAccountSelector clientAccountSelector;
         private System.Windows.Forms.Panel panelAccountInstrument;
         private System.Windows.Forms.Panel panelAllocationKey;
         private AllocationKeySelector allocationKeySelector;
-        private ClientStation.Controls.ValidationProvider validationProvider;
+        private Controls.ValidationProvider validationProvider;
         private Label lbAllocation;
 
         #endregion
@@ -754,7 +751,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                             // Animation is on only when the setting is ShowAll.
                             this.TradeMakerAdvertisingAnimation =
                                 (this.Shell.Settings.TradeMakerAdvertisingAnimation ==
-                                 TradeMakerAdvertisingAnimation.ShowAll);
+                                 FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.ShowAll);
 
                             // Reset the flash state of all of our net positions
                             if (this.TradeMakerAdvertisingAnimation)
@@ -1076,8 +1073,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         protected override void UpdateAfterTrade(PriceListInstrument one)
         {
             // Reset amount if option for trading safety settings "Clear order size after Ok" is enabled.
-            if ((this.Shell.Settings.TradingSafetySettings & (TradingSafetySettings.ClearOrderSizeAfterOK | TradingSafetySettings.ClearOrderSizeAfterFail)) ==
-                (TradingSafetySettings.ClearOrderSizeAfterOK | TradingSafetySettings.ClearOrderSizeAfterFail))
+            if ((this.Shell.Settings.TradingSafetySettings & (TradingSafetyFlags.ClearOrderSizeAfterOK | TradingSafetyFlags.ClearOrderSizeAfterFail)) ==
+                (TradingSafetyFlags.ClearOrderSizeAfterOK | TradingSafetyFlags.ClearOrderSizeAfterFail))
             {
                 one.Amount = 0;
             }
@@ -1559,7 +1556,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 this.clientAccountSelector.AccountSelected += this.accountSelector_AccountSelected;
                 this.clientAccountSelector.ClientSelected += this.clientAccountSelector_ClientSelected;
                 this.clientAccountSelector.AccountListUpdated += this.clientAccountSelector_AccountListUpdated;
-                this.clientAccountSelector.Initialize(this.ServiceProvider.GetService<IClientInformation>(), this.InstrumentTypes, this._moduleProperties.Account, this._moduleProperties.ClientId, GroupAccountOptions.AllowTradingFromGroup);
+                this.clientAccountSelector.Initialize(this.ServiceProvider.GetService<IClientInformation>(), this.InstrumentTypes, this._moduleProperties.Account, this._moduleProperties.ClientId, -3);
             }
             else
             {
@@ -1663,7 +1660,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
             catch(ArgumentException ex)
             {
-                this.ShellShowMessage(ex.Message, MessageDialogTypes.Error);
+                this.ShellShowMessage(ex.Message, UserMessageType.Error);
             }
         }
 
@@ -2430,7 +2427,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
 
                 ClientStation.Log.Warn("NetPositionPriceFeed_SubscriptionRejected: Price feed on instrument '" + instrument.InstrumentData.Symbol + "' was rejected on account '" + e.AccountId + "'.");
-                this.ShellShowMessage(string.Format(Strings.ErrorInstrumentRejected2, instrument.InstrumentData.Symbol, instrument.Account), MessageDialogTypes.Warning);
+                this.ShellShowMessage(string.Format(Strings.ErrorInstrumentRejected2, instrument.InstrumentData.Symbol, instrument.Account), UserMessageType.Warning);
             }
         }
 

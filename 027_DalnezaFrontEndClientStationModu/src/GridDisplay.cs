@@ -1568,7 +1568,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 _unreadNewsIcon = ClientStation.Resources.Icons.Images[ClientStation.Resources.GetIconIndex(ModuleIcon.NewsUnread)];
                 // The read icon is the unread icon dimmed twice. A null state shows no icon.
-                _readNewsIcon = _unreadNewsIcon.GetDimmedImage().GetDimmedImage();
+                _readNewsIcon = ColorHelper.GetDimmedImage(ColorHelper.GetDimmedImage(_unreadNewsIcon));
             }
 
             public object FormatValue(object propertyValue, object modelObject)

@@ -1,4 +1,3 @@
-using Dalneza.Fx.Modules;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -121,7 +121,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         GreekVega,
 
-        LastTradingDate
+        LastTradingDate,
+
+        InstrumentAlert
         #endregion  
     }
 }

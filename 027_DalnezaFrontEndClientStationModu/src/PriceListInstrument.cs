@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Enums;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Clients.PriceFeed;
@@ -730,7 +731,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         public bool CanDirectTrade(BuySellType buySell)
         {
-            return CanDirectTrade(PriceHelper.GetMarketSide(buySell));
+            return CanDirectTrade(PriceHelper.GetMarketSide(buySell, OrderType.Market, InstrumentData.Type));
         }
 
         public bool CanAdvancedOrderTrade(AdvancedTradeType trade)
@@ -754,7 +755,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     && !PlaceOrderInProgress
                     && !AwaitingPriceUpdateAfterTrade
                     && !DelayedPrices && !ModifiedPrices
-                    && ValidationResult(PriceHelper.GetMarketSide(buySell)).Status != ValidationStatus.Invalid;
+                    && ValidationResult(PriceHelper.GetMarketSide(buySell, OrderType.Market, InstrumentData.Type)).Status != ValidationStatus.Invalid;
         }
 
         public bool CanLaunchTradeTicket(MarketSide marketSide)
@@ -798,7 +799,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 if (SupportsRequestQuote)
                 {
-                    return ModuleNames.GetAddPositionModuleName(InstrumentData.Type);
+                    return ModuleNames.GetAddPositionModuleName(InstrumentData.Type, false);
                 }
                 return ModuleNames.GetAddOrderModuleName(InstrumentData.Type);
             }

@@ -468,7 +468,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 				// report the error
 				Cursor = Cursors.Default;
-                UserMessage.Error(ClientStation.Strings.ErrorLoadingPriceFeed, ae);
+                UserMessage.Error(Strings.ErrorLoadingPriceFeed, ae);
 			}
 
             // Alerts and spot-date updates are set up whether or not the price feed failed to
@@ -548,7 +548,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     ClientStation.Log.Error("PricesModuleBase could not retrieve AlertService.  Alerts will not be received in this module.");
                 }
 
-                TradeMakerAdvertisingAnimation = Shell.Settings.TradeMakerAdvertisingAnimation == ClientStation.TradeMakerAdvertisingAnimation.Animate;
+                TradeMakerAdvertisingAnimation = Shell.Settings.TradeMakerAdvertisingAnimation == FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.Animated;
             }
 
         }
@@ -628,7 +628,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             switch (e.MessageType)
             {
-                case MessageType.Information :
+                case MessageType.Info :
                     s = 306;
                     break;
                 case MessageType.Warning:
@@ -878,7 +878,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 {
                     // With order sign-off or a pre-trade disclaimer the trade takes a second
                     // confirmation step, so trade buttons stay disabled after the first click.
-                    bool twoStepConfirmationEnabled = (Shell.Settings.TradingSafetySettings & TradingSafetySettings.OrderSignOff) != 0 || (instrument.ShowPreTradeDisclaimerBeforeTrade);
+                    bool twoStepConfirmationEnabled = (Shell.Settings.TradingSafetySettings & TradingSafetyFlags.OrderSignOff) != 0 || (instrument.ShowPreTradeDisclaimerBeforeTrade);
                     instrument.TradeEnabled = !twoStepConfirmationEnabled;
                 }
 
@@ -914,7 +914,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 // Any of these safety settings, or a disclaimer on the instrument, means placing
                 // the order involves another confirmation, so trading stays disabled on the row.
-                bool isTwoStepConfirmationEnabled = (Shell.Settings.TradingSafetySettings & (TradingSafetySettings.NoBuySell | TradingSafetySettings.NoBuySellAtMarket | TradingSafetySettings.NoBuySellAtLimit | TradingSafetySettings.OrderConfirmation)) != 0;
+                bool isTwoStepConfirmationEnabled = (Shell.Settings.TradingSafetySettings & (TradingSafetyFlags.NoBuySell | TradingSafetyFlags.NoBuySellAtMarket | TradingSafetyFlags.NoBuySellAtLimit | TradingSafetyFlags.OrderConfirmation)) != 0;
 
                 bool enabled = !(isTwoStepConfirmationEnabled || instrument.ShowPreTradeDisclaimerBeforeTrade);
                 instrument.TradeEnabled = enabled;
@@ -1556,7 +1556,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // Check if partial fill
                 if (e.Amount < instrument.Amount)
                 {
-                    ShellShowMessage(string.Format(Strings.MessagePartialFill2,
+                    ShellShowMessage(string.Format(ClientStation.Strings.MessagePartialFill2,
                         Formatting.FormatAmount(e.Amount, false, null),
                             Formatting.FormatAmount(instrument.Amount, false, null)),
                                 306);
@@ -2126,7 +2126,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     one.TradeMakerRecommendationCount = advertisedRecommendations.Count;
                     one.TradeMakerRecommendationInAlert = advertisedTradeMakerAlertIsPresent;
                     // flash if needed, but dont touch (only clear if purely refreshing a cell with same data)
-                    one.Flashing = advertisedTradeMakerAlertIsPresent && Shell.Settings.TradeMakerAdvertisingAnimation == ClientStation.TradeMakerAdvertisingAnimation.Animate;
+                    one.Flashing = advertisedTradeMakerAlertIsPresent && Shell.Settings.TradeMakerAdvertisingAnimation == FrontEnd.ClientStation.TradeMakerAdvertisingAnimation.Animated;
                     one.TradeMakerToolTipText = advertisedTradeMakerAlertIsPresent ? UIHelper.GetInstrumentTypeTooltipText(tradeIdeas, true) : "";
                     return;
                 }

@@ -29,7 +29,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // 
             // txtInfo
             // 
-            this.colorProvider.SetBackColorType(this.txtInfo, Dalneza.FrontEnd.ClientStation.Trades.ColorType.Temp);
+            this.colorProvider.SetBackColorType(this.txtInfo, Dalneza.FrontEnd.ClientStation.ColorType.Temp);
             resources.ApplyResources(this.txtInfo, "txtInfo");
             // 
             // priceBid

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using Dalneza.FrontEnd.ClientStation.Trades.Price;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using InstrumentTypes = Dalneza.Mits2.Communication.InstrumentTypes;

@@ -6,13 +6,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Modules.AmountSelector;
-using Dalneza.FrontEnd.ClientStation.Modules.Properties;
-using Dalneza.FrontEnd.ClientStation.Modules.PriceValidation;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.ClientStation.PriceValidation;
-using Dalneza.FrontEnd.ClientStation.Trading;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.PriceFeed;
@@ -1000,7 +995,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				{
 					if (_instrument.InstrumentData.Type == InstrumentTypes.FxForward || _instrument.InstrumentData.Type == InstrumentTypes.FxSwap)
 					{
-						string dateString = StringHelper.GetTitleString(_instrument.ContractParameters.ForwardDate);
+						string dateString = StringHelper.GetTitleString(_instrument.ContractParameters.ForwardDate, false);
 						if (dateString.Length > 0)
 						{
 							forwardString = ", " + dateString;
@@ -1133,7 +1128,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				{
 					if (_instrument.InstrumentData.Type == InstrumentTypes.FxForward)
 					{
-						string dateString = StringHelper.GetTitleString(_instrument.ContractParameters.ForwardDate);
+						string dateString = StringHelper.GetTitleString(_instrument.ContractParameters.ForwardDate, false);
 						headerToolTipText += " - " + dateString;
 					}
 

@@ -10,10 +10,6 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
-using Dalneza.FrontEnd.ClientStation.Controls.Settings;
-using Dalneza.FrontEnd.ClientStation.Trades;
-using Dalneza.FrontEnd.ClientStation.Trades.Price;
-using Dalneza.FrontEnd.ClientStation.Trades.Tools;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

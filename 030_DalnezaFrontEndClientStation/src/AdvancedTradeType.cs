@@ -14,5 +14,9 @@ namespace Dalneza.FrontEnd.ClientStation
     SellMarket = 6,
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
+    LimitBuy = 9,
+    LimitSell = 10,
+    StopBuy = 11,
+    StopSell = 12,
   }
 }
