@@ -1571,6 +1571,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				subscribedFields.Add(PriceFeedField.InstrumentId);
 			}
 
+			// Always subscribe to the trading state that trading from a price needs
+			subscribedFields.Add(PriceFeedField.Tradable);
+			subscribedFields.Add(PriceFeedField.TradingFrozen);
+
 			ChangeSubscribedFieldsTo(subscribedFields);
 		}
 

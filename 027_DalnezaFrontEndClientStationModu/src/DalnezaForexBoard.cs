@@ -463,7 +463,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     PriceFeedField.MidPrevious,
                     PriceFeedField.HighAndLowTimestamp,
                     PriceFeedField.PriceAttributes,
-                    PriceFeedField.ImpliedVolatility });
+                    PriceFeedField.ImpliedVolatility,
+                    PriceFeedField.Tradable,
+                    PriceFeedField.TradingFrozen });
 
             this.tmrAccount.Enabled = false;
             this.tmrAccount.Interval = 2000;

@@ -32,6 +32,11 @@ namespace Dalneza.Mits2.Server
 		{
 			byte[] bytes = body.GetInternalStream();
 			body.ReadByte();
+			if (bytes[0] == PriceFeedTrade)
+			{
+				HandlePriceFeedTrade(handle, body);
+				return;
+			}
 			var added = new List<PriceSubscription>();
 			lock (_prices)
 			{
@@ -131,6 +136,34 @@ namespace Dalneza.Mits2.Server
 			}
 		}
 
+		private const byte PriceFeedTrade = 8, TradeResponse = 16;   // 019 SubscribeSubFunc.Trade2, TradeMulti2
+
+		/// <summary>
+		/// Trade from a price: u8 8, i32 subscription id, TradeData at the price the client saw. It is
+		/// executed like a trade request; the answer is u8 16, the id and the TradeData with the order
+		/// id, the fill price and the error.
+		/// </summary>
+		private void HandlePriceFeedTrade(int handle, MsgStream body)
+		{
+			int id = body.ReadInt();
+			var trade = new TradeData();
+			trade.FromStream(body);
+			InstrumentData instrument = Data.FindInstrument(trade.Instrument);
+			trade.ErrorCode = Check(trade, instrument, false);
+			if (trade.ErrorCode == RejectReason.Accepted)
+			{
+				OrderData deal = NewOrder(trade, instrument);
+				trade.OrderId = deal.Id;
+				trade.Price = Data.Execute(deal).OpenPrice;
+				trade.TradeState = TradeMsgStates.OrderExecuted;
+			}
+			var reply = new MsgStream();
+			reply.WriteByte(TradeResponse);
+			reply.WriteInt(id);
+			trade.ToStream(reply);
+			Send(MessageTypes.msgPriceSubscribeEx, handle, reply);
+		}
+
 		/// <summary>The value of a PriceFeedField (018) for an instrument; null for fields the stand-in does not compute.</summary>
 		private static double? FieldValue(InstrumentData i, ushort field)
 		{
@@ -148,6 +181,7 @@ namespace Dalneza.Mits2.Server
 				case 26: return Math.Round(i.Price - i.Seed, i.Decimals);   // NetChange
 				case 27: return Math.Round(100 * (i.Price - i.Seed) / i.Seed, 2);   // PercentChange
 				case 56: return i.Uic;                                  // Uic
+				case 222: return 1;                                     // TradingFrozen (1: trading from the price allowed)
 				default: return null;
 			}
 		}
