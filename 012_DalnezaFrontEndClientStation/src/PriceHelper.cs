@@ -92,7 +92,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <param name="instrumentType">Instrument Type</param>
         /// <returns>MarketSide</returns>
         public static MarketSide GetMarketSide(BuySellType buySell,
-            OrderType orderType, InstrumentTypes instrumentType)
+            OrderType orderType = OrderType.Market, InstrumentTypes instrumentType = InstrumentTypes.Unknown)
         {
             // The result stays Undecided when buySell is neither Buy nor Sell. The GetTradePrice
             // overloads then return 0 or Price.NoPrice.

@@ -721,7 +721,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // This reads the client recorded by the last Subscribe, not the selector. It shows the
             // data that was actually requested.
-            OrderInfoList rawOrderInfoList = _positionsAndOrdersCache.GetOrderInfoList(_lastSubscribedClientId);
+            OrderInfoList rawOrderInfoList = _positionsAndOrdersCache.GetOrderInfoList(_lastSubscribedClientId, true, null, InstrumentTypes.None);
             IList<OrderInfo> orderInfoList = FilterOrdersForClientAndAccount(rawOrderInfoList);
 
             IList<NetOrdersDetails> netOrders = null;
@@ -1644,7 +1644,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private void CancelAllOrders()
         {
             var moduleParameters = new ModuleParameters();
-            IEnumerable<OrderInfo> orders = _positionsAndOrdersCache.GetOrderInfoList(_lastSubscribedClientId);
+            IEnumerable<OrderInfo> orders = _positionsAndOrdersCache.GetOrderInfoList(_lastSubscribedClientId, true, null, InstrumentTypes.None);
             if (UseRelatedOrdersLayout)
             {
                 // Only the related-orders layout narrows Cancel All to the current selection and

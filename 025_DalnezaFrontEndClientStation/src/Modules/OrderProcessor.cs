@@ -180,7 +180,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // so orders opened or closed afterwards are not seen by this processor.
             if (!_ordersCacheIsPoplated)
             {
-                _openOrdersList = _positionsAndOrdersCache.GetOrderInfoList("");
+                _openOrdersList = _positionsAndOrdersCache.GetOrderInfoList("", null, InstrumentTypes.None);
                 _ordersCacheIsPoplated = true;
                 // When no ids have been given yet, filtering is deferred until the
                 // OrderIdsToProcess setter runs.

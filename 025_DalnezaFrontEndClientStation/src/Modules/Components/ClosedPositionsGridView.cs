@@ -1570,7 +1570,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
             public ClosedPositionDetailsImageSource()
             {
-                _icon = ClientStation.Resources.Icons.Images[ClientStation.Resources.GetIconIndex(IconId.DealingActivityViewGroupIcon)];
+                _icon = ClientStation.Resources.Icons.Images[ClientStation.Resources.GetIconIndex((int)IconId.DealingActivityViewGroupIcon)];
             }
 
             /// <summary>

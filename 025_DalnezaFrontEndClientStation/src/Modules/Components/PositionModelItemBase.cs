@@ -571,7 +571,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         var hasDecimals = InstrumentType == InstrumentTypes.Bond && Math.Abs(rawAmount - Math.Truncate(rawAmount)) > double.Epsilon;
                         var dispRawAmount = Formatting.FormatAmount(
                             rawAmount,
-                            decimals: hasDecimals ? 2 : 0,
+                            maxDecimals: hasDecimals ? 2 : 0,
                             minDecimals: hasDecimals ? 2 : 16);
 
                         // With a figure size other than 1, the three-argument template also shows

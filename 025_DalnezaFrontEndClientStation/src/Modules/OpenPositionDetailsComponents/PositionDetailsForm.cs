@@ -530,7 +530,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 			// The load time is read once so the label and its tooltip always show the same moment.
 			var detailsLoadTime = DateTime.UtcNow;
 			lblDetailsLoadTime.Text = string.Format(Strings.PositionDetailsLoadTime1, Formatting.FormatDateTime(detailsLoadTime, DateTimeFormatFlags.Default));
-			UIHelper.SetToolTip(toolTip, lblDetailsLoadTime, string.Format(Strings.PositionDetailsLoadTime1, UIHelper.FormatDateTimeToolTip(detailsLoadTime, DateTimeFormatType.YearDayMonth)));
+			UIHelper.SetToolTip(toolTip, lblDetailsLoadTime, string.Format(Strings.PositionDetailsLoadTime1, UIHelper.FormatDateTimeToolTip(detailsLoadTime, DateTimeFormatType.YearDayMonth, DateTimeToolTipType.Gmt)));
 		}
 
 		private void SetupExpiryDateLabel(IPositionModelItem mi) {
@@ -874,10 +874,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 			
 			// A zero percentage is formatted with 0 decimals so it reads as a plain 0. Non-zero
 			// values use the default precision.
-			var yearlyExpensePercent = mi.InstrumentData.AaopInfo.YearlyExpensePercent == 0.0 ? Formatting.FormatPercent(mi.InstrumentData.AaopInfo.YearlyExpensePercent, 0) : Formatting.FormatPercent(mi.InstrumentData.AaopInfo.YearlyExpensePercent);
+			var yearlyExpensePercent = mi.InstrumentData.AaopInfo.YearlyExpensePercent == 0.0 ? Formatting.FormatPercent(mi.InstrumentData.AaopInfo.YearlyExpensePercent, 0, false) : Formatting.FormatPercent(mi.InstrumentData.AaopInfo.YearlyExpensePercent);
 			txtYearlyExpensePercent.Text = yearlyExpensePercent;
 
-			var trailingCommission = mi.InstrumentData.AaopInfo.TrailingCommission == 0.0 ? Formatting.FormatPercent(mi.InstrumentData.AaopInfo.TrailingCommission, 0) : Formatting.FormatPercent(mi.InstrumentData.AaopInfo.TrailingCommission);
+			var trailingCommission = mi.InstrumentData.AaopInfo.TrailingCommission == 0.0 ? Formatting.FormatPercent(mi.InstrumentData.AaopInfo.TrailingCommission, 0, false) : Formatting.FormatPercent(mi.InstrumentData.AaopInfo.TrailingCommission);
 			txtTrailingCommission.Text = trailingCommission;
 			
 			// An empty disclaimer resource hides its row instead of leaving a blank line.
@@ -985,7 +985,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OpenPositionDetailsComponents {
 				return;
 			}
 
-			lblEffectiveYield.Text = Formatting.FormatPercent(mi.EffectiveYield, 2);
+			lblEffectiveYield.Text = Formatting.FormatPercent(mi.EffectiveYield, 2, false);
 
 			ProfitLossNoCurrencyFormatterWithDecimals formatter = new ProfitLossNoCurrencyFormatterWithDecimals();
 			lblDuration.Text = Convert.ToString(formatter.FormatValue(mi.BondDuration, mi));
