@@ -767,9 +767,16 @@ namespace Dalneza.FrontEnd.ClientStation
             return false;
         }
 
+        /// <summary>
+        /// A new parent reaches the module only once it is initialized: the Shell places a module
+        /// before it initializes it.
+        /// </summary>
         public void ParentHierarchyChanged()
         {
-            ModuleParentHierarchyChanged();
+            if (IsInitialized)
+            {
+                ModuleParentHierarchyChanged();
+            }
         }
 
         public bool QueryCanClose()

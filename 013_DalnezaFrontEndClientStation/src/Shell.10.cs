@@ -735,7 +735,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 userObjects = NativeMethods.GetGuiResources(Process.GetCurrentProcess().Handle, NativeMethods.GR_USEROBJECTS);
             }
-            catch (DllNotFoundException)
+            catch (TypeLoadException)
             {
                 // No window manager object count on this platform.
                 return;
