@@ -142,9 +142,25 @@ namespace Dalneza.FrontEnd.ClientStation
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool MessageBeep(MessageBeepType type);
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("user32.dll", EntryPoint = "DestroyIcon", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool DestroyIcon(IntPtr handle);
+        private static extern bool DestroyIconNative(IntPtr handle);
+
+        /// <summary>
+        /// Frees an icon handle. Where user32 has no DestroyIcon (Mono), the handle stays with its
+        /// Icon, which frees it when disposed.
+        /// </summary>
+        public static bool DestroyIcon(IntPtr handle)
+        {
+            try
+            {
+                return DestroyIconNative(handle);
+            }
+            catch (EntryPointNotFoundException)
+            {
+                return false;
+            }
+        }
 
         /// <summary>
         /// The list separator of the user's regional settings (as exported CSV files use it).

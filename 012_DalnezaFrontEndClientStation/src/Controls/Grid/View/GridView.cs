@@ -2959,7 +2959,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 		/// </summary>
 		private void DataGridView_SelectionChanged(Object sender, EventArgs e)
 		{
-			if (_suppressSelectAndFocusDGVToVMSynchronisation)
+			// Without a view model (a grid being disposed clears its selection under Mono) there is
+			// nothing to write to.
+			if (_suppressSelectAndFocusDGVToVMSynchronisation || _viewModel == null)
 			{
 				return;
 			}
