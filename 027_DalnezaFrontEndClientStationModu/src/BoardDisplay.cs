@@ -371,10 +371,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ? new TileForexBase(_shell, true, true, true, clientInformation, _host)
                 : new Tile(_shell, true, true, true, clientInformation, _host);
 
-            tile.ToolTipProvider = TooltipProvider;
             tile.TradingSafetySettings = _shell.Settings.TradingSafetySettings;
             tile.IsTradingEnabled = PricesModule.IsTradingEnabled && !PricesModule.IsDisconnected;
             tile.Instrument = instrument;
+            tile.ToolTipProvider = TooltipProvider;
             ApplySettings(tile);
             tile.Activate();
             tile.PriceUpdate();

@@ -1,0 +1,269 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.SettingsStore;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>
+    /// Hosts the price modules (part 027) as the Shell does: on a WinForms thread, with a shell whose
+    /// connection is logged in to the server stand-in as the demo user.
+    /// </summary>
+    public sealed class PriceModuleHost : IDisposable
+    {
+        private readonly Form _form;
+        private InstrumentHandler _instruments;
+        public readonly IConnectionControl Connection;
+        public readonly IShellMethods Shell;
+        public readonly List<string> Messages = new List<string>();
+
+        public PriceModuleHost()
+        {
+            var ready = new ManualResetEventSlim();
+            Form form = null;
+            var thread = new Thread(() =>
+            {
+                form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(900, 700) };
+                form.Load += (s, e) => ready.Set();
+                Application.Run(form);
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(ready.Wait(30000), "the window");
+            _form = form;
+
+            // The Shell's services: the connection itself and the services it makes; null for others.
+            var services = (IClientStationServices)new Answering(typeof(IClientStationServices), call =>
+            {
+                if (call.MethodName != "GetService")
+                    return null;
+                Type type = call.MethodBase.IsGenericMethod ? call.MethodBase.GetGenericArguments()[0] : (Type)call.Args[0];
+                if (type == typeof(IInstrumentDefaultsDataStoreService))
+                    return new Answering(type, c => null).GetTransparentProxy();
+                try
+                {
+                    return type.IsInstanceOfType(Connection) ? Connection : Connection.GetService(type);
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
+            }).GetTransparentProxy();
+            Shell = (IShellMethods)new Answering(typeof(IShellMethods), call =>
+            {
+                switch (call.MethodName)
+                {
+                    case "get_Connection": return Connection;
+                    case "get_Services": return services;
+                    case "get_Instruments": return _instruments ?? (_instruments = new InstrumentHandler(Shell, services));
+                    case "get_IsTradingEnabled": return true;
+                    case "get_ClientTradePreferences": return new ClientTradePreferences(default(TradeRegion), InstrumentTypes.AllInstruments);
+                }
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                return type.IsInterface && type.Namespace.StartsWith("Dalneza") ? new Answering(type, c => null).GetTransparentProxy() : null;
+            }).GetTransparentProxy();
+            ClientStation.Shell = Shell;
+
+            var loggedIn = new ManualResetEventSlim();
+            string failure = null;
+            Connection = Run(() =>
+            {
+                IConnectionControl connection = ConnectionFactory.GetConnection(_form);
+                connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                connection.LoginCompleted += (s, e) => loggedIn.Set();
+                connection.LoginFailed += (s, e) => { failure = "login failed " + e.Text; loggedIn.Set(); };
+                connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+                return connection;
+            });
+            Assert.True(loggedIn.Wait(30000), "the login");
+            Assert.Null(failure);
+            var accountsRead = new ManualResetEventSlim();
+            Run(() => Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead.Set()));
+            Assert.True(accountsRead.Wait(30000), "the accounts");
+            var instruments = Run(() => Connection.GetService<IInstrumentCache>());
+            Run(() => instruments.InstrumentFilesReady = true);
+            WaitFor(() => Run(() => instruments.IsInstrumentDataReady), "the instrument cache");
+        }
+
+        /// <summary>Opens the module in the host window as the Shell does: created by type, its Shell properties set, then Initialize.</summary>
+        public T Open<T>(string moduleName, string account, double amount, params string[] symbols) where T : ModulePlugIn
+        {
+            var parameters = new ModuleParameters { Account = account, Amount = amount };
+            foreach (string symbol in symbols)
+                parameters.Instruments.Add(new Instrument(symbol, InstrumentTypes.ForexSpot, false));
+            var host = (IModuleHost)new Answering(typeof(IModuleHost), call =>
+            {
+                if (call.MethodName == "ShowMessage")
+                    lock (Messages) Messages.Add((string)call.Args[1]);
+                return null;
+            }).GetTransparentProxy();
+            return Run(() =>
+            {
+                var module = (T)Activator.CreateInstance(typeof(T), true);
+                module.Shell = Shell;
+                module.Host = host;
+                module.Parameters = parameters;
+                module.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, moduleName, moduleName, typeof(T).FullName, "", "", ObjectAttributes.None,
+                    default(CompatibleParameters), InstrumentTypes.AllInstruments, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
+                _form.Controls.Clear();
+                _form.Controls.Add(module);
+                module.Dock = DockStyle.Fill;
+                module.Initialize();
+                return module;
+            });
+        }
+
+        public T Run<T>(Func<T> function) { return (T)_form.Invoke(function); }
+
+        public void Run(Action action) { _form.Invoke(action); }
+
+        public static void WaitFor(Func<bool> condition, string what)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(40); !condition(); Thread.Sleep(200))
+                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+        }
+
+        /// <summary>Calls a private member: a method with its arguments, or a handler the Designer wires.</summary>
+        public static object Call(object target, string name, params object[] args)
+        {
+            for (Type type = target.GetType(); ; type = type.BaseType)
+            {
+                MethodInfo method = type.GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, args.Select(a => a.GetType()).ToArray(), null);
+                if (method != null)
+                    return method.Invoke(target, args);
+            }
+        }
+
+        /// <summary>The account's net amount of the instrument, from the positions cache refreshed as the account windows do.</summary>
+        public double NetAmount(string account, string symbol)
+        {
+            var done = new ManualResetEventSlim();
+            var cache = Run(() => Connection.GetService<IPositionsAndOrdersCache>());
+            CacheResult result = Run(() => cache.RefreshNetPositionsList(account, (s, e) => done.Set(), true));
+            Assert.True(result == CacheResult.DataAlreadyCached || done.Wait(30000), "the positions cache: " + result);
+            return Run(() => cache.GetNetPositionInfoList(account, symbol, InstrumentTypes.ForexSpot, out int error).Sum(p => p.Amount));
+        }
+
+        public void Dispose()
+        {
+            // The window stays on its background thread: closing it disposes the modules' validation
+            // providers, which call user32's DestroyIcon (not there under Mono).
+            Run(() =>
+            {
+                Connection.Dispose();
+                _form.Hide();
+            });
+            ClientStation.Shell = null;
+        }
+
+        /// <summary>An interface whose calls the given function answers; value types default to zero.</summary>
+        private sealed class Answering : RealProxy
+        {
+            private readonly Func<IMethodCallMessage, object> _answer;
+
+            public Answering(Type type, Func<IMethodCallMessage, object> answer) : base(type) { _answer = answer; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                object result = _answer(call);
+                if (result == null && type.IsValueType && type != typeof(void))
+                    result = Activator.CreateInstance(type);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+
+    /// <summary>The price list, the trade board and the forex board (part 027) against the server stand-in.</summary>
+    [Collection("WinForms")]
+    public class PricesTests : IClassFixture<PriceModuleHost>
+    {
+        private const string Account = "1001/USD";
+        private readonly PriceModuleHost host;
+
+        public PricesTests(PriceModuleHost host)
+        {
+            this.host = host;
+        }
+
+        private static ViewModelDisplayHost Display(PricesModuleBase module)
+        {
+            return (ViewModelDisplayHost)typeof(PricesModuleBase).GetProperty("DisplayHost", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(module);
+        }
+
+        private PriceListInstrument Instrument(PricesModuleBase module, string symbol)
+        {
+            return host.Run(() => Display(module).GetAllInstrumentsNotOrdered().Single(i => i.InstrumentData.Symbol == symbol));
+        }
+
+        [Fact]
+        public void PriceListShowsTheMovingPricesOfItsInstruments()
+        {
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD", "USDJPY");
+            PriceListInstrument eurusd = Instrument(list, "EURUSD");
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.HasValidPrice(MarketSide.Bid)), "a price");
+            double first = host.Run(() => eurusd.Bid);
+
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.Bid != first), "the price to move");
+            Assert.IsType<GridDisplay>(host.Run(() => Display(list).CurrentView));
+            Assert.True(host.Run(() => eurusd.Ask > eurusd.Bid));
+        }
+
+        [Fact]
+        public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
+            var view = host.Run(() => Display(board).CurrentView) as BoardDisplay;
+            Assert.NotNull(view);
+            Assert.All(host.Run(() => Display(board).GetAllInstrumentsNotOrdered().Select(view.GetTileForInstrument).ToList()), Assert.NotNull);
+
+            host.Run(() => PriceModuleHost.Call(board, "ChangeView", PriceListViewMode.Grid));
+            Assert.IsType<GridDisplay>(host.Run(() => Display(board).CurrentView));
+            host.Run(() => PriceModuleHost.Call(board, "ChangeView", PriceListViewMode.Board));
+            Assert.IsType<BoardDisplay>(host.Run(() => Display(board).CurrentView));
+        }
+
+        [Fact]
+        public void AnInstrumentOpenedInTheListIsAddedAndDeleteRemovesTheSelectedOne()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
+            // As the Shell does when an instrument is opened in a price list that is already open.
+            var parameters = new ModuleParameters { Account = Account };
+            parameters.Instruments.Add(new Instrument("USDJPY", InstrumentTypes.ForexSpot, false));
+            host.Run(() => board.ModuleInitializeForReuse(parameters, board.ModuleItem));
+            PriceListInstrument usdjpy = Instrument(board, "USDJPY");
+            Assert.NotNull(host.Run(() => view.GetTileForInstrument(usdjpy)));
+            Assert.Equal(new[] { usdjpy }, host.Run(() => Display(board).GetSelectedInstruments()));
+
+            host.Run(() => PriceModuleHost.Call(view, "Board_KeyDown", view, new KeyEventArgs(Keys.Delete)));
+            Assert.Equal(new[] { "EURUSD" }, host.Run(() => Display(board).GetAllInstrumentsNotOrdered().Select(i => i.InstrumentData.Symbol).ToArray()));
+            Assert.Null(host.Run(() => view.GetTileForInstrument(usdjpy)));
+        }
+
+        [Fact]
+        public void ClickOnATilesAskPriceBuysTheAmountAtOnce()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(board, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
+            host.Run(() => tile.Amount = 20000);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "tradable prices");
+            double before = host.NetAmount(Account, "EURUSD");
+
+            host.Run(() => PriceModuleHost.Call(tile, "PriceAsk_PriceButtonClicked", tile, EventArgs.Empty));
+            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 20000, "the buy");
+        }
+    }
+}
