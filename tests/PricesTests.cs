@@ -156,12 +156,11 @@ namespace Dalneza.Tests
 
         public void Dispose()
         {
-            // The window stays on its background thread: closing it disposes the modules' validation
-            // providers, which call user32's DestroyIcon (not there under Mono).
+            // The modules' window stays open; its thread's message loop ends.
             Run(() =>
             {
                 Connection.Dispose();
-                _form.Hide();
+                Application.ExitThread();
             });
             ClientStation.Shell = null;
         }
