@@ -264,5 +264,21 @@ namespace Dalneza.Tests
             host.Run(() => PriceModuleHost.Call(tile, "PriceAsk_PriceButtonClicked", tile, EventArgs.Empty));
             PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 20000, "the buy");
         }
+
+        [Fact]
+        public void ForexBoardShowsTheNetPositionAndExposureAfterASellFromItsTile()
+        {
+            var board = host.Open<DalnezaForexBoard>("Price.Forex.Board", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(board, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Sell)), "tradable prices");
+            double net = host.NetAmount(Account, "EURUSD") - 10000;
+
+            host.Run(() => PriceModuleHost.Call(tile, "PriceBid_PriceButtonClicked", tile, EventArgs.Empty));
+            var positions = (ListView)typeof(DalnezaForexBoard).GetField("lstNetPositions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
+            var exposures = (ListView)typeof(DalnezaForexBoard).GetField("lstNetExposures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
+            PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net))), "the net position");
+            Assert.Contains("EUR", host.Run(() => exposures.Items.Cast<ListViewItem>().Select(i => i.Text).ToList()));
+        }
     }
 }
