@@ -7,6 +7,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.Mits2.Communication;
@@ -279,6 +280,32 @@ namespace Dalneza.Tests
             var exposures = (ListView)typeof(DalnezaForexBoard).GetField("lstNetExposures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
             PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net))), "the net position");
             Assert.Contains("EUR", host.Run(() => exposures.Items.Cast<ListViewItem>().Select(i => i.Text).ToList()));
+        }
+
+        [Fact]
+        public void HidingHighAndLowTakesThemOffTheTilesAndTheBoardsFields()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
+            Tile tile = host.Run(() => view.GetTileForInstrument(Instrument(board, "EURUSD")));
+            bool shown = host.Run(() => tile.ShowHighLowPrices);
+            Assert.Equal(shown, host.Run(() => view.VisibleColumns.Contains(PriceListGridColumn.High)));
+
+            host.Run(() => PriceModuleHost.Call(board, "ContextMenuShowHighLow_OnClick", board, EventArgs.Empty));
+            Assert.Equal(!shown, host.Run(() => tile.ShowHighLowPrices));
+            Assert.Equal(!shown, host.Run(() => view.VisibleColumns.Contains(PriceListGridColumn.Low)));
+        }
+
+        [Fact]
+        public void GroupedInstrumentsGetAHeaderAndAnEndStripPerGroupBeforeTheirTiles()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
+            var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
+            host.Run(() => Display(board).ViewModel.ApplyGroups(new GridGroupDescriptions { new GridGroupDescription(PriceListGridColumn.Currency.ToString(), SortOrder.Ascending) }));
+
+            var order = host.Run(() => view.Controls[0].Controls.Cast<Control>().OrderBy(c => c.Top).ThenBy(c => c.Left)
+                .Select(c => c is EndGroupHeader ? "end" : c is BoardGroupHeader ? view.GetGroupHeaderText(((BoardGroupHeader)c).GroupItem) : ((Tile)c).Instrument.InstrumentData.Symbol).ToArray());
+            Assert.Equal(new[] { "JPY", "USDJPY", "end", "USD", "EURUSD", "end" }, order);
         }
     }
 }
