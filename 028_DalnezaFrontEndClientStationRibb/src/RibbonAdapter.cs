@@ -1,5 +1,5 @@
 using Dalneza.FrontEnd.ClientStation.Menus;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
@@ -174,9 +174,9 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// <summary>
         /// Builds the ribbon menu bar content.
         /// </summary>
-        private Microsoft.Windows.Controls.Ribbon.Ribbon BuildRibbon()
+        private System.Windows.Controls.Ribbon.Ribbon BuildRibbon()
         {
-            var newRibbon = new Microsoft.Windows.Controls.Ribbon.Ribbon();
+            var newRibbon = new System.Windows.Controls.Ribbon.Ribbon();
             // The stored minimize state and the expand-button changes are applied on Loaded, not
             // during the build.
             newRibbon.Loaded += Ribbon_Loaded;
@@ -270,7 +270,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             return newRibbon;
         }
 
-        private static void UpdateRibbonTheme(Microsoft.Windows.Controls.Ribbon.Ribbon newRibbon, string themeName)
+        private static void UpdateRibbonTheme(System.Windows.Controls.Ribbon.Ribbon newRibbon, string themeName)
         {
             ResourceDictionary themeDictionary = new ResourceDictionary();
             string themePath = string.Format(themePathTemplate, Assembly.GetExecutingAssembly().GetName().Name, themeName);
@@ -303,10 +303,10 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// Adds a listner so we can listen for when the ribbon is collapsed/minimized.
         /// </summary>
         /// <param name="ribbon"></param>
-        private void ConfigureMinimizePropertyListener(Microsoft.Windows.Controls.Ribbon.Ribbon ribbon)
+        private void ConfigureMinimizePropertyListener(System.Windows.Controls.Ribbon.Ribbon ribbon)
         {
-            DependencyPropertyDescriptor myPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(Microsoft.Windows.Controls.Ribbon.Ribbon.IsMinimizedProperty,
-                                                                        typeof(Microsoft.Windows.Controls.Ribbon.Ribbon));
+            DependencyPropertyDescriptor myPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Ribbon.Ribbon.IsMinimizedProperty,
+                                                                        typeof(System.Windows.Controls.Ribbon.Ribbon));
             myPropertyDescriptor.AddValueChanged(ribbon,
                                                  MinimizedChanged);
         }
@@ -315,12 +315,12 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// Removes the listener so we can listen for when the ribbon is collapsed/minimized.
         /// </summary>
         /// <param name="ribbon"></param>
-        private void RemoveMinimizedPropertyListener(Microsoft.Windows.Controls.Ribbon.Ribbon ribbon)
+        private void RemoveMinimizedPropertyListener(System.Windows.Controls.Ribbon.Ribbon ribbon)
         {
             if (ribbon != null)
             {
-                DependencyPropertyDescriptor myPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(Microsoft.Windows.Controls.Ribbon.Ribbon.IsMinimizedProperty,
-                                                                            typeof(Microsoft.Windows.Controls.Ribbon.Ribbon));
+                DependencyPropertyDescriptor myPropertyDescriptor = DependencyPropertyDescriptor.FromProperty(System.Windows.Controls.Ribbon.Ribbon.IsMinimizedProperty,
+                                                                            typeof(System.Windows.Controls.Ribbon.Ribbon));
                 myPropertyDescriptor.RemoveValueChanged(ribbon,
                                                      MinimizedChanged);
             }
@@ -352,7 +352,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// <param name="e">Router Event args</param>
         void Ribbon_Loaded(object sender, RoutedEventArgs e)
         {
-            var ribbon = sender as Microsoft.Windows.Controls.Ribbon.Ribbon;
+            var ribbon = sender as System.Windows.Controls.Ribbon.Ribbon;
             if (ribbon != null)
             {
                 // Remove "Maximize Ribbon" and "Minimize Ribbon" menu items from expand button menu.
@@ -369,7 +369,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
                 if (ribbon.ContextMenu != null &&
                     ribbon.ContextMenu.Items != null &&
                     ribbon.ContextMenu.Items.Count >= 1 &&
-                    ribbon.ContextMenu.Items[0] is Microsoft.Windows.Controls.Ribbon.RibbonMenuItem)
+                    ribbon.ContextMenu.Items[0] is System.Windows.Controls.Ribbon.RibbonMenuItem)
                 {
                     RibbonMenuItem menuItem = (RibbonMenuItem)ribbon.ContextMenu.Items[0];
                     BitmapSource maxImgSrc = RibbonResourceHandler.GetExpanderImageSourceResource(RibbonResourceHandler.ExpanderIcon.Max1);
@@ -413,7 +413,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             }
         }
 
-        private RibbonMenuItemAdapterBase CreateChildMenuItemAdapter(IMenuItemModel menuItem, Microsoft.Windows.Controls.Ribbon.Ribbon ribbon)
+        private RibbonMenuItemAdapterBase CreateChildMenuItemAdapter(IMenuItemModel menuItem, System.Windows.Controls.Ribbon.Ribbon ribbon)
         {
             RibbonMenuItemAdapterBase child = null;
             // Top-level MRUList items get no adapter.

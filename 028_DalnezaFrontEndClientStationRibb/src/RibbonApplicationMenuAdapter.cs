@@ -6,7 +6,7 @@ using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Mru;
 using Dalneza.FrontEnd.ClientStation.Menus;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {

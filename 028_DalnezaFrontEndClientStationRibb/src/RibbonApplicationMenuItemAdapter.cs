@@ -8,14 +8,14 @@ using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Mru;
 
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {
     /// <summary>
     /// An <c>IMenuItemAdapter</c> which represents an <c>IMenuItemModel</c> whose
     /// <c>Type</c> is <c>MenuItemType.Command</c> and which should be rendered as an
-    /// <see cref="Microsoft.Windows.Controls.Ribbon.RibbonApplicationMenuItem"/> 
+    /// <see cref="System.Windows.Controls.Ribbon.RibbonApplicationMenuItem"/> 
     /// </summary>
     class RibbonApplicationMenuItemAdapter : RibbonMenuItemAdapterBase
     {

@@ -4,7 +4,7 @@ using System.Windows.Data;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.Utils;
 
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {

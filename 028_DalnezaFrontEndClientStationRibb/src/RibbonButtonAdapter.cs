@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
@@ -54,7 +54,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
                 // Shown for a shortcut or long text, or when the current size definition hides the
                 // label, so the tooltip still names the button. Before InitUI has run, _menuUI is
                 // null and only the first two checks apply.
-                return this.MenuItem.Shortcut != System.Windows.Forms.Shortcut.None
+                return this.MenuItem.Shortcut != System.Windows.Forms.Keys.None
                        || !string.IsNullOrEmpty(this.MenuItem.LongText) || _menuUI != null && !_menuUI.ControlSizeDefinition.IsLabelVisible;
             }
         }

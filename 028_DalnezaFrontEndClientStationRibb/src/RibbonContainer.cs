@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Forms.Integration;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Dalneza.FrontEnd.ClientStation.Menus;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
@@ -39,11 +39,11 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             base.Dispose(disposing);
         }
 
-        public Microsoft.Windows.Controls.Ribbon.Ribbon Ribbon
+        public System.Windows.Controls.Ribbon.Ribbon Ribbon
         {
             // Returns null when no child is set. The cast throws if the child is some other
             // element.
-            get { return (Microsoft.Windows.Controls.Ribbon.Ribbon) this.ribbonHost.Child; }
+            get { return (System.Windows.Controls.Ribbon.Ribbon) this.ribbonHost.Child; }
             set
             {
                 if (ribbonHost.Child is FrameworkElement childFrameworkElement)

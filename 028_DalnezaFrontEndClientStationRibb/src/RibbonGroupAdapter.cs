@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.WindowsMenu;

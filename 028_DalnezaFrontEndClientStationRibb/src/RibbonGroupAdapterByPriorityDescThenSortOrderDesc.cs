@@ -1,5 +1,5 @@
 using Dalneza.FrontEnd.ClientStation.Menus;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;

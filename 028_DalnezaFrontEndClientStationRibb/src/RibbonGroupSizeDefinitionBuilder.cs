@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {

@@ -9,10 +9,10 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
     using Dalneza.FrontEnd.ClientStation.Menus;
     using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     using FlowDirection = System.Windows.FlowDirection;
-    using RibbonButton = Microsoft.Windows.Controls.Ribbon.RibbonButton;
+    using RibbonButton = System.Windows.Controls.Ribbon.RibbonButton;
 
     /// <summary>
     /// Represents a RibbonHelpPaneAdapter

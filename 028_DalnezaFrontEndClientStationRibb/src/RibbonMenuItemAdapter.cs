@@ -8,7 +8,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
     using Dalneza.FrontEnd.ClientStation.Menus;
     using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     /// <summary>
     /// Represents a RibbonMenuItemAdapter

@@ -133,7 +133,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             get
             {
                 // A tooltip is only worth showing when there is a shortcut or long text to show.
-                return ((MenuItem.Shortcut != MenuShortcut.None) || (string.IsNullOrEmpty(MenuItem.LongText) == false));
+                return ((MenuItem.Shortcut != System.Windows.Forms.Keys.None) || (string.IsNullOrEmpty(MenuItem.LongText) == false));
             }
         }
 

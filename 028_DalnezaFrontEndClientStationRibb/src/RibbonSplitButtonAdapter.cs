@@ -4,12 +4,11 @@ using System.Windows;
 using System.Windows.Data;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
-using Dalneza.FrontEnd.Utils.Extensions.System;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {
     /// <summary>
-    /// Adapter between a Ribbon menu item of type <see cref="Microsoft.Windows.Controls.Ribbon.RibbonSplitButton"/>
+    /// Adapter between a Ribbon menu item of type <see cref="System.Windows.Controls.Ribbon.RibbonSplitButton"/>
     /// and <see cref="IMenuItemModelWritable"/>.
     /// </summary>
     internal class RibbonSplitButtonAdapter : RibbonMenuItemAdapterBase
@@ -18,7 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// Stays null until InitUI runs. RenderTooltipVisible, Dispose and AddChild all dereference
         /// it, so they assume InitUI has already run.
         /// </summary>
-        private Microsoft.Windows.Controls.Ribbon.RibbonSplitButton _menuUI; 
+        private System.Windows.Controls.Ribbon.RibbonSplitButton _menuUI; 
 
         /// <summary>
         /// The first menu item of this split button (a value representing the primary, default action of the button).
@@ -72,7 +71,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             // Reads the current size definition of the control, so the result depends on the
             // ribbon's layout at the time of the call. AddChild raises a change for it when the
             // first child arrives.
-            get { return MenuItem.Shortcut != System.Windows.Forms.Shortcut.None || !string.IsNullOrEmpty(MenuItem.LongText) || !_menuUI.ControlSizeDefinition.IsLabelVisible; }
+            get { return MenuItem.Shortcut != System.Windows.Forms.Keys.None || !string.IsNullOrEmpty(MenuItem.LongText) || !_menuUI.ControlSizeDefinition.IsLabelVisible; }
         }
 
         /// <summary>
@@ -143,7 +142,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// </summary>
         protected override void InitUI()
         {
-            _menuUI = new Microsoft.Windows.Controls.Ribbon.RibbonSplitButton();
+            _menuUI = new System.Windows.Controls.Ribbon.RibbonSplitButton();
 
             // Bindings that give only a path resolve against the model. The image and label
             // bindings below set this adapter as Source instead, because those values come from
@@ -160,17 +159,17 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
                     { Converter = new System.Windows.Controls.BooleanToVisibilityConverter() });
 
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonMenuButton.SmallImageSourceProperty,
+                System.Windows.Controls.Ribbon.RibbonMenuButton.SmallImageSourceProperty,
                 ImageToBitmapSourceConverter.CreateBinding(PropNameRenderImage, this));
 
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonMenuButton.LargeImageSourceProperty,
+                System.Windows.Controls.Ribbon.RibbonMenuButton.LargeImageSourceProperty,
                 ImageToBitmapSourceConverter.CreateBinding(PropNameRenderLargeImage, this));
 
             // Reads RenderText from this adapter rather than the model's Text, so the label
             // follows the first child and is null while there are no children.
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonMenuButton.LabelProperty,
+                System.Windows.Controls.Ribbon.RibbonMenuButton.LabelProperty,
                 new Binding(PropNameRenderText) { Source = this, Converter = new StripAcceleratorKeysAndEllipsisConverter() });
 
             _menuUI.Click += MenuUI_Click;

@@ -2,17 +2,16 @@ using System.Windows;
 using System.Windows.Data;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
-using Dalneza.FrontEnd.Utils.Extensions.System;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {
     /// <summary>
-    /// Adapter between a Ribbon menu item of type <see cref="Microsoft.Windows.Controls.Ribbon.RibbonSplitMenuItem"/>
+    /// Adapter between a Ribbon menu item of type <see cref="System.Windows.Controls.Ribbon.RibbonSplitMenuItem"/>
     /// and <see cref="IMenuItemModelWritable"/>.
     /// </summary>
     internal class RibbonSplitMenuItemAdapter : RibbonMenuItemAdapterBase
     {
-        private Microsoft.Windows.Controls.Ribbon.RibbonSplitMenuItem _menuUI;
+        private System.Windows.Controls.Ribbon.RibbonSplitMenuItem _menuUI;
 
         internal RibbonSplitMenuItemAdapter(IMenuItemModel menuItem, RibbonAdapter ribbonAdapter) : base(menuItem, ribbonAdapter) { }
 
@@ -43,7 +42,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// </summary>
         protected override void InitUI()
         {
-            _menuUI = new Microsoft.Windows.Controls.Ribbon.RibbonSplitMenuItem();
+            _menuUI = new System.Windows.Controls.Ribbon.RibbonSplitMenuItem();
 
             // Bindings that give only a path resolve against the model. The image binding sets
             // this adapter as Source instead.
@@ -52,7 +51,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             // The header uses the converter that strips only accelerator keys, not the one that
             // also strips the ellipsis, which the button labels use.
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonSplitMenuItem.HeaderProperty,
+                System.Windows.Controls.Ribbon.RibbonSplitMenuItem.HeaderProperty,
                 StripAcceleratorKeysConverter.CreateBinding(MenuItemModelProperties.Text));
 
             _menuUI.SetBinding(
@@ -65,7 +64,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
                     { Converter = new System.Windows.Controls.BooleanToVisibilityConverter() });
 
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonMenuItem.ImageSourceProperty,
+                System.Windows.Controls.Ribbon.RibbonMenuItem.ImageSourceProperty,
                 ImageToBitmapSourceConverter.CreateBinding(PropNameRenderImage, this));
 
             // This class does not override MenuUI_Click, so the base handler runs. Dispose removes

@@ -3,11 +3,9 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Dalneza.FrontEnd.ClientStation.Menus;
-using Dalneza.FrontEnd.Utils.Extensions.System;
-using Dalneza.FrontEnd.Utils.Extensions.System.Collections.Generic;
 using System.Collections.Specialized;
 using System;
-using ControlsMicrosoft = Microsoft.Windows.Controls;
+using ControlsMicrosoft = System.Windows.Controls;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
@@ -100,7 +98,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
                 new Binding(MenuItemModelProperties.Enabled));
 
             RibbonTabMenuUI.SetBinding(
-                HeaderedItemsControl.HeaderProperty,
+                ControlsMicrosoft.HeaderedItemsControl.HeaderProperty,
                 StripAcceleratorKeysAndEllipsisConverter.CreateBinding(MenuItemModelProperties.Text));
 
             // MUST hide this RibbonTab from the UI, as we show only child ribbon groups,

@@ -1,19 +1,18 @@
 using System.Windows;
 using System.Windows.Data;
 using Dalneza.FrontEnd.ClientStation.Menus;
-using Dalneza.FrontEnd.Utils.Extensions.System;
-using ControlMicrosoft = Microsoft.Windows.Controls;
+using ControlMicrosoft = System.Windows.Controls;
 using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;
 
 namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 {
     /// <summary>
-    /// Adapter between a Ribbon menu item of type <see cref="Microsoft.Windows.Controls.Ribbon.RibbonToggleButton"/>
+    /// Adapter between a Ribbon menu item of type <see cref="System.Windows.Controls.Ribbon.RibbonToggleButton"/>
     /// and <see cref="IMenuItemModelWritable"/>.
     /// </summary>
     internal class RibbonToggleButtonAdapter : RibbonMenuItemAdapterBase
     {
-        private Microsoft.Windows.Controls.Ribbon.RibbonToggleButton _menuUI;
+        private System.Windows.Controls.Ribbon.RibbonToggleButton _menuUI;
 
         internal RibbonToggleButtonAdapter(IMenuItemModel menuItem, RibbonAdapter ribbonAdapter) : base(menuItem, ribbonAdapter) { }
 
@@ -43,12 +42,12 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
         /// </summary>
         protected override void InitUI()
         {
-            _menuUI = new Microsoft.Windows.Controls.Ribbon.RibbonToggleButton();
+            _menuUI = new System.Windows.Controls.Ribbon.RibbonToggleButton();
 
             _menuUI.DataContext = MenuItem;
 
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonToggleButton.LabelProperty,
+                System.Windows.Controls.Ribbon.RibbonToggleButton.LabelProperty,
                 StripAcceleratorKeysAndEllipsisConverter.CreateBinding(MenuItemModelProperties.Text));
 
             _menuUI.SetBinding(
@@ -68,11 +67,11 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
             // The small and large images bind to this adapter's Render values rather than to the
             // model directly, so they use the same converter path as the other ribbon buttons.
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonToggleButton.SmallImageSourceProperty,
+                System.Windows.Controls.Ribbon.RibbonToggleButton.SmallImageSourceProperty,
                 ImageToBitmapSourceConverter.CreateBinding(PropNameRenderImage, this));
 
             _menuUI.SetBinding(
-                Microsoft.Windows.Controls.Ribbon.RibbonToggleButton.LargeImageSourceProperty,
+                System.Windows.Controls.Ribbon.RibbonToggleButton.LargeImageSourceProperty,
                 ImageToBitmapSourceConverter.CreateBinding(PropNameRenderLargeImage, this));
 
             // This class does not override MenuUI_Click, so the base handler runs. Dispose removes

@@ -7,7 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
     using System.Windows.Controls;
     using System.Windows.Data;
 
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     using Dalneza.FrontEnd.ClientStation.Menus;
     using Dalneza.FrontEnd.ClientStation.RibbonUI.Converters;

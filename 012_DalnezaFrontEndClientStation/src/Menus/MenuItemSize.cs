@@ -7,6 +7,9 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
     {
         Small = 0,
         Medium = 1,
-        Large = 2
+        Large = 2,
+
+        // The ribbon's name (028) for the smallest size.
+        Classic = Small
     }
 }

@@ -13,6 +13,6 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         Menu = MenuItem,
         Command = MenuItem,
         SubMenu = SubMenuItem,
-        WorkspaceItem = 3,
+        WorkspaceItem = SubMenuItem,
     }
 }

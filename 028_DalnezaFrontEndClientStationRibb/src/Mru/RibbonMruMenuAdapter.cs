@@ -3,7 +3,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.Mru
     using System;
     using System.Collections.Generic;
     using Dalneza.FrontEnd.ClientStation.Menus;
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     // 1 class
     internal class RibbonMruMenuAdapter : RibbonApplicationMenuItemAdapter, IMruMenuAdapter

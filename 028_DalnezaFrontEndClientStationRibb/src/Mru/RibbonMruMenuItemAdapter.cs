@@ -4,7 +4,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.Mru
     using System.Windows.Controls;
     using System.Windows.Data;
     using Dalneza.FrontEnd.ClientStation.Menus;
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     // 1 class
     internal class RibbonMruMenuItemAdapter : RibbonMenuItemAdapterBase

@@ -6,7 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.WindowsMenu
     using System.Collections.Generic;
     using System.Diagnostics;
 
-    using Microsoft.Windows.Controls.Ribbon;
+    using System.Windows.Controls.Ribbon;
 
     using Dalneza.FrontEnd.ClientStation.Menus;
 
