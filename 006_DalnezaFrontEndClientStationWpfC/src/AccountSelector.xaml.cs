@@ -86,7 +86,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
             // so until then the id is kept in _pendingAccountId.
             if (AccountSelectorModel != null && clientAccountSelector.IsInitialized)
             {
-                clientAccountSelector.SetSelectedAccountId(accountId, force: false);
+                clientAccountSelector.SetSelectedAccountId(accountId, allowNoAccount: false);
             }
             else
             {
@@ -276,7 +276,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         {
             // WPF sizes are in 96-DPI units and the Forms control is in device pixels, so widths
             // are scaled up; at 144 DPI a factor of 1.5 makes a LabelWidth of 100 into 150 pixels.
-            float zoomFactor = Controls.UIHelper.Get96DpiScaleFactor(clientAccountSelector).Width;
+            float zoomFactor = Dalneza.FrontEnd.ClientStation.UIHelper.Get96DpiScaleFactor(clientAccountSelector).Width;
             clientAccountSelector.SetLabelWidth((int)(LabelWidth * zoomFactor));
             clientAccountSelector.SetSelectorWidth((int)((Width - LabelWidth) * zoomFactor));
 

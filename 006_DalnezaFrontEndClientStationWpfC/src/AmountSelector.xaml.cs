@@ -82,7 +82,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         {
             // Only a real difference is pushed down. Otherwise setting the Forms amount would
             // raise AmountChanged, which writes Amount back and loops.
-            if (amountSelector.Amount.DoublesDiffer(amount))
+            if (MathHelper.DoublesDiffer(amountSelector.Amount, amount))
             {
                 amountSelector.Amount = amount;
             }

@@ -6,7 +6,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
     /// <summary>
     /// Exposes common WinForms behaviour for legacy wpf controls.
     /// </summary>
-    public abstract class LegacyControlModel : NotifyPropertyChangedBase, ILegacyControlModel
+    public abstract class LegacyControlModel : System.NotifyPropertyChangedBase, ILegacyControlModel
     {
         /// <summary>
         /// A new ToolTip is made when none is supplied, so ToolTipProvider is never null.

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Dalneza.FrontEnd.ClientStation.Wpf.Behaviors;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
