@@ -319,7 +319,7 @@ namespace Dalneza.FrontEnd.ClientStation
 			return GetString( orderType, type );
 		}
 
-		public static string GetString( OrderType orderType, InstrumentTypes instrumentType )
+		public static string GetString( this OrderType orderType, InstrumentTypes instrumentType )
 		{
 			switch( orderType )
 			{

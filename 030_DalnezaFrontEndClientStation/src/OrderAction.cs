@@ -8,6 +8,9 @@ namespace Dalneza.FrontEnd.ClientStation
         None,
         Placed,
         Changed,
-        Closed
+        Closed,
+
+        // The name the multi-leg order ticket (022) uses for a placed order.
+        New = Placed
     }
 }

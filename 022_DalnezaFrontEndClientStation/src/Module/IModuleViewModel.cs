@@ -10,7 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Module
     [SuppressMessage("ReSharper", "CommentTypo")]
     [SuppressMessage("ReSharper", "UnusedMemberInSuper.Global")]
     [SuppressMessage("ReSharper", "UnusedParameter.Global")]
-    public interface IModuleViewModel : IViewModel
+    public interface IModuleViewModel : IViewModel, System.IDisposable
     {
         /// <summary>
         /// Refresh displayed data

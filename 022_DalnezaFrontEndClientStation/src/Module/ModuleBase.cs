@@ -260,6 +260,62 @@ namespace Dalneza.FrontEnd.ClientStation.Module {
 		/// <summary>
 		/// ModuleOnClosing runs before teardown. A second Close throws ObjectDisposedException.
 		/// </summary>
+		/// <summary>
+		/// Takes the launch parameters and state (saved state first, then the parameters), creates
+		/// the model from the properties and runs the module's own initialization.
+		/// </summary>
+		public void Initialize(bool suspended = false) {
+			if (IsInitialized) {
+				return;
+			}
+			SubscribeEvents();
+			SetPersistedDefaultData();
+			ModuleProperties.ImportParameters(_parameters);
+			ModuleIsSuspended = suspended;
+			InitializeModuleModel();
+			ModuleInitialize();
+			IsInitialized = true;
+			FocusStartupControl();
+		}
+
+		/// <summary>
+		/// Reuse with new parameters; a module that supports it overrides this.
+		/// </summary>
+		protected virtual bool ModuleInitializeForReuse(ModuleParameters parameters) {
+			return false;
+		}
+
+		public ModuleSettings GetModuleState() {
+			var persistable = new ModuleSettingsPersistable();
+			ModuleProperties.ExportModuleState(persistable);
+			ModulePersistState(persistable, Shell != null && Shell.IsWorkspaceClosing);
+			return persistable.GetModuleSettings();
+		}
+
+		public void SetModuleState(ModuleSettings state) {
+			if (state == null) {
+				return;
+			}
+			SetPersistedDefaultData();
+			var persistable = new ModuleSettingsPersistable();
+			persistable.SetModuleSettings(state);
+			ModuleProperties.ImportModuleState(persistable);
+			ModuleInitializeState(persistable);
+		}
+
+		/// <summary>
+		/// The same module whose properties, made from the given parameters, equal this module's.
+		/// </summary>
+		public bool IsThisYou(ModuleItem otherModuleItem, ModuleParameters parameters) {
+			if (!IsSimilarTo(otherModuleItem)) {
+				return false;
+			}
+			TProperty compareProperties = ModuleDoCreateModuleProperties(this);
+			compareProperties.EnableNotify = false;
+			compareProperties.ImportParameters(parameters);
+			return ModuleProperties.AreEqual(compareProperties);
+		}
+
 		public void Close() {
 			if (IsDisposed) {
 				throw new ObjectDisposedException(ToString());

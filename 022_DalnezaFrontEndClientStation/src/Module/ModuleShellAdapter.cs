@@ -72,6 +72,16 @@ namespace Dalneza.FrontEnd.ClientStation.Module
             return _module.ModuleItem.CheckOA(ObjectAttributes.Dialog);
         }
 
+        public bool IsShowingMessage()
+        {
+            return _host.IsShowingMessage(_module);
+        }
+
+        public bool IsVisible()
+        {
+            return _host.IsVisible(_module);
+        }
+
         public void ClearMessage()
         {
             _host.ShowMessage(_module, "", 0);

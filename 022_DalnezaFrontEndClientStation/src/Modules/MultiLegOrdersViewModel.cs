@@ -567,7 +567,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void AllocationKeyEditorCommand_Execute(object obj)
         {
-            ModuleShell.LaunchModule("TradeAllocation.AllocationKeyEditor.Display", launchState: LaunchState.NewWindow, stats: ModuleShell.ModuleStatistics);
+            ModuleShell.LaunchModule("TradeAllocation.AllocationKeyEditor.Display", new ModuleParameters(), LaunchState.NewWindow, ModuleShell.ModuleStatistics);
         }
 
         private bool AllocationPreviewButtonCommand_CanExecute(object obj)

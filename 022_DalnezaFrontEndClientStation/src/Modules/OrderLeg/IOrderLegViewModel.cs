@@ -6,7 +6,7 @@ using Dalneza.FrontEnd.ClientStation.Mvvm;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
 {
-    public interface IOrderLegViewModel : IViewModel
+    public interface IOrderLegViewModel : IViewModel, IDisposable
     {
         #region implements IOrderLegViewModel
 

@@ -5,7 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf
 {
     /// <summary>
     /// A command that runs a delegate, enabled while its optional predicate allows it. Its owner
-    /// calls <see cref="RaiseCanExecute"/> when the predicate's answer may have changed.
+    /// calls <see cref="RaiseCanExecuteChanged"/> when the predicate's answer may have changed.
     /// </summary>
     public class DelegateCommand : ICommand
     {
@@ -38,12 +38,27 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf
         /// <summary>
         /// Tells the bound controls to ask <see cref="CanExecute"/> again.
         /// </summary>
-        public void RaiseCanExecute()
+        public void RaiseCanExecuteChanged()
         {
             var handler = CanExecuteChanged;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Commands held as <see cref="ICommand"/>: a delegate command re-checks whether it can run.
+    /// </summary>
+    public static class CommandExtensions
+    {
+        public static void RaiseCanExecute(this ICommand command)
+        {
+            var delegateCommand = command as DelegateCommand;
+            if (delegateCommand != null)
+            {
+                delegateCommand.RaiseCanExecuteChanged();
             }
         }
     }
