@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Dalneza.Fh.OE.FrontEnd.Business.Modules.Internal;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

@@ -11,7 +11,6 @@ using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.ResourceFiles.En.Resources.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

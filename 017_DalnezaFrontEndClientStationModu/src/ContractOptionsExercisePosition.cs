@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Components.Positions;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

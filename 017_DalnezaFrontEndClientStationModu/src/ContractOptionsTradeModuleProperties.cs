@@ -1,6 +1,5 @@
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-    using Dalneza.FrontEnd.DalnezaFrontEndUtils;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
     using System;

@@ -1,5 +1,4 @@
 using System;
-using Dalneza.FrontEnd.ClientStation.RemoteProcedure;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

@@ -9,9 +9,6 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.Windowed;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaClientCommonUtils;
-using DalnezaFrontEnd;
-using DalnezaFrontEndUtils;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 {

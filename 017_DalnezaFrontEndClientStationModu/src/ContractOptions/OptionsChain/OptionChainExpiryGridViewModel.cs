@@ -5,7 +5,6 @@ using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.Windowed;
-using Dalneza.FrontEnd.ClientStation.Controls.Grid.Windowed.ViewModel;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 {

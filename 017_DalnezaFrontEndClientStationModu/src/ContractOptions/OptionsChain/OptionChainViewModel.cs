@@ -6,12 +6,10 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
-using Dalneza.FrontEnd.ClientStation.ModelViewExtensions;
 using Dalneza.FrontEnd.ClientStation.PriceManager;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.PriceManager;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 {
