@@ -286,5 +286,11 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		// Names the callers use.
+		ReadOnlyField = ReadOnlyBackground,
+		TextBoxBackgroundReadOnly = ReadOnlyBackground,
+		MainWindow = Window,
+		BackgroundPanel = Window,
 	}
 }

@@ -2845,7 +2845,7 @@ namespace Dalneza.FrontEnd.ClientStation
         ///<param name="dateTimeFormatType">The format type for the control</param>
         /// <param name="tooltipControl">the tooltip control to set the tooltip on</param>
         /// <param name="emptyDateText">What to display when there is no real expiry, often this is used when it is alterntively better to display a duration for an expiry</param>
-        public static void SetExchangeLocalDateTimeTextAndTooltip(TextBox textBox, DateTime dateTime, DateTimeFormatType dateTimeFormatType, ToolTip tooltipControl, string emptyDateText= "")
+        public static void SetExchangeLocalDateTimeTextAndTooltip(this TextBox textBox, DateTime dateTime, DateTimeFormatType dateTimeFormatType, ToolTip tooltipControl, string emptyDateText= "")
         {
             string text, tooltip;
             if (dateTime.IsEmpty())

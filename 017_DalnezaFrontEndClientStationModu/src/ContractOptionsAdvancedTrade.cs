@@ -62,7 +62,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // Properties is expected to be a ContractOptionsTradeModuleProperties, built by
             // ModuleCreateProperties; the 'as' cast leaves null otherwise.
             _moduleProperties = Properties as ContractOptionsTradeModuleProperties;
-            _instrumentLookup = new Controls.DefaultInstrumentLookUp();
+            _instrumentLookup = new DefaultInstrumentLookUp();
 
             InitializeComponent();
 
@@ -71,7 +71,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             ModulePreferredSize = new ModuleSize(400, 300);
 
-            ModuleSetToolTip(TextBoxNetPosition, Strings.TooltipNetPosition);
+            ModuleSetToolTip(TextBoxNetPosition, ClientStation.Strings.TooltipNetPosition);
 
             // The notifiers route linked-module events to the handlers, and they exist before any
             // notification can arrive.
@@ -949,42 +949,42 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             // Bit 0x10000 of the module item's attributes marks dialog mode; with no module item
             // the module is never a dialog.
-            get { return ModuleItem != null && ((ModuleItem.ObjectAttributes & 0x10000) != 0); }
+            get { return ModuleItem != null && ((ModuleItem.ObjectAttributes & ObjectAttributes.IsDialog) != 0); }
         }
 
         protected override void ModuleBuildContextMenu(object sender, ContextMenuStrip menu)
         {
             var instrumentForMenu = _contractOptionTradeLogic.Instrument;
 
-            var settingsSubMenu = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuSettingsSubMenu);
+            var settingsSubMenu = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuSettingsSubMenu);
 
-            var selectInstrumentMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuSelectInstrument, null, ContextMenuSelectInstrument_OnClick);
-            var addToFavoritesMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuAddToFavorites, null, ContextMenuAddToFavorites_OnClick);
+            var selectInstrumentMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuSelectInstrument, null, ContextMenuSelectInstrument_OnClick);
+            var addToFavoritesMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuAddToFavorites, null, ContextMenuAddToFavorites_OnClick);
             var copyMenuItem = ContextMenuHelper.MakeModuleMenuCopyItem(ContextMenuEditCopy_OnClick);
             var pasteMenuItem = ContextMenuHelper.MakeModuleMenuPasteItem(ContextMenuEditPaste_OnClick);
 
             // A panel's toggle is disabled only when it is visible and turning it off would leave
             // neither the trade nor the orders panel showing, so at least one of those two stays
             // shown.
-            var showTradePanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowTradePanel, null, ContextMenuTradePanel_OnClick)
+            var showTradePanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowTradePanel, null, ContextMenuTradePanel_OnClick)
             {
                 Checked = optionTradeArea.Visible,
                 Enabled = !optionTradeArea.Visible || optionOrdersArea.Visible
             };
 
-            var showOrdersPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowOrdersPanel, null, ContextMenuOrdersPanel_OnClick)
+            var showOrdersPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowOrdersPanel, null, ContextMenuOrdersPanel_OnClick)
             {
                 Checked = optionOrdersArea.Visible,
                 Enabled = !optionOrdersArea.Visible || optionTradeArea.Visible
             };
 
-            var showInformationPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowInformationPanel, null, ContextMenuInformationPanel_OnClick)
+            var showInformationPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowInformationPanel, null, ContextMenuInformationPanel_OnClick)
             {
                 Checked = optionInformationArea.Visible,
                 Enabled = !optionInformationArea.Visible || optionTradeArea.Visible || optionOrdersArea.Visible
             };
 
-            var showGreeksPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowGreeksPanel, null, ContextMenuGreeksPanel_OnClick)
+            var showGreeksPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuShowGreeksPanel, null, ContextMenuGreeksPanel_OnClick)
             {
                 Checked = optionGreeksArea.Visible,
                 Enabled = !optionGreeksArea.Visible || optionTradeArea.Visible || optionOrdersArea.Visible
@@ -993,7 +993,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             settingsSubMenu.DropDown.ImageList = menu.ImageList; // preserve reference to Menu ImageList, so "AppearOnMenu" elements will have icons where present
             if (instrumentForMenu != null)
             {
-                var editAmountsMenuItem = new ToolStripMenuItem_WithClickCleanup(string.Format(Strings.AmountEditAmount1, Shell.Instruments.GetOptionRootOrInstrument(instrumentForMenu).Symbol), null, ContextMenuEditAmounts_OnClick);
+                var editAmountsMenuItem = new ToolStripMenuItem_WithClickCleanup(string.Format(ClientStation.Strings.AmountEditAmount1, Shell.Instruments.GetOptionRootOrInstrument(instrumentForMenu).Symbol), null, ContextMenuEditAmounts_OnClick);
 
                 settingsSubMenu.DropDownItems.AddRange(new ToolStripItem[] { editAmountsMenuItem, new ToolStripSeparator() });
             }
@@ -1072,7 +1072,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (_contractOptionTradeLogic.Instrument != null)
             {
-                var assist = new Controls.DragAssist();
+                var assist = new DragAssist();
                 assist.Add(_contractOptionTradeLogic.Instrument.GetPersistData());
                 assist.DoClipboard();
             }
@@ -1083,6 +1083,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             if (_contractOptionTradeLogic.Instrument != null)
             {
                 Shell.Instruments.AddInstrumentToFavorite(_contractOptionTradeLogic.Instrument);
+            }
+        }
+
+        void ContextMenuEditAmounts_OnClick(object sender, EventArgs e)
+        {
+            // The menu item exists only while an instrument is selected; the amounts are kept per option root.
+            using (var form = new Controls.EditAmountsForm(Shell.Instruments.GetOptionRootOrInstrument(_contractOptionTradeLogic.Instrument), _contractOptionTradeLogic.TradeSubType, _contractOptionTradeLogic.IsSupportedOrderType))
+            {
+                form.ShowDialog();
             }
         }
 

@@ -799,7 +799,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 // Instruments whose order relation flags lack ClosePositionSupported are refused
                 // before any trade-logic state is set.
-                if ((instrument.GetInstrumentTypeOrderRelationTypes() & InstrumentTypeOrderRelationType.ClosePositionSupported) == 0)
+                if ((instrument.GetInstrumentTypeOrderRelationTypes() & OrderRelationTypes.PositionClose) == 0)
                 {
                     throw new ClientStationException(ClientStation.Strings.ErrorClosePositionNotSupported);
                 }

@@ -29,7 +29,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 new ContractOptionsOrderTradeLogic(
                     (IServiceProviderExt)ClientStation.Services,
                     ((IServiceProviderExt)ClientStation.Services).GetService<IPositionsAndOrdersCache>(),
-                    null),
+                    (System.ComponentModel.ISynchronizeInvoke)null),
                 new PositionCacheHelper(),
                 ClientStation.Log,
                 new NetOrdersAlerter((IServiceProviderExt)ClientStation.Services, true),
@@ -38,7 +38,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
         }
 
-        public ContractOptionsOrders(IOrderTradeLogic orderTradeLogic, IPositionCacheHelper positionCacheHelper, ILog log, INetOrdersAlerter netOrdersAlerter, IPositionsAndOrdersCache positionsAndOrderCache, IClientInformation clientInformation)
+        public ContractOptionsOrders(IOrderTradeLogic orderTradeLogic, IPositionCacheHelper positionCacheHelper, Dalneza.FrontEnd.ClientStation.ILog log, INetOrdersAlerter netOrdersAlerter, IPositionsAndOrdersCache positionsAndOrderCache, IClientInformation clientInformation)
             : base(
                 InstrumentTypes.ContractOption,
                 orderTradeLogic,
@@ -599,7 +599,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     // Both IfDone and Oco must be supported. A set with only one of them fails
                     // this check, so _previousInstrumentType stays unchanged and the test runs
                     // again on the next instrument change.
-                    OrderRelations requiredRelations = OrderRelations.IfDone | OrderRelations.Oco;
+                    OrderRelationTypes requiredRelations = OrderRelationTypes.IfDone | OrderRelationTypes.Oco;
                     if ((Controller.Items.SupportedOrderRelations & requiredRelations) == requiredRelations)
                     {
                         PriceDistanceData priceDistanceData = ClientStation.Shell.Instruments.GetPriceDistanceData(Controller.Items.Instrument);
@@ -1100,7 +1100,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderPositionSummary
             resources.ApplyResources(this.textBoxOrderPositionSummary, "textBoxOrderPositionSummary");
             this.textBoxOrderPositionSummary.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPositionSummary, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPositionSummary, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxOrderPositionSummary.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.textBoxOrderPositionSummary.Name = "textBoxOrderPositionSummary";
             this.textBoxOrderPositionSummary.ReadOnly = true;
@@ -1180,7 +1180,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.priceUpDownOrderPrice.UseRounding = false;
             // textBoxOrderPrice
             this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
             this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -1206,7 +1206,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.priceUpDownOrderLimitPrice.UseRounding = false;
             // textBoxOrderLimitPrice
             this.textBoxOrderLimitPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderLimitPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxOrderLimitPrice, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxOrderLimitPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderLimitPrice, "textBoxOrderLimitPrice");
             this.textBoxOrderLimitPrice.Name = "textBoxOrderLimitPrice";
@@ -1219,7 +1219,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.priceUpDownTrailingStopDiff.UseRounding = false;
             // textBoxTrailingStopDiff
             this.textBoxTrailingStopDiff.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxTrailingStopDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxTrailingStopDiff, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxTrailingStopDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxTrailingStopDiff, "textBoxTrailingStopDiff");
             this.textBoxTrailingStopDiff.Name = "textBoxTrailingStopDiff";
@@ -1249,7 +1249,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.infoDetails.Name = "infoDetails";
             // textBoxOcoOrderPrice
             this.textBoxOcoOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOcoOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxOcoOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxOcoOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOcoOrderPrice, "textBoxOcoOrderPrice");
             this.textBoxOcoOrderPrice.Name = "textBoxOcoOrderPrice";
@@ -1257,7 +1257,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.textBoxOcoOrderPrice.TabStop = false;
             // textBoxOcoTrailingDiff
             this.textBoxOcoTrailingDiff.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOcoTrailingDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxOcoTrailingDiff, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxOcoTrailingDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOcoTrailingDiff, "textBoxOcoTrailingDiff");
             this.textBoxOcoTrailingDiff.Name = "textBoxOcoTrailingDiff";
@@ -1265,7 +1265,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.textBoxOcoTrailingDiff.TabStop = false;
             // textBoxStopLossTrailingDiff
             this.textBoxStopLossTrailingDiff.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxStopLossTrailingDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxStopLossTrailingDiff, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxStopLossTrailingDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLossTrailingDiff, "textBoxStopLossTrailingDiff");
             this.textBoxStopLossTrailingDiff.Name = "textBoxStopLossTrailingDiff";
@@ -1273,7 +1273,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.textBoxStopLossTrailingDiff.TabStop = false;
             // textBoxStopLossOrderPrice
             this.textBoxStopLossOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxStopLossOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Black);
+            this.colorProvider.SetBackColorType(this.textBoxStopLossOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.Black);
             this.textBoxStopLossOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLossOrderPrice, "textBoxStopLossOrderPrice");
             this.textBoxStopLossOrderPrice.Name = "textBoxStopLossOrderPrice";
@@ -1661,7 +1661,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.buttonEnable.Name = "buttonEnable";
             // ContractOptionsOrders
             this.AllowDrop = true;
-            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.None);
+            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.None);
             this.Controls.Add(this.panelGreeks);
             this.Controls.Add(this.panelInfo);
             this.Controls.Add(this.panelButtons);

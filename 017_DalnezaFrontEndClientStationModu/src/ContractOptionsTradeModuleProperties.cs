@@ -468,8 +468,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             try
             {
                 Initializing = true;
-                AccountId = data.GetValue<string>("Account", null);
-                ClientId = data.GetValue<int>("ClientId", -1);
+                AccountId = data.GetValue("Account", (string)null);
+                ClientId = data.GetValue("ClientId", -1);
                 // Any key that is absent keeps the current value, except Account and ClientId.
                 // Those fall back to null and -1.
                 InstrumentPersistData instrumentData = data.GetValue("Instrument", InstrumentPersistData.Empty);

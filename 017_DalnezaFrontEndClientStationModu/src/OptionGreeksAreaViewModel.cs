@@ -16,6 +16,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private readonly ContractOptionsTradeLogic _tradeLogic;
         private readonly IProvideAdvancedModuleProperties _moduleProperties;
 
+        public OptionGreeksAreaViewModel(ContractOptionsTradeLogic tradeLogic, IProvideAdvancedModuleProperties moduleProperties)
+        {
+            _tradeLogic = tradeLogic;
+            _moduleProperties = moduleProperties;
+            _tradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
+            _tradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
+            _tradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
+            UpdateSummaries();
+        }
+
         public bool PanelGreeksVisible
         {
             get
@@ -197,7 +207,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             switch (propertyChangedEventArgs.PropertyName)
             {
-                case nameof(ContractOptionsTradeLogic.PriceType):
+                case ContractOptionsTradeLogic.PropertyNamePriceType:
                     UpdateSummaries();
                     break;
                 default:

@@ -23,6 +23,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         readonly ContractOptionsTradeLogic _tradeLogic;
         readonly IProvideAdvancedModuleProperties _moduleProperties;
 
+        public OptionInformationAreaViewModel(ContractOptionsTradeLogic tradeLogic, IProvideAdvancedModuleProperties moduleProperties)
+        {
+            _tradeLogic = tradeLogic;
+            _moduleProperties = moduleProperties;
+            _tradeLogic.PropertyChanged += TradeLogic_PropertyChanged;
+            _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
+            _tradeLogic.TradeFeedUpdate += TradeLogic_TradeFeedUpdate;
+            UpdateSummaries();
+        }
+
         /// <summary>
         /// Visible and collapsed state live in the module properties, so they survive this view
         /// model being rebuilt.

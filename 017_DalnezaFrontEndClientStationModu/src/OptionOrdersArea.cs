@@ -49,6 +49,29 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _viewModel.TradeStateUpdated += ViewModelTradeStateUpdated;
         }
 
+        /// <summary>
+        /// Connects the area, its order summary and its margin panel to the view model and the trade
+        /// logic, then fills the controls.
+        /// </summary>
+        public void InitializeViewModels(OptionOrdersAreaViewModel viewModel, IShell shell, ContractOptionsTradeLogic tradeLogic,
+                                         IClientInformation clientInfo, IMarginInfo marginInfo, Action<string, int> showMessage)
+        {
+            _tradeLogic = tradeLogic;
+            _tradeLogic.PropertyChanged += TradeLogicPropertyChanged;
+            InitializeOrdersViewModel(viewModel);
+
+            _orderSummaryViewModel = new OrderSummaryViewModel(shell, tradeLogic);
+            orderSummary.InitializeViewModels(_orderSummaryViewModel);
+
+            _marginPanelModel = new MarginPanelModel(tradeLogic, marginInfo, viewModel.PanelMarginCollapsed);
+            _marginPanelViewModel = new MarginPanelViewModel(_marginPanelModel);
+            _marginPanelViewModel.PropertyChanged += MarginPanelViewModelPropertyChanged;
+            marginPanel.Initialize(_marginPanelViewModel);
+
+            InitializeAllocation(clientInfo, shell.IsFeatureEnabled(Types.ClientStationFeature.AllocationKeyPreview));
+            InitializeBindings();
+        }
+
         private void InitializeBindings()
         {
             UpdateOrderTypeSelector();

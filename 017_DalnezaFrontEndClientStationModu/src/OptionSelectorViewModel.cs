@@ -76,6 +76,50 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
         }
 
+        public OptionSelectorViewModel(IClientInformation clientInformation,
+            ITimeOutOptionCache optionCache,
+            IProvideInstrumentLookUp instrumentLookUp,
+            ISynchronizeInvoke synchronizeObject,
+            IProvideModuleProperties moduleProperties,
+            ContractOptionsTradeLogic[] contractOptionTradeLogics,
+            IOrderTradeLogic contractOptionOrderTradeLogic,
+            ILastTradedPriceProvider priceProvider)
+        {
+            _clientInformation = clientInformation;
+            _optionCache = optionCache;
+            _instrumentLookUp = instrumentLookUp;
+            _synchronizeObject = synchronizeObject;
+            _moduleProperties = moduleProperties;
+            _contractOptionTradeLogics = contractOptionTradeLogics;
+            _contractOptionOrderTradeLogic = contractOptionOrderTradeLogic;
+            _priceProvider = priceProvider;
+            _expiries = new BindingList<ExpiryDate>();
+            _strikes = new BindingList<StrikePrice>();
+            _callPuts = new BindingList<PutCallType>();
+
+            _optionCache.RequestTimedOut += RequestTimedOut;
+            _optionCache.RootExpansionError += HandleOptionCacheRootExpansionError;
+            _moduleProperties.PropertiesInitialized += ModulePropertiesInitialized;
+            foreach (var logic in _contractOptionTradeLogics ?? new ContractOptionsTradeLogic[0])
+                logic.PropertyChanged += OptionTradeLogicPropertyChanged;
+            if (_contractOptionOrderTradeLogic != null)
+                _contractOptionOrderTradeLogic.PropertyChanged += OptionTradeLogicPropertyChanged;
+        }
+
+        /// <summary>
+        /// Detaches from the option cache, the module properties and the trade logics.
+        /// </summary>
+        public void Dispose()
+        {
+            _optionCache.RequestTimedOut -= RequestTimedOut;
+            _optionCache.RootExpansionError -= HandleOptionCacheRootExpansionError;
+            _moduleProperties.PropertiesInitialized -= ModulePropertiesInitialized;
+            foreach (var logic in _contractOptionTradeLogics ?? new ContractOptionsTradeLogic[0])
+                logic.PropertyChanged -= OptionTradeLogicPropertyChanged;
+            if (_contractOptionOrderTradeLogic != null)
+                _contractOptionOrderTradeLogic.PropertyChanged -= OptionTradeLogicPropertyChanged;
+        }
+
         private void OptionTradeLogicPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Support for old ContractOptionsTradeLogic as well

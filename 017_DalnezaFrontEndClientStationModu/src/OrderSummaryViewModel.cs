@@ -19,6 +19,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private readonly IShell _shell;
         private readonly ContractOptionsTradeLogic _tradeLogic;
 
+        public OrderSummaryViewModel(IShell shell, ContractOptionsTradeLogic tradeLogic)
+        {
+            _shell = shell;
+            _tradeLogic = tradeLogic;
+            _tradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
+            _tradeLogic.PropertyChanged += TradeLogicPropertyChanged;
+        }
+
         private void TradeLogicTradeDataUpdated(object sender, EventArgs e)
         {
             UpdateSummaries();
@@ -217,8 +225,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                    _shell.Modules.GetModuleItem("MyAccount.Reports.TradingConditions", true, null, true) != null;
 
                 // The alignments come out of the same FormatCurrency calls as the texts above.
-                CostAlign = costAlign;
-                NominalValueAlign = nominalValueAlign;
+                CostAlign = (System.Windows.Forms.HorizontalAlignment)costAlign;
+                NominalValueAlign = (System.Windows.Forms.HorizontalAlignment)nominalValueAlign;
                 // Uses the NominalValue and Cost just set. The format takes nominal value first
                 // and cost second.
                 Summary = string.Format(CultureInfo.CurrentCulture, Strings.SummaryTotalCostMarginRequirements2, NominalValue, Cost);

@@ -14,5 +14,11 @@ namespace Dalneza.FrontEnd.ClientStation
     SellMarket = 6,
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
+
+    // Names the callers use: price taking (at the other side) and order on the line (joining the own side).
+    PTBuy = BuyOffer,
+    PTSell = SellBid,
+    OTLBuy = JoinBid,
+    OTLSell = JoinOffer,
   }
 }

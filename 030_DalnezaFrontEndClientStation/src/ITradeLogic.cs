@@ -314,6 +314,12 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None = Normal,
         FlatPrice = Normal,
-        Manual = Normal
+        Manual = Normal,
+
+        /// <summary>
+        /// The order price follows the distance (shown as text), or the distance follows the order price.
+        /// </summary>
+        OrderPrice = DistanceOnly,
+        PriceDistance = PriceOnly
     }
 }

@@ -11,5 +11,15 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Exchange-listed options on stocks and stock indices.
         /// </summary>
         public const InstrumentTypes ListedStock = InstrumentTypes.StockOptions | InstrumentTypes.StockIndexOptions;
+
+        /// <summary>
+        /// Exchange-traded options and their option roots.
+        /// </summary>
+        public const InstrumentTypes OptionsAndOptionRoots = InstrumentTypes.ContractOptionsAll;
+
+        /// <summary>
+        /// Every instrument type.
+        /// </summary>
+        public const InstrumentTypes All = InstrumentTypes.All;
     }
 }

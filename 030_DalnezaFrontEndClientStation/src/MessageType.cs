@@ -7,6 +7,9 @@ namespace Dalneza.FrontEnd.ClientStation
     {
         Info,
         Warning,
-        Error
+        Error,
+
+        // Names the callers use.
+        Information = Info
     }
 }

@@ -5,6 +5,9 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum OrderTradeLogicMode
     {
-        Primary, IfDoneOco, Oco, StopLossTakeProfitOnly
+        Primary, IfDoneOco, Oco, StopLossTakeProfitOnly,
+
+        // Names the callers use: no related orders, and the if-done pair (take profit and stop loss).
+        None = Primary, IfDone = IfDoneOco
     }
 }

@@ -5,6 +5,6 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum TradeMode
     {
-        None,Advanced, Orders
+        None,Advanced, Orders, QuoteResponse
     }
 }

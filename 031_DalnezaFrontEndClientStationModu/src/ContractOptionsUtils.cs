@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaClientStation;
-using DalnezaControls.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -29,7 +27,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			InstrumentDataList listInstruments;
 			// The first lookup is limited to options and option roots and asks for at most one
 			// instrument; underlyings are only tried when this finds nothing.
-			bool useOptionsAndOptionRootsOnly = provideInstrumentLookUp.GetInstrumentsFromModuleParameters(parameters, InstrumentTypesGroup.OptionsAndOptionRoots, InstrumentOptions.None, 1, out listInstruments);
+			bool useOptionsAndOptionRootsOnly = provideInstrumentLookUp.GetInstrumentsFromModuleParameters(parameters, InstrumentTypesGroups.OptionsAndOptionRoots, InstrumentOptions.None, 1, out listInstruments);
 			if (useOptionsAndOptionRootsOnly)
 			{
 				// Only the first entry is looked at, since the lookup was asked for a single
@@ -57,7 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			{
 				// Here any instrument type is accepted, and an instrument is used only if it lists
 				// at least one option root id.
-				if (provideInstrumentLookUp.GetInstrumentsFromModuleParameters(parameters, InstrumentTypesGroup.All, InstrumentOptions.None, 1, out listInstruments))
+				if (provideInstrumentLookUp.GetInstrumentsFromModuleParameters(parameters, InstrumentTypesGroups.All, InstrumentOptions.None, 1, out listInstruments))
 					foreach (InstrumentData instrument in listInstruments)
 						if (instrument != null && instrument.IsValid && instrument.OptionRootIds.Count > 0)
 						{
@@ -87,7 +85,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		{
 			// Accepted types are options, option roots and the underlying types that belong to
 			// them, so a drop or paste of some other type is left out before the loop below.
-			Mits2.Communication.InstrumentTypes acceptedInstruments = ContractOptionsHelper.GetUnderlyingInstrumentType(InstrumentTypesGroup.OptionsAndOptionRoots) | InstrumentTypesGroup.OptionsAndOptionRoots;
+			Mits2.Communication.InstrumentTypes acceptedInstruments = ContractOptionsHelper.GetUnderlyingInstrumentType(InstrumentTypesGroups.OptionsAndOptionRoots) | InstrumentTypesGroups.OptionsAndOptionRoots;
 			InstrumentDataList instruments;
 			// At most one instrument is taken from the data object.
 			bool instrumentsRetrieved = UIHelper.GetInstrumentsFromDataObject(data, acceptedInstruments, InstrumentOptions.None, 1, out instruments);
@@ -119,6 +117,22 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// An empty list rather than null is returned when nothing could be read, so callers
 			// can enumerate the result without a null check.
 			return new List<InstrumentData>(0);
+		}
+
+		/// <summary>
+		/// Returns the given account when it can trade the instrument, else the first account of the client information that can.
+		/// </summary>
+		public static Account GetSuitableAccount(IClientInformation clientInformation, InstrumentData instrument, Account account)
+		{
+			if (account == null || !account.CanTrade(instrument.Type))
+			{
+				foreach (Account candidate in clientInformation.Accounts)
+				{
+					if (candidate.CanTrade(instrument.Type))
+						return candidate;
+				}
+			}
+			return account;
 		}
 	}
 }

@@ -221,7 +221,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 
         private static InstrumentData GetInstrumentDataForOption(OptionModelItem option)
         {
-            return Shell.Instruments.GetInstrumentOrOptionRoot(option.OptionInfo.OptionRootId, option.OptionInfo.Uic, option.OptionRoot.InstrumentTypes);
+            return ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(option.OptionInfo.OptionRootId, option.OptionInfo.Uic, option.OptionRoot.InstrumentTypes);
         }
 
         /// <summary>

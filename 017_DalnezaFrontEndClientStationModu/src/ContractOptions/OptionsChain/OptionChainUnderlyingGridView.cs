@@ -71,7 +71,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
         {
             // Futures columns are shown only when the selected root's base type has the Future
             // flag. When no root is selected they are hidden.
-            var isFuturesSelected = _viewModel.SelectedOptionRoot != null && _viewModel.SelectedOptionRoot.BaseInstrumentType.HasFlag(MitsFIX.Types.InstrumentType.Future);
+            var isFuturesSelected = _viewModel.SelectedOptionRoot != null && _viewModel.SelectedOptionRoot.BaseInstrumentType.HasFlag(InstrumentTypes.Future);
             foreach (var column in _futuresSpecificColumns)
                 column.Visible = isFuturesSelected;
         }

@@ -43,7 +43,7 @@ namespace Dalneza.Mits2.Communication.Clients
         /// Zero reads as today, one as a single day, anything else (negatives included) as a plain
         /// count, e.g. "Mar 2025 (12 days)".
         /// </summary>
-        public static string GetDateWithDaysToExpiry(string formattedDate, int daysToExpiry)
+        public static string GetDateWithDaysToExpiry(this string formattedDate, int daysToExpiry)
         {
             if (daysToExpiry == 0) return $"{formattedDate} ({Strings.Today})";
 
