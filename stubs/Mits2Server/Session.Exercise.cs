@@ -1,0 +1,25 @@
+// Stand-in for the trading server: ContractOptionExercise requests, answered with the reject
+// code the exercise gets from ServerData.
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	internal sealed partial class Session
+	{
+		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
+
+		/// <summary>u8 exercise type, ustr account, ustr instrument, then i32 position id or double amount; reply: i32 reject reason.</summary>
+		private void HandleExercise(int handle, MsgStream body)
+		{
+			byte exerciseType = body.ReadByte();
+			string account = body.ReadUnicodeString();
+			InstrumentData option = Data.FindInstrument(body.ReadUnicodeString());
+			int positionId = exerciseType == ExercisePosition ? body.ReadInt() : 0;
+			double amount = exerciseType == ExercisePosition ? 0 : body.ReadDouble();
+			RejectReason result = option == null || !OwnAccounts.Contains(account) ? RejectReason.IllegalInstrumentId : Data.Exercise(account, option, positionId, amount);
+			var reply = new MsgStream();
+			reply.WriteInt((int)result);
+			Send(MessageTypes.msgContractOptionExercise, handle, reply);
+		}
+	}
+}
