@@ -425,6 +425,34 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #region module handlers
 
+        /// <summary>
+        /// Two trade logics: one for the trade panel (which also feeds the information and greeks
+        /// panels), one for the orders panel. The view models are made before the parameters are
+        /// imported, because the import ends by raising PropertiesInitialized, which they apply.
+        /// </summary>
+        protected override void ModuleInitialize()
+        {
+            _clientInfo = ServiceProvider.GetService<IClientInformation>();
+
+            _contractOptionTradeLogic = new ContractOptionsTradeLogic(ServiceProvider, this);
+            _contractOptionOrderTradeLogic = new ContractOptionsTradeLogic(ServiceProvider, this);
+            _contractOptionTradeLogics = new[] { _contractOptionTradeLogic, _contractOptionOrderTradeLogic };
+            SetUpTradeLogic(_contractOptionTradeLogic, TradeMode.Advanced);
+            SetUpTradeLogic(_contractOptionOrderTradeLogic, TradeMode.Orders);
+            _contractOptionTradeLogic.PropertyChanged += ContractOptionTradeLogicPropertyChanged;
+
+            InitializeOptionSelectorViewModel();
+            InitializeOptionInformationAreaViewModel();
+            InitializeOptionGreeksAreaViewModel();
+            InitializeOrdersViewModel();
+            InitializeTradeAreaViewModel();
+            SetDialogMode(IsDialog);
+
+            _moduleProperties.ImportParameters(Parameters);
+            UpdateTradeLogicSuspended();
+            UpdateModulePreferredSize();
+        }
+
         protected override bool DoModuleInitializeForReuse(ModuleParameters parameters)
         {
             // A module with a trade pending in either logic is never reused, so the pending trade

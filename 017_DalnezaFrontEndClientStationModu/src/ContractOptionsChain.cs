@@ -308,6 +308,20 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         #region Construction / Destruction
 
         /// <summary>
+        /// Creates the chain with its settings, controls and the notifiers that follow linked modules.
+        /// </summary>
+        public ContractOptionsChain()
+        {
+            _moduleProperties = (ModuleProperties)Properties;
+            _instrumentLookup = new DefaultInstrumentLookUp();
+
+            InitializeComponent();
+
+            _instrumentNotifier = new Helpers.ModuleLinkingNotificationHelper<InstrumentContract>(SelectInstrumentContract);
+            _accountNotifier = new Helpers.ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+        }
+
+        /// <summary>
         /// Releases the unmanaged resources used by the <see cref="ContractOptionsChain"/> and optionally
         /// releases the managed resources.
         /// </summary>
