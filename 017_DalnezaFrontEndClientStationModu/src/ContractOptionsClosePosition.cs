@@ -92,6 +92,60 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #region Plugin Overrides
 
+        /// <summary>
+        /// Sets up the trade logic and asks the cache for the position or net position the
+        /// parameters name; the list callback then selects it.
+        /// </summary>
+        protected override void ModuleInitialize()
+        {
+            _exchangeRateManager = ServiceProvider.GetService<IExchangeRateManager>();
+            _exchangeRateCutPercentageManager = ServiceProvider.GetService<IExchangeRateCutPercentageManager>();
+            _exchangeRateCutPercentageManager.ExchangeRateCutPercentageUpdate += ExchangeRateCutPercentageManager_CutPercentageChanged;
+
+            _tradeLogic = new ContractOptionsTradeLogic(ServiceProvider, this);
+            _tradeLogic.TradeMode = TradeMode.Advanced;
+            _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
+            _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
+            _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
+            _tradeLogic.TradeStateUpdated += TradeLogic_TradeStateUpdated;
+            _tradeLogic.UserMessage += TradeLogic_UserMessage;
+            _tradeLogic.ApproveOrderTrade += TradeLogic_ApproveOrderTrade;
+            _tradeLogic.ShowPreTradeDisclaimer += TradeLogic_ShowPreTradeDisclaimer;
+            _tradeLogic.TradeObject.OrderPlaced += TradeObject_OrderPlaced;
+
+            _positionsAndOrdersCache = ServiceProvider.GetService<IPositionsAndOrdersCache>();
+            UIHelper.SetupPriceControl(priceBidAsk, InstrumentTypes.None, MarketSide.None);
+
+            string account = Parameters.IsAccountValid ? Parameters.Account : null;
+            CacheResult cacheResult = CacheResult.Failed;
+            if (account != null && Parameters.IsNetPositionIdValid)
+            {
+                cacheResult = _positionsAndOrdersCache.RefreshNetPositionsList(account, PositionsAndOrdersCache_NetPositionsListUpdated, true);
+            }
+            else if (Parameters.IsPositionIdValid)
+            {
+                var lookAhead = new CacheLookAheadData { PositionId = Parameters.PositionId };
+                cacheResult = account != null
+                    ? _positionsAndOrdersCache.RefreshPositionsList(account, PositionsAndOrdersCache_PositionsListUpdated, lookAhead, false)
+                    : _positionsAndOrdersCache.RefreshPositionsList(Parameters.IsClientIdValid ? Parameters.ClientId : ServerConnection.ClientId, PositionsAndOrdersCache_PositionsListUpdated, lookAhead, false);
+            }
+            else
+            {
+                ShellShowMessage(ClientStation.Strings.ErrorNoPositionSpecified, ShellMessageError);
+            }
+
+            if (cacheResult == CacheResult.Failed || cacheResult == CacheResult.NotAuthorized || cacheResult == CacheResult.NotConnected)
+            {
+                ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, ShellMessageError);
+            }
+
+            _moduleProperties.ImportParameters(Parameters);
+            InitializeInformationPanel();
+            InitializeValidation();
+            UpdateUIData();
+            UpdateUIState();
+        }
+
         protected override void ModuleOnNotify(object sender, NotifyEventArgs e)
         {
             switch (e.EventType)
