@@ -3045,11 +3045,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 		
 		/// <summary>
 		/// Stores the first visible item's key and the horizontal offset. While the grid has zero
-		/// size the old key is kept, so DataGridView_Resize can restore it.
+		/// size the old key is kept, so DataGridView_Resize can restore it. Under Mono the grid can
+		/// scroll while it is laid out, before it has a view model.
 		/// </summary>
 		public void RetainCurrentScrollPosition()
 		{
-			if(_dataGridView.FirstDisplayedScrollingRowIndex > -1 && _dataGridView.FirstDisplayedScrollingRowIndex < _viewModel.DisplayList.Count) 
+			if(_viewModel != null && _dataGridView.FirstDisplayedScrollingRowIndex > -1 && _dataGridView.FirstDisplayedScrollingRowIndex < _viewModel.DisplayList.Count) 
 			{
 				_storedHorizontalScrollingOffset = _dataGridView.HorizontalScrollingOffset;
 				_firstDisplayedRowItemKey = _viewModel.DisplayList[_dataGridView.FirstDisplayedScrollingRowIndex].ItemKey;
