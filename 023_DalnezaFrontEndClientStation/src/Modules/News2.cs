@@ -133,7 +133,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 Enabled = false;
             }
 
-            _instrumentTranslator = new InstrumentTranslator();
+            _instrumentTranslator = new News2Components.InstrumentTranslator();
 
             GetNewsAccessRights();
 
@@ -285,14 +285,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         protected override void ModuleBuildContextMenu(object sender, ContextMenuStrip menu)
         {
             var isNewsHeadlineGridView = sender == newsHeadlineGridView;
-            var settingsMenu = new ToolStripMenuItem_WithClickCleanup(Dalneza.FrontEnd.ClientStation.Strings.ContextMenuSettingsSubMenu);
+            var settingsMenu = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuSettingsSubMenu);
             var openStoryWindowsMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuOpenStoryWindows, null,
                 ContextMenuOpenStoryWindows_OnClick);
             var closeAllStoryWindowsMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuCloseAllStoryWindows, null,
                 ContextMenuCloseAllStoryWindows_OnClick);
-            var chooseColumnsMenuItem = new ToolStripMenuItem_WithClickCleanup(Dalneza.FrontEnd.ClientStation.Strings.ColumnAndGroupSelectorTitle + "...", null,
+            var chooseColumnsMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ColumnAndGroupSelectorTitle + "...", null,
                 ContextMenuChooseColumns_OnClick);
-            var fontMenuItem = new ToolStripMenuItem_WithClickCleanup(Dalneza.FrontEnd.ClientStation.Strings.ContextMenuFont, null,
+            var fontMenuItem = new ToolStripMenuItem_WithClickCleanup(ClientStation.Strings.ContextMenuFont, null,
                 ContextMenuFont_OnClick);
             var showHeaderPanelMenuItem = new ToolStripMenuItem_WithClickCleanup(Strings.ContextMenuShowHeaderPanel, null,
                 ContextMenuShowHeaderPanel_OnClick);
@@ -302,7 +302,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ContextMenuHighlightHotNews_OnClick);
             var newsStateMenu = new ToolStripMenuItem_WithClickCleanup(string.Empty, null, ContextNewsState_OnClick);
 
-            fontMenuItem.ImageIndex = Resources.GetIconIndex(OtherIcon.Font16);
+            fontMenuItem.ImageIndex = ClientStation.Resources.GetIconIndex(OtherIcon.Font16);
             showHeaderPanelMenuItem.Checked = _moduleProperties.ShowHeaderPanel;
             showStoryPanelMenuItem.Checked = _moduleProperties.ShowStoryPanel;
             showStoryPanelMenuItem.Enabled = AllowStoryPanel;
@@ -640,7 +640,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _activeNewsSubscriptionQuery = new NewsSubscriptionQuery(subscriptionQuery.ToArray());
             // Live subscriptions fill up to the grid cap of 500. Historic ones are paged 50 at a
             // time, and MoreHistoryNeeded asks for further pages.
-            var maxToShow = subscriptionQuery.SubscriptionType == NewsSubscriptionType.Live
+            var maxToShow = subscriptionQuery.SubscriptionType == NewsSubscriptionType.Streaming
                 ? MaxHeadlinesShownInGrid
                 : MaxHeadlinesPerFetchForHistoric;
 
@@ -669,7 +669,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 _newsManager.GoToPage(_activeNewsSubscriptionId,
                     _activeNewsSubscriptionLastReturnedPage.FirstItemId,
                     _activeNewsSubscriptionLastReturnedPage.LastItemId,
-                    PageMoveDirection.Backward,
+                    PageMoveDirection.NextPage,
                     MaxHeadlinesPerFetchForHistoric);
 
                 Log.DebugFormat("GoToPage for subscription ID: {0}", _activeNewsSubscriptionId);
@@ -772,19 +772,19 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             switch (errorType)
             {
-                case NewsErrorType.NoResults:
+                case NewsErrorType.NoResultError:
                     newsHeadlineGridView.ShowErrorMessage(Strings.ErrorNoMatchingStories);
                     break;
 
-                case NewsErrorType.InvalidSearchTerms:
+                case NewsErrorType.QueryError:
                     newsHeadlineGridView.ShowErrorMessage(Strings.ErrorInvalidSearchTerms);
                     break;
 
-                case NewsErrorType.KnowledgeTreeErrorProvider:
+                case NewsErrorType.RefineQueryError:
                     newsHeadlineGridView.ShowErrorMessage(Strings.ErrorTooManyResults);
                     break;
 
-                case NewsErrorType.Disconnected:
+                case NewsErrorType.RecoverableFeedDisconnectError:
                     // The disconnect warning appears only if no headlines arrive within 60
                     // seconds; incoming headlines stop this timer.
                     disconnectWarningTimer.Start();
@@ -1426,7 +1426,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void ContextMenuChooseColumns_OnClick(object sender, EventArgs e)
         {
-            newsHeadlineGridView.ShowColumnAndGroupSelector(Dalneza.FrontEnd.ClientStation.Strings.SettingsTabVisibleColumns);
+            newsHeadlineGridView.ShowColumnAndGroupSelector(ClientStation.Strings.SettingsTabVisibleColumns);
         }
 
         private void ContextMenuShowHeaderPanel_OnClick(object sender, EventArgs e)

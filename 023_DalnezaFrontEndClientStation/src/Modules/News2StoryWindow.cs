@@ -8,7 +8,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.News2Components;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components.Events;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using BeltaRio.Common;
-using Dalneza.FrontEnd.Common.Utils;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -190,7 +190,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             }
             List<Dalneza.Mits2.Communication.Clients.InstrumentPersistData> persistDataList = new List<Dalneza.Mits2.Communication.Clients.InstrumentPersistData>();
             foreach(var group in instrumentGroups) {
-                persistDataList.Add(group.GetPersistData());
+                persistDataList.Add(group.GetPersistData(Dalneza.Mits2.Communication.Clients.InstrumentOptions.None));
             }
             foreach(var inst in instruments) {
                 persistDataList.Add(inst.GetPersistData());
@@ -289,7 +289,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             filterData.Add(BeltaRio.Common.FilterTreeType.Sectors, query.Sectors);
             filterData.Add(BeltaRio.Common.FilterTreeType.Subjects, query.Subjects);
             filterData.Add(BeltaRio.Common.FilterTreeType.Countries, query.Countries);
-            filterData.Add(BeltaRio.Common.FilterTreeType.Providers, query.Sources);
+            filterData.Add(BeltaRio.Common.FilterTreeType.Sources, query.Sources);
             foreach(var entry in filterData) {
                 var type = entry.Key;
                 var filterString = entry.Value;
@@ -415,7 +415,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     } else if(ClientStation.Shell.Instruments.IsInstrumentGroup(persistData)) {
                         Dalneza.Mits2.Communication.Clients.InstrumentGroup group = ClientStation.Shell.Instruments.GetInstrumentGroup(persistData);
                         if(group != null && (group.InstrumentTypes & ClientStation.Shell.Connection.ClientVisibleInstruments) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                            str += string.Format(format, Dalneza.FrontEnd.ClientStation.Modules.StringHelper.GetInstrumentGroupName(group));
+                            str += string.Format(format, Dalneza.FrontEnd.ClientStation.StringHelper.GetInstrumentGroupName(group));
                         }
                     } else {
                         Dalneza.Mits2.Communication.Clients.InstrumentData instrument = ClientStation.Shell.Instruments.GetInstrument(persistData);

@@ -8,7 +8,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
     /// This is a generated class and any changes made to it will be overwritten when the code is regenerated.
     /// To add more resources, modify the resx file and set the "Custom Tool" property to PublicResXFileCodeGenerator.
-    internal sealed class Strings : Dalneza.FrontEnd.ClientStation.Modules.ResourceStrings {
+    internal sealed class Strings : ResourceStrings {
 
         /// <summary>
         /// Created on first use under _syncObject by Instance.

@@ -156,7 +156,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
             if (serviceType == typeof(INewsManager))
             {
                 BeltaRio.Common.ILog logger = new NewsLoggingFacade(ClientStation.LogManager.GetLogger(LoggerBaseName));
-                INewsManager newsManager = new NewsManager(logger, cacheTimeoutInMinutes: 60, maxHeadlineSizeLimit: HeadlineCacheSizeLimit);
+                INewsManager newsManager = new NewsManager(logger, 60, HeadlineCacheSizeLimit);
                 return newsManager;
             }
             if (serviceType == typeof(NewsResourcesLoader))
@@ -243,12 +243,12 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 
     public class NewsLoggingFacade : BeltaRio.Common.ILog
     {
-        private readonly ClientStation.ILog _wrappedLogger;
+        private readonly Dalneza.FrontEnd.ClientStation.ILog _wrappedLogger;
 
         /// <summary>
         /// Create a CS Logging Adapter for the specified Log Facility.
         /// </summary>
-        public NewsLoggingFacade(ClientStation.ILog wrappedLogger)
+        public NewsLoggingFacade(Dalneza.FrontEnd.ClientStation.ILog wrappedLogger)
         {
             _wrappedLogger = wrappedLogger;
         }
@@ -470,7 +470,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
                     // a reconnect.
                     _callback.ErrorOccurred(
                         new System.Collections.ObjectModel.ReadOnlyCollection<string>(new[] { subscriptionInfo.SubscriptionId }),
-                        NewsErrorType.QueryFailure,
+                        NewsErrorType.QueryError,
                         "Query error calling " + operationName + ": " + fex);
                 }
                 catch (Exception ex)
@@ -482,14 +482,14 @@ namespace Dalneza.FrontEnd.ClientStation.Services
                         return;
                     }
 
-                    _logger.ErrorException(NewsLogEventId.None, String.Format("News2: Error calling operation '{0}'.", operationName), ex);
+                    _logger.ErrorException(NewsLogEventId.Default, String.Format("News2: Error calling operation '{0}'.", operationName), ex);
                     _callback.ErrorOccurred(new System.Collections.ObjectModel.ReadOnlyCollection<string>(new[] { subscriptionInfo.SubscriptionId }),
-                        NewsErrorType.ConnectionFailure,
+                        NewsErrorType.SystemError,
                         "Exception calling " + operationName + ": " + ex);
 
                     // Only connection failures raise the event, which leads the factory to fetch a
                     // fresh session and reconnect.
-                    if (ex is ConnectionException)
+                    if (ex is BeltaRio.Feed.Common.Exception.ConnectionException)
                     {
                         OnConnectionErrorOccurred();
                     }
@@ -588,7 +588,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
                         {
                             if (!_isDisposed && _wrappedFeed != null)
                             {
-                                _logger.ErrorException(NewsLogEventId.None, "News2: Reconnect to News server failed.", ex);
+                                _logger.ErrorException(NewsLogEventId.Default, "News2: Reconnect to News server failed.", ex);
 
                                 // Clear out the session id so that the next time a reconnect is attempted, a new session id will be fetched.
                                 _connectionInfo.SessionCookie = null;

@@ -28,6 +28,22 @@ namespace BeltaRio.Common
         /// <summary>
         /// All only adds OutputFullHtml to AllFragment, so ShowHeadlinesPlaintext is in neither.
         /// </summary>
-        All = AllFragment | OutputFullHtml
+        All = AllFragment | OutputFullHtml,
+        /// <summary>
+        /// The story without its advertising image: its body.
+        /// </summary>
+        NoAd = Body,
+        /// <summary>
+        /// The story without its headline and date (its window or panel shows the headline): its body.
+        /// </summary>
+        NoHeader = Body,
+        /// <summary>
+        /// The companies the story is about.
+        /// </summary>
+        CompanyHeader = RelatedNewsCompanies,
+        /// <summary>
+        /// The related news footer with its links.
+        /// </summary>
+        StoryFooter = AllRelatedNews
     }
 }

@@ -18,5 +18,17 @@ namespace BeltaRio.Common
         /// Internal System Test
         /// </summary>
         Test = 108,
+        /// <summary>
+        /// No session token: the configured user name and password log in, as with None.
+        /// </summary>
+        NoAuth = None,
+        /// <summary>
+        /// Session token of a Lantetix (Linux) trading server
+        /// </summary>
+        LantetixObjectToken = 109,
+        /// <summary>
+        /// Session token of a Banzai trading server
+        /// </summary>
+        BanzaiObjectToken = 110,
     }
 }

@@ -12,7 +12,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
   using Dalneza.FrontEnd.ClientStation.Controls.MultiSelection.Interfaces.Items;
   using Dalneza.FrontEnd.ClientStation.Modules.Components.Events;
   using Dalneza.FrontEnd.ClientStation.Modules.News2Components.Events;
-  using Dalneza.FrontEnd.ClientStation.WinForms;
   using Dalneza.Mits2.Communication.Clients;
   using BeltaRio.Common;
 
@@ -200,8 +199,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
       this.validationProviderInstruments.AddMapping(
         this.btnInstruments.Name,
         this.btnInstruments,
-        ErrorIconAlignment.MiddleRight,
-        ValidationStatus.Warning);
+        ErrorIconAlignment.MiddleRight);
 
       this.UpdateButtons();
     }
