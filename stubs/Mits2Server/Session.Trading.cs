@@ -56,6 +56,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgChat:
 					HandleChat(body);
 					break;
+				case MessageTypes.msgNewsAccessRights:
+					SendNewsAccessRights(handle);
+					break;
 			}
 		}
 
