@@ -26,8 +26,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             if (storyUrl == null)
                 storyUrl = AboutBlank;
             Navigate(storyUrl);
-            // The handler is bound to the DOM document present right after Navigate.
-            _hostUIHandler = new ExtDocHostUIHandler(Document.DomDocument);
+            // The handler is bound to the DOM document present right after Navigate; a browser
+            // without an MSHTML document (none yet, as under Mono) keeps its own handling.
+            _hostUIHandler = new ExtDocHostUIHandler(Document?.DomDocument);
             _hostUIHandler.RequestContextMenu += UIHandler_RequestContextMenu;
             Disposed += WebBrowserWithContextMenu_Disposed;
         }
