@@ -17,6 +17,8 @@ using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.Internal;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -57,6 +59,8 @@ namespace Dalneza.Tests
 				object result = null;
 				if (method.Name == "GetService")
 					result = _services.FirstOrDefault((method.IsGenericMethod ? method.GetGenericArguments()[0] : (Type)call.Args[0]).IsInstanceOfType);
+				else if (_services.Any(method.ReturnType.IsInstanceOfType))
+					result = _services.First(method.ReturnType.IsInstanceOfType);
 				else if (method.ReturnType.IsInterface)
 					result = new ShellProxy(method.ReturnType, _services).GetTransparentProxy();
 				else if (method.ReturnType.IsValueType && method.ReturnType != typeof(void))
@@ -149,16 +153,32 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
-		public void StreamingFromOneSourceShowsOnlyItsHeadlines()
+		public void StreamingForOneInstrumentOrOneSourceShowsOnlyItsHeadlines()
 		{
+			var apple = new InstrumentData("AAPL:xnas", InstrumentTypes.Shares, new InstrumentBaseData { Uic = 211, Symbol = "AAPL:xnas", InstrumentTypes = InstrumentTypes.Shares },
+				InstrumentTypes.Shares, InstrumentTypes.Shares, true, new ExchangeData(new ExchangeBaseData { ExchangeId = 2 }), null, null, null, null);
+			IShell shell = ClientStation.Shell;
+			ClientStation.Shell = (IShell)new ShellProxy(typeof(IShell), InstrumentTypes.AllInstruments).GetTransparentProxy();
+			string assets;
+			try
+			{
+				assets = News2Utils.InstrumentDataToAssetString(new[] { apple });
+			}
+			finally
+			{
+				ClientStation.Shell = shell;
+			}
+
 			using (News2 news = OpenNews())
 			{
-				var query = new NewsSubscriptionQuery { Sources = News2.ValidateSources("1003", Rights) };
-				Tuple<IList<Headline>, PageData> page;
-				Assert.True(Subscribe(news, query, 50).TryTake(out page, 15000));
+				Tuple<IList<Headline>, PageData> byInstrument, bySource;
+				Assert.True(Subscribe(news, new NewsSubscriptionQuery { Assets = assets }, 50).TryTake(out byInstrument, 15000));
+				Call(news, "UnsubscribeNews");
+				Assert.True(Subscribe(news, new NewsSubscriptionQuery { Sources = News2.ValidateSources("1003", Rights) }, 50).TryTake(out bySource, 15000));
 				Call(news, "UnsubscribeNews");
 
-				Assert.All(page.Item1, h => Assert.Equal("CMW", h.Provider));
+				Assert.All(byInstrument.Item1, h => Assert.Contains("AAPL:2", h.Assets));
+				Assert.All(bySource.Item1, h => Assert.Equal("CMW", h.Provider));
 			}
 		}
 
