@@ -59,6 +59,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgContractOptionExercise:
 					HandleExercise(handle, body);
 					break;
+				case MessageTypes.msgNewsAccessRights:
+					SendNewsAccessRights(handle);
+					break;
 			}
 		}
 
