@@ -292,5 +292,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		TextBoxBackgroundReadOnly = ReadOnlyBackground,
 		MainWindow = Window,
 		BackgroundPanel = Window,
+		/// <summary>Background of a tile's information box (SummerTile)</summary>
+		Temp = WindowColor + 1,
 	}
 }

@@ -1338,6 +1338,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		// Names the callers use.
 		Compact = SingleLine,
 		Full = DoubleLine,
+		Normal = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

@@ -20,5 +20,9 @@ namespace Dalneza.FrontEnd.ClientStation
     PTSell = SellBid,
     OTLBuy = JoinBid,
     OTLSell = JoinOffer,
+    LimitBuy = 9,
+    LimitSell = 10,
+    StopBuy = 11,
+    StopSell = 12,
   }
 }
