@@ -286,5 +286,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		/// <summary>Background of display-only fields and of fields not yet updated</summary>
+		Static = ReadOnlyTextBoxBack,
+		Status_NotUpdated_Background = ReadOnlyTextBoxBack,
 	}
 }

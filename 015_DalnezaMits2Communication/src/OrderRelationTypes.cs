@@ -28,5 +28,11 @@ namespace Dalneza.Mits2.Communication
         Is = 0x200,
         PositionCloseOpposite = PositionClose,
         PositionOppositeStop = PositionOco,
+        /// <summary>
+        /// The forex ticket's names for the relations of related orders (mask 5, as the CFD ticket tests):
+        /// the order triggered by a fill (OTC) and the orders cancelling each other on the position (OC).
+        /// </summary>
+        OTC = IfDone,
+        OC = PositionOco,
     }
 }

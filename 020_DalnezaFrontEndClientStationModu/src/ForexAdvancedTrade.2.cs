@@ -4,10 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
-using Dalneza.FrontEnd.ClientStation.Accessibility;
-using Dalneza.FrontEnd.ClientStation.Context;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Management;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication;
@@ -577,7 +574,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 if(updateAmounts)
                 {
-                    UpdateAmounts();
+                    UpdateAmounts(null, null);
                 }
 
             }

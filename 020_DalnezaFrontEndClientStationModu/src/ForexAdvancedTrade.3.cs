@@ -1,19 +1,12 @@
 using System;
 using System.Windows.Forms;
-using Dalneza.Fix.CommunicationPorts;
-using Dalneza.Fix.Dealing.DataTypes;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Controls.MarketDepth;
-using Dalneza.FrontEnd.ClientStation.Modularization;
+using static Dalneza.FrontEnd.ClientStation.Controls.MarketDepth;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Prices;
-using Dalneza.Mits2.Communication.Otc;
-using Strings = Dalneza.FrontEnd.ClientStation.Strings;
 using System.ComponentModel;
-using Dalneza.FrontEnd.ClientStation.Requests;
 using System.Linq;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
@@ -244,7 +237,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         break;
 
                     case InstrumentTypes.Forex:
-                        title = String.Format(Strings.TitleForwardDescription2, 
+                        title = String.Format(ClientStation.Strings.TitleForwardDescription2, 
                             _tradeLogic.Instrument.Symbol,
                             Formatting.FormatDateTime( _tradeLogic.ValueDate, DateTimeFormatType.ExchangeLocalDateTime, DateTimeFormatFlags.ShowDateOnly ));
                         break;
@@ -259,8 +252,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             string symbol = _tradeLogic.Instrument != null ? _tradeLogic.Instrument.Symbol : "";
             string extra = _tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forex ?
-                Strings.ModuleExtraTitleForward :
-                Strings.ModuleExtraTitleSpot;
+                ClientStation.Strings.ModuleExtraTitleForward :
+                ClientStation.Strings.ModuleExtraTitleSpot;
 
             if (symbol.Length > 0)
                 ShellSetCaption( symbol + " - " + ModuleItem.DisplayName + " - " + extra );
@@ -311,16 +304,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 OrderParameters tp;
                 tp = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.JoinBid);
-                ModuleSetToolTip(buttonJoinBid, string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.TooltipJoinBidButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
+                ModuleSetToolTip(buttonJoinBid, string.Format(System.Globalization.CultureInfo.CurrentCulture, ClientStation.Strings.TooltipJoinBidButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
 
                 tp = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.JoinOffer);
-                ModuleSetToolTip(buttonJoinOffer, string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.TooltipJoinOfferButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
+                ModuleSetToolTip(buttonJoinOffer, string.Format(System.Globalization.CultureInfo.CurrentCulture, ClientStation.Strings.TooltipJoinOfferButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
 
                 tp = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.SellBid);
-                ModuleSetToolTip(buttonSellBid, string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.TooltipSellBidButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
+                ModuleSetToolTip(buttonSellBid, string.Format(System.Globalization.CultureInfo.CurrentCulture, ClientStation.Strings.TooltipSellBidButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
 
                 tp = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.BuyOffer);
-                ModuleSetToolTip(buttonBuyOffer, string.Format(System.Globalization.CultureInfo.CurrentCulture, Strings.TooltipBuyOfferButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
+                ModuleSetToolTip(buttonBuyOffer, string.Format(System.Globalization.CultureInfo.CurrentCulture, ClientStation.Strings.TooltipBuyOfferButtonDuration1, StringHelper.GetString(tp.OrderDuration.Duration, tp.OrderDuration.ExpiryDate, true)));
             }
             else
             {
@@ -345,7 +338,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             switch (e.MessageType)
             {
-                case MessageType.Information:
+                case MessageType.Info:
                     mbImage = 306;
                     break;
                 case MessageType.Warning:
@@ -413,8 +406,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // The link indicator shows as pressed only when TrailingStopMode is None.
             linkIndicatorOrderPrices.State = _tradeLogicOrders.TrailingStopMode == TrailingStopMode.None ? 
-                Controls.LinkIndicatorState.Pressed : 
-                Controls.LinkIndicatorState.Normal;
+                Dalneza.FrontEnd.ClientStation.Controls.LinkIndicatorState.Pressed : 
+                Dalneza.FrontEnd.ClientStation.Controls.LinkIndicatorState.Normal;
             linkIndicatorOrderPrices.Enabled = isTrailingStopOrderType;
         }
 
@@ -570,9 +563,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // buyFlag and sellFlag are 0 when their side is unavailable, so each test is true
                 // only if that side's bit is set.
                 if ((this._allocationPreviewFlags & buyFlag) != 0)
-                    allocationKeySelector.AddPreviewItem( 1, Strings.AllocationKeySelectorPreviewItemBuy );
+                    allocationKeySelector.AddPreviewItem( 1, ClientStation.Strings.AllocationKeySelectorPreviewItemBuy );
                 if ((this._allocationPreviewFlags & sellFlag) != 0)
-                    allocationKeySelector.AddPreviewItem( 2, Strings.AllocationKeySelectorPreviewItemSell );
+                    allocationKeySelector.AddPreviewItem( 2, ClientStation.Strings.AllocationKeySelectorPreviewItemSell );
             }
 
             allocationKeySelectorOrders.SetPreviewButtonEnableState( _tradeLogicOrders.CanPlaceOrder );

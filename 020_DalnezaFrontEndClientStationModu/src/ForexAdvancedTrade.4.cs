@@ -8,8 +8,6 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Properties;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.ClientStation.Helpers.TopLine;
-using Dalneza.FrontEnd.ClientStation.Helpers.TopLine._Instrument;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
@@ -17,7 +15,6 @@ using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-    using Dalneza.FrontEnd.ClientStation.Modules.UI;
     public partial class ForexAdvancedTrade : ModulePlugIn
     {
         #region Event Handling
@@ -88,7 +85,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // Forwards label this field as the spot date because the forward date is shown
             // separately.
-            string spotValueDateText = isForwards ? Strings.LabelSpotDate : Strings.LabelValueDate;
+            string spotValueDateText = isForwards ? ClientStation.Strings.LabelSpotDate : ClientStation.Strings.LabelValueDate;
             
             labelSpotValueDate.Text = spotValueDateText;
         }
@@ -139,7 +136,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                 textBoxDayHighBid,
                                 Formatting.FormatMarketPrice(
                                     fieldUpdate.Value, _tradeLogic.Instrument, false),
-                                _tradeLogic.DealerBidPriceType.GetHighLowPriceType(),
+                                TradeHelper.GetHighLowPriceType(_tradeLogic.DealerBidPriceType),
                                 HorizontalAlignment.Right);
                         }
                         else
@@ -155,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                 textBoxDayLowAsk,
                                 Formatting.FormatMarketPrice(
                                     fieldUpdate.Value, _tradeLogic.Instrument, false),
-                                _tradeLogic.DealerAskPriceType.GetHighLowPriceType(),
+                                TradeHelper.GetHighLowPriceType(_tradeLogic.DealerAskPriceType),
                                 HorizontalAlignment.Right);
                         }
                         else
@@ -338,7 +335,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     // needs its price format.
                     if (_tradeLogicOrders.Instrument != null)
                     {
-                        textBoxOrderPrice.Text = Formatting.FormatOrderPrice(_tradeLogicOrders.OrderPrice, _tradeLogicOrders.Instrument, Core.PriceValidity.Valid);
+                        textBoxOrderPrice.Text = Formatting.FormatOrderPrice(_tradeLogicOrders.OrderPrice, _tradeLogicOrders.Instrument, PriceValidity.Valid);
                     }
                     priceUpDownOrderPriceDistance.BasePrice = _tradeLogicOrders.OrderPrice;
                     priceUpDownTrailingStep.BasePrice = _tradeLogicOrders.OrderPrice;
@@ -346,7 +343,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 case "PriceLevel2":
                     priceUpDownStopLimit.Price = _tradeLogicOrders.PriceLevel2;
-                    textBoxStopLimit.Text = Formatting.FormatOrderPrice(_tradeLogicOrders.PriceLevel2, _tradeLogicOrders.Instrument, Core.PriceValidity.Valid);
+                    textBoxStopLimit.Text = Formatting.FormatOrderPrice(_tradeLogicOrders.PriceLevel2, _tradeLogicOrders.Instrument, PriceValidity.Valid);
                     UpdatePriceButtonTooltips();
                     break;
 
@@ -380,7 +377,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 case "TrailingStopPriceDistance":
                     priceUpDownOrderPriceDistance.Price = _tradeLogicOrders.TrailingStopPriceDistance;
                     textBoxOrderPriceDistance.Text =
-                        Formatting.FormatOrderPrice(_tradeLogicOrders.TrailingStopPriceDistance, _tradeLogicOrders.Instrument, Core.PriceValidity.Valid);
+                        Formatting.FormatOrderPrice(_tradeLogicOrders.TrailingStopPriceDistance, _tradeLogicOrders.Instrument, PriceValidity.Valid);
                     break;
 
                 case "TrailingStopPriceChangeThreshold":

@@ -5,12 +5,8 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Dalneza.Fix.CrossCutting.Trading.Domain;
-using Dalneza.FrontEnd.Infra.Services;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.FrontEnd.SystemUtilities.WindowsControls;
-using Dalneza.FrontEnd.SystemUtilities.Utilities;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;

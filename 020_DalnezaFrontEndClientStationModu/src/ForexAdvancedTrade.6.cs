@@ -2,35 +2,11 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 
-using ActiproSoftware.UI.WinForms;
-using ActiproSoftware.Windows.Controls.Docking;
-using ActiproSoftware.Windows.Controls.Docking.Serialization;
-using ActiproSoftware.Windows.Controls.Grids.Controls;
-using ActiproSoftware.Windows.Controls.Grids.Models.Providers;
-using ActiproSoftware.Windows.Controls.Grids.Models.Visual;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Configuration;
-using Dalneza.Mits2.Communication.Security;
-using Dalneza.Mits2.Communication.TradeLogic.EventInfo;
-using Dalneza.Mits2.Communication.TradeLogic;
-using Dalneza.Mits2.CsComm.Interfaces.Trading;
-using Dalneza.Mits2.CsComm.Interfaces.Trading.Orders;
 
-using Dalneza.FrontEnd.ClientStation.Components;
-using Dalneza.FrontEnd.Utils.Helpers;
-using Dalneza.FrontEnd.Utils.Helpers.Controls;
-using Dalneza.FrontEnd.Utils.Helpers.Sort;
-using Dalneza.FrontEnd.Utils.Helpers.Grid;
-using Dalneza.FrontEnd.Utils.Helpers.Numeric;
-using Dalneza.FrontEnd.Utils.Controls;
-using MITS_Language;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.Utils.Controls.Docking;
-using Dalneza.Utils.Collections;
-using Dalneza.Resources;
-using Dalneza.Shared;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

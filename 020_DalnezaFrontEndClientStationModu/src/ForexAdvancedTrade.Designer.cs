@@ -207,7 +207,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxNetPosition
             // 
             this.textBoxNetPosition.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxNetPosition.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxNetPosition, "textBoxNetPosition");
             this.textBoxNetPosition.Name = "textBoxNetPosition";
@@ -224,7 +224,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxSpotCost
             // 
             this.textBoxSpotCost.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxSpotCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxSpotCost, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxSpotCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxSpotCost, "textBoxSpotCost");
             this.textBoxSpotCost.Name = "textBoxSpotCost";
@@ -244,7 +244,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxValueDate
             // 
             this.textBoxValueDate.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxValueDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxValueDate, "textBoxValueDate");
             this.textBoxValueDate.Name = "textBoxValueDate";
@@ -284,7 +284,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxSwapAsk
             // 
             this.textBoxSwapAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxSwapAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxSwapAsk, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxSwapAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxSwapAsk, "textBoxSwapAsk");
             this.textBoxSwapAsk.Name = "textBoxSwapAsk";
@@ -294,7 +294,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxSpotBid
             // 
             this.textBoxSpotBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxSpotBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxSpotBid, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxSpotBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxSpotBid, "textBoxSpotBid");
             this.textBoxSpotBid.Name = "textBoxSpotBid";
@@ -309,7 +309,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxSwapBid
             // 
             this.textBoxSwapBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxSwapBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxSwapBid, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxSwapBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxSwapBid, "textBoxSwapBid");
             this.textBoxSwapBid.Name = "textBoxSwapBid";
@@ -319,7 +319,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxSpotAsk
             // 
             this.textBoxSpotAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxSpotAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxSpotAsk, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxSpotAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxSpotAsk, "textBoxSpotAsk");
             this.textBoxSpotAsk.Name = "textBoxSpotAsk";
@@ -609,7 +609,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxStopLimit
             // 
             this.textBoxStopLimit.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxStopLimit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLimit, "textBoxStopLimit");
             this.textBoxStopLimit.Name = "textBoxStopLimit";
@@ -642,7 +642,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderPriceDistance
             // 
             this.textBoxOrderPriceDistance.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxOrderPriceDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPriceDistance, "textBoxOrderPriceDistance");
             this.textBoxOrderPriceDistance.Name = "textBoxOrderPriceDistance";
@@ -657,7 +657,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderPrice
             // 
             this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
             this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -736,7 +736,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderCost
             // 
             this.textBoxOrderCost.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxOrderCost, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxOrderCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderCost, "textBoxOrderCost");
             this.textBoxOrderCost.Name = "textBoxOrderCost";
@@ -780,7 +780,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDayHighBid
             // 
             this.textBoxDayHighBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxDayHighBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayHighBid, "textBoxDayHighBid");
             this.textBoxDayHighBid.Name = "textBoxDayHighBid";
@@ -790,7 +790,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDayLowAsk
             // 
             this.textBoxDayLowAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxDayLowAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayLowAsk, "textBoxDayLowAsk");
             this.textBoxDayLowAsk.Name = "textBoxDayLowAsk";
@@ -800,7 +800,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxPercentChange
             // 
             this.textBoxPercentChange.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Status_NotUpdated_Background);
+            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.ColorType.Status_NotUpdated_Background);
             this.textBoxPercentChange.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxPercentChange, "textBoxPercentChange");
             this.textBoxPercentChange.Name = "textBoxPercentChange";
@@ -860,7 +860,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // ForexAdvancedTrade
             // 
             this.AllowDrop = true;
-            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Background);
+            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.Background);
             this.Controls.Add(this.panelInformation);
             this.Controls.Add(this.panelOrders);
             this.Controls.Add(this.panelMarketDepth);

@@ -7,20 +7,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	using System.Diagnostics.CodeAnalysis;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using DalnezaCsCommInterfaces;
-	using Dalneza.Fw.Cs;
 	using Dalneza.Mits2.Communication;
 	using Dalneza.Mits2.Communication.Clients;
 	using Dalneza.FrontEnd.ClientStation.Controls;
-	using Dalneza.FrontEnd.ClientStation.Exceptions;
-	using Dalneza.FrontEnd.ClientStation.Events;
 	using Dalneza.FrontEnd.ClientStation.Helpers;
 	using Dalneza.FrontEnd.ClientStation.Netting;
-	using Dalneza.FrontEnd.ClientStation.Trading;
 	using Dalneza.FrontEnd.ClientStation.Types;
-	using Dalneza.Util.Cs;
-	using Dalneza.FrontEnd.ClientStation.Trading.Safety;
-	using Dalneza.FrontEnd.ClientStation.Utility;
 
 	#endregion
 
@@ -67,7 +59,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#region Designer Fields
 
-		private IContainer components;
 		private SummaryPanel panelAccountInstrument;
 		private MinSizePanel panelTrading;
 		private CollapsiblePanel panelOrders;
@@ -181,7 +172,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				return _tradeLogic.Instrument != null &&
 				       ((Instrument) _tradeLogic.Instrument).Type == InstrumentTypes.Spot &&
 				       !this.AllocationPanelVisible &&
-				       ( _tradeLogic.Instrument.GetOrderRelationTypes( _tradeLogic.TradeSubType ) & ( OrderRelationType.OC | OrderRelationType.OTC ) ) != OrderRelationType.None;
+				       ( _tradeLogic.Instrument.GetOrderRelationTypes( _tradeLogic.TradeSubType ) & ( OrderRelationTypes.OC | OrderRelationTypes.OTC ) ) != OrderRelationTypes.None;
 			}
 		}
 
@@ -202,8 +193,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// their normal wording later.
 			_labelSpotAmountNormal = labelSpotAmount.Text;
 			_labelOrderAmountNormal = labelOrderAmount.Text;
-			ModuleSetToolTip( linkIndicatorOrderPrices, Strings.ToolTipTrailingStopLinkIndicator );
-			ModuleSetToolTip( textBoxNetPosition, Strings.TooltipNetPosition );
+			ModuleSetToolTip( linkIndicatorOrderPrices, ClientStation.Strings.ToolTipTrailingStopLinkIndicator );
+			ModuleSetToolTip( textBoxNetPosition, ClientStation.Strings.TooltipNetPosition );
 			_instrumentNotifier = new ModuleLinkingNotificationHelper<InstrumentContract>( HandleInstrumentContractNotification );
 			_accountNotifier = new ModuleLinkingNotificationHelper<Account>( SelectAccount );
 			_allocationKeyNotifier = new ModuleLinkingNotificationHelper<AllocationKeyInfo>( HandleAllocationKeyNotification );
@@ -293,7 +284,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				_moduleProperties.ImportParameters( Parameters );
 				panelAccountInstrument.SummaryBackColor = 
 					panelTradeSummary.SummaryBackColor = 
-					Resources.GetColor( ColorType.SummaryPanelBackground );
+					ClientStation.Resources.GetColor( ColorType.SummaryPanelBackground );
 
 				InitializeValidation();
 				instrumentSelector.Initialize( this.Shell, _instrumentStateProvider, this.Shell.Instruments, ForexOptionStrategyTypes.Outright, Shell.EditMode );

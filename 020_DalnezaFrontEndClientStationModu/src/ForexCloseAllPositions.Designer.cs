@@ -100,7 +100,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelValueDate, "labelValueDate");
             this.labelValueDate.Name = "labelValueDate";
             this.textBoxValueDate.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxValueDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxValueDate, "textBoxValueDate");
             this.textBoxValueDate.Name = "textBoxValueDate";
@@ -113,7 +113,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.panelInfo, "panelInfo");
             this.panelInfo.Name = "panelInfo";
             this.textBoxInfoAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInfoAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxInfoAsk, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxInfoAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInfoAsk, "textBoxInfoAsk");
             this.textBoxInfoAsk.Name = "textBoxInfoAsk";
@@ -122,7 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelInfoAsk, "labelInfoAsk");
             this.labelInfoAsk.Name = "labelInfoAsk";
             this.textBoxInfoBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInfoBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxInfoBid, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxInfoBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInfoBid, "textBoxInfoBid");
             this.textBoxInfoBid.Name = "textBoxInfoBid";
@@ -158,7 +158,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelForwardSwap, "labelForwardSwap");
             this.labelForwardSwap.Name = "labelForwardSwap";
             this.textBoxForwardSwap.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxForwardSwap, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxForwardSwap, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxForwardSwap.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxForwardSwap, "textBoxForwardSwap");
             this.textBoxForwardSwap.Name = "textBoxForwardSwap";
@@ -167,7 +167,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelForwardSpot, "labelForwardSpot");
             this.labelForwardSpot.Name = "labelForwardSpot";
             this.textBoxForwardSpot.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxForwardSpot, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxForwardSpot, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxForwardSpot.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxForwardSpot, "textBoxForwardSpot");
             this.textBoxForwardSpot.Name = "textBoxForwardSpot";
@@ -180,14 +180,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.panelForwards, "panelForwards");
             this.panelForwards.Name = "panelForwards";
             this.rtbPositionSummary.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.rtbPositionSummary, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.rtbPositionSummary, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.rtbPositionSummary.BorderStyle = System.Windows.Forms.BorderStyle.None;
             resources.ApplyResources(this.rtbPositionSummary, "rtbPositionSummary");
             this.rtbPositionSummary.Name = "rtbPositionSummary";
             this.rtbPositionSummary.ReadOnly = true;
             this.rtbPositionSummary.TabStop = false;
             this.rtbPositionSummary.LinkClicked += new System.Windows.Forms.LinkClickedEventHandler(this.rtbPositionSummary_LinkClicked);
-            this.colorProvider.SetBackColorType(this.tabControlTradeType, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Control);
+            this.colorProvider.SetBackColorType(this.tabControlTradeType, Dalneza.FrontEnd.ClientStation.ColorType.Control);
             this.tabControlTradeType.Controls.Add(this.tabPageTrade);
             this.tabControlTradeType.Controls.Add(this.tabPageOrder);
             resources.ApplyResources(this.tabControlTradeType, "tabControlTradeType");
@@ -195,7 +195,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.tabControlTradeType.SelectedIndex = 0;
             this.tabControlTradeType.SelectedIndexChanged += new System.EventHandler(this.tabControlTradeType_SelectedIndexChanged);
             this.tabPageTrade.BackColor = System.Drawing.SystemColors.Window;
-            this.colorProvider.SetBackColorType(this.tabPageTrade, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Control);
+            this.colorProvider.SetBackColorType(this.tabPageTrade, Dalneza.FrontEnd.ClientStation.ColorType.Control);
             this.tabPageTrade.Controls.Add(this.panelInfo);
             this.tabPageTrade.Controls.Add(this.panelButtons);
             this.tabPageTrade.Controls.Add(this.panelMaxSlippage);
@@ -230,7 +230,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.panelInfoOrder, "panelInfoOrder");
             this.panelInfoOrder.Name = "panelInfoOrder";
             this.textBoxInfoAskOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInfoAskOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxInfoAskOrder, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxInfoAskOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInfoAskOrder, "textBoxInfoAskOrder");
             this.textBoxInfoAskOrder.Name = "textBoxInfoAskOrder";
@@ -239,7 +239,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelInfoAskOrder, "labelInfoAskOrder");
             this.labelInfoAskOrder.Name = "labelInfoAskOrder";
             this.textBoxInfoBidOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInfoBidOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxInfoBidOrder, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxInfoBidOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInfoBidOrder, "textBoxInfoBidOrder");
             this.textBoxInfoBidOrder.Name = "textBoxInfoBidOrder";
@@ -317,7 +317,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.panelForwardsOrder, "panelForwardsOrder");
             this.panelForwardsOrder.Name = "panelForwardsOrder";
             this.textBoxForwardSwapOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxForwardSwapOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxForwardSwapOrder, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxForwardSwapOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxForwardSwapOrder, "textBoxForwardSwapOrder");
             this.textBoxForwardSwapOrder.Name = "textBoxForwardSwapOrder";
@@ -326,7 +326,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this.labelForwardSpotOrder, "labelForwardSpotOrder");
             this.labelForwardSpotOrder.Name = "labelForwardSpotOrder";
             this.textBoxForwardSpotOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxForwardSpotOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Static);
+            this.colorProvider.SetBackColorType(this.textBoxForwardSpotOrder, Dalneza.FrontEnd.ClientStation.ColorType.Static);
             this.textBoxForwardSpotOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxForwardSpotOrder, "textBoxForwardSpotOrder");
             this.textBoxForwardSpotOrder.Name = "textBoxForwardSpotOrder";

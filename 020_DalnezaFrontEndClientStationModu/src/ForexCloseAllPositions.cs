@@ -165,30 +165,30 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // Order mode maps the order fields to their own selectors.
             if (_tradeLogic.TradeMode == TradeMode.QuickTrade)
             {
-                validationProvider.AddMapping("AllocationKey", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("PositionBuildUp", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("Amount", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("MarketPrice", priceBidAsk, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping(TradeLogicBase.InstrumentDescriptor, buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("ExpirationCut", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("Barrier", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("LowerBarrier", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("PutCallType", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("Strike", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("UpperBarrier", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("ExpiryDate", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("CashSettled", buttonOK, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
+                validationProvider.AddMapping("AllocationKey", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("PositionBuildUp", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("Amount", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("MarketPrice", priceBidAsk, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping(TradeLogic.PropertyNameInstrument, buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("ExpirationCut", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("Barrier", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("LowerBarrier", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("PutCallType", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("Strike", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("UpperBarrier", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("ExpiryDate", buttonOK, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("CashSettled", buttonOK, ErrorIconAlignment.MiddleLeft);
             }
             else
             {
-                validationProvider.AddMapping("OrderType", orderTypeSelector, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);            
-                validationProvider.AddMapping("OrderDuration", orderDurationSelector, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("OrderPrice", priceUpDownOrderPrice, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("AllocationKey", buttonOKOrder, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("PositionBuildUp", buttonOKOrder, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("Amount", buttonOKOrder, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping("MarketPrice", priceBidAskOrder, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
-                validationProvider.AddMapping(TradeLogicBase.InstrumentDescriptor, buttonOKOrder, ErrorIconAlignment.MiddleLeft, ColorType.ValidationError);
+                validationProvider.AddMapping("OrderType", orderTypeSelector, ErrorIconAlignment.MiddleLeft);            
+                validationProvider.AddMapping("OrderDuration", orderDurationSelector, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("OrderPrice", priceUpDownOrderPrice, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("AllocationKey", buttonOKOrder, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("PositionBuildUp", buttonOKOrder, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("Amount", buttonOKOrder, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping("MarketPrice", priceBidAskOrder, ErrorIconAlignment.MiddleLeft);
+                validationProvider.AddMapping(TradeLogic.PropertyNameInstrument, buttonOKOrder, ErrorIconAlignment.MiddleLeft);
             }
         }
 
@@ -778,8 +778,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             side = Util.MarketSideFromBuySell(Parameters.BuySell);
             tradingState = _tradeLogic.IsTradingEnabled ? TradingState.On : TradingState.Off;
             formatFlags = PriceAid.GetFormatFlagsFromInstrumentData(_tradeLogic.Instrument);
-            UIHelper.UpdatePriceControlData(priceBidAsk, side, price, priceMovement, _tradeLogic.PriceAttributes, _tradeLogic.Instrument, formatFlags, tradingState, 0, _tradeLogic.Instrument != null, AggregationLevel.BestMarket);
-            UIHelper.UpdatePriceControlData(priceBidAskOrder, side, price, priceMovement, _tradeLogic.PriceAttributes, _tradeLogic.Instrument, formatFlags, tradingState, 0, _tradeLogic.Instrument != null, AggregationLevel.BestMarket);
+            UIHelper.UpdatePriceControlData(priceBidAsk, side, price, priceMovement, _tradeLogic.PriceAttributes, _tradeLogic.Instrument, formatFlags, tradingState, 0, _tradeLogic.Instrument != null);
+            UIHelper.UpdatePriceControlData(priceBidAskOrder, side, price, priceMovement, _tradeLogic.PriceAttributes, _tradeLogic.Instrument, formatFlags, tradingState, 0, _tradeLogic.Instrument != null);
 
             // The slippage control gets the dealer bid and whether both Market and Limit are
             // supported.
@@ -1219,7 +1219,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             switch (e.MessageType)
             {
-                case MessageType.Information:
+                case MessageType.Info:
                     icon = ShellMessageIcon.Information;
                     break;
 

@@ -14,15 +14,14 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.InformationDetails;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.Utils.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.ExchangeRates;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.Utils;
-using IPersistedDataGetter = Dalneza.FrontEnd.Utils.Persistence.IPersistedDataGetter;
-using IPersistedDataSetter = Dalneza.FrontEnd.Utils.Persistence.IPersistedDataSetter;
+using IPersistedDataGetter = Dalneza.FrontEnd.ClientStation.IPersistedDataGetter;
+using IPersistedDataSetter = Dalneza.FrontEnd.ClientStation.IPersistedDataSetter;
 using System.Collections.Generic;
 
 #endregion
@@ -30,6 +29,7 @@ using System.Collections.Generic;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
+    using MessageType = UserMessageType;
     /// <summary>
     /// Summary description for ClosePosition.
     /// </summary>
@@ -334,7 +334,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 validationProvider.AddMapping("MarketPrice", priceBidAsk);
                 validationProvider.AddMapping("", buttonOK);
                 validationProvider.AddMapping("ExpirationCut", buttonOK);
-                validationProvider.AddMapping(nameof(_tradeLogic.Barrier), buttonOK);
+                validationProvider.AddMapping("Barrier", buttonOK);
                 validationProvider.AddMapping(nameof(_tradeLogic.LowerBarrier), buttonOK);
                 validationProvider.AddMapping(nameof(_tradeLogic.PutCallType), buttonOK);
                 validationProvider.AddMapping(nameof(_tradeLogic.Strike), buttonOK);
@@ -572,7 +572,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 {
                     var spot = PriceHelper.GetTradePrice(_buySell, _tradeLogic.SpotBid, _tradeLogic.SpotAsk);
                     var forwardSwap = PriceHelper.GetTradePrice(_buySell, _tradeLogic.SwapBid, _tradeLogic.SwapAsk);
-                    var underlyingInstrument = this.Shell.Instruments.GetInstrument(_tradeLogic.Instrument, InstrumentTypes.Spot);
+                    var underlyingInstrument = this.Shell.Instruments.GetInstrument(_tradeLogic.Instrument.Symbol, InstrumentTypes.Spot);
 
                     textBoxForwardSpot.Text = Formatting.FormatMarketPrice((double)spot, underlyingInstrument, false);
                     textBoxForwardSwap.Text = Formatting.FormatMarketPrice((double)forwardSwap, _tradeLogic.Instrument, false);
@@ -589,8 +589,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 // update the info control
                 this.infoDetails.SetBidAskMarketPriceText("BidAsk", _tradeLogic.Instrument,
-                _tradeLogic.DealerBidPrice, _tradeLogic.DealerBidPriceType.PriceTypeToPriceValidity(),
-                _tradeLogic.DealerAskPrice, _tradeLogic.DealerAskPriceType.PriceTypeToPriceValidity(),
+                _tradeLogic.DealerBidPrice, PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerBidPriceType),
+                _tradeLogic.DealerAskPrice, PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerAskPriceType),
                 _tradeLogic.IsDmaPrice);
 
                 // No-touch options show their expiry date in the value-date row. The row is hidden
@@ -601,8 +601,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     DateTimeFormatType.DateShortYearMonthAndDay);
 
                 this.infoDetailsOrder.SetBidAskMarketPriceText("BidAsk", _tradeLogic.Instrument,
-                _tradeLogic.DealerBidPrice, _tradeLogic.DealerBidPriceType.PriceTypeToPriceValidity(),
-                _tradeLogic.DealerAskPrice, _tradeLogic.DealerAskPriceType.PriceTypeToPriceValidity(),
+                _tradeLogic.DealerBidPrice, PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerBidPriceType),
+                _tradeLogic.DealerAskPrice, PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerAskPriceType),
                 _tradeLogic.IsDmaPrice);
 
                 this.infoDetailsOrder.SetExchangeLocalDateTimeTextAndTooltip("ValueDate",
@@ -620,7 +620,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             var side = Util.MarketSideFromBuySell(_buySell);
 
             TradingState state = _tradeLogic.IsTradingEnabled ? TradingState.Tradable : TradingState.NonTradable;
-            var priceFormat = _tradeLogic.Instrument.GetFormatFlagsFromInstrumentData();
+            var priceFormat = PriceAid.GetFormatFlagsFromInstrumentData(_tradeLogic.Instrument);
 
             UIHelper.UpdatePriceControlData(priceBidAsk, side, selectedPrice,
                 priceMovement, _tradeLogic.PriceAttributes, _tradeLogic.Instrument, priceFormat, state,
@@ -1994,13 +1994,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             MessageType messageType = MessageType.None;
             switch (e.MessageType)
             {
-                case UserMessageType.Information:
+                case Dalneza.FrontEnd.ClientStation.MessageType.Info:
                     messageType = MessageType.Information;
                     break;
-                case UserMessageType.Warning:
+                case Dalneza.FrontEnd.ClientStation.MessageType.Warning:
                     messageType = MessageType.Warning;
                     break;
-                case UserMessageType.Error:
+                case Dalneza.FrontEnd.ClientStation.MessageType.Error:
                     messageType = MessageType.Error;
                     break;
             }

@@ -5,12 +5,10 @@ using System.ComponentModel;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.ClientStation.Com;
 using Dalneza.FrontEnd.ClientStation.UI;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.InformationDetails;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.FrontEnd.ClientStation.Controls.ToolTips;
 using Dalneza.FrontEnd.ClientStation.Properties;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
@@ -139,7 +137,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private Button buttonEnable;
 
         public ForexOrders()
-            : this(new ForexOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), null),
+            : this(new ForexOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), (ISynchronizeInvoke)null),
                    new PositionCacheHelper(),
                    ClientStation.Log,
                    new NetOrdersAlerter(ClientStation.Services, true),

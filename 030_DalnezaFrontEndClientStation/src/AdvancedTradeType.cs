@@ -14,5 +14,15 @@ namespace Dalneza.FrontEnd.ClientStation
     SellMarket = 6,
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
+
+    // Further members the callers use: the stop and breakout order prices of the closing windows.
+    StopBuy = 9,
+    StopLossBuy = 10,
+    StopSell = 11,
+    StopLossSell = 12,
+    OrderTrade = 13,
+    StopBreakout = 14,
+    StopLoss = 15,
+    LimitBreakout = 16,
   }
 }

@@ -314,6 +314,17 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None = Normal,
         FlatPrice = Normal,
-        Manual = Normal
+        Manual = Normal,
+        Off = Normal,
+
+        /// <summary>
+        /// The forex ticket's names: trailing from the first price of the stop keeps the price
+        /// fixed and sets the distance (Absolute); trailing from the execution report sets the
+        /// price from the distance (Distance).
+        /// </summary>
+        FirstPriceOfStop = DistanceOnly,
+        Absolute = DistanceOnly,
+        ExecutionReport = PriceOnly,
+        Distance = PriceOnly
     }
 }

@@ -5,6 +5,13 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum TradeMode
     {
-        None,Advanced, Orders
+        None,Advanced, Orders,
+
+        // Further names the callers use: a market trade is the Advanced mode, an order the Orders mode.
+        QuickTrade = Advanced,
+        SingleInstrumentSimpleNoTimeout = Advanced,
+        Order = Orders,
+        PlaceOrder = Orders,
+        SingleInstrumentWithPreviewNoTimeout = Orders
     }
 }

@@ -13,6 +13,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
         /// <summary>
         /// Show the number of the Bid/Ask Premium.
         /// </summary>
-        Premium
+        Premium,
+        /// <summary>
+        /// Show the Bid/Ask Price as a percentage.
+        /// </summary>
+        Percent
     }
 }

@@ -2,13 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.Mits2.Common;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 {
-    using Dalneza.FrontEnd.ClientStation.API;
 
     /// <summary>
     /// One options-board tile: bid and ask for a single contract, the previous value of each for

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalneza.FrontEnd.ClientStation.UI;
-using Dalneza.FrontEnd.UtilsAndStructs;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.ForexOptionsBoard;

@@ -1,4 +1,4 @@
-using Dalneza.FrontEnd.ClientStation.Controls.CheckedListBoxSelectAll;
+using static Dalneza.FrontEnd.ClientStation.Controls.CheckedListBoxSelectAll;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 {
