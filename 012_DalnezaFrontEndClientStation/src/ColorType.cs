@@ -287,6 +287,9 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
 
+		/// <summary>The standard background of a control (a plain text box)</summary>
+		Default = Control,
+
 		/// <summary>Background of display-only fields and of fields not yet updated</summary>
 		Static = ReadOnlyTextBoxBack,
 		Status_NotUpdated_Background = ReadOnlyTextBoxBack,

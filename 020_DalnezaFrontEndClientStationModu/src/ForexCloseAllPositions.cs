@@ -1219,7 +1219,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             switch (e.MessageType)
             {
-                case MessageType.Info:
+                case MessageType.Information:
                     icon = ShellMessageIcon.Information;
                     break;
 

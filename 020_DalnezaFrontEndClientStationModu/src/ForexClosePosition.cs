@@ -1994,7 +1994,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             MessageType messageType = MessageType.None;
             switch (e.MessageType)
             {
-                case Dalneza.FrontEnd.ClientStation.MessageType.Info:
+                case Dalneza.FrontEnd.ClientStation.MessageType.Information:
                     messageType = MessageType.Information;
                     break;
                 case Dalneza.FrontEnd.ClientStation.MessageType.Warning:

@@ -15,14 +15,26 @@ namespace Dalneza.FrontEnd.ClientStation
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
 
-    // Further members the callers use: the stop and breakout order prices of the closing windows.
-    StopBuy = 9,
-    StopLossBuy = 10,
-    StopSell = 11,
-    StopLossSell = 12,
-    OrderTrade = 13,
-    StopBreakout = 14,
-    StopLoss = 15,
-    LimitBreakout = 16,
+    // Names the callers use: the trade at the other side's price, joining a side, the order on the own side.
+    BuyAtOffer = BuyOffer,
+    SellAtBid = SellBid,
+    BuyAtOfferJoin = JoinOffer,
+    SellAtBidJoin = JoinBid,
+    BuyOrder = JoinBid,
+    SellOrder = JoinOffer,
+    ImOverBid = BuyOffer,
+    Behind = JoinBid,
+    ImUnderAsk = SellBid,
+    Around = JoinOffer,
+
+    // Names the forex close windows use for the trades that close at the market: at the other side's price or at market.
+    OrderTrade = BuyOffer,
+    StopBreakout = BuyMarket,
+    StopLoss = SellBid,
+    LimitBreakout = SellMarket,
+    StopBuy = BuyOffer,
+    StopLossBuy = BuyMarket,
+    StopSell = SellBid,
+    StopLossSell = SellMarket,
   }
 }

@@ -315,16 +315,25 @@ namespace Dalneza.FrontEnd.ClientStation
         None = Normal,
         FlatPrice = Normal,
         Manual = Normal,
-        Off = Normal,
+        Closed = Normal,
 
         /// <summary>
-        /// The forex ticket's names: trailing from the first price of the stop keeps the price
-        /// fixed and sets the distance (Absolute); trailing from the execution report sets the
-        /// price from the distance (Distance).
+        /// Names the callers use: the order price follows the distance (MaximizeDistance, shown from the
+        /// controls), or the distance follows the order price (MinimizeDistance).
         /// </summary>
+        FromControls = DistanceOnly,
+        MaximizeDistance = DistanceOnly,
+        Distance = PriceOnly,
+        MinimizeDistance = PriceOnly,
+
+        /// <summary>
+        /// The forex ticket's names: off, trailing from the first price of the stop (the order
+        /// price is derived, as in Absolute), trailing from the execution report (the distance is
+        /// derived).
+        /// </summary>
+        Off = Normal,
         FirstPriceOfStop = DistanceOnly,
         Absolute = DistanceOnly,
-        ExecutionReport = PriceOnly,
-        Distance = PriceOnly
+        ExecutionReport = PriceOnly
     }
 }

@@ -6,11 +6,11 @@ namespace Dalneza.FrontEnd.ClientStation
     public enum TradeMode
     {
         None,Advanced, Orders,
+        Trade = Advanced, Order = Orders,
 
-        // Further names the callers use: a market trade is the Advanced mode, an order the Orders mode.
+        // Further names the forex windows use: a market trade is the Advanced mode, an order the Orders mode.
         QuickTrade = Advanced,
         SingleInstrumentSimpleNoTimeout = Advanced,
-        Order = Orders,
         PlaceOrder = Orders,
         SingleInstrumentWithPreviewNoTimeout = Orders
     }
