@@ -78,7 +78,7 @@ namespace Dalneza.Mits2.Server
 			lock (_trades)
 			{
 				foreach (var trade in _trades)
-					SendTrade(trade.Key, new TradeData(trade.Value), TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					SendTrade(trade.Key, new TradeData(trade.Value), PriceState(trade.Value), RejectReason.Accepted);
 			}
 			PushPrices();
 		}

@@ -73,7 +73,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Valid = Tradable,
         RealTime = Tradable,
         Realtime = Tradable,
-        Streaming = Stream,
+        Streaming = Tradable,
         Stale = OldIndicative,
         Delayed = OldIndicative,
         NotAvailable = NoAccess,

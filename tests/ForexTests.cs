@@ -1,0 +1,63 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>The forex modules (part 020): the FX ticket, the orders window and the close windows against the server stand-in.</summary>
+    [Collection("WinForms")]
+    public class ForexTests : IClassFixture<TradeModuleHost>
+    {
+        private readonly TradeModuleHost host;
+
+        public ForexTests(TradeModuleHost host)
+        {
+            this.host = host;
+        }
+
+        private const string Account = "1001/EUR";
+        private const string Symbol = "EURUSD";
+
+        private static ModuleParameters Parameters(double amount)
+        {
+            var parameters = new ModuleParameters { Account = Account, Amount = amount };
+            parameters.Instruments.Add(new Instrument(Symbol, InstrumentTypes.ForexSpot, false));
+            return parameters;
+        }
+
+        private double Net()
+        {
+            return host.NetAmount(Account, Symbol, InstrumentTypes.ForexSpot);
+        }
+
+        /// <summary>Opens the FX ticket and buys the amount at the ask with its price button.</summary>
+        private ForexAdvancedTrade Buy(double amount)
+        {
+            var ticket = host.Open<ForexAdvancedTrade>("Trade.Forex.AdvancedTrade", Parameters(amount));
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy) && logic.CanQuickTrade(BuySellType.Sell)), "tradable prices");
+            double before = Net();
+            host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before + amount, "the buy");
+            return ticket;
+        }
+
+        [Fact]
+        public void TicketBuysAtTheAskAndSellsAtTheBid()
+        {
+            double before = Net();
+            var ticket = Buy(10000);
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the ticket to be ready again");
+            host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before, "the sell");
+            Assert.Empty(host.Messages);
+        }
+    }
+}
