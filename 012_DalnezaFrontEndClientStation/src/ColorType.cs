@@ -294,5 +294,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		BackgroundPanel = Window,
 		/// <summary>Background of a tile's information box (SummerTile)</summary>
 		Temp = WindowColor + 1,
+		/// <summary>The standard background of a control (a plain text box)</summary>
+		Default = Control,
+
+		/// <summary>Background of display-only fields and of fields not yet updated</summary>
+		Static = ReadOnlyTextBoxBack,
+		Status_NotUpdated_Background = ReadOnlyTextBoxBack,
 	}
 }
