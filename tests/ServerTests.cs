@@ -11,12 +11,12 @@ using Xunit;
 namespace Dalneza.Tests
 {
 	/// <summary>
-	/// The one server stand-in of the test classes that log in to it. Those classes share this
-	/// collection, so xunit runs them one after the other.
+	/// The one server stand-in of the test classes that log in to it. Those classes share one
+	/// collection with the form tests (which trade on it too), so xunit runs them one after the other.
 	/// </summary>
 	internal static class StandIn
 	{
-		public const string Collection = "Server stand-in";
+		public const string Collection = "WinForms";
 
 		public static readonly Lazy<Server> Started = new Lazy<Server>(() =>
 		{
