@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
@@ -98,7 +99,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         {
             if (_gridView.PaddingColumnVisible)
             {
-                int width = _dataGridView.Columns.GetColumnsWidth(DataGridViewElementStates.Visible);
+                // Summed from the columns: Mono's GetColumnsWidth leaves out columns shown after being hidden.
+                int width = _dataGridView.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Sum(c => c.Width);
                 // The total includes this column's own width when it is visible, so it is removed
                 // to leave only the other columns.
                 width -= Width; // The other columns size has already been recalculated
