@@ -28,7 +28,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         MRUItem = 18,
         MRUList = 19,
         Menu = 20,
-        ModuleItemDiag = 21,
+        ModuleItemDiag = ASP,
         MruWorkspace = 22,
         ReiteratedMenuItem = 23,
         SystemMenuItem = 24,
