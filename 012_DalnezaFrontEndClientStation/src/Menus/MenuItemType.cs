@@ -22,7 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         CheckButtonsFlow = 12,
         Command = 13,
         CommandButtonsFlow = 14,
-        FileMruItem = 15,
+        FileMruItem = MruWorkspace,
         Label = 16,
         MRU = 17,
         MRUItem = 18,
@@ -31,6 +31,6 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         ModuleItemDiag = ASP,
         MruWorkspace = 22,
         ReiteratedMenuItem = 23,
-        SystemMenuItem = 24,
+        SystemMenuItem = Label,
     }
 }
