@@ -735,9 +735,9 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 userObjects = NativeMethods.GetGuiResources(Process.GetCurrentProcess().Handle, NativeMethods.GR_USEROBJECTS);
             }
-            catch (DllNotFoundException)
+            catch (TypeLoadException)
             {
-                // No window manager object count on this platform.
+                // No window manager object count on this platform (no library or no such entry).
                 return;
             }
 
