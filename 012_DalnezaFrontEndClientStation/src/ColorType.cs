@@ -286,5 +286,13 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		// Names the callers use.
+		ReadOnlyField = ReadOnlyBackground,
+		TextBoxBackgroundReadOnly = ReadOnlyBackground,
+		MainWindow = Window,
+		BackgroundPanel = Window,
+		/// <summary>Background of a tile's information box (SummerTile)</summary>
+		Temp = WindowColor + 1,
 	}
 }

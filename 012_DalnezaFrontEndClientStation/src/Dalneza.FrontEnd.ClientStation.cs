@@ -1337,6 +1337,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Names the callers use.
 		Compact = SingleLine,
+		Full = DoubleLine,
+		Normal = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>
