@@ -714,7 +714,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             Rectangle bounds, GridViewStyle style, int imageMargin, Image imageToRender,
             bool drawText, bool drawImage, bool measureText, bool measureImage)
         {
-            Color foreColor = style.ForeColor;
+            // An unset (Empty) fore colour draws black, as the Windows text renderer takes it; Mono
+            // would draw it fully transparent.
+            Color foreColor = style.ForeColor.IsEmpty ? Color.Black : style.ForeColor;
             var imageAlignment = (DataGridViewContentAlignment)style.GetProperty(GridViewStyle.StyleProperty.ImageAlignment);
             DataGridViewContentAlignment alignment = style.Alignment;
 
