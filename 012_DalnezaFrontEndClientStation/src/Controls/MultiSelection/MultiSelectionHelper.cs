@@ -164,6 +164,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 
         public void OnAfterSelect(TreeViewEventArgs e, Keys modifierKeys)
         {
+            // Clearing SelectedNode (as OnMouseDown does) selects nothing: Mono still raises
+            // AfterSelect for it, with no node.
+            if (e.Node == null)
+                return;
             bool isCtrlKeyDown = (modifierKeys == Keys.Control);
             bool isShiftKeyDown = (modifierKeys == Keys.Shift);
 
