@@ -24,5 +24,24 @@ namespace Dalneza.FrontEnd.ClientStation
     LimitSell = 10,
     StopBuy = 11,
     StopSell = 12,
+    // Names the callers use: the trade at the other side's price, joining a side, the order on the own side.
+    BuyAtOffer = BuyOffer,
+    SellAtBid = SellBid,
+    BuyAtOfferJoin = JoinOffer,
+    SellAtBidJoin = JoinBid,
+    BuyOrder = JoinBid,
+    SellOrder = JoinOffer,
+    ImOverBid = BuyOffer,
+    Behind = JoinBid,
+    ImUnderAsk = SellBid,
+    Around = JoinOffer,
+
+    // Names the forex close windows use for the trades that close at the market: at the other side's price or at market.
+    OrderTrade = BuyOffer,
+    StopBreakout = BuyMarket,
+    StopLoss = SellBid,
+    LimitBreakout = SellMarket,
+    StopLossBuy = BuyMarket,
+    StopLossSell = SellMarket,
   }
 }
