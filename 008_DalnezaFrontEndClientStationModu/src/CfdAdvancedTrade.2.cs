@@ -67,8 +67,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 _tradeLogicOrders.IsTradingEnabled = Shell.IsTradingEnabled;
                 _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
                 _tradeLogicOrders.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
-                _tradeLogic.TradeMode = TradeMode.AdvancedTrade;
-                _tradeLogicOrders.TradeMode = TradeMode.Order;
+                _tradeLogic.TradeMode = TradeMode.Advanced;
+                _tradeLogicOrders.TradeMode = TradeMode.Orders;
                 _tradeLogicOrders.TrailingStopMode = _moduleProperties.OrderTrailingStopMode;
                 // The trade feed of the advanced trade logic is needed only while the information
                 // panel is visible and expanded.
@@ -548,7 +548,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void NetOrdersAlerter_UserError(object sender, ErrorMessageEventArgs e)
         {
-            ShellShowMessage(e.Message, LogLevel.Warning);
+            ShellShowMessage(e.Message, UserMessageType.Warning);
         }
 
         protected override void OnLayout(LayoutEventArgs e)

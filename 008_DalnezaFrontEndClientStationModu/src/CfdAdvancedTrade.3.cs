@@ -1,24 +1,62 @@
-using Dalneza.Common.Resources;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Controls.MarketDepth;
-using Dalneza.FrontEnd.ClientStation.Controls.Utils;
-using Dalneza.FrontEnd.ClientStation.Exceptions;
-using Dalneza.FrontEnd.ClientStation.Graphing;
-using Dalneza.FrontEnd.ClientStation.Infrastructure;
-using Dalneza.FrontEnd.ClientStation.Infrastructure.Notifications;
-using Dalneza.FrontEnd.ClientStation.KeyboardInterceptor;
-using Dalneza.FrontEnd.ClientStation.Modules.Properties;
+using static Dalneza.FrontEnd.ClientStation.Controls.MarketDepth;
 using Dalneza.FrontEnd.ClientStation.Prices;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaFrontEndUtils.Ipc;
-using ObmeTor;
 using System;
 using System.Linq;
 using System.Windows.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules {
     public partial class CfdAdvancedTrade : ModulePlugIn {
+        /// <summary>
+        /// Keeps the trading panel, the module properties and the net orders subscription in step
+        /// with the quick-trade logic.
+        /// </summary>
+        private void TradeLogic_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
+            switch (e.PropertyName) {
+                case "Instrument":
+                case "Account":
+                    _moduleProperties.Account = _tradeLogic.Account;
+                    instrumentSelector.SetSelectedInstrumentData(_tradeLogic.Instrument);
+                    // Net orders are followed for the instrument and account both panels share.
+                    _netOrdersAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+                    ResetInformationPanel();
+                    UpdateOptionalPanels();
+                    UpdateExtraInformation();
+                    UpdateCostLabels();
+                    UpdateButtonTooltips();
+                    break;
+                case "Amount":
+                    _moduleProperties.Amount = _tradeLogic.Amount;
+                    amountAdv.Maximum = _tradeLogic.MaxAmount;
+                    amountAdv.Amount = _tradeLogic.Amount;
+                    UpdateButtonTooltips();
+                    break;
+                case "OrderDuration":
+                    _moduleProperties.AdvancedTradeOrderDuration = _tradeLogic.OrderDuration.Duration;
+                    break;
+                case "AllocationKey":
+                    allocationKeySelector.SelectedAllocationKey = _tradeLogic.AllocationKey;
+                    allocationKeySelector.CheckboxPositionBuildupEnabled = _tradeLogic.AllocationKey != null;
+                    break;
+                case "NetPosition":
+                    textBoxNetPosition.Text = _tradeLogic.NetPosition == null ? string.Empty : Formatting.FormatAmount(_tradeLogic.NetPosition.Overall);
+                    amountAdv.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+                    amountAdv.ToCoverAmount = (_currentNetOrders?.ToCover ?? double.NaN) + (_tradeLogic.NetPosition?.Overall ?? double.NaN);
+                    break;
+                case "UseMaxSlippage":
+                case "MaxSlippageFormat":
+                case "MaxSlippageValue":
+                    _moduleProperties.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+                    _moduleProperties.MaxSlippageFormat = _tradeLogic.MaxSlippageFormat;
+                    _moduleProperties.MaxSlippageValue = _tradeLogic.MaxSlippageValue;
+                    maxSlippage.UseMaxSlippage = _tradeLogic.UseMaxSlippage;
+                    maxSlippage.SetFormatAndValue(_tradeLogic.MaxSlippageFormat, _tradeLogic.MaxSlippageValue);
+                    break;
+            }
+        }
+
         private void HandleAllocationKeyNotification(AllocationKeyInfo allocationKey) {
             if (allocationKey == null) { return; }
             SelectAllocationKey(allocationKey);
@@ -147,13 +185,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         private void ShowUserMessage(MessageEventArgs e) {
             int notificationCode = -1;
             switch (e.MessageType) {
-                case MessageType.Error:
+                case MessageType.Info:
                     notificationCode = 306;
                     break;
                 case MessageType.Warning:
                     notificationCode = 305;
                     break;
-                case MessageType.Validation:
+                case MessageType.Error:
                     notificationCode = 304;
                     break;
             }
@@ -184,12 +222,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             // range. For example, with a maximum of 100 and a level-2 price of 150, the maximum
             // becomes 150 first, then the price is set.
             if (priceUpDownStopLimit.Maximum < _tradeLogicOrders.PriceLevel2) {
-                priceUpDownStopLimit.Maximum = (decimal)_tradeLogicOrders.PriceLevel2;
+                priceUpDownStopLimit.Maximum = _tradeLogicOrders.PriceLevel2;
             }
             // The price is assigned only when it differs, which avoids needless change
             // notifications.
-            if (priceUpDownStopLimit.Price != (decimal)_tradeLogicOrders.PriceLevel2) {
-                priceUpDownStopLimit.Price = (decimal)_tradeLogicOrders.PriceLevel2;
+            if (priceUpDownStopLimit.Price != _tradeLogicOrders.PriceLevel2) {
+                priceUpDownStopLimit.Price = _tradeLogicOrders.PriceLevel2;
             }
             buySellSelector.BuySell = _tradeLogicOrders.BuySell;
             if (_tradeLogicOrders.Instrument != null) {
@@ -209,8 +247,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         }
 
         private void UpdateAllocationPreviewMenu() {
-            bool hasBuyPreview = _tradeLogic.CanQuickTrade(BuySellType.BuyTrade) || _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.AdvancedBuyTrade);
-            bool hasSellPreview = _tradeLogic.CanQuickTrade(BuySellType.SellTrade) || _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.AdvancedSellTrade);
+            bool hasBuyPreview = _tradeLogic.CanQuickTrade(BuySellType.BuyTrade) || _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinBid);
+            bool hasSellPreview = _tradeLogic.CanQuickTrade(BuySellType.SellTrade) || _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinOffer);
 
             // Bit 1 marks a buy preview and bit 2 a sell preview. The preview items are rebuilt
             // only when this pair changes, so repeated price ticks do not clear and refill the
@@ -235,18 +273,18 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             // Without trade logic, both price buttons are reset rather than left showing stale
             // prices.
             if (_tradeLogic != null) {
-                UIHelper.UpdatePriceControlTexts(priceBid, includePrice: true, side: BuySellType.SellTrade,
-                quickTradeHasDirectTradePrice: _tradeLogic.CanQuickTrade(BuySellType.SellTrade), supportsDirectTrade: _tradeLogic.SupportsDirectTrade(BuySellType.SellTrade),
-                    useMaxSlippage: _tradeLogic.UseMaxSlippage, estimatedSellPrice: _tradeLogic.MaxSlippageAdvancedTradeSellPrice, instrument: _tradeLogic.Instrument,
-                        hasAdvOrderTradePrice: _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.SellTrade)),
-                        isQuickTradeEnabled: _tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade,
-                        enableMaxSlippage: _tradeLogic.EnableMaxSlippage, isDmaPrice: _tradeLogic.IsDmaPrice, dmaPriceStartsWithA: false);
-                UIHelper.UpdatePriceControlTexts(priceAsk, includePrice: true, side: BuySellType.BuyTrade,
-                    quickTradeHasDirectTradePrice: _tradeLogic.CanQuickTrade(BuySellType.BuyTrade), supportsDirectTrade: _tradeLogic.SupportsDirectTrade(BuySellType.BuyTrade),
-                    useMaxSlippage: _tradeLogic.UseMaxSlippage, estimatedSellPrice: _tradeLogic.MaxSlippageAdvancedTradeBuyPrice, instrument: _tradeLogic.Instrument,
-                        hasAdvOrderTradePrice: _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.BuyTrade)),
-                        isQuickTradeEnabled: _tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade,
-                        enableMaxSlippage: _tradeLogic.EnableMaxSlippage, isDmaPrice: _tradeLogic.IsDmaPrice, dmaPriceStartsWithA: false);
+                UIHelper.UpdatePriceControlTexts(priceBid, usePriceButton: true, buySell: BuySellType.SellTrade,
+                canTrade: _tradeLogic.CanQuickTrade(BuySellType.SellTrade), useDirectTrade: _tradeLogic.SupportsDirectTrade(BuySellType.SellTrade),
+                    useLimitOrder: _tradeLogic.UseMaxSlippage, orderPrice: _tradeLogic.MaxSlippageAdvancedTradeSellPrice, instrument: _tradeLogic.Instrument,
+                        hasOrderPrice: _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.SellTrade)),
+                        canChangeEnable: _tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade,
+                        enableMaxSlippage: _tradeLogic.EnableMaxSlippage, isDmaPrice: _tradeLogic.IsDmaPrice);
+                UIHelper.UpdatePriceControlTexts(priceAsk, usePriceButton: true, buySell: BuySellType.BuyTrade,
+                    canTrade: _tradeLogic.CanQuickTrade(BuySellType.BuyTrade), useDirectTrade: _tradeLogic.SupportsDirectTrade(BuySellType.BuyTrade),
+                    useLimitOrder: _tradeLogic.UseMaxSlippage, orderPrice: _tradeLogic.MaxSlippageAdvancedTradeBuyPrice, instrument: _tradeLogic.Instrument,
+                        hasOrderPrice: _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.BuyTrade)),
+                        canChangeEnable: _tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade,
+                        enableMaxSlippage: _tradeLogic.EnableMaxSlippage, isDmaPrice: _tradeLogic.IsDmaPrice);
             }
             else {
                 UIHelper.ResetPriceControlTexts(priceBid);
@@ -260,10 +298,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 // tooltip. The estimated price is NaN unless the estimated CFD price is in use.
                 string toolInfoBuy = UIHelper.QuickTradeButtonToolTip(BuySellType.BuyTrade, _tradeLogic.CanQuickTrade(BuySellType.BuyTrade), _tradeLogic.Instrument,
                     _tradeLogic.CanDirectTrade(BuySellType.BuyTrade) ? null : _tradeLogic.GetAdvancedOrderTradeOrderParameters(_tradeLogic.CurrentQuickTrade(BuySellType.BuyTrade)),
-                    isQuickTradeEnabled: false, showInvertedTooltip: false, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.MaxSlippageAdvancedTradeBuyPrice : double.NaN, isDmaPrice: _tradeLogic.IsDmaPrice);
+                    canLaunchTradeTicket: false, supportsRequestQuote: false, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.MaxSlippageAdvancedTradeBuyPrice : double.NaN, isDmaPrice: _tradeLogic.IsDmaPrice);
                 string toolInfoSell = UIHelper.QuickTradeButtonToolTip(BuySellType.SellTrade, _tradeLogic.CanQuickTrade(BuySellType.SellTrade), _tradeLogic.Instrument,
                         _tradeLogic.CanDirectTrade(BuySellType.SellTrade) ? null : _tradeLogic.GetAdvancedOrderTradeOrderParameters(_tradeLogic.CurrentQuickTrade(BuySellType.SellTrade)), 
-                        isQuickTradeEnabled: false, showInvertedTooltip: false, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.MaxSlippageAdvancedTradeSellPrice : double.NaN, isDmaPrice: _tradeLogic.IsDmaPrice);
+                        canLaunchTradeTicket: false, supportsRequestQuote: false, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.MaxSlippageAdvancedTradeSellPrice : double.NaN, isDmaPrice: _tradeLogic.IsDmaPrice);
                 // The same source-attribution text is appended to both the buy and the sell
                 // tooltip.
                 string sourceAttribDescr = UIHelper.GetSourceAttributionDescriptionTooltip(_tradeLogic.DisplayExchangeId, true);
@@ -276,11 +314,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 priceAsk.PriceButtonTooltip = toolInfoBuy;
                 priceBid.PriceButtonTooltip = toolInfoSell;
 
-                OrderParameters advBuyOrderParameters = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.AdvancedBuyTrade);
+                OrderParameters advBuyOrderParameters = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.JoinBid);
                 ModuleSetToolTip(buttonJoinBid, string.Format(System.Globalization.CultureInfo.CurrentCulture, 
                     ClientStation.Strings.TooltipJoinBidButtonDuration1, StringHelper.GetString(advBuyOrderParameters.OrderDuration.Duration, advBuyOrderParameters.OrderDuration.ExpiryDate, true)));
 
-                OrderParameters advSellOrderParameters = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.AdvancedSellTrade);
+                OrderParameters advSellOrderParameters = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.JoinOffer);
                 ModuleSetToolTip(buttonJoinOffer, string.Format(System.Globalization.CultureInfo.CurrentCulture,
                     ClientStation.Strings.TooltipJoinOfferButtonDuration1, StringHelper.GetString(advSellOrderParameters.OrderDuration.Duration, advSellOrderParameters.OrderDuration.ExpiryDate, true)));
             }
@@ -339,12 +377,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 _moduleProperties.Instrument = instrument;
 
                 // Market depth is shown only for plain CFD instruments.
-                bool showMarketDepth = instrument.Type == InstrumentType.CFD;
+                bool showMarketDepth = instrument.Type == InstrumentTypes.Cfd;
                 ShowPanel(panelMarketDepth, showMarketDepth);
 
                 // For commodity contracts the information panel is forced visible, but it is never
                 // hidden here for other types.
-                if (instrument.Type == InstrumentType.CfdCommodityContract) {
+                if (instrument.Type == InstrumentTypes.Commodity) {
                     panelCfdCommodity.Visible = true;
                     ShowPanel(panelInformation, true);
                 }
@@ -446,10 +484,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             priceUpDownOrderPrice.Enabled = _tradeLogicOrders.OrderType != OrderType.MarketOrder;
 
             // update order price or distance
-            bool showOrderPriceTextBox = trailingStopOrder && _tradeLogicOrders.TrailingStopMode == TrailingStopMode.Distance;
+            bool showOrderPriceTextBox = trailingStopOrder && _tradeLogicOrders.TrailingStopMode == TrailingStopMode.DistanceOnly;
             textBoxOrderPrice.Visible = showOrderPriceTextBox;
             priceUpDownOrderPrice.Visible = !showOrderPriceTextBox;
-            showOrderPriceTextBox = trailingStopOrder && _tradeLogicOrders.TrailingStopMode == TrailingStopMode.Price;
+            showOrderPriceTextBox = trailingStopOrder && _tradeLogicOrders.TrailingStopMode == TrailingStopMode.PriceOnly;
             textBoxOrderPriceDistance.Visible = showOrderPriceTextBox;
             priceUpDownOrderPriceDistance.Visible = !showOrderPriceTextBox;
             labelOrderPriceDistance.Visible = true;
@@ -545,8 +583,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 panelTradeSummary.Text = "";
             }
             else {
-                HelperTypes.PriceValidity bidPriceValidity = PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerBidPriceType);
-                HelperTypes.PriceValidity askPriceValidity = PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerAskPriceType);
+                PriceValidity bidPriceValidity = PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerBidPriceType);
+                PriceValidity askPriceValidity = PriceAid.PriceTypeToPriceValidity(_tradeLogic.DealerAskPriceType);
 
                 TradeLogicHelper.PopulateEstimatedCost(textBoxCostBid, null, _tradeLogic, _tradeLogic.CostSell, _tradeLogic.DealerBidPriceType);
                 TradeLogicHelper.PopulateEstimatedCost(textBoxCostOffer, null, _tradeLogic, _tradeLogic.CostBuy, _tradeLogic.DealerAskPriceType);

@@ -6,15 +6,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
   using Dalneza.FrontEnd.ClientStation;
   using Dalneza.FrontEnd.ClientStation.Controls;
-  using Dalneza.FrontEnd.ClientStation.Controls.Charting;
   using Dalneza.FrontEnd.ClientStation.Helpers;
-  using Dalneza.FrontEnd.ClientStation.Trade;
   using Dalneza.Mits2.Communication;
   using Dalneza.Mits2.Communication.Clients;
   using Dalneza.Mits2.Communication.Clients.Internal;
 
-  using ModuleProperties = Modules.CfdAdvancedTradeProperties;
-  using ModuleSettings = Preferences.Modules.CfdAdvancedTradeSettings;
 
   public partial class CfdAdvancedTrade : ModulePlugIn
   {
@@ -35,8 +31,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       this.priceBid.PriceButtonVisible = this._tradeLogic.CanQuickTrade(BuySellType.Sell);
       this.priceAsk.PriceButtonVisible = this._tradeLogic.CanQuickTrade(BuySellType.Buy);
 
-      this.buttonJoinBid.Enabled = this._tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.AutoBid);
-      this.buttonJoinOffer.Enabled = this._tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.AutoAsk);
+      this.buttonJoinBid.Enabled = this._tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinBid);
+      this.buttonJoinOffer.Enabled = this._tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinOffer);
 
       this.UpdatePriceButtonText();
       this.UpdateButtonTooltips();
@@ -471,7 +467,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       {
         if ((this._tradeLogicOrders.PriceAttributes & PriceAttributes.Perfect) == 0 || this._tradeLogicOrders.IsDmaPrice)
         {
-          marketDepth.Instrument = this.Shell.Instruments.GetInstrument(this._tradeLogicOrders.Instrument, InstrumentTypes.Cfd);
+          marketDepth.Instrument = this.Shell.Instruments.GetInstrument(this._tradeLogicOrders.Instrument.Symbol, InstrumentTypes.Cfd);
           return;
         }
       }

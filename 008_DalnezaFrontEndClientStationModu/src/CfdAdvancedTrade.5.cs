@@ -3,16 +3,12 @@ using System.Drawing;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
-using Dalneza.FrontEnd.ClientStation.Scanner;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using System.ComponentModel;
-using Dalneza.FrontEnd.ClientStation.Tracing;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using Dalneza.FrontEnd.ClientStation.Activities;
 using System.Diagnostics.CodeAnalysis;
-using DisplayMode = Dalneza.FrontEnd.ClientStation.Realtime.DisplayMode;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -699,11 +695,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             TrailingStopMode trailingStopMode = _tradeLogicOrders.TrailingStopMode;
             if(trailingStopMode == TrailingStopMode.None)
             {
-                trailingStopMode = TrailingStopMode.Distance;
+                trailingStopMode = TrailingStopMode.DistanceOnly;
             }
-            else if(trailingStopMode == TrailingStopMode.Distance)
+            else if(trailingStopMode == TrailingStopMode.DistanceOnly)
             {
-                trailingStopMode = TrailingStopMode.Threshold;
+                trailingStopMode = TrailingStopMode.PriceOnly;
             }
             else
             {
@@ -845,6 +841,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             if (this._tradeLogic.Instrument != null)
             {
                 Shell.Instruments.AddInstrumentToFavorite(this._tradeLogic.Instrument);
+            }
+        }
+
+        private void ContextMenuEditAmounts_OnClick(object sender, EventArgs e)
+        {
+            // The menu item exists only while an instrument is selected.
+            using (var form = new EditAmountsForm(_tradeLogic.Instrument, _tradeLogic.TradeSubType, _tradeLogic.IsSupportedOrderType))
+            {
+                form.ShowDialog();
             }
         }
 

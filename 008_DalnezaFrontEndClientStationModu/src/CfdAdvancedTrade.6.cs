@@ -1,28 +1,9 @@
 using System.Windows.Forms.VisualStyles;
-using DALNEZA.FIX;
-using Dalneza.CommonUtilities;
 using System;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Common.Utils;
-using Dalneza.CfdCalculators;
-using Dalneza.FrontEnd.ClientPrefsCell;
-using Dalneza.FrontEnd.ClientPrefsCell.PrefsWindows;
-using Dalneza.FrontEnd.ClientStation.Modules.BasePrefs;
-using Dalneza.FrontEnd.ClientStation.Modules.ModuleUtils;
-using Dalneza.FrontEnd.ClientStation.Modules.UTM;
-using Dalneza.FrontEnd.ClientStation.UserControls.Grid;
-using Dalneza.FrontEnd.ClientStation.UtilitiesClasses.UTM;
-using Dalneza.FrontEnd.ClientStation.Modules.GridColumns;
 using Dalneza.FrontEnd.ClientStation.Module;
-using Dalneza.FrontEnd.ClientStation.UtilitiesClasses.GridUtils;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.CfdServer.SDK;
-using Dalneza.FrontEnd.ClientStation.Modules.DB;
-using Infragistics.Win;
-using Infragistics.Win.UltraWinGrid;
-using Quote = Dalneza.FrontEnd.DataStructures.DataStructures.QuotingEngine.Quote;
-using DalnezaLogger;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

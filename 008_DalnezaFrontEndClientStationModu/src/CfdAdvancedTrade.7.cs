@@ -1,25 +1,9 @@
 using System;
 using System.Windows.Forms;
-using Dalneza.BackEnd.Common;
-using Dalneza.FrontEnd.ClientStation.GlobalLogic;
 using Dalneza.FrontEnd.ClientStation.Resources;
-using Dalneza.FrontEnd.ClientStation.Utils;
-using Dalneza.FrontEnd.Common.Controls;
-using Dalneza.FrontEnd.Common.Controls.Common;
-using Dalneza.FrontEnd.Common.Controls.Instruments;
-using Dalneza.FrontEnd.Common.Controls.Orders;
-using Dalneza.FrontEnd.Common.Controls.Utils;
-using Dalneza.FrontEnd.Common.Enums;
-using Dalneza.FrontEnd.Common.Interfaces;
-using Dalneza.FrontEnd.Common.Logic;
-using Dalneza.FrontEnd.Common.Resources;
-using Dalneza.FrontEnd.Common.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.Events;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using Dalneza.Mits2.Communication.Clients.Messages;
-using IFlashPanelLogic = Dalneza.FrontEnd.Common.Logic.IFlashPanelLogic;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -634,7 +618,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				_orderType = 0;
 				// Reset gives the trailing-stop mode and the preferred duration named values
 				// instead of zero.
-				_orderTrailingStopMode = TrailingStopMode.Distance;
+				_orderTrailingStopMode = TrailingStopMode.DistanceOnly;
 				// Null means the slippage option has not been chosen, which is different from
 				// false.
 				_useMaxSlippage = null;

@@ -201,7 +201,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelBorrowingCostTrade.Name = "labelBorrowingCostTrade";
 
             this.textBoxBorrowingSell.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxBorrowingSell, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxBorrowingSell, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxBorrowingSell.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxBorrowingSell, "textBoxBorrowingSell");
             this.textBoxBorrowingSell.Name = "textBoxBorrowingSell";
@@ -209,7 +209,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxBorrowingSell.TabStop = false;
 
             this.textBoxNetPosition.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxNetPosition, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxNetPosition.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxNetPosition, "textBoxNetPosition");
             this.textBoxNetPosition.Name = "textBoxNetPosition";
@@ -224,7 +224,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelNetPosition.Name = "labelNetPosition";
 
             this.textBoxMargin.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxMargin, "textBoxMargin");
             this.textBoxMargin.Name = "textBoxMargin";
@@ -235,7 +235,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelValueDate.Name = "labelValueDate";
 
             this.textBoxValueDate.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxValueDate, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxValueDate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxValueDate, "textBoxValueDate");
             this.textBoxValueDate.Name = "textBoxValueDate";
@@ -243,7 +243,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxValueDate.TabStop = false;
 
             this.textBoxNominalValueBuy.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxNominalValueBuy, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxNominalValueBuy, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxNominalValueBuy.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxNominalValueBuy, "textBoxNominalValueBuy");
             this.textBoxNominalValueBuy.Name = "textBoxNominalValueBuy";
@@ -251,7 +251,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxNominalValueBuy.TabStop = false;
 
             this.textBoxNominalValueSell.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxNominalValueSell, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxNominalValueSell, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxNominalValueSell.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxNominalValueSell, "textBoxNominalValueSell");
             this.textBoxNominalValueSell.Name = "textBoxNominalValueSell";
@@ -262,7 +262,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelAdvNominalValue.Name = "labelAdvNominalValue";
 
             this.textBoxCostOffer.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxCostOffer, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxCostOffer, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxCostOffer.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxCostOffer, "textBoxCostOffer");
             this.textBoxCostOffer.Name = "textBoxCostOffer";
@@ -270,7 +270,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxCostOffer.TabStop = false;
 
             this.textBoxInterestRecieved.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInterestRecieved, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxInterestRecieved, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxInterestRecieved.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInterestRecieved, "textBoxInterestRecieved");
             this.textBoxInterestRecieved.Name = "textBoxInterestRecieved";
@@ -278,7 +278,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxInterestRecieved.TabStop = false;
 
             this.textBoxPaidPerDay.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxPaidPerDay, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxPaidPerDay, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxPaidPerDay.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxPaidPerDay, "textBoxPaidPerDay");
             this.textBoxPaidPerDay.Name = "textBoxPaidPerDay";
@@ -286,7 +286,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxPaidPerDay.TabStop = false;
 
             this.textBoxCostBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxCostBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxCostBid, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxCostBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxCostBid, "textBoxCostBid");
             this.textBoxCostBid.Name = "textBoxCostBid";
@@ -452,7 +452,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             resources.ApplyResources(this.labelPlaceholder, "labelPlaceholder");
             this.labelPlaceholder.Name = "labelPlaceholder";
             this.textBoxExpirydate.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxExpirydate, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxExpirydate, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxExpirydate.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxExpirydate, "textBoxExpirydate");
             this.textBoxExpirydate.Name = "textBoxExpirydate";
@@ -500,7 +500,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.panelOrderSummary.CollapsedChanged += new System.EventHandler(this.panel_CollapsedChanged);
 
             this.textBoxBorrowingCost.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxBorrowingCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxBorrowingCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxBorrowingCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxBorrowingCost, "textBoxBorrowingCost");
             this.textBoxBorrowingCost.Name = "textBoxBorrowingCost";
@@ -514,7 +514,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelMarginOrder.Name = "labelMarginOrder";
 
             this.textBoxMarginOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxMarginOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxMarginOrder, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxMarginOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxMarginOrder, "textBoxMarginOrder");
             this.textBoxMarginOrder.Name = "textBoxMarginOrder";
@@ -522,7 +522,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxMarginOrder.TabStop = false;
 
             this.textBoxOrderNominalValue.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxOrderNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxOrderNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderNominalValue, "textBoxOrderNominalValue");
             this.textBoxOrderNominalValue.Name = "textBoxOrderNominalValue";
@@ -533,7 +533,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelOrderNominalValue.Name = "labelOrderNominalValue";
 
             this.textBoxInterestOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxInterestOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxInterestOrder, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxInterestOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxInterestOrder, "textBoxInterestOrder");
             this.textBoxInterestOrder.Name = "textBoxInterestOrder";
@@ -541,7 +541,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.textBoxInterestOrder.TabStop = false;
 
             this.textBoxCostOrder.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxCostOrder, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxCostOrder, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxCostOrder.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxCostOrder, "textBoxCostOrder");
             this.textBoxCostOrder.Name = "textBoxCostOrder";
@@ -581,7 +581,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.panelOrderControls.Name = "panelOrderControls";
 
             this.textBoxStopLimit.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxStopLimit, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxStopLimit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLimit, "textBoxStopLimit");
             this.textBoxStopLimit.Name = "textBoxStopLimit";
@@ -610,7 +610,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.priceUpDownTrailingStep.PriceSelected += new System.EventHandler(this.priceUpDownTrailingStep_PriceSelected);
 
             this.textBoxOrderPriceDistance.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPriceDistance, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxOrderPriceDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPriceDistance, "textBoxOrderPriceDistance");
             this.textBoxOrderPriceDistance.Name = "textBoxOrderPriceDistance";
@@ -627,7 +627,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.priceUpDownOrderPriceDistance.PriceSelected += new System.EventHandler(this.priceUpDownOrderPriceDistance_PriceSelected);
 
             this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
             this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -652,7 +652,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.orderDurationSelector.SelectionChanged += new System.EventHandler<Dalneza.FrontEnd.ClientStation.Controls.SelectorEventArgs>(this.orderDurationSelector_SelectionChanged);
 
             this.textBoxCfdPrice.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxCfdPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxCfdPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxCfdPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxCfdPrice, "textBoxCfdPrice");
             this.textBoxCfdPrice.Name = "textBoxCfdPrice";
@@ -761,7 +761,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.panelCfdCommodity.Name = "panelCfdCommodity";
 
             this.textBoxPercentChange2.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxPercentChange2, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxPercentChange2, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxPercentChange2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxPercentChange2, "textBoxPercentChange2");
             this.textBoxPercentChange2.Name = "textBoxPercentChange2";
@@ -772,7 +772,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelPercentChange2.Name = "labelPercentChange2";
 
             this.textBoxDayHighBid2.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayHighBid2, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxDayHighBid2, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxDayHighBid2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayHighBid2, "textBoxDayHighBid2");
             this.textBoxDayHighBid2.Name = "textBoxDayHighBid2";
@@ -783,7 +783,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelDayHighBid2.Name = "labelDayHighBid2";
 
             this.textBoxDayLowAsk2.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk2, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk2, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxDayLowAsk2.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayLowAsk2, "textBoxDayLowAsk2");
             this.textBoxDayLowAsk2.Name = "textBoxDayLowAsk2";
@@ -794,7 +794,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelDayLowAsk2.Name = "labelDayLowAsk2";
 
             this.textBoxDayLowAsk.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxDayLowAsk, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxDayLowAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayLowAsk, "textBoxDayLowAsk");
             this.textBoxDayLowAsk.Name = "textBoxDayLowAsk";
@@ -805,7 +805,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelDayLowAsk.Name = "labelDayLowAsk";
 
             this.textBoxLastTraded.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxLastTraded, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxLastTraded.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxLastTraded, "textBoxLastTraded");
             this.textBoxLastTraded.Name = "textBoxLastTraded";
@@ -816,7 +816,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelLastTraded.Name = "labelLastTraded";
 
             this.textBoxDayHighBid.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxDayHighBid, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxDayHighBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDayHighBid, "textBoxDayHighBid");
             this.textBoxDayHighBid.Name = "textBoxDayHighBid";
@@ -827,7 +827,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelDayHighBid.Name = "labelDayHighBid";
 
             this.textBoxPercentChange.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ProtectedField);
+            this.colorProvider.SetBackColorType(this.textBoxPercentChange, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
             this.textBoxPercentChange.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxPercentChange, "textBoxPercentChange");
             this.textBoxPercentChange.Name = "textBoxPercentChange";
@@ -838,7 +838,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             this.labelPercentChange.Name = "labelPercentChange";
 
             this.AllowDrop = true;
-            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.Background);
+            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.Background);
             this.Controls.Add(this.panelInformation);
             this.Controls.Add(this.panelOrders);
             this.Controls.Add(this.panelMarketDepth);

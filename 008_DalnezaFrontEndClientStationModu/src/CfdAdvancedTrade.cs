@@ -4,12 +4,9 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Types;
-using Dalneza.FrontEnd.ClientStation.Validation2;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Order;
-using Dalneza.Mits2.Communication.Util;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

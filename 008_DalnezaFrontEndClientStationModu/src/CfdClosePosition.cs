@@ -110,7 +110,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 _netOrderAlerter.UserError += NetOrderAlerterOnUserError;
 
                 _tradeLogic = new CfdTradeLogic(ServiceProvider, this);
-                _tradeLogic.TradeMode = TradeMode.Quick;
+                _tradeLogic.TradeMode = TradeMode.Advanced;
                 _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
                 _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
 
@@ -136,7 +136,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 // returns Undefined and shows the retrieval error as well.
                 if(!Parameters.IsPositionIdValid && !Parameters.IsNetPositionIdValid) {
                     ClientStation.Log.Warn("CfdClosePosition.ModuleInitialize() - No position or net position was specified.");
-                    ShellShowMessage(ClientStation.Strings.ErrorNoPositionSpecified, MessageType.Error);
+                    ShellShowMessage(ClientStation.Strings.ErrorNoPositionSpecified, UserMessageType.Error);
                 }
 
                 // The result stays Undefined when no branch applies, for example a valid client id
@@ -164,7 +164,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 case CacheResult.Undefined:
                 case CacheResult.Failed:
                 case CacheResult.NotConnected:
-                    ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, MessageType.Error);
+                    ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
                     ClientStation.Log.Warn("CfdClosePosition: Unable to refresh position/net position list. Cache result = " + result);
                     break;
                 }
@@ -259,7 +259,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         void InitializeValidationMappings() {
             // The mappings are built once, for the trade mode current at initialization, which is
             // Quick.
-            if(_tradeLogic.TradeMode == TradeMode.Quick) {
+            if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                 validationProvider.AddMapping("AllocationKey", buttonOK, ErrorIconAlignment.MiddleLeft, 2);
                 validationProvider.AddMapping("PositionBuildUp", buttonOK, ErrorIconAlignment.MiddleLeft, 2);
                 validationProvider.AddMapping("Amount", amountSelector, ErrorIconAlignment.MiddleLeft, 2);
@@ -309,7 +309,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 details.AddItem("EstCfdPrice", ClientStation.Strings.InformationItemEstimatedCfdPrice);
                 // The estimated CFD price row shows only in Order mode, when the estimated price
                 // is in use and the price is a share (dirty) price.
-                bool visible = _tradeLogic.TradeMode == TradeMode.Order && _tradeLogic.UseEstimatedCfdPrice && _tradeLogic.IsDirtyPrice;
+                bool visible = _tradeLogic.TradeMode == TradeMode.Orders && _tradeLogic.UseEstimatedCfdPrice && _tradeLogic.IsDirtyPrice;
                 details.SetVisibility("EstCfdPrice", visible);
 
                 details.AddItem("ValueDate", ClientStation.Strings.InformationItemValueDate);
@@ -350,7 +350,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             } else if(_tradeLogic.IsTradeDataValid) {
                 double profitLoss;
                 double exchangeRate;
-                if(_tradeLogic.TradeMode == TradeMode.Quick) {
+                if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                     // For a net position the amount and the cancel-orders choice are passed in, so
                     // a partial close is estimated. A single position is closed whole.
                     profitLoss = Parameters.IsNetPositionIdValid
@@ -359,7 +359,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
                     // Currencies without decimals are rounded to whole units before formatting,
                     // for example 12.6 becomes 13.
-                    var roundProfitLoss = !AccountBaseCurrencyCode.CurrencyHasDecimals();
+                    var roundProfitLoss = !CurrencyHelper.CurrencyHasDecimals(AccountBaseCurrencyCode);
                     if(roundProfitLoss) {
                         profitLoss = Rounding.RoundToDecimals(profitLoss, 0);
                     }
@@ -372,7 +372,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                         ? _netPositionData.CalculateProfitLoss(_tradeLogic.AccountObject, _tradeLogic.OrderType, _tradeLogic.DealerBidPrice, _tradeLogic.DealerAskPrice, _tradeLogic.OrderPrice, _tradeLogic.OrderCost, _tradeLogic.Instrument, _tradeLogic.Amount, !checkCancelOrdersAfterTradeOrder.Checked, CurrentExchangeRateInstrumentToAccountRaw, CurrentExchangeRateInstrumentToAccountCutPercent, out exchangeRate)
                         : _positionData.CalculateProfitLoss(_tradeLogic.AccountObject, _tradeLogic.OrderType, _tradeLogic.DealerBidPrice, _tradeLogic.DealerAskPrice, _tradeLogic.OrderPrice, _tradeLogic.OrderCost, _tradeLogic.Instrument, CurrentExchangeRateInstrumentToAccountRaw, CurrentExchangeRateInstrumentToAccountCutPercent, out exchangeRate);
 
-                    var roundProfitLoss = !AccountBaseCurrencyCode.CurrencyHasDecimals();
+                    var roundProfitLoss = !CurrencyHelper.CurrencyHasDecimals(AccountBaseCurrencyCode);
                     if(roundProfitLoss) {
                         profitLoss = Rounding.RoundToDecimals(profitLoss, 0);
                     }
@@ -401,13 +401,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     }
                 }
 
-                if(_tradeLogic.TradeMode == TradeMode.Quick) {
+                if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                     UIHelper.SetToolTip(ModuleToolTip, textBoxEstProfitLoss, profitLossTooltip.ToString());
                 } else {
                     UIHelper.SetToolTip(ModuleToolTip, textBoxEstProfitLossOrder, profitLossTooltip.ToString());
                 }
 
-                if(_tradeLogic.TradeMode == TradeMode.Quick) {
+                if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                     double cost = _tradeLogic.BuySell == BuySellType.Buy ? _tradeLogic.CostBuy : _tradeLogic.CostSell;
                     textBoxCost.Text = Formatting.FormatCurrency(cost, InstrumentCurrencyCode);
                 } else {
@@ -469,14 +469,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         void UpdateTradeSummary(InstrumentData instrument, OpenNetPositionData prevNetPositionData) {
             if(_netPositionData.IsValid) {
                 string prefix = _netPositionData.BuySell == BuySellType.Buy ? Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.LongPosition2 : Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.ShortPosition2;
-                string net = string.Format(CultureInfo.CurrentCulture, prefix, _netPositionData.Amount.FormatAmount(0, 16), Formatting.FormatMarketPrice(_netPositionData.AverageOpenPrice, instrument, false));
+                string net = string.Format(CultureInfo.CurrentCulture, prefix, Formatting.FormatAmount(_netPositionData.Amount, 0, 16), Formatting.FormatMarketPrice(_netPositionData.AverageOpenPrice, instrument, false));
 
                 string orders;
                 if(_netOrders == null) {
                     // "..." stands in until the alerter has delivered net orders.
                     orders = string.Format(CultureInfo.CurrentCulture, Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.NetOrders2, "...", "...");
                 } else {
-                    orders = string.Format(CultureInfo.CurrentCulture, Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.NetOrders2, _netOrders.Long.FormatAmount(0, 16), _netOrders.Short.FormatAmount(0, 16));
+                    orders = string.Format(CultureInfo.CurrentCulture, Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.NetOrders2, Formatting.FormatAmount(_netOrders.Long, 0, 16), Formatting.FormatAmount(_netOrders.Short, 0, 16));
                 }
 
                 string text = string.Format(CultureInfo.CurrentCulture, Strings.CfdCloseNetPositionSummary5, instrument.Symbol, _netPositionData.Account, instrument.Description, net, orders);
@@ -490,14 +490,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     // orders. Only one message is shown, and only if no other message is on
                     // screen.
                     if(prevNetPositionData != null && prevNetPositionData.IsValid && !prevNetPositionData.Equals(_netPositionData)) {
-                        ShellShowMessage(ClientStation.Strings.PositionDetailsHaveChanged, MessageType.Information);
+                        ShellShowMessage(ClientStation.Strings.PositionDetailsHaveChanged, UserMessageType.Information);
                     } else if(_netOrdersChanged) {
-                        ShellShowMessage(ClientStation.Strings.NetOrderDetailsHaveChanged, MessageType.Information);
+                        ShellShowMessage(ClientStation.Strings.NetOrderDetailsHaveChanged, UserMessageType.Information);
                     }
                 }
             } else {
                 string prefix = _positionData.BuySell == BuySellType.Buy ? Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.LongPosition3 : Dalneza.FrontEnd.ClientStation.ObmeTor.PublicStrings.ShortPosition3;
-                string pos = string.Format(CultureInfo.CurrentCulture, prefix, _positionData.Amount.FormatAmount(0, 16), _positionData.Instrument.Symbol, Formatting.FormatMarketPrice(_positionData.OpenPrice, instrument, false));
+                string pos = string.Format(CultureInfo.CurrentCulture, prefix, Formatting.FormatAmount(_positionData.Amount, 0, 16), _positionData.Instrument.Symbol, Formatting.FormatMarketPrice(_positionData.OpenPrice, instrument, false));
                 string text = string.Format(CultureInfo.CurrentCulture, Strings.CfdClosePositionSummary4, _positionData.PositionId, _positionData.Account, instrument.Description, pos);
                 textBoxPositionSummary.Text = text;
             }
@@ -532,7 +532,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
             // Order inputs follow net position validity only in Order mode for a net position. In
             // every other case they follow single position validity.
-            bool enable = _tradeLogic.TradeMode == TradeMode.Order && Parameters.IsNetPositionIdValid ? _netPositionData.IsValid : _positionData.IsValid;
+            bool enable = _tradeLogic.TradeMode == TradeMode.Orders && Parameters.IsNetPositionIdValid ? _netPositionData.IsValid : _positionData.IsValid;
             orderTypeSelector.Enabled = enable;
             orderDurationSelector.Enabled = enable;
             priceUpDownOrderPrice.Enabled = enable && !(_tradeLogic.OrderType == OrderType.Market);
@@ -568,7 +568,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
         void UpdatePriceButtonText() {
             if(_tradeLogic != null) {
-                if(_tradeLogic.TradeMode == TradeMode.Quick) {
+                if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                     UIHelper.UpdatePriceControlTexts(priceBidAsk, false, _tradeLogic.BuySell, _tradeLogic.CanQuickTrade(_tradeLogic.BuySell), _tradeLogic.SupportsDirectTrade(_tradeLogic.BuySell), _tradeLogic.UseMaxSlippage, _tradeLogic.BuySell == BuySellType.Sell ? _tradeLogic.MaxSlippageAdvancedTradeSellPrice : _tradeLogic.MaxSlippageAdvancedTradeBuyPrice, _tradeLogic.Instrument, _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(_tradeLogic.BuySell)), _tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade, _tradeLogic.EnableMaxSlippage, _tradeLogic.IsDmaPrice, false);
                 } else {
                     UIHelper.UpdatePriceControlTexts(priceBidAskOrder, false, _tradeLogic.BuySell, _tradeLogic.CanPlaceOrderInRelatedToPositionMode, false, _tradeLogic.OrderType == OrderType.Limit, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.EstimatedCfdPrice : _tradeLogic.OrderPrice, _tradeLogic.Instrument, true, _tradeLogic.CanEnableOrder || _tradeLogic.CanCancelEnableOrder, true, _tradeLogic.IsDmaPrice, false);
@@ -581,7 +581,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
         void UpdatePriceButtonTooltips() {
             if(_tradeLogic != null && _tradeLogic.Instrument != null) {
-                if(_tradeLogic.TradeMode == TradeMode.Quick) {
+                if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                     UIHelper.SetToolTip(ModuleToolTip, buttonOK, UIHelper.QuickTradeButtonToolTip(_tradeLogic.BuySell, _tradeLogic.CanQuickTrade(_tradeLogic.BuySell), _tradeLogic.Instrument, _tradeLogic.CanDirectTrade(_tradeLogic.BuySell) ? null : _tradeLogic.GetAdvancedOrderTradeOrderParameters(_tradeLogic.CurrentQuickTrade(_tradeLogic.BuySell)), false, false, _tradeLogic.UseEstimatedCfdPrice ? (_tradeLogic.BuySell == BuySellType.Sell ? _tradeLogic.MaxSlippageAdvancedTradeSellPrice : _tradeLogic.MaxSlippageAdvancedTradeBuyPrice) : double.NaN, _tradeLogic.IsDmaPrice));
                 } else {
                     UIHelper.SetToolTip(ModuleToolTip, buttonOKOrder, UIHelper.QuickTradeButtonToolTip(_tradeLogic.BuySell, _tradeLogic.CanPlaceOrderInRelatedToPositionMode, _tradeLogic.Instrument, _tradeLogic.GetOrderParameters(), false, false, _tradeLogic.UseEstimatedCfdPrice ? _tradeLogic.EstimatedCfdPrice : double.NaN, _tradeLogic.IsDmaPrice));
@@ -608,8 +608,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     // exists, and when no override limit or stop price exists for the closing
                     // side.
                     if(tabControlTradeType.SelectedIndex == 0 && tabControlTradeType.Contains(tabPageOrder)) {
-                        if((_tradeLogic.BuySell == BuySellType.Buy && (!_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.BuyLimitOverride) && !_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.BuyStopOverride)))
-                            || (_tradeLogic.BuySell == BuySellType.Sell && (!_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.SellLimitOverride) && !_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.SellStopOverride)))) {
+                        if((_tradeLogic.BuySell == BuySellType.Buy && (!_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.BuyOffer) && !_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.BuyMarket)))
+                            || (_tradeLogic.BuySell == BuySellType.Sell && (!_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.SellBid) && !_tradeLogic.GetHasAdvancedOrderPrice(AdvancedTradeType.SellMarket)))) {
                             tabControlTradeType.SelectedIndex = 1;
                         }
                     }
@@ -624,7 +624,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
         void UpdateEstimatedCfdPrice() {
             infoDetailsOrder.SetMarketPriceText("EstCfdPrice", _tradeLogic.EstimatedCfdPrice, _tradeLogic.Instrument, _tradeLogic.IsDmaPrice);
-            bool visible = _tradeLogic.TradeMode == TradeMode.Order && _tradeLogic.UseEstimatedCfdPrice && _tradeLogic.IsDirtyPrice;
+            bool visible = _tradeLogic.TradeMode == TradeMode.Orders && _tradeLogic.UseEstimatedCfdPrice && _tradeLogic.IsDirtyPrice;
             infoDetailsOrder.SetVisibility("EstCfdPrice", visible);
             if(_tradeLogic.IsDirtyPrice) {
                 labelOrderPrice.Text = Strings.SharePriceWShortCut + ":";
@@ -653,7 +653,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             // Determine our common UI
             int contentHeight = 0;
             // Only the active tab is measured, so the window fits that tab's content.
-            if(_tradeLogic.TradeMode == TradeMode.Quick) {
+            if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                 if(panelCost.Visible) {
                     contentHeight += panelCost.Height;
                 }
@@ -685,7 +685,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 tabPageTrade.Size = new Size(tabPageTrade.Size.Width, contentHeight);
             }
 
-            if(_tradeLogic.TradeMode == TradeMode.Order) {
+            if(_tradeLogic.TradeMode == TradeMode.Orders) {
                 if(panelCostOrder.Visible) {
                     contentHeight += panelCostOrder.Height;
                 }
@@ -739,16 +739,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
             if(Parameters.IsNetPositionIdValid) {
                 if(_netOrderAlerter.Orders != null && _netOrderAlerter.Orders.Any()) {
-                    ShellShowMessage(ClientStation.Strings.ErrorNetPositionHasRelatedOrders, MessageType.Warning);
+                    ShellShowMessage(ClientStation.Strings.ErrorNetPositionHasRelatedOrders, UserMessageType.Warning);
                 }
             } else if(Parameters.IsPositionIdValid) {
                 Price tradePrice = PriceHelper.GetTradePrice(_tradeLogic.BuySell, _tradeLogic.GetDealerBid(), _tradeLogic.GetDealerAsk());
                 // For single positions the trade logic is asked only in Order mode, or when the
                 // price is not tradeable and the close would become an order.
-                if((_tradeLogic.IsTradeDataValid && tradePrice.Type != PriceType.Tradeable) || _tradeLogic.TradeMode == TradeMode.Order) {
+                if((_tradeLogic.IsTradeDataValid && tradePrice.Type != PriceType.Tradeable) || _tradeLogic.TradeMode == TradeMode.Orders) {
                     string message;
                     if(!_tradeLogic.CheckRelatedOrdersWhenClosingPositions(out message)) {
-                        ShellShowMessage(message, MessageType.Warning);
+                        ShellShowMessage(message, UserMessageType.Warning);
                     }
                 }
             }
@@ -821,7 +821,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
                 // The instrument must allow orders related to closing a position. Without that
                 // relation the window cannot close the position.
-                if((instrumentData.GetInstrumentTypeOrderRelationTypes() & InstrumentTypeOrderRelationTypes.ToClose) == 0) {
+                if((instrumentData.GetInstrumentTypeOrderRelationTypes() & OrderRelationTypes.PositionClose) == 0) {
                     throw new ClientStationException(ClientStation.Strings.ErrorClosePositionNotSupported);
                 }
 
@@ -862,12 +862,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 ClientStation.Log.Warn("CfdClosePosition.SelectPosition - cannot select position: '" + openPositionId.ToString(CultureInfo.InvariantCulture) + "'", ex);
                 Reset(true);
                 UpdateUIData();
-                ShellShowMessage(ex.Message, MessageType.Error);
+                ShellShowMessage(ex.Message, UserMessageType.Error);
             } catch(ArgumentException ex) {
                 ClientStation.Log.Error("CfdClosePosition.SelectPosition() - error looking up position", ex);
                 Reset(true);
                 UpdateUIData();
-                ShellShowMessage(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorFailedToGetPositionData1, openPositionId), MessageType.Error);
+                ShellShowMessage(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorFailedToGetPositionData1, openPositionId), UserMessageType.Error);
             }
 
             UpdateUIState();
@@ -953,7 +953,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 // trading stays off.
                 if(_netPositionData.ContainsReservedPositions) {
                     Reset(false);
-                    ShellShowMessage(ClientStation.Strings.ReservedPositionsError, MessageType.Error);
+                    ShellShowMessage(ClientStation.Strings.ReservedPositionsError, UserMessageType.Error);
                     return;
                 }
 
@@ -966,7 +966,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     _tradeLogic.Amount = _netPositionData.Amount;
                     // The amount is signed by side, so a long net of 10 becomes +10 and a short
                     // net of 10 becomes -10. It is paired with the average open price.
-                    _tradeLogic.NetPosition = new NetPosition(_netPositionData.Amount.SignedAmount(_netPositionData.BuySell), _netPositionData.AverageOpenPrice);
+                    _tradeLogic.NetPosition = new NetPosition(AmountHelper.SignedAmount(_netPositionData.Amount, _netPositionData.BuySell), _netPositionData.AverageOpenPrice);
                     _tradeLogic.BuySell = TradeHelper.OppositeBuySell(_netPositionData.BuySell);
                     _tradeLogic.SingleSidedTicket = true;
                     if(_tradeLogic.IsSupportedOrderType(OrderType.Market) && !_tradeLogic.IsOrderTypeSetByUser) {
@@ -986,28 +986,28 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 ClientStation.Log.Warn("CfdCloseNetPosition.SelectNetPosition - cannot select net position: '" + netPositionId.ToString(CultureInfo.InvariantCulture) + "'", ex);
                 Reset(true);
                 UpdateUIData();
-                ShellShowMessage(ex.Message, MessageType.Error);
+                ShellShowMessage(ex.Message, UserMessageType.Error);
             } catch(ArgumentException ex) {
                 ClientStation.Log.Error("CfdCloseNetPosition.SelectNetPosition() - error looking up net position", ex);
                 Reset(true);
                 UpdateUIData();
-                ShellShowMessage(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorFailedToGetPositionData1, netPositionId), MessageType.Error);
+                ShellShowMessage(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorFailedToGetPositionData1, netPositionId), UserMessageType.Error);
             }
 
             UpdateUIState();
         }
 
         void ShowUserMessage(MessageEventArgs e) {
-            var interactiveMessageType = MessageType.Undefined;
+            var interactiveMessageType = UserMessageType.None;
             switch(e.MessageType) {
-            case Dalneza.Mits2.Communication.MessageType.System:
-                interactiveMessageType = MessageType.Information;
+            case MessageType.Info:
+                interactiveMessageType = UserMessageType.Information;
                 break;
-            case Dalneza.Mits2.Communication.MessageType.Warning:
-                interactiveMessageType = MessageType.Warning;
+            case MessageType.Warning:
+                interactiveMessageType = UserMessageType.Warning;
                 break;
-            case Dalneza.Mits2.Communication.MessageType.Error:
-                interactiveMessageType = MessageType.Error;
+            case MessageType.Error:
+                interactiveMessageType = UserMessageType.Error;
                 break;
             }
 
@@ -1019,10 +1019,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 return;
             }
 
-            if(_tradeLogic.TradeMode == TradeMode.Quick) {
+            if(_tradeLogic.TradeMode == TradeMode.Advanced) {
                 ParentForm.AcceptButton = buttonOK;
                 ParentForm.CancelButton = buttonCancel;
-            } else if(_tradeLogic.TradeMode == TradeMode.Order) {
+            } else if(_tradeLogic.TradeMode == TradeMode.Orders) {
                 ParentForm.AcceptButton = buttonOKOrder;
                 ParentForm.CancelButton = buttonCancelOrder;
             }
@@ -1148,7 +1148,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         }
 
         void NetOrderAlerterOnUserError(object sender, ErrorMessageEventArgs e) {
-            ShellShowMessage(e.Message, MessageType.Error);
+            ShellShowMessage(e.Message, UserMessageType.Error);
         }
 
         void PositionsAndOrdersCache_PositionsListUpdated(object sender, CacheUpdatedEventArgs e) {
@@ -1198,7 +1198,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     // used for the lookup.
                     if(!FindAndValidatePosition(_positionData.PositionId, _positionData.Account, -1, out message)) {
                         Reset(true);
-                        ShellShowMessage(message, MessageType.Error);
+                        ShellShowMessage(message, UserMessageType.Error);
                         UpdateUIData();
                         UpdateUIState();
                     }
@@ -1223,7 +1223,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                     case CacheResult.Undefined:
                     case CacheResult.Failed:
                     case CacheResult.NotConnected:
-                        ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, MessageType.Error);
+                        ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, UserMessageType.Error);
                         ClientStation.Log.Warn("CfdClosePosition: Unable to refresh position list. Cache result = " + result);
                         break;
                     }
@@ -1231,7 +1231,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             } else {
                 string message = string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorUnknownNetPosition1, Parameters.NetPositionId);
                 Reset(true);
-                ShellShowMessage(message, MessageType.Error);
+                ShellShowMessage(message, UserMessageType.Error);
                 UpdateUIData();
                 UpdateUIState();
             }
@@ -1242,6 +1242,36 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         #endregion Netting
 
         #region Events
+
+        void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e) {
+            switch(e.PropertyName) {
+            case TradeLogic.PropertyNameTradeMode:
+                // The default buttons, price texts and size depend on the tab.
+                UpdateParentFormButtons();
+                UpdateUIData();
+                UpdatePreferredSize();
+                break;
+            case TradeLogic.PropertyNameInstrument:
+                // A new instrument re-enables the one-time check made on the first usable price.
+                _isFirstPriceUpdate = true;
+                UIHelper.SetupPriceUpDownData(priceUpDownOrderPrice, _tradeLogic.Instrument);
+                _netOrderAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+                RefreshExchangeRates();
+                break;
+            case TradeLogic.PropertyNameAccount:
+                _netOrderAlerter.SetSingleSubscription(_tradeLogic.GetInstrumentContract(), _tradeLogic.Account);
+                RefreshExchangeRates();
+                break;
+            case TradeLogic.PropertyNameAmount:
+                amountSelectorOrder.Amount = amountSelector.Amount = _tradeLogic.Amount;
+                UpdateActionButtonText();
+                break;
+            case TradeLogic.PropertyNameNetPosition:
+                amountSelectorOrder.NetPositionAmount = amountSelector.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+                PopulateToCover();
+                break;
+            }
+        }
 
         void TradeLogic_TradeDataUpdated(object sender, EventArgs e) {
             if(!_tradeLogic.IsTradePending) {
@@ -1283,8 +1313,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
 
             // Each tab has its own checkbox and they are kept in step, but only the one for the
             // current mode is read.
-            if((_tradeLogic.TradeMode == TradeMode.Quick && checkCancelOrdersAfterTrade.Checked)
-                || (_tradeLogic.TradeMode == TradeMode.Order && checkCancelOrdersAfterTradeOrder.Checked)) {
+            if((_tradeLogic.TradeMode == TradeMode.Advanced && checkCancelOrdersAfterTrade.Checked)
+                || (_tradeLogic.TradeMode == TradeMode.Orders && checkCancelOrdersAfterTradeOrder.Checked)) {
                 var moduleParameters = new ModuleParameters { Account = accountId };
                 foreach(var orderInfo in _netOrderAlerter.Orders) {
                     if(orderInfo.OrderId != excluedOrderId) {
@@ -1409,7 +1439,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 try {
                     _tradeLogic.SetOrderType(orderTypeSelector.OrderType, e.UserInteraction);
                 } catch(ArgumentException ex) {
-                    ShellShowMessage(ex.Message, MessageType.Error);
+                    ShellShowMessage(ex.Message, UserMessageType.Error);
                     orderTypeSelector.BeginUpdate();
                     orderTypeSelector.SupportedOrderTypes = _tradeLogic.SupportedOrderTypes;
                     orderTypeSelector.OrderType = _tradeLogic.OrderType;
@@ -1428,7 +1458,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 try {
                     _tradeLogic.SetOrderDuration(new OrderDuration(orderDurationSelector.Duration, orderDurationSelector.Date, orderDurationSelector.DurationPeriod), e.UserInteraction);
                 } catch(ArgumentException ex) {
-                    ShellShowMessage(ex.Message, MessageType.Warning);
+                    ShellShowMessage(ex.Message, UserMessageType.Warning);
                     TradeLogicHelper.PopulateOrderDurationSelector(orderDurationSelector, _tradeLogic);
                 }
             }
@@ -1446,15 +1476,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 } catch(ArgumentException ex) {
                     // A rejected price puts back the last valid one.
                     priceUpDownOrderPrice.Price = _tradeLogic.OrderPrice;
-                    ShellShowMessage(ex.Message, MessageType.Error);
+                    ShellShowMessage(ex.Message, UserMessageType.Error);
                 }
             }
         }
 
         void timer_Tick(object sender, EventArgs e) {
             // The timer returns to Quick mode from Order mode after its interval and then stops.
-            if(_tradeLogic.TradeMode == TradeMode.Order) {
-                _tradeLogic.TradeMode = TradeMode.Quick;
+            if(_tradeLogic.TradeMode == TradeMode.Orders) {
+                _tradeLogic.TradeMode = TradeMode.Advanced;
             }
             timer.Enabled = false;
         }
@@ -1504,7 +1534,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 try {
                     _tradeLogic.Amount = amountSelector.Amount;
                 } catch(ArgumentException ex) {
-                    ShellShowMessage(ex.Message, MessageType.Error);
+                    ShellShowMessage(ex.Message, UserMessageType.Error);
                     // A rejected amount puts back the trade logic's value.
                     amountSelector.Amount = _tradeLogic.Amount;
                 }
@@ -1517,7 +1547,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 try {
                     _tradeLogic.Amount = amountSelectorOrder.Amount;
                 } catch(ArgumentException ex) {
-                    ShellShowMessage(ex.Message, MessageType.Error);
+                    ShellShowMessage(ex.Message, UserMessageType.Error);
                     amountSelectorOrder.Amount = _tradeLogic.Amount;
                 }
             }
@@ -1527,10 +1557,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             switch(tabControlTradeType.SelectedIndex) {
             // Tab index 0 is Quick trade and index 1 is Order. Other code assumes this order.
             case 0:
-                _tradeLogic.TradeMode = TradeMode.Quick;
+                _tradeLogic.TradeMode = TradeMode.Advanced;
                 break;
             case 1:
-                _tradeLogic.TradeMode = TradeMode.Order;
+                _tradeLogic.TradeMode = TradeMode.Orders;
                 break;
             }
         }

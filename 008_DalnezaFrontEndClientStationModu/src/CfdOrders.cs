@@ -13,14 +13,11 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Types;
 using Dalneza.FrontEnd.ClientStation.UI;
 using Dalneza.FrontEnd.ClientStation.UI;
-using Dalneza.FrontEnd.ClientStation.UI.Filters;
-using Dalneza.FrontEnd.UI.Utils;
 using Dalneza.FrontEnd.Utils;
-using Dalneza.FrontEnd.Utils.Logging;
-using Dalneza.FrontEnd.Utils.WinFormControls.Extensions;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using DateTime=System.DateTime;
+using static Dalneza.FrontEnd.ClientStation.Controls.InformationDetails.InformationDetailsControl;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -175,7 +172,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		#region constructor
 
 		public CfdOrders()
-		: this(new CfdOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), null))
+		: this(new CfdOrderTradeLogic(ClientStation.Services, ClientStation.Services.GetService<IPositionsAndOrdersCache>(), (ISynchronizeInvoke)null))
 		{
 		}
 
@@ -459,7 +456,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				// with 3; for example 0.005 is shown with three places so it does not round to
 				// 0.00.
 				int decimals = Math.Abs(interest) >= 0.01d ? 2 : 3;
-				HorizontalAlignment ha;
+				Types.HorizontalAlignment ha;
 				text = Formatting.FormatInterestCurrency(interest, null, decimals, null, validity, out ha);
 			}
 			else
@@ -476,7 +473,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			if (validity != PriceValidity.NoValidPrice
 			    && buySell == BuySellType.Sell)
 			{
-				HorizontalAlignment ha;
+				Types.HorizontalAlignment ha;
 				text = Formatting.FormatBorrowingCostCurrency(borrowingCost, null, validity, out ha);
 			}
 			else
@@ -961,7 +958,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// 
 			resources.ApplyResources(this.textBoxOrderPositionSummary, "textBoxOrderPositionSummary");
 			this.textBoxOrderPositionSummary.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPositionSummary, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPositionSummary, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxOrderPositionSummary.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.textBoxOrderPositionSummary.Name = "textBoxOrderPositionSummary";
 			this.textBoxOrderPositionSummary.ReadOnly = true;
@@ -1110,7 +1107,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxEstCFDPrice
 			// 
 			this.textBoxEstCFDPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxEstCFDPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxEstCFDPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxEstCFDPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxEstCFDPrice, "textBoxEstCFDPrice");
 			this.textBoxEstCFDPrice.Name = "textBoxEstCFDPrice";
@@ -1126,7 +1123,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOrderPrice
 			// 
 			this.textBoxOrderPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOrderPrice, "textBoxOrderPrice");
 			this.textBoxOrderPrice.Name = "textBoxOrderPrice";
@@ -1136,7 +1133,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxTrailingStopDiff
 			// 
 			this.textBoxTrailingStopDiff.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxTrailingStopDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxTrailingStopDiff, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxTrailingStopDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxTrailingStopDiff, "textBoxTrailingStopDiff");
 			this.textBoxTrailingStopDiff.Name = "textBoxTrailingStopDiff";
@@ -1441,7 +1438,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxStopLossOrderPrice
 			// 
 			this.textBoxStopLossOrderPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxStopLossOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxStopLossOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxStopLossOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxStopLossOrderPrice, "textBoxStopLossOrderPrice");
 			this.textBoxStopLossOrderPrice.Name = "textBoxStopLossOrderPrice";
@@ -1486,7 +1483,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxStopLossTrailingDiff
 			// 
 			this.textBoxStopLossTrailingDiff.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxStopLossTrailingDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxStopLossTrailingDiff, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxStopLossTrailingDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxStopLossTrailingDiff, "textBoxStopLossTrailingDiff");
 			this.textBoxStopLossTrailingDiff.Name = "textBoxStopLossTrailingDiff";
@@ -1629,7 +1626,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOcoOrderPrice
 			// 
 			this.textBoxOcoOrderPrice.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOcoOrderPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxOcoOrderPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxOcoOrderPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOcoOrderPrice, "textBoxOcoOrderPrice");
 			this.textBoxOcoOrderPrice.Name = "textBoxOcoOrderPrice";
@@ -1644,7 +1641,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// textBoxOcoTrailingDiff
 			// 
 			this.textBoxOcoTrailingDiff.BackColor = System.Drawing.Color.White;
-			this.colorProvider.SetBackColorType(this.textBoxOcoTrailingDiff, Dalneza.FrontEnd.ClientStation.Controls.ColorType.InfoTextBackColor);
+			this.colorProvider.SetBackColorType(this.textBoxOcoTrailingDiff, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBack);
 			this.textBoxOcoTrailingDiff.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			resources.ApplyResources(this.textBoxOcoTrailingDiff, "textBoxOcoTrailingDiff");
 			this.textBoxOcoTrailingDiff.Name = "textBoxOcoTrailingDiff";
@@ -1733,7 +1730,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// CfdOrders
 			// 
 			this.AllowDrop = true;
-			this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.StandardWindowFill);
+			this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.Background);
 			this.Controls.Add(this.panelInfo);
 			this.Controls.Add(this.panelButtons);
 			this.Controls.Add(this.panelOcoOrder);

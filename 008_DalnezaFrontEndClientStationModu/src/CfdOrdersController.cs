@@ -1,28 +1,5 @@
-using Dalneza.Fix.CSpecificMethods;
-using Dalneza.Fix.CSpecificMethods.Base;
-using Dalneza.Fix.Dictionary.Enums;
-using Dalneza.Fix.Dictionary.FieldTypes;
-using Dalneza.Fix.FrontEnd.Adapters;
-using Dalneza.Fix.FrontEnd.Adapters.OrderList;
-using Dalneza.Fix.FrontEnd.Formular.Handlers;
-using Dalneza.Fix.FrontEnd.Module;
-using Dalneza.Fix.FrontEnd.OrderForm;
-using Dalneza.Fix.FrontEnd.OrderList.Logic;
-using Dalneza.Fix.FrontEnd.Typing;
-using Dalneza.Fix.Trading.Lp;
-using Dalneza.Fix.Trading.Lp.trading;
-using Dalneza.Fix.Trading.Lp.trading.lps;
-using Dalneza.Fix.Trading.Mapped.LpAdapter;
-using Dalneza.Fix.Trading.Mapped.LpAdapter.Service;
-using Dalneza.Fix.Trading.Mapped.SourcedDataAdapter;
-using Dalneza.Fix.Trading.Mapped.SourcedDataAdapter.Service;
-using Dalneza.FrontEnd.ClientStation.Definitions;
-using Dalneza.FrontEnd.ClientStation.Modules.Settings;
 using Dalneza.FrontEnd.ClientStation.Netting;
-using Dalneza.Fix.Other.Delegates;
 using System.Collections.Generic;
-using Depth = Dalneza.Fix.Dictionary.Enums.Depth;
-using Dalneza.Fix.Trading.Lp.sides;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

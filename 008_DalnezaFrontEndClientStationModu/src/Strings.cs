@@ -40,6 +40,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         internal static string InformationItemMargin1 { get { return GetStringInternal("InformationItemMargin1"); } }
         internal static string InformationItemEstimatedInterest1 { get { return GetStringInternal("InformationItemEstimatedInterest1"); } }
         internal static string InformationItemEstimatedBorrowingCost { get { return GetStringInternal("InformationItemEstimatedBorrowingCost"); } }
+        internal static string ErrorUnsupportedInstrument1 { get { return GetStringInternal("ErrorUnsupportedInstrument1"); } }
 
         #region String Management
 
