@@ -78,9 +78,15 @@ namespace Dalneza.Mits2.Server
 			lock (_trades)
 			{
 				foreach (var trade in _trades)
-					SendTrade(trade.Key, new TradeData(trade.Value), TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					SendTrade(trade.Key, new TradeData(trade.Value), PriceState(trade.Value), RejectReason.Accepted);
 			}
 			PushPrices();
+		}
+
+		/// <summary>CFDs are quoted tradable (AutoQuote) as their prices move; other prices go out as indicative updates.</summary>
+		private static TradeMsgStates PriceState(TradeData trade)
+		{
+			return (trade.InstrumentType & InstrumentTypes.Cfd) != 0 ? TradeMsgStates.AutoQuote : TradeMsgStates.PriceUpdate;
 		}
 
 		/// <summary>TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text.</summary>
@@ -114,7 +120,7 @@ namespace Dalneza.Mits2.Server
 					}
 					lock (_trades)
 						_trades[handle] = new TradeData(trade);
-					SendTrade(handle, trade, TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					SendTrade(handle, trade, PriceState(trade), RejectReason.Accepted);
 					return;
 
 				case TradeMsgStates.RequestQuote:
@@ -310,9 +316,10 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgPositionList, handle, reply);
 		}
 
+		/// <summary>Ends in the contract id (0: none), which 018's NetPositionInfo reads to keep a CFD net position a CFD.</summary>
 		private static string NetPositionId(PositionData p)
 		{
-			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type;
+			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type + " 0";
 		}
 
 		/// <summary>

@@ -100,7 +100,7 @@ namespace Dalneza.Mits2.Communication.Clients
         External = 34,
         FairMarketValue = 35,
         Fixed = 36,
-        FullMarket = 37,
+        FullMarket = Tradable,
         Ignore = 38,
         Level1 = 39,
         Locked = 40,
