@@ -286,5 +286,19 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		// Names the callers use.
+		ReadOnlyField = ReadOnlyBackground,
+		TextBoxBackgroundReadOnly = ReadOnlyBackground,
+		MainWindow = Window,
+		BackgroundPanel = Window,
+		/// <summary>Background of a tile's information box (SummerTile)</summary>
+		Temp = WindowColor + 1,
+		/// <summary>The standard background of a control (a plain text box)</summary>
+		Default = Control,
+
+		/// <summary>Background of display-only fields and of fields not yet updated</summary>
+		Static = ReadOnlyTextBoxBack,
+		Status_NotUpdated_Background = ReadOnlyTextBoxBack,
 	}
 }

@@ -11,7 +11,6 @@ using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.ResourceFiles.En.Resources.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -307,6 +306,20 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         #region Methods
 
         #region Construction / Destruction
+
+        /// <summary>
+        /// Creates the chain with its settings, controls and the notifiers that follow linked modules.
+        /// </summary>
+        public ContractOptionsChain()
+        {
+            _moduleProperties = (ModuleProperties)Properties;
+            _instrumentLookup = new DefaultInstrumentLookUp();
+
+            InitializeComponent();
+
+            _instrumentNotifier = new Helpers.ModuleLinkingNotificationHelper<InstrumentContract>(SelectInstrumentContract);
+            _accountNotifier = new Helpers.ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+        }
 
         /// <summary>
         /// Releases the unmanaged resources used by the <see cref="ContractOptionsChain"/> and optionally

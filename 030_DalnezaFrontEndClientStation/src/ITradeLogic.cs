@@ -314,6 +314,32 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None = Normal,
         FlatPrice = Normal,
-        Manual = Normal
+        Manual = Normal,
+
+        /// <summary>
+        /// The order price follows the distance (shown as text), or the distance follows the order price.
+        /// </summary>
+        OrderPrice = DistanceOnly,
+        PriceDistance = PriceOnly,
+        Closed = Normal,
+
+        /// <summary>
+        /// Names the callers use: the order price follows the distance (MaximizeDistance, shown from the
+        /// controls), or the distance follows the order price (MinimizeDistance).
+        /// </summary>
+        FromControls = DistanceOnly,
+        MaximizeDistance = DistanceOnly,
+        Distance = PriceOnly,
+        MinimizeDistance = PriceOnly,
+
+        /// <summary>
+        /// The forex ticket's names: off, trailing from the first price of the stop (the order
+        /// price is derived, as in Absolute), trailing from the execution report (the distance is
+        /// derived).
+        /// </summary>
+        Off = Normal,
+        FirstPriceOfStop = DistanceOnly,
+        Absolute = DistanceOnly,
+        ExecutionReport = PriceOnly
     }
 }
