@@ -1,5 +1,5 @@
-// Stand-in for the trading server: the state price moves go out with. Forex spot and forwards have
-// streamed dealer prices (AutoQuote: tradable as they come); other trade sub-objects get PriceUpdate.
+// Stand-in for the trading server: the state price moves go out with. Forex spot and forwards and
+// CFDs have streamed dealer prices (AutoQuote: tradable as they come); other trade sub-objects get PriceUpdate.
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -8,7 +8,7 @@ namespace Dalneza.Mits2.Server
 	{
 		private static TradeMsgStates PriceState(TradeData trade)
 		{
-			return (trade.InstrumentType & (InstrumentTypes.ForexSpot | InstrumentTypes.ForexForward)) != 0 ? TradeMsgStates.AutoQuote : TradeMsgStates.PriceUpdate;
+			return (trade.InstrumentType & (InstrumentTypes.ForexSpot | InstrumentTypes.ForexForward | InstrumentTypes.Cfd)) != 0 ? TradeMsgStates.AutoQuote : TradeMsgStates.PriceUpdate;
 		}
 	}
 }

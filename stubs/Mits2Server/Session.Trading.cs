@@ -89,12 +89,6 @@ namespace Dalneza.Mits2.Server
 			PushPrices();
 		}
 
-		/// <summary>CFDs are quoted tradable (AutoQuote) as their prices move; other prices go out as indicative updates.</summary>
-		private static TradeMsgStates PriceState(TradeData trade)
-		{
-			return (trade.InstrumentType & InstrumentTypes.Cfd) != 0 ? TradeMsgStates.AutoQuote : TradeMsgStates.PriceUpdate;
-		}
-
 		/// <summary>TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text.</summary>
 		private void OnFilled(OrderData order, PositionData position)
 		{
