@@ -286,5 +286,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>Background of read-only fields the user may still select and copy from</summary>
 		ActiveReadOnlyField = ReadOnlyTextBoxBack,
+
+		/// <summary>The standard background of a control (a plain text box)</summary>
+		Default = Control,
 	}
 }

@@ -1337,6 +1337,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Names the callers use.
 		Compact = SingleLine,
+		WithPreviousLabel = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

@@ -434,7 +434,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // Import writes the backing fields directly, so restoring a saved state raises no
             // change notification for each value; the property setters would call NotifyChange
             // once per changed field.
-            _account = data.GetValue<string>("Account", "");
+            _account = data.GetValue("Account", "");
             // A missing ClientId restores as -1, while DoResetParameters sets 0, so an imported
             // state with no saved client differs from a freshly reset one.
             _clientId = data.GetValue("ClientId", -1);

@@ -300,7 +300,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.priceAsk.AlignPriceToButtonBounds = true;
             resources.ApplyResources(this.priceAsk, "priceAsk");
             this.priceAsk.BackColor = System.Drawing.Color.Transparent;
-            this.priceAsk.DisplayDecimals = ((uint)(5u));
+            this.priceAsk.DisplayDecimals = 5;
             this.priceAsk.ImageIndexDown = 0;
             this.priceAsk.ImageIndexUp = 0;
             this.priceAsk.InfoTextAlignment = System.Drawing.ContentAlignment.TopRight;
@@ -320,7 +320,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // 
             this.priceBid.AlignPriceToButtonBounds = true;
             this.priceBid.BackColor = System.Drawing.Color.Transparent;
-            this.priceBid.DisplayDecimals = ((uint)(5u));
+            this.priceBid.DisplayDecimals = 5;
             resources.ApplyResources(this.priceBid, "priceBid");
             this.priceBid.ImageIndexDown = 0;
             this.priceBid.ImageIndexUp = 0;

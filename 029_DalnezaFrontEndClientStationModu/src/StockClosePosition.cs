@@ -692,12 +692,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				if (_tradeLogic.TradeMode == TradeMode.Trade)
 				{
 					UIHelper.SetToolTip(ModuleToolTip, buttonOK, UIHelper.QuickTradeButtonToolTip(_tradeLogic.BuySell, _tradeLogic.CanQuickTrade(_tradeLogic.BuySell), _tradeLogic.Instrument,
-						_tradeLogic.CanDirectTrade(_tradeLogic.BuySell) ? null : _tradeLogic.GetAdvancedOrderTradeOrderParameters(_tradeLogic.CurrentQuickTrade(_tradeLogic.BuySell))));
+						_tradeLogic.CanDirectTrade(_tradeLogic.BuySell) ? null : _tradeLogic.GetAdvancedOrderTradeOrderParameters(_tradeLogic.CurrentQuickTrade(_tradeLogic.BuySell)), false, false));
 				}
 				else
 				{
 					UIHelper.SetToolTip(ModuleToolTip, buttonOKOrder, UIHelper.QuickTradeButtonToolTip(_tradeLogic.BuySell, _tradeLogic.CanPlaceOrderInRelatedToPositionMode, _tradeLogic.Instrument,
-						_tradeLogic.GetOrderParameters()));
+						_tradeLogic.GetOrderParameters(), false, false));
 				}
 				string tooltip = UIHelper.GetSourceAttributionDescriptionTooltip(_tradeLogic.DisplayExchangeId, true).Replace(Environment.NewLine, string.Empty);
 				infoDetails.SetToolTip("BidAsk", tooltip);

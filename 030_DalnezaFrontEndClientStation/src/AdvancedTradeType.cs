@@ -14,5 +14,17 @@ namespace Dalneza.FrontEnd.ClientStation
     SellMarket = 6,
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
+
+    // Names the callers use: the trade at the other side's price, joining a side, the order on the own side.
+    BuyAtOffer = BuyOffer,
+    SellAtBid = SellBid,
+    BuyAtOfferJoin = JoinOffer,
+    SellAtBidJoin = JoinBid,
+    BuyOrder = JoinBid,
+    SellOrder = JoinOffer,
+    ImOverBid = BuyOffer,
+    Behind = JoinBid,
+    ImUnderAsk = SellBid,
+    Around = JoinOffer,
   }
 }

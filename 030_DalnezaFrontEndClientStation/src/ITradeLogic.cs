@@ -314,6 +314,16 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         None = Normal,
         FlatPrice = Normal,
-        Manual = Normal
+        Manual = Normal,
+        Closed = Normal,
+
+        /// <summary>
+        /// Names the callers use: the order price follows the distance (MaximizeDistance, shown from the
+        /// controls), or the distance follows the order price (MinimizeDistance).
+        /// </summary>
+        FromControls = DistanceOnly,
+        MaximizeDistance = DistanceOnly,
+        Distance = PriceOnly,
+        MinimizeDistance = PriceOnly
     }
 }

@@ -7,6 +7,7 @@ namespace Dalneza.FrontEnd.ClientStation
     {
         Info,
         Warning,
-        Error
+        Error,
+        Information = Info
     }
 }

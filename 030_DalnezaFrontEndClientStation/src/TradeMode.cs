@@ -5,6 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum TradeMode
     {
-        None,Advanced, Orders
+        None,Advanced, Orders,
+        Trade = Advanced, Order = Orders
     }
 }
