@@ -26,7 +26,9 @@ namespace Dalneza.Mits2.Communication.Clients
       // outside the mask searches only with itself.
       var typeSearchMask = (type & NameSearchMask) != 0 ? clientVisibleInstruments & NameSearchMask : clientVisibleInstruments & type;
 
-      if (cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, typeSearchMask), out var id))
+      // A stock and its CFD share a symbol: when the entry found is the other one, the requested type itself is looked up.
+      if (cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, typeSearchMask), out var id) &&
+          ((id.Type & type) == type || cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, type), out id)))
       {
         // The instrument found must cover every bit of the requested type; a partial match gives
         // NoInstrument.

@@ -716,12 +716,12 @@ namespace Dalneza.FrontEnd.ClientStation
 
 
         /// <summary>
-        /// Live top-of-book handler. It is ignored in Orders mode and while an instrument set is in
+        /// Live top-of-book handler. It is ignored without a trade mode and while an instrument set is in
         /// progress, so prices from the old instrument cannot be applied.
         /// </summary>
         private void StockTrade_OrderPriceUpdate(object sender, StockOrderPriceUpdateEventArgs e)
         {
-            if (TradeMode != TradeMode.Orders && Instrument != null && !IsInstrumentSetPending)
+            if (TradeMode != TradeMode.None && Instrument != null && !IsInstrumentSetPending)
             {
                 try
                 {
@@ -836,7 +836,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         private void StockTrade_MarketDepthPriceUpdate(object sender, StockMarketDepthPriceUpdateEventArgs e)
         {
-            if (TradeMode != TradeMode.Orders && !IsInstrumentSetPending)
+            if (TradeMode != TradeMode.None && !IsInstrumentSetPending)
             {
                 try
                 {

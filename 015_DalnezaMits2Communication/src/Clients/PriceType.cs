@@ -104,7 +104,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Ignore = 38,
         Level1 = 39,
         Locked = 40,
-        Market = 41,
+        Market = Indicative,   // the live price of an exchange-traded instrument (StockTrade reports it as indicative)
         MarketPriceUnavailable = 42,
         Mid = 43,
         NoTickets = 44,
