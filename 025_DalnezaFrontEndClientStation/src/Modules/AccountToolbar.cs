@@ -27,6 +27,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private readonly ModuleProperties _moduleProperties;
         private readonly IModuleLinkingNotificationHelper<Account> _accountNotifier;
 
+        public AccountToolbar()
+        {
+            InitializeComponent();
+
+            _moduleProperties = (ModuleProperties)Properties;
+            _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => clientAccountSelector.SetSelectedAccountId(account.AccountId));
+        }
+
 
         /// <summary>
         /// Clean up any resources being used.

@@ -52,6 +52,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#endregion
 
+        public ClosedPositions()
+        {
+            InitializeComponent();
+
+            _printHelper = new PrintHelper();
+            _moduleProperties = new ModuleProperties(this);
+            _positionsList = new ClosedPositionsList();
+            _positionsGridView.NettingDetailsList = _positionsList;
+            _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+        }
+
 
         #region Controls
 

@@ -49,6 +49,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #endregion
 
+        public OpenOrders()
+        {
+            InitializeComponent();
+
+            _moduleProperties = (ModuleProperties)Properties;
+            _openOrdersList = new OpenOrdersList();
+            _orderGridView.OpenOrdersList = _openOrdersList;
+            _lastSubscribedClientId = -1;
+            _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+        }
+
         #region ModuleProperties
 
         internal class ModuleProperties : OrdersModulePropertiesBase

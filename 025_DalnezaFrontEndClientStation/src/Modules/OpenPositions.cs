@@ -88,6 +88,19 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		private readonly IModuleLinkingNotificationHelper<Mits2.Communication.Clients.Account> _accountNotifier;
 		#endregion
 
+		public OpenPositions()
+		{
+			InitializeComponent();
+
+			_printHelper = new PrintHelper();
+			_netPositionInstrumentDataCache = new Dictionary<string, InstrumentData>();
+			_openOrdersCache = new Dictionary<int, OrderInfo>();
+			_moduleProperties = new ModuleProperties(this);
+			_positionsList = new OpenPositionsList();
+			_positionsGridView.PositionsList = _positionsList;
+			_accountNotifier = new ModuleLinkingNotificationHelper<Mits2.Communication.Clients.Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+		}
+
 		/// <summary>
 		/// Disposes to release unmanaged resources.
 		/// </summary>
