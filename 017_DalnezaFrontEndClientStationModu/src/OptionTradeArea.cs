@@ -136,7 +136,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         public void UpdateAllocationPreviewMenu()
         {
-            UpdatePrices();
+            if (_viewModel != null)
+            {
+                UpdatePrices();
+            }
         }
 
         public void EnableControls(bool enable)

@@ -322,6 +322,10 @@ namespace Dalneza.FrontEnd.ClientStation
 				case InstrumentTypes.Expiry:
 				case InstrumentTypes.Option:
 				case InstrumentTypes.Warrant:
+				// The exchange-traded option types Option stands for (InstrumentTypes.Option combines them).
+				case InstrumentTypes.StockOptions:
+				case InstrumentTypes.StockIndexOptions:
+				case InstrumentTypes.FuturesOptions:
 					return true;
 
 				default:
