@@ -1337,7 +1337,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Names the callers use.
 		Compact = SingleLine,
+		Full = DoubleLine,
 		Normal = DoubleLine,
+		WithPreviousLabel = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>
