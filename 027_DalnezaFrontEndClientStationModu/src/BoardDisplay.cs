@@ -371,9 +371,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ? new TileForexBase(_shell, true, true, true, clientInformation, _host)
                 : new Tile(_shell, true, true, true, clientInformation, _host);
 
+            tile.Instrument = instrument;
             tile.TradingSafetySettings = _shell.Settings.TradingSafetySettings;
             tile.IsTradingEnabled = PricesModule.IsTradingEnabled && !PricesModule.IsDisconnected;
-            tile.Instrument = instrument;
             tile.ToolTipProvider = TooltipProvider;
             ApplySettings(tile);
             tile.Activate();
