@@ -191,6 +191,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             // Expects the DataGridView's Tag to hold the owning GridView. A header row (-1) has no
             // display list item, so item stays null.
             var gridView = cell.DataGridView.Tag as GridView;
+            // Mono can paint a row the view model has just dropped, before the grid's row count
+            // follows; such a row paints nothing, as in GridView.ContentCellPainting.
+            if (rowIndex >= gridView.ViewModel.DisplayList.Count)
+                return;
             IGridItem item = (rowIndex == -1) ? null : gridView.ViewModel.DisplayList[rowIndex];
 
             // Only data rows take part in spanning. A recursive call passes false here so that it
