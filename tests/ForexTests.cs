@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -58,6 +59,26 @@ namespace Dalneza.Tests
             host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
             TradeModuleHost.WaitFor(() => Net() == before, "the sell");
             Assert.Empty(host.Messages);
+        }
+    
+        [Fact]
+        public void ZeroAmountIsRefusedWithTheTradeLogicsMessage()
+        {
+            var ticket = host.Open<ForexAdvancedTrade>("Trade.Forex.AdvancedTrade", Parameters(10000));
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+
+            host.Run(() =>
+            {
+                ((AmountSelector)TradeModuleHost.Field(ticket, "amountSpot")).Amount = 0;
+                TradeModuleHost.Call(ticket, "amountSpot_AmountSelected");
+            });
+
+            IValidationInfo entry = null;
+            TradeModuleHost.WaitFor(() => (entry = host.Run(() => logic.ValidationResult.ValidationEntries.SingleOrDefault(v => v.Source == "Amount"))) != null, "the amount's validation");
+            Assert.Equal(ValidationStatus.Error, entry.Status);
+            Assert.Equal(TradeModuleHost.TradeLogicString("ValidationErrorValueMustBeXOrGreater1", Formatting.FormatAmount(1)), entry.Message);
+            Assert.False(host.Run(() => logic.CanQuickTrade(BuySellType.Buy)));
         }
     }
 }

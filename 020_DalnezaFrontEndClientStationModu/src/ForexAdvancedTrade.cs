@@ -170,7 +170,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				// pre-allocation, and only when the instrument allows OC or OTC relations for the
 				// current trade subtype.
 				return _tradeLogic.Instrument != null &&
-				       ((Instrument) _tradeLogic.Instrument).Type == InstrumentTypes.Spot &&
+				       ((Instrument) _tradeLogic.Instrument).Type == InstrumentTypes.FxSpot &&
 				       !this.AllocationPanelVisible &&
 				       ( _tradeLogic.Instrument.GetOrderRelationTypes( _tradeLogic.TradeSubType ) & ( OrderRelationTypes.OC | OrderRelationTypes.OTC ) ) != OrderRelationTypes.None;
 			}

@@ -317,7 +317,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 int strategyType = 0;
                 int contractId = 0;
 
-                if (_tradeType == InstrumentTypes.Spot)
+                if (_tradeType == InstrumentTypes.FxSpot)
                 {
                     _tradeTypeText = Strings.ForexTradeSpot;
                 }
@@ -1085,7 +1085,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private static bool IsSupportedInstrumentType(InstrumentTypes instrumentType)
         {
             return
-                instrumentType == InstrumentTypes.Spot ||
+                instrumentType == InstrumentTypes.FxSpot ||
                 instrumentType == InstrumentTypes.Forward ||
                 Instrument.IsForexOption(instrumentType);
         }
@@ -1279,8 +1279,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     // The order tab is removed unless either RTC prices exist for a spot or
                     // forward instrument, or a DMA price exists for a spot instrument.
                     if ((!_tradeLogic.HasForexRtcPrices
-                        || (_tradeLogic.Instrument.Type != InstrumentTypes.Spot && _tradeLogic.Instrument.Type != InstrumentTypes.Forward))
-                        && (!_tradeLogic.IsDmaPrice || _tradeLogic.Instrument.Type != InstrumentTypes.Spot))
+                        || (_tradeLogic.Instrument.Type != InstrumentTypes.FxSpot && _tradeLogic.Instrument.Type != InstrumentTypes.Forward))
+                        && (!_tradeLogic.IsDmaPrice || _tradeLogic.Instrument.Type != InstrumentTypes.FxSpot))
                     {
                         tabControlTradeType.Controls.Remove(tabPageOrder);
                     }
@@ -1290,8 +1290,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 // This is the mirror of the removal condition, so the tab is added back as soon as
                 // RTC or DMA support appears for a matching instrument type.
-                if (_tradeLogic.HasForexRtcPrices && (_tradeLogic.Instrument.Type == InstrumentTypes.Spot || _tradeLogic.Instrument.Type == InstrumentTypes.Forward)
-                || (_tradeLogic.IsDmaPrice && _tradeLogic.Instrument.Type == InstrumentTypes.Spot))
+                if (_tradeLogic.HasForexRtcPrices && (_tradeLogic.Instrument.Type == InstrumentTypes.FxSpot || _tradeLogic.Instrument.Type == InstrumentTypes.Forward)
+                || (_tradeLogic.IsDmaPrice && _tradeLogic.Instrument.Type == InstrumentTypes.FxSpot))
                 {
                     tabControlTradeType.Controls.Add(tabPageOrder);
                 }

@@ -33,7 +33,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// <summary>
     /// Summary description for ClosePosition.
     /// </summary>
-    internal class ForexClosePosition : ModulePlugIn
+    internal partial class ForexClosePosition : ModulePlugIn
     {
         #region Class ClosePositionModuleProperties
 
@@ -658,7 +658,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 string positionString = string.Empty, tradeType = string.Empty;
                 DateTime valueDate = _netPositionData.ValueDate;
 
-                if (_tradeType == InstrumentTypes.Spot)
+                if (_tradeType == InstrumentTypes.FxSpot)
                 {
                     tradeType = Strings.ForexTradeSpot;
 
@@ -880,7 +880,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 string positionString = string.Empty, tradeType = string.Empty;
                 DateTime valueDate = _positionData.ValueDate;
 
-                if (_tradeType == InstrumentTypes.Spot)
+                if (_tradeType == InstrumentTypes.FxSpot)
                 {
                     tradeType = Strings.ForexTradeSpot;
                     string positionTypeFormat = (_positionData.BuySell == BuySellType.Buy) ? PublicStrings.LongPosition3 : PublicStrings.ShortPosition3;
@@ -1739,7 +1739,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private static bool IsSupportedInstrumentType(
             InstrumentTypes instrumentType)
         {
-            return instrumentType == InstrumentTypes.Spot ||
+            return instrumentType == InstrumentTypes.FxSpot ||
                    instrumentType == InstrumentTypes.Forward ||
                    Instrument.IsForexOption(instrumentType);
         }
@@ -2037,14 +2037,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // or forward instrument, or a DMA price on spot. This condition is the exact
                 // negation of the one used to add the tab back below, so the tab toggles
                 // consistently as the instrument or prices change.
-                if (_tradeLogic.Instrument != null && (!_tradeLogic.HasForexRtcPrices || (_tradeLogic.Instrument.Type != InstrumentTypes.Spot && _tradeLogic.Instrument.Type != InstrumentTypes.Forward)) && (!_tradeLogic.IsDmaPrice || _tradeLogic.Instrument.Type != InstrumentTypes.Spot))
+                if (_tradeLogic.Instrument != null && (!_tradeLogic.HasForexRtcPrices || (_tradeLogic.Instrument.Type != InstrumentTypes.FxSpot && _tradeLogic.Instrument.Type != InstrumentTypes.Forward)) && (!_tradeLogic.IsDmaPrice || _tradeLogic.Instrument.Type != InstrumentTypes.FxSpot))
                 {
                     this.tabControlTradeType.Controls.Remove(this.tabPageOrder);
                 }
             }
             else
             {
-                if (_tradeLogic.Instrument != null && ((_tradeLogic.HasForexRtcPrices && (_tradeLogic.Instrument.Type == InstrumentTypes.Spot || _tradeLogic.Instrument.Type == InstrumentTypes.Forward)) || (_tradeLogic.IsDmaPrice && _tradeLogic.Instrument.Type == InstrumentTypes.Spot)))
+                if (_tradeLogic.Instrument != null && ((_tradeLogic.HasForexRtcPrices && (_tradeLogic.Instrument.Type == InstrumentTypes.FxSpot || _tradeLogic.Instrument.Type == InstrumentTypes.Forward)) || (_tradeLogic.IsDmaPrice && _tradeLogic.Instrument.Type == InstrumentTypes.FxSpot)))
                 {
                     this.tabControlTradeType.Controls.Add(this.tabPageOrder);
                 }
