@@ -15,6 +15,15 @@ namespace Dalneza.FrontEnd.ClientStation
     BuyMaxSlippage = 7,
     SellMaxSlippage = 8,
 
+    // Names the callers use: price taking (at the other side) and order on the line (joining the own side).
+    PTBuy = BuyOffer,
+    PTSell = SellBid,
+    OTLBuy = JoinBid,
+    OTLSell = JoinOffer,
+    LimitBuy = 9,
+    LimitSell = 10,
+    StopBuy = 11,
+    StopSell = 12,
     // Names the callers use: the trade at the other side's price, joining a side, the order on the own side.
     BuyAtOffer = BuyOffer,
     SellAtBid = SellBid,
@@ -32,9 +41,7 @@ namespace Dalneza.FrontEnd.ClientStation
     StopBreakout = BuyMarket,
     StopLoss = SellBid,
     LimitBreakout = SellMarket,
-    StopBuy = BuyOffer,
     StopLossBuy = BuyMarket,
-    StopSell = SellBid,
     StopLossSell = SellMarket,
   }
 }

@@ -315,6 +315,12 @@ namespace Dalneza.FrontEnd.ClientStation
         None = Normal,
         FlatPrice = Normal,
         Manual = Normal,
+
+        /// <summary>
+        /// The order price follows the distance (shown as text), or the distance follows the order price.
+        /// </summary>
+        OrderPrice = DistanceOnly,
+        PriceDistance = PriceOnly,
         Closed = Normal,
 
         /// <summary>

@@ -8,6 +8,8 @@ namespace Dalneza.FrontEnd.ClientStation
         Info,
         Warning,
         Error,
+
+        // Names the callers use.
         Information = Info
     }
 }

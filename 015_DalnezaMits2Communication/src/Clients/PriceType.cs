@@ -100,11 +100,11 @@ namespace Dalneza.Mits2.Communication.Clients
         External = 34,
         FairMarketValue = 35,
         Fixed = 36,
-        FullMarket = 37,
+        FullMarket = Tradable,
         Ignore = 38,
         Level1 = 39,
         Locked = 40,
-        Market = 41,
+        Market = Indicative,   // the live price of an exchange-traded instrument (StockTrade reports it as indicative)
         MarketPriceUnavailable = 42,
         Mid = 43,
         NoTickets = 44,
