@@ -912,6 +912,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             ws.Touched = touched;
 
+            ws.ResumeCurrentView();
             ws.InitializeModules();
             LaunchMustExistModulesInWorkspace(ws);
             LaunchAutoStartModulesInWorkspace(ws);

@@ -1135,7 +1135,9 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             _currentView = sender as View;
 
-            if (_currentView != null)
+            // Only a view that shows is loaded: Mono also reports a view hidden while it is still
+            // being deserialized, whose modules are not read yet.
+            if (_currentView != null && _currentView.Visible)
             {
                 if (!ReferenceEquals(_previousView, _currentView))
                 {
