@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Dalneza.FrontEnd.ClientStation.Charting;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.InformationDetails;
 using Dalneza.FrontEnd.ClientStation.Helpers;
@@ -16,8 +15,6 @@ using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.ExchangeRates;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.ClientStation.Security;
-using ClientPriceEventArgs = Dalneza.Mits2.Communication.Clients.PriceEventArgs;
 using NetPosition = Dalneza.FrontEnd.ClientStation.Netting.NetPosition;
 using ObmeTor = Dalneza.FrontEnd.ClientStation.ObmeTor;
 using LinkLabelLinkClickedEventArgs = System.Windows.Forms.LinkLabelLinkClickedEventArgs;
@@ -94,6 +91,60 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         #endregion
 
         #region Plugin Overrides
+
+        /// <summary>
+        /// Sets up the trade logic and asks the cache for the position or net position the
+        /// parameters name; the list callback then selects it.
+        /// </summary>
+        protected override void ModuleInitialize()
+        {
+            _exchangeRateManager = ServiceProvider.GetService<IExchangeRateManager>();
+            _exchangeRateCutPercentageManager = ServiceProvider.GetService<IExchangeRateCutPercentageManager>();
+            _exchangeRateCutPercentageManager.ExchangeRateCutPercentageUpdate += ExchangeRateCutPercentageManager_CutPercentageChanged;
+
+            _tradeLogic = new ContractOptionsTradeLogic(ServiceProvider, this);
+            _tradeLogic.TradeMode = TradeMode.Advanced;
+            _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
+            _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
+            _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
+            _tradeLogic.TradeStateUpdated += TradeLogic_TradeStateUpdated;
+            _tradeLogic.UserMessage += TradeLogic_UserMessage;
+            _tradeLogic.ApproveOrderTrade += TradeLogic_ApproveOrderTrade;
+            _tradeLogic.ShowPreTradeDisclaimer += TradeLogic_ShowPreTradeDisclaimer;
+            _tradeLogic.TradeObject.OrderPlaced += TradeObject_OrderPlaced;
+
+            _positionsAndOrdersCache = ServiceProvider.GetService<IPositionsAndOrdersCache>();
+            UIHelper.SetupPriceControl(priceBidAsk, InstrumentTypes.None, MarketSide.None);
+
+            string account = Parameters.IsAccountValid ? Parameters.Account : null;
+            CacheResult cacheResult = CacheResult.Failed;
+            if (account != null && Parameters.IsNetPositionIdValid)
+            {
+                cacheResult = _positionsAndOrdersCache.RefreshNetPositionsList(account, PositionsAndOrdersCache_NetPositionsListUpdated, true);
+            }
+            else if (Parameters.IsPositionIdValid)
+            {
+                var lookAhead = new CacheLookAheadData { PositionId = Parameters.PositionId };
+                cacheResult = account != null
+                    ? _positionsAndOrdersCache.RefreshPositionsList(account, PositionsAndOrdersCache_PositionsListUpdated, lookAhead, false)
+                    : _positionsAndOrdersCache.RefreshPositionsList(Parameters.IsClientIdValid ? Parameters.ClientId : ServerConnection.ClientId, PositionsAndOrdersCache_PositionsListUpdated, lookAhead, false);
+            }
+            else
+            {
+                ShellShowMessage(ClientStation.Strings.ErrorNoPositionSpecified, ShellMessageError);
+            }
+
+            if (cacheResult == CacheResult.Failed || cacheResult == CacheResult.NotAuthorized || cacheResult == CacheResult.NotConnected)
+            {
+                ShellShowMessage(ClientStation.Strings.ErrorRetrievingPositionData, ShellMessageError);
+            }
+
+            _moduleProperties.ImportParameters(Parameters);
+            InitializeInformationPanel();
+            InitializeValidation();
+            UpdateUIData();
+            UpdateUIState();
+        }
 
         protected override void ModuleOnNotify(object sender, NotifyEventArgs e)
         {
@@ -802,7 +853,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 // Instruments whose order relation flags lack ClosePositionSupported are refused
                 // before any trade-logic state is set.
-                if ((instrument.GetInstrumentTypeOrderRelationTypes() & InstrumentTypeOrderRelationType.ClosePositionSupported) == 0)
+                if ((instrument.GetInstrumentTypeOrderRelationTypes() & OrderRelationTypes.PositionClose) == 0)
                 {
                     throw new ClientStationException(ClientStation.Strings.ErrorClosePositionNotSupported);
                 }

@@ -5,6 +5,13 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum TradeMode
     {
-        None,Advanced, Orders
+        None,Advanced, Orders, QuoteResponse,
+        Trade = Advanced, Order = Orders,
+
+        // Further names the forex windows use: a market trade is the Advanced mode, an order the Orders mode.
+        QuickTrade = Advanced,
+        SingleInstrumentSimpleNoTimeout = Advanced,
+        PlaceOrder = Orders,
+        SingleInstrumentWithPreviewNoTimeout = Orders
     }
 }
