@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Xunit;
 
@@ -47,6 +49,32 @@ namespace Dalneza.Tests
                 loginItems.ForEach(item => item.PerformClick());
 
                 Assert.Equal((int)SystemMenuItem.FileLogin, executed.MenuItemId);
+            }
+        }
+
+        public class Row
+        {
+            public string Name { get; set; }
+        }
+
+        [Fact]
+        public void GridPaddingColumnFillsTheLeftoverWidthAndKeepsItAcrossPaints()
+        {
+            using (var form = new Form { Width = 500, Height = 300 })
+            {
+                var grid = new GridView { Dock = DockStyle.Fill, ViewModel = new ObjectViewModel<Row>() };
+                grid.Columns.Add(GridViewConfigHelper.CreateColumn("Name", "Name"));
+                form.Controls.Add(grid);
+                form.Show();
+                var dataGrid = grid.Controls.OfType<DataGridView>().Single();
+                GridViewColumn padding = grid.GetColumnByName(GridViewPaddingColumn.SColumnName);
+
+                dataGrid.Refresh();
+                int width = padding.Width;
+                dataGrid.Refresh();
+
+                Assert.Equal(width, padding.Width);
+                Assert.True(dataGrid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Sum(c => c.Width) < dataGrid.DisplayRectangle.Width);
             }
         }
     }
