@@ -995,8 +995,8 @@ namespace Dalneza.FrontEnd.ClientStation
 					}
 				}
 
-				// Only stop-based order types have a second price level.
-				if (TradeHelper.IsBaseStopOrderType(OrderType.Stop, orderParameters.OrderType))
+				// Only stop-limit orders have a second price level (the limit).
+				if (TradeHelper.IsBaseStopOrderType(OrderType.StopLimit, orderParameters.OrderType))
 				{
 					if (double.IsNaN(orderParameters.PriceLevel2) || double.IsInfinity(orderParameters.PriceLevel2))
 					{

@@ -148,6 +148,7 @@ namespace Dalneza.Mits2.Server
 					case OrderType.StopIfOffered:
 					case OrderType.StopIfTraded:
 					case OrderType.GuaranteedStop:
+					case OrderType.StopLimit:
 						crossed = buy ? ask >= order.Price : bid <= order.Price;
 						break;
 					default:
