@@ -1337,6 +1337,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 
 		// Names the callers use.
 		Compact = SingleLine,
+		Full = DoubleLine,
+		Normal = DoubleLine,
 		WithPreviousLabel = DoubleLine,
 	}
 

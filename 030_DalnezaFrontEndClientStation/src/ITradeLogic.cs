@@ -315,6 +315,12 @@ namespace Dalneza.FrontEnd.ClientStation
         None = Normal,
         FlatPrice = Normal,
         Manual = Normal,
+
+        /// <summary>
+        /// The order price follows the distance (shown as text), or the distance follows the order price.
+        /// </summary>
+        OrderPrice = DistanceOnly,
+        PriceDistance = PriceOnly,
         Closed = Normal,
 
         /// <summary>
@@ -324,6 +330,16 @@ namespace Dalneza.FrontEnd.ClientStation
         FromControls = DistanceOnly,
         MaximizeDistance = DistanceOnly,
         Distance = PriceOnly,
-        MinimizeDistance = PriceOnly
+        MinimizeDistance = PriceOnly,
+
+        /// <summary>
+        /// The forex ticket's names: off, trailing from the first price of the stop (the order
+        /// price is derived, as in Absolute), trailing from the execution report (the distance is
+        /// derived).
+        /// </summary>
+        Off = Normal,
+        FirstPriceOfStop = DistanceOnly,
+        Absolute = DistanceOnly,
+        ExecutionReport = PriceOnly
     }
 }

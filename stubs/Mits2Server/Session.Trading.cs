@@ -56,6 +56,12 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgChat:
 					HandleChat(body);
 					break;
+				case MessageTypes.msgContractOptionExercise:
+					HandleExercise(handle, body);
+					break;
+				case MessageTypes.msgNewsAccessRights:
+					SendNewsAccessRights(handle);
+					break;
 			}
 		}
 
@@ -78,7 +84,7 @@ namespace Dalneza.Mits2.Server
 			lock (_trades)
 			{
 				foreach (var trade in _trades)
-					SendTrade(trade.Key, new TradeData(trade.Value), TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					SendTrade(trade.Key, new TradeData(trade.Value), PriceState(trade.Value), RejectReason.Accepted);
 			}
 			PushPrices();
 		}
@@ -114,7 +120,7 @@ namespace Dalneza.Mits2.Server
 					}
 					lock (_trades)
 						_trades[handle] = new TradeData(trade);
-					SendTrade(handle, trade, TradeMsgStates.PriceUpdate, RejectReason.Accepted);
+					SendTrade(handle, trade, PriceState(trade), RejectReason.Accepted);
 					return;
 
 				case TradeMsgStates.RequestQuote:
@@ -310,9 +316,10 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgPositionList, handle, reply);
 		}
 
+		/// <summary>Ends in the contract id (0: none), which 018's NetPositionInfo reads to keep a CFD net position a CFD.</summary>
 		private static string NetPositionId(PositionData p)
 		{
-			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type;
+			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type + " 0";
 		}
 
 		/// <summary>

@@ -2959,7 +2959,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 		/// </summary>
 		private void DataGridView_SelectionChanged(Object sender, EventArgs e)
 		{
-			if (_suppressSelectAndFocusDGVToVMSynchronisation)
+			// Without a view model (a grid being disposed clears its selection under Mono) there is
+			// nothing to write to.
+			if (_suppressSelectAndFocusDGVToVMSynchronisation || _viewModel == null)
 			{
 				return;
 			}
@@ -3045,11 +3047,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 		
 		/// <summary>
 		/// Stores the first visible item's key and the horizontal offset. While the grid has zero
-		/// size the old key is kept, so DataGridView_Resize can restore it.
+		/// size the old key is kept, so DataGridView_Resize can restore it. Under Mono the grid can
+		/// scroll while it is laid out, before it has a view model.
 		/// </summary>
 		public void RetainCurrentScrollPosition()
 		{
-			if(_dataGridView.FirstDisplayedScrollingRowIndex > -1 && _dataGridView.FirstDisplayedScrollingRowIndex < _viewModel.DisplayList.Count) 
+			if(_viewModel != null && _dataGridView.FirstDisplayedScrollingRowIndex > -1 && _dataGridView.FirstDisplayedScrollingRowIndex < _viewModel.DisplayList.Count) 
 			{
 				_storedHorizontalScrollingOffset = _dataGridView.HorizontalScrollingOffset;
 				_firstDisplayedRowItemKey = _viewModel.DisplayList[_dataGridView.FirstDisplayedScrollingRowIndex].ItemKey;
