@@ -65,11 +65,11 @@ namespace Dalneza.Tests
         [Fact]
         public void StopLimitPriceLiesBeyondTheStopPrice()
         {
-            Assert.Empty(Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 101, 101.5), "PriceLevel2"));
-            Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 101, 100.5), "PriceLevel2").Single());
-            Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 101, 101), "PriceLevel2").Single());
-            Assert.Empty(Entries(ValidateOrder(BuySellType.Sell, OrderType.Stop, 99, 98.5), "PriceLevel2"));
-            Assert.Contains("below", Entries(ValidateOrder(BuySellType.Sell, OrderType.Stop, 99, 99.5), "PriceLevel2").Single());
+            Assert.Empty(Entries(ValidateOrder(BuySellType.Buy, OrderType.StopLimit, 101, 101.5), "PriceLevel2"));
+            Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.StopLimit, 101, 100.5), "PriceLevel2").Single());
+            Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.StopLimit, 101, 101), "PriceLevel2").Single());
+            Assert.Empty(Entries(ValidateOrder(BuySellType.Sell, OrderType.StopLimit, 99, 98.5), "PriceLevel2"));
+            Assert.Contains("below", Entries(ValidateOrder(BuySellType.Sell, OrderType.StopLimit, 99, 99.5), "PriceLevel2").Single());
             // A buy stop under the market would trigger at once.
             Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 98, 98.5), "OrderPrice").Single());
         }

@@ -24,6 +24,7 @@ namespace Dalneza.Tests
     public sealed class TradeModuleHost : IDisposable
     {
         private readonly Form _form;
+        private ModulePlugIn _current;   // the module whose messages are recorded
         private InstrumentHandler _instruments;
         public readonly IConnectionControl Connection;
         public readonly IShellMethods Shell;
@@ -106,18 +107,22 @@ namespace Dalneza.Tests
         /// <summary>Opens the module in the host window as the Shell does: created by type, its Shell properties set, then Initialize.</summary>
         public ModulePlugIn Open(string moduleName, Type type, ModuleParameters parameters)
         {
+            ModulePlugIn opened = null;
             var host = (IModuleHost)new Answering(typeof(IModuleHost), call =>
             {
-                if (call.MethodName == "ShowMessage")
+                if (call.MethodName == "ShowMessage" && opened == _current)
                     lock (Messages) Messages.Add((string)call.Args[1]);
                 else if (call.MethodName == "Close")
+                {
                     Closed++;
+                    _form.BeginInvoke((Action)opened.Dispose);   // as the Shell closes the window
+                }
                 return null;
             }).GetTransparentProxy();
             lock (Messages) Messages.Clear();
             return Run(() =>
             {
-                var module = (ModulePlugIn)Activator.CreateInstance(type, true);
+                var module = _current = opened = (ModulePlugIn)Activator.CreateInstance(type, true);
                 module.Shell = Shell;
                 module.Host = host;
                 module.Parameters = parameters;

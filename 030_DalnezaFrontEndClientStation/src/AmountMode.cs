@@ -2,10 +2,10 @@ namespace Dalneza.FrontEnd.ClientStation
 {
     /// <summary>
     /// Amount modes; the numbers are those of AmountInputFormat, to which the amount logic casts
-    /// them. Vol is the plain volume, the size in the instrument's terms (the one format every trade logic takes).
+    /// them. Vol is the plain volume in base units.
     /// </summary>
     public enum AmountMode
     {
-        Vol = 36
+        Vol = 1
     }
 }

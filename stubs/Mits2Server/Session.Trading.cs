@@ -238,7 +238,7 @@ namespace Dalneza.Mits2.Server
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
-					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
+					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
 					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
 			}
@@ -290,7 +290,7 @@ namespace Dalneza.Mits2.Server
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
-						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell.ToString(),
+						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell == BuySellType.Buy ? "Buy" : "Sell",
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
 				}
