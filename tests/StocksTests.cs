@@ -1,0 +1,161 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>The stock modules (part 029): the ticket and the close window against the server stand-in.</summary>
+    [Collection("WinForms")]
+    public class StocksTests : IClassFixture<TradeModuleHost>
+    {
+        private readonly TradeModuleHost host;
+
+        public StocksTests(TradeModuleHost host)
+        {
+            this.host = host;
+        }
+
+        private const string Account = "1001/USD";
+        private const string Symbol = "AAPL:xnas";
+
+        private static ModuleParameters Parameters(double amount)
+        {
+            var parameters = new ModuleParameters { Account = Account, Amount = amount };
+            parameters.Instruments.Add(new Instrument(Symbol, InstrumentTypes.Stock, false));
+            return parameters;
+        }
+
+        [Fact]
+        public void TicketBuysAtTheAskAndSellsAtTheBid()
+        {
+            {
+                var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(10));
+                var logic = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+                TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy) && logic.CanQuickTrade(BuySellType.Sell)), "tradable prices");
+                double before = host.NetAmount(Account, Symbol, InstrumentTypes.Stock);
+
+                host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+                TradeModuleHost.WaitFor(() => host.NetAmount(Account, Symbol, InstrumentTypes.Stock) == before + 10, "the buy");
+
+                TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the ticket to be ready again");
+                host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
+                TradeModuleHost.WaitFor(() => host.NetAmount(Account, Symbol, InstrumentTypes.Stock) == before, "the sell");
+                Assert.Empty(host.Messages);
+            }
+        }
+
+        /// <summary>Opens the ticket, waits for the order panel's prices and enters an order in it.</summary>
+        private StockTradeLogic EnterOrder(StockAdvancedTrade ticket, BuySellType buySell, Func<StockTradeLogic, OrderType> orderType, Action<StockTradeLogic> prices)
+        {
+            var orders = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+            host.Run(() =>
+            {
+                ((BuySellSelector)TradeModuleHost.Field(ticket, "buySellSelector")).BuySell = buySell;
+                TradeModuleHost.Call(ticket, "buySellSelector_SelectionChanged");
+                TradeModuleHost.PickOrderType(ticket, orderType(orders));
+            });
+            // A new side or order type subscribes again: the prices are entered once they are back.
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices of the order type");
+            host.Run(() => prices(orders));
+            return orders;
+        }
+
+        /// <summary>Places the entered order with the ticket's button, finds it among the open orders and cancels it.</summary>
+        private void PlaceAndCancel(StockAdvancedTrade ticket, StockTradeLogic orders, BuySellType buySell)
+        {
+            int[] before = host.Orders(Account, Symbol, InstrumentTypes.Stock).Select(o => o.OrderId).ToArray();
+            TradeModuleHost.WaitFor(() => host.Run(() => ((Button)TradeModuleHost.Field(ticket, "buttonPlaceOrder")).Enabled), "a valid order");
+            host.Run(() => TradeModuleHost.Call(ticket, "buttonPlaceOrder_Click"));
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Stock).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
+            Assert.Equal(TradeHelper.BaseStopOrderType(host.Run(() => orders.OrderType)), placed.OrderType);   // the stand-in keeps no trailing distance
+            Assert.Equal(buySell, placed.BuySell);
+
+            TradeModuleHost.WaitFor(() => host.Run(() => !orders.IsTradePending), "the ticket to be ready");
+            host.Run(() => orders.RequestCancelOrder(placed.OrderId));
+            TradeModuleHost.WaitFor(() => host.Orders(Account, Symbol, InstrumentTypes.Stock).All(o => o.OrderId != placed.OrderId), "the order to be cancelled", 6000);
+            Assert.Empty(host.Messages);
+        }
+
+        [Fact]
+        public void TicketOrderPanelPlacesAStopLimitOrderThatCanBeCancelled()
+        {
+            {
+                var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+                var orders = EnterOrder(ticket, BuySellType.Buy, o => OrderType.StopLimit, o =>
+                {
+                    // A buy stop above the market, limited a little higher.
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", Math.Round(o.DealerAskPrice + 2, 2));
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownStopLimit", Math.Round(o.DealerAskPrice + 3, 2));
+                });
+                PlaceAndCancel(ticket, orders, BuySellType.Buy);
+            }
+        }
+
+        [Fact]
+        public void TicketOrderPanelPlacesATrailingStopOrderThatCanBeCancelled()
+        {
+            {
+                var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+                var orders = EnterOrder(ticket, BuySellType.Sell, o => o.SupportedOrderTypes.First(TradeHelper.IsTrailingStopOrder), o =>
+                {
+                    // A sell stop below the market that trails it by its distance.
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", Math.Round(o.DealerBidPrice - 2, 2));
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPriceDistance", 2);
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownTrailingStep", 0.01);
+                });
+                PlaceAndCancel(ticket, orders, BuySellType.Sell);
+            }
+        }
+
+        [Fact]
+        public void LimitPriceOffTheTickSizeGetsTheTradeLogicsRoundingMessage()
+        {
+            {
+                var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+                var orders = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+                TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+                double limit = Math.Round(host.Run(() => orders.DealerBidPrice) - 1, 2);
+
+                host.Run(() =>
+                {
+                    TradeModuleHost.PickOrderType(ticket, OrderType.Limit);
+                    TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", limit + 0.004);   // the tick size is 0.01
+                });
+
+                IValidationInfo entry = host.Run(() => orders.ValidationResult.ValidationEntries.Single(v => v.Source == "OrderPrice"));
+                Assert.Equal(TradeModuleHost.TradeLogicString("ValidationWarningPriceWillBeRoundedToTickSize1", Formatting.FormatOrderPrice(limit, orders.Instrument)), entry.Message);
+            }
+        }
+
+        [Fact]
+        public void ClosePositionWindowClosesABoughtPositionAndItself()
+        {
+            {
+                var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(7));
+                var logic = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+                TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+                double before = host.NetAmount(Account, Symbol, InstrumentTypes.Stock);
+                int[] open = host.Positions(Account, Symbol, InstrumentTypes.Stock).Select(p => p.PositionId).ToArray();
+                host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+                TradeModuleHost.WaitFor(() => host.NetAmount(Account, Symbol, InstrumentTypes.Stock) == before + 7, "the buy");
+                PositionInfo bought = host.Positions(Account, Symbol, InstrumentTypes.Stock).Single(p => !open.Contains(p.PositionId));
+
+                var close = host.Open("Trade.Shares.Close", typeof(StockAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.StockClosePosition"),
+                    new ModuleParameters { Account = Account, PositionId = bought.PositionId });
+                TradeModuleHost.WaitFor(() => host.Run(() => ((Button)TradeModuleHost.Field(close, "buttonOK")).Enabled), "the close button");
+                host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+
+                TradeModuleHost.WaitFor(() => host.NetAmount(Account, Symbol, InstrumentTypes.Stock) == before, "the close");
+                TradeModuleHost.WaitFor(() => host.Closed > 0, "the window to close itself");
+            }
+        }
+    }
+}
