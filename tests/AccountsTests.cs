@@ -7,6 +7,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.Mits2.Communication;
@@ -118,16 +119,17 @@ namespace Dalneza.Tests
 			_invoker.Dispose();
 		}
 
-		private T Module<T>(string moduleName) where T : ModulePlugIn, new()
+		private T Module<T>(string moduleName, ModuleParameters parameters = null, string account = AccountId) where T : ModulePlugIn, new()
 		{
 			var module = new T
 			{
 				Visible = false,
+				Parameters = parameters,
 				Shell = (IShellMethods)_shell.GetTransparentProxy(),
 				ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, moduleName, moduleName, typeof(T).FullName, typeof(T).Assembly.Location, "",
 					ObjectAttributes.None, default(CompatibleParameters), default(InstrumentTypes), 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes)),
 			};
-			module.Parameters.Account = AccountId;
+			module.Parameters.Account = account;
 			module.Initialize();
 			return module;
 		}
@@ -138,16 +140,16 @@ namespace Dalneza.Tests
 		}
 
 		/// <summary>Places an order through the forex trade service and waits for the server's answer.</summary>
-		private int PlaceForexOrder(BuySellType buySell, OrderType orderType, double amount, double price)
+		private int PlaceForexOrder(BuySellType buySell, OrderType orderType, double amount, double price, string symbol = "EURUSD", int closePositionId = 0, string account = AccountId)
 		{
 			var trade = _connection.GetService<IForexTrade>();
 			bool priced = false;
 			OrderPlacedEventArgs placed = null;
 			trade.SpotPriceUpdate += (s, e) => priced = true;
 			trade.OrderPlaced += (s, e) => placed = e;
-			trade.SetInstrument(AccountId, new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), null, 100000, 0);
+			trade.SetInstrument(account, new Instrument(symbol, InstrumentTypes.ForexSpot, false), null, 100000, 0);
 			WaitFor(() => priced);
-			Assert.True(trade.RequestPlaceOrder(new OrderParameters(buySell, OpenCloseType.ToOpen, orderType, new OrderDuration(DurationType.GoodTillCancel), amount, 0, price, 0, 0, 0), null, false, false));
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(buySell, closePositionId == 0 ? OpenCloseType.ToOpen : OpenCloseType.ToClose, orderType, new OrderDuration(DurationType.GoodTillCancel), amount, 0, price, 0, 0, 0) { ClosePositionId = closePositionId }, null, false, false));
 			WaitFor(() => placed != null);
 			trade.Dispose();
 			return placed.OrderId;
@@ -163,7 +165,9 @@ namespace Dalneza.Tests
 				WaitFor(() => grid.PositionsList.AllItems.OfType<PositionModelItem>().Any(p => p.Amount == 30000 && p.AccountID == AccountId));
 
 				string[] lines = grid.GetGridExportViewForCSV().GetCSV(grid.GridView.ViewModel.DisplayList, ";").Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-				Assert.Contains(lines.Skip(1), l => l.Contains("EURUSD") && (l.Contains("30,000") || l.Contains("30000")));
+				// One row per instrument: a single position, or the net of several.
+				double net = grid.PositionsList.AllItems.OfType<PositionModelItem>().Where(p => p.InstrumentData.Symbol == "EURUSD").Sum(p => p.Amount);
+				Assert.Contains(lines.Skip(1), l => l.StartsWith("EURUSD;") && l.Contains(";\"" + Math.Abs(net).ToString("N0") + "\";"));
 			}
 		}
 
@@ -176,6 +180,144 @@ namespace Dalneza.Tests
 				var grid = Find<OpenOrdersGridView>(module);
 				WaitFor(() => grid.OpenOrdersList.AllItems.Any(o => o.OrderId == orderId));
 			}
+		}
+
+		private static void Click(Control parent, string buttonName)
+		{
+			var button = (Button)parent.Controls.Find(buttonName, true).Single();
+			WaitFor(() => button.Enabled);
+			button.PerformClick();
+		}
+
+		/// <summary>Shows the open orders, selects all and clicks the button; runs the processing module it launches, as the shell would.</summary>
+		private void ProcessFromOpenOrders<T>(string buttonName, string moduleName, params int[] orderIds) where T : ProcessOrders, new()
+		{
+			using (var form = new Form())
+			using (var orders = Module<OpenOrders>("Account.OpenOrders.List"))
+			{
+				orders.Visible = true;
+				form.Controls.Add(orders);
+				form.Show();
+				var grid = Find<OpenOrdersGridView>(orders);
+				WaitFor(() => orderIds.All(id => grid.OpenOrdersList.AllItems.Any(o => o.OrderId == id)));
+				grid.GridView.SelectAll();
+				if (buttonName == "_btnCancelAll")
+					Click(orders, "_btnEnableCancelAll");
+				Click(orders, buttonName);
+			}
+			Tuple<string, ModuleParameters> launched = _shell.Launched.Last();
+			Assert.Equal(moduleName, launched.Item1);
+			Assert.Subset(new HashSet<int>(launched.Item2.OrderIds), new HashSet<int>(orderIds));
+
+			using (var form = new Form())
+			using (var processor = Module<T>(moduleName, launched.Item2))
+			{
+				processor.Visible = true;
+				form.Controls.Add(processor);
+				form.Show();
+				var list = (ListView)processor.Controls.Find("listView", true).Single();
+				WaitFor(() => list.Items.Count >= orderIds.Length);
+				Click(processor, "btnStart");
+				var cache = _connection.GetService<IPositionsAndOrdersCache>();
+				var time = Stopwatch.StartNew();
+				while (!orderIds.All(id => cache.GetOrderInfo(id, AccountId) == null))
+				{
+					Assert.True(time.ElapsedMilliseconds < 30000, "orders still open");
+					bool read = false;
+					cache.RefreshOrdersList(AccountId, (s, e) => read = true);
+					WaitFor(() => read);
+				}
+			}
+		}
+
+		[Fact]
+		public void OrdersCancelledOneByOneOrAllLeaveTheOpenOrders()
+		{
+			int first = PlaceForexOrder(BuySellType.Sell, OrderType.Limit, 10000, 2.5);
+			ProcessFromOpenOrders<CancelOrders>("_btnCancelOrder", "Trade.All.CancelOrders", first);
+
+			int second = PlaceForexOrder(BuySellType.Sell, OrderType.Limit, 11000, 2.6), third = PlaceForexOrder(BuySellType.Buy, OrderType.Limit, 12000, 0.5);
+			ProcessFromOpenOrders<CancelOrders>("_btnCancelAll", "Trade.All.CancelOrders", second, third);
+		}
+
+		[Fact]
+		public void OrderChangedToMarketFillsIntoAPosition()
+		{
+			int order = PlaceForexOrder(BuySellType.Buy, OrderType.Limit, 13000, 0.5);
+			ProcessFromOpenOrders<ChangeToMarketOrders>("_btnChangeToMarketOrder", "Trade.All.ChangeToMarketOrders", order);
+
+			var cache = _connection.GetService<IPositionsAndOrdersCache>();
+			bool read = false;
+			cache.RefreshPositionsList(AccountId, (s, e) => read = true);
+			WaitFor(() => read);
+			int errorCode;
+			Assert.Contains(cache.GetPositionInfoList(AccountId, "EURUSD", InstrumentTypes.ForexSpot, out errorCode), p => p.Amount == 13000);
+		}
+
+		/// <summary>Shows the module in a window (its grid then follows the rows in view), as the shell does.</summary>
+		private T Shown<T>(Form form, string moduleName, string account = AccountId) where T : ModulePlugIn, new()
+		{
+			T module = Module<T>(moduleName, null, account);
+			module.Visible = true;
+			form.Controls.Add(module);
+			form.Show();
+			return module;
+		}
+
+		[Fact]
+		public void PositionClosedFromTheListShowsInTheClosedPositions()
+		{
+			const string account = "1003/USD";   // its only position: a row of its own, not under a net position
+			PlaceForexOrder(BuySellType.Sell, OrderType.Market, 17000, 0, "EURUSD", 0, account);
+			int positionId;
+			string netPositionId;
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList, account))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				IGridItem row = null;
+				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.FirstOrDefault(i => (i.WrappedObject as PositionModelItem)?.Amount == -17000)) != null);
+				positionId = ((PositionModelItem)row.WrappedObject).OpeningPositionId;
+				netPositionId = ((PositionModelItem)row.WrappedObject).NetPositionId;
+				Find<DataGridView>(grid.GridView).Rows[grid.GridView.ViewModel.DisplayList.IndexOf(row)].Selected = true;
+				Click(module, "_btnClosePosition");
+			}
+			Tuple<string, ModuleParameters> launched = _shell.Launched.Last();
+			// Square the FX position (its instrument closes by squaring): the forex close-net ticket, for its net position.
+			Assert.Equal(ModuleNames.ForexCloseNetPosition, launched.Item1);
+			Assert.Equal(netPositionId, launched.Item2.NetPositionId);
+			Assert.Equal(account, launched.Item2.Account);
+
+			// The close ticket (020) closes it with a trade naming the position.
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 17000, 0, "EURUSD", positionId, account);
+			using (var form = new Form())
+			using (var module = Shown<ClosedPositions>(form, "Account.ClosedPositions.List", account))
+			{
+				var grid = Find<ClosedPositionsGridView>(module);
+				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.OpeningPositionId == positionId && p.Amount == 17000));
+			}
+		}
+
+		[Fact]
+		public void AccountToolbarShowsBalanceAndMarginThatATradeChanges()
+		{
+			Func<string[]> figures = () =>
+			{
+				using (var form = new Form())
+				using (var toolbar = Shown<AccountToolbar>(form, "Account.Toolbar.Display"))
+				{
+					var labels = new[] { "labelCashBalanceValue", "labelAccountValueValue", "labelMarginAvailableValue", "labelMarginUtilisationValue" }
+						.Select(name => toolbar.Controls.Find(name, true).Single()).ToArray();
+					WaitFor(() => labels.All(l => l.Text != ""));
+					return labels.Select(l => l.Text).ToArray();
+				}
+			};
+			string[] before = figures();
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 200000, 0);
+			string[] after = figures();
+
+			Assert.Equal(before[0], after[0]);      // cash stays
+			Assert.NotEqual(before[2], after[2]);   // margin available shrinks by the new position's margin
 		}
 	}
 }

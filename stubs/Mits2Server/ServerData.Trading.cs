@@ -98,7 +98,7 @@ namespace Dalneza.Mits2.Server
 				return _orders.FirstOrDefault(o => o.Id == orderId);
 		}
 
-		public bool Change(int orderId, double amount, double price)
+		public bool Change(int orderId, double amount, double price, OrderType orderType)
 		{
 			lock (this)
 			{
@@ -107,6 +107,8 @@ namespace Dalneza.Mits2.Server
 					return false;
 				order.Amount = amount;
 				order.Price = price;
+				if (orderType == OrderType.Market)
+					order.OrderType = orderType;   // changed to market: the next price move fills it
 				return true;
 			}
 		}

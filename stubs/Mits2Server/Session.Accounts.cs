@@ -93,7 +93,7 @@ namespace Dalneza.Mits2.Server
 		}
 
 		/// <summary>
-		/// AccountData2: i32 clientId, ustr entity id, u8 error (0 = none), then 15 doubles computed
+		/// AccountData2: i32 clientId, ustr entity id, u8 error (0 = none), then 15 doubles and the 4 optional ones computed
 		/// from the entity's cash and its positions at current prices, in the first account's currency.
 		/// </summary>
 		private void SendBalance(int handle, int clientId, string entityId)
@@ -131,6 +131,10 @@ namespace Dalneza.Mits2.Server
 				equity,                     // maintenance net equity for margin
 				0.0,                        // not used
 				0.0,                        // maintenance intraday margin discount
+				b.ProfitLoss,               // margin products P/L of open positions
+				0.0,                        // margin products P/L of closed positions
+				0.0,                        // market value of option positions
+				b.MarketValue,              // collateral market value
 			})
 			{
 				reply.WriteDouble(value);

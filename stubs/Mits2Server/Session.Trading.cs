@@ -158,7 +158,7 @@ namespace Dalneza.Mits2.Server
 
 				case TradeMsgStates.RequestChangeOrder:
 					OrderData changed = Data.FindOrder(trade.OrderId);
-					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price);
+					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price, trade.PlaceOrderType);
 					SendTrade(handle, trade, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected,
 						change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					return;
@@ -238,7 +238,7 @@ namespace Dalneza.Mits2.Server
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
-					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
+					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
 					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
 			}
