@@ -68,11 +68,17 @@ namespace Dalneza.Tests
 			}
 		}
 
-		/// <summary>Runs this thread's message loop until the condition holds (30 s at most).</summary>
+		/// <summary>
+		/// Runs this thread's message loop until the condition holds (30 s at most). An exception in
+		/// a window's message (the shared grid's group rows fail to paint under Mono) is written out
+		/// instead of opening Mono's exception dialog.
+		/// </summary>
 		private static void WaitFor(Func<bool> condition)
 		{
 			var time = Stopwatch.StartNew();
 			var loop = new ApplicationContext();
+			System.Threading.ThreadExceptionEventHandler report = (s, e) => Console.WriteLine("window message failed: " + e.Exception.Message);
+			Application.ThreadException += report;
 			using (var timer = new Timer { Interval = 20 })
 			{
 				timer.Tick += (s, e) =>
@@ -83,6 +89,7 @@ namespace Dalneza.Tests
 				timer.Start();
 				Application.Run(loop);
 			}
+			Application.ThreadException -= report;
 			Assert.True(condition(), "timed out");
 		}
 
@@ -202,7 +209,11 @@ namespace Dalneza.Tests
 				WaitFor(() => orderIds.All(id => grid.OpenOrdersList.AllItems.Any(o => o.OrderId == id)));
 				grid.GridView.SelectAll();
 				if (buttonName == "_btnCancelAll")
+				{
+					// Cancel all is armed for a few seconds by its own button first.
+					Assert.False(orders.Controls.Find(buttonName, true).Single().Enabled);
 					Click(orders, "_btnEnableCancelAll");
+				}
 				Click(orders, buttonName);
 			}
 			Tuple<string, ModuleParameters> launched = _shell.Launched.Last();

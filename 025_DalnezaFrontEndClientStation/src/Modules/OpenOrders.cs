@@ -57,6 +57,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _openOrdersList = new OpenOrdersList();
             _orderGridView.OpenOrdersList = _openOrdersList;
             _lastSubscribedClientId = -1;
+            _enableCancelAllBaseText = _btnCancelAll.Text;
             _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
         }
 
