@@ -29,6 +29,7 @@ namespace Dalneza.Tests
 		private readonly Control _invoker = new Control();
 		private readonly IConnectionControl _connection;
 		private readonly ShellProxy _shell;
+		private readonly IShell _otherShell;
 
 		/// <summary>The shell as modules see it: its connection and services, trading on, launches recorded.</summary>
 		private class ShellProxy : RealProxy, IRemotingTypeInfo
@@ -116,12 +117,13 @@ namespace Dalneza.Tests
 			instruments.InstrumentFilesReady = true;
 			WaitFor(() => instruments.IsInstrumentDataReady);
 			_shell = new ShellProxy(typeof(IShellMethods), _connection);
+			_otherShell = ClientStation.Shell;
 			ClientStation.Shell = (IShell)_shell.GetTransparentProxy();
 		}
 
 		public void Dispose()
 		{
-			ClientStation.Shell = null;
+			ClientStation.Shell = _otherShell;   // another test class's host may have set it
 			_connection.Dispose();
 			_invoker.Dispose();
 		}
