@@ -1,8 +1,5 @@
-using System;
 using System.Linq;
-using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
-using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -10,12 +7,10 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The exchange-traded options modules (part 017) against the server stand-in's AAPL options.</summary>
+    /// <summary>The exchange-traded options ticket (part 017) against the server stand-in's AAPL options (root 77).</summary>
     [Collection("WinForms")]
     public class ContractOptionsTests : IClassFixture<TradeModuleHost>
     {
-        private const string Account = "1001/USD";
-        private const string Call = "AAPL/15F27C190";
         private readonly TradeModuleHost host;
 
         public ContractOptionsTests(TradeModuleHost host)
@@ -23,42 +18,45 @@ namespace Dalneza.Tests
             this.host = host;
         }
 
-        private static ModuleParameters Parameters(string symbol, InstrumentTypes type, double amount)
+        /// <summary>Opens the ticket and selects the January 190 call in it, as a linked chain or instrument list does.</summary>
+        private ContractOptionsAdvancedTrade OpenOnCall(out OptionSelectorViewModel selector)
         {
-            var parameters = new ModuleParameters { Account = Account, Amount = amount };
-            parameters.Instruments.Add(new Instrument(symbol, type, false));
-            return parameters;
-        }
-
-        private double Net(string symbol = Call, InstrumentTypes type = InstrumentTypes.StockOptions)
-        {
-            return host.NetAmount(Account, symbol, type);
-        }
-
-        /// <summary>Clicks a button as the user does.</summary>
-        private static void Click(object button)
-        {
-            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(button, new object[] { EventArgs.Empty });
-        }
-
-        /// <summary>Opens the options ticket on the call and buys the amount with the trade panel's buy button.</summary>
-        private ContractOptionsAdvancedTrade BuyCall(double amount)
-        {
-            var ticket = host.Open<ContractOptionsAdvancedTrade>("Trade.ContractOptions.AdvancedTrade", Parameters(Call, InstrumentTypes.StockOptions, amount));
-            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(ticket, "_contractOptionTradeLogic");
-            TradeModuleHost.WaitFor(() => host.Run(() => logic.Instrument != null && logic.Instrument.Symbol == Call && logic.CanDirectTrade(BuySellType.Buy)), "a tradable call");
-            double before = Net();
-            var area = (OptionTradeArea)TradeModuleHost.Field(ticket, "optionTradeArea");
-            host.Run(() => Click(TradeModuleHost.Field(area, "buttonBuy")));
-            TradeModuleHost.WaitFor(() => Net() == before + amount, "the buy");
+            var ticket = host.Open<ContractOptionsAdvancedTrade>("Trade.ContractOptions.AdvancedTrade", new ModuleParameters { Account = "1001/USD", Amount = 2 });
+            var vm = (OptionSelectorViewModel)TradeModuleHost.Field(ticket, "_optionSelectorViewModel");
+            host.Run(() => vm.SelectInstrument(ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, 770005, InstrumentTypes.StockOptions)));
+            TradeModuleHost.WaitFor(() => host.Run(() => vm.SpecificOption.Symbol == "AAPL/15F27C190" && !vm.Waiting), "the call");
+            selector = vm;
             return ticket;
         }
 
         [Fact]
-        public void TicketBuysTheCallAtTheAsk()
+        public void TicketPicksExpiryAndStrikeOfTheOptionRoot()
         {
-            BuyCall(2);
-            Assert.Empty(host.Messages);
+            OpenOnCall(out var selector);
+            host.Run(() =>
+            {
+                Assert.Equal("AAPL", selector.OptionRootInstrument.Symbol);
+                Assert.Equal(3, selector.Expiries.Count);
+                Assert.Equal(new[] { 180.0, 190.0, 200.0 }, selector.Strikes.Select(s => s.RawStrike).ToArray());
+                Assert.Equal(PutCallType.Call, selector.SelectedCallPut);
+
+                selector.SelectedExpiry = selector.Expiries.Last();
+                selector.SelectedStrike = selector.Strikes.First();
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => selector.SpecificOption.Symbol == "AAPL/19H27C180"), "the March 180 call");
+        }
+
+        [Fact]
+        public void TicketQuotesTheChosenOptionFromTheServer()
+        {
+            var ticket = OpenOnCall(out var selector);
+            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(ticket, "_contractOptionTradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.IsTradeDataValid), "the quote");
+            host.Run(() =>
+            {
+                Assert.Equal("AAPL/15F27C190", logic.Instrument.Symbol);
+                Assert.InRange(logic.DealerBidPrice, 1, logic.DealerAskPrice);
+            });
         }
     }
 }

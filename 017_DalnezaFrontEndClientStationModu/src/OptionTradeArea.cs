@@ -145,8 +145,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         public void EnableControls(bool enable)
         {
             amountTrade.Enabled = enable;
-            buttonSell.Enabled = enable && _viewModel.CanDirectTrade(BuySellType.Sell);
-            buttonBuy.Enabled = enable && _viewModel.CanDirectTrade(BuySellType.Buy);
+            buttonSell.Enabled = enable && _viewModel.CanAdvancedOrderTrade(AdvancedTradeType.SellBid);
+            buttonBuy.Enabled = enable && _viewModel.CanAdvancedOrderTrade(AdvancedTradeType.BuyOffer);
         }
 
         public void RefreshData()
@@ -178,8 +178,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 buttonSell.Decimals = buttonBuy.Decimals = priceInfo.Instrument.Decimals;
                 buttonSell.PriceFormat = buttonBuy.PriceFormat = priceInfo.PriceFormat;
             }
-            buttonSell.Enabled = _viewModel.CanDirectTrade(BuySellType.Sell);
-            buttonBuy.Enabled = _viewModel.CanDirectTrade(BuySellType.Buy);
+            buttonSell.Enabled = _viewModel.CanAdvancedOrderTrade(AdvancedTradeType.SellBid);
+            buttonBuy.Enabled = _viewModel.CanAdvancedOrderTrade(AdvancedTradeType.BuyOffer);
         }
 
         private void ViewModelTradeStateUpdated(object sender, EventArgs e)

@@ -449,6 +449,9 @@ namespace Dalneza.Mits2.Communication.Clients
                 case InstrumentTypes.OptionCash:
                 case InstrumentTypes.OptionFuture:
                 case InstrumentTypes.OptionCfd:
+                // The options on cash instruments OptionCash stands for (InstrumentTypes.OptionCash combines them).
+                case InstrumentTypes.StockOptions:
+                case InstrumentTypes.StockIndexOptions:
                     // Zero contracts pass; negative, NaN or infinite counts fail. Non-option
                     // instrument types are always refused.
                     if (contracts < 0 || double.IsNaN(contracts) || double.IsInfinity(contracts))

@@ -217,6 +217,7 @@ namespace Dalneza.Mits2.Server
 				trade.DealerBid = ServerData.Bid(instrument);
 				trade.DealerAsk = ServerData.Ask(instrument);
 				trade.PriceCurrency = instrument.Currency;
+				QuoteOption(trade, instrument);
 			}
 			var stream = new MsgStream();
 			trade.ToStream(stream);

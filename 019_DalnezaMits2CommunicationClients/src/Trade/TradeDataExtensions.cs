@@ -51,7 +51,8 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             TradeFeedField.PriceTypeBid,
             TradeFeedField.PriceTypeAsk,
             TradeFeedField.MaxOrderAmount,
-            TradeFeedField.DisplayExchangeId
+            TradeFeedField.DisplayExchangeId,
+            TradeFeedField.BoxedPrice
         };
 
         /// <summary>

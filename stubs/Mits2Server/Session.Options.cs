@@ -1,5 +1,6 @@
-// Stand-in for the trading server: ContractOptionExercise requests, answered with the reject
-// code the exercise gets from ServerData.
+// Stand-in for the trading server: listed options. Their trade messages carry the boxed price (the
+// price the option last traded at, its walking price); ContractOptionExercise requests are answered
+// with the reject code the exercise gets from ServerData.
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -7,6 +8,12 @@ namespace Dalneza.Mits2.Server
 	internal sealed partial class Session
 	{
 		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
+
+		private static void QuoteOption(TradeData trade, InstrumentData instrument)
+		{
+			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) != 0)
+				trade.BoxedPrice = instrument.Price;
+		}
 
 		/// <summary>u8 exercise type, ustr account, ustr instrument, then i32 position id or double amount; reply: i32 reject reason.</summary>
 		private void HandleExercise(int handle, MsgStream body)
