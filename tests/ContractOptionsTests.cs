@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Xunit;
@@ -27,6 +30,20 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Run(() => vm.SpecificOption.Symbol == "AAPL/15F27C190" && !vm.Waiting), "the call");
             selector = vm;
             return ticket;
+        }
+
+        [Fact]
+        public void ChainOfTheOptionRootListsItsCallsAndPutsByExpiryAndStrike()
+        {
+            var chain = host.Open<ContractOptionsChain>("Price.ContractOptions.Chain", new ModuleParameters { Account = "1001/USD" });
+            var items = (OptionChainExpirySubscriptionList)TradeModuleHost.Field(TradeModuleHost.Field(chain, "_viewModel"), "_expiryModelItems");
+            host.Run(() => typeof(ContractOptionsChain).GetMethod("SelectInstrument", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(chain, new object[] { ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, -1, InstrumentTypes.StockOptions) }));
+            TradeModuleHost.WaitFor(() => host.Run(() => items.AllItems.Count() == 14), "the chain");
+            List<string> symbols = host.Run(() => items.AllItems.Where(i => i.Expiry.ActualDate.Year == 2027).Select(i => i.Symbol).ToList());
+            Assert.Equal(12, symbols.Count);
+            Assert.Contains("AAPL/15F27C190", symbols);
+            Assert.Contains("AAPL/19H27P200", symbols);
         }
 
         [Fact]
