@@ -1339,6 +1339,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		Compact = SingleLine,
 		Full = DoubleLine,
 		Normal = DoubleLine,
+		WithPreviousLabel = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

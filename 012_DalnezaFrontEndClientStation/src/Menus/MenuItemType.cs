@@ -22,15 +22,15 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         CheckButtonsFlow = 12,
         Command = 13,
         CommandButtonsFlow = 14,
-        FileMruItem = 15,
+        FileMruItem = MruWorkspace,
         Label = 16,
         MRU = 17,
         MRUItem = 18,
         MRUList = 19,
         Menu = 20,
-        ModuleItemDiag = 21,
+        ModuleItemDiag = ASP,
         MruWorkspace = 22,
         ReiteratedMenuItem = 23,
-        SystemMenuItem = 24,
+        SystemMenuItem = Label,
     }
 }
