@@ -169,7 +169,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             {
                 _stockIndexOptionsOrderTypes = orderTypes;
             } 
-            else if ((instrumentType & InstrumentTypes.Option) == InstrumentTypes.Option) 
+            else if ((instrumentType & InstrumentTypes.StockOptions) == InstrumentTypes.StockOptions) 
             {
                 _stockOptionsOrderTypes = orderTypes;
             }
@@ -242,7 +242,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
             {
                 ret = _stockIndexOptionsOrderTypes;
             }
-            else if ((instrumentType & InstrumentTypes.Option) == InstrumentTypes.Option)
+            else if ((instrumentType & InstrumentTypes.StockOptions) == InstrumentTypes.StockOptions)
             {
                 ret = _stockOptionsOrderTypes;
             }
