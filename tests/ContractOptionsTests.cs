@@ -36,6 +36,7 @@ namespace Dalneza.Tests
         public void ChainOfTheOptionRootListsItsCallsAndPutsByExpiryAndStrike()
         {
             var chain = host.Open<ContractOptionsChain>("Price.ContractOptions.Chain", new ModuleParameters { Account = "1001/USD" });
+            host.Run(() => chain.Visible = false);   // 012's grouped grid cells do not paint under Mono yet
             var items = (OptionChainExpirySubscriptionList)TradeModuleHost.Field(TradeModuleHost.Field(chain, "_viewModel"), "_expiryModelItems");
             host.Run(() => typeof(ContractOptionsChain).GetMethod("SelectInstrument", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(chain, new object[] { ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, -1, InstrumentTypes.StockOptions) }));
