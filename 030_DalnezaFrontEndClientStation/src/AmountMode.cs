@@ -6,6 +6,6 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum AmountMode
     {
-        Vol = 1
+        Vol = (int)Dalneza.Mits2.Communication.Clients.AmountInputFormat.SizeInTerms
     }
 }
