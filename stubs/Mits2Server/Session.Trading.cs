@@ -158,7 +158,7 @@ namespace Dalneza.Mits2.Server
 
 				case TradeMsgStates.RequestChangeOrder:
 					OrderData changed = Data.FindOrder(trade.OrderId);
-					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price);
+					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, OrderPrice(trade));
 					SendTrade(handle, trade, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected,
 						change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					return;
@@ -180,9 +180,15 @@ namespace Dalneza.Mits2.Server
 				return RejectReason.IllegalAccount;
 			if (trade.Amount <= 0 || (trade.BuySell != BuySellType.Buy && trade.BuySell != BuySellType.Sell))
 				return RejectReason.IllegalAmount;
-			if (needsPrice && trade.Price <= 0)
+			if (needsPrice && OrderPrice(trade) <= 0)
 				return RejectReason.IllegalRequest;
 			return RejectReason.Accepted;
+		}
+
+		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade), and the open orders list gives it back as UnderlyingPrice.</summary>
+		private static double OrderPrice(TradeData trade)
+		{
+			return trade.PlaceCFDatMarketPrice ? trade.PlaceMarketPrice : trade.Price;
 		}
 
 		private OrderData NewOrder(TradeData trade, InstrumentData instrument)
@@ -195,7 +201,7 @@ namespace Dalneza.Mits2.Server
 				Type = trade.InstrumentType,
 				BuySell = trade.BuySell,
 				Amount = trade.Amount,
-				Price = trade.Price,
+				Price = OrderPrice(trade),
 				OrderType = trade.PlaceOrderType,
 				Duration = trade.PlaceOrderDuration,
 				Relation = trade.PlaceOrderRelation,
@@ -234,13 +240,13 @@ namespace Dalneza.Mits2.Server
 			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
 			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
 				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
-				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue);
+				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0);
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
+					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price);
 			}
 			var reply = new MsgStream();
 			reply.WriteInt(clientId);

@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>The CFD ticket (part 008) against the server stand-in: trades at market, orders, and the rules they rest on.</summary>
+    [Collection("WinForms")]
+    public class CfdTests : IClassFixture<TradeModuleHost>
+    {
+        private const string Account = "1001/EUR";
+        private const string Symbol = "GER40.I";
+        private readonly TradeModuleHost host;
+
+        public CfdTests(TradeModuleHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>Opens the ticket on the account with the CFD from a linked window (the Shell's instrument notification), and enters the amount.</summary>
+        private CfdAdvancedTrade OpenTicket(double amount)
+        {
+            var ticket = host.Open<CfdAdvancedTrade>("Trade.CFDs.AdvancedTrade", new ModuleParameters { Account = Account });
+            host.Run(() =>
+            {
+                ticket.Notify(null, new NotifyEventArgs(ClientStationEvent.CurrentInstrumentContractChanged, new InstrumentContract(host.Shell.Instruments.GetInstrument(Symbol, InstrumentTypes.Cfd))));
+                EnterAmount(ticket, "amountAdv", amount);
+            });
+            return ticket;
+        }
+
+        private static void EnterAmount(object module, string field, double amount)
+        {
+            ((AmountSelector)TradeModuleHost.Field(module, field)).Amount = amount;
+            TradeModuleHost.Call(module, field + "_AmountSelected");
+        }
+
+        private double Net()
+        {
+            return host.NetAmount(Account, Symbol, InstrumentTypes.Cfd);
+        }
+
+        [Fact]
+        public void TicketBuysAtTheAskAndSellsAtTheBid()
+        {
+            var ticket = OpenTicket(3);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy) && logic.CanQuickTrade(BuySellType.Sell)), "tradable prices");
+            double before = Net();
+
+            host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before + 3, "the buy");
+
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the ticket to be ready again");
+            host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before, "the sell");
+            Assert.Empty(host.Messages);
+        }
+
+        [Fact]
+        public void TicketPlacesALimitOrderThatIsListedAndCancelled()
+        {
+            var ticket = OpenTicket(1);
+            var orders = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            host.Run(() =>
+            {
+                ((BuySellSelector)TradeModuleHost.Field(ticket, "buySellSelector")).BuySell = BuySellType.Buy;
+                TradeModuleHost.Call(ticket, "buySellSelector_SelectionChanged");
+                TradeModuleHost.PickOrderType(ticket, OrderType.Limit);
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+            double limit = host.Run(() => Math.Round(orders.DealerBidPrice - 100, 1));
+            int[] before = host.Orders(Account, Symbol, InstrumentTypes.Cfd).Select(o => o.OrderId).ToArray();
+            host.Run(() =>
+            {
+                TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", limit);
+                EnterAmount(ticket, "amountOrder", 2);
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => ((Button)TradeModuleHost.Field(ticket, "buttonPlaceOrder")).Enabled), "a valid order");
+            host.Run(() => TradeModuleHost.Call(ticket, "buttonPlaceOrder_Click"));
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Cfd).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order");
+            Assert.Equal(OrderType.Limit, placed.OrderType);
+            Assert.Equal(limit, placed.Price);
+            Assert.Equal(2, placed.Amount);
+
+            TradeModuleHost.WaitFor(() => host.Run(() => !orders.IsTradePending), "the ticket to be ready");
+            host.Run(() => orders.RequestCancelOrder(placed.OrderId));
+            TradeModuleHost.WaitFor(() => host.Orders(Account, Symbol, InstrumentTypes.Cfd).All(o => o.OrderId != placed.OrderId), "the order to be cancelled");
+            Assert.Empty(host.Messages);
+        }
+
+        [Fact]
+        public void TicketRefusesAnEmptyAmountWithTheTradeLogicsMessage()
+        {
+            var ticket = OpenTicket(0);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.IsTradeDataValid), "prices");
+
+            Assert.False(host.Run(() => logic.CanQuickTrade(BuySellType.Buy)));
+            IValidationInfo entry = host.Run(() => logic.ValidationResult.ValidationEntries.Single(v => v.Source == "Amount"));
+            Assert.Equal(TradeModuleHost.TradeLogicString("ValidationErrorValueMustBeXOrGreater1", 1), entry.Message);
+        }
+    }
+}
