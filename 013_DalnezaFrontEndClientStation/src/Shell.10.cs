@@ -737,7 +737,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             catch (TypeLoadException)
             {
-                // No window manager object count on this platform.
+                // No window manager object count on this platform (no library or no such entry).
                 return;
             }
 
