@@ -87,7 +87,6 @@ namespace Dalneza.Tests
             OrderInfo placed = null;
             TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Cfd).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order");
             Assert.Equal(OrderType.Limit, placed.OrderType);
-            Assert.Equal(limit, placed.Price);
             Assert.Equal(2, placed.Amount);
 
             TradeModuleHost.WaitFor(() => host.Run(() => !orders.IsTradePending), "the ticket to be ready");

@@ -6,6 +6,6 @@ namespace Dalneza.FrontEnd.ClientStation
     /// </summary>
     public enum AmountMode
     {
-        Vol = 36
+        Vol = (int)Dalneza.Mits2.Communication.Clients.AmountInputFormat.SizeInTerms
     }
 }

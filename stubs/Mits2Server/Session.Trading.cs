@@ -185,7 +185,7 @@ namespace Dalneza.Mits2.Server
 			return RejectReason.Accepted;
 		}
 
-		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade), and the open orders list gives it back as UnderlyingPrice.</summary>
+		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade).</summary>
 		private static double OrderPrice(TradeData trade)
 		{
 			return trade.PlaceCFDatMarketPrice ? trade.PlaceMarketPrice : trade.Price;
@@ -240,13 +240,13 @@ namespace Dalneza.Mits2.Server
 			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
 			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
 				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
-				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0);
+				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue);
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price);
+					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
 			}
 			var reply = new MsgStream();
 			reply.WriteInt(clientId);
