@@ -158,7 +158,7 @@ namespace Dalneza.Mits2.Server
 
 				case TradeMsgStates.RequestChangeOrder:
 					OrderData changed = Data.FindOrder(trade.OrderId);
-					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price, trade.PlaceOrderType);
+					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, OrderPrice(trade), trade.PlaceOrderType);
 					SendTrade(handle, trade, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected,
 						change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					return;
@@ -180,9 +180,15 @@ namespace Dalneza.Mits2.Server
 				return RejectReason.IllegalAccount;
 			if (trade.Amount <= 0 || (trade.BuySell != BuySellType.Buy && trade.BuySell != BuySellType.Sell))
 				return RejectReason.IllegalAmount;
-			if (needsPrice && trade.Price <= 0)
+			if (needsPrice && OrderPrice(trade) <= 0)
 				return RejectReason.IllegalRequest;
 			return RejectReason.Accepted;
+		}
+
+		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade).</summary>
+		private static double OrderPrice(TradeData trade)
+		{
+			return trade.PlaceCFDatMarketPrice ? trade.PlaceMarketPrice : trade.Price;
 		}
 
 		private OrderData NewOrder(TradeData trade, InstrumentData instrument)
@@ -195,7 +201,7 @@ namespace Dalneza.Mits2.Server
 				Type = trade.InstrumentType,
 				BuySell = trade.BuySell,
 				Amount = trade.Amount,
-				Price = trade.Price,
+				Price = OrderPrice(trade),
 				OrderType = trade.PlaceOrderType,
 				Duration = trade.PlaceOrderDuration,
 				Relation = trade.PlaceOrderRelation,
