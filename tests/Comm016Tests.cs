@@ -84,7 +84,11 @@ namespace Dalneza.Tests
         [Fact]
         public void TestModeChallengeIsSignedWithTheTestKeyPair()
         {
+            // The loaded key is process-wide: put the previous one back, so later logins sign as before.
+            var field = typeof(CryptoHelper).GetField("s_testModeKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            object previous = field.GetValue(null);
             using (var key = new RSACryptoServiceProvider(1024))
+            try
             {
                 CryptoHelper.LoadTestModeKeyPair(null, "<TEST_MODE_KEY_PAIR>");
                 CryptoHelper.LoadTestModeKeyPair(null, key.ToXmlString(true));
@@ -98,6 +102,10 @@ namespace Dalneza.Tests
 
                 byte[] signed = Encoding.Unicode.GetBytes("UserID=9").Concat(BitConverter.GetBytes(9)).Concat(BitConverter.GetBytes(7)).Concat(challenge).ToArray();
                 Assert.True(key.VerifyData(signed, new SHA1CryptoServiceProvider(), signature));
+            }
+            finally
+            {
+                field.SetValue(null, previous);
             }
         }
 
