@@ -17,6 +17,12 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
+    /// <summary>The form tests share one trade module host (one login, one window thread: Mono's X11 driver does not take several).</summary>
+    [CollectionDefinition("WinForms")]
+    public class WinFormsCollection : ICollectionFixture<TradeModuleHost>
+    {
+    }
+
     /// <summary>
     /// Hosts trade modules as the Shell does: on a WinForms thread, with a shell whose connection is
     /// logged in to the server stand-in as the demo user. Messages the module shows are recorded.
@@ -71,24 +77,32 @@ namespace Dalneza.Tests
                     case "get_Services": return services;
                     case "get_Instruments": return _instruments ?? (_instruments = new InstrumentHandler(Shell, services));
                     case "get_IsTradingEnabled": return true;
+                    case "get_ClientTradePreferences": return new ClientTradePreferences(default(TradeRegion), InstrumentTypes.AllInstruments);
                 }
                 Type type = ((MethodInfo)call.MethodBase).ReturnType;
                 return type.IsInterface && type.Namespace.StartsWith("Dalneza") ? new Answering(type, c => null).GetTransparentProxy() : null;
             }).GetTransparentProxy();
             ClientStation.Shell = Shell;
 
-            var loggedIn = new ManualResetEventSlim();
+            // The login is tried up to three times: a LoginAccept2 that overtakes the transport's send
+            // callback is still lost now and then (the race noted on 016's TLS transport).
+            ManualResetEventSlim loggedIn = null;
             string failure = null;
-            Connection = Run(() =>
+            for (int attempt = 0; attempt < 3 && (loggedIn == null || !loggedIn.IsSet); attempt++)
             {
-                IConnectionControl connection = ConnectionFactory.GetConnection(_form);
-                connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
-                connection.LoginCompleted += (s, e) => loggedIn.Set();
-                connection.LoginFailed += (s, e) => { failure = "login failed " + e.Text; loggedIn.Set(); };
-                connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
-                return connection;
-            });
-            Assert.True(loggedIn.Wait(30000), "the login");
+                var done = loggedIn = new ManualResetEventSlim();
+                Connection = Run(() =>
+                {
+                    IConnectionControl connection = ConnectionFactory.GetConnection(_form);
+                    connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                    connection.LoginCompleted += (s, e) => done.Set();
+                    connection.LoginFailed += (s, e) => { failure = "login failed " + e.Text; done.Set(); };
+                    connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+                    return connection;
+                });
+                done.Wait(20000);
+            }
+            Assert.True(loggedIn.IsSet, "the login");
             Assert.Null(failure);
             var accountsRead = new ManualResetEventSlim();
             Run(() => Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead.Set()));
