@@ -124,8 +124,13 @@ namespace Dalneza.Tests
 		public void Dispose()
 		{
 			ClientStation.Shell = _otherShell;   // another test class's host may have set it
-			_connection.Dispose();
-			_invoker.Dispose();
+			// The connection ends through its invoker; on another thread than the one that made it
+			// (xunit may dispose elsewhere) that would wait for a thread no longer pumping.
+			if (!_invoker.InvokeRequired)
+			{
+				_connection.Dispose();
+				_invoker.Dispose();
+			}
 		}
 
 		private T Module<T>(string moduleName, ModuleParameters parameters = null, string account = AccountId) where T : ModulePlugIn, new()
