@@ -16,7 +16,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Static = None,
         FullByExchange = Exchange,
         WithoutExchangeButWithSector = Sector,
-        Full = Mixed,
+        Full = None,
 
         // Names the instrument tree uses for its views
         Standard = Exchange,
