@@ -34,6 +34,11 @@ namespace Dalneza.FrontEnd.ClientStation
         private const string PreserveAndString = "ArrgThisIsAWordOfAnd";
         private const int NoImageIndex = -1;
 
+        /// <summary>
+        /// The instrument types the legacy chart (CS2 chart) draws.
+        /// </summary>
+        public const InstrumentTypes CS2ChartSupportedTypes = InstrumentTypes.ForexSpot | InstrumentTypes.ContractFutures | InstrumentTypes.Shares | InstrumentTypes.ContractsForDifference | InstrumentTypes.Indices | InstrumentTypes.CfdOnFutures;
+
         static UIHelper()
         {
             // The delegate is assigned here so that it is ready before any SetToolTip call. If it

@@ -23,6 +23,21 @@ namespace Dalneza.Mits2.Communication
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ProxyInfo"/> class
+		/// with the host and port of a web proxy.
+		/// </summary>
+		/// <param name="proxy">The web proxy.</param>
+		public ProxyInfo(System.Net.IWebProxy proxy) : this()
+		{
+			System.Net.WebProxy webProxy = proxy as System.Net.WebProxy;
+			if (webProxy != null && webProxy.Address != null)
+			{
+				Host = webProxy.Address.Host;
+				Port = webProxy.Address.Port;
+			}
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="ProxyInfo"/> class
 		/// by copying the property values from the source instance.
 		/// </summary>
 		/// <param name="source">The instance to copy from.</param>

@@ -367,7 +367,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl
 		/// <summary>The options as a Base64 SOAP document; setting it restores them.</summary>
 		public string OptionsSettings
 		{
-			get { return _optionsSettings; }
+			get { return _optionsSettings = SettingsSerializer.Write(options); }
 			set
 			{
 				_optionsSettings = value;

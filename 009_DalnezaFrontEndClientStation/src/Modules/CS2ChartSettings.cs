@@ -4,7 +4,7 @@ using Dalneza.FrontEnd.NETChart.ChartControl;
 using Dalneza.FrontEnd.NETChart.ChartControl.Menu.Commands.Parameters;
 using Dalneza.FrontEnd.NETChart.ChartControl.Menu.Menus;
 using Dalneza.FrontEnd.NETChart.ChartInterfaces;
-using Dalneza.FrontEnd.NETChart.ChartInterfaces.SharedStorage;
+using static Dalneza.FrontEnd.NETChart.ChartInterfaces.SharedStorage;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

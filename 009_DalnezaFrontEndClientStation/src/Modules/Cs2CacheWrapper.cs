@@ -7,7 +7,7 @@ using Dalneza.FrontEnd.NETChart.ChartControl;
 using Dalneza.FrontEnd.NETChart.ChartInterfaces;
 using Dalneza.FrontEnd.NETChart.ChartInterfaces.OpenOrders;
 using Dalneza.FrontEnd.NETChart.ChartInterfaces.OpenPositions;
-using Dalneza.FrontEnd.NETChart.ChartInterfaces.SharedStorage;
+using static Dalneza.FrontEnd.NETChart.ChartInterfaces.SharedStorage;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
@@ -465,7 +465,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// Dumps to CS2 log.
         /// </summary>
         /// <param name="message">The message.</param>
-        public static void DumpToCS2Log(string message, System.Exception ex)
+        public static void DumpToCS2Log(string message, System.Exception ex = null)
         {
             try
             {

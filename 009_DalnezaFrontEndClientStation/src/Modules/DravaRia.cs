@@ -1,8 +1,6 @@
-using Dalneza.Common.Tracing;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Types;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -13,16 +11,12 @@ using System.Drawing.Design;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
-using DalnezaClientStation;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Dialogs;
-using Dalneza.FrontEnd.ClientStation.Facades;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.FrontEnd.ClientStation.Trade;
-using Dalneza.FrontEnd.ClientStation.Utilities;
 using Dalneza.FrontEnd.NETChart.ChartAnalysis.Interfaces;
 using Dalneza.FrontEnd.NETChart.ChartDataFeed;
 using Dalneza.FrontEnd.NETChart.ChartDrawingToolkit.Figures;
@@ -1376,13 +1370,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 switch (iconId)
                 {
-                    case ClientStation.Resources.IconError:
+                    case int id when id == ClientStation.Resources.IconError:
                         UserMessage.Error(message);
                         break;
-                    case ClientStation.Resources.IconInformation:
+                    case int id when id == ClientStation.Resources.IconInformation:
                         UserMessage.Information(message);
                         break;
-                    case ClientStation.Resources.IconWarning:
+                    case int id when id == ClientStation.Resources.IconWarning:
                         UserMessage.Warning(message);
                         break;
                 }

@@ -3,7 +3,6 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using System;
 using System.Text;
-using Dalneza.FrontEnd.ClientStation.ChartControl;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
@@ -391,7 +390,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         public static InstrumentInfo[] CreateInstrumentInfoArray(
             InstrumentDataList instruments,
             int primaryIndex,
-            int maximumInstruments)
+            int maximumInstruments = MAXIMUM_INSTRUMENTS_IN_COMPARATIVE_MODE)
         {
             InstrumentInfo[] result = null;
 

@@ -161,6 +161,19 @@ namespace Dalneza.FrontEnd.ClientStation
             }
         }
 
+        /// <summary>Icon ids of the error, warning and information messages.</summary>
+        public int IconError => (int)StatusIcon.Error;
+        public int IconWarning => (int)StatusIcon.Warning;
+        public int IconInformation => (int)StatusIcon.Information;
+
+        /// <summary>
+        /// Adds the icon <paramref name="iconId"/> to <paramref name="imageList"/> at the list's image size.
+        /// </summary>
+        public void AddIconToImageList(ImageList imageList, int iconId)
+        {
+            imageList.Images.Add(LoadIconImage(iconId, imageList.ImageSize));
+        }
+
         public Icon GetIcon(int iconId)
         {
             return GetIconAtIndex(GetIconIndex(iconId));
