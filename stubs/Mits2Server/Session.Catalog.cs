@@ -48,7 +48,7 @@ namespace Dalneza.Mits2.Server
 			customize.WriteUnicodeString("");               // buy disclosure
 			customize.WriteInt((int)ServerData.ParseTypes((string)partner.Attribute("Instruments")));
 			customize.WriteInt(0);                          // data access group
-			customize.WriteUnicodeString("");               // chart server
+			customize.WriteUnicodeString((string)Data.Root.Elements("ChartServer").Attributes("Url").FirstOrDefault() ?? "");   // chart server (ChartServer.cs)
 			customize.WriteUnicodeString("");               // news server
 			customize.WriteUnicodeString("");               // description server
 			customize.WriteInt(0);                          // MiFID configuration

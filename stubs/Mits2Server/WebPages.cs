@@ -14,7 +14,7 @@ namespace Dalneza.Mits2.Server
 		public static void Start(ServerData data)
 		{
 			var listener = new HttpListener();
-			foreach (string url in data.Root.Elements("MenuItem").Where(m => (int)m.Attribute("Type") == 2).Select(m => (string)m.Attribute("Url")).Distinct())
+			foreach (string url in data.Root.Elements("MenuItem").Where(m => (int)m.Attribute("Type") == 2).Select(m => (string)m.Attribute("Url")).Concat(data.Root.Elements("ChartServer").Select(c => (string)c.Attribute("Url"))).Distinct())
 				listener.Prefixes.Add(new Uri(url).GetLeftPart(UriPartial.Authority) + "/");
 			if (listener.Prefixes.Count == 0)
 				return;
@@ -24,6 +24,8 @@ namespace Dalneza.Mits2.Server
 				while (listener.IsListening)
 				{
 					HttpListenerContext context = listener.GetContext();
+					if (ChartServer.Answer(data, context))
+						continue;
 					XElement page = data.Root.Elements("WebPage").FirstOrDefault(p => (string)p.Attribute("Path") == context.Request.Url.AbsolutePath);
 					byte[] body = Encoding.UTF8.GetBytes(page != null ? page.Value : "Not found");
 					context.Response.StatusCode = page != null ? 200 : 404;
