@@ -11,7 +11,7 @@ using System.Xml.Linq;
 
 namespace Dalneza.Mits2.Server
 {
-	internal static class ChartServer
+	public static class ChartServer
 	{
 		/// <summary>Answers a request for bars; false when the request is not the chart server's.</summary>
 		public static bool Answer(ServerData data, HttpListenerContext context)
