@@ -49,6 +49,7 @@ namespace Dalneza.Tests
             var settings = new Answering(typeof(ISettings), call => call.MethodName == "GetApplicationDataFolder" ? System.IO.Path.GetTempPath() : null).GetTransparentProxy();
             var shell = (IShellMethods)new Answering(typeof(IShellMethods), call =>
                 call.MethodName == "get_SessionInfo" ? session : call.MethodName == "get_Settings" ? settings : call.MethodBase.Invoke(host.Shell, call.Args)).GetTransparentProxy();
+            ClientStation.Shell = shell;
             var parameters = new ModuleParameters();
             parameters.Instruments.Add(new Instrument("EURUSD", InstrumentTypes.ForexSpot, false));
             DravaRia chart = host.Run(() =>
