@@ -158,7 +158,7 @@ namespace Dalneza.Mits2.Server
 
 				case TradeMsgStates.RequestChangeOrder:
 					OrderData changed = Data.FindOrder(trade.OrderId);
-					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, trade.Price);
+					bool change = changed != null && OwnAccounts.Contains(changed.Account) && trade.Amount > 0 && Data.Change(trade.OrderId, trade.Amount, OrderPrice(trade), trade.PlaceOrderType);
 					SendTrade(handle, trade, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected,
 						change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					return;
@@ -180,9 +180,15 @@ namespace Dalneza.Mits2.Server
 				return RejectReason.IllegalAccount;
 			if (trade.Amount <= 0 || (trade.BuySell != BuySellType.Buy && trade.BuySell != BuySellType.Sell))
 				return RejectReason.IllegalAmount;
-			if (needsPrice && trade.Price <= 0)
+			if (needsPrice && OrderPrice(trade) <= 0)
 				return RejectReason.IllegalRequest;
 			return RejectReason.Accepted;
+		}
+
+		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade).</summary>
+		private static double OrderPrice(TradeData trade)
+		{
+			return trade.PlaceCFDatMarketPrice ? trade.PlaceMarketPrice : trade.Price;
 		}
 
 		private OrderData NewOrder(TradeData trade, InstrumentData instrument)
@@ -195,7 +201,7 @@ namespace Dalneza.Mits2.Server
 				Type = trade.InstrumentType,
 				BuySell = trade.BuySell,
 				Amount = trade.Amount,
-				Price = trade.Price,
+				Price = OrderPrice(trade),
 				OrderType = trade.PlaceOrderType,
 				Duration = trade.PlaceOrderDuration,
 				Relation = trade.PlaceOrderRelation,
@@ -217,6 +223,7 @@ namespace Dalneza.Mits2.Server
 				trade.DealerBid = ServerData.Bid(instrument);
 				trade.DealerAsk = ServerData.Ask(instrument);
 				trade.PriceCurrency = instrument.Currency;
+				QuoteOption(trade, instrument);
 			}
 			var stream = new MsgStream();
 			trade.ToStream(stream);
@@ -238,7 +245,7 @@ namespace Dalneza.Mits2.Server
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
-					"ContractType", ((int)o.Type).ToString(), "BuySell", o.BuySell.ToString(), "Amount", o.Amount, "FilledAmount", 0.0,
+					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
 					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed);
 			}
@@ -290,7 +297,7 @@ namespace Dalneza.Mits2.Server
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
-						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell.ToString(),
+						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell == BuySellType.Buy ? "Buy" : "Sell",
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
 				}
