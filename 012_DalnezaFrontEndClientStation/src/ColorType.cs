@@ -300,5 +300,9 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// <summary>Background of display-only fields and of fields not yet updated</summary>
 		Static = ReadOnlyTextBoxBack,
 		Status_NotUpdated_Background = ReadOnlyTextBoxBack,
+
+		// Names the futures ticket uses: read-only fields and the module's own background.
+		ReadonlyText = ReadOnlyTextBoxBack,
+		ControlPanel = Background,
 	}
 }

@@ -1340,6 +1340,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		Full = DoubleLine,
 		Normal = DoubleLine,
 		WithPreviousLabel = DoubleLine,
+		PreviewsOnRight = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

@@ -143,7 +143,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		private void buttonSellBid_Click(object sender, EventArgs e)
 		{
 			ShellHideMessage();
-			_tradeLogic.RequestAdvancedOrderTrade(AdvancedTradeType.SellAtOffer);
+			_tradeLogic.RequestAdvancedOrderTrade(AdvancedTradeType.SellBid);
 		}
 
 		/// <summary>

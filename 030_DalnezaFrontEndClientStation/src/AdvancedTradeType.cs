@@ -43,5 +43,11 @@ namespace Dalneza.FrontEnd.ClientStation
     LimitBreakout = SellMarket,
     StopLossBuy = BuyMarket,
     StopLossSell = SellMarket,
+
+    // Names the futures ticket uses: the trade at the other side's price, and the net working order joining the own side.
+    AdvancedTradeBuy = BuyOffer,
+    AdvancedTradeSell = SellBid,
+    NetWorkingOrderBuy = JoinBid,
+    NetWorkingOrderSell = JoinOffer,
   }
 }

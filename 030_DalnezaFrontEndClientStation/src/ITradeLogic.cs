@@ -340,6 +340,17 @@ namespace Dalneza.FrontEnd.ClientStation
         Off = Normal,
         FirstPriceOfStop = DistanceOnly,
         Absolute = DistanceOnly,
-        ExecutionReport = PriceOnly
+        ExecutionReport = PriceOnly,
+
+        /// <summary>
+        /// The futures ticket's names: the offset by a fixed amount (or in pips; the order price is
+        /// derived) and the offset from the basis price (the distance is derived), cycled as
+        /// Primary and Secondary.
+        /// </summary>
+        OffsetByFixedAmount = DistanceOnly,
+        Pip = DistanceOnly,
+        Primary = DistanceOnly,
+        OffsetByBasisPrice = PriceOnly,
+        Secondary = PriceOnly
     }
 }

@@ -10,6 +10,8 @@ namespace Dalneza.FrontEnd.ClientStation
         Error,
 
         // Names the callers use.
-        Information = Info
+        Information = Info,
+        Success = Info,
+        Notice = Warning
     }
 }

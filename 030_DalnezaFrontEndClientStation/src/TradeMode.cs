@@ -12,6 +12,10 @@ namespace Dalneza.FrontEnd.ClientStation
         QuickTrade = Advanced,
         SingleInstrumentSimpleNoTimeout = Advanced,
         PlaceOrder = Orders,
-        SingleInstrumentWithPreviewNoTimeout = Orders
+        SingleInstrumentWithPreviewNoTimeout = Orders,
+
+        // Names the futures ticket uses: the spot (market) trade and the advanced order.
+        Spot = Advanced,
+        AdvancedOrder = Orders
     }
 }
