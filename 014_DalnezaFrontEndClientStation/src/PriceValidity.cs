@@ -28,8 +28,10 @@ namespace Dalneza.FrontEnd.ClientStation
         OK,
         PriceOk,
         Suspend,
-        Tradeable,
         Undefined,
         Unknown,
+
+        // A tradeable price is a valid one (PriceAid.PriceTypeToPriceValidity gives Valid for live prices).
+        Tradeable = Valid,
     }
 }

@@ -120,6 +120,7 @@ namespace Dalneza.Mits2.Server
 					}
 					lock (_trades)
 						_trades[handle] = new TradeData(trade);
+					SendFuturesMargins(handle, instrument);
 					SendTrade(handle, trade, PriceState(trade), RejectReason.Accepted);
 					return;
 

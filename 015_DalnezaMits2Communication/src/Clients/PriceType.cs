@@ -69,7 +69,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Invalid = None,
         Tradeable = Tradable,
         Executable = Tradable,
-        Firm = Tradable,
+        Firm = Indicative,   // the live price of a contract future (ContractFuturesTrade reports it as indicative, as StockTrade does for Market)
         Valid = Tradable,
         RealTime = Tradable,
         Realtime = Tradable,
