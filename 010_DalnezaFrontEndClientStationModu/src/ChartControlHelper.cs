@@ -13,6 +13,7 @@ using CommInstrumentTypes = Dalneza.Mits2.Communication.InstrumentTypes;
 using CommBuySellType = Dalneza.Mits2.Communication.BuySellType;
 using BuySellType = DravaRia.Control.Providers.BuySellType;
 using AccountSharingType = DravaRia.Control.Providers.AccountSharingType;
+using Chart = DravaRia;
 using OrderType = Dalneza.Mits2.Communication.OrderType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules

@@ -364,18 +364,28 @@ namespace DravaRia.Control.Providers
 	/// <summary>Prices of instruments for the chart's security names and estimated profits.</summary>
 	public interface IPricesProvider
 	{
+		void Subscribe(Instrument instrument);
+
+		/// <summary>The instrument's last price, NaN while none is known.</summary>
+		double GetLastPrice(Instrument instrument);
 	}
 
+	/// <summary>The zone the chart shows times in.</summary>
 	public interface ITimeZoneProvider
 	{
+		TimeZoneInfo TimeZone { get; }
 	}
 
 	public interface IIconsProvider
 	{
 	}
 
+	/// <summary>Settings the host keeps for all of its charts, by key; null for keys it does not have.</summary>
 	public interface IProfileSettingsProvider
 	{
+		string GetSetting(string key);
+
+		void SetSetting(string key, string value);
 	}
 
 	/// <summary>Texts of the chart in the host's language; null where the host has none.</summary>

@@ -21,7 +21,6 @@ using DravaRia.JsonDataFeed;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.Mits2.Communication.Clients;
 
-using Dalneza.Mits2.MarketDataManager.Clients;
 using System.Collections;
 using Font = System.Drawing.Font;
 using System.ComponentModel;

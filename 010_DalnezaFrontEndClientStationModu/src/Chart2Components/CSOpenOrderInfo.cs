@@ -4,7 +4,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
     using DravaRia.Control.ViewModel.Event;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
-    using Dalneza.Shared.Controls.Common;
+    using BuySellType = DravaRia.Control.Providers.BuySellType;
     using System;
 
     /// <summary>

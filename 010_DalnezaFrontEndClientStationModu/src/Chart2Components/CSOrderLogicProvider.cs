@@ -12,6 +12,7 @@ using System.Linq;
 using System.ComponentModel.Design;
 using OrderType = DravaRia.Control.Providers.OrderType;
 using Instrument = DravaRia.Common.Instrument;
+using BuySellType = DravaRia.Control.Providers.BuySellType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DravaRia.Analysis.Metadata;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using DSSBLMetadata = DravaRia.Analysis.Metadata.DSSBL;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using DravaRia.Analysis.Metadata;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using DSSBRMetadata = DravaRia.Analysis.Metadata.DSSBR;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations

@@ -1,6 +1,6 @@
 using DravaRia.Analysis.Metadata;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using EMAMetadata = DravaRia.Analysis.Metadata.EMA;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations

@@ -3,8 +3,7 @@ using DravaRia.Analysis.Metadata.PIV;
 using DravaRia.Common;
 using DravaRia.Control.Persisting.StateContainers;
 using DravaRia.DataManager;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
-using Dalneza.Common.GraphUtils;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using System.Collections.Generic;
 using System.Windows.Media;
 

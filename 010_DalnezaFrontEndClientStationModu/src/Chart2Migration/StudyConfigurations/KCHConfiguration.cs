@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using DravaRia.Analysis.Metadata;
 using DravaRia.Common;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using KCHMetadata = DravaRia.Analysis.Metadata.KCH;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using MACDMetadata = DravaRia.Analysis.Metadata.MACD;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations

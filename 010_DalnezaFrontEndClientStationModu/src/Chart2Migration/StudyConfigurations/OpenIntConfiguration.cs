@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using DravaRia.Common;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using OpenIntMetadata = DravaRia.Analysis.Metadata.OpenInt;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations
