@@ -97,7 +97,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		/// <summary>
 		/// Any sharing type other than No and ReadOnly is reported to the chart as No.
 		/// </summary>
-		public static AccountSharingType MapAccountSharingType(Mits2.Communication.Clients.AccountSharingType sharingType)
+		public static AccountSharingType MapAccountSharingType(this Mits2.Communication.Clients.AccountSharingType sharingType)
 		{
 			switch (sharingType)
 			{

@@ -400,7 +400,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void Chart_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if ((Keyboard.Modifiers & ModifierKeys.Control) > 0 && e.Key == Key.V)
+            if ((Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Control) > 0 && e.Key == Key.V)
             {
                 if (PasteInstrumentsFromClipboard())
                 {

@@ -558,5 +558,6 @@ namespace Dalneza.Mits2.Communication
 		Crypto = CryptoCurrency,
 		Bullion = Commodity,
 		TermDeposit = Cash,
+		Put = ForexForward,
 	}
 }

@@ -11,6 +11,9 @@ namespace Dalneza.FrontEnd.ClientStation
         SecondaryTakeProfit, 
         SecondaryStopLoss,
         IfDoneSlave,
-        Position
+        Position,
+
+        // Names the chart (010) uses: a new order's single item, and the related stop loss and take profit.
+        Basic = Primary, StopLoss = SecondaryStopLoss, TakeProfit = SecondaryTakeProfit
     }
 }

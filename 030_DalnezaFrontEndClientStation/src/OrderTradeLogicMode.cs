@@ -8,6 +8,9 @@ namespace Dalneza.FrontEnd.ClientStation
         Primary, IfDoneOco, Oco, StopLossTakeProfitOnly,
 
         // Names the callers use: no related orders, and the if-done pair (take profit and stop loss).
-        None = Primary, IfDone = IfDoneOco
+        None = Primary, IfDone = IfDoneOco,
+
+        // Names the chart (010) uses: one order, an OCO pair, an if-done order with its pair, and orders on a position.
+        Single = Primary, OneCancelsOther = Oco, OneTriggersOneOrOther = IfDoneOco, ClosePosition = StopLossTakeProfitOnly
     }
 }

@@ -50,6 +50,7 @@ namespace DravaRia.Common
 		public const string Low = "Low";
 		public const string Close = "Close";
 		public const string Volume = "Volume";
+		public const string Interest = "Interest";
 		public const string OpenAsk = "OpenAsk";
 		public const string HighAsk = "HighAsk";
 		public const string LowAsk = "LowAsk";

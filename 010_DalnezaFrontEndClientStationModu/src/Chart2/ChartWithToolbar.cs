@@ -182,7 +182,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2
 			// The host below is given the same 110 by 21 size as its child.
 			_instrumentSelector = new InstrumentSelectorSingle { Width = 110, Height = 21 };
 			_instrumentSelector.InstrumentSelected += InstrumentSelector_InstrumentSelected;
-			_instrumentSelector.Initialize(_shell, null, _shell.Instruments, Modules.Chart2.NorleVio.SupportedTypes, 0, _shell.InstrumentDisplayMode, null);
+			_instrumentSelector.Initialize(_shell, null, _shell.Instruments, NorleVio.SupportedTypes, 0, _shell.InstrumentDisplayMode, null);
 			_instrumentSelector.SetShowCurrentItemIcon(false);
 			_instrumentSelector.ShowItemDescription = false;
 			_instrumentSelector.SetShowDropDownButton(false);

@@ -16,6 +16,9 @@ using BuySellType = DravaRia.Control.Providers.BuySellType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 {
+	using ValidationInfo = DravaRia.Control.Providers.ValidationInfo;
+	using ValidationStatus = DravaRia.Control.Providers.ValidationStatus;
+
 	class CSOrderLogicProvider : OrderLogicProvider, IOrderLogicProvider, IDisposable, INotifyPropertyChanged
 	{
 		#region Fields
@@ -139,7 +142,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 				if (_orderTradeLogic != null && _orderTradeLogic.TradeLogic != null)
 					_orderTradeLogic.TradeLogic.EndChanges();
 				if (_openOrderItem != null)
-					_openOrderItem.EndChanges(suppressRecalculate: false);
+					_openOrderItem.EndChanges(false);
 			}
 		}
 
@@ -614,7 +617,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 
 		private void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == nameof(ITradeLogicBase.PriceType))
+			if (e.PropertyName == TradeLogic.PropertyNamePriceType)
 			{
 				if (_invalidInstrumentMessageShown)
 				{
@@ -635,11 +638,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 					ValidateOrder();
 			}
 
-			else if (e.PropertyName == nameof(ITradeLogicBase.IsDirtyPrice))
+			else if (e.PropertyName == CfdTradeLogic.PropertyNameIsDirtyPrice)
 			{
 				OnPropertyChanged(IsDirtyPriceProperty);
 			}
-			else if (e.PropertyName == nameof(ITradeLogicBase.EstimatedCfdPrice))
+			else if (e.PropertyName == CfdTradeLogic.PropertyNameEstimatedCfdPrice)
 			{
 				OnPropertyChanged(EstimatedCfdPriceProperty);
 			}

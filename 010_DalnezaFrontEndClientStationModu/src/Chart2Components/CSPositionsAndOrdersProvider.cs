@@ -12,6 +12,7 @@ using Dalneza.Mits2.Communication.Clients;
 using Account = DravaRia.Control.Providers.Account;
 using ClientAccount = Dalneza.Mits2.Communication.Clients.Account;
 using Instrument = DravaRia.Common.Instrument;
+using OrderType = Dalneza.Mits2.Communication.OrderType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 {
@@ -144,7 +145,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
             // The cast requires an order produced by this provider; any other IOpenOrderInfo
             // implementation throws InvalidCastException.
             var order = ((CSOpenOrderInfo)openOrderInfo).OrderInfo;
-            if (order.CorrelationType.CheckFlag(RelationType.Primary))
+            if (order.OrderRelation == OpenOrderRelation.Primary)
             {
                 //don't allow opening primary orders
                 return;
@@ -186,7 +187,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
         public void CancelOpenOrder(IOpenOrderInfo openOrderInfo)
         {
             var order = ((CSOpenOrderInfo)openOrderInfo).OrderInfo;
-            if (order.CorrelationType.CheckFlag(RelationType.Primary))
+            if (order.OrderRelation == OpenOrderRelation.Primary)
             {
                 //don't allow cancelling primary orders
                 return;
@@ -444,15 +445,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
             // own display name.
             if (account.AccountGroup == AccountGroup.None)
             {
-                groupName = Strings.AccountGroupNormal;
+                groupName = ClientStation.Strings.AccountGroupNormal;
             }
             else if (account.AccountGroup == AccountGroup.Trial)
             {
-                groupName = Strings.AccountGroupTrial;
+                groupName = ClientStation.Strings.AccountGroupTrial;
             }
             else if (account.AccountGroup == AccountGroup.All)
             {
-                groupName = Strings.AllAccountsSelection;
+                groupName = ClientStation.Strings.AllAccountsSelection;
             }
             else
             {
@@ -694,7 +695,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
             {
                 return false;
             }
-            return orderInfo.OrderRelation.IsNonWorkingOrder();
+            return TradeHelper.IsNonWorkingOrder(orderInfo.OrderRelation);
         }
 
         public static bool IsOcoOrder(OrderInfo orderInfo)
@@ -703,7 +704,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
             {
                 return false;
             }
-            return orderInfo.OrderRelation.IsOcoOrder();
+            return TradeHelper.IsOcoOrder(orderInfo.OrderRelation);
         }
 
         public static bool IsIfDoneOrder(OrderInfo orderInfo)
@@ -712,7 +713,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
             {
                 return false;
             }
-            return orderInfo.OrderRelation.IsIfDoneOrder();
+            return TradeHelper.IsIfDoneOrder(orderInfo.OrderRelation);
         }
         #endregion
     }

@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             configurationValues.Add(new StudyPropertyNameValue(DSSBLMetadata.SecondSmoothingFactorPropertyId, settings.BaseInfo["_secondSf"].AsInt32()));
 
             state.Configuration.PropertyValues = configurationValues.ToArray();
-            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(decorateWithVolume: true, sourceFields: settings.SourceFields, parentState: parentState);
+            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);
 
             state.DisplaySeriesPartConfigurations = StudyMigrationHelper.Create2LinesPartConfiguration(settings, DSSBLMetadata.Parts.PercentK, DSSBLMetadata.Parts.PercentD);
             // Fixed lines are not taken from the saved settings; they always come from a fresh

@@ -22,7 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             configurationValues.Add(new StudyPropertyNameValue(DSSBRMetadata.SmoothingFactorPropertyId, settings.BaseInfo["_sf"].AsInt32()));
 
             state.Configuration.PropertyValues = configurationValues.ToArray();
-            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(decorateWithVolume: true, sourceFields: settings.SourceFields, parentState: parentState);
+            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);
 
             // A single saved weight is applied to both lines.
             var thickness = settings.DrawingInfo["_weight"].AsInt32();

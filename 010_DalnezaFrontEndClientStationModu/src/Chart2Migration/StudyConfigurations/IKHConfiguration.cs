@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             configurationValues.Add(new StudyPropertyNameValue(IKHMetadata.ChikouPeriodPropertyId, settings.BaseInfo["_termC"].AsInt32()));
 
             state.Configuration.PropertyValues = configurationValues.ToArray();
-            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(decorateWithVolume: true, sourceFields: settings.SourceFields, parentState: parentState);
+            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);
 
             // All parts share the single saved weight. The five saved colours are spread over
             // three lines and one two-coloured band.

@@ -31,12 +31,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             var sourceFields = new List<StudyFieldNameValue>();
             // SourceFields must hold at least three entries, read as close, high and low; fewer
             // entries throw an index exception.
-            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.MiddleSourceField.eval_b(), FieldNames.CloseFields, settings.SourceFields[0], parentState));
-            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.HighATRSourceField.eval_b(), FieldNames.HighFields, settings.SourceFields[1], parentState));
-            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.LowATRSourceField.eval_b(), FieldNames.LowFields, settings.SourceFields[2], parentState));
+            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.MiddleSourceField, FieldNames.CloseFields, settings.SourceFields[0], parentState));
+            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.HighATRSourceField, FieldNames.HighFields, settings.SourceFields[1], parentState));
+            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.LowATRSourceField, FieldNames.LowFields, settings.SourceFields[2], parentState));
             // The ATR close input reuses the first saved source field, the same one that feeds the
             // middle line.
-            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.CloseATRSourceField.eval_b(), FieldNames.CloseFields, settings.SourceFields[0], parentState));
+            sourceFields.Add(StudyMigrationHelper.CreateField(KCHMetadata.CloseATRSourceField, FieldNames.CloseFields, settings.SourceFields[0], parentState));
             state.Configuration.SourceFields = sourceFields.ToArray();
 
             var displaySeriesPartConfigurations = new List<DisplaySeriesPartConfigurationState>();

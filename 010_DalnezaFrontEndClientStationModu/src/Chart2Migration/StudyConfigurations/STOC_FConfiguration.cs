@@ -21,8 +21,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             var generalProperties = new List<StudyPropertyNameValue>();
             // The slow period setting becomes %K and the fast period becomes %D. This differs from
             // STOC_SConfiguration, so each mapping must be checked separately.
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.KPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.SlowPeriod].AsInt32()));
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.DPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.FastPeriod].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.KPeriodPropertyId, settings.BaseInfo[SettingsKey.STOCF.PercentK].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.DPeriodPropertyId, settings.BaseInfo[SettingsKey.STOCF.PercentD].AsInt32()));
             state.Configuration.PropertyValues = generalProperties.ToArray();
 
             state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);

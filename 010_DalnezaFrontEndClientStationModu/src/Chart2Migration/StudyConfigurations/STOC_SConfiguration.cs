@@ -20,9 +20,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             var generalProperties = new List<StudyPropertyNameValue>();
             // The observation period becomes %K, the slow period becomes %K slowing and the fast
             // period becomes %D.
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.KPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.ObservationPeriod].AsInt32()));
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.STOCS.KSlowingPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.SlowPeriod].AsInt32()));
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.DPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.FastPeriod].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.KPeriodPropertyId, settings.BaseInfo[SettingsKey.STOCS.PercentK].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.STOCS.KSlowingPeriodPropertyId, settings.BaseInfo[SettingsKey.STOCS.KPeriodSlowing].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.CHLOHLCStudyMetadata.DPeriodPropertyId, settings.BaseInfo[SettingsKey.STOCS.PercentD].AsInt32()));
             state.Configuration.PropertyValues = generalProperties.ToArray();
 
             state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);

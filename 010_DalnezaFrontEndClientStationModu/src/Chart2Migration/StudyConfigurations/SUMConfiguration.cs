@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
     /// </summary>
     internal class SUMConfiguration: PeriodicStudyConfiguration<int>
     { 
-        public SUMConfiguration() : base(SUM.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, Settings.ChartSettings.Period, 10, 1, 1024), "SUM")
+        public SUMConfiguration() : base(SUM.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, SettingsKey.Period, 10, 1, 1024), "SUM")
         {}
     }
 }

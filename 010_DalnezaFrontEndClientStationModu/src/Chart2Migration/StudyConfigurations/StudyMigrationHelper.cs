@@ -36,8 +36,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
         /// </summary>
         public static StudyFixedValueLine CreateFixedLineFromSettingsValue(string id, Dictionary<string, SettingsValue> optionalLine)
         {
-            return new StudyFixedValueLine(id, optionalLine[Settings.ChartSettings.IsEnabledString].AsBoolean(), optionalLine[Settings.ChartSettings.LevelString].AsDouble(), 
-                                                optionalLine[Settings.ChartSettings.LineColorString].ConvertColor(),1d);
+            return new StudyFixedValueLine(id, optionalLine[SettingsKey.IsEnabled].AsBoolean(), optionalLine[SettingsKey.Level].AsDouble(), 
+                                                optionalLine[SettingsKey.LineColor].ConvertColor(),1d);
         }
 
         /// <summary>
@@ -127,24 +127,24 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
 
         public static StudyPropertyNameValue[] CreateStudyPropertiesWithPeriod(Settings.ChartSettings settings)
         {
-            return new List<StudyPropertyNameValue>() { new StudyPropertyNameValue(DravaRia.Analysis.Metadata.PeriodicStudyMetadataBase.PeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.Period].AsInt32()) }.ToArray();
+            return new List<StudyPropertyNameValue>() { new StudyPropertyNameValue(DravaRia.Analysis.Metadata.PeriodicStudyMetadataBase.PeriodPropertyId, settings.BaseInfo[SettingsKey.Period].AsInt32()) }.ToArray();
         }
 
         public static DisplaySeriesPartConfigurationState[] CreateLinePartConfiguration(Settings.ChartSettings settings, string partName)
         {
-            return new List<DisplaySeriesPartConfigurationState>() { StateMigrationHelpers.ConfigureLineSeries(partName, settings.DrawingInfo[Settings.ChartSettings.MainColorString].ConvertColor(), settings.DrawingInfo[Settings.ChartSettings.WeightString].AsInt32()) }.ToArray();
+            return new List<DisplaySeriesPartConfigurationState>() { StateMigrationHelpers.ConfigureLineSeries(partName, settings.DrawingInfo[SettingsKey.MainColor].ConvertColor(), settings.DrawingInfo[SettingsKey.Weight].AsInt32()) }.ToArray();
         }
 
         public static DisplaySeriesPartConfigurationState[] CreateBandPartConfiguration(Settings.ChartSettings settings, string partName)
         {
-            return new List<DisplaySeriesPartConfigurationState>() { StateMigrationHelpers.ConfigureBandSeries(partName, settings.DrawingInfo[Settings.ChartSettings.FirstLineColorString].ConvertColor(), settings.DrawingInfo[Settings.ChartSettings.SecondLineColorString].ConvertColor(), settings.DrawingInfo[Settings.ChartSettings.WeightString].AsInt32()) }.ToArray();
+            return new List<DisplaySeriesPartConfigurationState>() { StateMigrationHelpers.ConfigureBandSeries(partName, settings.DrawingInfo[SettingsKey.FirstLineColor].ConvertColor(), settings.DrawingInfo[SettingsKey.SecondLineColor].ConvertColor(), settings.DrawingInfo[SettingsKey.Weight].AsInt32()) }.ToArray();
         }
 
         public static DisplaySeriesPartConfigurationState[] Create2LinesPartConfiguration(Settings.ChartSettings settings, string firstLinePartName, string secondLinePartName)
         {
             return new List<DisplaySeriesPartConfigurationState>() { 
-                 StateMigrationHelpers.ConfigureLineSeries(firstLinePartName, settings.DrawingInfo[Settings.ChartSettings.FirstLineColorString].ConvertColor(), settings.DrawingInfo[Settings.ChartSettings.WeightString].AsInt32()),
-                 StateMigrationHelpers.ConfigureLineSeries(secondLinePartName, settings.DrawingInfo[Settings.ChartSettings.SecondLineColorString].ConvertColor(), settings.DrawingInfo[Settings.ChartSettings.WeightString].AsInt32())
+                 StateMigrationHelpers.ConfigureLineSeries(firstLinePartName, settings.DrawingInfo[SettingsKey.FirstLineColor].ConvertColor(), settings.DrawingInfo[SettingsKey.Weight].AsInt32()),
+                 StateMigrationHelpers.ConfigureLineSeries(secondLinePartName, settings.DrawingInfo[SettingsKey.SecondLineColor].ConvertColor(), settings.DrawingInfo[SettingsKey.Weight].AsInt32())
             }.ToArray();
         }
 
@@ -153,7 +153,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
         /// </summary>
         public static int GetOffset(Settings.ChartSettings settings)
         {
-            int offset = settings.BaseInfo[Settings.ChartSettings.Offset].AsInt32();
+            int offset = settings.BaseInfo[SettingsKey.Offset].AsInt32();
             if (offset < -100 || offset > 100)
                 offset = 0;
 

@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
     {
 
         public TRIXConfiguration()
-        : base(TRIX.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, Settings.ChartSettings.SmoothingFactorString, 5, 1, 250), "TRIX")
+        : base(TRIX.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, SettingsKey.TRIX.SmoothingFactor, 5, 1, 250), "TRIX")
         { }
 
     }

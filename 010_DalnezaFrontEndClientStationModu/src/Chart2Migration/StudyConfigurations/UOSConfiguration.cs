@@ -19,9 +19,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
 
             var generalProperties = new List<StudyPropertyNameValue>();
             // Slow maps to the first period, Period to the second and fast to the third.
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.FirstPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.SlowPeriod].AsInt32()));
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.SecondPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.Period].AsInt32()));
-            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.ThirdPeriodPropertyId, settings.BaseInfo[Settings.ChartSettings.FastPeriod].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.FirstPeriodPropertyId, settings.BaseInfo[SettingsKey.UOS.FirstPeriod].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.SecondPeriodPropertyId, settings.BaseInfo[SettingsKey.UOS.SecondPeriod].AsInt32()));
+            generalProperties.Add(new StudyPropertyNameValue(DravaRia.Analysis.Metadata.UOS.ThirdPeriodPropertyId, settings.BaseInfo[SettingsKey.UOS.ThirdPeriod].AsInt32()));
             state.Configuration.PropertyValues = generalProperties.ToArray();
 
             state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);

@@ -10,7 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
     internal class WMAConfiguration: PeriodicStudyConfiguration<int>
     {
         public WMAConfiguration()
-            : base(WMA.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, Settings.ChartSettings.Period, 10, 1, 1024),"WMA")
+            : base(WMA.DefaultShortName, new PeriodPropertyMetadata<int>(PeriodicStudyMetadataBase.PeriodPropertyId, SettingsKey.Period, 10, 1, 1024),"WMA")
         {}
     }
 }
