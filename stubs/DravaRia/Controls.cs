@@ -59,7 +59,7 @@ namespace DravaRia.Control.Controls
 
 namespace DravaRia.Control.View
 {
-	/// <summary>The chart's pane: it lists the chart's instruments with their last close.</summary>
+	/// <summary>The chart's pane: it lists the chart's instruments with their last price (the host's, else the last close) and the time of their last bar.</summary>
 	public class ChartView : ContentControl, IDisposable
 	{
 		private readonly TextBlock _text = new TextBlock { Margin = new Thickness(8) };
@@ -97,8 +97,21 @@ namespace DravaRia.Control.View
 			{
 				_text.Text = _viewModel.Title + Environment.NewLine + string.Join(Environment.NewLine, _viewModel.DisplaySeriesCollection.AllSeries
 					.Select(series => series.AdaptedSeries).OfType<InstrumentTimeSeries>()
-					.Select(series => series.Instrument.Symbol + "  " + (series.Bars.Count > 0 ? series.Bars[series.Bars.Count - 1].Close.ToString("G6") : "...")));
+					.Select(series => series.Instrument.Symbol + "  " + (series.Bars.Count > 0 ? LastPrice(series).ToString("G6") + "  " + LastBarTime(series) : "...")));
 			}
+		}
+
+		private double LastPrice(InstrumentTimeSeries series)
+		{
+			double price = _viewModel.PricesProvider != null ? _viewModel.PricesProvider.GetLastPrice(series.Instrument) : double.NaN;
+			return double.IsNaN(price) ? series.Bars[series.Bars.Count - 1].Close : price;
+		}
+
+		/// <summary>In the host's time zone, else in UTC.</summary>
+		private static string LastBarTime(InstrumentTimeSeries series)
+		{
+			TimeZoneInfo zone = TimeZoneProvider.Provider != null ? TimeZoneProvider.Provider.TimeZone : TimeZoneInfo.Utc;
+			return TimeZoneInfo.ConvertTimeFromUtc(series.Bars[series.Bars.Count - 1].Time, zone).ToString("g");
 		}
 	}
 }

@@ -307,9 +307,14 @@ namespace DravaRia.Control.ViewModel
 			DefaultSettingsProvider = defaultSettingsProvider;
 		}
 
+		/// <summary>Takes the host's prices and asks for those of the instruments shown.</summary>
 		public void SetPricesProvider(IPricesProvider pricesProvider)
 		{
 			PricesProvider = pricesProvider;
+			foreach (Instrument instrument in Instruments.ToList())
+			{
+				pricesProvider.Subscribe(instrument);
+			}
 		}
 
 		public void SetMessagingProvider(IMessagingProvider messagingProvider)
@@ -345,6 +350,7 @@ namespace DravaRia.Control.ViewModel
 			DisplaySeriesCollection.Series.Add(new DisplaySeries(DisplaySeriesType.Instrument, series, panel));
 			OnInstrumentsChanged(primary, true);
 			RequestBars(new[] { series });
+			SubscribePrice(instrument);
 		}
 
 		public void ReplaceInstrument(Instrument instrument, PanelViewModel panel)
@@ -367,6 +373,7 @@ namespace DravaRia.Control.ViewModel
 			DisplaySeriesCollection.Series.Insert(index, replacement);
 			OnInstrumentsChanged(primary, notifyStateChanged);
 			RequestBars(new[] { series });
+			SubscribePrice(instrument);
 		}
 
 		/// <summary>Keeps a study of a saved state (the stand-in computes no studies).</summary>
@@ -431,6 +438,14 @@ namespace DravaRia.Control.ViewModel
 			Accounts.ValidAccounts = _positionsAndOrdersProvider != null && primary != null
 				? _positionsAndOrdersProvider.GetValidAccounts(primary.Instrument, Accounts.Accounts).ToList()
 				: (IEnumerable<Account>)Accounts.Accounts;
+		}
+
+		private void SubscribePrice(Instrument instrument)
+		{
+			if (PricesProvider != null)
+			{
+				PricesProvider.Subscribe(instrument);
+			}
 		}
 
 		private void RequestBars(IEnumerable<InstrumentTimeSeries> series)
