@@ -233,8 +233,8 @@ namespace DravaRia.JsonDataFeed
 		InstrumentDataFeed Create(Instrument instrument);
 	}
 
-	/// <summary>Makes the JSON data feeds of instruments, on the connection it was initialized with.</summary>
-	public class InstrumentDataFeedFactory : IInstrumentDataFeedFactory
+	/// <summary>Makes the JSON data feeds of instruments, on the connection it was initialized with (until disposed).</summary>
+	public class InstrumentDataFeedFactory : IInstrumentDataFeedFactory, IDisposable
 	{
 		private ConnectionInfo _connectionInfo;
 
@@ -253,6 +253,11 @@ namespace DravaRia.JsonDataFeed
 				throw new InvalidOperationException("The data feed factory was not initialized with a connection.");
 			}
 			return new InstrumentDataFeed(_connectionInfo, instrument);
+		}
+
+		public void Dispose()
+		{
+			_connectionInfo = null;
 		}
 	}
 

@@ -297,6 +297,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartInterfaces
 		internal int _average;
 		internal double _deviation;
 		internal int _shift;
+		internal int _offset;
 		internal ArrayList _sourceData = new ArrayList { "CHART_CLOSE_DATA" };
 		internal InstrumentInfo _parentInfo;
 
