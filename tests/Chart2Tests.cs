@@ -48,6 +48,7 @@ namespace Dalneza.Tests
             var saved = new MigrationSettings(data);
 
             Assert.Equal(60, saved.GeneralSettings[SettingsKey.TimeScale].AsInt32());
+            Assert.Equal(DravaRia.Control.ViewModel.Configuration.ChartOptions.ChartType.CandleStickChart, saved.GeneralSettings[SettingsKey.ChartType].ConvertChartType());
             Assert.False(saved.Commands[SettingsKey.View_FreeFormCrosshairs].AsBoolean());
             var charts = saved.PaneSettings.Single().ChartSettings;
             Assert.True(charts[0].IsInstrument);
