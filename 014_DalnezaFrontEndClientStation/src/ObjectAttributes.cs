@@ -177,7 +177,7 @@ namespace Dalneza.FrontEnd.ClientStation
         Dialog = IsDialog,
         ONETICK_CS_DIALOG = IsDialog,
         Modal = IsDialog,
-        AudienceFirm = PartnerSpecific,
+        AudienceFirm = VisibleOnUserCreate,
         CS_CM_TV_AUTOLAUNCH = AutoStart,
         LaunchOnStartup = AutoStart,
         ONETICK_CS_PREMIUMSKIPDLGSTRT = AutoStartSkip,
