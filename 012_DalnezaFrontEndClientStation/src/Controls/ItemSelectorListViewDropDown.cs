@@ -449,6 +449,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			int selectorControlWidth = _itemSelectorController.GetSelectorControlWidth();
 			int width = selectorControlWidth;
 			int height = 0;
+			// Rows are measured by the list's window: make it first (Windows makes it on the first
+			// measure, Mono answers empty bounds without it).
+			IntPtr listViewHandle = listView.Handle;
 			// Height fits every row, and width fits the widest text plus icon, border and scroll
 			// bar room. Example: 100 px of text gives 100 + 20 + 2·border + scroll bar.
 			if (listView.Items.Count > 0)
