@@ -307,5 +307,19 @@ namespace Dalneza.Tests
                 .Select(c => c is EndGroupHeader ? "end" : c is BoardGroupHeader ? view.GetGroupHeaderText(((BoardGroupHeader)c).GroupItem) : ((Tile)c).Instrument.InstrumentData.Symbol).ToArray());
             Assert.Equal(new[] { "JPY", "USDJPY", "end", "USD", "EURUSD", "end" }, order);
         }
+
+        [Fact]
+        public void AnInstrumentSelectorForSomeTypesFindsAForexCrossBySymbol()
+        {
+            // Selectors (tickets, alerts, the price header) search the cache with their module's types.
+            InstrumentDataList found = host.Run(() =>
+            {
+                InstrumentDataList list;
+                host.Shell.Instruments.BuildSearch("EURUSD", InstrumentTypes.ForexSpot | InstrumentTypes.Shares, false, InstrumentDisplayMode.Tradable,
+                    new Dalneza.FrontEnd.ClientStation.Instruments.InstrumentFilterPassAll(), ForexOptionStrategyTypes.None, out list);
+                return list;
+            });
+            Assert.Equal("EURUSD", ((InstrumentData)Assert.Single(found)).Symbol);
+        }
     }
 }

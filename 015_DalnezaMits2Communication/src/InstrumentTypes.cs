@@ -231,7 +231,7 @@ namespace Dalneza.Mits2.Communication
 		FxOneTouchOption = ForexOneTouchOption,
 		ForexBarrierOneTouchOption = ForexOneTouchOption,
 		FxOptionOneTouch = ForexOneTouchOption,
-		ForexTouchOption = ForexOneTouchOption,
+		ForexTouchOption = ForexOneTouchOption | ForexNoTouchOption,
 		FxTouchOption = ForexOneTouchOption,
 		PriceTouchOption = ForexOneTouchOption,
 		ForexOptionNoTouch = ForexNoTouchOption,
