@@ -38,9 +38,11 @@ namespace Dalneza.Tests
         {
             // The legacy chart (009's NETChart) shows a stock with a moving average and saves its settings as the module does.
             var settings = new ChartSettings(new InstrumentInfo("AAPL:xnas", Dalneza.FrontEnd.NETChart.ChartInterfaces.ChartType.Candles, InstrumentMarketType.Stocks), null, Color.Blue);
-            var legacy = new LegacyChart(settings, null, false, null, null, null, null, null, null);
-            legacy.AddStudyToChart(Studies.MA);
-            legacy.SaveChartSettings(settings);
+            using (var legacy = new LegacyChart(settings, null, false, null, null, null, null, null, null))
+            {
+                legacy.AddStudyToChart(Studies.MA);
+                legacy.SaveChartSettings(settings);
+            }
             var data = new ModuleSettingsPersistable();
             data.SetValue("OptionsSettings", settings.OptionsSettings);
             data.SetValue("PaneSettings", settings.PaneSettings);
