@@ -77,7 +77,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 
                 Size preferredSize;
                 if (image == null)
-                    preferredSize = GetPreferredSize(graphics, cellStyle, rowIndex, constraintSize);
+                    // Mono's image cell sizes its raw value as an image: a value the style maps to images is measured as no image.
+                    preferredSize = cellValue == null || cellValue is Image ? GetPreferredSize(graphics, cellStyle, rowIndex, constraintSize) : Size.Empty;
                 else
                 {
                     int h = gridView.GetRowHeight(rowIndex);
