@@ -13,6 +13,7 @@ using CommInstrumentTypes = Dalneza.Mits2.Communication.InstrumentTypes;
 using CommBuySellType = Dalneza.Mits2.Communication.BuySellType;
 using BuySellType = DravaRia.Control.Providers.BuySellType;
 using AccountSharingType = DravaRia.Control.Providers.AccountSharingType;
+using Chart = DravaRia;
 using OrderType = Dalneza.Mits2.Communication.OrderType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
@@ -96,7 +97,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		/// <summary>
 		/// Any sharing type other than No and ReadOnly is reported to the chart as No.
 		/// </summary>
-		public static AccountSharingType MapAccountSharingType(Mits2.Communication.Clients.AccountSharingType sharingType)
+		public static AccountSharingType MapAccountSharingType(this Mits2.Communication.Clients.AccountSharingType sharingType)
 		{
 			switch (sharingType)
 			{
