@@ -70,8 +70,8 @@ namespace Dalneza.Tests
             Func<string> shown = () => host.Run(() => ((TextBox)TradeModuleHost.Field(ticket, "textBoxAdvInitialMargin")).Text + " / " + ((TextBox)TradeModuleHost.Field(ticket, "textBoxAdvMaintenanceMargin")).Text);
             // A new amount subscribes again (the stand-in sends the contract's margin at the price of then): the summary fills in once the prices are back.
             TradeModuleHost.WaitFor(() => shown() != " / ", "the summary");
-            Assert.Equal(initial, host.Run(() => logic.InitialMargin) / 5, 1);
-            Assert.Equal(maintenance, host.Run(() => logic.MaintenanceMargin) / 5, 1);
+            Assert.Equal(initial, host.Run(() => logic.InitialMargin) / 5, initial * 0.02);   // the price may have moved a little
+            Assert.Equal(maintenance, host.Run(() => logic.MaintenanceMargin) / 5, maintenance * 0.02);
             Assert.Equal(host.Run(() => Formatting.FormatCurrency(logic.InitialMargin, "EUR", true) + " / " + Formatting.FormatCurrency(logic.MaintenanceMargin, "EUR", true)), shown());
         }
 
