@@ -113,7 +113,7 @@ namespace Dalneza.Tests
             host.Run(() =>
             {
                 items.OrderPrimary.OrderType = OrderType.Limit;
-                items.OrderPrimary.Amount = 1;
+                items.OrderPrimary.SetAmount(1, AmountInputFormat.Plain);   // as the form's amount field sets it
                 EnterPrice(items, limit);
             });
             Send(form, items);
@@ -121,6 +121,7 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Future).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order");
             Assert.Equal(OrderType.Limit, placed.OrderType);
             Assert.Equal(limit, placed.Price);
+            Assert.Equal(1, placed.Amount);
 
             var parameters = new ModuleParameters { Account = Account, OrderId = placed.OrderId };
             items = OpenOrdersForm(parameters, out form);
