@@ -69,7 +69,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>Opens the explorer on a shell whose instruments come from the cache and whose data store is <paramref name="store"/>.</summary>
-        private static WeldaNor Open(Dictionary<string, object> store, string search)
+        private static WeldaNor Open(Dictionary<string, object> store, string search, InstrumentTypes visible = InstrumentTypes.None)
         {
             InstrumentHandler handler = null;
             var shell = Proxy.Of<IShellMethods>(c =>
@@ -78,7 +78,8 @@ namespace Dalneza.Tests
                 : c.MethodName == "SetData" ? store[(string)c.Args[0]] = c.Args[1]
                 : c.MethodName == "GetData" ? (store.TryGetValue((string)c.Args[0], out object value) ? value : null)
                 : null);
-            handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(), null);
+            handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(),
+                Proxy.Of<IConnection>(c => c.MethodName == "get_ClientVisibleInstruments" ? (object)visible : null));
             handler.LoadFavorites();
             var explorer = new WeldaNor { Shell = shell };
             explorer.ModuleInitializeState(Proxy.Of<IPersistedDataGetter>(c => (string)c.Args[0] == "Search" ? search : c.ArgCount > 1 ? c.Args[1] : null));
@@ -111,6 +112,16 @@ namespace Dalneza.Tests
             explorer.Shell.Instruments.SaveFavorites();
             Assert.Equal(1, store["FavoriteFolderCount"]);
             Assert.StartsWith(ClientStation.Strings.InstrumentTreeNewFolder, (string)store["FavoriteFolder1"]);
+        }
+
+        [Fact]
+        public void TheInstrumentTreeShowsTheForexCategoryToAClientSeeingTheStandInPartnersTypes()
+        {
+            var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
+            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+
+            Assert.Contains(ClientStation.Strings.MarketForex,
+                Field<TreeView>(explorer, "treeViewInstrument").Nodes.Cast<TreeNode>().Select(n => n.Text));
         }
     }
 }

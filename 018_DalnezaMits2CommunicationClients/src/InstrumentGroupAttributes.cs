@@ -22,8 +22,10 @@ namespace Dalneza.Mits2.Communication.Clients
         FilterSmartMode = IsSmartMode,
         SetFilterIsTradable = IsTradable,
         SetFilterIsSmartMode = IsSmartMode,
-        DefaultForOption = 0x10,
-        DefaultForSpot = 0x20,
+        // Read from the client's visible-instrument mask, so on the two top bits no instrument type
+        // uses (0x10 and 0x20 are FuturesOptions and Shares there, and hid the forex tree).
+        DefaultForOption = 0x40000000,
+        DefaultForSpot = unchecked((int)0x80000000),
         SourceBased = Group,
         DefaultUserAdded = GroupCollection
     }
