@@ -67,5 +67,25 @@ namespace Dalneza.Tests
             Assert.NotEqual(new BuySellTradeType(BuySellType.Buy, TradeType.Normal), new BuySellTradeType(BuySellType.Sell, TradeType.Normal));
             Assert.True(new BuySellTradeType(BuySellType.Buy, TradeType.Exercise).Equals(new BuySellTradeType(BuySellType.Sell, TradeType.Exercise)));
         }
+
+        [Fact]
+        public void ATradesPriceIsDrawnInItsCell()
+        {
+            using (var form = new System.Windows.Forms.Form { Width = 1900, Height = 300 })
+            using (var view = new TradeBlotterGridView { Dock = System.Windows.Forms.DockStyle.Fill })
+            {
+                form.Controls.Add(view);
+                form.Show();
+                view.AddOrUpdateTrades(new List<TradeBlotterModelItem> { Trade(1001, "a", BuySellType.Buy, 100000, 1.085, 1) });
+                var grid = view.GridView.Controls.OfType<System.Windows.Forms.DataGridView>().Single();
+                System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(grid.Columns["Price"].Index, 0, false);
+
+                using (var bitmap = new System.Drawing.Bitmap(grid.Width, grid.Height))
+                {
+                    grid.DrawToBitmap(bitmap, new System.Drawing.Rectangle(System.Drawing.Point.Empty, grid.Size));
+                    Assert.Contains(Enumerable.Range(cell.Left, cell.Width).SelectMany(x => Enumerable.Range(cell.Top, cell.Height).Select(y => bitmap.GetPixel(x, y))), c => c.GetBrightness() < 0.2f);
+                }
+            }
+        }
     }
 }

@@ -422,6 +422,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 if (null == price)
                     return;
 
+                // An unset (Empty) fore colour draws black, as the Windows text renderer takes it; Mono would
+                // draw it fully transparent.
+                Color foreColor = style.ForeColor.IsEmpty ? Color.Black : style.ForeColor;
                 Rectangle priceBounds = args.CellBounds;
                 var validity = Prices.PriceAid.PriceTypeToPriceValidity(price.PriceType);
 
@@ -477,7 +480,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                         // are drawn centred and without splitting into decipips.
                         if (validity != PriceValidity.PriceOk)
                         {
-                            TextRenderer.DrawText(args.Graphics, s, style.Font, priceBounds, style.ForeColor,
+                            TextRenderer.DrawText(args.Graphics, s, style.Font, priceBounds, foreColor,
                                 (textAlign & hPad) |
                                 TextFormatFlags.Default |
                                 TextFormatFlags.HorizontalCenter);
@@ -524,7 +527,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                             if (s == leftText)
                                             {
                                                 TextRenderer.DrawText(args.Graphics, priceParts.DeciPips,
-                                                    smallFont, decipipsBounds, style.ForeColor,
+                                                    smallFont, decipipsBounds, foreColor,
                                                     (textAlign & hPad) |
                                                     TextFormatFlags.Default |
                                                     TextFormatFlags.NoPadding);
@@ -539,7 +542,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                 using (Font boldFont = new Font(style.Font, UIHelper.GetBoldStyle(style.Font)))
                                 {
                                     TextRenderer.DrawText(args.Graphics, priceParts.First + priceParts.Pips,
-                                        boldFont, priceBounds, style.ForeColor,
+                                        boldFont, priceBounds, foreColor,
                                         (textAlign & hPad) |
                                         TextFormatFlags.Default |
                                         TextFormatFlags.NoPadding);
@@ -548,7 +551,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                             else
                             {   // draw main part
                                 TextRenderer.DrawText(args.Graphics, priceParts.First + priceParts.Pips,
-                                    style.Font, priceBounds, style.ForeColor,
+                                    style.Font, priceBounds, foreColor,
                                     (textAlign & hPad) |
                                     TextFormatFlags.Default |
                                     TextFormatFlags.NoPadding);
@@ -588,7 +591,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                         Rectangle decipipsBounds;
                                         priceBounds = this.MeasureDeciPips(args.Graphics, style, smallFont, priceBounds, priceParts, out decipipsBounds);
                                         TextRenderer.DrawText(args.Graphics, priceParts.DeciPips,
-                                            smallFont, decipipsBounds, style.ForeColor,
+                                            smallFont, decipipsBounds, foreColor,
                                             (textAlign & hPad) |
                                             TextFormatFlags.Default |
                                             TextFormatFlags.NoPadding);
