@@ -279,7 +279,7 @@ namespace Dalneza.Tests
             var positions = (ListView)typeof(DalnezaForexBoard).GetField("lstNetPositions", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
             var exposures = (ListView)typeof(DalnezaForexBoard).GetField("lstNetExposures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
             PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net))), "the net position");
-            Assert.Contains("EUR", host.Run(() => exposures.Items.Cast<ListViewItem>().Select(i => i.Text).ToList()));
+            PriceModuleHost.WaitFor(() => host.Run(() => exposures.Items.Cast<ListViewItem>().Any(i => i.Text == "EUR")), "the EUR exposure");
         }
 
         [Fact]
