@@ -24,6 +24,7 @@ namespace Dalneza.Mits2.Server
 		public int RelatedOrderId;
 		public int ClosePositionId;
 		public DateTime Placed;
+		public int LinkId;
 	}
 
 	public sealed class PositionData
@@ -136,7 +137,7 @@ namespace Dalneza.Mits2.Server
 		{
 			foreach (OrderData order in _orders.ToList())
 			{
-				if (!_orders.Contains(order) || IsWaitingForMaster(order))
+				if (!_orders.Contains(order) || IsWaitingForMaster(order) || order.LinkId != 0)
 					continue;
 				double ask = Ask(order.Instrument), bid = Bid(order.Instrument);
 				bool buy = order.BuySell == BuySellType.Buy;

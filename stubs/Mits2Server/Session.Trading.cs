@@ -37,6 +37,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgMultiLegOpenOrders:
 					SendMultiLegOrders(handle, body);
 					break;
+				case MessageTypes.msgTrade2:
+					HandleMultiLegTrade(handle, body);
+					break;
 				case MessageTypes.msgPositionList:
 					byte list = body.ReadByte();
 					if (list == NettingDetails)

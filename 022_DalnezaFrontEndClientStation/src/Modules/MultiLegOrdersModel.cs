@@ -84,8 +84,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             AccountId = properties.AccountId;
             AllocationKey = _serviceProvider.GetService<IClientInformation>().GetAllocationKey(properties.AllocationKeyId);
             OrderAmount = properties.OrderAmount;
-            OrderType = properties.OrderType;
-            OrderDuration = properties.OrderDuration;
+            OrderType = ValidOrderTypes.Contains(properties.OrderType) ? properties.OrderType : ValidOrderTypes.First();
+            OrderDuration = ValidOrderDurations.Contains(properties.OrderDuration) ? properties.OrderDuration : ValidOrderDurations.First();
             if (properties.LinkId != 0)
             {
                 LoadOrder(properties.LinkId, properties.LegOrderIds);
@@ -426,9 +426,18 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void UpdateLegs()
         {
+            UpdateOpenClose();
             _tradeLogic.SetLegs(_legs.Cast<IOrderLegSubTradeLogic>().ToList());
             OnPropertyChanged("Legs");
             OnTotalsChanged();
+        }
+
+        /// <summary>
+        /// The order opens or closes as its first leg does.
+        /// </summary>
+        private void UpdateOpenClose()
+        {
+            _tradeLogic.OpenClose = _legs.Count > 0 ? _legs[0].BuySell.OpenClose : OpenCloseType.None;
         }
 
         public bool IsInstrumentSupported(InstrumentData instrument)
@@ -510,12 +519,21 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     OnPropertyChanged("Legs");
                     OnTotalsChanged();
                     break;
+                // The leg's trade object has its instrument now (the trade logic sets it a moment
+                // after the change): the order's own instrument, its legs, is set again.
+                case "HasValidTradeState":
+                    if (((IOrderLegModel)sender).HasValidTradeState)
+                        UpdateLegs();
+                    break;
                 case "ValidationResult":
                     OnPropertyChanged("ValidationResult");
                     OnPropertyChanged("CanPlaceOrder");
                     break;
-                case OrderLegSubTradeLogicConsts.PropertyNameCost:
                 case OrderLegSubTradeLogicConsts.PropertyNameBuySell:
+                    UpdateOpenClose();
+                    OnTotalsChanged();
+                    break;
+                case OrderLegSubTradeLogicConsts.PropertyNameCost:
                 case OrderLegSubTradeLogicConsts.PropertyNameRatio:
                 case OrderLegSubTradeLogicConsts.PropertyNameOrderPrice:
                     OnTotalsChanged();

@@ -22,12 +22,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
         private readonly Dictionary<TradeFeedField, double> _greeks = new Dictionary<TradeFeedField, double>();
         private OrderBuySellType _buySell = OrderBuySellType.BuyToOpen;
         private int _ratio = 1;
+        private bool _hasValidTradeState;
         private IValidationResult _additionalValidation = Dalneza.FrontEnd.ClientStation.ValidationResult.Empty;
 
         public OrderLegModel(IServiceProviderExt serviceProvider, ISynchronizeInvoke control, int orderId = 0)
         {
             OrderId = orderId;
-            _tradeLogic = new ContractOptionsTradeLogic(serviceProvider, control) { TradeMode = TradeMode.Orders, OrderType = OrderType.Limit };
+            _tradeLogic = new ContractOptionsTradeLogic(serviceProvider, control) { TradeMode = TradeMode.Orders };
             _tradeLogic.UpdateBuySellOpenClose(_buySell);
             _tradeLogic.PropertyChanged += TradeLogic_PropertyChanged;
             _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
@@ -47,7 +48,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
         public InstrumentData InstrumentData
         {
             get { return _tradeLogic.Instrument ?? InstrumentData.NoInstrument; }
-            set { _tradeLogic.Instrument = value; }
+            set
+            {
+                _tradeLogic.Instrument = value;
+                // A leg is a limit order, like the multi-leg order it belongs to.
+                if (_tradeLogic.SupportedOrderTypes.Contains(OrderType.Limit))
+                    _tradeLogic.OrderType = OrderType.Limit;
+            }
         }
 
         public int Decimals
@@ -233,6 +240,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
 
         private void TradeLogic_TradeDataUpdated(object sender, EventArgs e)
         {
+            if (_hasValidTradeState != HasValidTradeState)
+            {
+                _hasValidTradeState = HasValidTradeState;
+                OnPropertyChanged("HasValidTradeState");
+            }
             OnPropertyChanged(OrderLegSubTradeLogicConsts.PropertyNameAskPrice);
             OnPropertyChanged(OrderLegSubTradeLogicConsts.PropertyNameBidPrice);
             OnPropertyChanged(OrderLegSubTradeLogicConsts.PropertyNameMidPrice);

@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Module;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.OrderLeg;
+using Dalneza.FrontEnd.Utils;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>
+    /// The combination order ticket (part 022) without its WPF view: its model over 030's
+    /// MultiLegOrderTradeLogic, logged in to the server stand-in, prices option legs and places
+    /// them as one multi-leg order.
+    /// </summary>
+    [Collection(StandIn.Collection)]
+    public class MultiLegOrdersTests : IClassFixture<PriceModuleHost>
+    {
+        private const string Account = "1001/USD";
+        private readonly PriceModuleHost host;
+
+        public MultiLegOrdersTests(PriceModuleHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>
+        /// The ticket's model as its module makes it (the module class itself, whose view is WPF,
+        /// does not load under Mono), initialized from launch parameters for the account and amount.
+        /// </summary>
+        private IMultiLegOrdersModel Open()
+        {
+            var framework = (IFramework)new Answering(typeof(IFramework)).GetTransparentProxy();
+            return host.Run(() =>
+            {
+                var model = new MultiLegOrdersModel(framework, host.Shell.Services, new SimpleSynchronizationObject(SynchronizationContext.Current)) { IsTradingEnabled = true };
+                var properties = new MultiLegOrdersProperties(framework);
+                properties.ImportParameters(new ModuleParameters { Account = Account, Amount = 2 });
+                model.ModuleInitializeFromProperties(properties);
+                return model;
+            });
+        }
+
+        /// <summary>An AAPL option series of the stand-in, once the option cache has it.</summary>
+        private InstrumentData Option(int uic)
+        {
+            InstrumentData option = null;
+            PriceModuleHost.WaitFor(() => (option = host.Run(() => ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, uic, InstrumentTypes.StockOptions))).Uic == uic, "option " + uic);
+            return option;
+        }
+
+        private string[] Errors(IMultiLegOrdersModel model)
+        {
+            return host.Run(() => (model.ValidationResult.ValidationEntries ?? Enumerable.Empty<IValidationInfo>()).Where(e => e.Status == ValidationStatus.Error).Select(e => e.Message).ToArray());
+        }
+
+        [Fact]
+        public void CalendarSpreadIsPricedFromItsLegsAndPlacedAsOneOrderWithAnOrderPerLeg()
+        {
+            InstrumentData march190 = Option(770011), january190 = Option(770005);
+            IMultiLegOrdersModel model = Open();
+            IOrderLegModel buy = host.Run(() => model.AddLeg(march190));
+            IOrderLegModel sell = host.Run(() => model.AddLeg(january190));
+            host.Run(() => sell.SwitchBuySell());
+            PriceModuleHost.WaitFor(() => host.Run(() => model.CanPlaceOrder), "a tradable order price");
+
+            // The later expiry defines the order's side; bought at the ask, sold at the bid: a debit.
+            Assert.Equal(BuySellType.Buy, host.Run(() => model.OrderBuySell));
+            Assert.Equal(host.Run(() => buy.Ask.Value - sell.Bid.Value), host.Run(() => model.OrderAskPrice.Value), 6);
+            Assert.True(host.Run(() => model.IsDebit));
+            Assert.True(host.Run(() => model.NominalValue > 0));
+
+            OrderAction placed = OrderAction.None;
+            host.Run(() => model.OrderChanged += (s, e) => placed = e.Value);
+            host.Run(() => model.ExecuteOrders());
+            PriceModuleHost.WaitFor(() => placed == OrderAction.New, "the order placed");
+
+            var legs = StandIn.Started.Value.Data.OrdersOf(new[] { Account }).Where(o => o.LinkId != 0).GroupBy(o => o.LinkId).Last()
+                .Select(o => (o.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + o.Amount + " " + o.Instrument.Symbol).ToArray();
+            Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, legs);
+            host.Run(() => model.Dispose());
+        }
+
+        [Fact]
+        public void LegsMustBeTwoOrMoreOfDifferentOptionsInLowestRatios()
+        {
+            InstrumentData call = Option(770005), put = Option(770006);
+            IMultiLegOrdersModel model = Open();
+            IOrderLegModel first = host.Run(() => model.AddLeg(call));
+            Assert.Contains(Errors(model), e => e.Contains("at least two"));
+
+            IOrderLegModel second = host.Run(() => model.AddLeg(call));
+            Assert.Contains(Errors(model), e => e.Contains("unique"));
+            Assert.False(host.Run(() => model.CanPlaceOrder));
+
+            host.Run(() => second.InstrumentData = put);
+            host.Run(() => { first.Ratio = 2; second.Ratio = 2; });
+            Assert.Contains(Errors(model), e => e.Contains("Ratio"));
+
+            // 2:1 is in lowest terms; the leg's amount is the order's times its ratio.
+            host.Run(() => second.Ratio = 1);
+            Assert.DoesNotContain(Errors(model), e => e.Contains("OrderLeg"));
+            Assert.Equal(4, host.Run(() => ((OrderLegModel)first).Amount));
+            host.Run(() => model.Dispose());
+        }
+
+        /// <summary>An interface whose calls all return nothing (zero for value types).</summary>
+        private sealed class Answering : RealProxy
+        {
+            public Answering(Type type) : base(type) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                Type type = ((MethodInfo)call.MethodBase).ReturnType;
+                return new ReturnMessage(type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+    }
+}
