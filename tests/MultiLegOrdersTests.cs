@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using Dalneza.FrontEnd.ClientStation;
@@ -40,7 +39,11 @@ namespace Dalneza.Tests
             var framework = (IFramework)new Answering(typeof(IFramework)).GetTransparentProxy();
             return host.Run(() =>
             {
-                var model = new MultiLegOrdersModel(framework, host.Shell.Services, new SimpleSynchronizationObject(SynchronizationContext.Current)) { IsTradingEnabled = true };
+                // A control of the host's window thread times the legs' trade logics (Mono posts a
+                // WinForms synchronization context to the process's first window thread).
+                var control = new System.Windows.Forms.Control();
+                control.CreateControl();
+                var model = new MultiLegOrdersModel(framework, host.Shell.Services, control) { IsTradingEnabled = true };
                 var properties = new MultiLegOrdersProperties(framework);
                 properties.ImportParameters(new ModuleParameters { Account = Account, Amount = 2 });
                 model.ModuleInitializeFromProperties(properties);
@@ -52,7 +55,7 @@ namespace Dalneza.Tests
         private InstrumentData Option(int uic)
         {
             InstrumentData option = null;
-            PriceModuleHost.WaitFor(() => (option = host.Run(() => ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, uic, InstrumentTypes.StockOptions))).Uic == uic, "option " + uic);
+            PriceModuleHost.WaitFor(() => (option = host.Run(() => host.Shell.Instruments.GetInstrumentOrOptionRoot(77, uic, InstrumentTypes.StockOptions))).Uic == uic, "option " + uic);
             return option;
         }
 
