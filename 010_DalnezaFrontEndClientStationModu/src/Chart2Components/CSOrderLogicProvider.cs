@@ -12,9 +12,13 @@ using System.Linq;
 using System.ComponentModel.Design;
 using OrderType = DravaRia.Control.Providers.OrderType;
 using Instrument = DravaRia.Common.Instrument;
+using BuySellType = DravaRia.Control.Providers.BuySellType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 {
+	using ValidationInfo = DravaRia.Control.Providers.ValidationInfo;
+	using ValidationStatus = DravaRia.Control.Providers.ValidationStatus;
+
 	class CSOrderLogicProvider : OrderLogicProvider, IOrderLogicProvider, IDisposable, INotifyPropertyChanged
 	{
 		#region Fields
@@ -138,7 +142,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 				if (_orderTradeLogic != null && _orderTradeLogic.TradeLogic != null)
 					_orderTradeLogic.TradeLogic.EndChanges();
 				if (_openOrderItem != null)
-					_openOrderItem.EndChanges(suppressRecalculate: false);
+					_openOrderItem.EndChanges(false);
 			}
 		}
 
@@ -613,7 +617,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 
 		private void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			if (e.PropertyName == nameof(ITradeLogicBase.PriceType))
+			if (e.PropertyName == TradeLogic.PropertyNamePriceType)
 			{
 				if (_invalidInstrumentMessageShown)
 				{
@@ -634,11 +638,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
 					ValidateOrder();
 			}
 
-			else if (e.PropertyName == nameof(ITradeLogicBase.IsDirtyPrice))
+			else if (e.PropertyName == CfdTradeLogic.PropertyNameIsDirtyPrice)
 			{
 				OnPropertyChanged(IsDirtyPriceProperty);
 			}
-			else if (e.PropertyName == nameof(ITradeLogicBase.EstimatedCfdPrice))
+			else if (e.PropertyName == CfdTradeLogic.PropertyNameEstimatedCfdPrice)
 			{
 				OnPropertyChanged(EstimatedCfdPriceProperty);
 			}
