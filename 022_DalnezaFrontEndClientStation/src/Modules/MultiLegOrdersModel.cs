@@ -405,7 +405,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             leg.IsTradingEnabled = _tradeLogic.IsTradingEnabled;
             leg.AccountId = AccountId;
-            leg.Amount = OrderAmount * ratio;
+            leg.Amount = OrderAmount;
             leg.Ratio = ratio;
             leg.InstrumentData = instrument;
             leg.PropertyChanged += Leg_PropertyChanged;
