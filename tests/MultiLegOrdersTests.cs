@@ -3,6 +3,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using OrderData = Dalneza.Mits2.Server.OrderData;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Module;
 using Dalneza.FrontEnd.ClientStation.Modules;
@@ -34,9 +36,9 @@ namespace Dalneza.Tests
         /// The ticket's model as its module makes it (the module class itself, whose view is WPF,
         /// does not load under Mono), initialized from launch parameters for the account and amount.
         /// </summary>
-        private IMultiLegOrdersModel Open()
+        private IMultiLegOrdersModel Open(ModuleParameters parameters = null)
         {
-            var framework = (IFramework)new Answering(typeof(IFramework)).GetTransparentProxy();
+            var framework = (IFramework)new Answering(typeof(IFramework), call => host.Shell.Instruments.GetInstrument((Instrument)call.Args[0])).GetTransparentProxy();
             return host.Run(() =>
             {
                 // A control of the host's window thread times the legs' trade logics (Mono posts a
@@ -45,7 +47,7 @@ namespace Dalneza.Tests
                 control.CreateControl();
                 var model = new MultiLegOrdersModel(framework, host.Shell.Services, control) { IsTradingEnabled = true };
                 var properties = new MultiLegOrdersProperties(framework);
-                properties.ImportParameters(new ModuleParameters { Account = Account, Amount = 2 });
+                properties.ImportParameters(parameters ?? new ModuleParameters { Account = Account, Amount = 2 });
                 model.ModuleInitializeFromProperties(properties);
                 return model;
             });
@@ -65,7 +67,7 @@ namespace Dalneza.Tests
         }
 
         [Fact]
-        public void CalendarSpreadIsPricedFromItsLegsAndPlacedAsOneOrderWithAnOrderPerLeg()
+        public void CalendarSpreadIsPricedFromItsLegsPlacedAsOneOrderWithAnOrderPerLegAndChangedAsAWhole()
         {
             InstrumentData march190 = Option(770011), january190 = Option(770005);
             IMultiLegOrdersModel model = Open();
@@ -85,10 +87,38 @@ namespace Dalneza.Tests
             host.Run(() => model.ExecuteOrders());
             PriceModuleHost.WaitFor(() => placed == OrderAction.New, "the order placed");
 
-            var legs = StandIn.Started.Value.Data.OrdersOf(new[] { Account }).Where(o => o.LinkId != 0).GroupBy(o => o.LinkId).Last()
-                .Select(o => (o.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + o.Amount + " " + o.Instrument.Symbol).ToArray();
-            Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, legs);
+            Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, LastMultiLegOrder().Select(Leg).ToArray());
+            double price = host.Run(() => model.OrderPrice);
             host.Run(() => model.Dispose());
+
+            // Changed from the open orders (as their edit opens the ticket): its legs come back, the new amount goes to each.
+            var orders = LastMultiLegOrder();
+            var done = new ManualResetEventSlim();
+            host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>().RefreshOrdersList(Account, (s, e) => done.Set()));
+            Assert.True(done.Wait(30000), "the open orders");
+            var parameters = new ModuleParameters { Account = Account, Amount = 2, OrderPrice = price, LinkId = orders[0].LinkId };
+            orders.ForEach(o => parameters.OrderIds.Add(o.Id));
+            IMultiLegOrdersModel change = Open(parameters);
+            Assert.True(host.Run(() => change.IsEditing));
+            Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, host.Run(() => change.Legs.Select(l => (l.BuySell.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + ((OrderLegModel)l).Amount + " " + l.InstrumentData.Symbol).ToArray()));
+            host.Run(() => change.OrderAmount = 3);
+            PriceModuleHost.WaitFor(() => host.Run(() => change.CanPlaceOrder), "the changed order");
+            OrderAction changed = OrderAction.None;
+            host.Run(() => change.OrderChanged += (s, e) => changed = e.Value);
+            host.Run(() => change.ExecuteOrders());
+            PriceModuleHost.WaitFor(() => changed == OrderAction.Changed, "the order changed");
+            Assert.Equal(new[] { "Buy 3 AAPL/19H27C190", "Sell 3 AAPL/15F27C190" }, LastMultiLegOrder().Select(Leg).ToArray());
+            host.Run(() => change.Dispose());
+        }
+
+        private static System.Collections.Generic.List<OrderData> LastMultiLegOrder()
+        {
+            return StandIn.Started.Value.Data.OrdersOf(new[] { Account }).Where(o => o.LinkId != 0).GroupBy(o => o.LinkId).Last().ToList();
+        }
+
+        private static string Leg(OrderData order)
+        {
+            return (order.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + order.Amount + " " + order.Instrument.Symbol;
         }
 
         [Fact]
@@ -114,16 +144,19 @@ namespace Dalneza.Tests
             host.Run(() => model.Dispose());
         }
 
-        /// <summary>An interface whose calls all return nothing (zero for value types).</summary>
+        /// <summary>An interface whose calls the given function answers (by default nothing; zero for value types).</summary>
         private sealed class Answering : RealProxy
         {
-            public Answering(Type type) : base(type) { }
+            private readonly Func<IMethodCallMessage, object> _answer;
+
+            public Answering(Type type, Func<IMethodCallMessage, object> answer = null) : base(type) { _answer = answer ?? (call => null); }
 
             public override IMessage Invoke(IMessage msg)
             {
                 var call = (IMethodCallMessage)msg;
                 Type type = ((MethodInfo)call.MethodBase).ReturnType;
-                return new ReturnMessage(type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null, null, 0, call.LogicalCallContext, call);
+                object result = _answer(call);
+                return new ReturnMessage(result == null && type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : result, null, 0, call.LogicalCallContext, call);
             }
         }
     }

@@ -58,8 +58,9 @@ namespace Dalneza.Mits2.Server
 
 				case TradeMsgStates.RequestChangeOrder:
 					List<OrderData> working = Data.OrdersOf(OwnAccounts).Where(o => o.LinkId == order.LinkId).ToList();
-					bool change = working.Count > 0 && legs.All(l => working.Any(o => o.Id == l.OrderId))
-						&& legs.All(l => l.Amount > 0 && Data.Change(l.OrderId, l.Amount, OrderPrice(l), l.PlaceOrderType));
+					// A leg's request names its option, not its order (the leg's trade object makes it as a new order).
+					bool change = working.Count == legs.Count && legs.All(l => l.Amount > 0 && working.Any(o => o.Instrument.Symbol == l.Instrument))
+						&& legs.All(l => Data.Change(working.First(o => o.Instrument.Symbol == l.Instrument).Id, l.Amount, OrderPrice(l), l.PlaceOrderType));
 					SendMultiLeg(handle, order, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected, change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					break;
 

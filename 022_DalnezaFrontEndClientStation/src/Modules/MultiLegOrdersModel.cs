@@ -112,7 +112,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             foreach (OrderInfo order in orders)
             {
                 var leg = new OrderLegModel(_serviceProvider, ModuleSynchronizeObject, order.OrderId);
-                leg.BuySell = leg.SupportedOrderBuySellTypes.FirstOrDefault(t => t.BuySell == order.BuySell && t.OpenClose == order.OrderParameters.OpenClose) ?? leg.BuySell;
+                var sides = OrderBuySellType.SupportedContractOptionsBuySellTypes.Where(t => t.BuySell == order.BuySell).ToList();
+                leg.BuySell = sides.FirstOrDefault(t => t.OpenClose == order.OrderParameters.OpenClose) ?? sides.First();
                 AddLeg(leg, _framework.GetInstrument(order.Instrument, InstrumentTypes.All, InstrumentOptions.None), (int)Math.Round(order.Amount / OrderAmount));
             }
         }
@@ -520,10 +521,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     OnTotalsChanged();
                     break;
                 // The leg's trade object has its instrument now (the trade logic sets it a moment
-                // after the change): the order's own instrument, its legs, is set again.
+                // after the change): the order's own instrument, its legs, is set again; an order
+                // being changed keeps its price.
                 case "HasValidTradeState":
                     if (((IOrderLegModel)sender).HasValidTradeState)
+                    {
+                        double price = OrderPrice;
                         UpdateLegs();
+                        if (IsEditing)
+                            OrderPrice = price;
+                    }
                     break;
                 case "ValidationResult":
                     OnPropertyChanged("ValidationResult");

@@ -199,13 +199,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
 
         /// <summary>
         /// The leg's order: its own trade object and a limit order at the leg's price for the leg's
-        /// side and amount.
+        /// side and amount (made as a new order also when the multi-leg order is changed: the
+        /// order's link id names it).
         /// </summary>
         public IOrderLegTradeParameters CreateOrderLegParameters()
         {
-            OrderParameters orderParameters = _tradeLogic.GetOrderParameters();
-            orderParameters.OrderId = OrderId;
-            return new OrderLegTradeParameters(_tradeLogic.TradeObject, new ExtendedOrderParameters(orderParameters, null, false, false));
+            return new OrderLegTradeParameters(_tradeLogic.TradeObject, new ExtendedOrderParameters(_tradeLogic.GetOrderParameters(), null, false, false));
         }
 
         /// <summary>
