@@ -226,6 +226,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl.Menu.Menus
 	public class DALNEZAMenu
 	{
 		private readonly ToolStripMenuItem _menu;
+		private ToolStrip _lentTo;
 		private bool _lock;
 
 		public DALNEZAMenu(ToolStripMenuItem menu)
@@ -267,7 +268,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl.Menu.Menus
 				{
 					item.Checked = settings.IsDisplayInfo;
 				}
-				else if (tag != null && !char.IsDigit(tag[0]) && Enum.TryParse(tag, out modes))
+				else if (!string.IsNullOrEmpty(tag) && !char.IsDigit(tag[0]) && Enum.TryParse(tag, out modes))
 				{
 					PanelFlags flags = new PanelFlags(settings.PanelMode);
 					flags.PanelModes = modes;
@@ -284,17 +285,28 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl.Menu.Menus
 			{
 				return;
 			}
-			contextMenu.Items.Add(new ToolStripSeparator());
-			contextMenu.Items.AddRange(TSMI.Where(item => !item.IsDisposed).ToArray());
+			_lentTo = contextMenu;
+			Move(_menu.DropDownItems, contextMenu.Items);
 		}
 
 		/// <summary>Takes the items back from the chart's context menu.</summary>
 		internal void TakeBack()
 		{
-			if (!_menu.IsDisposed)
+			if (!_menu.IsDisposed && _lentTo != null)
 			{
-				_menu.DropDownItems.AddRange(TSMI.Where(item => !item.IsDisposed).ToArray());
+				Move(_lentTo.Items, _menu.DropDownItems);
 			}
+		}
+
+		/// <summary>Mono keeps an item's old parent (and leaves it unpainted) unless it is removed before being added.</summary>
+		private void Move(ToolStripItemCollection from, ToolStripItemCollection to)
+		{
+			ToolStripItem[] items = TSMI.Where(item => !item.IsDisposed).ToArray();
+			foreach (ToolStripItem item in items)
+			{
+				from.Remove(item);
+			}
+			to.AddRange(items);
 		}
 	}
 
