@@ -28,6 +28,8 @@ using Dalneza.FrontEnd.NETChart.ChartInterfaces.OpenOrders;
 using Dalneza.FrontEnd.NETChart.ChartInterfaces.OpenPositions;
 using Timer = System.Windows.Forms.Timer;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Dalneza.Tests")]
+
 namespace Dalneza.FrontEnd.NETChart.ChartControl.Exceptions
 {
 	[Serializable]
