@@ -8,6 +8,12 @@ namespace Dalneza.FrontEnd.ClientStation
     public sealed class ClientStationServiceAttribute : System.Attribute
     {
         public ClientStationServiceAttribute() { }
+
+        /// <summary>The type the service is offered under.</summary>
+        public Type ServiceType { get; set; }
+
+        /// <summary>The class that implements ServiceType.</summary>
+        public Type ImplementationType { get; set; }
     }
 
     public abstract class ClientStationServiceBase : IClientStationService, IDisposable

@@ -300,5 +300,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		/// <summary>Background of display-only fields and of fields not yet updated</summary>
 		Static = ReadOnlyTextBoxBack,
 		Status_NotUpdated_Background = ReadOnlyTextBoxBack,
+
+		// Names part 003's order panels use: their read-only boxes and their panels.
+		ReadOnlyTextBoxBG = ReadOnlyTextBoxBack,
+		ColorDialog = ReadOnlyTextBoxBack,
+		ColorPanel = ContainerBackground,
+		Tradeable = ContainerBackground,
 	}
 }

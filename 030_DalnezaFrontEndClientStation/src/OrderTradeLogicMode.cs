@@ -8,6 +8,9 @@ namespace Dalneza.FrontEnd.ClientStation
         Primary, IfDoneOco, Oco, StopLossTakeProfitOnly,
 
         // Names the callers use: no related orders, and the if-done pair (take profit and stop loss).
-        None = Primary, IfDone = IfDoneOco
+        None = Primary, IfDone = IfDoneOco,
+
+        // The entry with both exit orders, as a trade idea places them.
+        Execute = IfDoneOco
     }
 }

@@ -139,7 +139,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtNominalValue
             // 
             this.txtNominalValue.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtNominalValue, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtNominalValue, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtNominalValue.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtNominalValue, "txtNominalValue");
             this.txtNominalValue.Name = "txtNominalValue";
@@ -148,7 +148,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtStandardMargin
             // 
             this.txtStandardMargin.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtStandardMargin, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtStandardMargin, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtStandardMargin.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtStandardMargin, "txtStandardMargin");
             this.txtStandardMargin.Name = "txtStandardMargin";
@@ -162,7 +162,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtInterestPerDay
             // 
             this.txtInterestPerDay.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtInterestPerDay, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtInterestPerDay, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtInterestPerDay.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtInterestPerDay, "txtInterestPerDay");
             this.txtInterestPerDay.Name = "txtInterestPerDay";
@@ -189,7 +189,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtEstCFDPrice
             // 
             this.txtEstCFDPrice.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtEstCFDPrice, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtEstCFDPrice, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtEstCFDPrice.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtEstCFDPrice, "txtEstCFDPrice");
             this.txtEstCFDPrice.Name = "txtEstCFDPrice";
@@ -198,7 +198,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtBoxBorrowingCost
             // 
             this.txtBoxBorrowingCost.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtBoxBorrowingCost, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtBoxBorrowingCost, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtBoxBorrowingCost.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtBoxBorrowingCost, "txtBoxBorrowingCost");
             this.txtBoxBorrowingCost.Name = "txtBoxBorrowingCost";

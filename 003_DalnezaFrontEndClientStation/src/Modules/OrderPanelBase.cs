@@ -315,7 +315,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     }
                     break;
 
-				case ClientStationEvent.DisclaimerDisplayPermítted:
+				case ClientStationEvent.DisclaimerDisplayPerm:
                     // (DEV-269)
                     if (_orderTradeLogic != null && _orderTradeLogic.TradeLogic != null && _orderTradeLogic.TradeLogic.Instrument != null)
                     {
@@ -477,6 +477,18 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 _orderTradeLogic.EndInit();
 			}
 		}
+
+        /// <summary>
+        /// Enables the fields the trader may change before placing the orders: amount, account,
+        /// duration, both exit prices and the stop-loss type; the entry price only for a non-market
+        /// entry.
+        /// </summary>
+        private void SetUpFieldProperties(bool enabled)
+        {
+            amount.Enabled = clientAccountSelector.Enabled = orderDurationSelector.Enabled = enabled;
+            priceUpDownProfit.Enabled = priceUpDownLoss.Enabled = otsOrderTypeStopLoss.Enabled = enabled;
+            priceUpDownEntry.Enabled = enabled && orderTypeSelector1.OrderType != OrderType.Market;
+        }
 
 		private void PopulateCostFields()
 		{
@@ -1533,7 +1545,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxStopLossDistance
             // 
             this.textBoxStopLossDistance.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxStopLossDistance, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxStopLossDistance, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxStopLossDistance.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxStopLossDistance, "textBoxStopLossDistance");
             this.textBoxStopLossDistance.Name = "textBoxStopLossDistance";
@@ -1543,7 +1555,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxCostEntry
             // 
             this.textBoxCostEntry.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxCostEntry, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxCostEntry, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxCostEntry.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxCostEntry, "textBoxCostEntry");
             this.textBoxCostEntry.Name = "textBoxCostEntry";
@@ -1553,7 +1565,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxOrderTypeProfit
             // 
             this.textBoxOrderTypeProfit.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxOrderTypeProfit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxOrderTypeProfit, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxOrderTypeProfit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxOrderTypeProfit, "textBoxOrderTypeProfit");
             this.textBoxOrderTypeProfit.Name = "textBoxOrderTypeProfit";
@@ -1563,7 +1575,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDurationLoss
             // 
             this.textBoxDurationLoss.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDurationLoss, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxDurationLoss, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxDurationLoss.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDurationLoss, "textBoxDurationLoss");
             this.textBoxDurationLoss.Name = "textBoxDurationLoss";
@@ -1573,7 +1585,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxDurationProfit
             // 
             this.textBoxDurationProfit.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxDurationProfit, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxDurationProfit, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxDurationProfit.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxDurationProfit, "textBoxDurationProfit");
             this.textBoxDurationProfit.Name = "textBoxDurationProfit";
@@ -1583,7 +1595,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // textBoxLoss
             // 
             this.textBoxLoss.BackColor = System.Drawing.Color.White;
-            this.colorProvider.SetBackColorType(this.textBoxLoss, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorDialog);
+            this.colorProvider.SetBackColorType(this.textBoxLoss, Dalneza.FrontEnd.ClientStation.ColorType.ColorDialog);
             this.textBoxLoss.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.textBoxLoss, "textBoxLoss");
             this.textBoxLoss.Name = "textBoxLoss";
@@ -1791,7 +1803,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // 
             // OrderPanelBase
             // 
-            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ColorPanel);
+            this.colorProvider.SetBackColorType(this, Dalneza.FrontEnd.ClientStation.ColorType.ColorPanel);
             this.Controls.Add(this.pnlBaseControls);
             this.MinimumSize = new System.Drawing.Size(0, 247);
             this.Name = "OrderPanelBase";
@@ -1807,37 +1819,4 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
         #endregion Component Designer generated code
     }
-	#region Parameter classes
-	// custom event args object that returns a value
-	public class ShellShowMessageEventArgs : System.EventArgs
-	{
-	    public ShellShowMessageEventArgs(string message, int messageId)
-		{
-			Message = message;
-			MessageId = messageId;
-		}
-
-		public string Message { get; }
-
-	    public int MessageId { get; }
-	}
-
-	// custom event args object that returns a value
-	public class RequestServiceProviderEventArgs : System.EventArgs
-	{
-	    public IServiceProviderExt ServiceProvider { get; set; }
-	}
-
-	// custom event args object that returns a value
-	public class RequestModuleStateEventArgs : System.EventArgs
-	{
-	    public ModuleState ModuleState { get; set; }
-	}
-
-	// custom event args object that returns a value
-	public class RequestSelectionStateEventArgs : System.EventArgs
-	{
-	    public SelectionStates SelectionState { get; set; }
-	}
-	#endregion Parameter classes
 }

@@ -134,7 +134,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtAsk
             // 
             this.txtAsk.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtAsk, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtAsk, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtAsk.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtAsk, "txtAsk");
             this.txtAsk.Name = "txtAsk";
@@ -144,7 +144,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // txtBid
             // 
             this.txtBid.BackColor = System.Drawing.Color.WhiteSmoke;
-            this.colorProvider.SetBackColorType(this.txtBid, Dalneza.FrontEnd.ClientStation.Controls.ColorType.ReadOnlyTextBoxBG);
+            this.colorProvider.SetBackColorType(this.txtBid, Dalneza.FrontEnd.ClientStation.ColorType.ReadOnlyTextBoxBG);
             this.txtBid.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             resources.ApplyResources(this.txtBid, "txtBid");
             this.txtBid.Name = "txtBid";

@@ -227,6 +227,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Send trade ideas by e-mail.
+        /// </summary>
+        internal static string SettingsMailLabel {
+            get {
+                return ResourceManager.GetString("SettingsMailLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Closed at.
         /// </summary>
         internal static string StrategyClosed {

@@ -14,9 +14,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Common;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.FrontEnd.ClientStation.Helpers;
-using Dalneza.FrontEnd.ClientStation.Extensions;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
-using Dalneza.FrontEnd.ClientStation.Modules.Settings;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
@@ -324,7 +322,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
         }
         
-        private void OnOrderPanelAccountChanged(object sender, Dalneza.FrontEnd.Utils.EventArgs<Account> e)
+        private void OnOrderPanelAccountChanged(object sender, System.EventArgs<Account> e)
         {
             ModuleLinkingNotify(e.Value);
         }
@@ -356,7 +354,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             public override int ShowContextMenu(uint dwID, ref Interop.POINT ppt, [MarshalAs(UnmanagedType.IDispatch)] Object pcmdtReserved, [MarshalAs(UnmanagedType.IDispatch)] Object pdispReserved)
             {
                 RequestContextMenu.SafeInvoke(this, new ContextMenuEventArgs(new Point(ppt.x, ppt.y)));
-                return (int)HResult.S_OK;
+                return S_OK;
             }
         }
 
@@ -1221,7 +1219,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     panelOrder.Visible = false;
                 }
 
-                if (_selectionState == SelectionStates.NoSelection)
+                if (_selectionState == SelectionStates.None)
                 {
                     if (recommendationid == 0 && _singleIdeaIsRequired)
                     {

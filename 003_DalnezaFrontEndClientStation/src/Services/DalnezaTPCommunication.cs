@@ -7,7 +7,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Common;
 using Dalneza.FrontEnd.ClientStation.Modules.ManagementService;
 using Dalneza.FrontEnd.ClientStation.Services.PriceAlerter;
 using Dalneza.FrontEnd.ClientStation.Services.TradeMaker;
-using Dalneza.Mits2.Client.Controls;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Services

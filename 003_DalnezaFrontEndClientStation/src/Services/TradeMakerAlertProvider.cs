@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.FrontEnd.ClientStation.Types;
 
 namespace Dalneza.FrontEnd.ClientStation.Services
 {
