@@ -62,6 +62,10 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgNewsAccessRights:
 					SendNewsAccessRights(handle);
 					break;
+				case MessageTypes.msgRecommendation:
+				case MessageTypes.msgRecommendationList:
+					HandleTradeIdeas(type, handle, body);
+					break;
 			}
 		}
 

@@ -15,7 +15,8 @@ namespace Dalneza.FrontEnd.ClientStation.Types
         ClientAllocations = 5,
         CurrentOrderPreview = 6,
         EnableTac = 7,
-        OldMarketMaker = 8,
+        // The Shell's name of the TradeMaker feature (on when the TradeMaker dialog module is listed).
+        OldMarketMaker = TradeMaker,
         OptionParameters = 9,
         OptionTradeMaker = 10,
         OptionsEnabled = 11,
