@@ -28,6 +28,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         /// </summary>
         private bool _selectingFirstItem;
 
+        /// <summary>
+        /// The id of the idea last reported selected. While ideas are shown anew the grid clears
+        /// and restores its selection: that reports nothing, so the idea is not marked as read again.
+        /// </summary>
+        private int _selectedId;
+        private bool _showingIdeas;
+
         public TradeMakerGridView(IInstrumentHandler instrumentHandler)
         {
             _instrumentHandler = instrumentHandler;
@@ -77,7 +84,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         /// </summary>
         public void ShowIdeas(IEnumerable<TradeIdea> ideas)
         {
-            _gridViewModel.SetDatasource(ideas.Select(idea => new TradeMakerModelItem(idea, _instrumentHandler.GetInstrument(idea.Instrument))).ToList());
+            _showingIdeas = true;
+            try
+            {
+                _gridViewModel.SetDatasource(ideas.Select(idea => new TradeMakerModelItem(idea, _instrumentHandler.GetInstrument(idea.Instrument))).ToList());
+            }
+            finally
+            {
+                _showingIdeas = false;
+            }
         }
 
         public void SelectFirstItem()
@@ -158,7 +173,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
         private void GridViewModel_SelectionChanged(object sender, EventArgs e)
         {
-            SelectedIndexChanged.SafeInvoke(this, new TradeIdeaSelectedEventArgs(_selectingFirstItem));
+            TradeMakerModelItem item = SelectedItem;
+            int id = item != null ? item.Id : 0;
+            if (!_showingIdeas && id != _selectedId)
+            {
+                _selectedId = id;
+                SelectedIndexChanged.SafeInvoke(this, new TradeIdeaSelectedEventArgs(_selectingFirstItem));
+            }
         }
 
         private void GridView_CellDoubleClick(object sender, CellEventArgs e)
