@@ -15,7 +15,6 @@ namespace Dalneza.FrontEnd.ClientStation
         Pending,
 
         // Further members the callers use.
-        Actual,
         BestPriceAllowed,
         Correct,
         Executable,
@@ -31,5 +30,8 @@ namespace Dalneza.FrontEnd.ClientStation
         Tradeable,
         Undefined,
         Unknown,
+
+        // The actual price of an order, as the TradeMaker order panel shows it, is a valid one.
+        Actual = Valid,
     }
 }

@@ -67,7 +67,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// <summary>
         /// The settings the dialog shows: the address is sent as typed, without surrounding spaces.
         /// </summary>
-        internal UserSettingsTM GetUserSettings()
+        private UserSettingsTM GetUserSettings()
         {
             return new UserSettingsTM { TMEmail = _cbEmail.Checked, Email = _tbEmail.Text.Trim() };
         }
@@ -75,7 +75,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// <summary>
         /// The address is checked only while e-mail is chosen.
         /// </summary>
-        internal bool ValidateControls()
+        private bool ValidateControls()
         {
             bool valid = !_cbEmail.Checked || IsValidEmail(_tbEmail.Text.Trim());
             _errEmail.SetError(_tbEmail, valid ? string.Empty : Strings.ErrorIncorrectEmail);

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.Components;
+using Dalneza.FrontEnd.ClientStation.Modules.ManagementService;
+using Dalneza.FrontEnd.ClientStation.Services.TradeMaker;
+using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.PriceAlerter.Server;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>TradeMaker (part 003): the trade ideas the server stand-in serves, in the module's grid, read state and settings.</summary>
+    [Collection(StandIn.Collection)]
+    public class TradeMakerTests
+    {
+        /// <summary>An instrument handler that knows no instrument.</summary>
+        private sealed class NoInstruments : RealProxy
+        {
+            public NoInstruments() : base(typeof(IInstrumentHandler)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                return new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+            }
+        }
+
+        /// <summary>Runs the connection's calls and events one after the other, as a UI thread does.</summary>
+        private sealed class UiThread : ISynchronizeInvoke, IDisposable
+        {
+            private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+            private readonly Thread _thread;
+
+            public UiThread()
+            {
+                _thread = new Thread(() => { foreach (Action action in _queue.GetConsumingEnumerable()) action(); }) { IsBackground = true };
+                _thread.Start();
+            }
+
+            public bool InvokeRequired { get { return Thread.CurrentThread != _thread; } }
+            public IAsyncResult BeginInvoke(Delegate method, object[] args) { _queue.Add(() => method.DynamicInvoke(args)); return null; }
+            public object EndInvoke(IAsyncResult result) { return null; }
+            public object Invoke(Delegate method, object[] args) { object result = null; Run(() => result = method.DynamicInvoke(args)); return result; }
+
+            public void Run(Action action)
+            {
+                Exception error = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    _queue.Add(() => { try { action(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                    done.Wait();
+                }
+                if (error != null)
+                    throw error;
+            }
+
+            public void Dispose() { _queue.CompleteAdding(); }
+        }
+
+        /// <summary>Logs in to the stand-in as the demo user and runs <paramref name="test"/> with its trade ideas service.</summary>
+        private static void WithTradeIdeas(Action<UiThread, ITradeMakerSupport> test)
+        {
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                var loggedIn = new ManualResetEventSlim();
+                ui.Run(() =>
+                {
+                    connection = ConnectionFactory.GetConnection(ui);
+                    connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+                    connection.LoginCompleted += (s, e) => loggedIn.Set();
+                    connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+                });
+                Assert.True(loggedIn.Wait(30000), "login");
+                try
+                {
+                    ITradeMakerSupport support = null;
+                    ui.Run(() => support = connection.GetService<ITradeMakerSupport>());
+                    test(ui, support);
+                }
+                finally
+                {
+                    ui.Run(connection.Dispose);
+                }
+            }
+        }
+
+        private static T Await<T>(Action<Action<T>> start)
+        {
+            var result = new BlockingCollection<T>();
+            start(result.Add);
+            T value = default(T);
+            // Completions posted to this thread's window messages arrive while it pumps them.
+            Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return result.TryTake(out value, 100); }, 30000));
+            return value;
+        }
+
+        [Fact]
+        public void TheServersIdeasShowInTheGridNewestFirstAndOneIdeaIsFetchedForTheDialog()
+        {
+            WithTradeIdeas((ui, support) =>
+            {
+                TradeIdeaList ideas = Await<TradeIdeaList>(done => ui.Run(() => support.RefreshTradeIdeaList((s, e) => { if (e.List != null) done(e.List); })));
+                using (var grid = new TradeMakerGridView((IInstrumentHandler)new NoInstruments().GetTransparentProxy()))
+                {
+                    grid.ShowIdeas(ideas);
+                    Assert.Equal(new[] { 1, 2, 3, 4 }, grid.GridView.ViewModel.DisplayList.Select(i => ((TradeMakerModelItem)i.WrappedObject).Id));
+                }
+                TradeIdea usdjpy = ideas.Find(2);
+                Assert.Equal(BuySellType.Sell, usdjpy.BuySell);
+                Assert.True(usdjpy.StopPrice > usdjpy.EntryPrice && usdjpy.EntryPrice > usdjpy.LimitPrice);
+                Assert.Equal(TradeIdeaState.Closed, ideas.Find(4).State);
+
+                // The dialog for one idea asks the server for it by id.
+                TradeIdea one = Await<TradeIdea>(done => ui.Run(() => support.RequestTradeIdea(2, (s, e) => done(e.Recommendation))));
+                Assert.True(one.IsSameAs(usdjpy));
+            });
+        }
+
+        [Fact]
+        public void TheModuleMarksAnIdeaReadAndUnreadForTheUserOnTheServer()
+        {
+            WithTradeIdeas((ui, support) =>
+            {
+                TradeIdeaList ideas = Await<TradeIdeaList>(done => ui.Run(() => support.RefreshTradeIdeaList((s, e) => { if (e.List != null) done(e.List); })));
+                FieldInfo field = typeof(TradeMaker).GetField("_tradeMakerSupport", BindingFlags.NonPublic | BindingFlags.Instance);
+                using (var module = new TradeMaker(null))
+                {
+                    field.SetValue(module, support);
+                    Func<string, TradeIdeaUserState> mark = method =>
+                    {
+                        ui.Run(() => typeof(TradeMaker).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(module, new object[] { support.GetTradeIdea(3) }));
+                        return Await<TradeIdea>(done => ui.Run(() => support.RequestTradeIdea(3, (s, e) => done(e.Recommendation)))).UserState;
+                    };
+                    Assert.Equal(TradeIdeaUserState.OpenRead, mark("MarkTradeIdeaAsRead"));
+                    Assert.Equal(TradeIdeaUserState.OpenNew, mark("MarkTradeIdeaAsUnread"));
+                    // The service is the connection's, used on its thread: the module does not let go of it here.
+                    field.SetValue(module, null);
+                }
+            });
+        }
+
+        [Fact]
+        public void TheSettingsDialogSavesTheUsersTradeMakerEmailSettingsWithTheService()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ManagementService.asmx";
+            free.Stop();
+            new SoapEndpoint(new AlertStore(null)).Start(url);
+            using (var service = new ManagementServiceWrapper(null))
+            {
+                service.InitializeConnection(new Dalneza.FrontEnd.ClientStation.Services.PriceAlerter.TMCommunicationSettings(new Uri(url)), new UserInfo { UserId = 701, ClientId = 1001 });
+                using (var dialog = new TMSettingsDialog(e => { throw e; }, service))
+                {
+                    Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return ((Button)dialog.AcceptButton).Enabled; }, 30000), "settings read");
+                    ((CheckBox)dialog.Controls[0]).Checked = true;
+                    dialog.Controls[1].Text = " trader@example.com ";
+                    typeof(TMSettingsDialog).GetMethod("BtnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                    Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return dialog.DialogResult == DialogResult.OK; }, 30000), "saved");
+                }
+                UserSettingsTM loaded = Await<UserSettingsTM>(done =>
+                {
+                    service.UserSettingsGetCompleted += (r, settings, c, e) => done(settings);
+                    service.GetUserSettingsTM();
+                });
+                Assert.True(loaded.TMEmail);
+                Assert.Equal("trader@example.com", loaded.Email);
+
+                using (var dialog = new TMSettingsDialog(e => { }, service))
+                {
+                    ((CheckBox)dialog.Controls[0]).Checked = true;
+                    dialog.Controls[1].Text = "not an address";
+                    Assert.False((bool)typeof(TMSettingsDialog).GetMethod("ValidateControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null));
+                }
+            }
+        }
+    }
+}
