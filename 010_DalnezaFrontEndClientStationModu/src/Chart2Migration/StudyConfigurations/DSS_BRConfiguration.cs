@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Media;
 using DravaRia.Analysis.Metadata;
 using DravaRia.Control.Persisting.StateContainers;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
+using static Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.Settings;
 using DSSBRMetadata = DravaRia.Analysis.Metadata.DSSBR;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurations
@@ -22,7 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             configurationValues.Add(new StudyPropertyNameValue(DSSBRMetadata.SmoothingFactorPropertyId, settings.BaseInfo["_sf"].AsInt32()));
 
             state.Configuration.PropertyValues = configurationValues.ToArray();
-            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(decorateWithVolume: true, sourceFields: settings.SourceFields, parentState: parentState);
+            state.Configuration.SourceFields = StudyMigrationHelper.CreateCHLSourceFields(true, settings.SourceFields, parentState);
 
             // A single saved weight is applied to both lines.
             var thickness = settings.DrawingInfo["_weight"].AsInt32();
