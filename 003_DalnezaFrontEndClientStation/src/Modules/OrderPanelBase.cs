@@ -479,15 +479,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		}
 
         /// <summary>
-        /// Enables the fields the trader may change before placing the orders: amount, account,
-        /// duration, both exit prices and the stop-loss type; the entry price only for a non-market
-        /// entry.
+        /// Sets the order fields up for the selected idea: with <paramref name="useSuggestedValues"/>
+        /// its prices, order types and durations, then the entry order type selector.
         /// </summary>
-        private void SetUpFieldProperties(bool enabled)
+        private void SetUpFieldProperties(bool useSuggestedValues)
         {
-            amount.Enabled = clientAccountSelector.Enabled = orderDurationSelector.Enabled = enabled;
-            priceUpDownProfit.Enabled = priceUpDownLoss.Enabled = otsOrderTypeStopLoss.Enabled = enabled;
-            priceUpDownEntry.Enabled = enabled && orderTypeSelector1.OrderType != OrderType.Market;
+            if (useSuggestedValues)
+            {
+                SetSuggestedValues(_selectedTradeIdea);
+            }
+            PopulateOrderTypeEntry();
         }
 
 		private void PopulateCostFields()
