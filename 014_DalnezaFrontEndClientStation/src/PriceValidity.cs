@@ -27,9 +27,11 @@ namespace Dalneza.FrontEnd.ClientStation
         OK,
         PriceOk,
         Suspend,
-        Tradeable,
         Undefined,
         Unknown,
+
+        // A tradeable price is a valid one (PriceAid.PriceTypeToPriceValidity gives Valid for live prices).
+        Tradeable = Valid,
 
         // The actual price of an order, as the TradeMaker order panel shows it, is a valid one.
         Actual = Valid,
