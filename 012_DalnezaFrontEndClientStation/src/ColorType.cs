@@ -304,5 +304,11 @@ namespace Dalneza.FrontEnd.ClientStation
 		// Names the futures ticket uses: read-only fields and the module's own background.
 		ReadonlyText = ReadOnlyTextBoxBack,
 		ControlPanel = Background,
+
+		// Names part 003's order panels use: their read-only boxes and their panels.
+		ReadOnlyTextBoxBG = ReadOnlyTextBoxBack,
+		ColorDialog = ReadOnlyTextBoxBack,
+		ColorPanel = ContainerBackground,
+		Tradeable = ContainerBackground,
 	}
 }

@@ -15,7 +15,6 @@ namespace Dalneza.FrontEnd.ClientStation
         Pending,
 
         // Further members the callers use.
-        Actual,
         BestPriceAllowed,
         Correct,
         Executable,
@@ -33,5 +32,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
         // A tradeable price is a valid one (PriceAid.PriceTypeToPriceValidity gives Valid for live prices).
         Tradeable = Valid,
+
+        // The actual price of an order, as the TradeMaker order panel shows it, is a valid one.
+        Actual = Valid,
     }
 }

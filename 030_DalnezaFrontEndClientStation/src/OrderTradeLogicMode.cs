@@ -11,6 +11,9 @@ namespace Dalneza.FrontEnd.ClientStation
         None = Primary, IfDone = IfDoneOco,
 
         // Names the chart (010) uses: one order, an OCO pair, an if-done order with its pair, and orders on a position.
-        Single = Primary, OneCancelsOther = Oco, OneTriggersOneOrOther = IfDoneOco, ClosePosition = StopLossTakeProfitOnly
+        Single = Primary, OneCancelsOther = Oco, OneTriggersOneOrOther = IfDoneOco, ClosePosition = StopLossTakeProfitOnly,
+
+        // The entry with both exit orders, as a trade idea places them.
+        Execute = IfDoneOco
     }
 }
