@@ -12,7 +12,7 @@ namespace Dalneza.Tests
 {
     /// <summary>The CFD ticket (part 008) against the server stand-in: trades at market, orders, and the rules they rest on.</summary>
     [Collection("WinForms")]
-    public class CfdTests
+    public class CfdTests : IClassFixture<TradeModuleHost>
     {
         private const string Account = "1001/EUR";
         private const string Symbol = "GER40.I";

@@ -67,6 +67,7 @@ namespace Dalneza.Tests
 
             Assert.NotNull(host.Run(() => chart.ChartControl));
             PriceModuleHost.WaitFor(() => host.Run(() => Bars(chart).Count > 0), "the bars");
+            host.Run(() => chart.FindForm().Dispose());   // left to the finalizer, Mono's tool strip host disposes the chart's selector off its thread
         }
 
         private static IList Bars(DravaRia chart)

@@ -12,7 +12,7 @@ namespace Dalneza.Tests
 {
     /// <summary>The exchange-traded options ticket (part 017) against the server stand-in's AAPL options (root 77).</summary>
     [Collection("WinForms")]
-    public class ContractOptionsTests
+    public class ContractOptionsTests : IClassFixture<TradeModuleHost>
     {
         private readonly TradeModuleHost host;
 

@@ -12,7 +12,7 @@ namespace Dalneza.Tests
 {
     /// <summary>The forex modules (part 020): the FX ticket, the orders window and the close windows against the server stand-in.</summary>
     [Collection("WinForms")]
-    public class ForexTests
+    public class ForexTests : IClassFixture<TradeModuleHost>
     {
         private readonly TradeModuleHost host;
 

@@ -30,18 +30,9 @@ namespace Dalneza.Tests
 
         public PriceModuleHost()
         {
-            var ready = new ManualResetEventSlim();
-            Form form = null;
-            var thread = new Thread(() =>
-            {
-                form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(900, 700) };
-                form.Load += (s, e) => ready.Set();
-                Application.Run(form);
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(ready.Wait(30000), "the window");
-            _form = form;
+            // On the test thread, the one window thread of the tests (see WinFormsCollection).
+            _form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(900, 700) };
+            _form.Show();
 
             // The Shell's services: the connection itself and the services it makes; null for others.
             var services = (IClientStationServices)new Answering(typeof(IClientStationServices), call =>
@@ -75,25 +66,21 @@ namespace Dalneza.Tests
             }).GetTransparentProxy();
             ClientStation.Shell = Shell;
 
-            var loggedIn = new ManualResetEventSlim();
+            bool loggedIn = false;
             string failure = null;
-            Connection = Run(() =>
-            {
-                IConnectionControl connection = ConnectionFactory.GetConnection(_form);
-                connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
-                connection.LoginCompleted += (s, e) => loggedIn.Set();
-                connection.LoginFailed += (s, e) => { failure = "login failed " + e.Text; loggedIn.Set(); };
-                connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
-                return connection;
-            });
-            Assert.True(loggedIn.Wait(30000), "the login");
+            IConnectionControl connection = Connection = ConnectionFactory.GetConnection(_form);
+            connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+            connection.LoginCompleted += (s, e) => loggedIn = true;
+            connection.LoginFailed += (s, e) => failure = "login failed " + e.Text;
+            connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+            WaitFor(() => loggedIn || failure != null, "the login");
             Assert.Null(failure);
-            var accountsRead = new ManualResetEventSlim();
-            Run(() => Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead.Set()));
-            Assert.True(accountsRead.Wait(30000), "the accounts");
-            var instruments = Run(() => Connection.GetService<IInstrumentCache>());
-            Run(() => instruments.InstrumentFilesReady = true);
-            WaitFor(() => Run(() => instruments.IsInstrumentDataReady), "the instrument cache");
+            bool accountsRead = false;
+            Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead = true);
+            WaitFor(() => accountsRead, "the accounts");
+            var instruments = Connection.GetService<IInstrumentCache>();
+            instruments.InstrumentFilesReady = true;
+            WaitFor(() => instruments.IsInstrumentDataReady, "the instrument cache");
         }
 
         /// <summary>Opens the module in the host window as the Shell does: created by type, its Shell properties set, then Initialize.</summary>
@@ -108,6 +95,7 @@ namespace Dalneza.Tests
                     lock (Messages) Messages.Add((string)call.Args[1]);
                 return null;
             }).GetTransparentProxy();
+            ClientStation.Shell = Shell;   // another host may have set its own
             return Run(() =>
             {
                 var module = (T)Activator.CreateInstance(typeof(T), true);
@@ -130,8 +118,7 @@ namespace Dalneza.Tests
 
         public static void WaitFor(Func<bool> condition, string what)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(40); !condition(); Thread.Sleep(200))
-                Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+            TradeModuleHost.WaitFor(condition, what);
         }
 
         /// <summary>Calls a private member: a method with its arguments, or a handler the Designer wires.</summary>
@@ -148,21 +135,17 @@ namespace Dalneza.Tests
         /// <summary>The account's net amount of the instrument, from the positions cache refreshed as the account windows do.</summary>
         public double NetAmount(string account, string symbol)
         {
-            var done = new ManualResetEventSlim();
+            bool done = false;
             var cache = Run(() => Connection.GetService<IPositionsAndOrdersCache>());
-            CacheResult result = Run(() => cache.RefreshNetPositionsList(account, (s, e) => done.Set(), true));
-            Assert.True(result == CacheResult.DataAlreadyCached || done.Wait(30000), "the positions cache: " + result);
+            CacheResult result = Run(() => cache.RefreshNetPositionsList(account, (s, e) => done = true, true));
+            WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache: " + result);
             return Run(() => cache.GetNetPositionInfoList(account, symbol, InstrumentTypes.ForexSpot, out int error).Sum(p => p.Amount));
         }
 
         public void Dispose()
         {
-            // The modules' window stays open; its thread's message loop ends.
-            Run(() =>
-            {
-                Connection.Dispose();
-                Application.ExitThread();
-            });
+            Connection.Dispose();
+            _form.Dispose();
             ClientStation.Shell = null;
         }
 

@@ -1,12 +1,22 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Authentication;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Server;
 using Xunit;
+
+namespace System.Runtime.CompilerServices
+{
+	/// <summary>Marks the method the runtime calls as the module loads (net48 lacks the type; Mono honours it).</summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	internal sealed class ModuleInitializerAttribute : Attribute
+	{
+	}
+}
 
 namespace Dalneza.Tests
 {
@@ -24,6 +34,17 @@ namespace Dalneza.Tests
 			server.Start(IPAddress.Loopback, 0);
 			return server;
 		});
+
+		/// <summary>
+		/// Each connection (016) watches the network from its creation to its Dispose. Mono closes its watch
+		/// socket when the last watcher goes, and a watcher coming right after can end the process ("Operation
+		/// already in progress" in LinuxNetworkChange.OnDataAvailable). One watcher for the whole run keeps it open.
+		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void WatchNetwork()
+		{
+			NetworkChange.NetworkAvailabilityChanged += delegate { };
+		}
 	}
 
 	/// <summary>

@@ -12,7 +12,7 @@ namespace Dalneza.Tests
 {
     /// <summary>The stock modules (part 029): the ticket and the close window against the server stand-in.</summary>
     [Collection("WinForms")]
-    public class StocksTests
+    public class StocksTests : IClassFixture<TradeModuleHost>
     {
         private readonly TradeModuleHost host;
 

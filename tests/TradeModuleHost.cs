@@ -15,17 +15,25 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]   // one thread runs every test class (see WinFormsCollection)
+
 namespace Dalneza.Tests
 {
-    /// <summary>The form tests share one trade module host (one login, one window thread: Mono's X11 driver does not take several).</summary>
+    /// <summary>
+    /// The test classes that make windows or log in to the shared server stand-in. All tests run on one
+    /// thread, which is then the one window thread: Mono's X11 driver does not take several (message loops
+    /// on several threads hung, or crashed it with "collection was modified").
+    /// </summary>
     [CollectionDefinition("WinForms")]
-    public class WinFormsCollection : ICollectionFixture<TradeModuleHost>
+    public class WinFormsCollection
     {
     }
 
     /// <summary>
-    /// Hosts trade modules as the Shell does: on a WinForms thread, with a shell whose connection is
-    /// logged in to the server stand-in as the demo user. Messages the module shows are recorded.
+    /// Hosts trade modules as the Shell does: in a window of the test thread, with a shell whose connection is
+    /// logged in to the server stand-in as the demo user. Messages the module shows are recorded. One host
+    /// per test class (IClassFixture), made after the other classes' connections: 019's InstrumentCache keeps
+    /// its tick size schemes in a static that a connection replaces when made and clears when disposed.
     /// </summary>
     public sealed class TradeModuleHost : IDisposable
     {
@@ -39,18 +47,8 @@ namespace Dalneza.Tests
 
         public TradeModuleHost()
         {
-            var ready = new ManualResetEventSlim();
-            Form form = null;
-            var thread = new Thread(() =>
-            {
-                form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(420, 1000) };
-                form.Load += (s, e) => ready.Set();
-                Application.Run(form);
-            }) { IsBackground = true };
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(ready.Wait(30000), "the window");
-            _form = form;
+            _form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(420, 1000) };
+            _form.Show();
 
             // The Shell's services: the connection itself and the services it makes; null for others.
             var services = (IClientStationServices)new Answering(typeof(IClientStationServices), call =>
@@ -84,33 +82,22 @@ namespace Dalneza.Tests
             }).GetTransparentProxy();
             ClientStation.Shell = Shell;
 
-            // The login is tried up to three times: a LoginAccept2 that overtakes the transport's send
-            // callback is still lost now and then (the race noted on 016's TLS transport).
-            ManualResetEventSlim loggedIn = null;
+            bool loggedIn = false;
             string failure = null;
-            for (int attempt = 0; attempt < 3 && (loggedIn == null || !loggedIn.IsSet); attempt++)
-            {
-                var done = loggedIn = new ManualResetEventSlim();
-                Connection = Run(() =>
-                {
-                    IConnectionControl connection = ConnectionFactory.GetConnection(_form);
-                    connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
-                    connection.LoginCompleted += (s, e) => done.Set();
-                    connection.LoginFailed += (s, e) => { failure = "login failed " + e.Text; done.Set(); };
-                    connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
-                    return connection;
-                });
-                done.Wait(20000);
-            }
-            Assert.True(loggedIn.IsSet, "the login");
+            IConnectionControl connection = Connection = ConnectionFactory.GetConnection(_form);
+            connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
+            connection.LoginCompleted += (s, e) => loggedIn = true;
+            connection.LoginFailed += (s, e) => failure = "login failed " + e.Text;
+            connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = StandIn.Started.Value.Port, IgnoreTlsCertificateErrors = true });
+            WaitFor(() => loggedIn || failure != null, "the login");
             Assert.Null(failure);
-            var accountsRead = new ManualResetEventSlim();
-            Run(() => Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead.Set()));
-            Assert.True(accountsRead.Wait(30000), "the accounts");
+            bool accountsRead = false;
+            Connection.GetService<IClientInformation>().RefreshAccounts((s, e) => accountsRead = true);
+            WaitFor(() => accountsRead, "the accounts");
             // As the Shell does once the module list is in: the instrument files are ready to read.
-            var instruments = Run(() => Connection.GetService<IInstrumentCache>());
-            Run(() => instruments.InstrumentFilesReady = true);
-            WaitFor(() => Run(() => instruments.IsInstrumentDataReady), "the instrument cache");
+            var instruments = Connection.GetService<IInstrumentCache>();
+            instruments.InstrumentFilesReady = true;
+            WaitFor(() => instruments.IsInstrumentDataReady, "the instrument cache");
         }
 
         public T Open<T>(string moduleName, ModuleParameters parameters) where T : ModulePlugIn
@@ -134,6 +121,7 @@ namespace Dalneza.Tests
                 return null;
             }).GetTransparentProxy();
             lock (Messages) Messages.Clear();
+            ClientStation.Shell = Shell;   // another host may have set its own
             return Run(() =>
             {
                 var module = _current = opened = (ModulePlugIn)Activator.CreateInstance(type, true);
@@ -152,11 +140,15 @@ namespace Dalneza.Tests
 
         public void Run(Action action) { _form.Invoke(action); }
 
-        /// <summary>Polls the condition (which reaches the window through Run) until it holds.</summary>
+        /// <summary>Polls the condition until it holds; meanwhile the window's messages (the connection's answers among them) are handled.</summary>
         public static void WaitFor(Func<bool> condition, string what, int interval = 200)
         {
-            for (DateTime end = DateTime.Now.AddSeconds(40); !condition(); Thread.Sleep(interval))
+            for (DateTime end = DateTime.Now.AddSeconds(40); !condition(); )
+            {
                 Assert.True(DateTime.Now < end, "timed out waiting for " + what);
+                for (DateTime next = DateTime.Now.AddMilliseconds(interval); DateTime.Now < next; Thread.Sleep(10))
+                    Application.DoEvents();
+            }
         }
 
         /// <summary>A private member of the module: a field, or a handler the Designer wires to a control.</summary>
@@ -187,10 +179,10 @@ namespace Dalneza.Tests
         /// <summary>Refreshes the positions cache from the server as the account windows do, then reads it.</summary>
         private T ReadCache<T>(Func<IPositionsAndOrdersCache, EventHandler<CacheUpdatedEventArgs>, CacheResult> refresh, Func<IPositionsAndOrdersCache, T> read)
         {
-            var done = new ManualResetEventSlim();
+            bool done = false;
             var cache = Run(() => Connection.GetService<IPositionsAndOrdersCache>());
-            CacheResult result = Run(() => refresh(cache, (s, e) => done.Set()));
-            Assert.True(result == CacheResult.DataAlreadyCached || done.Wait(30000), "the positions cache: " + result);
+            CacheResult result = Run(() => refresh(cache, (s, e) => done = true));
+            WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache: " + result, 20);
             return Run(() => read(cache));
         }
 
@@ -220,13 +212,8 @@ namespace Dalneza.Tests
 
         public void Dispose()
         {
-            // The window stays on its background thread: closing it disposes the modules' validation
-            // providers, which call user32's DestroyIcon (not there under Mono).
-            Run(() =>
-            {
-                Connection.Dispose();
-                _form.Hide();
-            });
+            Connection.Dispose();
+            _form.Dispose();
             ClientStation.Shell = null;
         }
 

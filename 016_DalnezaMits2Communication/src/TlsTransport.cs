@@ -145,11 +145,14 @@ namespace Dalneza.Mits2.Communication
 
 					_writeCompletedEvent.Reset();
 
-					var state = new AsyncCompletionState<SslStream>(_sslStream, callback);
+					// The callback runs before the write: it sets the state the server's reply is read in, and the
+					// reply can be read before the write's completion comes.
+					if (callback != null)
+						callback();
+					var state = new AsyncCompletionState<SslStream>(_sslStream, null);
 
 					// WriteAsync, not BeginWrite: Mono's SslStream blocks a BeginWrite while the BeginRead is pending.
-					// The callback runs as soon as the write is done (it sets the state the server's reply is read in).
-					_asyncResult = _sslStream.WriteAsync(buffer, 0, buffer.Length).ContinueWith(OnStreamWriteCompleted, state, TaskContinuationOptions.ExecuteSynchronously);
+					_asyncResult = _sslStream.WriteAsync(buffer, 0, buffer.Length).ContinueWith(OnStreamWriteCompleted, state);
 				}
 			}
 			catch (Exception error)

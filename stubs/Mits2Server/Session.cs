@@ -178,9 +178,6 @@ namespace Dalneza.Mits2.Server
 			accept.WriteInt(user.UserId);
 			accept.WriteShort(0);           // no session key
 			accept.WriteInt((int)AuthenticationTypes.PasswordOnly);
-			// A server across a network answers after a round trip; answering at once can overtake
-			// the client's own after-send step of its login request (016's TLS transport).
-			System.Threading.Thread.Sleep(100);
 			Send(MessageTypes.msgLoginAccept2, 0, accept);
 
 			PushCatalog();
