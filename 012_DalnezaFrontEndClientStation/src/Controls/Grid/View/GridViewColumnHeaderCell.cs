@@ -139,7 +139,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 
         public void PaintInternal(CellPaintMethodArgs args)
         {
-            GridViewColumnHeaderStyle thisColumnHeaderStyle = args.DgvCellStyle.Tag as GridViewColumnHeaderStyle;
+            // A nested heading in a group row comes with that row's cell style: its text takes the header's own.
+            GridViewColumnHeaderStyle thisColumnHeaderStyle = args.DgvCellStyle.Tag as GridViewColumnHeaderStyle ?? ((GridView)DataGridView.Tag).ComputeHeaderCellStyle(ColumnIndex);
 
             Rectangle cellBounds = args.CellBounds;
 

@@ -807,7 +807,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     // The value is read through the mapped column, so a substituted compatible
                     // column supplies the data.
                     object value = GridView.GetCellValueFromObjectModel(item, item.DisplayListIndex, mappedCell.ColumnIndex);
-                    object formattedValue = mappedCell.FormattedValue;
+                    // A nested heading is a header cell (row -1), whose FormattedValue Mono refuses; its value is the heading.
+                    object formattedValue = mappedCell.RowIndex == -1 ? mappedCell.Value : mappedCell.FormattedValue;
 
                     GridUtils.CellPaint(args.Graphics, args.ClipBounds, cellBounds, args.RowIndex, args.CellState, value, formattedValue, args.ErrorText, dgvCellStyle, advancedBorderStyle, args.PaintParts, mappedCell, mappedCell as IPaintableCell, false);
                 }
