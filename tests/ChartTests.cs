@@ -16,6 +16,8 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
+    using DravaRia = Dalneza.FrontEnd.ClientStation.Modules.DravaRia;   // the class, not 010's namespace of that name
+
     /// <summary>The legacy chart (part 009) against the server stand-in and its chart server.</summary>
     [Collection("WinForms")]
     public class ChartTests : IClassFixture<PriceModuleHost>
