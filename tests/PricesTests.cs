@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
@@ -17,8 +16,8 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// Hosts the price modules (part 027) as the Shell does: on a WinForms thread, with a shell whose
-    /// connection is logged in to the server stand-in as the demo user.
+    /// Hosts the price modules (part 027) as the Shell does: in a window of the test thread (the one window
+    /// thread, see WinFormsCollection), with a shell whose connection is logged in to the server stand-in as the demo user.
     /// </summary>
     public sealed class PriceModuleHost : IDisposable
     {
@@ -30,7 +29,6 @@ namespace Dalneza.Tests
 
         public PriceModuleHost()
         {
-            // On the test thread, the one window thread of the tests (see WinFormsCollection).
             _form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(900, 700) };
             _form.Show();
 
