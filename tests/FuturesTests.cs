@@ -13,7 +13,7 @@ namespace Dalneza.Tests
 {
     /// <summary>The futures ticket and orders form (part 021) against the server stand-in.</summary>
     [Collection("WinForms")]
-    public class FuturesTests
+    public class FuturesTests : IClassFixture<TradeModuleHost>
     {
         private const string Account = "1001/EUR";
         private const string Symbol = "FGBLH7";
