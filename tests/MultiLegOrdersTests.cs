@@ -95,7 +95,7 @@ namespace Dalneza.Tests
             var orders = LastMultiLegOrder();
             var done = new ManualResetEventSlim();
             host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>().RefreshOrdersList(Account, (s, e) => done.Set()));
-            Assert.True(done.Wait(30000), "the open orders");
+            PriceModuleHost.WaitFor(() => done.IsSet, "the open orders");
             var parameters = new ModuleParameters { Account = Account, Amount = 2, OrderPrice = price, LinkId = orders[0].LinkId };
             orders.ForEach(o => parameters.OrderIds.Add(o.Id));
             IMultiLegOrdersModel change = Open(parameters);
