@@ -1,6 +1,4 @@
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaClientStation;
-using DalnezaControls.Forms;
 using System.Windows.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules

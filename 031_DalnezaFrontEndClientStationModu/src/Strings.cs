@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Threading;
 using Dalneza.Mits2.Communication.Clients;
-using DalnezaClientStation.Resources;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -1,13 +1,11 @@
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
-using Dalneza.Mits2.Common;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 using Dalneza.Mits2.Communication.Clients.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Dalneza.Mits2.Common.Lang;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
 {

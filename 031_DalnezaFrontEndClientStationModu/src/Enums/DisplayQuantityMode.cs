@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Business.Enums.Interfaces;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Enums
 {

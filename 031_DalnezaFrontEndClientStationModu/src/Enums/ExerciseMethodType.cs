@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Business.Enums.Interfaces;
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Enums

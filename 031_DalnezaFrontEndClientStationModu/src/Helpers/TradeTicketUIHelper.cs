@@ -1,13 +1,10 @@
 using System;
 using System.Drawing;
-using Dalneza.Fix.Trading.Enums;
-using Dalneza.Fix.Trading.Fields;
 using Dalneza.FrontEnd.ClientStation.AlgorithmicOrderEnums;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.ModulePlugin.ServicesProvider.Interfaces.ControlsEvents;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
 {

@@ -3,7 +3,6 @@ using System;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Clients.Accounting.Moi;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 {

@@ -9,7 +9,6 @@ using Dalneza.Mits2.Communication.Clients;
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 {
     using Helpers = Dalneza.FrontEnd.ClientStation.Modules.Helpers;
-    using Interfaces = Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
     using ViewModels = Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 
     /// <summary>
@@ -44,7 +43,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// <param name="moduleProperties"><see cref="ITradeTicketModuleProperties"/></param>
         /// <param name="shell"><see cref="IShell"/></param>
         /// <param name="clientInfo"><see cref="IClientInformation"/></param>
-        public ForexOptionModel(Interfaces.IModelFactory modelFactory, ViewModels.IInstrumentAlerterFactory factory, ITradeTicketModuleProperties moduleProperties, IShell shell, IClientInformation clientInfo)
+        public ForexOptionModel(IModelFactory modelFactory, ViewModels.IInstrumentAlerterFactory factory, ITradeTicketModuleProperties moduleProperties, IShell shell, IClientInformation clientInfo)
             : base(factory, modelFactory, moduleProperties, clientInfo, new Interfaces.NullForexOptionTradeInterface(), shell)
         {
             InitializeNetValueAlerters();

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
-using Dalneza.FrontEnd.Logic;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;

@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.Logic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;

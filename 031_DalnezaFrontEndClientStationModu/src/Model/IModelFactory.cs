@@ -5,8 +5,6 @@ using Dalneza.Mits2.Communication.Clients;
 
 using System.ComponentModel;
 
-using Dalneza.FrontEnd.ClientStation.Modules.Controllers;
-using Dalneza.FrontEnd.ClientStation.Modules.Model.Logic;
 
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model

@@ -148,7 +148,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			}
 		}
 
-		public Interfaces.IForexOptionInfo ForexOptionInfo
+		public IForexOptionInfo ForexOptionInfo
 		{
 			// A new ForexOptionInfo is created on every read, so the value is never null. Use
 			// IsForexOptionInfoValid, which is always false, to tell whether it holds data.
@@ -170,14 +170,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			get{ return false;}
 		}
 
-		public Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces.PriceMovement BidPriceMovement
+		public PriceMovement BidPriceMovement
 		{
-			get { return Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces.PriceMovement.None; }
+			get { return PriceMovement.None; }
 		}
 
-		public Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces.PriceMovement AskPriceMovement
+		public PriceMovement AskPriceMovement
 		{
-			get { return Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces.PriceMovement.None; }
+			get { return PriceMovement.None; }
 		}
 
 		public PriceAttributes PriceAttributes

@@ -56,12 +56,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			get { return TradeSubTypes.MaxVDealing;}
 		}
 
-		public Model.Interfaces.ITradeLogic TradeLogic
+		public ITradeLogic TradeLogic
 		{
 			get { return null;}
 		}
 
-		public Model.Interfaces.IOrderTradeLogic OrderTradeLogic
+		public IOrderTradeLogic OrderTradeLogic
 		{
 			get { return null;}
 		}

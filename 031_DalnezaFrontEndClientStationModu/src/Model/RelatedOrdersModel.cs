@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Dalneza.FrontEnd.ClientStation.Modules.Extensibility;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
-using Dalneza.FrontEnd.ClientStation.Modules.Trading;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Communication.Extensions;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 {

@@ -7,7 +7,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using Dalneza.Mits2.Resources;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 {

@@ -1,4 +1,3 @@
-using Dalneza.FrontEnd.ClientStation.Modules.ClientStation;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

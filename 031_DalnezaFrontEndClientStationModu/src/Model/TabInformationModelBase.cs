@@ -1,5 +1,4 @@
 using System;
-using Dalneza.FrontEnd.ClientStation.Backtracking;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;

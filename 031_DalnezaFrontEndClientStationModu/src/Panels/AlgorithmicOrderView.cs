@@ -14,7 +14,6 @@ using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Enums;
-using Dalneza.Mits2.Communication.Extensions;
 using OrderType = Dalneza.Mits2.Communication.OrderType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels

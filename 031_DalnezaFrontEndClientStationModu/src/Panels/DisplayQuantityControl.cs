@@ -8,7 +8,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication.Clients.Enums;
-using WelriNor.Forms.Resources;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;

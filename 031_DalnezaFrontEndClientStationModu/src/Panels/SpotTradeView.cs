@@ -6,11 +6,9 @@ using System.Globalization;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
-using Dalneza.FrontEnd.ClientStation.Modules.Helpers.ViewModels;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
-using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Spot;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels

@@ -7,15 +7,11 @@ using Dalneza.FrontEnd.ClientStation.Modules.Enums;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
-using Dalneza.FrontEnd.ClientStation.Resource;
-using Dalneza.FrontEnd.ClientStation.Resource.Colors;
-using Dalneza.FrontEnd.ClientStation.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
 using Dalneza.Mits2.Communication.Helpers;
-using Dalneza.Mits2.Communication.Orders;
-using PriceFormatFlags = Dalneza.Mits2.Communication.Enums.PriceFormatFlags;
+using PriceFormatFlags = Dalneza.FrontEnd.ClientStation.PriceFormatFlags;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.Mits2.Communication.Clients;
-using IShell = DalnezaFrontEndUtils.Modules.Interfaces.IShell;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
 {

@@ -13,7 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
     /// Ticket adapter for options (plain, futures and contract options). It drives the order
     /// interface through an option root instrument, plus an optional specific option.
     /// </summary>
-    public class ContractOptionsTradeAdapter : TradeAdapterBase<ContractOptionsTradeLogic, ContractOptionsTradeInterface>, IContractOptionsTradeAdapter
+    public class ContractOptionsTradeAdapter : TradeAdapterBase<ContractOptionsTradeLogic, ContractOptionsTradeInterface>, IInstrumentTradeAdapter
     {
         #region IInstrumentTradeAdapter implementation
         public TradeInterfaceType DefaultTradeInterfaceType

@@ -5,7 +5,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Types;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using IShell = DalnezaFrontEndUtils.Modules.Interfaces.IShell;
 using TradeInterfaceType = Dalneza.FrontEnd.ClientStation.Modules.Model.TradeInterfaceType;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters

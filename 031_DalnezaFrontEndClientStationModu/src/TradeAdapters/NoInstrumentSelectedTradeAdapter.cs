@@ -6,7 +6,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.Mits2.Communication.Clients;
-using IShell = DalnezaFrontEndUtils.Modules.Interfaces.IShell;
 using InstrumentTypes = Dalneza.Mits2.Communication.InstrumentTypes;
 using TradeInterfaceType = Dalneza.FrontEnd.ClientStation.Modules.Model.TradeInterfaceType;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Dalneza.FrontEnd.ClientStation.Modules.Exceptions;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
-using Dalneza.FrontEnd.ClientStation.Modules.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.Mits2.Communication;

@@ -6,7 +6,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.Jalmerex.TradeLogic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 

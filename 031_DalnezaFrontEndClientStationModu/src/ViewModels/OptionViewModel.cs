@@ -6,9 +6,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
     using System.ComponentModel;
     using System.Linq;
 
-    using Dalneza.Common.TradeLogic;
-    using Dalneza.FrontEnd.ClientStation.Modules.Configuration;
-    using Dalneza.FrontEnd.ClientStation.Modules.Configuration.Settings.TradeTicket;
     using Dalneza.FrontEnd.ClientStation.Modules.Enums;
     using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
     using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;

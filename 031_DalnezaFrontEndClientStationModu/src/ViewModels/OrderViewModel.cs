@@ -9,7 +9,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
     using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
     using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
     using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
-    using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.TradeTicketValidation;
     using Dalneza.Mits2.Communication;
     using Dalneza.Mits2.Communication.Clients;
 

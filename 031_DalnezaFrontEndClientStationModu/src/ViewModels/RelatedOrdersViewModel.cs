@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Dalneza.FrontEnd.ClientStation.Modules.Formatting;
-using Dalneza.FrontEnd.ClientStation.Modules.Helpers.Validation;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Prices;

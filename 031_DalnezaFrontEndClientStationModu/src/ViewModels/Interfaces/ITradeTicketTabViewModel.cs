@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
-using Dalneza.FrontEnd.ClientStation.Modules.Services.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Netting;
 using Dalneza.Mits2.Communication.Clients;
 
