@@ -938,7 +938,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         public void ModuleShowWarning(string message)
         {
-            ShowMessage(message, (int)Common.StatusIcon.Warning);
+            ShowMessage(message, (int)StatusIcon.Warning);
         }
 
         public void FocusAmountField()
@@ -1221,7 +1221,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             // Three states: disarmed, armed, or armed while this module is the active one. Only
             // the spot and option views take the keyboard state.
-            TradingKeyboardState keyboardState = _tradingKeyboardArmed ? (_moduleActive ? TradingKeyboardState.ArmedActive : TradingKeyboardState.Armed) : TradingKeyboardState.Dearmed;
+            TradingKeyboardState keyboardState = _tradingKeyboardArmed ? (_moduleActive ? TradingKeyboardState.EnabledActive : TradingKeyboardState.EnabledInactive) : TradingKeyboardState.Disabled;
 
             if (SpotTradeViewControl != null && SpotTradeViewControl.TypedViewModel != null)
             {
@@ -1300,12 +1300,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
             else
             {
-                var level = Common.StatusIcon.Warning;
+                var level = StatusIcon.Warning;
                 // A failed buy or sell on the second number is shown as a failure, every other
                 // failed action as a warning.
                 if (tradingAction == TradingAction.BuyNumberTwo || tradingAction == TradingAction.SellNumberTwo)
                 {
-                    level = Common.StatusIcon.Fail;
+                    level = StatusIcon.Error;
                 }
 
                 if (string.IsNullOrEmpty(error))
@@ -1749,7 +1749,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             if (tL == null) return;
 
             using (var dialog = new EditAmountsForm(tL.Instrument, tL.TradeSubType, tL.IsSupportedOrderType,
-                (ModuleItem.ConfigMode & LaunchParameters.ConstConfigModeFlagNextPrevAmounts) == LaunchParameters.ConstConfigModeFlagNextPrevAmounts, GetAmountValueFormat()))
+                (ModuleItem.ConfigMode & (int)ModuleConfigMode.NextPrevAmounts) == (int)ModuleConfigMode.NextPrevAmounts, GetAmountValueFormat()))
             {
                 dialog.ShowDialog();
             }
@@ -2407,7 +2407,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (!_controller.CanEditOrder)
             {
-                ShowMessage(Strings.ErrorUnableToEditOrder, (int)Common.StatusIcon.Fail);
+                ShowMessage(Strings.ErrorUnableToEditOrder, (int)StatusIcon.Error);
                 return;
             }
 
@@ -2432,7 +2432,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 if (!string.IsNullOrEmpty(ModuleProperties.EditOrdersErrorMessage))
                 {
-                    ShowMessage(ModuleProperties.EditOrdersErrorMessage, (int)Common.StatusIcon.Fail);
+                    ShowMessage(ModuleProperties.EditOrdersErrorMessage, (int)StatusIcon.Error);
                 }
             }
         }
@@ -2474,7 +2474,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
             catch (ArgumentException ex)
             {
-                ShowMessage(ex.Message, (int)Common.StatusIcon.Fail);
+                ShowMessage(ex.Message, (int)StatusIcon.Error);
             }
         }
 

@@ -1085,7 +1085,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
 				TradeValidationMarketData mktData = tradeInterface.TradeLogic.GetMarketData();
 				// Closed means the StatusClosed bit is set in the price attributes. Missing trade
 				// logic or market data counts as open.
-				isClosed = mktData != null && (mktData.PriceAttributes & AttributeFlags.StatusClosed) != 0;
+				isClosed = mktData != null && (mktData.PriceAttributes & PriceAttributes.MarketClosed) != 0;
 			}
 
 			return isClosed;

@@ -1,5 +1,6 @@
 using System;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
+using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers

@@ -1062,7 +1062,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     if (this.IsTradeInterfaceSet() && value > this.TradeInterface.MaxAmount)
                     {
                         value = this.TradeInterface.MaxAmount;
-                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), ClientStationConstants.MessageTypeError);
+                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), (int)StatusIcon.Error);
                     }
 
                     if (this.Strategy != null)
@@ -2081,7 +2081,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     if (this.IsTradeInterfaceSet() && value > this.TradeInterface.MaxAmount)
                     {
                         value = this.TradeInterface.MaxAmount;
-                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), ClientStationConstants.MessageTypeError);
+                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), (int)StatusIcon.Error);
                     }
 
                     if (this.Strategy != null)
@@ -2966,7 +2966,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         private void TradeInterfaceOrderPlaced(object sender, EventArgs e)
         {
             this.GetNewPrice(AlgorithmicOrderAutoSuggestPriceField.All);
-            this.OnShellMessageChanged(Strings.OrdersWerePlaced, ClientStationConstants.MessageTypeInfo);
+            this.OnShellMessageChanged(Strings.OrdersWerePlaced, (int)StatusIcon.Information);
             this.OnOrderPlaced();
         }
 
@@ -3051,13 +3051,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             switch (e.MessageType)
             {
                 case MessageType.Info:
-                    messageKind = ClientStationConstants.MessageTypeInfo;
+                    messageKind = (int)StatusIcon.Information;
                     break;
                 case MessageType.Warning:
-                    messageKind = ClientStationConstants.MessageTypeWarning;
+                    messageKind = (int)StatusIcon.Warning;
                     break;
                 case MessageType.Error:
-                    messageKind = ClientStationConstants.MessageTypeError;
+                    messageKind = (int)StatusIcon.Error;
                     break;
                 default:
                     // -1 marks a message type with no matching shell message kind.

@@ -76,7 +76,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// True only when the instrument allows one-cancels-other (primary or secondary) or block
         /// order relations for the current trade sub type.
         /// </summary>
-        public override bool SupportsExternalRelatedOrdersModule => Instrument != null && (Instrument.GetOrderRelationTypes(TradeSubType) & (OrderRelationType.OneCancelsOtherPrimary | OrderRelationType.OneCancelsOtherSecondary | OrderRelationType.BlockOrderGroup)) != 0;
+        public override bool SupportsExternalRelatedOrdersModule => Instrument != null && (Instrument.GetOrderRelationTypes(TradeSubType) & (OrderRelationTypes.Oco | OrderRelationTypes.PositionOco)) != 0;
         public override bool CanLaunchExternalRelatedOrders => SupportsExternalRelatedOrdersModule;
         public override bool IsDirtyPrice => _typedTradeLogic.IsDirtyPrice;
 
@@ -89,7 +89,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// <summary>
         /// A value date is shown only while the ticket is in buy mode.
         /// </summary>
-        public override bool SupportsValueDate => _typedTradeLogic.TradeMode == TradeMode.Buy;
+        public override bool SupportsValueDate => _typedTradeLogic.BuySell == BuySellType.Buy;
         public override bool SupportsCosts => true;
         public override bool SupportsNominalValue => true;
         public override bool SupportsEstimatedCfdPrice => true;

@@ -711,7 +711,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             WaitingForOptionCache = false;
             OnShellMessageChanged(new ShellMessageEventArgs
             {
-                Icon = ShellIcon.Alert,
+                Icon = (int)StatusIcon.Warning,
                 Message = Strings.RootExpansionFailure
             });
             ResetLoadedData();
@@ -896,7 +896,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 WaitingForOptionCache = false;
                 OnShellMessageChanged(new ShellMessageEventArgs
                 {
-                    Icon = ShellIcon.Alert,
+                    Icon = (int)StatusIcon.Warning,
                     Message = Strings.RootExpansionFailure
                 });
                 ResetLoadedData();
@@ -937,7 +937,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             {
                 if (SelectedExpiry == null || Strikes.Count == 0)
                 {
-                    OnShellMessageChanged(new ShellMessageEventArgs { Icon = ShellIcon.Alert, Message = Strings.NoTradableOptions });
+                    OnShellMessageChanged(new ShellMessageEventArgs { Icon = (int)StatusIcon.Warning, Message = Strings.NoTradableOptions });
                 }
             }
         }

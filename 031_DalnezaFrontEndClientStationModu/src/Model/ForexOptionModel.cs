@@ -44,7 +44,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// <param name="shell"><see cref="IShell"/></param>
         /// <param name="clientInfo"><see cref="IClientInformation"/></param>
         public ForexOptionModel(IModelFactory modelFactory, ViewModels.IInstrumentAlerterFactory factory, ITradeTicketModuleProperties moduleProperties, IShell shell, IClientInformation clientInfo)
-            : base(factory, modelFactory, moduleProperties, clientInfo, new Interfaces.NullForexOptionTradeInterface(), shell)
+            : base(factory, modelFactory, moduleProperties, clientInfo, new NullForexOptionTradeInterface(), shell)
         {
             InitializeNetValueAlerters();
             _validatorAggregator = new ValidationAggregator();
@@ -214,7 +214,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 }
                 catch (ArgumentException ex)
                 {
-                    OnShellMessageChanged(ex.Message, (int)Enums.TextId.AmountValidationMessage);
+                    OnShellMessageChanged(ex.Message, (int)StatusIcon.Error);
                 }
             }
         }
@@ -239,7 +239,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 }
                 catch (ArgumentException ex)
                 {
-                    OnShellMessageChanged(ex.Message, (int)Enums.TextId.AmountValidationMessage);
+                    OnShellMessageChanged(ex.Message, (int)StatusIcon.Error);
                 }
             }
         }
@@ -371,7 +371,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             }
             catch (ArgumentException ex)
             {
-                OnShellMessageChanged(ex.Message, (int)Enums.TextId.AmountValidationMessage);
+                OnShellMessageChanged(ex.Message, (int)StatusIcon.Error);
             }
         }
 
@@ -808,7 +808,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// <summary>
         /// Returns the return if bought
         /// </summary>
-        public override double ReturnIfBuy => ShowReturnIfBuy ? Helpers.Rounding.RoundToDecimals((1d / DealerAsk.Value) - 1, 2) : double.NaN;
+        public override double ReturnIfBuy => ShowReturnIfBuy ? Rounding.RoundToDecimals((1d / DealerAsk.Value) - 1, 2) : double.NaN;
 
         /// <summary>
         /// Gets or sets a value indicating whether this instance is require trade feed.
@@ -1866,15 +1866,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             switch (e.MessageType)
             {
                 case MessageType.Warning:
-                    messageId = (int)Enums.TextId.ResultsWarningMessage;
+                    messageId = (int)StatusIcon.Warning;
                     break;
 
                 case MessageType.Error:
-                    messageId = (int)Enums.TextId.AmountValidationMessage;
+                    messageId = (int)StatusIcon.Error;
                     break;
 
                 case MessageType.Info:
-                    messageId = (int)Enums.TextId.ResultsInformationMessage;
+                    messageId = (int)StatusIcon.Information;
                     break;
             }
 

@@ -93,7 +93,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             get 
             {
                 return Instrument != null
-                    && (Instrument.GetOrderRelationTypes(TradeSubType) & (ExternalOrdersFeature.OCO | ExternalOrdersFeature.IfDone)) != ExternalOrdersFeature.Unknown; 
+                    && (Instrument.GetOrderRelationTypes(TradeSubType) & (OrderRelationTypes.Oco | OrderRelationTypes.IfDone)) != OrderRelationTypes.None; 
             }
         }
 

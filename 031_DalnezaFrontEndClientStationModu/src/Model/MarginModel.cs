@@ -724,25 +724,25 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     MarginInfoData marginInfoData = marginInfoDataList[i];
                     switch (marginInfoData.Field)
                     {
-                        case (SpecificPropertyTypes.OldPosBuyInitialMargin):
+                        case (MarginInfoType.InitialCurrentMarginRequired):
                             OldPosBuyInitialMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.NewPosBuyInitialMargin):
+                        case (MarginInfoType.InitialBuyImpactMarginRequired):
                             NewPosBuyInitialMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.NewPosSellInitialMargin):
+                        case (MarginInfoType.InitialSellmpactMarginRequired):
                             NewPosSellInitialMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.OldPosBuyMaintenanceMargin):
+                        case (MarginInfoType.MaintenanceCurrentMarginRequired):
                             OldPosBuyMaintenanceMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.NewPosBuyMaintenanceMargin):
+                        case (MarginInfoType.MaintenanceBuyImpactMarginRequired):
                             NewPosBuyMaintenanceMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.NewPosSellMaintenanceMargin):
+                        case (MarginInfoType.MaintenanceSellImpactMarginRequired):
                             NewPosSellMaintenanceMargin = marginInfoData.Value;
                             break;
-                        case (SpecificPropertyTypes.NewPosNetFreeBalance):
+                        case (MarginInfoType.InitialNetFreeBalance):
                             NewPosNetFreeBalance = marginInfoData.Value;
                             break;
                         default:

@@ -1929,10 +1929,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 						primaryOrderStopLossOrderTrailingStopPriceChangeThreshold);
 					// for compatibility only - it distance is valid, it is not changed
 
-					OperationMode operationMode = Shell == null || Shell.Settings == null ? OperationMode.Default : Shell.Settings.TradingSafetySettings;
-					// When the SuppressAmountChangeAfterTrade bit is set, the previous amount is
+					TradingSafetyFlags operationMode = Shell == null || Shell.Settings == null ? TradingSafetyFlags.None : Shell.Settings.TradingSafetySettings;
+					// When the ResetAfterTrade bit is set, the previous amount is
 					// not restored and the new item's default stays.
-					bool amountChangeAllowed = (operationMode & OperationMode.SuppressAmountChangeAfterTrade) == 0;
+					bool amountChangeAllowed = (operationMode & TradingSafetyFlags.ResetAfterTrade) == 0;
 
 					if (amountChangeAllowed)
 					{
@@ -2024,7 +2024,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			// enabled.
 			if (TradeMakerId != 0 && Shell.IsFeatureEnabled(ClientStationFeature.TradeMaker))
 			{
-				OnShellMessageChanged(Dalneza.FrontEnd.ClientStation.Strings.TradeMakerOrderModifyWarning,
+				OnShellMessageChanged(ClientStation.Strings.TradeMakerOrderModifyWarning,
 				                      (int) ShellMessageType.Normal);
 			}
 		}
@@ -2163,7 +2163,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 
 			OnPropertyChanged("CanPlaceOrder");
 			OnPropertyChanged(AllProperties);
-			OnShellMessageChanged(rejectReason, (int)ShellMessageType.Error);
+			OnShellMessageChanged(rejectReason, (int)StatusIcon.Error);
 		}
 
 		/// <summary>
@@ -2314,7 +2314,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			else
 			{
 				ResetOrderItems();
-				OnShellMessageChanged(Strings.OrdersWerePlaced, (int)ShellMessageType.Normal);
+				OnShellMessageChanged(Strings.OrdersWerePlaced, (int)StatusIcon.Information);
 			}
 
 			OnOrderPlaced();
@@ -2330,7 +2330,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 				// The closed message is suppressed when a reject reason is present.
 				if (string.IsNullOrEmpty(_orderTradeLogic.RejectReasonText))
 				{
-					OnShellMessageChanged(Strings.OrdersWereClosed, (int)ShellMessageType.Normal);
+					OnShellMessageChanged(Strings.OrdersWereClosed, (int)StatusIcon.Information);
 				}
 			}
 		}
@@ -2341,7 +2341,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			// Only shown if nothing else was posted, so a more specific message is not
 			// overwritten.
 			if (string.IsNullOrEmpty(LastShellMessage))
-				OnShellMessageChanged(Strings.OrdersWereChanged, (int)ShellMessageType.Normal);
+				OnShellMessageChanged(Strings.OrdersWereChanged, (int)StatusIcon.Information);
 		}
 
 		private void OrderItemsDataChanged(object sender, EventArgs e)
@@ -2370,14 +2370,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			int messageType = -1;
 			switch (e.MessageType)
 			{
-				case MessageType.Normal:
-					messageType = (int)ShellMessageType.Normal;
+				case MessageType.Info:
+					messageType = (int)StatusIcon.Information;
 					break;
 				case MessageType.Warning:
-					messageType = (int)ShellMessageType.Warning;
+					messageType = (int)StatusIcon.Warning;
 					break;
 				case MessageType.Error:
-					messageType = (int)ShellMessageType.Error;
+					messageType = (int)StatusIcon.Error;
 					break;
 			}
 

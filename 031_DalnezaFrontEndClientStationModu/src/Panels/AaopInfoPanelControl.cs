@@ -97,7 +97,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 		private void UpdateTooltips()
 		{
 			if (this.ToolTipProvider != null)
-				UIHelper.SetToolTip(ToolTipProvider, lblAaopYearlyExpensePercent, Strings.AaopInfoControlTooltip);
+				UIHelper.SetToolTip(ToolTipProvider, lblAaopYearlyExpensePercent, ClientStation.Strings.AaopInfoControlTooltip);
 		}
 
 		private void PopulateAaopInfo()

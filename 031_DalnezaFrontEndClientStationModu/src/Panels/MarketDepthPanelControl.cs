@@ -122,9 +122,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                         // The flag test with a mask matches any instrument whose type includes all
                         // the CurrencyDma bits, not only an exact match.
                         collapsiblePanel.Text = (_viewModel.Instrument.Type & InstrumentTypes.CurrencyDma) == InstrumentTypes.CurrencyDma
-                            ? Strings.LiquidityDepthTitle
+                            ? ClientStation.Strings.LiquidityDepthTitle
                             : string.IsNullOrEmpty(_viewModel.Instrument.CurrencyDisplayString) ? Strings.MarketDepth
-                                : string.Format(Strings.MarketDepthTitleWithCurrency1, _viewModel.Instrument.CurrencyDisplayString);
+                                : string.Format(ClientStation.Strings.MarketDepthTitleWithCurrency1, _viewModel.Instrument.CurrencyDisplayString);
                     }
                     break;
             }

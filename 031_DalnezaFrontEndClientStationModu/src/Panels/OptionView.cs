@@ -327,32 +327,32 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             if (validationProvider != null)
             {
                 validationProvider.AddMapping("ExpiryDate", optionExpiryDatePicker,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
                 validationProvider.AddMapping("Strike", optionStrikePriceUpDown,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
                 validationProvider.AddMapping("PutCallType", optionTypeCombo,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
                 validationProvider.AddMapping("CashSettled", optionExerciseTypeCombo,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
 
                 validationProvider.AddMapping("LowerBarrier", optionLowerBarrierUpDown,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
                 // The single-barrier error is shown on the lower-barrier control because
                 // EnableSingleBarrier displays the single barrier there.
                 validationProvider.AddMapping("Barrier", optionLowerBarrierUpDown,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
                 validationProvider.AddMapping("UpperBarrier", optionUpperBarrierUpDown,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
 
                 validationProvider.AddMapping("Amount", panelAmount.ValidationPlaceholder,
-                    ErrorIconAlignment.MiddleRight, ErrorProviderPriority.High);
+                    ErrorIconAlignment.MiddleRight);
 
                 validationProvider.AddMapping("AllocationKey", panelAllocation.AllocationKeySelector,
-                                      ErrorIconAlignment.TopRight, ErrorProviderPriority.High);
+                                      ErrorIconAlignment.TopRight);
                 // AllocationKey and PositionBuildUp errors share one anchor control, so both icons
                 // appear at the same spot.
                 validationProvider.AddMapping("PositionBuildUp", panelAllocation.AllocationKeySelector,
-                                      ErrorIconAlignment.TopRight, ErrorProviderPriority.High);
+                                      ErrorIconAlignment.TopRight);
             }
 
 
@@ -448,30 +448,30 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                         var greeksIsAmount = _viewModel.GreekPresentationType == Enums.GreekPresentation.Factor;
                         menuItems.Add(
                             TradeTicketContextMenuHelper
-                                .GetMenuItem(ClientStation.Strings.ContextMenuShowGreeksAsFactor,
+                                .GetMenuItem(Strings.ContextMenuShowGreeksAsFactor,
                                     ContextMenu_GreeksAsFactor, greeksIsAmount, true));
                         break;
 
                     case "ContextMenuDeltaHedge":
                         menuItems.Add(
                             TradeTicketContextMenuHelper
-                                .GetMenuItem(ClientStation.Strings.ContextMenuDeltaHedge, ContextMenu_ShowDeltaHedge,
+                                .GetMenuItem(Strings.ContextMenuDeltaHedge, ContextMenu_ShowDeltaHedge,
                                     _viewModel.ShowDeltaHedge, _viewModel.AllowDeltaHedge));
                         break;
                     case "ContextMenuCashSettled":
                         menuItems.Add(
-                            TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuCashSettled,
+                            TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuCashSettled,
                                 ContextMenu_CashSettled, _viewModel.CashSettled, _viewModel.ShowExerciseMethod));
                         break;
                     case "ContextMenuShowMarketRatesPanel":
                         menuItems.Add(
-                            TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuGreeksVisible,
+                            TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuGreeksVisible,
                                 ContextMenu_IsMarketRatesVisible,
                                 _viewModel.MarketRatesAndGreeksPanelEnabledFromSettings, true));
                         break;
                     case "ContextMenuMarginPanelVisible":
                         menuItems.Add(
-                            TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuMarginVisible,
+                            TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuMarginVisible,
                                 ContextMenu_IsMarginPanelVisible,
                                 _viewModel.MarginPanelEnabledFromSettings, true));
                         break;
@@ -925,7 +925,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 
         private void EnableLowerBarrier(bool enable)
         {
-            optionLowerBarrierLabel.Text = ClientStation.Strings.ForexOptionsLowerBarrierLabel;
+            optionLowerBarrierLabel.Text = Strings.ForexOptionsLowerBarrierLabel;
             optionLowerBarrierUpDown.ReadOnly = _viewModel.IsLowerBarrierReadonly;
             optionLowerBarrierLabel.Visible = enable;
             optionLowerBarrierUpDown.Visible = enable;
@@ -937,7 +937,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 
         private void EnableUpperBarrier(bool enable)
         {
-            optionUpperBarrierLabel.Text = ClientStation.Strings.ForexOptionsUpperBarrierLabel;
+            optionUpperBarrierLabel.Text = Strings.ForexOptionsUpperBarrierLabel;
             optionUpperBarrierLabel.Visible = enable;
             optionUpperBarrierUpDown.Visible = enable;
             panelUpperBarrier.Visible = enable;
@@ -950,7 +950,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         /// </summary>
         private void EnableSingleBarrier()
         {
-            optionLowerBarrierLabel.Text = ClientStation.Strings.ForexOptionsBarrierLabel;
+            optionLowerBarrierLabel.Text = Strings.ForexOptionsBarrierLabel;
             optionLowerBarrierLabel.Visible = true;
             optionLowerBarrierUpDown.Visible = true;
             _viewModel.IsLowerBarrierActive = true;

@@ -4,6 +4,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -1316,18 +1317,18 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         {
             if (validationProvider != null)
             {
-                validationProvider.AddMapping("Amount", panelAmount.ValidationPlaceholder, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("BuySell", buySellSelector, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("OrderType", orderTypeSelector, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("OrderDuration", orderDurationSelector, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("OrderPrice", priceUpDownOrderPrice, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("TrailingStopPriceDistance", priceUpDownDistance, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("TrailingStopPriceChangeThreshold", priceUpDownTrailingStep, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("OpenClose", buySellSelector, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("AllocationKey", panelAllocation.AllocationKeySelector, ErrorIconAlignment.TopRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("PositionBuildUp", panelAllocation.AllocationKeySelector, ErrorIconAlignment.TopRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping("PriceLevel2", priceUpDownStopLimit, ErrorIconAlignment.MiddleRight, (int)ValidationLevel.Error);
-                validationProvider.AddMapping(string.Empty, ButtonPlaceOrder, ErrorIconAlignment.MiddleLeft, (int)ValidationLevel.Error);
+                validationProvider.AddMapping("Amount", panelAmount.ValidationPlaceholder, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("BuySell", buySellSelector, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("OrderType", orderTypeSelector, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("OrderDuration", orderDurationSelector, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("OrderPrice", priceUpDownOrderPrice, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("TrailingStopPriceDistance", priceUpDownDistance, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("TrailingStopPriceChangeThreshold", priceUpDownTrailingStep, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("OpenClose", buySellSelector, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("AllocationKey", panelAllocation.AllocationKeySelector, ErrorIconAlignment.TopRight);
+                validationProvider.AddMapping("PositionBuildUp", panelAllocation.AllocationKeySelector, ErrorIconAlignment.TopRight);
+                validationProvider.AddMapping("PriceLevel2", priceUpDownStopLimit, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping(string.Empty, ButtonPlaceOrder, ErrorIconAlignment.MiddleLeft);
             }
 
             _currentValidationProvider = validationProvider;

@@ -304,17 +304,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 switch (menuKey)
                 {
                     case "ContextMenuOpenRelatedOrders":
-                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuOpenRelatedOrders,
+                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuOpenRelatedOrders,
                             ContextMenu_OpenRelatedOrders, _viewModel.AddRelatedOrdersDialogChecked, true));
                         break;
 
                     case "ContextMenuShowJoingBidAsk":
-                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuShowJoinBidOffer,
+                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuShowJoinBidOffer,
                             ContextMenu_ShowJoinBidOffer, _viewModel.ShowJoinBidOffer, true));
                         break;
 
                     case "ContextMenuMarginPanelVisible":
-                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(ClientStation.Strings.ContextMenuMarginVisible,
+                        items.Add(TradeTicketContextMenuHelper.GetMenuItem(Strings.ContextMenuMarginVisible,
                             ContextMenu_IsMarginPanelVisible, _viewModel.MarginPanelEnabledFromSettings, true));
                         break;
                 }

@@ -565,7 +565,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 // height is not counted either.
                 labelTimeConfigurationNote.Text = string
                     .Format(
-                        ClientStation.Properties.Strings.StartEndTradingTimesTimeZoneNote1,
+                        Strings.StartEndTradingTimesTimeZoneNote1,
                         _viewModel.TimezoneDescription);
 
                 height += labelTimeConfigurationNote.Height;
@@ -629,7 +629,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 
         private void PopulateIncludedAuctionsLabel()
         {
-            labelIncludedAuctions.Mode = _viewModel.IsIncludedAuctionsMandatory ? CheckLabel.CheckLabelMode.Mandatory : CheckLabel.CheckLabelMode.Optional;
+            labelIncludedAuctions.Mode = _viewModel.IsIncludedAuctionsMandatory ? CheckLabel.CheckLabelMode.Label : CheckLabel.CheckLabelMode.CheckBox;
         }
 
         private void PopulateIncludedAuctions()
@@ -734,15 +734,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 // Visible validation mapping source is UseDefaultStartTime because we want teh visual validation (red outline etc.)
                 //  to appear on the radio button associated with the customer start time.
 
-                validationProvider.AddMapping("UseDefaultStartTime", radioStart, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
+                validationProvider.AddMapping("UseDefaultStartTime", radioStart, ErrorIconAlignment.MiddleRight);
                 // Validation errors for each view model property are shown on the matching input
                 // control.
-                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.CustomStartTime), tsStart, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
-                validationProvider.AddMapping("UseDefaultEndTime", radioEnd, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
-                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.CustomEndTime), tsEnd, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
-                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.ExcludedAuctions), listExclude, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
-                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.IncludedAuctions), comboIncludedAuctions, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
-                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.UseTargetSchedule), checkTight, ErrorIconAlignment.MiddleRight, ValidationPriority.High);
+                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.CustomStartTime), tsStart, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping("UseDefaultEndTime", radioEnd, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.CustomEndTime), tsEnd, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.ExcludedAuctions), listExclude, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.IncludedAuctions), comboIncludedAuctions, ErrorIconAlignment.MiddleRight);
+                validationProvider.AddMapping(MetaParameterExtentions.ValidationSourceName(AlgorithmicOrderMetaParameter.UseTargetSchedule), checkTight, ErrorIconAlignment.MiddleRight);
             }
         }
 

@@ -409,7 +409,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                         keyboardColor = SystemColors.GrayText;
                         break;
                     case TradingKeyboardState.EnabledActive:
-                        keyboardColor = Resource.ClientStation.Resources.GetColor(ColorType.KeyboardState);
+                        keyboardColor = ClientStation.Resources.GetColor(ColorType.KeyboardState);
                         break;
                 }
 

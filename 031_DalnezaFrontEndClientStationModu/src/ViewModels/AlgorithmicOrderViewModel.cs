@@ -76,11 +76,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 // A dirty price is labelled as a share price.
                 if (Model.IsDirtyPrice)
                 {
-                    return Resources.Strings.SharePriceLabel;
+                    return Strings.SharePriceLabel;
                 }
                 else
                 {
-                    return Resources.Strings.PriceLabel;
+                    return Strings.PriceLabel;
                 }
             }
         }
@@ -349,7 +349,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
 
         public string OrderButtonText
         {
-            get { return Resources.Strings.AlgorithmicOrderButtonText; }
+            get { return Strings.AlgorithmicOrderButtonText; }
         }
 
         public bool CanPlaceOrder

@@ -264,7 +264,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
 		{
 			// A null instrument always gives Mode1. The config flag must be fully set in
 			// configMode, and the instrument type must be a subset of the FX mask.
-			if (instrument != null && (configMode & (int)ConfigurationMode.AdvancedAmountPanel) == (int)ConfigurationMode.AdvancedAmountPanel && (instrument.Type & AdvancedModeInstrumentTypes) == instrument.Type)
+			if (instrument != null && (configMode & (int)ModuleConfigMode.Advanced) == (int)ModuleConfigMode.Advanced && (instrument.Type & AdvancedModeInstrumentTypes) == instrument.Type)
 			{
 				return AdvancedAmountSelectorMode.Mode2;
 			}

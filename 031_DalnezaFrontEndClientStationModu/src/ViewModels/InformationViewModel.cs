@@ -1333,7 +1333,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                     this._model.DayHighBid,
                     this._model.Instrument,
                     this._model.IsDmaPrice,
-                    TradeHelper.GetHighLowPriceType(this._model.BidPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetHighLowPriceType(this._model.BidPriceType)))
                 : string.Empty;
         }
 
@@ -1345,7 +1345,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                     this._model.DayLowAsk,
                     this._model.Instrument,
                     this._model.IsDmaPrice,
-                    TradeHelper.GetHighLowPriceType(this._model.AskPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetHighLowPriceType(this._model.AskPriceType)))
                 : string.Empty;
         }
 
@@ -1357,7 +1357,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 ? this._formatting.FormatBasePrice(
                     this._model.LastPrice,
                     this._model.Instrument,
-                    TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType)))
                 : string.Empty;
         }
 
@@ -1981,7 +1981,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 this._model.BoxedPrice,
                 this._model.Instrument,
                 false,
-                TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType).PriceTypeToPriceValidity());
+                PriceAid.PriceTypeToPriceValidity(TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType)));
         }
         #endregion
 

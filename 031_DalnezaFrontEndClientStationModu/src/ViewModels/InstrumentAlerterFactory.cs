@@ -17,7 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
         /// The parameterless constructor reads the global client station shell and services; the
         /// cast throws if the services object is not an IServiceProviderExt.
         /// </summary>
-        public InstrumentAlerterFactory() : this(ClientStationCore.ClientStation.Shell, (IServiceProviderExt)ClientStationCore.ClientStation.Services) { }
+        public InstrumentAlerterFactory() : this(ClientStation.Shell, (IServiceProviderExt)ClientStation.Services) { }
 
         public InstrumentAlerterFactory(IShell shell, IServiceProviderExt serviceProvider)
         {
