@@ -43,5 +43,22 @@ namespace Dalneza.FrontEnd.ClientStation
     LimitBreakout = SellMarket,
     StopLossBuy = BuyMarket,
     StopLossSell = SellMarket,
+    // Names the trade ticket (031) uses: the trade at the other side's price, joining a side, the
+    // trades at market that the stop and loss buttons make, the strategy total prices.
+    Buy = BuyOffer,
+    Sell = SellBid,
+    JOINBID = JoinBid,
+    JOINOFFER = JoinOffer,
+    MARKETSTOP = BuyMarket,
+    MARKETLOSS = SellMarket,
+    TotPrcAsk = BuyOffer,
+    TotPrcBid = SellBid,
+    // Trades of their own that the ticket offers where a logic allows them.
+    TimedMarketOrder = 13,
+    ShortMarket = 14,
+    Open = 15,
+    Roll = 16,
+    Close = 17,
+    Resize = 18,
   }
 }

@@ -340,6 +340,16 @@ namespace Dalneza.FrontEnd.ClientStation
         Off = Normal,
         FirstPriceOfStop = DistanceOnly,
         Absolute = DistanceOnly,
-        ExecutionReport = PriceOnly
+        ExecutionReport = PriceOnly,
+
+        /// <summary>
+        /// The trade ticket's (031) names: the mode a new stop or stop loss starts in, the simple
+        /// trailing stop (the distance follows the order price) and the advanced one (the order
+        /// price follows the distance).
+        /// </summary>
+        StopOrder = Normal,
+        StopLossOrder = Normal,
+        TrailingStopSimple = PriceOnly,
+        TrailingStopAdvanced = DistanceOnly
     }
 }

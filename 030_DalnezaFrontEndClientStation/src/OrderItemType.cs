@@ -11,6 +11,11 @@ namespace Dalneza.FrontEnd.ClientStation
         SecondaryTakeProfit, 
         SecondaryStopLoss,
         IfDoneSlave,
-        Position
+        Position,
+
+        // Names the trade ticket (031) uses.
+        PrimaryOrder = Primary,
+        TakeProfit = SecondaryTakeProfit,
+        StopLoss = SecondaryStopLoss
     }
 }

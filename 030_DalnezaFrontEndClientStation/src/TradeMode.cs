@@ -12,6 +12,10 @@ namespace Dalneza.FrontEnd.ClientStation
         QuickTrade = Advanced,
         SingleInstrumentSimpleNoTimeout = Advanced,
         PlaceOrder = Orders,
-        SingleInstrumentWithPreviewNoTimeout = Orders
+        SingleInstrumentWithPreviewNoTimeout = Orders,
+
+        // Names the trade ticket (031) uses: the direct spot trade is the Advanced mode.
+        Direct = Advanced,
+        Normal = Advanced
     }
 }

@@ -890,7 +890,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 return;
             }
 
-            ShellShowMessage(rejectReason);
+            ShellShowMessage(ServerConnection.GetRejectReasonText(rejectReason));
         }
         #endregion // Tab management
         #endregion // Utility
@@ -1823,7 +1823,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         private bool IsHidden()
         {
-            return ShellIsHidden() || Width == 0 || Height == 0 || !_moduleActive;
+            return (Host != null && !Host.IsVisible(this)) || Width == 0 || Height == 0 || !_moduleActive;
         }
 
         private void SetTitle()

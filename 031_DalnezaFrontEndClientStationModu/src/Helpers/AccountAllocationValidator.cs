@@ -11,7 +11,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
     /// </summary>
     public class AccountAllocationValidator : IValidator
     {
-        private IValidationResult _validationResult = ValidationResult.Empty;
+        private IValidationResult _validationResult = Dalneza.FrontEnd.ClientStation.ValidationResult.Empty;
 
         public IValidationResult ValidationResult
         {
@@ -22,7 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
 
         public void ValidateAccountAllocation(Account account, ITradeInterface tradeInterface)
         {
-            var result = new ValidationResult();
+            var result = new Dalneza.FrontEnd.ClientStation.ValidationResult();
             if (account != null && account.IsAllocationAccount && tradeInterface != null && !tradeInterface.SupportsAllocation)
             {
                 result.AddEntry(new ValidationInfo(ValidationStatus.Error, "Account", Strings.ValidationErrorInstrumentIncompatibleWithAllocations));

@@ -75,7 +75,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
             {
                 // The non-strict lookup is used so the comparison with the current instrument
                 // still works when the instrument would fail strict validation.
-                InstrumentData paramInstr = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], strictModel: false);
+                InstrumentData paramInstr = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], onlyValidIfExists: false);
                 InstrumentData currentInstrument = _moduleOnKeyActionInfoProvider.GetInstrument();
                 //If we want to select the instrument we are already on, we should return gracefully 
                 if (tradingAction == TradingAction.SelectInstrument && paramInstr == currentInstrument)
@@ -100,7 +100,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
             {
                 // The strict lookup decides success. On failure, the non-strict lookup only
                 // chooses between the "not tradable" and "not valid" messages.
-                InstrumentData instrument = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], strictModel: true);
+                InstrumentData instrument = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], onlyValidIfExists: true);
                 if (instrument.IsValid)
                 {
                     _moduleOnKeyActionInfoProvider.SelectInstrument(instrument, true);
@@ -109,7 +109,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
                 }
                 else
                 {
-                    instrument = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], strictModel: false);
+                    instrument = _moduleOnKeyActionInfoProvider.GetInstrumentFromPersistData(mParams.InstrumentPersistDataList[0], onlyValidIfExists: false);
                     if (instrument.IsValid && !instrument.IsTradable)
                     {
                         error = Strings.KeybindingInstrumentNotTradable;

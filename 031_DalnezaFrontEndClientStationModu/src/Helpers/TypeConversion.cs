@@ -39,7 +39,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
         /// The cast unboxes or casts the converted object, so a converter that returns another type
         /// throws InvalidCastException here.
         /// </summary>
-        public static TTarget Convert<TTarget>(object source)
+        public static TTarget Convert<TTarget>(this object source)
         {
             return (TTarget)Convert(source, typeof(TTarget));
         }

@@ -1479,27 +1479,27 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                         DateTime.UtcNow.Date.AddHours(this.Strategy.DefaultStartTime),
                         DateTime.UtcNow.Date.AddHours(this.Strategy.DefaultEndTime));
 
-                    this.ClientStation.Log.Warn(string.Format(
+                    ClientStation.Log.Warn(string.Format(
                         "Both start and end of trading times for the instrument {0} were set to default values.",
                         this.Instrument));
 
                     TradingSchedule schedules = this.Instrument.TradingSchedule;
                     if (schedules == null || !schedules.IsValid)
                     {
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "No trading schedules have been returned for the instrument {0}. Obtained list object is null.",
                             this.Instrument));
                     }
                     else if (schedules.Count <= 0)
                     {
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "No trading schedules have been returned for the instrument {0}. Obtained list object is empty (List.Count == 0).",
                             this.Instrument));
                     }
                     else
                     {
                         var reportData = DateTime.UtcNow;
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "Instrument trading schedules report.\r\n\tThe last schedule item in the list: {0}\r\n\tThe market time zone: {1}\r\n\tSchedules for the instrument {2} related the UTC date {3:yyyy-MM-dd} are:\r\n\t{4}.",
                             schedules[schedules.Count - 1],
                             this.Instrument.Exchange == null ? "[no exchange set]" : this.Instrument.Exchange.TimeZoneId.ToString(),

@@ -588,7 +588,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             var underlying = GetUnderlying(OptionRootInstrument, optionInfo);
             // The callback can arrive on another thread. The waiting flag is cleared even after
             // Dispose, so Waiting does not stay set.
-            _priceProvider.RequestPrice(accountId, underlying, 0u, price =>
+            _priceProvider.RequestPrice(accountId, underlying, 0, price =>
                                                           {
                                                               if (!_isDisposed)
                                                               {

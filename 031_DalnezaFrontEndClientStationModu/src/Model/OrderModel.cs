@@ -440,7 +440,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 					                 || _orderTradeLogic.TradeLogic == null
 						                 ? PriceType.RFC
 						                 : _orderTradeLogic.TradeLogic.
-						                   DealerAskPriceType);
+						                   DealerAskPriceType, 0);
 				}
 
 				// CFD trade logic supplies its own market price, which can differ from the dealer
@@ -466,7 +466,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 					                 || _orderTradeLogic.TradeLogic == null
 						                 ? PriceType.RFC
 						                 : _orderTradeLogic.TradeLogic.
-						                   DealerBidPriceType);
+						                   DealerBidPriceType, 0);
 				}
 
 				var cfdTradeLogic = _orderTradeLogic.TradeLogic as ICfdTradeLogic;
@@ -491,7 +491,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 				                      || _orderTradeLogic.TradeLogic == null
 					                      ? PriceType.RFC
 					                      : _orderTradeLogic.TradeLogic.
-					                      DealerAskPriceType);
+					                      DealerAskPriceType, 0);
 			}
 		}
 
@@ -507,7 +507,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 				                      || _orderTradeLogic.TradeLogic == null
 					                      ? PriceType.RFC
 					                      : _orderTradeLogic.TradeLogic.
-					                      DealerBidPriceType);
+					                      DealerBidPriceType, 0);
 			}
 		}
 
@@ -729,7 +729,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			{
 				// Depth prices are rounded to the instrument tick size before being used as a
 				// limit price.
-				PrimaryOrder.SetPrice(Rounding.RoundPriceToTickSize(marketDepthEventArgs.Price, Instrument));
+				PrimaryOrder.SetPrice(Rounding.RoundPriceToTickSize(marketDepthEventArgs.Price, Instrument), true);
 			}
 			// A click on a depth level always produces a limit order.
 			SetPrimaryOrderType(OrderType.Limit, false);

@@ -568,7 +568,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model {
             // otherwise leaves the current value in place.
             if(Account == null || Instrument == null || !Instrument.IsValid || e.Data == null) 
                 NetOrdersInfo = null;
-            else if(NetOrdersAlerter.NetOrdersMatches(e.Data, Instrument, ContractParameters, Account.AccountId) && Instrument.SupportsOrders(TradeSubType)) 
+            else if(Netting.NetOrdersAlerter.NetOrdersMatches(e.Data, Instrument, ContractParameters, Account.AccountId) && Instrument.SupportsOrders(TradeSubType)) 
                 NetOrdersInfo = e.Data;
             else if(NetOrdersInfo == null)
                 NetOrdersInfo = new NetOrdersDetails(Instrument, ContractParameters, Account.AccountId, NetOrders.Zero);

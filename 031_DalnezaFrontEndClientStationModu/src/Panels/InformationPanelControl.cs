@@ -175,7 +175,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         {
             if (e.ClickedRow == "CostIfFilled")
             {
-                RequestShowTradingConditions.SafeInvoke(this);
+                RequestShowTradingConditions.SafeInvoke(this, EventArgs.Empty);
             }
         }
 

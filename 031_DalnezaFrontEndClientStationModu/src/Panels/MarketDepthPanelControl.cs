@@ -138,7 +138,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 // is active or the price is DMA; otherwise the CFD itself is shown.
                 if (((_viewModel.PriceAttributes & PriceAttributes.IsNotActiveCfdMarket) == 0) || _viewModel.IsDmaPrice)
                 {
-                    marketDepth.Instrument = ClientStation.Shell.Instruments.GetInstrument(_viewModel.Instrument, InstrumentTypes.Stock);
+                    marketDepth.Instrument = ClientStation.Shell.Instruments.GetInstrument(_viewModel.Instrument.Symbol, InstrumentTypes.Stock);
                     return;
                 }
             }

@@ -2,6 +2,7 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
+using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -510,14 +511,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             {
                 switch (item)
                 {
-                    case nameof(IOrderViewModel.ContextMenuMarginPanelVisible):
+                    case "ContextMenuMarginPanelVisible":
                         menuItems.Add(TradeTicketContextMenuHelper.GetMenuItem(
                             Strings.ContextMenuMarginVisible,
                             ContextMenu_IsMarginPanelVisible,
                             _viewModel.MarginPanelEnabledFromSettings,
                             true));
                         break;
-                    case nameof(IOrderViewModel.ContextMenuRelatedOrdersVisible):
+                    case "ContextMenuRelatedOrdersVisible":
                         menuItems.Add(TradeTicketContextMenuHelper.GetMenuItem(
                             Strings.ContextMenuRelatedOrdersVisible,
                             ContextMenu_IsRelatedOrdersVisible,
@@ -547,38 +548,38 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         {
             switch (e.PropertyName)
             {
-                case nameof(IDalnezaOrder.BuySell):
+                case nameof(IOpenOrderItemAdapter.BuySell):
                     PopulateBuySell();
                     UpdateTrailingStopControls();
                     break;
-                case nameof(IDalnezaOrder.OrderType):
-                case nameof(IDalnezaOrder.SupportedOrderTypes):
+                case nameof(IOpenOrderItemAdapter.OrderType):
+                case nameof(IOpenOrderItemAdapter.SupportedOrderTypes):
                     PopulateOrderType();
                     PopulateStopLimitPrice();
                     UpdateTrailingStopControls();
                     break;
-                case nameof(IDalnezaOrder.OrderDuration):
+                case nameof(IOpenOrderItemAdapter.OrderDuration):
                     PopulateDuration();
                     break;
-                case nameof(IDalnezaOrder.Price):
+                case nameof(IOpenOrderItemAdapter.Price):
                     PopulatePrice();
                     UpdateTrailingStopControls();
                     break;
-                case nameof(IDalnezaOrder.PriceEnabled):
+                case nameof(IOpenOrderItemAdapter.PriceEnabled):
                     PanelPrice.Visible = _viewModel.PriceUpDownVisible;
                     break;
-                case nameof(IDalnezaOrder.TrailingStopMode):
+                case nameof(IOpenOrderItemAdapter.TrailingStopMode):
                     PopulatePrice();
                     PopulateStopLimitPrice();
                     PopulateTrailingStopDistance();
                     break;
-                case nameof(IDalnezaOrder.TrailingStopPriceChangeThreshold):
+                case nameof(IOpenOrderItemAdapter.TrailingStopPriceChangeThreshold):
                     PopulateTrailingStopPriceChangeThreshold();
                     break;
-                case nameof(IDalnezaOrder.TrailingStopPriceDistance):
+                case nameof(IOpenOrderItemAdapter.TrailingStopPriceDistance):
                     PopulateTrailingStopDistance();
                     break;
-                case nameof(IDalnezaOrder.StopLimitPrice):
+                case nameof(IOpenOrderItemAdapter.StopLimitPrice):
                     PopulateStopLimitPrice();
                     break;
             }
@@ -606,7 +607,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                     // Validation icons are shown only while this tab is selected.
                     _currentValidationProvider.IsEnabled = _viewModel.TabIsSelected;
                     break;
-                case nameof(IOrderViewModel.SupportedOrderTypes):
+                case "SupportedOrderTypes":
                     PopulateOrderType();
                     PopulateStopLimitPrice();
                     UpdateTrailingStopControls();
@@ -631,13 +632,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 case nameof(IOrderViewModel.CanPlaceOrder):
                     UpdateButtonState();
                     break;
-                case nameof(IOrderViewModel.BuySell):
+                case "BuySell":
                     PopulateBuySell();
                     break;
-                case nameof(IOrderViewModel.OrderType):
+                case "OrderType":
                     orderTypeSelector.OrderType = _viewModel.PrimaryOrder.OrderType;
                     break;
-                case nameof(IOrderViewModel.SupportedOrderBuySellTypes):
+                case "SupportedOrderBuySellTypes":
                     PopulateBuySell();
                     break;
                 case nameof(IOrderViewModel.OrderPriceLabelText):

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
+using static Dalneza.FrontEnd.ClientStation.Modules.ViewModels.UnderlyingLegsViewModel;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 {

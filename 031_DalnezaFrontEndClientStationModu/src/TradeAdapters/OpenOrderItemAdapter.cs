@@ -633,7 +633,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
                             // parent instrument's price-distance settings ask for related orders
                             // to be prefilled. A null parent instrument skips this check.
                             if (Item.Parent.Instrument != null
-                                && Shell.Instruments.GetPriceDistanceData(Item.Parent.Instrument).PrefillRelatedOrdersForOrders)
+                                && ClientStation.Shell.Instruments.GetPriceDistanceData(Item.Parent.Instrument).PrefillRelatedOrdersForOrders)
                             {
                                 Active = true;
                             }

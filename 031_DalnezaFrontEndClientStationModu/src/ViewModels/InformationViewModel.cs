@@ -1831,7 +1831,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
             {
                 // Spot prices are formatted with the matching spot contract's decimals, while swap
                 // prices use the ticket instrument.
-                var spotInstrument = this._instrumentLookUp.InstrumentHandler.GetInstrument(this._model.Instrument, InstrumentTypes.ContractSpot);
+                var spotInstrument = this._instrumentLookUp.InstrumentHandler.GetInstrument(this._model.Instrument.Symbol, InstrumentTypes.ContractSpot);
 
                 var spotBidString = this._formatting.FormatMarketPrice(this._model.SpotBid, spotInstrument, false, PriceValidity.Valid);
                 var spotAskString = this._formatting.FormatMarketPrice(this._model.SpotAsk, spotInstrument, false, PriceValidity.Valid);

@@ -193,7 +193,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 Mits2.Communication.Clients.InstrumentData syntheticInstrument = null;
                 if (_model.Instrument.Type != Mits2.Communication.InstrumentTypes.SyntheticForward)
                 {
-                    syntheticInstrument = _instrumentLookUp.InstrumentHandler.GetInstrument(_model.Instrument, Mits2.Communication.InstrumentTypes.SyntheticForward);
+                    syntheticInstrument = _instrumentLookUp.InstrumentHandler.GetInstrument(_model.Instrument.Symbol, Mits2.Communication.InstrumentTypes.SyntheticForward);
                 }
 
                 if (syntheticInstrument == null || ! syntheticInstrument.IsValid)
@@ -215,7 +215,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 Mits2.Communication.Clients.InstrumentData spotInstrument = null;
                 if (_model.Instrument.Type != Mits2.Communication.InstrumentTypes.Spot)
                 {
-                    spotInstrument = _instrumentLookUp.InstrumentHandler.GetInstrument(_model.Instrument, Mits2.Communication.InstrumentTypes.Spot);
+                    spotInstrument = _instrumentLookUp.InstrumentHandler.GetInstrument(_model.Instrument.Symbol, Mits2.Communication.InstrumentTypes.Spot);
                 }
 
                 if (spotInstrument == null || ! spotInstrument.IsValid)

@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces
     /// Spot trade model of the ticket, which wraps one ISpotTradeInterface that SetTradeInterface
     /// supplies.
     /// </summary>
-    public interface ISpotTradeModel : IInformationModel
+    public interface ISpotTradeModel : IInformationModel, IAllocationModel, IMarginProvider, IRelatedOrdersProvider, IAaopInfoProvider
     {        
         bool Enabled { get; }
         bool RelatedOrdersSupportedByInstrument { get; }
