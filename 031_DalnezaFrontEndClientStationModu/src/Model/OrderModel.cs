@@ -2025,7 +2025,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 			if (TradeMakerId != 0 && Shell.IsFeatureEnabled(ClientStationFeature.TradeMaker))
 			{
 				OnShellMessageChanged(ClientStation.Strings.TradeMakerOrderModifyWarning,
-				                      (int) ShellMessageType.Normal);
+				                      (int) StatusIcon.Information);
 			}
 		}
 
