@@ -715,6 +715,7 @@ namespace Dalneza.FrontEnd.ClientStation {
 		spot_category = 290,
 		grey_cross_24x24 = 291,
 		eosfinance_44x44 = 292,
+		ArrowRightDouble = 293,
 	}
 
 	/// <summary>Icon IDs for partner specific icons.</summary>

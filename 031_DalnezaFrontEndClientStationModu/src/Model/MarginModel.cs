@@ -805,7 +805,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 
         /// <summary>
         /// True only when the instrument is valid and the fields its product type needs are set:
-        /// options and spreads need expiry and cut, plus a barrier for condor/butterfly or put/call
+        /// FX options need expiry and cut, plus a barrier for one-touch/no-touch or put/call
         /// and a non-zero strike otherwise; futures need a forward date.
         /// </summary>
         private bool IsContractValid(ContractParameters contractParameters)
@@ -814,17 +814,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             if (_instrument != null && _instrument.IsValid)
             {
                 if ((_instrument.Type &
-                     (InstrumentType.Product_1_Option |
-                      InstrumentType.Product_2_CreditSpread | InstrumentType.Product_2_DebitSpread |
-                      InstrumentType.Product_2_VerticalSpread |
-                      InstrumentType.Product_4_Condor | InstrumentType.Product_5_Butterfly)) != 0)
+                     (InstrumentTypes.ForexSpotOTCOptionEU |
+                      InstrumentTypes.ForexKnockInOption | InstrumentTypes.ForexKnockOutOption |
+                      InstrumentTypes.ForexBinaryOption |
+                      InstrumentTypes.ForexOneTouchOption | InstrumentTypes.ForexNoTouchOption)) != 0)
                 {
                     valid = contractParameters.ExpiryDate != DateTime.MinValue &&
                             contractParameters.ExpirationCut != ExpirationCut.None;
-                    // Exact match: a type carrying other flags besides Condor or Butterfly takes
+                    // Exact match: a type carrying other flags besides one-touch or no-touch takes
                     // the put/call and strike branch.
-                    if (_instrument.Type == InstrumentType.Product_4_Condor ||
-                        _instrument.Type == InstrumentType.Product_5_Butterfly)
+                    if (_instrument.Type == InstrumentTypes.ForexOneTouchOption ||
+                        _instrument.Type == InstrumentTypes.ForexNoTouchOption)
                     {
                         valid = valid && (contractParameters.LowerBarrier > double.Epsilon ||
                                           contractParameters.UpperBarrier > double.Epsilon);
@@ -836,7 +836,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                                 Math.Abs(contractParameters.Strike) > double.Epsilon;
                     }
                 }
-                else if ((_instrument.Type & InstrumentType.Product_1_Future) != 0)
+                else if ((_instrument.Type & InstrumentTypes.ContractFutures) != 0)
                 {
                     valid = contractParameters.ForwardDate.Date != DateTime.MinValue;
                 }

@@ -1,9 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
-using Dalneza.FrontEnd.Utils;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 {

@@ -35,7 +35,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 			InitializeComponent();
 
 			var images = ClientStation.Resources.Icons;
-			var arrowIndex = ClientStation.Resources.GetIconIndex(ClientStation.ClientStationIcons.ArrowRightDouble);
+			var arrowIndex = ClientStation.Resources.GetIconIndex(OtherIcon.ArrowRightDouble);
 			pictureBoxTradeMaker.Image = images.Images[arrowIndex];
 		}
 

@@ -234,7 +234,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 			{
 				var legTypes = Mits2.Communication.InstrumentTypes.None;
 
-				foreach (var leg in ((UnderlyingLegsGridViewModel) GridView.ViewModel).DataSource)
+				foreach (UnderlyingLegsInfo leg in ((UnderlyingLegsGridViewModel) GridView.ViewModel).DataSource)
 				{
 					// Instrument types are combined as flags, so the labels reflect every leg type
 					// present.
