@@ -231,7 +231,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         {
             foreach (var model in Models)
                 model.TradeStateUpdated -= ModelTradeStateUpdated;
-            SpotTradeModel.Dispose();
+            ((IDisposable)SpotTradeModel).Dispose();
             OrderModel.Dispose();
             ForexOptionModel.Dispose();
             AlgorithmicOrderModel.Dispose();

@@ -13,7 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
     /// Trade adapter for forex instruments; the option screen is offered only when options are
     /// enabled and the account and instrument both allow option or spot future types.
     /// </summary>
-    public class ForexTradeAdapter : TradeAdapterBase<ForexTradeLogic, ForexTradeInterface>
+    public class ForexTradeAdapter : TradeAdapterBase<ForexTradeLogic, ForexTradeInterface>, Interfaces.IInstrumentTradeAdapter
     {
         private bool _isOptionsEnabled;
 

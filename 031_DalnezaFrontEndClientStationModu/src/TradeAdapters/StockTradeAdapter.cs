@@ -11,7 +11,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
     /// Trade adapter for stock instruments; offers spot trade and order screens, plus the
     /// algorithmic order screen when the instrument supports one of the algorithmic order types.
     /// </summary>
-    public class StockTradeAdapter : TradeAdapterBase<StockTradeLogic, StockTradeInterface>
+    public class StockTradeAdapter : TradeAdapterBase<StockTradeLogic, StockTradeInterface>, Interfaces.IInstrumentTradeAdapter
     {
         #region IInstrumentTradeAdapter implementation
 
