@@ -13,22 +13,17 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.ComponentModel;
-using DalnezaClientStation.NorleVio.Chart2;
-using DalnezaClientStation.NorleVio.Chart2Components;
 using DravaRia.Common;
 using DravaRia.Control;
 using DravaRia.Control.Persisting;
 using DravaRia.Control.Persisting.StateContainers;
-using DravaRia.Control.Persisting.StateContainers.ChartContainerSubviews;
 using DravaRia.Control.Providers;
 using DravaRia.Control.ViewModel;
 using DravaRia.JsonDataFeed;
-using DravaRia.Series.Positioning;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Helpers;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Chart2;
-using Dalneza.FrontEnd.ClientStation.Modules.Chart2.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Chart2Components;
 using Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration;
 using Dalneza.Mits2.Communication;
@@ -405,7 +400,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void Chart_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if ((Keyboard.Modifiers & ModifierKeys.Control) > 0 && e.Key == Key.V)
+            if ((Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Control) > 0 && e.Key == Key.V)
             {
                 if (PasteInstrumentsFromClipboard())
                 {

@@ -1341,6 +1341,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 		Full = DoubleLine,
 		Normal = DoubleLine,
 		WithPreviousLabel = DoubleLine,
+		PreviewsOnRight = DoubleLine,
 	}
 
 	/// <summary>The mode the amount selector is in</summary>

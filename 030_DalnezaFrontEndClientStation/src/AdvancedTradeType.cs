@@ -60,5 +60,11 @@ namespace Dalneza.FrontEnd.ClientStation
     Roll = 16,
     Close = 17,
     Resize = 18,
+
+    // Names the futures ticket uses: the trade at the other side's price, and the net working order joining the own side.
+    AdvancedTradeBuy = BuyOffer,
+    AdvancedTradeSell = SellBid,
+    NetWorkingOrderBuy = JoinBid,
+    NetWorkingOrderSell = JoinOffer,
   }
 }

@@ -16,6 +16,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
         // Names the trade ticket (031) uses: the direct spot trade is the Advanced mode.
         Direct = Advanced,
-        Normal = Advanced
+        Normal = Advanced,
+        // Names the futures ticket uses: the spot (market) trade and the advanced order.
+        Spot = Advanced,
+        AdvancedOrder = Orders
     }
 }
