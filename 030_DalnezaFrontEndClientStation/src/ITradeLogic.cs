@@ -343,6 +343,16 @@ namespace Dalneza.FrontEnd.ClientStation
         ExecutionReport = PriceOnly,
 
         /// <summary>
+        /// The trade ticket's (031) names: the mode a new stop or stop loss starts in, the simple
+        /// trailing stop (the distance follows the order price) and the advanced one (the order
+        /// price follows the distance).
+        /// </summary>
+        StopOrder = Normal,
+        StopLossOrder = Normal,
+        TrailingStopSimple = PriceOnly,
+        TrailingStopAdvanced = DistanceOnly,
+
+        /// <summary>
         /// The futures ticket's names: the offset by a fixed amount (or in pips; the order price is
         /// derived) and the offset from the basis price (the distance is derived), cycled as
         /// Primary and Secondary.

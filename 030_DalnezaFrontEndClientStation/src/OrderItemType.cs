@@ -14,6 +14,8 @@ namespace Dalneza.FrontEnd.ClientStation
         Position,
 
         // Names the chart (010) uses: a new order's single item, and the related stop loss and take profit.
-        Basic = Primary, StopLoss = SecondaryStopLoss, TakeProfit = SecondaryTakeProfit
+        Basic = Primary, StopLoss = SecondaryStopLoss, TakeProfit = SecondaryTakeProfit,
+        // The trade ticket (031) names the primary item so.
+        PrimaryOrder = Primary
     }
 }

@@ -14,6 +14,8 @@ namespace Dalneza.FrontEnd.ClientStation
         Single = Primary, OneCancelsOther = Oco, OneTriggersOneOrOther = IfDoneOco, ClosePosition = StopLossTakeProfitOnly,
 
         // The entry with both exit orders, as a trade idea places them.
-        Execute = IfDoneOco
+        Execute = IfDoneOco,
+        // The trade ticket's (031) name: the primary with its take profit and stop loss.
+        Standard = IfDoneOco
     }
 }

@@ -1,10 +1,10 @@
-using Dalneza.FrontEnd.ClientStation.Business.Enums.Interfaces;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Enums
 {
     public enum ForexOptionModuleMode
     {
         Normal = 0,
-        OptionsBoard = 1
+        OptionsBoard = 1,
+        Trade = Normal
     }
 }

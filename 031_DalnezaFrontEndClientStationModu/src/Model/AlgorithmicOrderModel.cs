@@ -1062,7 +1062,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     if (this.IsTradeInterfaceSet() && value > this.TradeInterface.MaxAmount)
                     {
                         value = this.TradeInterface.MaxAmount;
-                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), ClientStationConstants.MessageTypeError);
+                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), (int)StatusIcon.Error);
                     }
 
                     if (this.Strategy != null)
@@ -1479,27 +1479,27 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                         DateTime.UtcNow.Date.AddHours(this.Strategy.DefaultStartTime),
                         DateTime.UtcNow.Date.AddHours(this.Strategy.DefaultEndTime));
 
-                    this.ClientStation.Log.Warn(string.Format(
+                    ClientStation.Log.Warn(string.Format(
                         "Both start and end of trading times for the instrument {0} were set to default values.",
                         this.Instrument));
 
                     TradingSchedule schedules = this.Instrument.TradingSchedule;
                     if (schedules == null || !schedules.IsValid)
                     {
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "No trading schedules have been returned for the instrument {0}. Obtained list object is null.",
                             this.Instrument));
                     }
                     else if (schedules.Count <= 0)
                     {
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "No trading schedules have been returned for the instrument {0}. Obtained list object is empty (List.Count == 0).",
                             this.Instrument));
                     }
                     else
                     {
                         var reportData = DateTime.UtcNow;
-                        this.ClientStation.Log.Warn(string.Format(
+                        ClientStation.Log.Warn(string.Format(
                             "Instrument trading schedules report.\r\n\tThe last schedule item in the list: {0}\r\n\tThe market time zone: {1}\r\n\tSchedules for the instrument {2} related the UTC date {3:yyyy-MM-dd} are:\r\n\t{4}.",
                             schedules[schedules.Count - 1],
                             this.Instrument.Exchange == null ? "[no exchange set]" : this.Instrument.Exchange.TimeZoneId.ToString(),
@@ -2081,7 +2081,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     if (this.IsTradeInterfaceSet() && value > this.TradeInterface.MaxAmount)
                     {
                         value = this.TradeInterface.MaxAmount;
-                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), ClientStationConstants.MessageTypeError);
+                        this.OnShellMessageChanged(string.Format(Strings.ErrorValueMustBeLessThan1, Formatting.FormatAmount(this.TradeInterface.MaxAmount)), (int)StatusIcon.Error);
                     }
 
                     if (this.Strategy != null)
@@ -2966,7 +2966,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         private void TradeInterfaceOrderPlaced(object sender, EventArgs e)
         {
             this.GetNewPrice(AlgorithmicOrderAutoSuggestPriceField.All);
-            this.OnShellMessageChanged(Strings.OrdersWerePlaced, ClientStationConstants.MessageTypeInfo);
+            this.OnShellMessageChanged(Strings.OrdersWerePlaced, (int)StatusIcon.Information);
             this.OnOrderPlaced();
         }
 
@@ -3051,13 +3051,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             switch (e.MessageType)
             {
                 case MessageType.Info:
-                    messageKind = ClientStationConstants.MessageTypeInfo;
+                    messageKind = (int)StatusIcon.Information;
                     break;
                 case MessageType.Warning:
-                    messageKind = ClientStationConstants.MessageTypeWarning;
+                    messageKind = (int)StatusIcon.Warning;
                     break;
                 case MessageType.Error:
-                    messageKind = ClientStationConstants.MessageTypeError;
+                    messageKind = (int)StatusIcon.Error;
                     break;
                 default:
                     // -1 marks a message type with no matching shell message kind.

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
-using Dalneza.FrontEnd.Logic;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -94,7 +93,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             get 
             {
                 return Instrument != null
-                    && (Instrument.GetOrderRelationTypes(TradeSubType) & (ExternalOrdersFeature.OCO | ExternalOrdersFeature.IfDone)) != ExternalOrdersFeature.Unknown; 
+                    && (Instrument.GetOrderRelationTypes(TradeSubType) & (OrderRelationTypes.Oco | OrderRelationTypes.IfDone)) != OrderRelationTypes.None; 
             }
         }
 

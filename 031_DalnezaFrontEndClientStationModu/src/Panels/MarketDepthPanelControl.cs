@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
-using Dalneza.FrontEnd.ClientStation.Diagnostics;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
@@ -123,9 +122,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                         // The flag test with a mask matches any instrument whose type includes all
                         // the CurrencyDma bits, not only an exact match.
                         collapsiblePanel.Text = (_viewModel.Instrument.Type & InstrumentTypes.CurrencyDma) == InstrumentTypes.CurrencyDma
-                            ? Strings.LiquidityDepthTitle
+                            ? ClientStation.Strings.LiquidityDepthTitle
                             : string.IsNullOrEmpty(_viewModel.Instrument.CurrencyDisplayString) ? Strings.MarketDepth
-                                : string.Format(Strings.MarketDepthTitleWithCurrency1, _viewModel.Instrument.CurrencyDisplayString);
+                                : string.Format(ClientStation.Strings.MarketDepthTitleWithCurrency1, _viewModel.Instrument.CurrencyDisplayString);
                     }
                     break;
             }
@@ -139,7 +138,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 // is active or the price is DMA; otherwise the CFD itself is shown.
                 if (((_viewModel.PriceAttributes & PriceAttributes.IsNotActiveCfdMarket) == 0) || _viewModel.IsDmaPrice)
                 {
-                    marketDepth.Instrument = ClientStation.Shell.Instruments.GetInstrument(_viewModel.Instrument, InstrumentTypes.Stock);
+                    marketDepth.Instrument = ClientStation.Shell.Instruments.GetInstrument(_viewModel.Instrument.Symbol, InstrumentTypes.Stock);
                     return;
                 }
             }

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
-using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.UnderlyingLegsViewModel;
+using static Dalneza.FrontEnd.ClientStation.Modules.ViewModels.UnderlyingLegsViewModel;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 {
@@ -234,7 +234,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 			{
 				var legTypes = Mits2.Communication.InstrumentTypes.None;
 
-				foreach (var leg in ((UnderlyingLegsGridViewModel) GridView.ViewModel).DataSource)
+				foreach (UnderlyingLegsInfo leg in ((UnderlyingLegsGridViewModel) GridView.ViewModel).DataSource)
 				{
 					// Instrument types are combined as flags, so the labels reflect every leg type
 					// present.

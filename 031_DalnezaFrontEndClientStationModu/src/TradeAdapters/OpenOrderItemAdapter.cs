@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Dalneza.FrontEnd.ClientStation.Modules.Exceptions;
 using Dalneza.FrontEnd.ClientStation.Modules.Helpers;
-using Dalneza.FrontEnd.ClientStation.Modules.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.Mits2.Communication;
@@ -635,7 +633,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
                             // parent instrument's price-distance settings ask for related orders
                             // to be prefilled. A null parent instrument skips this check.
                             if (Item.Parent.Instrument != null
-                                && Shell.Instruments.GetPriceDistanceData(Item.Parent.Instrument).PrefillRelatedOrdersForOrders)
+                                && ClientStation.Shell.Instruments.GetPriceDistanceData(Item.Parent.Instrument).PrefillRelatedOrdersForOrders)
                             {
                                 Active = true;
                             }

@@ -6,7 +6,6 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Prices;
-using Dalneza.Jalmerex.TradeLogic;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
@@ -1334,7 +1333,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                     this._model.DayHighBid,
                     this._model.Instrument,
                     this._model.IsDmaPrice,
-                    TradeHelper.GetHighLowPriceType(this._model.BidPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetHighLowPriceType(this._model.BidPriceType)))
                 : string.Empty;
         }
 
@@ -1346,7 +1345,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                     this._model.DayLowAsk,
                     this._model.Instrument,
                     this._model.IsDmaPrice,
-                    TradeHelper.GetHighLowPriceType(this._model.AskPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetHighLowPriceType(this._model.AskPriceType)))
                 : string.Empty;
         }
 
@@ -1358,7 +1357,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 ? this._formatting.FormatBasePrice(
                     this._model.LastPrice,
                     this._model.Instrument,
-                    TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType).PriceTypeToPriceValidity())
+                    PriceAid.PriceTypeToPriceValidity(TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType)))
                 : string.Empty;
         }
 
@@ -1832,7 +1831,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
             {
                 // Spot prices are formatted with the matching spot contract's decimals, while swap
                 // prices use the ticket instrument.
-                var spotInstrument = this._instrumentLookUp.InstrumentHandler.GetInstrument(this._model.Instrument, InstrumentTypes.ContractSpot);
+                var spotInstrument = this._instrumentLookUp.InstrumentHandler.GetInstrument(this._model.Instrument.Symbol, InstrumentTypes.ContractSpot);
 
                 var spotBidString = this._formatting.FormatMarketPrice(this._model.SpotBid, spotInstrument, false, PriceValidity.Valid);
                 var spotAskString = this._formatting.FormatMarketPrice(this._model.SpotAsk, spotInstrument, false, PriceValidity.Valid);
@@ -1982,7 +1981,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
                 this._model.BoxedPrice,
                 this._model.Instrument,
                 false,
-                TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType).PriceTypeToPriceValidity());
+                PriceAid.PriceTypeToPriceValidity(TradeHelper.GetLastTradedPriceType(this._model.BidPriceType, this._model.AskPriceType)));
         }
         #endregion
 
