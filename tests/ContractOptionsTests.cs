@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
@@ -75,6 +77,21 @@ namespace Dalneza.Tests
                 Assert.Equal("AAPL/15F27C190", logic.Instrument.Symbol);
                 Assert.InRange(logic.DealerBidPrice, 1, logic.DealerAskPrice);
             });
+        }
+
+        [Fact]
+        public void TicketBuysTheCallAtItsAsk()
+        {
+            var ticket = OpenOnCall(out var selector);
+            var area = TradeModuleHost.Field(ticket, "optionTradeArea");
+            var buy = (Control)TradeModuleHost.Field(area, "buttonBuy");
+            host.Run(() => ((OptionTradeAreaViewModel)TradeModuleHost.Field(ticket, "_optionTradeAreaViewModel")).Amount = 2);   // as the amount field does
+            // The buy waits for the firm prices and the trade feed's price delay field (not delayed).
+            TradeModuleHost.WaitFor(() => host.Run(() => buy.Enabled), "the buy button");
+            double before = host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions);
+            host.Run(() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(buy, new object[] { EventArgs.Empty }));
+            TradeModuleHost.WaitFor(() => host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions) == before + 2, "the bought call");
+            Assert.Empty(host.Messages);
         }
     }
 }

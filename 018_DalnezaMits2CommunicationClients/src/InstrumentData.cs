@@ -349,9 +349,10 @@ namespace Dalneza.Mits2.Communication.Clients
             get { return _baseData == null ? 0 : _baseData.MinimumCommissionOrderValue; }
         }
 
+        /// <summary>NaN (no limit, as the trade logic and validator read it) when the instrument file gives none.</summary>
         public double MaximumOrderSize
         {
-            get { return _baseData == null ? 0 : _baseData.MaximumOrderAmount; }
+            get { return _baseData == null || _baseData.MaximumOrderAmount <= 0 ? double.NaN : _baseData.MaximumOrderAmount; }
         }
 
         /// <summary>The currency of MinimumOrderValue: the exchange's currency.</summary>

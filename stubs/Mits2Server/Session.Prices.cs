@@ -181,6 +181,7 @@ namespace Dalneza.Mits2.Server
 				case 26: return Math.Round(i.Price - i.Seed, i.Decimals);   // NetChange
 				case 27: return Math.Round(100 * (i.Price - i.Seed) / i.Seed, 2);   // PercentChange
 				case 56: return i.Uic;                                  // Uic
+				case 65: return 0;                                      // Delay (minutes): prices here are live
 				case 222: return 1;                                     // TradingFrozen (1: trading from the price allowed)
 				default: return null;
 			}

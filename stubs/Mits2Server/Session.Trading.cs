@@ -28,7 +28,9 @@ namespace Dalneza.Mits2.Server
 			{
 				case MessageTypes.msgTrade:
 					var trade = new TradeData();
-					trade.FromStream(body);
+					var ext = new TradeDataExt();
+					trade.FromStream(body, ref ext);
+					SubscribeTradeFeed(handle, trade, ext);
 					HandleTrade(handle, trade);
 					break;
 				case MessageTypes.msgOpenOrdersList:
@@ -84,7 +86,10 @@ namespace Dalneza.Mits2.Server
 			lock (_trades)
 			{
 				foreach (var trade in _trades)
+				{
 					SendTrade(trade.Key, new TradeData(trade.Value), PriceState(trade.Value), RejectReason.Accepted);
+					PushTradeFeed(trade.Key, trade.Value);
+				}
 			}
 			PushPrices();
 		}

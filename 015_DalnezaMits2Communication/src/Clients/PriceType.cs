@@ -99,7 +99,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Error = 33,
         External = 34,
         FairMarketValue = 35,
-        Fixed = 36,
+        Fixed = Indicative,   // a listed option's current price (OptionTrade reports it as indicative; old prices as Old)
         FullMarket = Tradable,
         Ignore = 38,
         Level1 = 39,

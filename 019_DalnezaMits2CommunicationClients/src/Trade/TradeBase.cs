@@ -173,6 +173,10 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             {
                 tradeData.SetEnableMarketDepth();
             }
+            if (tradeDataExt == null && (tradeState == TradeMsgStates.NewInstrument || tradeState == TradeMsgStates.NewOrderInstrument))
+            {
+                tradeDataExt = GetIncrementalSubscription();
+            }
             var stream = new MsgStream();
             if (!tradeData.ToStream(stream, tradeDataExt))
             {
@@ -181,6 +185,27 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             }
             TraceHelper.TraceLog(Log, SubObjectHandle, tradeData, false);
             return Send(MessageTypes.Trade, stream);
+        }
+
+        /// <summary>
+        /// The subscribed fields the server sends (market data), asked for with a new instrument;
+        /// null when there are none.
+        /// </summary>
+        private TradeDataExt GetIncrementalSubscription()
+        {
+            var fields = new List<ushort>();
+            foreach (TradeFeedField field in SubscribedFields ?? new TradeFeedField[0])
+            {
+                if (TradeDataHelper.IsFieldValidForServerSubscription(field))
+                    fields.Add((ushort)field);
+            }
+            if (fields.Count == 0)
+                return null;
+            var tradeDataExt = new TradeDataExt { ExtTradeDataType = ExtTradeDataTypes.IncrementalSubscription };
+            tradeDataExt.IncrementalSubscriptionData.SubscriptionId = (short)SubObjectHandle;
+            tradeDataExt.IncrementalSubscriptionData.SubscriptionCommand = (byte)IncrementalSubscriptionCommand.Subscribe;
+            tradeDataExt.IncrementalSubscriptionData.Fields = fields.ToArray();
+            return tradeDataExt;
         }
 
         /// <summary>
@@ -493,6 +518,19 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                     return true;
                 case ExtTradeDataTypes.PriceInfo:
                     DataProvider = tradeDataExt.PriceInformation.DataProvider;
+                    return true;
+                case ExtTradeDataTypes.IncrementalUpdate:
+                    // The legacy (deep) block: the subscribed fields as the price feed sends them,
+                    // u16 field, i16 size 8, f64 value.
+                    if (tradeDataExt.IncrementalUpdateData.Format != 0)
+                        return false;
+                    var block = new MsgStream(tradeDataExt.IncrementalUpdateData.Blob);
+                    while (block.CanReadBytes(12))
+                    {
+                        var field = (TradeFeedField)block.ReadUShort();
+                        block.ReadShort();
+                        updates.Add(new FeedData(field, block.ReadDouble()));
+                    }
                     return true;
                 default:
                     return false;
