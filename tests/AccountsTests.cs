@@ -186,6 +186,22 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
+		public void OpenPositionsShowLiveProfitLossFromTheMarketPrices()
+		{
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 40000, 0);
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				PositionModelItem position = null;
+				WaitFor(() => (position = grid.PositionsList.AllItems.OfType<PositionModelItem>().FirstOrDefault(p => p.Amount == 40000 && p.AccountID == AccountId)) != null);
+				// The trade feed's prices (bid and ask) value the position at its closing side.
+				WaitFor(() => !double.IsNaN(position.RateProfitLossInstrumentCurrency));
+				Assert.Equal(40000 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), position.RateProfitLossInstrumentCurrency, 6);
+			}
+		}
+
+		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{
 			int orderId = PlaceForexOrder(BuySellType.Sell, OrderType.Limit, 20000, 2.5);

@@ -86,7 +86,7 @@ namespace Dalneza.FrontEnd.ClientStation
             get
             {
                 if (!IsValidValue) return false;
-                if(MarketSide == MarketSide.Bid)
+                if(MarketSide == MarketSide.Bid || MarketSide == MarketSide.Ask)
                     return PriceType != PriceType.Theoretical && PriceType != PriceType.Closing;
                     else
                     return PriceType == PriceType.Last || PriceType == PriceType.Open || PriceType == PriceType.PreviousClose;

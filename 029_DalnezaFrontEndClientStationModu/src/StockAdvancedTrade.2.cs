@@ -22,16 +22,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			// Without trade logic, both price buttons go back to their default text.
 			if (_tradeLogic != null)
 			{
-				UIHelper.UpdatePriceControlTexts(priceBid, true, BuySellType.Buy,
-					_tradeLogic.CanQuickTrade(BuySellType.Buy), _tradeLogic.SupportsDirectTrade(BuySellType.Buy),
+				UIHelper.UpdatePriceControlTexts(priceBid, true, BuySellType.Sell,
+					_tradeLogic.CanQuickTrade(BuySellType.Sell), _tradeLogic.SupportsDirectTrade(BuySellType.Sell),
 					_tradeLogic.UseMaxSlippage, _tradeLogic.MaxSlippageAdvancedTradeSellPrice,
-					_tradeLogic.Instrument, _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.Buy)),
+					_tradeLogic.Instrument, _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.Sell)),
 					_tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade, _tradeLogic.EnableMaxSlippage, false, false);
 
-				UIHelper.UpdatePriceControlTexts(priceAsk, true, BuySellType.Sell,
-					_tradeLogic.CanQuickTrade(BuySellType.Sell), _tradeLogic.SupportsDirectTrade(BuySellType.Sell),
+				UIHelper.UpdatePriceControlTexts(priceAsk, true, BuySellType.Buy,
+					_tradeLogic.CanQuickTrade(BuySellType.Buy), _tradeLogic.SupportsDirectTrade(BuySellType.Buy),
 					_tradeLogic.UseMaxSlippage, _tradeLogic.MaxSlippageAdvancedTradeBuyPrice,
-					_tradeLogic.Instrument, _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.Sell)),
+					_tradeLogic.Instrument, _tradeLogic.GetHasAdvancedOrderPrice(_tradeLogic.CurrentQuickTrade(BuySellType.Buy)),
 					_tradeLogic.CanEnableQuickTrade || _tradeLogic.CanCancelEnableQuickTrade, _tradeLogic.EnableMaxSlippage, false, false);
 			}
 			else
@@ -415,8 +415,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 			// The bid price button carries buy trades and the ask price button carries sell
 			// trades.
-			priceBid.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Buy);
-			priceAsk.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Sell);
+			priceBid.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Sell);
+			priceAsk.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Buy);
 
 			buttonJoinBid.Enabled = _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinBid);
 			buttonSellBid.Enabled = _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.SellBid);

@@ -30,8 +30,8 @@ namespace Dalneza.Mits2.Server
 					var trade = new TradeData();
 					var ext = new TradeDataExt();
 					trade.FromStream(body, ref ext);
-					SubscribeTradeFeed(handle, trade, ext);
-					HandleTrade(handle, trade);
+					if (!SubscribeTradeFeed(handle, trade, ext))
+						HandleTrade(handle, trade);
 					break;
 				case MessageTypes.msgOpenOrdersList:
 					SendOpenOrders(handle, body);
@@ -91,6 +91,7 @@ namespace Dalneza.Mits2.Server
 					PushTradeFeed(trade.Key, trade.Value);
 				}
 			}
+			PushExchangeRates();
 			PushPrices();
 		}
 

@@ -203,6 +203,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
                 return null;
             var tradeDataExt = new TradeDataExt { ExtTradeDataType = ExtTradeDataTypes.IncrementalSubscription };
             tradeDataExt.IncrementalSubscriptionData.SubscriptionId = (short)SubObjectHandle;
+            tradeDataExt.IncrementalSubscriptionData.SubscriptionFlags = (byte)(IsExchangeRateSubscription ? IncrementalSubscriptionFlags.ExchangeRateSubscription : IncrementalSubscriptionFlags.None);
             tradeDataExt.IncrementalSubscriptionData.SubscriptionCommand = (byte)IncrementalSubscriptionCommand.Subscribe;
             tradeDataExt.IncrementalSubscriptionData.Fields = fields.ToArray();
             return tradeDataExt;
