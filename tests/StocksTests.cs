@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
@@ -113,6 +114,34 @@ namespace Dalneza.Tests
                 });
                 PlaceAndCancel(ticket, orders, BuySellType.Sell);
             }
+        }
+
+        [Fact]
+        public void OrdersWindowChangesThePriceOfAnOrder()
+        {
+            var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+            var orders = EnterOrder(ticket, BuySellType.Buy, o => OrderType.Limit, o => TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", Math.Round(o.DealerBidPrice - 5, 2)));
+            int[] before = host.Orders(Account, Symbol, InstrumentTypes.Stock).Select(o => o.OrderId).ToArray();
+            TradeModuleHost.WaitFor(() => host.Run(() => ((Button)TradeModuleHost.Field(ticket, "buttonPlaceOrder")).Enabled), "a valid order");
+            host.Run(() => TradeModuleHost.Call(ticket, "buttonPlaceOrder_Click"));
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Stock).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
+
+            // The orders window opened on the order, as the open orders list opens it to edit one.
+            var window = host.Open("Trade.Shares.Orders", typeof(StockOrders), new ModuleParameters { Account = Account, OrderId = placed.OrderId });
+            var price = (PriceUpDown)TradeModuleHost.Field(window, "priceUpDownOrderPrice");
+            var ok = (Button)TradeModuleHost.Field(window, "buttonOK");
+            TradeModuleHost.WaitFor(() => host.Run(() => price.Price == placed.Price), "the order's price in the window");
+            double changed = Math.Round(placed.Price - 1, 2);
+            host.Run(() =>
+            {
+                price.Price = changed;
+                typeof(PriceUpDown).GetMethod("OnPriceSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(price, null);
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => ok.Enabled), "the OK button");
+            host.Run(() => ok.PerformClick());
+            TradeModuleHost.WaitFor(() => host.Orders(Account, Symbol, InstrumentTypes.Stock).Single(o => o.OrderId == placed.OrderId).Price == changed, "the changed price", 6000);
+            host.Run(() => orders.RequestCancelOrder(placed.OrderId));
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation
         public ValidationInfo(ValidationStatus status, string source, string message, object suggestedValue)
         {
             Status = status;
-            Source = source;
+            Source = source ?? string.Empty;   // no source: the entry of the whole form (mapped under "")
             Message = message;
             SuggestedValue = suggestedValue;
         }
