@@ -733,9 +733,11 @@ namespace Dalneza.Mits2.Communication.Clients
         }
 
         /// <summary>The order relations the instrument file gives for this type.</summary>
+        /// <summary>The instrument file's order relations of this type; the exchange's where it gives none (as for order types).</summary>
         public OrderRelationTypes GetInstrumentTypeOrderRelationTypes()
         {
-            return _baseData == null ? OrderRelationTypes.None : _baseData.OrderRelationTypesSupport.GetOrderRelationTypes(Type);
+            OrderRelationTypes relationTypes = _baseData == null ? OrderRelationTypes.None : _baseData.OrderRelationTypesSupport.GetOrderRelationTypes(Type);
+            return relationTypes == OrderRelationTypes.None && _exchange != null ? _exchange.OrderRelationTypesSupport.GetOrderRelationTypes(Type) : relationTypes;
         }
 
         /// <summary>

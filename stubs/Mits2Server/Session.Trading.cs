@@ -299,13 +299,13 @@ namespace Dalneza.Mits2.Server
 			if (list == OpenPositions)
 			{
 				table = new AdoTable("NetPositionID", "", "OrderID", 0, "AccountID", "", "ClientId", 0, "Instrument", "", "InstrumentType", 0,
-					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue);
+					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue, "ToOpenClose", "");
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
 						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell == BuySellType.Buy ? "Buy" : "Sell",
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
-						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
+						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
 			}
 			else
