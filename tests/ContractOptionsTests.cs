@@ -80,6 +80,31 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TicketPlacesALimitOrderForTheCallThatCanBeCancelled()
+        {
+            var ticket = OpenOnCall(out var selector);
+            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(ticket, "_contractOptionOrderTradeLogic");
+            var area = (OptionOrdersAreaViewModel)TradeModuleHost.Field(ticket, "_optionOrdersAreaViewModel");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.IsTradeDataValid), "the order prices");
+            host.Run(() =>
+            {
+                area.Amount = 2;
+                area.SetOrderType(OrderType.Limit, true);
+                area.OrderPrice = Math.Round(logic.DealerBidPrice - 1, 2);   // a buy limit below the market
+            });
+            int[] before = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).Select(o => o.OrderId).ToArray();
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "a valid order");
+            host.Run(() => area.RequestPlaceOrder());
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
+            Assert.Equal(OrderType.Limit, placed.OrderType);
+
+            TradeModuleHost.WaitFor(() => host.Run(() => !logic.IsTradePending), "the ticket to be ready");
+            host.Run(() => logic.RequestCancelOrder(placed.OrderId));
+            TradeModuleHost.WaitFor(() => host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).All(o => o.OrderId != placed.OrderId), "the order to be cancelled", 6000);
+        }
+
+        [Fact]
         public void TicketBuysTheCallAtItsAsk()
         {
             var ticket = OpenOnCall(out var selector);
