@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
@@ -75,6 +77,46 @@ namespace Dalneza.Tests
                 Assert.Equal("AAPL/15F27C190", logic.Instrument.Symbol);
                 Assert.InRange(logic.DealerBidPrice, 1, logic.DealerAskPrice);
             });
+        }
+
+        [Fact]
+        public void TicketPlacesALimitOrderForTheCallThatCanBeCancelled()
+        {
+            var ticket = OpenOnCall(out var selector);
+            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(ticket, "_contractOptionOrderTradeLogic");
+            var area = (OptionOrdersAreaViewModel)TradeModuleHost.Field(ticket, "_optionOrdersAreaViewModel");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.IsTradeDataValid), "the order prices");
+            host.Run(() =>
+            {
+                area.Amount = 2;
+                area.SetOrderType(OrderType.Limit, true);
+                area.OrderPrice = Math.Round(logic.DealerBidPrice - 1, 2);   // a buy limit below the market
+            });
+            int[] before = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).Select(o => o.OrderId).ToArray();
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "a valid order");
+            host.Run(() => area.RequestPlaceOrder());
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
+            Assert.Equal(OrderType.Limit, placed.OrderType);
+
+            TradeModuleHost.WaitFor(() => host.Run(() => !logic.IsTradePending), "the ticket to be ready");
+            host.Run(() => logic.RequestCancelOrder(placed.OrderId));
+            TradeModuleHost.WaitFor(() => host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).All(o => o.OrderId != placed.OrderId), "the order to be cancelled", 6000);
+        }
+
+        [Fact]
+        public void TicketBuysTheCallAtItsAsk()
+        {
+            var ticket = OpenOnCall(out var selector);
+            var area = TradeModuleHost.Field(ticket, "optionTradeArea");
+            var buy = (Control)TradeModuleHost.Field(area, "buttonBuy");
+            host.Run(() => ((OptionTradeAreaViewModel)TradeModuleHost.Field(ticket, "_optionTradeAreaViewModel")).Amount = 2);   // as the amount field does
+            // The buy waits for the firm prices and the trade feed's price delay field (not delayed).
+            TradeModuleHost.WaitFor(() => host.Run(() => buy.Enabled), "the buy button");
+            double before = host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions);
+            host.Run(() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(buy, new object[] { EventArgs.Empty }));
+            TradeModuleHost.WaitFor(() => host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions) == before + 2, "the bought call");
+            Assert.Empty(host.Messages);
         }
     }
 }

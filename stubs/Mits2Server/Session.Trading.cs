@@ -28,8 +28,10 @@ namespace Dalneza.Mits2.Server
 			{
 				case MessageTypes.msgTrade:
 					var trade = new TradeData();
-					trade.FromStream(body);
-					HandleTrade(handle, trade);
+					var ext = new TradeDataExt();
+					trade.FromStream(body, ref ext);
+					if (!SubscribeTradeFeed(handle, trade, ext))
+						HandleTrade(handle, trade);
 					break;
 				case MessageTypes.msgOpenOrdersList:
 					SendOpenOrders(handle, body);
@@ -91,8 +93,12 @@ namespace Dalneza.Mits2.Server
 			lock (_trades)
 			{
 				foreach (var trade in _trades)
+				{
 					SendTrade(trade.Key, new TradeData(trade.Value), PriceState(trade.Value), RejectReason.Accepted);
+					PushTradeFeed(trade.Key, trade.Value);
+				}
 			}
+			PushExchangeRates();
 			PushPrices();
 		}
 
@@ -301,13 +307,13 @@ namespace Dalneza.Mits2.Server
 			if (list == OpenPositions)
 			{
 				table = new AdoTable("NetPositionID", "", "OrderID", 0, "AccountID", "", "ClientId", 0, "Instrument", "", "InstrumentType", 0,
-					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue);
+					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue, "ToOpenClose", "");
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
 						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell == BuySellType.Buy ? "Buy" : "Sell",
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
-						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date);
+						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
 			}
 			else
