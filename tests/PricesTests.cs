@@ -23,6 +23,7 @@ namespace Dalneza.Tests
     {
         private readonly Form _form;
         private InstrumentHandler _instruments;
+        private readonly List<Control> _opened = new List<Control>();
         public readonly IConnectionControl Connection;
         public readonly IShellMethods Shell;
         public readonly List<string> Messages = new List<string>();
@@ -103,6 +104,7 @@ namespace Dalneza.Tests
                 module.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, moduleName, moduleName, typeof(T).FullName, "", "", ObjectAttributes.None,
                     default(CompatibleParameters), InstrumentTypes.AllInstruments, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
                 _form.Controls.Clear();
+                _opened.Add(module);
                 _form.Controls.Add(module);
                 module.Dock = DockStyle.Fill;
                 module.Initialize();
@@ -137,12 +139,17 @@ namespace Dalneza.Tests
             var cache = Run(() => Connection.GetService<IPositionsAndOrdersCache>());
             CacheResult result = Run(() => cache.RefreshNetPositionsList(account, (s, e) => done = true, true));
             WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache: " + result);
-            return Run(() => cache.GetNetPositionInfoList(account, symbol, InstrumentTypes.ForexSpot, out int error).Sum(p => p.Amount));
+            return Run(() => cache.GetNetPositionInfoList(account, symbol, InstrumentTypes.ForexSpot, out int error)?.Sum(p => p.Amount) ?? 0);
         }
 
         public void Dispose()
         {
-            Connection.Dispose();
+            // Disposing waits for messages handed to this window thread (Mono's EndInvoke does not run
+            // them from the window's own thread), so it runs beside the window's messages.
+            var ended = System.Threading.Tasks.Task.Run(() => Connection.Dispose());
+            WaitFor(() => ended.IsCompleted, "the connection's end");
+            // The modules opened go with the connection, not to the finalizer (off the window thread).
+            _opened.ForEach(module => module.Dispose());
             _form.Dispose();
             ClientStation.Shell = null;
         }

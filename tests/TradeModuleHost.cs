@@ -212,7 +212,10 @@ namespace Dalneza.Tests
 
         public void Dispose()
         {
-            Connection.Dispose();
+            // Disposing waits for messages handed to this window thread (Mono's EndInvoke does not run
+            // them from the window's own thread), so it runs beside the window's messages.
+            var ended = System.Threading.Tasks.Task.Run(() => Connection.Dispose());
+            WaitFor(() => ended.IsCompleted, "the connection's end");
             _form.Dispose();
             ClientStation.Shell = null;
         }
