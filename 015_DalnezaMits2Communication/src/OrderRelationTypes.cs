@@ -22,8 +22,9 @@ namespace Dalneza.Mits2.Communication
         CreateRelatedPositionClose = PositionClose,
         DependentRelated = 0x10,
         CreateNew = 0x20,
-        CreateIfDoneIfTouched2 = 0x40,
-        CreateIfDoneOco1TradingBot = 0x80,
+        /// <summary>The orders form's names for the relations its radio buttons offer: the OCO pair and the if-done orders.</summary>
+        CreateIfDoneIfTouched2 = Oco,
+        CreateIfDoneOco1TradingBot = IfDone,
         Exclusive = 0x100,
         Is = 0x200,
         PositionCloseOpposite = PositionClose,

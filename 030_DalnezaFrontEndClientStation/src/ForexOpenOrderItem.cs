@@ -16,8 +16,8 @@ namespace Dalneza.FrontEnd.ClientStation
         {
         }
 
-        private static readonly OrderType[] s_stopIfOfferedOrderTypes = { OrderType.Stop, OrderType.DecreaseAtLimitIfOffered };
-        private static readonly OrderType[] s_stopIfBidOrderTypes = { OrderType.Limit, OrderType.IncreaseAtLimitIfBid };
+        private static readonly OrderType[] s_stopIfOfferedOrderTypes = { OrderType.StopIfOffered, OrderType.DecreaseAtLimitIfOffered };
+        private static readonly OrderType[] s_stopIfBidOrderTypes = { OrderType.StopIfBid, OrderType.IncreaseAtLimitIfBid };
 
         /// <summary>
         /// The tick size falls back to 1 when Parent or its instrument is null. Primary orders that
@@ -55,8 +55,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
         protected override void SetSupportedOrderTypes(OrderType[] orderTypes)
         {
-            // Sells drop Stop and DecreaseAtLimitIfOffered, and buys drop Limit and
-            // IncreaseAtLimitIfBid. Any other side passes the list through unchanged.
+            // Sells drop the stop-if-offered types, and buys the stop-if-bid types. Any other side
+            // passes the list through unchanged.
             if (BuySell == BuySellType.Sell)
             {
                 orderTypes = orderTypes.Subtraction(s_stopIfOfferedOrderTypes);
