@@ -80,5 +80,19 @@ namespace Dalneza.Tests
             Assert.Equal(TradeModuleHost.TradeLogicString("ValidationErrorValueMustBeXOrGreater1", Formatting.FormatAmount(1)), entry.Message);
             Assert.False(host.Run(() => logic.CanQuickTrade(BuySellType.Buy)));
         }
+
+        [Fact]
+        public void CloseWindowClosesABoughtPosition()
+        {
+            Buy(10000);
+            PositionInfo position = host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).Last();
+            double before = Net();
+            var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the close window's price: " + string.Join("|", host.Messages));
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => Net() == before - 10000, "the close");
+            Assert.Empty(host.Messages);
+        }
     }
 }
