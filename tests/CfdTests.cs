@@ -106,5 +106,24 @@ namespace Dalneza.Tests
             IValidationInfo entry = host.Run(() => logic.ValidationResult.ValidationEntries.Single(v => v.Source == "Amount"));
             Assert.Equal(TradeModuleHost.TradeLogicString("ValidationErrorValueMustBeXOrGreater1", 1), entry.Message);
         }
+
+        [Fact]
+        public void CloseWindowClosesABoughtPosition()
+        {
+            var ticket = OpenTicket(4);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+            double before = Net();
+            host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before + 4, "the buy");
+            PositionInfo position = host.Positions(Account, Symbol, InstrumentTypes.Cfd).Last();
+
+            var close = host.Open("Trade.CFDs.Close", typeof(CfdAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.CfdClosePosition"), new ModuleParameters { Account = Account, PositionId = position.PositionId });
+            var closeLogic = (CfdTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => closeLogic.CanQuickTrade(BuySellType.Sell)), "the close window's price: " + string.Join("|", host.Messages));
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => Net() == before, "the close");
+            Assert.Empty(host.Messages);
+        }
     }
 }

@@ -396,7 +396,7 @@ namespace Dalneza.Mits2.Communication
 		AllShareIndices = Indices | Shares,
 		EquityIndex = Indices,
 		SectorIndex = Indices,
-		CashIndex = Indices,
+		CashIndex = ContractsForDifference,
 		SpotIndex = Indices | Cash,
 		IndexNotCalculated = Indices,
 		MACurrencyIndex = Indices | ForexSpot,
