@@ -63,11 +63,9 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
-        [Fact]
-        public void TicketPlacesALimitOrderThatIsListedAndCancelled()
+        /// <summary>Places a buy limit order of 2 below the market from the ticket's order tab.</summary>
+        private OrderInfo PlaceLimitOrder(CfdAdvancedTrade ticket, CfdTradeLogic orders)
         {
-            var ticket = OpenTicket(1);
-            var orders = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
             host.Run(() =>
             {
                 ((BuySellSelector)TradeModuleHost.Field(ticket, "buySellSelector")).BuySell = BuySellType.Buy;
@@ -86,6 +84,15 @@ namespace Dalneza.Tests
             host.Run(() => TradeModuleHost.Call(ticket, "buttonPlaceOrder_Click"));
             OrderInfo placed = null;
             TradeModuleHost.WaitFor(() => (placed = host.Orders(Account, Symbol, InstrumentTypes.Cfd).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order");
+            return placed;
+        }
+
+        [Fact]
+        public void TicketPlacesALimitOrderThatIsListedAndCancelled()
+        {
+            var ticket = OpenTicket(1);
+            var orders = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            OrderInfo placed = PlaceLimitOrder(ticket, orders);
             Assert.Equal(OrderType.Limit, placed.OrderType);
             Assert.Equal(2, placed.Amount);
 
@@ -124,6 +131,24 @@ namespace Dalneza.Tests
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => Net() == before, "the close");
             Assert.Empty(host.Messages);
+        }
+
+        [Fact]
+        public void OrdersFormChangesAnExistingLimitOrder()
+        {
+            var ticket = OpenTicket(1);
+            OrderInfo placed = PlaceLimitOrder(ticket, (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders"));
+
+            var form = host.Open<CfdOrders>("Trade.CFDs.Orders", new ModuleParameters { Account = Account, OrderId = placed.OrderId });
+            var items = (IOrderTradeLogic)typeof(OrdersFormBase).GetProperty("OrderTradeLogic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(form);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderPrimary != null && items.OrderPrimary.OrderId == placed.OrderId), "the order in the form");
+            TradeModuleHost.WaitFor(() => host.Run(() => items.TradeLogic.CanPlaceOrder), "the form's prices");
+            double price = placed.Price - 10;
+            host.Run(() => items.OrderPrimary.Price = price);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.CanExecuteOrders), "a valid change");
+            Assert.True(host.Run(() => items.ExecuteOrders()));
+            TradeModuleHost.WaitFor(() => host.Orders(Account, Symbol, InstrumentTypes.Cfd).Single(o => o.OrderId == placed.OrderId).Price == price, "the changed price");
+            Assert.Empty(host.Messages.Where(m => m != ""));
         }
     }
 }
