@@ -15,7 +15,6 @@ namespace Dalneza.FrontEnd.ClientStation
         Pending,
 
         // Further members the callers use.
-        Actual,
         BestPriceAllowed,
         Correct,
         Executable,
@@ -28,8 +27,13 @@ namespace Dalneza.FrontEnd.ClientStation
         OK,
         PriceOk,
         Suspend,
-        Tradeable,
         Undefined,
         Unknown,
+
+        // A tradeable price is a valid one (PriceAid.PriceTypeToPriceValidity gives Valid for live prices).
+        Tradeable = Valid,
+
+        // The actual price of an order, as the TradeMaker order panel shows it, is a valid one.
+        Actual = Valid,
     }
 }

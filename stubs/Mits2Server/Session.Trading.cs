@@ -37,6 +37,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgMultiLegOpenOrders:
 					SendMultiLegOrders(handle, body);
 					break;
+				case MessageTypes.msgTrade2:
+					HandleMultiLegTrade(handle, body);
+					break;
 				case MessageTypes.msgPositionList:
 					byte list = body.ReadByte();
 					if (list == NettingDetails)
@@ -61,6 +64,10 @@ namespace Dalneza.Mits2.Server
 					break;
 				case MessageTypes.msgNewsAccessRights:
 					SendNewsAccessRights(handle);
+					break;
+				case MessageTypes.msgRecommendation:
+				case MessageTypes.msgRecommendationList:
+					HandleTradeIdeas(type, handle, body);
 					break;
 			}
 		}
@@ -120,6 +127,7 @@ namespace Dalneza.Mits2.Server
 					}
 					lock (_trades)
 						_trades[handle] = new TradeData(trade);
+					SendFuturesMargins(handle, instrument);
 					SendTrade(handle, trade, PriceState(trade), RejectReason.Accepted);
 					return;
 
