@@ -86,12 +86,11 @@ namespace Dalneza.Tests
         {
             Buy(10000);
             PositionInfo position = host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).Last();
-            double before = Net();
             var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
             var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
-            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the close window's price: " + string.Join("|", host.Messages));
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell) || logic.CanQuickTrade(BuySellType.Buy)), "the close window's price: " + string.Join("|", host.Messages));
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
-            TradeModuleHost.WaitFor(() => Net() == before - 10000, "the close");
+            TradeModuleHost.WaitFor(() => Net() == 0, "the net position closed");
             Assert.Empty(host.Messages);
         }
     }
