@@ -80,5 +80,18 @@ namespace Dalneza.Tests
             Assert.Equal(TradeModuleHost.TradeLogicString("ValidationErrorValueMustBeXOrGreater1", Formatting.FormatAmount(1)), entry.Message);
             Assert.False(host.Run(() => logic.CanQuickTrade(BuySellType.Buy)));
         }
+
+        [Fact]
+        public void CloseWindowClosesABoughtPosition()
+        {
+            Buy(10000);
+            PositionInfo position = host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).Last();
+            var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell) || logic.CanQuickTrade(BuySellType.Buy)), "the close window's price: " + string.Join("|", host.Messages));
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => Net() == 0, "the net position closed");
+            Assert.Empty(host.Messages);
+        }
     }
 }
