@@ -321,5 +321,14 @@ namespace Dalneza.Tests
             });
             Assert.Equal("EURUSD", ((InstrumentData)Assert.Single(found)).Symbol);
         }
+
+        [Fact]
+        public void ATilesInfoBoxShowsItsTextOnAPriceBackground()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(Instrument(board, "EURUSD")));
+            var info = (TextBox)typeof(Tile).GetField("txtInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
+            Assert.NotEqual(host.Run(() => info.ForeColor.ToArgb()), host.Run(() => info.BackColor.ToArgb()));
+        }
     }
 }

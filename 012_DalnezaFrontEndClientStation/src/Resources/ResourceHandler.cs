@@ -273,6 +273,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 case ColorType.SecondAlternativeTradablePrice:
                 case ColorType.PriceButtonAsk:
                 case ColorType.PriceButtonBid:
+                case ColorType.Prices:
                     return SystemColors.Window;
                 case ColorType.IndicativePrice:
                 case ColorType.AlternativeIndicativeBidPrice:
@@ -287,7 +288,6 @@ namespace Dalneza.FrontEnd.ClientStation
                 case ColorType.NormalText:
                 case ColorType.ListText:
                 case ColorType.Instrument:
-                case ColorType.Prices:
                 case ColorType.PriceActiveText:
                 case ColorType.LivePriceText:
                 case ColorType.ModifiedPriceText:
