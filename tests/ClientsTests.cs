@@ -279,7 +279,7 @@ namespace Dalneza.Tests
                     ui.Run(() => Assert.True(clientInformation.RequestBalance(clientInformation.GetAccount("1001/EUR"), (s, e) => { balance = e; balanceRead.Set(); })));
                     Assert.True(balanceRead.Wait(30000));
                     Assert.Equal("1001/EUR", balance.CalculationEntityId);
-                    Assert.Equal(100000, balance.Balance.CashBalance);
+                    Assert.Equal(StandIn.Started.Value.Data.ComputeBalance(new[] { "1001/EUR" }, "EUR").Cash, balance.Balance.CashBalance);   // 100000 less what other tests realised
                 }
                 finally
                 {
