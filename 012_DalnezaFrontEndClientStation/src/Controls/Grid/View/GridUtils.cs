@@ -697,6 +697,15 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         }
 
         /// <summary>
+        /// The style's fore colour for drawing text; an unset (Empty) one draws black, as the Windows
+        /// text renderer takes it (Mono would draw it fully transparent).
+        /// </summary>
+        public static Color TextColor(GridViewStyle style)
+        {
+            return style.ForeColor.IsEmpty ? Color.Black : style.ForeColor;
+        }
+
+        /// <summary>
         /// Draws the text and image on the Graphics canvas for the given bounds and GridViewStyle.
         /// Optional text and image measurements can also be returned.
         /// </summary>
@@ -718,9 +727,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             Rectangle bounds, GridViewStyle style, int imageMargin, Image imageToRender,
             bool drawText, bool drawImage, bool measureText, bool measureImage)
         {
-            // An unset (Empty) fore colour draws black, as the Windows text renderer takes it; Mono
-            // would draw it fully transparent.
-            Color foreColor = style.ForeColor.IsEmpty ? Color.Black : style.ForeColor;
+            Color foreColor = TextColor(style);
             var imageAlignment = (DataGridViewContentAlignment)style.GetProperty(GridViewStyle.StyleProperty.ImageAlignment);
             DataGridViewContentAlignment alignment = style.Alignment;
 

@@ -422,9 +422,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 if (null == price)
                     return;
 
-                // An unset (Empty) fore colour draws black, as the Windows text renderer takes it; Mono would
-                // draw it fully transparent.
-                Color foreColor = style.ForeColor.IsEmpty ? Color.Black : style.ForeColor;
+                Color foreColor = GridUtils.TextColor(style);
                 Rectangle priceBounds = args.CellBounds;
                 var validity = Prices.PriceAid.PriceTypeToPriceValidity(price.PriceType);
 
