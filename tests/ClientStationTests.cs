@@ -46,6 +46,17 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TheShellsLastLoginTimeTooltipShowsTheServerTimeOrTheLocalTime()
+        {
+            // The Shell's status bar asks for all fields, in GMT unless dates are shown in the local zone.
+            var login = new System.DateTime(2026, 12, 14, 9, 44, 12, System.DateTimeKind.Utc);
+            string gmt = UIHelper.FormatDateTimeToolTip(En, login, DateTimeFormatType.AllFieldsWithoutThousandths, DateTimeToolTipType.Regular);
+            Assert.Contains("9:44:12", gmt);
+            Assert.EndsWith("GMT", gmt);
+            Assert.Contains(ClientStation.Strings.LocalTime, UIHelper.FormatDateTimeToolTip(En, login, DateTimeFormatType.AllFieldsWithoutThousandths, DateTimeToolTipType.WithTimeZoneDescr));
+        }
+
+        [Fact]
         public void ModuleParametersTravelThroughUrlsAndXmlWithinTheCompatibleFilter()
         {
             var parameters = new ModuleParameters();

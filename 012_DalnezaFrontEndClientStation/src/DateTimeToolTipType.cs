@@ -13,13 +13,6 @@ namespace Dalneza.FrontEnd.ClientStation
         Local,
         /// <summary>Converted to the user's local time.</summary>
         UserLocal,
-        Utc,
-        ToUTC,
-        Universal,
-        ClientLocalTime,
-        BankLocalTime,
-        Regular,
-        WithTimeZoneDescr,
         TimeZoneOnly,
         CurrentCulture,
         Full,
@@ -31,6 +24,15 @@ namespace Dalneza.FrontEnd.ClientStation
         TimeNoServerTime,
         ShowFullTimes,
         ExpiryOrLastTradingDate,
-        SettlementThenLocalWithType
+        SettlementThenLocalWithType,
+        // Other names of the three zones the tooltip formatter knows.
+        Utc = Gmt,
+        ToUTC = Gmt,
+        Universal = Gmt,
+        /// <summary>The Shell's server time when dates are not shown in the local zone.</summary>
+        Regular = Gmt,
+        WithTimeZoneDescr = UserLocal,
+        ClientLocalTime = UserLocal,
+        BankLocalTime = Local
     }
 }

@@ -9,16 +9,12 @@ namespace Dalneza.FrontEnd.ClientStation
         Time,
         DateTime,
         DateTimeNoSeconds,
-        DateOnly,
-        NumericDateOnly,
         DateShortYearMonthAndDay,
-        DateAndTime,
         DateAndTimeNotExpiry,
         DateTimeCompact,
         DateTimeMilliseconds,
         DateTimeExchangeNonLocalized,
         ExchangeLocalDateTime,
-        AllFieldsWithoutThousandths,
         CommodityDateTime,
         CurrentCulture,
         CustomShortDateTime,
@@ -37,6 +33,12 @@ namespace Dalneza.FrontEnd.ClientStation
         UiDate,
         UiDateTimeMinutes,
         YearDayMonth,
-        YearDayMonthTime
+        YearDayMonthTime,
+        // Other names of the parts Formatting.FormatDateTime shows.
+        DateOnly = Date,
+        NumericDateOnly = Date,
+        DateAndTime = DateTime,
+        /// <summary>Date and time to the second, as the Shell's last login time.</summary>
+        AllFieldsWithoutThousandths = DateTime
     }
 }
