@@ -168,5 +168,41 @@ namespace Dalneza.Tests
                     bytes[i / 8] |= (byte)(0x80 >> (i % 8));
             return bytes;
         }
+        [Fact]
+        public void ASubObjectRemovedOnItsWindowThreadIsNotWaitedForNorTreatedAfterwards()
+        {
+            // A message handed to the window thread is pending when that thread removes the sub-object
+            // (a module closing): Remove returns, the message finds the handle cleared.
+            using (var window = new System.Windows.Forms.Control())
+            {
+                window.CreateControl();
+                var subObjects = new SubObjectArray();
+                var subObject = new WindowSubObject();
+                subObjects.Add(subObject);
+                var forwarded = System.Threading.Tasks.Task.Run(() => subObjects.ForwardMessageByObjectHandle(
+                    new MitsMessage(MessageTypes.msgTrade, subObject.SubObjectHandle, new byte[0]), window));
+                // Waits without running the window's messages, so the call stays pending.
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => subObject.AsyncResult != null, 10000));
+
+                subObjects.Remove(subObject, window);
+
+                TradeModuleHost.WaitFor(() => forwarded.IsCompleted, "the pending call to end");
+                Assert.False(forwarded.Result);
+                Assert.Equal(0, subObject.Treated);
+            }
+        }
+
+        private sealed class WindowSubObject : IConnectionSubObject
+        {
+            public int Treated;
+            public bool IgnoreDispose { get; set; }
+            public int SubObjectHandle { get; set; }
+            public bool RequireThreadSyncForTreatMessage { get { return true; } }
+            public IAsyncResult AsyncResult { get; set; }
+            public bool TreatMessage(MitsMessage message) { Treated++; return true; }
+            public void TreatLogInCompleted() { }
+            public void TreatDisconnected() { }
+            public void Dispose() { }
+        }
     }
 }

@@ -117,7 +117,9 @@ namespace Dalneza.Mits2.Communication
 			{
 				//All treatmessage calls must be fished before we remove
 				//them. Othewise we get NullSubObject exception
-				if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted)
+				// On the synchronizing object's own thread the call cannot run while this waits
+				// (Mono's EndInvoke does not run it there): it then finds the handle cleared below.
+				if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted && synchronizingObject.InvokeRequired)
 				{
 					synchronizingObject.EndInvoke(subObject.AsyncResult);
 				}
@@ -340,7 +342,7 @@ namespace Dalneza.Mits2.Communication
 			{
 				// The result is stored so Remove can wait on it; EndInvoke then blocks until the
 				// handler has run on the sync thread.
-				subObject.AsyncResult = synchronizingObject.BeginInvoke(action, new object[] { msg });
+				subObject.AsyncResult = synchronizingObject.BeginInvoke(new Func<MitsMessage, bool>(m => subObject.SubObjectHandle != 0 && action(m)), new object[] { msg });
 				object result = synchronizingObject.EndInvoke(subObject.AsyncResult);
 
 				return result is bool && (bool)result;
