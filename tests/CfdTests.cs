@@ -102,6 +102,17 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
+        /// <summary>A window hands the ticket a share's CFD in its parameters: the ticket takes the CFD, not the share.</summary>
+        [Fact]
+        public void TicketTakesTheCfdHandedInItsParameters()
+        {
+            var cfd = host.Run(() => host.Shell.Instruments.GetInstrument("AAPL:xnas", InstrumentTypes.Cfd).GetPersistData());
+            var ticket = host.Open<CfdAdvancedTrade>("Trade.CFDs.AdvancedTrade", new ModuleParameters { Account = Account, InstrumentPersistDataList = { cfd } });
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            Assert.Equal(InstrumentTypes.Cfd, host.Run(() => logic.Instrument.Type));
+            Assert.Equal("AAPL:xnas", host.Run(() => logic.Instrument.Symbol));
+        }
+
         [Fact]
         public void TicketRefusesAnEmptyAmountWithTheTradeLogicsMessage()
         {

@@ -104,8 +104,13 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).All(o => o.OrderId != placed.OrderId), "the order to be cancelled", 6000);
         }
 
-        [Fact]
-        public void TicketBuysTheCallAtItsAsk()
+        private double NetCalls()
+        {
+            return host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions);
+        }
+
+        /// <summary>Buys 2 calls from the ticket's buy button and returns the new position.</summary>
+        private PositionInfo BuyCall()
         {
             var ticket = OpenOnCall(out var selector);
             var area = TradeModuleHost.Field(ticket, "optionTradeArea");
@@ -113,9 +118,32 @@ namespace Dalneza.Tests
             host.Run(() => ((OptionTradeAreaViewModel)TradeModuleHost.Field(ticket, "_optionTradeAreaViewModel")).Amount = 2);   // as the amount field does
             // The buy waits for the firm prices and the trade feed's price delay field (not delayed).
             TradeModuleHost.WaitFor(() => host.Run(() => buy.Enabled), "the buy button");
-            double before = host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions);
+            double before = NetCalls();
             host.Run(() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(buy, new object[] { EventArgs.Empty }));
-            TradeModuleHost.WaitFor(() => host.NetAmount("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions) == before + 2, "the bought call");
+            TradeModuleHost.WaitFor(() => NetCalls() == before + 2, "the bought call");
+            Assert.Empty(host.Messages);
+            return host.Positions("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).OrderBy(p => p.PositionId).Last();
+        }
+
+        [Fact]
+        public void TicketBuysTheCallAtItsAsk()
+        {
+            Assert.Equal(2, BuyCall().Amount);
+        }
+
+        /// <summary>The close window sells the position at the bid; its price control paints (its layout leaves the price button room).</summary>
+        [Fact]
+        public void CloseWindowSellsABoughtCall()
+        {
+            PositionInfo position = BuyCall();
+            double before = NetCalls();
+            var close = host.Open("Trade.ContractOptions.Close", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsClosePosition"), new ModuleParameters { Account = "1001/USD", PositionId = position.PositionId });
+            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "the close window's price");
+            var price = (Control)TradeModuleHost.Field(close, "priceBidAsk");
+            host.Run(() => price.DrawToBitmap(new System.Drawing.Bitmap(price.Width, price.Height), price.ClientRectangle));
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => NetCalls() == before - 2, "the closed position");
             Assert.Empty(host.Messages);
         }
     }

@@ -519,7 +519,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				// In edit mode the last price is not requested, so only the instrument itself is
 				// looked up.
 				var instrumentData = ModulePlugIn.Shell.Instruments.GetInstrument(instrument,
-					InstrumentTypes.Index | InstrumentTypes.Forex | InstrumentTypes.Share,
+					InstrumentTypes.IndexCfd | InstrumentTypes.FxCfd | InstrumentTypes.CfdShare,
 					InstrumentOptions.BestMatch |
 					(ModulePlugIn.Shell.EditMode ? InstrumentOptions.None : InstrumentOptions.LastPrice));
 				// If the saved instrument cannot be resolved, the instrument held before import is
@@ -570,7 +570,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 				InstrumentDataList instruments;
 				if (UIHelper.GetInstrumentsFromModuleParameters(parameters,
-					InstrumentTypes.Index | InstrumentTypes.Forex | InstrumentTypes.Share, InstrumentOptions.BestMatch, 1, out instruments))
+					InstrumentTypes.IndexCfd | InstrumentTypes.FxCfd | InstrumentTypes.CfdShare, InstrumentOptions.BestMatch, 1, out instruments))
 				{
 					// Only the first instrument returned is used.
 					var instrumentData = instruments[0];

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 namespace Dalneza.FrontEnd.ClientStation
 {
     /// <summary>
-    /// Subscription list that always holds exactly one item, TheInstrument, and subscribes only to
-    /// bid and offer prices.
+    /// Subscription list that always holds exactly one item, TheInstrument, and subscribes to bid and
+    /// offer and to the last price and last close its item's LastValue reads.
     /// </summary>
     public class SingleInstrumentSubscriptionList :
         Dalneza.FrontEnd.ClientStation.PriceManager.PriceSubscriptionListBase<InstrumentPriceSubscriptionModelItem>
@@ -30,7 +30,7 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             get
             {
-                return new TradeFeedField[] { TradeFeedField.BidPrice, TradeFeedField.OfferPrice };
+                return new TradeFeedField[] { TradeFeedField.BidPrice, TradeFeedField.OfferPrice, TradeFeedField.LastPrice, TradeFeedField.LastClose };
             }
         }
 

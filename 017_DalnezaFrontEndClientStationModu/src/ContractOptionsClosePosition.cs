@@ -103,7 +103,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _exchangeRateCutPercentageManager.ExchangeRateCutPercentageUpdate += ExchangeRateCutPercentageManager_CutPercentageChanged;
 
             _tradeLogic = new ContractOptionsTradeLogic(ServiceProvider, this);
-            _tradeLogic.TradeMode = TradeMode.Advanced;
+            _tradeLogic.TradeMode = TradeMode.Orders;
             _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
             _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
             _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
