@@ -131,6 +131,23 @@ namespace Dalneza.Tests
             Assert.Equal(2, BuyCall().Amount);
         }
 
+        /// <summary>The exercise window validates a long call once it has the underlying's last price and the position's net line.</summary>
+        [Fact]
+        public void ExerciseWindowValidatesALongCallAgainstItsPositionAndTheUnderlying()
+        {
+            PositionInfo position = BuyCall();
+            double calls = NetCalls();
+            var exercise = host.Open("Trade.ContractOptions.Exercise", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsExercisePosition"), new ModuleParameters { Account = "1001/USD", PositionId = position.PositionId });
+            var logic = (ContractOptionsExerciseLogic)TradeModuleHost.Field(exercise, "_exerciseLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanValidate && logic.NetPosition.Long == calls), "the underlying's price and the net position");
+            host.Run(() =>
+            {
+                Assert.Equal(2, logic.Amount);
+                Assert.InRange(logic.UnderlyingLastValue, 150, 250);
+                Assert.DoesNotContain(logic.ValidationResult.ValidationEntries, v => v.Source == "Amount");
+            });
+        }
+
         /// <summary>The close window sells the position at the bid; its price control paints (its layout leaves the price button room).</summary>
         [Fact]
         public void CloseWindowSellsABoughtCall()
