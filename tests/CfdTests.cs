@@ -145,6 +145,26 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void NetCloseWindowClosesTheNetPosition()
+        {
+            var ticket = OpenTicket(3);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+            double before = Net();
+            host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before + 3, "the buy");
+            var cache = host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>());
+            string net = host.Run(() => cache.GetNetPositionInfoList(Account, Symbol, InstrumentTypes.Cfd, out int error).Single().NetPositionId);
+
+            var close = host.Open("Trade.CFDs.CloseNet2", typeof(CfdAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.CfdClosePosition"), new ModuleParameters { Account = Account, NetPositionId = net });
+            var closeLogic = (CfdTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => closeLogic.Amount == before + 3 && closeLogic.CanQuickTrade(BuySellType.Sell)), "the net close window's price");
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => Net() == 0, "the net close");
+            Assert.Empty(host.Messages);
+        }
+
+        [Fact]
         public void OrdersFormChangesAnExistingLimitOrder()
         {
             var ticket = OpenTicket(1);
