@@ -102,6 +102,17 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
+        /// <summary>A window hands the ticket a share's CFD in its parameters: the ticket takes the CFD, not the share.</summary>
+        [Fact]
+        public void TicketTakesTheCfdHandedInItsParameters()
+        {
+            var cfd = host.Run(() => host.Shell.Instruments.GetInstrument("AAPL:xnas", InstrumentTypes.Cfd).GetPersistData());
+            var ticket = host.Open<CfdAdvancedTrade>("Trade.CFDs.AdvancedTrade", new ModuleParameters { Account = Account, InstrumentPersistDataList = { cfd } });
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            Assert.Equal(InstrumentTypes.Cfd, host.Run(() => logic.Instrument.Type));
+            Assert.Equal("AAPL:xnas", host.Run(() => logic.Instrument.Symbol));
+        }
+
         [Fact]
         public void TicketRefusesAnEmptyAmountWithTheTradeLogicsMessage()
         {
@@ -130,6 +141,26 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Run(() => closeLogic.CanQuickTrade(BuySellType.Sell)), "the close window's price: " + string.Join("|", host.Messages));
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => Net() == before, "the close");
+            Assert.Empty(host.Messages);
+        }
+
+        [Fact]
+        public void NetCloseWindowClosesTheNetPosition()
+        {
+            var ticket = OpenTicket(3);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+            double before = Net();
+            host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));
+            TradeModuleHost.WaitFor(() => Net() == before + 3, "the buy");
+            var cache = host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>());
+            string net = host.Run(() => cache.GetNetPositionInfoList(Account, Symbol, InstrumentTypes.Cfd, out int error).Single().NetPositionId);
+
+            var close = host.Open("Trade.CFDs.CloseNet2", typeof(CfdAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.CfdClosePosition"), new ModuleParameters { Account = Account, NetPositionId = net });
+            var closeLogic = (CfdTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => closeLogic.Amount == before + 3 && closeLogic.CanQuickTrade(BuySellType.Sell)), "the net close window's price");
+            host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => Net() == 0, "the net close");
             Assert.Empty(host.Messages);
         }
 
