@@ -201,8 +201,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             get
             {
-                // Dereferences _document, so this must not be read before the document is
-                // initialized.
+                // Nothing is selected before the document is initialized (a browser without an
+                // engine never gets one), so the context menu still opens.
+                if (_document == null) return false;
                 string type = ((mshtml.IHTMLDocument2)_document.DomDocument).selection.type;
                 return type != "None";
             }

@@ -929,6 +929,7 @@ namespace Dalneza.FrontEnd.ClientStation
             switch (notify)
             {
                 case ClientStationEvent.ChatNotification:
+                case ClientStationEvent.ChatDisplayed:
                     _state.StatusChatNotify = true;
                     if (!_settings.ChatNotificationPlaySound)
                     {
@@ -949,6 +950,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
                     break;
                 case ClientStationEvent.ChatReceived:
+                case ClientStationEvent.ChatDisplayedUnread:
                     stopFlashNotify = true;
                     _state.StatusChatNotify = false;
 

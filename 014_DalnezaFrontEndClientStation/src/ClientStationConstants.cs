@@ -56,6 +56,7 @@ namespace Dalneza.FrontEnd.ClientStation
         public static readonly Dictionary<ClientStationEvent, string> BuiltInNotifications = new Dictionary<ClientStationEvent, string>{
            { ClientStationEvent.BroadcastReceived, "BroadcastMessage"},
             {ClientStationEvent.ChatReceived,"ChatReceived"},
+            {ClientStationEvent.ChatDisplayed,"ChatReceived"},
             {ClientStationEvent.MarginCallReceived,"MarginCall"},
             {ClientStationEvent.TradeConfirmationsReceived, "TradeConfirmation"},
             {ClientStationEvent.NotificationEventChildOrderFilled, "ChildOrderFilled"},
