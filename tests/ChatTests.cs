@@ -1,17 +1,128 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Xml;
+using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The chat (part 011): received messages rendered through Chat.xsl; the history file's XML.</summary>
+    /// <summary>The chat (part 011): received messages rendered through Chat.xsl; the history file's XML;
+    /// the desk's answers from the server stand-in; the Shell's chat notification.</summary>
     [Collection("WinForms")]
-    public class ChatTests
+    public class ChatTests : IClassFixture<TradeModuleHost>
     {
+        private readonly TradeModuleHost _host;
+        private readonly List<NotifyEventArgs> _notified = new List<NotifyEventArgs>();
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ChatTests" + Guid.NewGuid().ToString("N"));
+
+        public ChatTests(TradeModuleHost host)
+        {
+            _host = host;
+            Directory.CreateDirectory(_folder);
+        }
+
+        /// <summary>Opens the chat on the host's connection; its settings keep the history in the test's folder and the Shell's notifications are recorded.</summary>
+        private ElveTix OpenChat()
+        {
+            object settings = new TradeModuleHost.Answering(typeof(ISettings), call => call.MethodName == "GetApplicationDataFolder" ? _folder : call.MethodName == "get_Host" ? "127.0.0.1" : null).GetTransparentProxy();
+            var shell = (IShellMethods)new TradeModuleHost.Answering(typeof(IShellMethods), call =>
+            {
+                if (call.MethodName == "Notify")
+                    _notified.Add((NotifyEventArgs)call.Args[1]);
+                return call.MethodName == "get_Settings" ? settings : call.MethodName == "Notify" ? null : call.MethodBase.Invoke(_host.Shell, call.Args);
+            }).GetTransparentProxy();
+            var chat = new ElveTix { Shell = shell };
+            chat.Initialize();
+            return chat;
+        }
+
+        /// <summary>Types the text and sends it, then waits for the desk's answer.</summary>
+        private static SortedSet<ChatMessage> Send(ElveTix chat, string text)
+        {
+            var messages = (SortedSet<ChatMessage>)TradeModuleHost.Field(chat, "_chatMessages");
+            int count = messages.Count;
+            ((TextBox)TradeModuleHost.Field(chat, "txtMessage")).Text = text;
+            TradeModuleHost.Call(chat, "btnSend_Click");
+            TradeModuleHost.WaitFor(() => messages.Count == count + 2, "the desk's answer");
+            return messages;
+        }
+
+        [Fact]
+        public void TheDesksAnswerIsReceivedIntoTheHistoryAndAsksTheShellForTheChatNotification()
+        {
+            using (ElveTix chat = OpenChat())
+            {
+                ChatMessage answer = Send(chat, "EURUSD price?").Max;
+
+                Assert.Equal("Dealing desk", answer.Sender);
+                Assert.StartsWith("EURUSD ", answer.Message);
+                Assert.Same(answer, _notified.Single(n => n.EventType == ClientStationEvent.ChatDisplayed).Data);
+            }
+        }
+
+        [Fact]
+        public void TheHistoryIsExportedAsXmlToTheUsersFileAndTheNextChatReadsItBack()
+        {
+            using (ElveTix chat = OpenChat())
+            {
+                Send(chat, "hello desk");
+            }
+            var xml = new XmlDocument();
+            xml.Load(Path.Combine(_folder, "Chat" + _host.Connection.UserId + ".127.0.0.1.log"));
+            List<XmlElement> rows = xml.DocumentElement.GetElementsByTagName("message").Cast<XmlElement>().ToList();
+
+            Assert.Equal(new[] { "hello desk", "Dealing desk: Received \"hello desk\"" }, rows.Select(r => r.InnerText));
+            Assert.Equal(new[] { "False", "True" }, rows.Select(r => r.GetAttribute("server")));
+            using (ElveTix next = OpenChat())
+            {
+                Assert.Equal(2, ((SortedSet<ChatMessage>)TradeModuleHost.Field(next, "_chatMessages")).Count);
+            }
+        }
+
+        [Fact]
+        public void TheContextMenuWithThePopupAndSoundSwitchesOpensWhileTheBrowserHasNoDocument()
+        {
+            using (ElveTix chat = OpenChat())
+            using (var menu = new ContextMenuStrip())
+            {
+                typeof(ElveTix).GetMethod("CreateBrowser", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, null);
+                typeof(ElveTix).GetMethod("ModuleBuildContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, new object[] { null, menu });
+
+                Assert.False(menu.Items[0].Enabled);
+                var notifications = (ToolStripMenuItem)menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Notifications");
+                Assert.Equal(new[] { "Pop up chat on message", "Play sound on message" }, notifications.DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+            }
+        }
+
+        [Fact]
+        public void TheShellShowsTheChatNotificationForADisplayedMessageWithTheChatSoundAndClearsItOnceSeen()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    var state = (ShellState)typeof(Shell).GetField("_state", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(shell);
+
+                    shell.HandleNotify(null, new NotifyEventArgs(ClientStationEvent.ChatDisplayed, null));
+                    Assert.True(state.StatusChatNotify);
+                    Assert.Equal(ClientStationConstants.BuiltInNotifications[ClientStationEvent.ChatReceived], ClientStationConstants.BuiltInNotifications[ClientStationEvent.ChatDisplayed]);
+
+                    shell.HandleNotify(null, new NotifyEventArgs(ClientStationEvent.ChatDisplayedUnread, null));
+                    Assert.False(state.StatusChatNotify);
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
         [Fact]
         public void AReceivedMessageIsRenderedThroughChatXsl()
         {

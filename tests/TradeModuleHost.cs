@@ -221,7 +221,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>An interface whose calls the given function answers; value types default to zero.</summary>
-        private sealed class Answering : RealProxy
+        internal sealed class Answering : RealProxy
         {
             private readonly Func<IMethodCallMessage, object> _answer;
 

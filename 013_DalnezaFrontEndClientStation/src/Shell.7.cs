@@ -129,7 +129,11 @@ namespace Dalneza.FrontEnd.ClientStation {
 
 				fi.hwnd = this.Handle;
 				fi.cbSize = Marshal.SizeOf(fi);
-				NativeMethods.FlashWindowEx(ref fi);
+				try {
+					NativeMethods.FlashWindowEx(ref fi);
+				} catch (TypeLoadException) {
+					// No taskbar flashing on this platform (no library or no such entry).
+				}
 			}
 		}
 
