@@ -82,6 +82,12 @@ namespace Dalneza.Tests
             Assert.True(host.Run(() => model.IsDebit));
             Assert.True(host.Run(() => model.NominalValue > 0));
 
+            // The margin of the legs together from the server (each leg's value times its margin rate, in the client's currency).
+            PriceModuleHost.WaitFor(() => !double.IsNaN(host.Run(() => model.MarginImpact)), "the order's margin");
+            var data = StandIn.Started.Value.Data;
+            double margin = new[] { 770011, 770005 }.Select(data.FindInstrument).Sum(i => data.Convert(2 * i.Price, i.Currency, "EUR") * data.MarginRate(i));
+            Assert.InRange(host.Run(() => model.MarginImpact), margin * 0.99, margin * 1.01);
+
             OrderAction placed = OrderAction.None;
             host.Run(() => model.OrderChanged += (s, e) => placed = e.Value);
             host.Run(() => model.ExecuteOrders());

@@ -52,6 +52,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgCheckMarginRequirement:
 					SendMargin(handle, body);
 					break;
+				case MessageTypes.msgCheckMarginReqMultiLegOrder:
+					SendMultiLegMargin(handle, body);
+					break;
 				case MessageTypes.msgPriceSubscribeEx:
 					HandlePriceFeed(handle, body);
 					break;

@@ -20,6 +20,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private readonly IFramework _framework;
         private readonly IServiceProviderExt _serviceProvider;
         private readonly MultiLegOrderTradeLogic _tradeLogic;
+        private readonly IMarginInfo _marginInfo;
+        private Func<int[], MarginInfoDataList> _readMargin = errors => null;
+        private double _marginImpact = double.NaN;
         private readonly List<IOrderLegModel> _legs = new List<IOrderLegModel>();
         private readonly Dictionary<TradeFeedField, double> _greeks = new Dictionary<TradeFeedField, double>();
         private IMultiLegOrdersProperties _moduleProperties;
@@ -31,6 +34,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _framework = framework;
             _serviceProvider = serviceProvider;
             _tradeLogic = new MultiLegOrderTradeLogic(serviceProvider, synchronizeObject);
+            _marginInfo = serviceProvider.GetService<IMarginInfo>();
             _tradeLogic.PropertyChanged += TradeLogic_PropertyChanged;
             _tradeLogic.ValidationResultChanged += TradeLogic_ValidationResultChanged;
             _tradeLogic.TradeFeedUpdate += TradeLogic_TradeFeedUpdate;
@@ -51,6 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 _legs.Clear();
                 _tradeLogic.Dispose();
+                _marginInfo.UnsubscribeAll(this);
             }
         }
 
@@ -339,11 +344,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
 
         /// <summary>
-        /// Margin comes with the order's validation from the server; no figure of its own here.
+        /// The margin the server asks for the order's legs together (NaN until it answers).
         /// </summary>
         public double MarginImpact
         {
-            get { return double.NaN; }
+            get { return _marginImpact; }
         }
 
         public string ClientDefaultCurrency
@@ -377,9 +382,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             get { return _tradeLogic.CanPlaceOrder && ValidationResult.Status != ValidationStatus.Error; }
         }
 
+        /// <summary>
+        /// Margin can be asked for once every leg has its option priced by the server.
+        /// </summary>
         public bool CanRefreshMarginManually
         {
-            get { return false; }
+            get { return _tradeLogic.AccountObject != null && _legs.Count > 1 && _legs.All(l => l.HasValidTradeState); }
         }
 
         public double GreeksDeltaMid { get { return Greek(TradeFeedField.Delta); } }
@@ -431,6 +439,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _tradeLogic.SetLegs(_legs.Cast<IOrderLegSubTradeLogic>().ToList());
             OnPropertyChanged("Legs");
             OnTotalsChanged();
+            RefreshMargin();
         }
 
         /// <summary>
@@ -453,11 +462,32 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
 
         /// <summary>
-        /// Sets the legs on the trade logic again, which validates the order anew.
+        /// Asks the server for the margin of the order's legs at market prices; the answer is read
+        /// back under the same request.
         /// </summary>
         public void RefreshMargin()
         {
-            UpdateLegs();
+            if (!CanRefreshMarginManually)
+                return;
+            Account account = _tradeLogic.AccountObject;
+            int linkId = _tradeLogic.LinkId;
+            BuySellType buySell = OrderBuySell;
+            double amount = OrderAmount;
+            var legs = _legs.Cast<IMarginCacheOrderLeg>().ToList();
+            _readMargin = errors => _marginInfo.GetMarginInfoMultiLeg(account.ClientId, linkId, account.AccountId, buySell, amount, 0, 0, legs, true, out errors[0], out errors[1]);
+            _marginInfo.RefreshMarginInformationMultiLeg(account.ClientId, linkId, account.AccountId, buySell, amount, 0, 0, legs, MarginInfo_Updated, true);
+        }
+
+        private void MarginInfo_Updated(object sender, MarginInfoEventArgs e)
+        {
+            var errors = new int[2];
+            MarginInfoDataList values = _readMargin(errors);
+            int error = OrderBuySell == BuySellType.Sell ? errors[0] : errors[1];
+            MarginInfoData margin = values == null || error != 0 ? null : values.Find(v => v.Field == MarginInfoType.TypeEquity);
+            _marginImpact = margin == null ? double.NaN : margin.Value;
+            OnPropertyChanged("MarginImpact");
+            if (error != 0)
+                MarginError.SafeInvoke(this, new EventArgs<RejectReason>((RejectReason)error));
         }
 
         #endregion
@@ -469,7 +499,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             switch (e.PropertyName)
             {
                 case TradeLogic.PropertyNameAccount: OnPropertyChanged("AccountId"); break;
-                case TradeLogic.PropertyNameAmount: OnPropertyChanged("OrderAmount"); break;
+                case TradeLogic.PropertyNameAmount:
+                    OnPropertyChanged("OrderAmount");
+                    RefreshMargin();
+                    break;
                 case TradeLogic.PropertyNameAmountFilled: OnPropertyChanged("OrderAmountFilled"); break;
                 case TradeLogic.PropertyNameOrderType: OnPropertyChanged("OrderType"); break;
                 case TradeLogic.PropertyNameOrderDuration: OnPropertyChanged("OrderDuration"); break;
@@ -539,6 +572,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 case OrderLegSubTradeLogicConsts.PropertyNameBuySell:
                     UpdateOpenClose();
                     OnTotalsChanged();
+                    RefreshMargin();
                     break;
                 case OrderLegSubTradeLogicConsts.PropertyNameCost:
                 case OrderLegSubTradeLogicConsts.PropertyNameRatio:

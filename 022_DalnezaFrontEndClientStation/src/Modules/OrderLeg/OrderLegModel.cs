@@ -14,9 +14,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
     /// One leg of a multi-leg order: an option instrument bought or sold in a ratio of the order's
     /// amount. The leg is a contract option trade logic in order mode, which sets the leg's
     /// instrument on its own trade object (so the server prices it) and makes the leg's order data
-    /// for the multi-leg order.
+    /// for the multi-leg order, and is a leg of the order's margin request.
     /// </summary>
-    public class OrderLegModel : NotifyPropertyChangedBase, IOrderLegModel
+    public class OrderLegModel : NotifyPropertyChangedBase, IOrderLegModel, IMarginCacheOrderLeg
     {
         private readonly ContractOptionsTradeLogic _tradeLogic;
         private readonly Dictionary<TradeFeedField, double> _greeks = new Dictionary<TradeFeedField, double>();
@@ -151,6 +151,29 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.OrderLeg
         {
             get { return _tradeLogic.Amount; }
             set { _tradeLogic.Amount = value; }
+        }
+
+        Instrument IMarginCacheOrderLeg.Instrument
+        {
+            get { return InstrumentData; }
+        }
+
+        /// <summary>
+        /// A listed option's terms: its put/call, expiry and strike.
+        /// </summary>
+        ContractParameters IMarginCacheOrderLeg.ContractParameters
+        {
+            get { return new ContractParameters(InstrumentData.ContractOptionTradeType, InstrumentData.ExpiryDate, InstrumentData.ContractOptionStrike, default(ExpirationCut), 0, 0, -1, default(ForexOptionStrategyTypes)); }
+        }
+
+        OpenCloseType IMarginCacheOrderLeg.OpenClose
+        {
+            get { return _buySell.OpenClose; }
+        }
+
+        BuySellType IMarginCacheOrderLeg.BuySell
+        {
+            get { return _buySell.BuySell; }
         }
 
         public bool HasValidTradeState
