@@ -8,6 +8,7 @@ using OrderData = Dalneza.Mits2.Server.OrderData;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Module;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.OrderLeg;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
@@ -94,16 +95,20 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => placed == OrderAction.New, "the order placed");
 
             Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, LastMultiLegOrder().Select(Leg).ToArray());
-            double price = host.Run(() => model.OrderPrice);
             host.Run(() => model.Dispose());
 
-            // Changed from the open orders (as their edit opens the ticket): its legs come back, the new amount goes to each.
+            // The open orders show it as one combination row over its legs.
             var orders = LastMultiLegOrder();
-            var done = new ManualResetEventSlim();
-            host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>().RefreshOrdersList(Account, (s, e) => done.Set()));
-            PriceModuleHost.WaitFor(() => done.IsSet, "the open orders");
-            var parameters = new ModuleParameters { Account = Account, Amount = 2, OrderPrice = price, LinkId = orders[0].LinkId };
-            orders.ForEach(o => parameters.OrderIds.Add(o.Id));
+            var openOrders = host.Open<OpenOrders>("Account.OpenOrders.List", Account, 0);
+            var grid = (OpenOrdersGridView)TradeModuleHost.Field(openOrders, "_orderGridView");
+            OpenOrdersLinkModelItem combination = null;
+            PriceModuleHost.WaitFor(() => (combination = host.Run(() => grid.OpenOrdersList.AllItemsAndLinkItems.OfType<OpenOrdersLinkModelItem>().FirstOrDefault(l => l.LinkId == orders[0].LinkId))) != null, "the combination in the open orders");
+
+            // Its edit opens this ticket with the link id and the row's id (as the open orders' ChangeOrder does):
+            // the legs come back, the new amount goes to each.
+            Assert.Equal(ModuleNames.MultiLegAddEditOrders, host.Run(() => ModuleNames.GetEditOrderModuleName(combination.OrderInfo)));
+            var parameters = new ModuleParameters { Account = Account, LinkId = combination.LinkId };
+            parameters.OrderIds.Add(combination.OrderId);
             IMultiLegOrdersModel change = Open(parameters);
             Assert.True(host.Run(() => change.IsEditing));
             Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, host.Run(() => change.Legs.Select(l => (l.BuySell.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + ((OrderLegModel)l).Amount + " " + l.InstrumentData.Symbol).ToArray()));

@@ -21,9 +21,9 @@ namespace Dalneza.Mits2.Communication
         MultilegOrderRequest = MultiLegOrder,
         OCO = 5,
         BO = 6,
-        CombinationOrder = 7,
-        LinkGuid = 8,
-        OrderLink = 9,
+        CombinationOrder = MultiLegOrder,
+        LinkGuid = MultiLegOrder,
+        OrderLink = MultiLegOrder,
         Synthetic = 10,
     }
 }

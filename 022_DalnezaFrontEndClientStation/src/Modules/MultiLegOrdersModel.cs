@@ -80,8 +80,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
 
         /// <summary>
-        /// A new order starts from the launch parameters; an order being changed (a link id with
-        /// its legs' order ids) gets its legs back from the open orders.
+        /// A new order starts from the launch parameters; an order being changed (its link id)
+        /// gets its legs back from the open orders.
         /// </summary>
         public void ModuleInitializeFromProperties(IMultiLegOrdersProperties properties)
         {
@@ -93,7 +93,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             OrderDuration = ValidOrderDurations.Contains(properties.OrderDuration) ? properties.OrderDuration : ValidOrderDurations.First();
             if (properties.LinkId != 0)
             {
-                LoadOrder(properties.LinkId, properties.LegOrderIds);
+                LoadOrder(properties.LinkId);
             }
             else if (properties.Instrument != null)
             {
@@ -105,10 +105,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
         }
 
-        private void LoadOrder(int linkId, IList<int> legOrderIds)
+        private void LoadOrder(int linkId)
         {
             var cache = _serviceProvider.GetService<IPositionsAndOrdersCache>();
-            var orders = legOrderIds.Select(id => cache.GetOrderInfo(id, AccountId)).Where(o => o != null).ToList();
+            var orders = (cache.GetOrderInfoList(AccountId, null, InstrumentTypes.None) ?? new OrderInfoList()).Where(o => o.LinkId == linkId).ToList();
             if (orders.Count == 0)
                 return;
             _tradeLogic.LinkId = linkId;
