@@ -95,6 +95,7 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => placed == OrderAction.New, "the order placed");
 
             Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, LastMultiLegOrder().Select(Leg).ToArray());
+            double price = host.Run(() => model.OrderPrice);
             host.Run(() => model.Dispose());
 
             // The open orders show it as one combination row over its legs.
@@ -102,15 +103,16 @@ namespace Dalneza.Tests
             var openOrders = host.Open<OpenOrders>("Account.OpenOrders.List", Account, 0);
             var grid = (OpenOrdersGridView)TradeModuleHost.Field(openOrders, "_orderGridView");
             OpenOrdersLinkModelItem combination = null;
-            PriceModuleHost.WaitFor(() => (combination = host.Run(() => grid.OpenOrdersList.AllItemsAndLinkItems.OfType<OpenOrdersLinkModelItem>().FirstOrDefault(l => l.LinkId == orders[0].LinkId))) != null, "the combination in the open orders");
+            PriceModuleHost.WaitFor(() => (combination = host.Run(() => grid.OpenOrdersList.AllItemsAndLinkItems.OfType<OpenOrdersLinkModelItem>().FirstOrDefault(l => l.LinkId == orders[0].LinkId && l.Amount == 2))) != null, "the combination in the open orders");
+            Assert.Equal(price, host.Run(() => combination.OrderPrice));
 
             // Its edit opens this ticket with the link id and the row's id (as the open orders' ChangeOrder does):
-            // the legs come back, the new amount goes to each.
+            // the legs and the price come back, the new amount goes to each.
             Assert.Equal(ModuleNames.MultiLegAddEditOrders, host.Run(() => ModuleNames.GetEditOrderModuleName(combination.OrderInfo)));
             var parameters = new ModuleParameters { Account = Account, LinkId = combination.LinkId };
             parameters.OrderIds.Add(combination.OrderId);
             IMultiLegOrdersModel change = Open(parameters);
-            Assert.True(host.Run(() => change.IsEditing));
+            Assert.True(host.Run(() => change.IsEditing && change.OrderPrice == price));
             Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, host.Run(() => change.Legs.Select(l => (l.BuySell.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + ((OrderLegModel)l).Amount + " " + l.InstrumentData.Symbol).ToArray()));
             host.Run(() => change.OrderAmount = 3);
             PriceModuleHost.WaitFor(() => host.Run(() => change.CanPlaceOrder), "the changed order");
@@ -130,6 +132,22 @@ namespace Dalneza.Tests
         private static string Leg(OrderData order)
         {
             return (order.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + order.Amount + " " + order.Instrument.Symbol;
+        }
+
+        [Fact]
+        public void AVerticalCallSpreadTakesTheSideOfItsHigherStrikeSoABoughtSpreadIsSoldAtANegativePriceADebit()
+        {
+            InstrumentData call180 = Option(770003), call190 = Option(770005);
+            IMultiLegOrdersModel model = Open();
+            IOrderLegModel buy = host.Run(() => model.AddLeg(call180));
+            IOrderLegModel sell = host.Run(() => model.AddLeg(call190));
+            host.Run(() => sell.SwitchBuySell());
+            PriceModuleHost.WaitFor(() => host.Run(() => model.OrderPrice < 0), "a negative price");
+
+            Assert.Equal(BuySellType.Sell, host.Run(() => model.OrderBuySell));
+            Assert.Equal(host.Run(() => sell.Bid.Value - buy.Ask.Value), host.Run(() => model.OrderBidPrice.Value), 6);
+            Assert.True(host.Run(() => model.IsDebit));
+            host.Run(() => model.Dispose());
         }
 
         [Fact]

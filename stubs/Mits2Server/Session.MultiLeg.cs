@@ -52,6 +52,7 @@ namespace Dalneza.Mits2.Server
 							placed.LinkId = order.LinkId;
 							Data.Place(placed);
 						}
+						KeepMultiLegOrder(order);
 					}
 					SendMultiLeg(handle, order, error == RejectReason.Accepted ? TradeMsgStates.OrderPlaced : TradeMsgStates.RequestPlaceRejected, error);
 					break;
@@ -61,6 +62,8 @@ namespace Dalneza.Mits2.Server
 					// A leg's request names its option, not its order (the leg's trade object makes it as a new order).
 					bool change = working.Count == legs.Count && legs.All(l => l.Amount > 0 && working.Any(o => o.Instrument.Symbol == l.Instrument))
 						&& legs.All(l => Data.Change(working.First(o => o.Instrument.Symbol == l.Instrument).Id, l.Amount, OrderPrice(l), l.PlaceOrderType));
+					if (change)
+						KeepMultiLegOrder(order);
 					SendMultiLeg(handle, order, change ? TradeMsgStates.OrderChanged : TradeMsgStates.RequestChangeRejected, change ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					break;
 
@@ -70,6 +73,11 @@ namespace Dalneza.Mits2.Server
 					SendMultiLeg(handle, order, cancelled.Count > 0 ? TradeMsgStates.OrderCanceled : TradeMsgStates.RequestCancelRejected, cancelled.Count > 0 ? RejectReason.Accepted : RejectReason.OrderNotFound);
 					break;
 			}
+		}
+
+		private void KeepMultiLegOrder(TradeData order)
+		{
+			Data.KeepMultiLegOrder(new OrderData { LinkId = order.LinkId, Account = order.Account, BuySell = order.BuySell, Amount = order.Amount, Price = order.Price });
 		}
 
 		private void SendMultiLeg(int handle, TradeData order, TradeMsgStates state, RejectReason error)

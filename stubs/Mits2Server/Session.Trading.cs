@@ -276,7 +276,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgOpenOrdersList, handle, reply);
 		}
 
-		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (none kept).</summary>
+		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (one row per multi-leg order).</summary>
 		private void SendMultiLegOrders(int handle, MsgStream body)
 		{
 			int clientId = body.ReadInt();
@@ -287,7 +287,10 @@ namespace Dalneza.Mits2.Server
 			reply.WriteUnicodeString(account);
 			reply.WriteBoolean(true);
 			reply.WriteBoolean(false);
-			new AdoTable("LinkID", 0, "OrderID", 0, "AccountID", "").WriteTo(reply);
+			var table = new AdoTable("LinkID", 0, "AccountID", "", "Amount", 0.0, "MultiLegBuySell", "", "Price", 0.0);
+			foreach (OrderData m in Data.MultiLegOrdersOf(EntityAccounts(account)))
+				table.Add("LinkID", m.LinkId, "AccountID", m.Account, "Amount", m.Amount, "MultiLegBuySell", m.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Price", m.Price);
+			table.WriteTo(reply);
 			Send(MessageTypes.msgMultiLegOpenOrders, handle, reply);
 		}
 

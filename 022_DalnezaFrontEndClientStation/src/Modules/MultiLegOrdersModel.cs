@@ -81,7 +81,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         /// <summary>
         /// A new order starts from the launch parameters; an order being changed (its link id)
-        /// gets its legs back from the open orders.
+        /// gets its legs, and its price, back from the open orders.
         /// </summary>
         public void ModuleInitializeFromProperties(IMultiLegOrdersProperties properties)
         {
@@ -112,7 +112,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             if (orders.Count == 0)
                 return;
             _tradeLogic.LinkId = linkId;
-            _tradeLogic.Original = new MultiLegOrderInfo(linkId, null, orders);
+            _tradeLogic.Original = cache.GetMultiLegOrderInfo(linkId, _tradeLogic.AccountObject.ClientId) ?? new MultiLegOrderInfo(linkId, null, orders);
             OrderAmount = orders.Min(o => o.Amount);
             foreach (OrderInfo order in orders)
             {
@@ -121,6 +121,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 leg.BuySell = sides.FirstOrDefault(t => t.OpenClose == order.OrderParameters.OpenClose) ?? sides.First();
                 AddLeg(leg, _framework.GetInstrument(order.Instrument, InstrumentTypes.All, InstrumentOptions.None), (int)Math.Round(order.Amount / OrderAmount));
             }
+            if (!double.IsNaN(_tradeLogic.Original.OrderPrice))
+                OrderPrice = _tradeLogic.Original.OrderPrice;
         }
 
         #endregion
