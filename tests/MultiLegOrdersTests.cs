@@ -8,6 +8,7 @@ using OrderData = Dalneza.Mits2.Server.OrderData;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Module;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.OrderLeg;
 using Dalneza.FrontEnd.Utils;
 using Dalneza.Mits2.Communication;
@@ -82,6 +83,12 @@ namespace Dalneza.Tests
             Assert.True(host.Run(() => model.IsDebit));
             Assert.True(host.Run(() => model.NominalValue > 0));
 
+            // The margin of the legs together from the server (each leg's value times its margin rate, in the client's currency).
+            PriceModuleHost.WaitFor(() => !double.IsNaN(host.Run(() => model.MarginImpact)), "the order's margin");
+            var data = StandIn.Started.Value.Data;
+            double margin = new[] { 770011, 770005 }.Select(data.FindInstrument).Sum(i => data.Convert(2 * i.Price, i.Currency, "EUR") * data.MarginRate(i));
+            Assert.InRange(host.Run(() => model.MarginImpact), margin * 0.99, margin * 1.01);
+
             OrderAction placed = OrderAction.None;
             host.Run(() => model.OrderChanged += (s, e) => placed = e.Value);
             host.Run(() => model.ExecuteOrders());
@@ -91,15 +98,21 @@ namespace Dalneza.Tests
             double price = host.Run(() => model.OrderPrice);
             host.Run(() => model.Dispose());
 
-            // Changed from the open orders (as their edit opens the ticket): its legs come back, the new amount goes to each.
+            // The open orders show it as one combination row over its legs.
             var orders = LastMultiLegOrder();
-            var done = new ManualResetEventSlim();
-            host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>().RefreshOrdersList(Account, (s, e) => done.Set()));
-            PriceModuleHost.WaitFor(() => done.IsSet, "the open orders");
-            var parameters = new ModuleParameters { Account = Account, Amount = 2, OrderPrice = price, LinkId = orders[0].LinkId };
-            orders.ForEach(o => parameters.OrderIds.Add(o.Id));
+            var openOrders = host.Open<OpenOrders>("Account.OpenOrders.List", Account, 0);
+            var grid = (OpenOrdersGridView)TradeModuleHost.Field(openOrders, "_orderGridView");
+            OpenOrdersLinkModelItem combination = null;
+            PriceModuleHost.WaitFor(() => (combination = host.Run(() => grid.OpenOrdersList.AllItemsAndLinkItems.OfType<OpenOrdersLinkModelItem>().FirstOrDefault(l => l.LinkId == orders[0].LinkId && l.Amount == 2))) != null, "the combination in the open orders");
+            Assert.Equal(price, host.Run(() => combination.OrderPrice));
+
+            // Its edit opens this ticket with the link id and the row's id (as the open orders' ChangeOrder does):
+            // the legs and the price come back, the new amount goes to each.
+            Assert.Equal(ModuleNames.MultiLegAddEditOrders, host.Run(() => ModuleNames.GetEditOrderModuleName(combination.OrderInfo)));
+            var parameters = new ModuleParameters { Account = Account, LinkId = combination.LinkId };
+            parameters.OrderIds.Add(combination.OrderId);
             IMultiLegOrdersModel change = Open(parameters);
-            Assert.True(host.Run(() => change.IsEditing));
+            Assert.True(host.Run(() => change.IsEditing && change.OrderPrice == price));
             Assert.Equal(new[] { "Buy 2 AAPL/19H27C190", "Sell 2 AAPL/15F27C190" }, host.Run(() => change.Legs.Select(l => (l.BuySell.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + ((OrderLegModel)l).Amount + " " + l.InstrumentData.Symbol).ToArray()));
             host.Run(() => change.OrderAmount = 3);
             PriceModuleHost.WaitFor(() => host.Run(() => change.CanPlaceOrder), "the changed order");
@@ -119,6 +132,22 @@ namespace Dalneza.Tests
         private static string Leg(OrderData order)
         {
             return (order.BuySell == BuySellType.Buy ? "Buy " : "Sell ") + order.Amount + " " + order.Instrument.Symbol;
+        }
+
+        [Fact]
+        public void AVerticalCallSpreadTakesTheSideOfItsHigherStrikeSoABoughtSpreadIsSoldAtANegativePriceADebit()
+        {
+            InstrumentData call180 = Option(770003), call190 = Option(770005);
+            IMultiLegOrdersModel model = Open();
+            IOrderLegModel buy = host.Run(() => model.AddLeg(call180));
+            IOrderLegModel sell = host.Run(() => model.AddLeg(call190));
+            host.Run(() => sell.SwitchBuySell());
+            PriceModuleHost.WaitFor(() => host.Run(() => model.OrderPrice < 0), "a negative price");
+
+            Assert.Equal(BuySellType.Sell, host.Run(() => model.OrderBuySell));
+            Assert.Equal(host.Run(() => sell.Bid.Value - buy.Ask.Value), host.Run(() => model.OrderBidPrice.Value), 6);
+            Assert.True(host.Run(() => model.IsDebit));
+            host.Run(() => model.Dispose());
         }
 
         [Fact]

@@ -52,6 +52,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgCheckMarginRequirement:
 					SendMargin(handle, body);
 					break;
+				case MessageTypes.msgCheckMarginReqMultiLegOrder:
+					SendMultiLegMargin(handle, body);
+					break;
 				case MessageTypes.msgPriceSubscribeEx:
 					HandlePriceFeed(handle, body);
 					break;
@@ -255,13 +258,14 @@ namespace Dalneza.Mits2.Server
 			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
 			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
 				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
-				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0);
+				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0, "LinkID", 0, "LinkType", 0);
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price);
+					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
+					"LinkID", o.LinkId, "LinkType", (int)(o.LinkId != 0 ? LinkType.MultiLegOrder : LinkType.None));
 			}
 			var reply = new MsgStream();
 			reply.WriteInt(clientId);
@@ -272,7 +276,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgOpenOrdersList, handle, reply);
 		}
 
-		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (none kept).</summary>
+		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (one row per multi-leg order).</summary>
 		private void SendMultiLegOrders(int handle, MsgStream body)
 		{
 			int clientId = body.ReadInt();
@@ -283,7 +287,10 @@ namespace Dalneza.Mits2.Server
 			reply.WriteUnicodeString(account);
 			reply.WriteBoolean(true);
 			reply.WriteBoolean(false);
-			new AdoTable("LinkID", 0, "OrderID", 0, "AccountID", "").WriteTo(reply);
+			var table = new AdoTable("LinkID", 0, "AccountID", "", "Amount", 0.0, "MultiLegBuySell", "", "Price", 0.0);
+			foreach (OrderData m in Data.MultiLegOrdersOf(EntityAccounts(account)))
+				table.Add("LinkID", m.LinkId, "AccountID", m.Account, "Amount", m.Amount, "MultiLegBuySell", m.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Price", m.Price);
+			table.WriteTo(reply);
 			Send(MessageTypes.msgMultiLegOpenOrders, handle, reply);
 		}
 
