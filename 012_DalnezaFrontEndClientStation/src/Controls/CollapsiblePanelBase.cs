@@ -62,12 +62,17 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         }
 
         /// <summary>
-        /// The header, plus the content's minimum height while expanded.
+        /// The header, plus the content's minimum height while expanded. Setting it sets the
+        /// content's minimum height and, like MinimumSize, grows an expanded panel to it.
         /// </summary>
         public override int MinimumHeight
         {
             get { return HeaderHeight + (_collapsed ? 0 : MinimumPanelHeight); }
-            set { MinimumPanelHeight = Math.Max(0, value - HeaderHeight); }
+            set
+            {
+                MinimumPanelHeight = Math.Max(0, value);
+                Height = Math.Max(Height, MinimumHeight);
+            }
         }
 
         /// <summary>
