@@ -1217,7 +1217,7 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 priceType = PriceType.Undefined;
             }
-            else if (_tradable)
+            else if (!_tradable)
             {
                 priceType = PriceType.Indicative;
             }

@@ -560,7 +560,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             {
                 line.Width -= buttonSize;
             }
-            _linkLabel.Bounds = line;
+            // The link takes the bottom margin too: Mono's LinkLabel draws no text in a box only Font.Height tall.
+            _linkLabel.Bounds = new Rectangle(line.X, line.Y, line.Width, line.Height + Margin2);
         }
 
         protected override void OnLayout(LayoutEventArgs levent)
