@@ -75,6 +75,7 @@ namespace Dalneza.Tests
             var shell = Proxy.Of<IShellMethods>(c =>
                 c.MethodName == "get_Instruments" ? handler
                 : c.MethodName == "get_ReadyToGetSetData" ? (object)true
+                : c.MethodName == "get_ClientTradePreferences" ? new ClientTradePreferences(default(TradeRegion), InstrumentTypes.AllInstruments)
                 : c.MethodName == "SetData" ? store[(string)c.Args[0]] = c.Args[1]
                 : c.MethodName == "GetData" ? (store.TryGetValue((string)c.Args[0], out object value) ? value : null)
                 : null);
@@ -112,6 +113,15 @@ namespace Dalneza.Tests
             explorer.Shell.Instruments.SaveFavorites();
             Assert.Equal(1, store["FavoriteFolderCount"]);
             Assert.StartsWith(ClientStation.Strings.InstrumentTreeNewFolder, (string)store["FavoriteFolder1"]);
+        }
+
+        [Fact]
+        public void TheInstrumentTreeHasNoUnnamedGroupOfForexSpotsCountedAsSwaps()
+        {
+            var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
+            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+
+            Assert.DoesNotContain("", Field<TreeView>(explorer, "treeViewInstrument").Nodes.Cast<TreeNode>().Select(n => n.Text.Trim()));
         }
 
         [Fact]

@@ -168,7 +168,9 @@ namespace Dalneza.Mits2.Communication
 		SyntheticForward = ForexForward,
 		BaseForwardBasket = ForexForward,
 		CashFutures = ForexForward,
-		ForexSwap = ForexMoveForward,
+		// A type of its own, neither spot, forward nor option (InstrumentData.GetInstrumentCategory,
+		// InstrumentBuilder's swap group): the one bit no other type uses.
+		ForexSwap = unchecked((int)0x80000000),
 		FxSwap = ForexMoveForward,
 		CurrencySwap = ForexMoveForward,
 		NonDeliverableFxSwap = ForexMoveForward,
