@@ -116,6 +116,25 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TheForexFilterButtonTakesTheForexCrossesOffTheSearch()
+        {
+            WeldaNor explorer = Open(new Dictionary<string, object>(), "usd");
+            var list = Field<ListView>(explorer, "lviSearch");
+            Assert.Equal(2, list.VirtualListSize);
+
+            ClientStation.Shell = explorer.Shell;   // the module tells the Shell its state changed
+            try
+            {
+                Field<ToolStripButton>(explorer, "tsbShowForex").PerformClick();
+            }
+            finally
+            {
+                ClientStation.Shell = null;
+            }
+            Assert.Equal(0, list.VirtualListSize);
+        }
+
+        [Fact]
         public void TheInstrumentTreeHasNoUnnamedGroupOfForexSpotsCountedAsSwaps()
         {
             var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");

@@ -297,6 +297,50 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ATileAskingBeforeQuickTradeOffersTheEnableLinkOnALivePrice()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(board, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
+            host.Run(() => tile.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "a price");
+
+            var ask = (Dalneza.FrontEnd.ClientStation.Controls.PriceControl)typeof(Tile).GetField("priceAsk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
+            Assert.Equal(PriceType.Tradable, host.Run(() => eurusd.PriceTypeAsk));
+            Assert.True(host.Run(() => ask.LinkLabelVisible));
+            Assert.Equal(ClientStation.Strings.LabelEnableQuickTrade, host.Run(() => ask.LinkLabelText));
+        }
+
+        [Fact]
+        public void APriceControlDrawsItsLinkText()
+        {
+            using (var form = new Form { ShowInTaskbar = false })
+            using (var control = new Dalneza.FrontEnd.ClientStation.Controls.PriceControl { Size = new System.Drawing.Size(90, 72), BackColor = System.Drawing.Color.White, PriceButtonVisible = false })
+            {
+                form.Controls.Add(control);
+                form.Show();
+                control.LinkLabelText = "Enable quick trade";
+                control.LinkLabelVisible = true;
+                control.LinkLabelTextColor = System.Drawing.Color.Black;
+                Control link = control.Controls[0];
+                using (var bitmap = new System.Drawing.Bitmap(link.Width, link.Height))
+                {
+                    Application.DoEvents();
+                    link.DrawToBitmap(bitmap, link.ClientRectangle);
+                    Assert.Contains(Enumerable.Range(0, link.Width).SelectMany(x => Enumerable.Range(0, link.Height).Select(y => bitmap.GetPixel(x, y))), c => c.A > 0 && c.R < 100);
+                }
+            }
+        }
+
+        [Fact]
+        public void ThePriceListsHeaderShowsItsAccountAndInstrumentRowWhole()
+        {
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            Func<string, Control> field = name => (Control)typeof(DalbeMex).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+            Assert.True(host.Run(() => field("panelAccountInstrument").Bottom <= field("pnlHeader").ClientSize.Height));
+        }
+
+        [Fact]
         public void AnInstrumentSelectorForSomeTypesFindsAForexCrossBySymbol()
         {
             // Selectors (tickets, alerts, the price header) search the cache with their module's types.
