@@ -512,6 +512,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             get { return Font.Height; }
         }
 
+        /// <summary>The link line is as tall as its label needs to draw its text (Mono draws none in less).</summary>
+        private int LinkLineHeight
+        {
+            get { return Math.Max(LineHeight, _linkLabel.PreferredHeight); }
+        }
+
         private bool HasLabelLine
         {
             get { return !String.IsNullOrEmpty(_label) || !String.IsNullOrEmpty(_infoText); }
@@ -537,7 +543,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                     return bounds;
                 }
                 int top = HasLabelLine ? LineHeight : 0;
-                int bottom = (String.IsNullOrEmpty(_footer) ? 0 : LineHeight) + (HasLinkLine ? LineHeight : 0);
+                int bottom = (String.IsNullOrEmpty(_footer) ? 0 : LineHeight) + (HasLinkLine ? LinkLineHeight : 0);
                 return new Rectangle(bounds.X, bounds.Y + top, bounds.Width, Math.Max(0, bounds.Height - top - bottom));
             }
         }
@@ -546,14 +552,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
             get
             {
-                int y = ClientRectangle.Bottom - Margin2 - LineHeight * (HasLinkLine ? 2 : 1);
+                int y = ClientRectangle.Bottom - Margin2 - LineHeight - (HasLinkLine ? LinkLineHeight : 0);
                 return new Rectangle(Margin2, y, ClientRectangle.Width - 2 * Margin2, LineHeight);
             }
         }
 
         private void LayoutChildren()
         {
-            Rectangle line = new Rectangle(Margin2, ClientRectangle.Bottom - Margin2 - LineHeight, ClientRectangle.Width - 2 * Margin2, LineHeight);
+            Rectangle line = new Rectangle(Margin2, ClientRectangle.Bottom - Margin2 - LinkLineHeight, ClientRectangle.Width - 2 * Margin2, LinkLineHeight);
             int buttonSize = LineHeight;
             _cancelButton.Bounds = new Rectangle(line.Right - buttonSize, line.Y, buttonSize, buttonSize);
             if (_cancelButton.Visible)
