@@ -1,16 +1,20 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels;
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Model;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
+using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 using Dalneza.Mits2.Communication.Clients.Enums;
 using Xunit;
@@ -36,9 +40,28 @@ namespace Dalneza.Tests
             return (ITradeTicketController)Field("_controller");
         }
 
-        private object Field(string name)
+        private object Field(string name, object owner = null)
         {
-            return typeof(WelriNor).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_ticket);
+            owner = owner ?? _ticket;
+            return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private void SelectTab(string view)
+        {
+            var tabs = (TabControl)Field("tabControlViews");
+            host.Run(() => tabs.SelectedTab = tabs.TabPages[view]);
+        }
+
+        /// <summary>The account's position amounts and order prices of the instrument, from the positions cache.</summary>
+        private double[] Cached(bool orders, string symbol, InstrumentTypes type)
+        {
+            bool done = false;
+            var cache = host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>());
+            CacheResult result = host.Run(() => orders ? cache.RefreshOrdersList(Account, (s, e) => done = true)
+                : cache.RefreshPositionsList(Account, (s, e) => done = true, new CacheLookAheadData { AccountId = Account }));
+            PriceModuleHost.WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache");
+            return host.Run(() => orders ? cache.GetOrderInfoList(Account, symbol, type).Select(o => o.Price).ToArray()
+                : cache.GetPositionInfoList(Account, symbol, type, out int error).Select(p => p.Amount).ToArray());
         }
 
         [Fact]
@@ -63,6 +86,83 @@ namespace Dalneza.Tests
             host.Run(() => tabs.SelectedTab = tabs.TabPages[TradeTicketViewConstants.OrderView]);
             Assert.Equal(TradeInterfaceType.Order, host.Run(() => controller.CurrentInstrumentTradeAdapter.CurrentTradeInterfaceType));
             Assert.Same(host.Run(() => controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic), host.Run(() => controller.OrderModel.PrimaryOrder.Item.Parent.TradeLogic));
+        }
+
+        /// <summary>A market buy opens the related-orders window only when "open related orders" is checked.</summary>
+        [Fact]
+        public void ATradeOpensTheRelatedOrdersWindowOnlyWhenAsked()
+        {
+            var spot = Open("EURUSD").SpotTradeModel;
+            var launched = new List<string>();
+            spot.ModuleLaunchRequired += (s, e) => launched.Add(e.ModuleName);
+            host.Run(() => spot.AmountValue = 10000);
+            foreach (bool asked in new[] { false, true })
+            {
+                double before = host.NetAmount(Account, "EURUSD");
+                host.Run(() => spot.OpenRelatedOrdersAfterTrade = asked);
+                PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
+                Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
+                PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 10000, "the position");
+            }
+            PriceModuleHost.WaitFor(() => launched.Count > 0, "the related orders window");
+            Assert.Single(launched);
+        }
+
+        /// <summary>The order tab places a limit buy below the market through the order model.</summary>
+        [Fact]
+        public void OrderTabPlacesALimitOrder()
+        {
+            var order = Open("EURUSD").OrderModel;
+            SelectTab(TradeTicketViewConstants.OrderView);
+            PriceModuleHost.WaitFor(() => host.Run(() => !double.IsNaN(order.DealerBid.Value)), "the order's price");
+            double price = Math.Round(host.Run(() => order.DealerBid.Value) - 0.01, 4);
+            host.Run(() =>
+            {
+                order.SetPrimaryOrderType(OrderType.Limit, true);
+                order.PrimaryOrder.SetAmount(10000, AmountInputFormat.Plain);
+                order.PrimaryOrder.SetPrice(price, true);
+            });
+            PriceModuleHost.WaitFor(() => host.Run(() => order.CanPlaceOrder), "a valid order");
+            host.Run(() => order.ProcessEditOrder());
+            PriceModuleHost.WaitFor(() => Cached(true, "EURUSD", InstrumentTypes.ForexSpot).Contains(price), "the order");
+        }
+
+        /// <summary>A share opens on the stock adapter's order tab; its spot tab buys at market.</summary>
+        [Fact]
+        public void AStockIsBoughtAtMarketFromTheSpotTab()
+        {
+            var controller = Open("EURUSD");
+            InstrumentData aapl = host.Run(() => host.Shell.Instruments.GetInstrument(211, InstrumentTypes.Shares));
+            host.Run(() => _ticket.SelectInstrument(aapl, true));
+            Assert.IsType<StockTradeAdapter>(controller.CurrentInstrumentTradeAdapter);
+            Assert.Equal(TradeInterfaceType.Order, host.Run(() => controller.CurrentInstrumentTradeAdapter.CurrentTradeInterfaceType));
+            SelectTab(TradeTicketViewConstants.SpotTradeView);
+            var spot = controller.SpotTradeModel;
+            host.Run(() => spot.AmountValue = 10);
+            double before = Cached(false, aapl.Symbol, InstrumentTypes.Shares).Sum();
+            PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
+            Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
+            PriceModuleHost.WaitFor(() => Cached(false, aapl.Symbol, InstrumentTypes.Shares).Sum() == before + 10, "the position");
+        }
+
+        /// <summary>
+        /// Trading safety asks to enable a quick trade first: the price button shows the enable link
+        /// as tall as its text needs (Mono draws no text in less), and the link enables the buy.
+        /// </summary>
+        [Fact]
+        public void ThePriceButtonsEnableLinkShowsAndEnablesTheQuickTrade()
+        {
+            var controller = Open("EURUSD");
+            var spot = controller.SpotTradeModel;
+            host.Run(() => spot.AmountValue = 10000);
+            host.Run(() => controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic.TradingSafetySettings = TradingSafetyFlags.EnableQuickTrade);
+            var ask = (PriceControl)Field("priceAsk", Field("panelPriceButtons", Field("_spotTradeViewControl")));
+            var link = (LinkLabel)Field("_linkLabel", ask);
+            PriceModuleHost.WaitFor(() => host.Run(() => link.Visible), "the enable link");
+            Assert.True(host.Run(() => link.Height >= link.PreferredHeight));
+            Assert.False(host.Run(() => spot.CanQuickTrade(BuySellType.Buy)));
+            host.Run(() => PriceModuleHost.Call(Field("panelPriceButtons", Field("_spotTradeViewControl")), "PriceLinkLabelClicked", ask, EventArgs.Empty));
+            PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "the quick trade enabled");
         }
 
         /// <summary>A mandatory strategy parameter left out refuses the order with the validator's message; given, it passes.</summary>

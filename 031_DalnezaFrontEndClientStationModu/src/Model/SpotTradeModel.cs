@@ -1515,8 +1515,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         private void TryLaunchRelatedOrdersModule(TradeActionCompletedEventArgs e)
         {
             // Only completed actions carrying an order id above zero and an instrument, on an
-            // interface that allows it, can launch the related orders module.
-            if(e.OrderId > 0 && e.Instrument != null && TradeInterface.CanLaunchExternalRelatedOrders)
+            // interface that allows it, can launch the related orders module, when the user asks for it.
+            if(OpenRelatedOrdersAfterTrade && e.OrderId > 0 && e.Instrument != null && TradeInterface.CanLaunchExternalRelatedOrders)
             {
                 var client = ClientInformation.GetClient(e.Account);
 

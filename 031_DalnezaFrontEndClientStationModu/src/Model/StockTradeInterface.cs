@@ -1,3 +1,6 @@
+using System;
+using System.ComponentModel;
+using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 
@@ -82,6 +85,58 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         #endregion Properties
 
         #region Methods
+
+        /// <summary>
+        /// Creates the StockTradeLogic before the base initialisation, which works with TradeLogic,
+        /// and forwards its trade object's and its own events.
+        /// </summary>
+        public override void Initialize(ITradeLogicFactory tradeLogicFactory, TradeInterfaceType tradeInterfaceType, IShell shell, IServiceProviderExt serviceProvider, ISynchronizeInvoke synchronize)
+        {
+            if (tradeLogicFactory == null)
+                throw new ArgumentNullException("tradeLogicFactory");
+
+            TradeLogic = tradeLogicFactory.CreateStockTradeLogic(serviceProvider, synchronize);
+            base.Initialize(tradeLogicFactory, tradeInterfaceType, shell, serviceProvider, synchronize);
+            _typedTradeLogic = TradeLogic as StockTradeLogic;
+            if (_typedTradeLogic == null)
+                throw new ArgumentException("TradeLogic is null or unexpected type");
+
+            if (_typedTradeLogic.TradeObject != null)
+            {
+                _typedTradeLogic.TradeObject.OrderCanceled += TradeObjectOrderCanceled;
+                _typedTradeLogic.TradeObject.OrderPlaced += TradeObjectOrderPlaced;
+            }
+            _typedTradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
+            _typedTradeLogic.TradeStateUpdated += TradeLogicTradeStateUpdated;
+            _typedTradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
+            _typedTradeLogic.ApproveOrderTrade += TradeLogicApproveOrderTrade;
+            _typedTradeLogic.ShowPreTradeDisclaimer += TradeLogicShowPreTradeDisclaimer;
+            _typedTradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
+            _typedTradeLogic.UserMessage += TradeLogicUserMessage;
+            _typedTradeLogic.ValidationResultChanged += TradeLogicValidationResultChanged;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            if (_typedTradeLogic == null)
+                return;
+            if (_typedTradeLogic.TradeObject != null)
+            {
+                _typedTradeLogic.TradeObject.OrderCanceled -= TradeObjectOrderCanceled;
+                _typedTradeLogic.TradeObject.OrderPlaced -= TradeObjectOrderPlaced;
+            }
+            _typedTradeLogic.TradeDataUpdated -= TradeLogicTradeDataUpdated;
+            _typedTradeLogic.TradeStateUpdated -= TradeLogicTradeStateUpdated;
+            _typedTradeLogic.PropertyChanged -= TradeLogicOnPropertyChanged;
+            _typedTradeLogic.ApproveOrderTrade -= TradeLogicApproveOrderTrade;
+            _typedTradeLogic.ShowPreTradeDisclaimer -= TradeLogicShowPreTradeDisclaimer;
+            _typedTradeLogic.TradeFeedUpdate -= TradeLogicTradeFeedUpdate;
+            _typedTradeLogic.UserMessage -= TradeLogicUserMessage;
+            _typedTradeLogic.ValidationResultChanged -= TradeLogicValidationResultChanged;
+            _typedTradeLogic.Dispose();
+            _typedTradeLogic = null;
+        }
 
         /// <summary>
         /// Requests new transaction with currently displayed price.

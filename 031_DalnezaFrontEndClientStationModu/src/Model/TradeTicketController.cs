@@ -98,6 +98,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         {
             if (instrumentType == InstrumentTypes.None)
                 return _noInstrumentAdapter;
+            // A share is the stock adapter's (the CFD adapter's Equity names the same type bit).
+            if ((instrumentType & InstrumentTypes.Stock) != 0)
+                return _adapters.OfType<StockTradeAdapter>().FirstOrDefault() ?? CreateAdapter<StockTradeAdapter>();
 
             var adapter = _adapters.FirstOrDefault(a => (a.BasicInstrumentTypesSupported & instrumentType) != 0
                 || (a is ForexTradeAdapter && (instrumentType & (InstrumentTypes.Forex | InstrumentTypes.ForexOption)) != 0));
@@ -114,8 +117,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 return CreateAdapter<FuturesTradeAdapter>();
             if ((instrumentType & (InstrumentTypes.Cfd | InstrumentTypes.Equity | InstrumentTypes.Cash)) != 0)
                 return CreateAdapter<CfdTradeAdapter>();
-            if ((instrumentType & InstrumentTypes.Stock) != 0)
-                return CreateAdapter<StockTradeAdapter>();
             return _noInstrumentAdapter;
         }
 
