@@ -165,6 +165,29 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "the quick trade enabled");
         }
 
+        /// <summary>
+        /// The margin panel, opened, shows the margin a buy of the amount would add (from the stand-in's
+        /// margin check); after the buy, with a new amount, its net free balance has fallen by about that margin.
+        /// </summary>
+        [Fact]
+        public void TheMarginPanelShowsTheTradesMarginAndUpdatesAfterABuy()
+        {
+            var spot = Open("EURUSD").SpotTradeModel;
+            var panel = Field("panelMargin", Field("_spotTradeViewControl"));
+            var margin = (IMarginModel)Field("_model", panel);
+            host.Run(() => spot.AmountValue = 10000);
+            PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
+            double before = host.NetAmount(Account, "EURUSD");
+            host.Run(() => ((CollapsiblePanel)Field("panelContent", panel)).Collapsed = false);
+            PriceModuleHost.WaitFor(() => host.Run(() => margin.IsMarginInfoAvailable), "the margin");
+            double buyMargin = host.Run(() => margin.InitialMarginChangeBuy), free = host.Run(() => margin.InitialNetFreeBalance);
+            Assert.True(buyMargin > 0);
+            Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
+            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 10000, "the position");
+            host.Run(() => spot.AmountValue = 20000);
+            PriceModuleHost.WaitFor(() => host.Run(() => margin.InitialNetFreeBalance) < free - buyMargin / 2, "the free balance after the buy");
+        }
+
         /// <summary>A mandatory strategy parameter left out refuses the order with the validator's message; given, it passes.</summary>
         [Fact]
         public void AlgorithmicOrderRefusesAMissingMandatoryParameter()

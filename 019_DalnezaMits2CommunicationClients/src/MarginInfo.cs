@@ -827,7 +827,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 bool b1 = ClientId == other.ClientId &&
                            Account == other.Account &&
                            Instrument == other.Instrument &&
-                           Contract == other.Contract &&
+                           Equals(Contract, other.Contract) &&
                            BuySell == other.BuySell &&
                            Amount == other.Amount &&
                            ((MarketPrices && other.MarketPrices) || (BidPrice == other.BidPrice && AskPrice == other.AskPrice)) &&

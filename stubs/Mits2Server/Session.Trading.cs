@@ -363,6 +363,7 @@ namespace Dalneza.Mits2.Server
 			body.SkipBytes(body.ReadByte());
 			var keys = new int[body.ReadByte()];
 			body.ReadIntArray(keys, keys.Length);
+			keys = MarginFields(keys);
 
 			var reply = new MsgStream();
 			reply.WriteInt(requestId);
@@ -387,6 +388,8 @@ namespace Dalneza.Mits2.Server
 					case 0x0800: reply.WriteDouble(free); break;                       // InitialNetFreeBalance
 					case 0x020000: case 0x040000: reply.WriteDouble(free - impact); break;   // ...AfterBuy, ...AfterSell
 					case 0x800000: case 0x1000000: reply.WriteDouble(b.Margin); break;     // Initial/MaintenanceCurrentMarginRequired
+					case 0x2000000: reply.WriteDouble(MarginAfter(account, instrument, Math.Abs(amount), currency, b.Margin)); break;
+					case 0x8000000: reply.WriteDouble(MarginAfter(account, instrument, -Math.Abs(amount), currency, b.Margin)); break;
 					default: reply.WriteDouble(impact); break;                          // buy and sell impact
 				}
 			}
