@@ -172,18 +172,18 @@ namespace Dalneza.Tests
         [Fact]
         public void TheMarginPanelShowsTheTradesMarginAndUpdatesAfterABuy()
         {
-            var spot = Open("EURUSD").SpotTradeModel;
+            var spot = Open("USDJPY").SpotTradeModel;
             var panel = Field("panelMargin", Field("_spotTradeViewControl"));
             var margin = (IMarginModel)Field("_model", panel);
             host.Run(() => spot.AmountValue = 10000);
             PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
-            double before = host.NetAmount(Account, "EURUSD");
+            double before = host.NetAmount(Account, "USDJPY");
             host.Run(() => ((CollapsiblePanel)Field("panelContent", panel)).Collapsed = false);
             PriceModuleHost.WaitFor(() => host.Run(() => margin.IsMarginInfoAvailable), "the margin");
             double buyMargin = host.Run(() => margin.InitialMarginChangeBuy), free = host.Run(() => margin.InitialNetFreeBalance);
             Assert.True(buyMargin > 0);
             Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
-            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 10000, "the position");
+            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "USDJPY") == before + 10000, "the position");
             host.Run(() => spot.AmountValue = 20000);
             PriceModuleHost.WaitFor(() => host.Run(() => margin.InitialNetFreeBalance) < free - buyMargin / 2, "the free balance after the buy");
         }
