@@ -566,8 +566,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             {
                 line.Width -= buttonSize;
             }
-            // The link takes the bottom margin too: Mono's LinkLabel draws no text in a box only Font.Height tall.
-            _linkLabel.Bounds = new Rectangle(line.X, line.Y, line.Width, line.Height + Margin2);
+            _linkLabel.Bounds = line;
         }
 
         protected override void OnLayout(LayoutEventArgs levent)
