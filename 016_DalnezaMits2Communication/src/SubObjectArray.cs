@@ -117,7 +117,8 @@ namespace Dalneza.Mits2.Communication
 			{
 				//All treatmessage calls must be fished before we remove
 				//them. Othewise we get NullSubObject exception
-				if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted)
+				//(not waited for on the sync thread itself, where the call is the one running: as .NET's EndInvoke, not Mono's, which waits for ever)
+				if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted && synchronizingObject.InvokeRequired)
 				{
 					synchronizingObject.EndInvoke(subObject.AsyncResult);
 				}

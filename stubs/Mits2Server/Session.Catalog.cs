@@ -54,6 +54,7 @@ namespace Dalneza.Mits2.Server
 			customize.WriteInt(0);                          // MiFID configuration
 			customize.WriteInt((int)ServerData.ParseTypes((string)client.Attribute("LegalInstruments")));
 			customize.WriteUnicodeString((string)Data.Root.Elements("PriceAlerts").Attributes("ManagementService").FirstOrDefault() ?? "");   // price alerter server (Session.Alerts.cs)
+			customize.WriteBoolean((bool?)partner.Attribute("EmailNotifications") ?? false);   // the client's PartnerInfo.EmailNotificationsEnabled
 			Send(MessageTypes.msgAppCustomizeData, 0, customize);
 
 			SendTradableBitmasks(true, true);
