@@ -10,6 +10,7 @@ using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.ManagementService;
@@ -185,6 +186,73 @@ namespace Dalneza.Tests
                     Assert.False((bool)typeof(TMSettingsDialog).GetMethod("ValidateControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null));
                 }
             }
+        }
+    }
+
+    /// <summary>TradeMaker (part 003) hosted as the Shell hosts it: orders placed from an idea's order panel, and its settings entry.</summary>
+    [Collection(StandIn.Collection)]
+    public class TradeMakerPanelTests : IClassFixture<TradeModuleHost>
+    {
+        private readonly TradeModuleHost host;
+
+        public TradeMakerPanelTests(TradeModuleHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>The shell with the TradeMaker disclaimer accepted by the user (the dialog's page needs a browser engine).</summary>
+        private sealed class DisclaimerAccepted : RealProxy
+        {
+            private readonly object _inner;
+
+            public DisclaimerAccepted(Type type, object inner) : base(type) { _inner = inner; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "IsTradeMakerDisclaimerAccepted" ? true
+                    : call.MethodName == "get_Settings" ? new DisclaimerAccepted(typeof(ISettings), ((IShell)_inner).Settings).GetTransparentProxy()
+                    : call.MethodBase.Invoke(_inner, call.Args);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private static object Field(object panel, string name)
+        {
+            return typeof(OrderPanelBase).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+        }
+
+        private static void Call(object panel, string handler)
+        {
+            typeof(OrderPanelBase).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void AnOrderPlacedFromTheForexIdeasPanelIsInTheOpenOrders()
+        {
+            int[] before = host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Select(o => o.OrderId).ToArray();
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            var forex = (OrderPanelBase)TradeModuleHost.Field(module, "fopForex");
+            OrderTradeLogic logic = null;
+            // The newest idea (EURUSD) is selected first; its entry, target and stop fill the forex panel alone.
+            TradeModuleHost.WaitFor(() => (logic = host.Run(() => (OrderTradeLogic)Field(forex, "_orderTradeLogic"))) != null && host.Run(() => logic.TradeLogic.IsTradeDataValid), "the idea's orders");
+            TradeIdea idea = host.Run(() => (TradeIdea)Field(forex, "_selectedTradeIdea"));
+            Assert.Equal("EURUSD", idea.Instrument.Symbol);
+            Assert.False(host.Run(() => ((Control)TradeModuleHost.Field(module, "copCFD")).Visible));
+
+            host.Run(() =>
+            {
+                typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(forex, new DisclaimerAccepted(typeof(IShell), module.Shell).GetTransparentProxy());
+                var amount = (AmountSelector)Field(forex, "amount");
+                amount.Amount = 10000;
+                typeof(AmountSelector).GetMethod("OnAmountSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(amount, null);   // as the user's entry raises it
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExecuteOrders), "the place button");
+            host.Run(() => Call(forex, "btnPlaceOrders_Click"));
+
+            // Target and stop stay open whether or not the entry has filled yet.
+            Func<double, bool> open = price => host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Any(o => !before.Contains(o.OrderId) && o.BuySell == BuySellType.Sell && o.Price == price && o.Amount == 10000);
+            TradeModuleHost.WaitFor(() => open(idea.LimitPrice) && open(idea.StopPrice), "the idea's target and stop in the open orders");
         }
     }
 }
