@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Resources;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
@@ -253,6 +254,16 @@ namespace Dalneza.Tests
             // Target and stop stay open whether or not the entry has filled yet.
             Func<double, bool> open = price => host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Any(o => !before.Contains(o.OrderId) && o.BuySell == BuySellType.Sell && o.Price == price && o.Amount == 10000);
             TradeModuleHost.WaitFor(() => open(idea.LimitPrice) && open(idea.StopPrice), "the idea's target and stop in the open orders");
+        }
+
+        [Fact]
+        public void TheSettingsMenuOffersTheTradeMakerSettingsWhenThePartnerHasEmailNotifications()
+        {
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            var menu = new ContextMenuStrip();
+            host.Run(() => typeof(TradeMaker).GetMethod("ModuleBuildContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, menu }));
+            string caption = new ResourceManager("Dalneza.FrontEnd.ClientStation.Modules.Strings", typeof(TradeMaker).Assembly).GetString("CaptionTradeMakerSettings");
+            Assert.Contains(menu.Items.OfType<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripItem>()), i => i.Text == caption);
         }
     }
 }
