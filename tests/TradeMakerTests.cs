@@ -15,6 +15,7 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.ManagementService;
+using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Services.TradeMaker;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -201,19 +202,24 @@ namespace Dalneza.Tests
             this.host = host;
         }
 
-        /// <summary>The shell with the TradeMaker disclaimer accepted by the user (the dialog's page needs a browser engine).</summary>
-        private sealed class DisclaimerAccepted : RealProxy
+        /// <summary>
+        /// The host's shell with some answers given: the TradeMaker disclaimer accepted by the user (its page needs a
+        /// browser engine), and the named services and settings.
+        /// </summary>
+        private sealed class Answers : RealProxy
         {
             private readonly object _inner;
+            private readonly Func<IMethodCallMessage, object> _answer;
 
-            public DisclaimerAccepted(Type type, object inner) : base(type) { _inner = inner; }
+            public Answers(Type type, object inner, Func<IMethodCallMessage, object> answer) : base(type) { _inner = inner; _answer = answer; }
 
             public override IMessage Invoke(IMessage msg)
             {
                 var call = (IMethodCallMessage)msg;
                 object result = call.MethodName == "IsTradeMakerDisclaimerAccepted" ? true
-                    : call.MethodName == "get_Settings" ? new DisclaimerAccepted(typeof(ISettings), ((IShell)_inner).Settings).GetTransparentProxy()
-                    : call.MethodBase.Invoke(_inner, call.Args);
+                    : call.MethodName == "get_Settings" ? new Answers(typeof(ISettings), ((IShell)_inner).Settings, _answer).GetTransparentProxy()
+                    : call.MethodName == "get_Services" ? new Answers(typeof(IClientStationServices), ((IShell)_inner).Services, _answer).GetTransparentProxy()
+                    : _answer(call) ?? call.MethodBase.Invoke(_inner, call.Args);
                 return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
@@ -243,7 +249,7 @@ namespace Dalneza.Tests
 
             host.Run(() =>
             {
-                typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(forex, new DisclaimerAccepted(typeof(IShell), module.Shell).GetTransparentProxy());
+                typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(forex, new Answers(typeof(IShell), module.Shell, call => null).GetTransparentProxy());
                 var amount = (AmountSelector)Field(forex, "amount");
                 amount.Amount = 10000;
                 typeof(AmountSelector).GetMethod("OnAmountSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(amount, null);   // as the user's entry raises it
@@ -264,6 +270,24 @@ namespace Dalneza.Tests
             host.Run(() => typeof(TradeMaker).GetMethod("ModuleBuildContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, menu }));
             string caption = new ResourceManager("Dalneza.FrontEnd.ClientStation.Modules.Strings", typeof(TradeMaker).Assembly).GetString("CaptionTradeMakerSettings");
             Assert.Contains(menu.Items.OfType<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripItem>()), i => i.Text == caption);
+        }
+
+        [Fact]
+        public void ThePriceListsInstrumentAlertsAreTheTradeIdeasOfTheAlertProvider()
+        {
+            var alerts = new AlertService();
+            var shell = (IShell)new Answers(typeof(IShell), host.Shell, call =>
+                call.MethodName == "IsFeatureEnabled" || call.MethodName == "get_IsTradeMakerAdvertisingEnabled" ? true
+                : call.MethodName == "GetService" && call.MethodBase.GetGenericArguments()[0] == typeof(AlertService) ? alerts : null).GetTransparentProxy();
+            // The provider as the Shell starts it from its module row.
+            var provider = (IClientStationService)Activator.CreateInstance(typeof(TradeMaker).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Services.TradeMakerAlertProvider"), true);
+            host.Run(() => provider.Initialize(shell));
+            TradeModuleHost.WaitFor(() => host.Run(() => alerts.GetAlerts(AlertType.RecommendationSent, null, true, null).Count() == 3), "the open ideas as alerts");
+
+            IInstrumentStateProvider state = alerts.GetStateProvider(AlertType.InstrumentGroup);
+            Assert.Same(provider, state);
+            InstrumentData usdjpy = host.Run(() => host.Shell.Instruments.GetInstrument(new Instrument("USDJPY", InstrumentTypes.ForexSpot, false)));
+            Assert.True(host.Run(() => state.GetInstrumentState(usdjpy, out int icon, out string text)));
         }
     }
 }

@@ -11,8 +11,8 @@ namespace Dalneza.FrontEnd.ClientStation.Services
         // Further members the callers use.
         News = News2Alert,
         TradeMaker = TradeMakerAlert,
-        Instrument = 2,
-        InstrumentGroup = 3,
-        RecommendationSent = 4,
+        Instrument = TradeMakerAlert,
+        InstrumentGroup = TradeMakerAlert,
+        RecommendationSent = TradeMakerAlert,
     }
 }
