@@ -247,8 +247,16 @@ namespace Dalneza.Tests
             Assert.Equal("EURUSD", idea.Instrument.Symbol);
             Assert.False(host.Run(() => ((Control)TradeModuleHost.Field(module, "copCFD")).Visible));
 
+            // The user moves the suggested prices a percent below the market, so the stand-in's moving price fills none of them.
+            double entry = host.Run(() => Math.Round(logic.TradeLogic.DealerBidPrice * 0.99, 5)), target = Math.Round(entry + 0.01, 5), stop = Math.Round(entry - 0.005, 5);
+            var prices = new[] { Tuple.Create(logic.OrderPrimary, entry), Tuple.Create(logic.OrderSecondaryTakeProfit, target), Tuple.Create(logic.OrderSecondaryStopLoss, stop) };
             host.Run(() =>
             {
+                foreach (var price in prices)
+                {
+                    price.Item1.IsPriceSetByUser = true;
+                    price.Item1.Price = price.Item2;
+                }
                 typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(forex, new Answers(typeof(IShell), module.Shell, call => null).GetTransparentProxy());
                 var amount = (AmountSelector)Field(forex, "amount");
                 amount.Amount = 10000;
@@ -257,9 +265,8 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExecuteOrders), "the place button");
             host.Run(() => Call(forex, "btnPlaceOrders_Click"));
 
-            // Target and stop stay open whether or not the entry has filled yet.
-            Func<double, bool> open = price => host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Any(o => !before.Contains(o.OrderId) && o.BuySell == BuySellType.Sell && o.Price == price && o.Amount == 10000);
-            TradeModuleHost.WaitFor(() => open(idea.LimitPrice) && open(idea.StopPrice), "the idea's target and stop in the open orders");
+            Func<BuySellType, double, bool> open = (side, price) => host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Any(o => !before.Contains(o.OrderId) && o.BuySell == side && o.Price == price && o.Amount == 10000);
+            TradeModuleHost.WaitFor(() => open(BuySellType.Buy, entry) && open(BuySellType.Sell, target) && open(BuySellType.Sell, stop), "the idea's entry, target and stop in the open orders");
         }
 
         [Fact]
