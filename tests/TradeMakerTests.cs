@@ -5,14 +5,17 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Resources;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.ManagementService;
+using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Services.TradeMaker;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
@@ -185,6 +188,113 @@ namespace Dalneza.Tests
                     Assert.False((bool)typeof(TMSettingsDialog).GetMethod("ValidateControls", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null));
                 }
             }
+        }
+    }
+
+    /// <summary>TradeMaker (part 003) hosted as the Shell hosts it: orders placed from an idea's order panel, and its settings entry.</summary>
+    [Collection(StandIn.Collection)]
+    public class TradeMakerPanelTests : IClassFixture<TradeModuleHost>
+    {
+        private readonly TradeModuleHost host;
+
+        public TradeMakerPanelTests(TradeModuleHost host)
+        {
+            this.host = host;
+        }
+
+        /// <summary>
+        /// The host's shell with some answers given: the TradeMaker disclaimer accepted by the user (its page needs a
+        /// browser engine), and the named services and settings.
+        /// </summary>
+        private sealed class Answers : RealProxy
+        {
+            private readonly object _inner;
+            private readonly Func<IMethodCallMessage, object> _answer;
+
+            public Answers(Type type, object inner, Func<IMethodCallMessage, object> answer) : base(type) { _inner = inner; _answer = answer; }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                object result = call.MethodName == "IsTradeMakerDisclaimerAccepted" ? true
+                    : call.MethodName == "get_Settings" ? new Answers(typeof(ISettings), ((IShell)_inner).Settings, _answer).GetTransparentProxy()
+                    : call.MethodName == "get_Services" ? new Answers(typeof(IClientStationServices), ((IShell)_inner).Services, _answer).GetTransparentProxy()
+                    : _answer(call) ?? call.MethodBase.Invoke(_inner, call.Args);
+                return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        private static object Field(object panel, string name)
+        {
+            return typeof(OrderPanelBase).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+        }
+
+        private static void Call(object panel, string handler)
+        {
+            typeof(OrderPanelBase).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, EventArgs.Empty });
+        }
+
+        [Fact]
+        public void AnOrderPlacedFromTheForexIdeasPanelIsInTheOpenOrders()
+        {
+            int[] before = host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Select(o => o.OrderId).ToArray();
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            var forex = (OrderPanelBase)TradeModuleHost.Field(module, "fopForex");
+            OrderTradeLogic logic = null;
+            // The newest idea (EURUSD) is selected first; its entry, target and stop fill the forex panel alone.
+            TradeModuleHost.WaitFor(() => (logic = host.Run(() => (OrderTradeLogic)Field(forex, "_orderTradeLogic"))) != null && host.Run(() => logic.TradeLogic.IsTradeDataValid), "the idea's orders");
+            TradeIdea idea = host.Run(() => (TradeIdea)Field(forex, "_selectedTradeIdea"));
+            Assert.Equal("EURUSD", idea.Instrument.Symbol);
+            Assert.False(host.Run(() => ((Control)TradeModuleHost.Field(module, "copCFD")).Visible));
+
+            // The user moves the suggested prices a percent below the market, so the stand-in's moving price fills none of them.
+            double entry = host.Run(() => Math.Round(logic.TradeLogic.DealerBidPrice * 0.99, 5)), target = Math.Round(entry + 0.01, 5), stop = Math.Round(entry - 0.005, 5);
+            var prices = new[] { Tuple.Create(logic.OrderPrimary, entry), Tuple.Create(logic.OrderSecondaryTakeProfit, target), Tuple.Create(logic.OrderSecondaryStopLoss, stop) };
+            host.Run(() =>
+            {
+                foreach (var price in prices)
+                {
+                    price.Item1.IsPriceSetByUser = true;
+                    price.Item1.Price = price.Item2;
+                }
+                typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(forex, new Answers(typeof(IShell), module.Shell, call => null).GetTransparentProxy());
+                var amount = (AmountSelector)Field(forex, "amount");
+                amount.Amount = 10000;
+                typeof(AmountSelector).GetMethod("OnAmountSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(amount, null);   // as the user's entry raises it
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExecuteOrders), "the place button");
+            host.Run(() => Call(forex, "btnPlaceOrders_Click"));
+
+            Func<BuySellType, double, bool> open = (side, price) => host.Orders("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot).Any(o => !before.Contains(o.OrderId) && o.BuySell == side && o.Price == price && o.Amount == 10000);
+            TradeModuleHost.WaitFor(() => open(BuySellType.Buy, entry) && open(BuySellType.Sell, target) && open(BuySellType.Sell, stop), "the idea's entry, target and stop in the open orders");
+        }
+
+        [Fact]
+        public void TheSettingsMenuOffersTheTradeMakerSettingsWhenThePartnerHasEmailNotifications()
+        {
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            var menu = new ContextMenuStrip();
+            host.Run(() => typeof(TradeMaker).GetMethod("ModuleBuildContextMenu", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, menu }));
+            string caption = new ResourceManager("Dalneza.FrontEnd.ClientStation.Modules.Strings", typeof(TradeMaker).Assembly).GetString("CaptionTradeMakerSettings");
+            Assert.Contains(menu.Items.OfType<ToolStripMenuItem>().SelectMany(i => i.DropDownItems.OfType<ToolStripItem>()), i => i.Text == caption);
+        }
+
+        [Fact]
+        public void ThePriceListsInstrumentAlertsAreTheTradeIdeasOfTheAlertProvider()
+        {
+            var alerts = new AlertService();
+            var shell = (IShell)new Answers(typeof(IShell), host.Shell, call =>
+                call.MethodName == "IsFeatureEnabled" || call.MethodName == "get_IsTradeMakerAdvertisingEnabled" ? true
+                : call.MethodName == "GetService" && call.MethodBase.GetGenericArguments()[0] == typeof(AlertService) ? alerts : null).GetTransparentProxy();
+            // The provider as the Shell starts it from its module row.
+            var provider = (IClientStationService)Activator.CreateInstance(typeof(TradeMaker).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Services.TradeMakerAlertProvider"), true);
+            host.Run(() => provider.Initialize(shell));
+            TradeModuleHost.WaitFor(() => host.Run(() => alerts.GetAlerts(AlertType.RecommendationSent, null, true, null).Count() == 3), "the open ideas as alerts");
+
+            IInstrumentStateProvider state = alerts.GetStateProvider(AlertType.InstrumentGroup);
+            Assert.Same(provider, state);
+            InstrumentData usdjpy = host.Run(() => host.Shell.Instruments.GetInstrument(new Instrument("USDJPY", InstrumentTypes.ForexSpot, false)));
+            Assert.True(host.Run(() => state.GetInstrumentState(usdjpy, out int icon, out string text)));
         }
     }
 }
