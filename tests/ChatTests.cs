@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Drawing;
+using System.Media;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -123,6 +126,54 @@ namespace Dalneza.Tests
                 ClientStation.Shell = previous;
             }
         }
+        [Fact]
+        public void TheStatusBarShowsTheChatIconForAnUnseenMessageAndADoubleClickOnItClearsIt()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    var icon = (ToolStripItem)TradeModuleHost.Field(shell, "statusPanelChat");
+
+                    shell.HandleNotify(null, new NotifyEventArgs(ClientStationEvent.ChatDisplayed, null));
+                    Assert.Equal(new Size(16, 16), icon.Image.Size);
+
+                    typeof(ToolStripItem).GetMethod("OnDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(icon, new object[] { EventArgs.Empty });
+                    Assert.Null(icon.Image);
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
+        [Fact]
+        public void TheChatSoundIsABuiltInWaveTheShellPlaysFromItsFile()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (new Shell(new Settings()))
+                {
+                    var sounds = new NotificationSettingsProvider();
+                    string chat = ClientStationConstants.BuiltInNotifications[ClientStationEvent.ChatDisplayed];
+
+                    Assert.Equal(BuiltInOrSystemSound.ChatReceived, sounds.GetBuiltInOrSystemSound(chat));
+                    Assert.True(File.Exists(sounds.GetSoundPath(chat)));
+                    using (var player = new SoundPlayer(sounds.GetSoundPath(chat)))
+                    {
+                        player.Load();
+                    }
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
         [Fact]
         public void AReceivedMessageIsRenderedThroughChatXsl()
         {
