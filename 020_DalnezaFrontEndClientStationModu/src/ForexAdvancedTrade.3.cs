@@ -111,7 +111,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             if (_tradeLogic.Instrument != null)
             {
-                valueDateEnabled = _tradeLogic.Instrument.IsTradableAs( InstrumentTypes.Forex );
+                valueDateEnabled = _tradeLogic.Instrument.IsTradableAs( InstrumentTypes.Forward );
 
                 // Only instruments that can be traded as Forex (forward) have a value date, so any
                 // stale forward date is cleared for spot-only instruments.
@@ -236,7 +236,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         title = _tradeLogic.Instrument.Symbol;
                         break;
 
-                    case InstrumentTypes.Forex:
+                    case InstrumentTypes.Forward:
                         title = String.Format(ClientStation.Strings.TitleForwardDescription2, 
                             _tradeLogic.Instrument.Symbol,
                             Formatting.FormatDateTime( _tradeLogic.ValueDate, DateTimeFormatType.ExchangeLocalDateTime, DateTimeFormatFlags.ShowDateOnly ));
@@ -251,7 +251,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private void UpdateCaption()
         {
             string symbol = _tradeLogic.Instrument != null ? _tradeLogic.Instrument.Symbol : "";
-            string extra = _tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forex ?
+            string extra = _tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forward ?
                 ClientStation.Strings.ModuleExtraTitleForward :
                 ClientStation.Strings.ModuleExtraTitleSpot;
 
@@ -444,7 +444,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 UIHelper.SetExchangeLocalDateTimeTextAndTooltip( textBoxValueDate, _tradeLogic.SpotValueDate, DateTimeFormatType.ExchangeLocalDateTime, ModuleToolTip );
 
-                bool forwardInstrument = _tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forex;
+                bool forwardInstrument = _tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forward;
 
                 // Compute summary panel text (left button)
                 bool costAvailable = _tradeLogic.Cost > 0.0;
@@ -478,7 +478,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ModuleSetToolTip( this.valueDateSelectorSimple, this.valueDateSelectorSimple.Tooltip );
             }
 
-            if (_tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forex)
+            if (_tradeLogic.Instrument != null && _tradeLogic.Instrument.Type == InstrumentTypes.Forward)
             {
                 // A forward instrument is looked up again as its spot counterpart only to get the
                 // decimals for the spot prices. Swap prices keep the forward instrument's
