@@ -44,7 +44,7 @@ namespace Dalneza.Mits2.Communication
         Butterfly = 0x100,
         Risk = 0x200,
         AllCompoundBackspread = 0x400,
-        AllMultileg = CallSpread | PutSpread | Straddle | Strangle | Butterfly | Risk | AllCompoundBackspread,
+        AllMultileg = Vanilla,
         Barrier = 0x800,
         ForexSingleBarrierOption_UpAndIn = 0x1000,
         ForexSingleBarrierOption_DownAndIn = 0x2000,

@@ -139,7 +139,7 @@ namespace Dalneza.Mits2.Communication
 		Currency = ForexSpot,
 		ForexPair = ForexSpot,
 		InstrumentFxSpot = ForexSpot,
-		InstrumentPairFx = ForexSpot,
+		InstrumentPairFx = ForexSpotOTCOptionEU,
 		FxAggregatedSpot = ForexSpot | Cash,
 		SpotFXTrade = ForexSpot,
 		ContractSpot = ForexSpot,

@@ -64,6 +64,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgContractOptionExercise:
 					HandleExercise(handle, body);
 					break;
+				case MessageTypes.msgOptionBoard:
+					HandleOptionBoard(handle, body);
+					break;
 				case MessageTypes.msgNewsAccessRights:
 					SendNewsAccessRights(handle);
 					break;

@@ -414,10 +414,10 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
 
 		private void ValidateStategy(ForexOptionStrategyTypes strategyType)
 		{
-			if (strategyType != ForexOptionStrategyTypes.Risk &&
-				strategyType != ForexOptionStrategyTypes.Butterfly &&
-				strategyType != ForexOptionStrategyTypes.DigitalRange &&
-				strategyType != ForexOptionStrategyTypes.DigitalTrend)
+			if (strategyType != ForexOptionStrategyTypes.VanillaCall &&
+				strategyType != ForexOptionStrategyTypes.VanillaPut &&
+				strategyType != ForexOptionStrategyTypes.OneTouch &&
+				strategyType != ForexOptionStrategyTypes.NoTouch)
 			{
 				throw new ArgumentException("Invalid/unsupported strategy type.", "strategyType");
 			}
@@ -1071,16 +1071,16 @@ namespace Dalneza.Mits2.Communication.Clients.ForexOptionsBoard
 			int n;
 			switch (strategyType)
 			{
-			case ForexOptionStrategyTypes.Butterfly:
+			case ForexOptionStrategyTypes.VanillaPut:
 				n = 2;
 				break;
-			case ForexOptionStrategyTypes.Risk:
+			case ForexOptionStrategyTypes.VanillaCall:
 				n = 1;
 				break;
-			case ForexOptionStrategyTypes.DigitalRange:
+			case ForexOptionStrategyTypes.OneTouch:
 				n = 3;
 				break;
-			case ForexOptionStrategyTypes.DigitalTrend:
+			case ForexOptionStrategyTypes.NoTouch:
 				n = 4;
 				break;
 			default:

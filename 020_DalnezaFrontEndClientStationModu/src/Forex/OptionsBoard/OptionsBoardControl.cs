@@ -598,6 +598,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
             this._tableLayout.Controls.Add(this._gridScalePanel, 1, 1);
             this._tableLayout.Controls.Add(this._strikeLabel, 0, 0);
             this._tableLayout.Name = "_tableLayout";
+            this._tableLayout.ColumnCount = 2;
+            this._tableLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 80F));
+            this._tableLayout.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this._tableLayout.RowCount = 2;
+            this._tableLayout.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Absolute, 80F));
+            this._tableLayout.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             // 
             // _strikeScalePanel
             // 
