@@ -6,6 +6,7 @@ using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.ForexOptionsBoard;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -54,6 +55,7 @@ namespace Dalneza.Tests
             double before = Net();
             var ticket = Buy(10000);
             var logic = (IForexTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            Assert.Equal(Symbol, host.Run(() => ((Control)TradeModuleHost.Field(ticket, "panelAccountInstrument")).Text));   // a spot cross, not a forward
 
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the ticket to be ready again");
             host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
@@ -92,6 +94,30 @@ namespace Dalneza.Tests
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => Net() == 0, "the net position closed");
             Assert.Empty(host.Messages);
+        }
+
+        /// <summary>The board's feed against the stand-in: the call layout of GBPUSD (expiries x strikes), then prices for the fields the board asks for (buy, sell, price type).</summary>
+        [Fact]
+        public void OptionsBoardFeedGivesTheCallLayoutAndPricesItsTiles()
+        {
+            var feed = host.Connection.GetService<IForexOptionsBoardFeed>();
+            BoardLayoutInfo layout = null;
+            BoardDataUpdateEventArgs prices = null;
+            feed.LayoutUpdate += (s, e) => layout = e.LayoutInfo;
+            feed.BoardDataUpdate += (s, e) => prices = e;
+            host.Run(() => feed.SubscribeLayout("GBPUSD", ForexOptionStrategyTypes.Call, Account));
+            TradeModuleHost.WaitFor(() => layout != null, "the layout");
+            Assert.Equal(11, layout.ValueDimensionInfos[0].Data.Count);
+            host.Run(() => feed.SubscribeData(new BoardSubscriptionParameters(layout.Version, "GBPUSD", ForexOptionStrategyTypes.Call)
+            {
+                AccountId = Account, Amount = layout.ContractSize, Fields = new[] { BoardField.Buy, BoardField.Sell, BoardField.PriceType },
+                Window = new LayoutWindow { FirstDateIndex = 0, LastDateIndex = 5, FirstValueIndex = 0, LastValueIndex = 10 },
+            }));
+            TradeModuleHost.WaitFor(() => prices != null, "the prices");
+            double[] asks = prices.ContractData.Where(c => c.ContractId / 1000 == 1).Select(c => c.FieldData[1].Value).ToArray();
+            Assert.Equal(11, asks.Length);
+            Assert.True(asks.Zip(asks.Skip(1), (low, high) => low > high).All(x => x), "a call is worth less at a higher strike");
+            host.Run(() => feed.UnsubscribeAll());
         }
     }
 }
