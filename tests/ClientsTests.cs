@@ -239,7 +239,7 @@ namespace Dalneza.Tests
                         clientInformation = connection.GetService<IClientInformation>();
                         Assert.Equal("Demo Client", clientInformation.GetClient(1001).Name);
                         Assert.Equal("1001/EUR", clientInformation.GetClient(1001).DefaultAccountId);
-                        Assert.Equal(new[] { "1001/EUR", "1001/USD" }, clientInformation.Accounts.Select(a => a.AccountId).OrderBy(a => a).ToArray());
+                        Assert.Equal(new[] { "1001/BLK", "1001/EUR", "1001/USD" }, clientInformation.Accounts.Select(a => a.AccountId).OrderBy(a => a).ToArray());
                         Assert.Equal("USD", clientInformation.GetAccount("1001/USD").BaseCurrency);
                     });
 

@@ -96,6 +96,23 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
+        /// <summary>Closes every long EURUSD position the stand-in's allocation key 7001 allocates (its accounts 1001/EUR and 1001/USD) through the block account.</summary>
+        [Fact]
+        public void CloseAllClosesThePositionsOfAnAllocationKey()
+        {
+            Buy(10000);
+            var parameters = new ModuleParameters { InstrumentType = InstrumentTypes.FxSpot, Amount = 10000, BuySell = BuySellType.Sell };
+            parameters.Instruments.Add(new Instrument(Symbol, InstrumentTypes.ForexSpot, false));
+            parameters.AllocationParameters.AllocationKeyId = 7001;
+            var closeAll = host.Open("Trade.Forex.CloseAll", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexCloseAllPositions"), parameters);
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(closeAll, "_tradeLogic");
+            Assert.Equal("1001/BLK", host.Run(() => logic.Account));
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the close all window's price");
+            host.Run(() => TradeModuleHost.Call(closeAll, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).All(p => p.Amount < 0), "the key's long positions closed");
+            Assert.Empty(host.Messages);
+        }
+
         /// <summary>The board's feed against the stand-in: the call layout of GBPUSD (expiries x strikes), then prices for the fields the board asks for (buy, sell, price type).</summary>
         [Fact]
         public void OptionsBoardFeedGivesTheCallLayoutAndPricesItsTiles()

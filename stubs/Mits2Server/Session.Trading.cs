@@ -67,6 +67,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgOptionBoard:
 					HandleOptionBoard(handle, body);
 					break;
+				case MessageTypes.msgTradeAllocation:
+					HandleTradeAllocation(handle, body);
+					break;
 				case MessageTypes.msgNewsAccessRights:
 					SendNewsAccessRights(handle);
 					break;
@@ -148,6 +151,8 @@ namespace Dalneza.Mits2.Server
 				case TradeMsgStates.RequestExecute:
 				case TradeMsgStates.ReqExecuteOnAutoQuote:
 				case TradeMsgStates.RequestExecuteAmount:
+					if (ExecuteAllocated(handle, trade, instrument, TradeMsgStates.OrderExecuted, TradeMsgStates.RequestExecuteRejected))
+						return;
 					RejectReason executeError = Check(trade, instrument, false);
 					if (executeError != RejectReason.Accepted)
 					{
@@ -161,6 +166,8 @@ namespace Dalneza.Mits2.Server
 					return;
 
 				case TradeMsgStates.RequestPlaceOrder:
+					if (ExecuteAllocated(handle, trade, instrument, TradeMsgStates.OrderPlaced, TradeMsgStates.RequestPlaceRejected))
+						return;
 					RejectReason placeError = Check(trade, instrument, trade.PlaceOrderType != OrderType.Market);
 					if (placeError != RejectReason.Accepted)
 					{
