@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
@@ -91,6 +92,9 @@ namespace Dalneza.Tests
             var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
             var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell) || logic.CanQuickTrade(BuySellType.Buy)), "the close window's price: " + string.Join("|", host.Messages));
+            string format = (string)typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.Strings")
+                .GetProperty("ForexCloseNetPositionSummaryWithForwardAndOrders6", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            Assert.StartsWith(format.Substring(0, format.IndexOf("{0}")), host.Run(() => ((Control)TradeModuleHost.Field(close, "textBoxPositionSummary")).Text));   // a spot summary, not an option's
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => Net() == 0, "the net position closed");
             Assert.Empty(host.Messages);

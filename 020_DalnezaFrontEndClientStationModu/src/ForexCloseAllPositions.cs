@@ -389,7 +389,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     
                     switch (_tradeType)
                     {
-                        case InstrumentTypes.Spot:
+                        case InstrumentTypes.FxSpot:
                             // Market with IoC or Day is applied only when the user has not already
                             // chosen an order type. IoC is used only for DMA prices; otherwise Day
                             // is used if it is supported, and the existing expiry date is kept
@@ -594,7 +594,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             switch (type)
             {
-                case InstrumentTypes.Spot:
+                case InstrumentTypes.FxSpot:
                 case InstrumentTypes.Forward:
                 {
                     return String.Format(CultureInfo.CurrentCulture, Strings.ForexSpotAllocatedPosition3,
@@ -670,7 +670,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             switch (_tradeType)
             {
-                case InstrumentTypes.Spot:
+                case InstrumentTypes.FxSpot:
                 case InstrumentTypes.Forward:
                     sb.AppendFormat(CultureInfo.CurrentCulture, Strings.ForexAllocatedPosition4,
                         position.PositionId,

@@ -689,7 +689,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     priceBidAskOrder.PriceAlignment = priceBidAsk.PriceAlignment = priceBidAskOrder.PriceButtonPriceAlignment = priceBidAsk.PriceButtonPriceAlignment = ContentAlignment.MiddleCenter;
 
 
-                    if (_tradeType == InstrumentTypes.Forex)
+                    if (_tradeType == InstrumentTypes.ForexOption)
                     {
                         tradeType = Strings.ForexTradeOption;
                         
@@ -823,7 +823,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 string netPositionSummaryText;
                 switch (_tradeType)
                 {
-                    case InstrumentTypes.Spot:
+                    case InstrumentTypes.FxSpot:
                         netPositionSummaryText = string.Format(CultureInfo.CurrentCulture, Strings.ForexCloseNetPositionSummaryWithForwardAndOrders6,
                             _netPositionData.Instrument.Symbol, _netPositionData.Account, tradeType, positionString, netOrdersString, Formatting.FormatDate(valueDate, DateTimeFormatFlags.DateLongMonthAndDay));
                         break;
@@ -841,7 +841,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                 _netPositionData.Instrument.Symbol, _netPositionData.Account, tradeType, positionString, Formatting.FormatDate(valueDate, DateTimeFormatFlags.DateLongMonthAndDay));
                         }
                         break;
-                    case InstrumentTypes.Forex:
+                    case InstrumentTypes.ForexOption:
                         string cashSettled = _netPositionData.Contract.CashSettled ? ClientStation.Strings.ExerciseMethodTypeCash : ClientStation.Strings.ExerciseMethodTypeSpot;
                         netPositionSummaryText = string.Format(CultureInfo.CurrentCulture, Strings.ForexCloseNetPositionSummaryWithExcercise5,
                             _netPositionData.Instrument.Symbol, _netPositionData.Account, tradeType, positionString, cashSettled);
@@ -908,7 +908,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     priceBidAskOrder.DeciPipsFont = priceBidAsk.DeciPipsFont = pipsFont;
                     priceBidAskOrder.PriceAlignment = priceBidAsk.PriceAlignment = priceBidAskOrder.PriceButtonPriceAlignment = priceBidAsk.PriceButtonPriceAlignment = ContentAlignment.MiddleCenter;
 
-                    if (_tradeType == InstrumentTypes.Forex)
+                    if (_tradeType == InstrumentTypes.ForexOption)
                     {
                         // For options, the summary date is the spot date rather than the value
                         // date.
@@ -1034,7 +1034,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 string positionSummaryText;
                 // Option summaries add the exercise method. Touch options have no date.
-                if (_tradeType == InstrumentTypes.Forex)
+                if (_tradeType == InstrumentTypes.ForexOption)
                 {
                     string cashSettled = _positionData.PositionInfo.CashSettled ? ClientStation.Strings.ExerciseMethodTypeCash : ClientStation.Strings.ExerciseMethodTypeSpot;
                     positionSummaryText = string.Format(CultureInfo.CurrentCulture, Strings.ForexClosePositionSummary5, _positionData.PositionId,
@@ -1066,7 +1066,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 switch (this._tradeLogic.Instrument.Type)
                 {
-                    case InstrumentTypes.Spot:
+                    case InstrumentTypes.FxSpot:
                         typeOption = ClientStation.Strings.ModuleExtraTitleSpot;
                         break;
 
@@ -1551,7 +1551,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // Strategy and contract ids are only carried for vanilla and touch options. They
                 // stay 0 for other types, and 0 means "do not set" below.
                 int strategyId = 0, contractId = 0;
-                if (_tradeType == InstrumentTypes.Forex)
+                if (_tradeType == InstrumentTypes.ForexOption)
                 {
                     strategyId = _positionData.StrategyId;
                     contractId = _positionData.ContractId;
@@ -1585,7 +1585,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                     switch (_tradeType)
                     {
-                        case InstrumentTypes.Spot:
+                        case InstrumentTypes.FxSpot:
                             // For spot FX, if market prices are not supported we use limit;
                             // and for market (Prime) prices, we by default select market price since it is the most common
                             if (_tradeLogic.IsSupportedOrderType(OrderType.MarketPrice)
@@ -1606,7 +1606,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                             _tradeLogic.ForwardDate = _positionData.Contract.ForwardDate;
                             break;
 
-                        case InstrumentTypes.Forex:
+                        case InstrumentTypes.ForexOption:
                             _tradeLogic.PutCallType = _positionData.Contract.PutCallType;
                             _tradeLogic.Strike = _positionData.Contract.Strike;
                             _tradeLogic.ExpiryDate = _positionData.Contract.ExpiryDate;
@@ -1853,7 +1853,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                     switch (_tradeType)
                     {
-                        case InstrumentTypes.Spot:
+                        case InstrumentTypes.FxSpot:
                             // For spot FX, if market prices are not supported we use limit;
                             // and for market (Prime) prices, we by default select market price since it is the most common
                             if (_tradeLogic.IsSupportedOrderType(OrderType.MarketPrice)
@@ -1875,7 +1875,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                             _tradeLogic.ForwardDate = _netPositionData.Contract.ForwardDate;
                             break;
 
-                        case InstrumentTypes.Forex:
+                        case InstrumentTypes.ForexOption:
                             _tradeLogic.PutCallType = _netPositionData.Contract.PutCallType;
                             _tradeLogic.Strike = _netPositionData.Contract.Strike;
                             _tradeLogic.ExpiryDate = _netPositionData.Contract.ExpiryDate;
