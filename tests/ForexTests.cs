@@ -117,7 +117,7 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
-        /// <summary>The board's feed against the stand-in: the call layout of GBPUSD (expiries x strikes), then prices for the fields the board asks for (buy, sell, price type).</summary>
+        /// <summary>The board's feed against the stand-in: the call layout of EURGBP (expiries x strikes), then prices for the fields the board asks for (buy, sell, price type).</summary>
         [Fact]
         public void OptionsBoardFeedGivesTheCallLayoutAndPricesItsTiles()
         {
@@ -126,10 +126,10 @@ namespace Dalneza.Tests
             BoardDataUpdateEventArgs prices = null;
             feed.LayoutUpdate += (s, e) => layout = e.LayoutInfo;
             feed.BoardDataUpdate += (s, e) => prices = e;
-            host.Run(() => feed.SubscribeLayout("GBPUSD", ForexOptionStrategyTypes.Call, Account));
+            host.Run(() => feed.SubscribeLayout("EURGBP", ForexOptionStrategyTypes.Call, Account));
             TradeModuleHost.WaitFor(() => layout != null, "the layout");
             Assert.Equal(11, layout.ValueDimensionInfos[0].Data.Count);
-            host.Run(() => feed.SubscribeData(new BoardSubscriptionParameters(layout.Version, "GBPUSD", ForexOptionStrategyTypes.Call)
+            host.Run(() => feed.SubscribeData(new BoardSubscriptionParameters(layout.Version, "EURGBP", ForexOptionStrategyTypes.Call)
             {
                 AccountId = Account, Amount = layout.ContractSize, Fields = new[] { BoardField.Buy, BoardField.Sell, BoardField.PriceType },
                 Window = new LayoutWindow { FirstDateIndex = 0, LastDateIndex = 5, FirstValueIndex = 0, LastValueIndex = 10 },
