@@ -878,7 +878,8 @@ namespace Dalneza.Mits2.Communication.Clients
                 case InstrumentCategory.ForexExoticOptions:
                     return ForexExoticOptionTypes;
                 case InstrumentCategory.ForexOption:
-                    return ForexOptionTypes;
+                    // The builder's forex options join the vanilla options' group: this category has no group name of its own.
+                    return ForexVanillaOptionTypes;
                 case InstrumentCategory.ForexSwap:
                     return InstrumentTypes.ForexSwap;
                 case InstrumentCategory.CFD:
