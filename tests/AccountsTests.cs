@@ -198,6 +198,10 @@ namespace Dalneza.Tests
 				// The trade feed's prices (bid and ask) value the position at its closing side.
 				WaitFor(() => !double.IsNaN(position.RateProfitLossInstrumentCurrency));
 				Assert.Equal(40000 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), position.RateProfitLossInstrumentCurrency, 6);
+				// In the account's currency (EUR): converted at the EURUSD rate, moved off it by the account's currency cut.
+				WaitFor(() => !double.IsNaN(position.RateProfitLossAccountCurrency));
+				double converted = position.RateProfitLossInstrumentCurrency * position.CurrentExchangeRateInstrumentToAccountRaw;
+				Assert.Equal(converted, position.RateProfitLossAccountCurrency, Math.Abs(converted) * 0.001 + 1e-6);
 			}
 		}
 
@@ -330,6 +334,9 @@ namespace Dalneza.Tests
 				var grid = Find<ClosedPositionsGridView>(module);
 				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.OpeningPositionId == positionId && p.Amount == 17000));
 			}
+			// The connection lists the closed positions (module and menu entry) only while a client nets intraday, as this one does.
+			ModuleInfo closedPositions = _connection.ModuleList.Single(m => m.ModuleName == "Account.ClosedPositions.List");
+			Assert.Contains(_connection.MenuItemList, m => m.ModuleItemId == closedPositions.Id);
 		}
 
 		[Fact]

@@ -71,6 +71,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgRecommendationList:
 					HandleTradeIdeas(type, handle, body);
 					break;
+				case MessageTypes.TradeSupport:
+					HandleTradeSupport(handle, body);
+					break;
 			}
 		}
 
