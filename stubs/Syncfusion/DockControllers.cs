@@ -51,15 +51,15 @@ namespace Syncfusion.Windows.Forms.Tools
 			Detach();
 			var host = Manager.HostControl;
 			DockStyle = style;
-			DockSize = size;
+			DockSize = size > 0 ? size : DockSize;   // no size given (-1): the unit keeps its own
 			Root.Dock = ToDockStyle(style);
 			if (style == DockingStyle.Left || style == DockingStyle.Right)
 			{
-				Root.Width = size;
+				Root.Width = DockSize;
 			}
 			else
 			{
-				Root.Height = size;
+				Root.Height = DockSize;
 			}
 			host.SuspendLayout();
 			if (style != DockingStyle.Fill)
