@@ -171,7 +171,7 @@ namespace Dalneza.Mits2.Server
 			{
 				case 1: return ServerData.Bid(i);                       // Bid
 				case 2: return ServerData.Ask(i);                       // Ask
-				case 3: case 6: return i.Price;                         // Mid, LastTraded
+				case 3: case 6: case 381: return i.Price;               // Mid, LastTraded, LastPrice
 				case 4: case 5: case 37: return i.Seed;                 // Open, LastClose, Close
 				case 7: return i.Low;                                   // Low
 				case 8: return i.High;                                  // High
