@@ -240,6 +240,7 @@ namespace Dalneza.Mits2.Server
 				trade.DealerBid = ServerData.Bid(instrument);
 				trade.DealerAsk = ServerData.Ask(instrument);
 				trade.PriceCurrency = instrument.Currency;
+				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				QuoteOption(trade, instrument);
 			}
 			var stream = new MsgStream();

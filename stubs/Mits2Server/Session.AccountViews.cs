@@ -26,5 +26,6 @@ namespace Dalneza.Mits2.Server
 			reply.WriteDouble(cross == null ? 0.0 : Math.Round(100 * (ServerData.Ask(cross) - ServerData.Bid(cross)) / 2 / cross.Price, 6));
 			Send(MessageTypes.TradeSupport, handle, reply);
 		}
+
 	}
 }
