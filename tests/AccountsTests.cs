@@ -198,8 +198,8 @@ namespace Dalneza.Tests
 				// The trade feed's prices (bid and ask) value the position at its closing side.
 				WaitFor(() => !double.IsNaN(position.RateProfitLossInstrumentCurrency));
 				Assert.Equal(40000 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), position.RateProfitLossInstrumentCurrency, 6);
-				// The feed gives the closing side's price type: a valid price (the alert list's current value asks the same).
-				Assert.Equal(PriceValidity.Valid, Dalneza.FrontEnd.ClientStation.Prices.PriceAid.PriceTypeToPriceValidity(position.ClosePrice.PriceType));
+				// The feed gives the price valuing it (its own or its net position's) a type: a valid price (the alert list's current value asks the same).
+				WaitFor(() => Dalneza.FrontEnd.ClientStation.Prices.PriceAid.PriceTypeToPriceValidity(((PositionModelItemBase)position.ParentPosition ?? position).ClosePrice.PriceType) == PriceValidity.Valid);
 				// In the account's currency (EUR): converted at the EURUSD rate, moved off it by the account's currency cut.
 				WaitFor(() => !double.IsNaN(position.RateProfitLossAccountCurrency));
 				double converted = position.RateProfitLossInstrumentCurrency * position.CurrentExchangeRateInstrumentToAccountRaw;

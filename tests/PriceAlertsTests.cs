@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using System.Threading.Tasks;
+using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Services;
 using Dalneza.FrontEnd.ClientStation.Services.PriceAlerter;
 using Dalneza.Mits2.Communication;
@@ -146,6 +151,41 @@ namespace Dalneza.Tests
                     server.Stop();
                 }
             }
+        }
+
+        /// <summary>The shell as the alerts service sees it: the notifications it is sent are kept.</summary>
+        private sealed class NotifiedShell : RealProxy
+        {
+            public readonly List<NotifyEventArgs> Notified = new List<NotifyEventArgs>();
+
+            public NotifiedShell() : base(typeof(IShell)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                if (call.MethodName == "Notify")
+                    Notified.Add((NotifyEventArgs)call.Args[1]);
+                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void ATriggeredAlertsSoundIsAskedOfTheShellByItsPlaySoundEvent()
+        {
+            var shell = new NotifiedShell();
+            IShell other = ClientStation.Shell;
+            ClientStation.Shell = (IShell)shell.GetTransparentProxy();
+            try
+            {
+                // The popup of triggered alerts plays the sound once it took them.
+                typeof(LanveFenCommunication).GetMethod("PlaySound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new LanveFenCommunication(), null);
+            }
+            finally
+            {
+                ClientStation.Shell = other;
+            }
+            // The event the shell plays the user's sound setting for.
+            Assert.Equal(new object[] { ClientStationEvent.PlaySound, "CustomPriceAlert" }, new[] { shell.Notified.Single().EventType, shell.Notified.Single().Data });
         }
 
         /// <summary>A thread that runs the connection's calls and events one after the other, as a UI thread does.</summary>

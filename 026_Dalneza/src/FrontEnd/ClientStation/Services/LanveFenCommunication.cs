@@ -328,7 +328,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 #if DEBUG
             Debug.WriteLine("---- playing sound");
 #endif
-            ClientStation.Shell.Notify(this, new NotifyEventArgs(ClientStationEvent.ClientStationPlaySound, "CustomPriceAlert"));
+            ClientStation.Shell.Notify(this, new NotifyEventArgs(ClientStationEvent.PlaySound, "CustomPriceAlert"));
         }
 
         private static PriceAlerterCommunicationSettings GetCommunicationSettings(IShell shell)
