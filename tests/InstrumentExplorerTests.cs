@@ -53,7 +53,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>The client's cache of the instruments it builds from the stand-in's instrument files.</summary>
-        private static IInstrumentCache Cache()
+        private static IInstrumentCache Cache(InstrumentTypes legal)
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             ServerData.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).WriteInstrumentCache(dir);
@@ -62,10 +62,10 @@ namespace Dalneza.Tests
                 modules.Add(new ModuleInfo(new Row(Path.GetFileName(file))));
             InstrumentCacheData data = InstrumentBuilder.BuildInstrumentData(new InstrumentBuilder.InstrumentCacheInputData
             {
-                Log = Logger.Log, DataPath = dir, ModuleList = modules, PartnerLegalInstruments = InstrumentTypes.AllInstruments, ClientLegalInstruments = InstrumentTypes.AllInstruments,
+                Log = Logger.Log, DataPath = dir, ModuleList = modules, PartnerLegalInstruments = legal, ClientLegalInstruments = legal,
                 TradeableInstruments = Proxy.Of<ITradableInstruments>(c => true),
             }, new DynamicTickSizeSchemeManager());
-            return new InstrumentCache(Proxy.Of<IConnectionInternal>(c => null), Proxy.Of<IOptionCache>(c => null), data);
+            return new InstrumentCache(Proxy.Of<IConnectionInternal>(c => c.MethodName.EndsWith("LegalInstruments") ? (object)legal : null), Proxy.Of<IOptionCache>(c => null), data);
         }
 
         /// <summary>Opens the explorer on a shell whose instruments come from the cache and whose data store is <paramref name="store"/>.</summary>
@@ -79,7 +79,7 @@ namespace Dalneza.Tests
                 : c.MethodName == "SetData" ? store[(string)c.Args[0]] = c.Args[1]
                 : c.MethodName == "GetData" ? (store.TryGetValue((string)c.Args[0], out object value) ? value : null)
                 : null);
-            handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(),
+            handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(visible == InstrumentTypes.None ? InstrumentTypes.AllInstruments : visible),
                 Proxy.Of<IConnection>(c => c.MethodName == "get_ClientVisibleInstruments" ? (object)visible : null));
             handler.LoadFavorites();
             var explorer = new WeldaNor { Shell = shell };
@@ -113,6 +113,28 @@ namespace Dalneza.Tests
             explorer.Shell.Instruments.SaveFavorites();
             Assert.Equal(1, store["FavoriteFolderCount"]);
             Assert.StartsWith(ClientStation.Strings.InstrumentTreeNewFolder, (string)store["FavoriteFolder1"]);
+        }
+
+        [Fact]
+        public void InstrumentsDroppedOnANewFavouritesFolderGoIntoIt()
+        {
+            var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
+            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+            var args = new object[] { Field<TreeView>(explorer, "treeViewInstrument").Nodes, new List<Dalneza.Mits2.Communication.Clients.InstrumentData>() };
+            typeof(WeldaNor).GetMethod("GetInstrumentsBelowTreeNodes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, args);
+            var data = new DataObject();
+            DragAssist.Create((List<Dalneza.Mits2.Communication.Clients.InstrumentData>)args[1]).PrepareDataObject(data);
+            typeof(WeldaNor).GetMethod("mnuNewFavorite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, new object[] { null, EventArgs.Empty });
+            var tree = Field<TreeView>(explorer, "treeViewFavorites");
+            TreeNode folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == ClientStation.Strings.InstrumentTreeNewFolder);
+            System.Drawing.Point at = tree.PointToScreen(new System.Drawing.Point(folder.Bounds.X + 2, folder.Bounds.Y + 2));
+            typeof(WeldaNor).GetMethod("treeViewFavorites_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(explorer, new object[] { null, new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
+
+            folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == ClientStation.Strings.InstrumentTreeNewFolder);
+            var symbols = folder.Nodes.Cast<TreeNode>().Select(n => n.Text.Split(' ')[0]).ToList();
+            Assert.Contains("EURUSD", symbols);   // a forex entry: it holds all the forex types
+            Assert.Contains("AAPL:xnas", symbols);   // a stock: no forex type
         }
 
         [Fact]

@@ -124,7 +124,9 @@ namespace Dalneza.Mits2.Communication
 		Everything = AllInstruments,
 		AllMTS2Instruments = AllInstruments,
 		VP_AllTypes = AllInstruments,
-		AllWithKnowledge = AllInstruments,
+		// The types one forex entry holds (InstrumentBuilder): a narrowed copy is converted back to that entry
+		// (InstrumentHandler.ConvertInstrument), and only these are forex-DMA traded (WillBeForexDmaTraded).
+		AllWithKnowledge = ForexAll,
 		AllForex = ForexAll,
 		ForexAllInstruments = ForexAll | InstrumentFxOptionAverageRate | InstrumentCMFxCapOption | InstrumentCMFxFloorOption,
 		FxTypes = ForexAll,
