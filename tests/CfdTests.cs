@@ -102,15 +102,28 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
-        /// <summary>A window hands the ticket a share's CFD in its parameters: the ticket takes the CFD, not the share.</summary>
-        [Fact]
-        public void TicketTakesTheCfdHandedInItsParameters()
+        /// <summary>A window hands the ticket a share's CFD or an index CFD (kept under index | CFD) in its parameters: the ticket takes the CFD.</summary>
+        [Theory]
+        [InlineData("AAPL:xnas", InstrumentTypes.Cfd)]
+        [InlineData(Symbol, InstrumentTypes.IndexCfd)]
+        public void TicketTakesTheCfdHandedInItsParameters(string symbol, InstrumentTypes type)
         {
-            var cfd = host.Run(() => host.Shell.Instruments.GetInstrument("AAPL:xnas", InstrumentTypes.Cfd).GetPersistData());
+            var cfd = host.Run(() => host.Shell.Instruments.GetInstrument(symbol, type).GetPersistData());
             var ticket = host.Open<CfdAdvancedTrade>("Trade.CFDs.AdvancedTrade", new ModuleParameters { Account = Account, InstrumentPersistDataList = { cfd } });
             var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
             Assert.Equal(InstrumentTypes.Cfd, host.Run(() => logic.Instrument.Type));
-            Assert.Equal("AAPL:xnas", host.Run(() => logic.Instrument.Symbol));
+            Assert.Equal(symbol, host.Run(() => logic.Instrument.Symbol));
+        }
+
+        /// <summary>The ticket's instrument box lists the index CFD and the share's CFD, the entries typing GER or AAPL picks from.</summary>
+        [Fact]
+        public void TicketsInstrumentBoxOffersTheIndexAndShareCfds()
+        {
+            var ticket = host.Open<CfdAdvancedTrade>("Trade.CFDs.AdvancedTrade", new ModuleParameters { Account = Account });
+            var box = TradeModuleHost.Field(ticket, "instrumentSelector");
+            var listed = host.Run(() => ((InstrumentDataList)TradeModuleHost.Field(box, "_instrumentDataList")).Select(i => i.Symbol + " " + i.Type).ToList());
+            Assert.Contains(Symbol + " " + InstrumentTypes.Cfd, listed);
+            Assert.Contains("AAPL:xnas " + InstrumentTypes.Cfd, listed);
         }
 
         [Fact]

@@ -49,6 +49,19 @@ namespace Dalneza.Tests
             Assert.Contains("AAPL/19H27P200", symbols);
         }
 
+        /// <summary>The instrument boxes of the ticket and the chain list the AAPL option root, the entry typing AAPL picks.</summary>
+        [Fact]
+        public void TicketAndChainInstrumentBoxesOfferTheOptionRoot()
+        {
+            var ticket = host.Open<ContractOptionsAdvancedTrade>("Trade.ContractOptions.AdvancedTrade", new ModuleParameters { Account = "1001/USD" });
+            var chain = host.Open<ContractOptionsChain>("Price.ContractOptions.Chain", new ModuleParameters { Account = "1001/USD" });
+            host.Run(() => chain.Visible = false);   // as in the chain test above
+            foreach (object box in new[] { TradeModuleHost.Field(TradeModuleHost.Field(ticket, "optionSelector"), "instrumentSelector"), TradeModuleHost.Field(chain, "_instrumentSelector") })
+            {
+                TradeModuleHost.WaitFor(() => host.Run(() => ((InstrumentDataList)TradeModuleHost.Field(box, "_instrumentDataList"))?.Any(i => i.Symbol == "AAPL" && i.IsOptionRoot) == true), "the AAPL option root in " + ((Control)box).Parent.Name);
+            }
+        }
+
         [Fact]
         public void TicketPicksExpiryAndStrikeOfTheOptionRoot()
         {

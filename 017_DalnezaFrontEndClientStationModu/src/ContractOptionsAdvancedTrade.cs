@@ -138,6 +138,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             ConfigureClientAccountSelectorVisibility();
 
+            optionSelector.InitializeInstrumentSelector(Shell, _tradeMakerAlerter, InstrumentTypes.ContractOption);
             optionSelector.IntializeViewModel(_optionSelectorViewModel, _moduleProperties.AccountId, _moduleProperties.ClientId);
 
             optionSelector.InitializeValidation(new[] { validationProvider, validationProviderOrders });

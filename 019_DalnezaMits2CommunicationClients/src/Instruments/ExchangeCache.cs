@@ -674,6 +674,9 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 			searchType &= clientVisibleInstruments;
 			InstrumentData ret;
 			InstrumentPersistData key = GetUicMapKey(uic, optionRootId, searchType);
+			// An index CFD is stored under its combined type (StockIndex | StockCfd): a request for either half looks there when its own key is missing.
+			if (!cache.InstrumentDataCacheUicMap.ContainsKey(key) && (type & InstrumentTypes.IndexCfd) == type)
+				key = GetUicMapKey(uic, optionRootId, InstrumentTypes.IndexCfd);
 			// A hit counts only if the stored entry covers every requested type bit. When the
 			// stored type is broader, a new InstrumentData narrowed to the requested type is
 			// returned instead of the cached object, so the shared entry is left as it is.
