@@ -1,11 +1,13 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.ForexOptionsBoard;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -54,6 +56,7 @@ namespace Dalneza.Tests
             double before = Net();
             var ticket = Buy(10000);
             var logic = (IForexTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            Assert.Equal(Symbol, host.Run(() => ((Control)TradeModuleHost.Field(ticket, "panelAccountInstrument")).Text));   // a spot cross, not a forward
 
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the ticket to be ready again");
             host.Run(() => TradeModuleHost.Call(ticket, "priceBid_PriceButtonClicked"));
@@ -89,9 +92,53 @@ namespace Dalneza.Tests
             var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
             var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell) || logic.CanQuickTrade(BuySellType.Buy)), "the close window's price: " + string.Join("|", host.Messages));
+            string format = (string)typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.Strings")
+                .GetProperty("ForexCloseNetPositionSummaryWithForwardAndOrders6", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
+            Assert.StartsWith(format.Substring(0, format.IndexOf("{0}")), host.Run(() => ((Control)TradeModuleHost.Field(close, "textBoxPositionSummary")).Text));   // a spot summary, not an option's
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => Net() == 0, "the net position closed");
             Assert.Empty(host.Messages);
+        }
+
+        /// <summary>Closes every long EURUSD position the stand-in's allocation key 7001 allocates (its accounts 1001/EUR and 1001/USD) through the block account.</summary>
+        [Fact]
+        public void CloseAllClosesThePositionsOfAnAllocationKey()
+        {
+            Buy(10000);
+            var parameters = new ModuleParameters { InstrumentType = InstrumentTypes.FxSpot, Amount = 10000, BuySell = BuySellType.Sell };
+            parameters.Instruments.Add(new Instrument(Symbol, InstrumentTypes.ForexSpot, false));
+            parameters.AllocationParameters.AllocationKeyId = 7001;
+            var closeAll = host.Open("Trade.Forex.CloseAll", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexCloseAllPositions"), parameters);
+            var logic = (IForexTradeLogic)TradeModuleHost.Field(closeAll, "_tradeLogic");
+            Assert.Equal("1001/BLK", host.Run(() => logic.Account));
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the close all window's price");
+            host.Run(() => TradeModuleHost.Call(closeAll, "buttonOK_Click"));
+            TradeModuleHost.WaitFor(() => host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).All(p => p.Amount < 0), "the key's long positions closed");
+            Assert.Empty(host.Messages);
+        }
+
+        /// <summary>The board's feed against the stand-in: the call layout of EURGBP (expiries x strikes), then prices for the fields the board asks for (buy, sell, price type).</summary>
+        [Fact]
+        public void OptionsBoardFeedGivesTheCallLayoutAndPricesItsTiles()
+        {
+            var feed = host.Connection.GetService<IForexOptionsBoardFeed>();
+            BoardLayoutInfo layout = null;
+            BoardDataUpdateEventArgs prices = null;
+            feed.LayoutUpdate += (s, e) => layout = e.LayoutInfo;
+            feed.BoardDataUpdate += (s, e) => prices = e;
+            host.Run(() => feed.SubscribeLayout("EURGBP", ForexOptionStrategyTypes.Call, Account));
+            TradeModuleHost.WaitFor(() => layout != null, "the layout");
+            Assert.Equal(11, layout.ValueDimensionInfos[0].Data.Count);
+            host.Run(() => feed.SubscribeData(new BoardSubscriptionParameters(layout.Version, "EURGBP", ForexOptionStrategyTypes.Call)
+            {
+                AccountId = Account, Amount = layout.ContractSize, Fields = new[] { BoardField.Buy, BoardField.Sell, BoardField.PriceType },
+                Window = new LayoutWindow { FirstDateIndex = 0, LastDateIndex = 5, FirstValueIndex = 0, LastValueIndex = 10 },
+            }));
+            TradeModuleHost.WaitFor(() => prices != null, "the prices");
+            double[] asks = prices.ContractData.Where(c => c.ContractId / 1000 == 1).Select(c => c.FieldData[1].Value).ToArray();
+            Assert.Equal(11, asks.Length);
+            Assert.True(asks.Zip(asks.Skip(1), (low, high) => low > high).All(x => x), "a call is worth less at a higher strike");
+            host.Run(() => feed.UnsubscribeAll());
         }
     }
 }

@@ -52,6 +52,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgCheckMarginRequirement:
 					SendMargin(handle, body);
 					break;
+				case MessageTypes.msgCheckMarginReqMultiLegOrder:
+					SendMultiLegMargin(handle, body);
+					break;
 				case MessageTypes.msgPriceSubscribeEx:
 					HandlePriceFeed(handle, body);
 					break;
@@ -64,12 +67,21 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.msgContractOptionExercise:
 					HandleExercise(handle, body);
 					break;
+				case MessageTypes.msgOptionBoard:
+					HandleOptionBoard(handle, body);
+					break;
+				case MessageTypes.msgTradeAllocation:
+					HandleTradeAllocation(handle, body);
+					break;
 				case MessageTypes.msgNewsAccessRights:
 					SendNewsAccessRights(handle);
 					break;
 				case MessageTypes.msgRecommendation:
 				case MessageTypes.msgRecommendationList:
 					HandleTradeIdeas(type, handle, body);
+					break;
+				case MessageTypes.TradeSupport:
+					HandleTradeSupport(handle, body);
 					break;
 			}
 		}
@@ -145,6 +157,8 @@ namespace Dalneza.Mits2.Server
 				case TradeMsgStates.RequestExecute:
 				case TradeMsgStates.ReqExecuteOnAutoQuote:
 				case TradeMsgStates.RequestExecuteAmount:
+					if (ExecuteAllocated(handle, trade, instrument, TradeMsgStates.OrderExecuted, TradeMsgStates.RequestExecuteRejected))
+						return;
 					RejectReason executeError = Check(trade, instrument, false);
 					if (executeError != RejectReason.Accepted)
 					{
@@ -158,6 +172,8 @@ namespace Dalneza.Mits2.Server
 					return;
 
 				case TradeMsgStates.RequestPlaceOrder:
+					if (ExecuteAllocated(handle, trade, instrument, TradeMsgStates.OrderPlaced, TradeMsgStates.RequestPlaceRejected))
+						return;
 					RejectReason placeError = Check(trade, instrument, trade.PlaceOrderType != OrderType.Market);
 					if (placeError != RejectReason.Accepted)
 					{
@@ -237,6 +253,7 @@ namespace Dalneza.Mits2.Server
 				trade.DealerBid = ServerData.Bid(instrument);
 				trade.DealerAsk = ServerData.Ask(instrument);
 				trade.PriceCurrency = instrument.Currency;
+				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				QuoteOption(trade, instrument);
 			}
 			var stream = new MsgStream();
@@ -255,13 +272,14 @@ namespace Dalneza.Mits2.Server
 			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
 			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
 				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
-				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0);
+				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0, "LinkID", 0, "LinkType", 0);
 			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
 			{
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price);
+					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
+					"LinkID", o.LinkId, "LinkType", (int)(o.LinkId != 0 ? LinkType.MultiLegOrder : LinkType.None));
 			}
 			var reply = new MsgStream();
 			reply.WriteInt(clientId);
@@ -272,7 +290,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgOpenOrdersList, handle, reply);
 		}
 
-		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (none kept).</summary>
+		/// <summary>MultiLegOpenOrders: i32 clientId, bool cancel update (false), ustr account, bool columns, bool more, table (one row per multi-leg order).</summary>
 		private void SendMultiLegOrders(int handle, MsgStream body)
 		{
 			int clientId = body.ReadInt();
@@ -283,7 +301,10 @@ namespace Dalneza.Mits2.Server
 			reply.WriteUnicodeString(account);
 			reply.WriteBoolean(true);
 			reply.WriteBoolean(false);
-			new AdoTable("LinkID", 0, "OrderID", 0, "AccountID", "").WriteTo(reply);
+			var table = new AdoTable("LinkID", 0, "AccountID", "", "Amount", 0.0, "MultiLegBuySell", "", "Price", 0.0);
+			foreach (OrderData m in Data.MultiLegOrdersOf(EntityAccounts(account)))
+				table.Add("LinkID", m.LinkId, "AccountID", m.Account, "Amount", m.Amount, "MultiLegBuySell", m.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Price", m.Price);
+			table.WriteTo(reply);
 			Send(MessageTypes.msgMultiLegOpenOrders, handle, reply);
 		}
 
@@ -363,6 +384,7 @@ namespace Dalneza.Mits2.Server
 			body.SkipBytes(body.ReadByte());
 			var keys = new int[body.ReadByte()];
 			body.ReadIntArray(keys, keys.Length);
+			keys = MarginFields(keys);
 
 			var reply = new MsgStream();
 			reply.WriteInt(requestId);
@@ -387,6 +409,8 @@ namespace Dalneza.Mits2.Server
 					case 0x0800: reply.WriteDouble(free); break;                       // InitialNetFreeBalance
 					case 0x020000: case 0x040000: reply.WriteDouble(free - impact); break;   // ...AfterBuy, ...AfterSell
 					case 0x800000: case 0x1000000: reply.WriteDouble(b.Margin); break;     // Initial/MaintenanceCurrentMarginRequired
+					case 0x2000000: reply.WriteDouble(MarginAfter(account, instrument, Math.Abs(amount), currency, b.Margin)); break;
+					case 0x8000000: reply.WriteDouble(MarginAfter(account, instrument, -Math.Abs(amount), currency, b.Margin)); break;
 					default: reply.WriteDouble(impact); break;                          // buy and sell impact
 				}
 			}
