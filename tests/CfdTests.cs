@@ -194,5 +194,61 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Orders(Account, Symbol, InstrumentTypes.Cfd).Single(o => o.OrderId == placed.OrderId).Price == price, "the changed price");
             Assert.Empty(host.Messages.Where(m => m != ""));
         }
+    
+
+        /// <summary>Opens the orders form on the account as the Shell does, and waits for its primary order's prices.</summary>
+        private IOrderTradeLogic OpenOrdersForm(ModuleParameters parameters, out CfdOrders form)
+        {
+            var opened = form = host.Open<CfdOrders>("Trade.CFDs.Orders", parameters);
+            var items = (IOrderTradeLogic)typeof(OrdersFormBase).GetProperty("OrderTradeLogic", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(opened);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderPrimary != null && items.TradeLogic.IsTradeDataValid), "order prices");
+            return items;
+        }
+
+        /// <summary>The orders form shows its account (its selector laid itself out at a negative width without a maximum size).</summary>
+        [Fact]
+        public void OrdersFormShowsItsAccount()
+        {
+            var form = host.Open<CfdOrders>("Trade.CFDs.Orders", new ModuleParameters { Account = Account });
+            var selector = (Control)TradeModuleHost.Field(TradeModuleHost.Field(form, "clientAccountSelector"), "accountSelector");
+            Assert.True(host.Run(() => selector.Width) > 0);
+        }
+
+        /// <summary>A limit order with an if-done stop loss from the orders form: both are listed; cancelling the limit takes its stop with it.</summary>
+        [Fact]
+        public void OrdersFormPlacesALimitOrderWithAStopLossThatGoesWithIt()
+        {
+            int[] before = host.Orders(Account, Symbol, InstrumentTypes.Cfd).Select(o => o.OrderId).ToArray();
+            var parameters = new ModuleParameters { Account = Account };
+            parameters.Instruments.Add(new Instrument(Symbol, InstrumentTypes.Cfd, false));
+            var items = OpenOrdersForm(parameters, out CfdOrders form);
+            double limit = host.Run(() => Math.Round(items.TradeLogic.DealerBidPrice - 100, 1));
+            host.Run(() =>
+            {
+                items.OrderPrimary.OrderType = OrderType.Limit;
+                items.OrderPrimary.SetAmount(2, AmountInputFormat.Plain);
+                items.OrderPrimary.IsPriceSetByUser = true;
+                items.OrderPrimary.Price = limit;
+                ((RadioButton)TradeModuleHost.Field(form, "radioButtonRelatedOrdersIfDone")).Checked = true;
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderSecondaryStopLoss != null), "the stop loss order");
+            host.Run(() =>
+            {
+                ((CheckBox)TradeModuleHost.Field(form, "checkBoxStopLoss")).Checked = true;
+                items.OrderSecondaryStopLoss.IsPriceSetByUser = true;
+                items.OrderSecondaryStopLoss.Price = limit - 50;
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => items.CanExecuteOrders), "orders to send");
+            host.Run(() => typeof(OrdersFormBase).GetMethod("ActionButtonClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty }));
+            Func<OrderInfo[]> placed = () => host.Orders(Account, Symbol, InstrumentTypes.Cfd).Where(o => !before.Contains(o.OrderId)).ToArray();
+            TradeModuleHost.WaitFor(() => placed().Length == 2, "the limit and its stop");
+            OrderInfo primary = placed().Single(o => o.OrderType == OrderType.Limit);
+            Assert.Equal(limit - 50, placed().Single(o => o.OrderId != primary.OrderId).Price);
+
+            // The form closes once its orders are placed: the order lists cancel through a form's trade logic opened on the order.
+            items = OpenOrdersForm(new ModuleParameters { Account = Account, OrderId = primary.OrderId }, out form);
+            host.Run(() => items.TradeLogic.RequestCancelOrder(primary.OrderId));
+            TradeModuleHost.WaitFor(() => placed().Length == 0, "the limit and its stop to be cancelled");
+        }
     }
 }

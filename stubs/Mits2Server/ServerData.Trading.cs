@@ -121,8 +121,8 @@ namespace Dalneza.Mits2.Server
 				OrderData order = FindOrder(orderId);
 				if (order == null)
 					return false;
-				_orders.Remove(order);
 				_orders.RemoveAll(o => o.RelatedOrderId == orderId && IsWaitingForMaster(o));
+				_orders.Remove(order);
 				return true;
 			}
 		}
