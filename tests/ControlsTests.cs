@@ -1,5 +1,7 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
@@ -78,6 +80,29 @@ namespace Dalneza.Tests
             Assert.Equal(DataGridViewContentAlignment.MiddleRight, column.CellStyle.Alignment);
             Assert.False(column.AppearsInGroupSelector);
             Assert.True(column.AppearsInColumnSelector);
+        }
+
+        private class OpenableSelector : ItemSelector
+        {
+            public void Open() { Controller.ActivateDropDownHandler(); }
+        }
+
+        [Fact]
+        public void TheSelectorsDropDownShowsEveryRowInItsClientArea()
+        {
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
+            {
+                var selector = new OpenableSelector { Width = 200 };
+                form.Controls.Add(selector);
+                form.Show();
+                selector.SetItems(new object[] { "GER40.I", "AAPL" });
+                selector.Open();
+                Application.DoEvents();
+                var dropDown = Application.OpenForms.OfType<ItemSelectorListViewDropDown>().Single();
+                var list = dropDown.Controls.OfType<ListView>().Single();
+                // The drop-down is sized to its rows plus a thin border: Mono's tool-window caption left no room for them.
+                Assert.True(dropDown.ClientRectangle.Contains(list.Items[1].Bounds));
+            }
         }
     }
 }

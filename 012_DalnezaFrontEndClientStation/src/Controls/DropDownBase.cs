@@ -604,13 +604,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             AutoScaleMode = AutoScaleMode.Dpi;
             ClientSize = new Size(267, 246);
             ControlBox = false;
-            FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            // A thin border and no caption, as Windows draws a captionless tool window (Mono captions every tool window).
+            FormBorderStyle = FormBorderStyle.FixedSingle;
             KeyPreview = true;
             Margin = new Padding(4, 4, 4, 4);
             MaximizeBox = false;
             MinimizeBox = false;
             Name = "DropDownBase";
-            ShowIcon = false;
+            ShowIcon = true;
             ShowInTaskbar = false;
             SizeGripStyle = SizeGripStyle.Hide;
             StartPosition = FormStartPosition.Manual;
