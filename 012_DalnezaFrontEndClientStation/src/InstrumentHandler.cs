@@ -678,7 +678,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     }
 
                     // Check to not show non-tradable options (only show tradable options). Except for account subscriptions
-                    if ((id.TradableInstrumentTypes & InstrumentTypes.Options) != 0 && (id.TradableInstrumentTypes & InstrumentTypes.AccountSubscription) == 0)
+                    if ((id.Type & ~InstrumentTypes.Options) == 0 && (id.TradableInstrumentTypes & InstrumentTypes.Options) == 0 && (id.TradableInstrumentTypes & InstrumentTypes.AccountSubscription) == 0)
                     {
                         continue;
                     }

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
@@ -8,9 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
     public class SimpleScrollingPanel : Panel
     {
 
-        private bool _boolXHasChanged;
-
-        private bool _boolYHasChanged;
+        private Point _displayLocation;
 
         /// <summary>
         /// Initialize a new instance of the <see cref="SimpleScrollingPanel"/> class
@@ -32,29 +31,34 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
             VScroll = false;
         }
 
+        /// <summary>
+        /// The client area at the scroll position SetScroll last set (its location is minus the scroll).
+        /// </summary>
+        public override Rectangle DisplayRectangle
+        {
+            get { return new Rectangle(_displayLocation, ClientSize); }
+        }
+
         public void SetScroll(int x, int y)
         {
-            //compute whether scroll has changed previously and if we need to show it
-            bool hasChangedXNow = (x != -DisplayRectangle.X);
-            bool hasChangedYNow = (y != -DisplayRectangle.Y);
-
-            //only apply the new coordinates if the panel hasn't been updated previously
-            //opposite method signature is not from source code but found on MSDN blog:
-            //http://social.msdn.microsoft.com/forums/en-us/winforms/thread/2af4ced9-bcbd-475e-ab39-cc0db5f51629/
-            if ((hasChangedXNow && !_boolXHasChanged) || (hasChangedYNow && !_boolYHasChanged))
+            // The display rectangle moves to (-x, -y) and the children move with it, as Windows'
+            // SetDisplayRectLocation scrolls them. Mono's scroll bar values and SetDisplayRectLocation
+            // each moved the children again while its DisplayRectangle stayed at the origin, so the
+            // tiles, placed relative to DisplayRectangle, landed two scroll widths off the panel.
+            int deltaX = -x - _displayLocation.X;
+            int deltaY = -y - _displayLocation.Y;
+            _displayLocation = new Point(-x, -y);
+            if (deltaX != 0 || deltaY != 0)
             {
-                VerticalScroll.Value = y;
-                HorizontalScroll.Value = x;
+                foreach (Control child in Controls)
+                {
+                    child.Location = new Point(child.Left + deltaX, child.Top + deltaY);
+                }
+                Invalidate();
             }
-
-            SetDisplayRectLocation(-x, -y);
             // The client size is forced back to the parent's size after each scroll, so Parent
             // must be set before SetScroll is called.
             SetClientSizeCore(Parent.ClientSize.Width, Parent.ClientSize.Height);
-
-            //remember the flags if the scroll bar has been updated for the last scroll operation
-            _boolXHasChanged |= hasChangedXNow;
-            _boolYHasChanged |= hasChangedYNow;
         }
     }
 }
