@@ -140,5 +140,19 @@ namespace Dalneza.Tests
             Assert.True(asks.Zip(asks.Skip(1), (low, high) => low > high).All(x => x), "a call is worth less at a higher strike");
             host.Run(() => feed.UnsubscribeAll());
         }
+
+        /// <summary>The FX options board opened from its module row finds the stand-in's FX option cross and lays its call tiles inside the grid's visible panel (under Mono they lay two scroll widths off it).</summary>
+        [Fact]
+        public void OptionsBoardShowsTheCallTilesOfTheFxOptionCross()
+        {
+            var board = host.Open<ForexOptionsBoard>("Price.Forex.OptionsBoard", new ModuleParameters());
+            var calls = (Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.IOptionsBoardViewModel)TradeModuleHost.Field(board, "_callViewModel");
+            TradeModuleHost.WaitFor(() => host.Run(() => calls.HasContracts), "the board's call layout");
+            Assert.Equal("EURGBP", host.Run(() => calls.Instrument.Symbol));
+            var grid = (Control)TradeModuleHost.Field(TradeModuleHost.Field(board, "_callBoard"), "_optionGrid");
+            var panel = (Control)TradeModuleHost.Field(grid, "_tilePanel");
+            int shown = host.Run(() => panel.Controls.OfType<Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.OptionTileControl>().Count(t => t.Bounds.IntersectsWith(panel.ClientRectangle)));
+            Assert.True(shown > 0, "no call tile lies in the board's visible panel");
+        }
     }
 }
