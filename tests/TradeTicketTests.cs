@@ -13,6 +13,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
+using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
@@ -108,18 +109,22 @@ namespace Dalneza.Tests
             Assert.Single(launched);
         }
 
-        /// <summary>The order tab places a limit buy below the market through the order model.</summary>
+        /// <summary>
+        /// The order tab places a limit buy below the market, its amount entered in the tab's amount panel
+        /// (in the format the panel shows: the order item's own default, which the trade logic must support).
+        /// </summary>
         [Fact]
         public void OrderTabPlacesALimitOrder()
         {
             var order = Open("EURUSD").OrderModel;
             SelectTab(TradeTicketViewConstants.OrderView);
+            var amount = (IAmountPanelViewModel)Field("_viewModel", Field("panelAmount", Field("_orderViewControl")));
             PriceModuleHost.WaitFor(() => host.Run(() => !double.IsNaN(order.DealerBid.Value)), "the order's price");
             double price = Math.Round(host.Run(() => order.DealerBid.Value) - 0.01, 4);
             host.Run(() =>
             {
                 order.SetPrimaryOrderType(OrderType.Limit, true);
-                order.PrimaryOrder.SetAmount(10000, AmountInputFormat.Plain);
+                amount.AmountValue = 10000;
                 order.PrimaryOrder.SetPrice(price, true);
             });
             PriceModuleHost.WaitFor(() => host.Run(() => order.CanPlaceOrder), "a valid order");

@@ -32,7 +32,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Normal = 22,
         NotSet = 23,
         Note = 24,
-        NumberOfContracts = 25,
+        NumberOfContracts = BaseUnits,
         OptionContract = 26,
         Other = 27,
         Plain = BaseUnits,
