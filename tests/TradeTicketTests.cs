@@ -76,6 +76,8 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
             Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
             PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 10000, "the position");
+            // The ticket's net position (its spot net line carries the trade's value date) follows.
+            PriceModuleHost.WaitFor(() => host.Run(() => spot.NetPosition?.Overall) == before + 10000, "the ticket's net position");
         }
 
         /// <summary>Choosing the order tab makes the order screen's trade logic the live one.</summary>

@@ -129,7 +129,15 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         protected T GetFirstInfoObject(TSubscription instrument)
         {
-            return InfoCollection.FirstOrDefault(info => InstrumentCondition(info.Subscription, instrument));
+            return InfoCollection.FirstOrDefault(info => InfoMatches(info, instrument));
+        }
+
+        /// <summary>
+        /// Tells whether a collected data item belongs to the subscription.
+        /// </summary>
+        protected virtual bool InfoMatches(T info, TSubscription instrument)
+        {
+            return InstrumentCondition(info.Subscription, instrument);
         }
 
         /// <summary>

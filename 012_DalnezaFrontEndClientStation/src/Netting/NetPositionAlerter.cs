@@ -77,6 +77,12 @@ namespace Dalneza.FrontEnd.ClientStation.Netting
             }
         }
 
+        /// <summary>A net line belongs to the subscription it matches (a spot line carries its value date).</summary>
+        protected override bool InfoMatches(NetPositionDetails info, InstrumentContract instrument)
+        {
+            return NetPositionMatches(info, instrument, Account);
+        }
+
         private void CheckForZeroPositions()
         {
             if (IncludeZeroEntries)
