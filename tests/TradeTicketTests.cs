@@ -134,6 +134,18 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => Cached(true, "EURUSD", InstrumentTypes.ForexSpot).Contains(price), "the order");
         }
 
+        /// <summary>The order tab's liquidity panel, opened, lists the live best bid (one value per depth grid column).</summary>
+        [Fact]
+        public void TheLiquidityPanelShowsTheBestBid()
+        {
+            Open("EURUSD");
+            SelectTab(TradeTicketViewConstants.OrderView);
+            var panel = Field("panelMarketDepth", Field("_orderViewControl"));
+            var bids = (DataGridView)Field("gridViewBid", Field("marketDepth", panel));
+            host.Run(() => ((CollapsiblePanel)Field("collapsiblePanel", panel)).Collapsed = false);
+            PriceModuleHost.WaitFor(() => host.Run(() => bids.Rows.Count > 0 && bids.Rows[0].Cells.Count == bids.ColumnCount && !string.IsNullOrEmpty(bids.Rows[0].Cells[bids.ColumnCount - 1].Value as string)), "the best bid");
+        }
+
         /// <summary>A share opens on the stock adapter's order tab; its spot tab buys at market.</summary>
         [Fact]
         public void AStockIsBoughtAtMarketFromTheSpotTab()

@@ -614,11 +614,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
 		private DataGridViewRow GridViewAddRow(DataGridView grid)
 		{
-			const int defaultNumberOfCells = 5;
-			// The row starts with blank values and the scaled row height.
-			var newRow = grid.Rows[grid.Rows.Add(new object[defaultNumberOfCells] { new DataGridViewTextBoxColumn(), new DataGridViewTextBoxColumn(), new DataGridViewTextBoxColumn(), new DataGridViewTextBoxColumn(), new DataGridViewTextBoxColumn() })];
+			// The row starts with a blank value per column (Mono refuses more values than columns, or gives the row more cells than columns) and the scaled row height.
+			var newRow = grid.Rows[grid.Rows.Add(Enumerable.Repeat<object>("", grid.ColumnCount).ToArray())];
 			newRow.Height = _rowHeight;
-			newRow.SetValues("", "", "", "", "");
 			return newRow;
 		}
 
