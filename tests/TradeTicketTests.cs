@@ -13,6 +13,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
+using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
@@ -75,6 +76,8 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
             Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
             PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 10000, "the position");
+            // The ticket's net position (its spot net line carries the trade's value date) follows.
+            PriceModuleHost.WaitFor(() => host.Run(() => spot.NetPosition?.Overall) == before + 10000, "the ticket's net position");
         }
 
         /// <summary>Choosing the order tab makes the order screen's trade logic the live one.</summary>
@@ -108,23 +111,39 @@ namespace Dalneza.Tests
             Assert.Single(launched);
         }
 
-        /// <summary>The order tab places a limit buy below the market through the order model.</summary>
+        /// <summary>
+        /// The order tab places a limit buy below the market, its amount entered in the tab's amount panel
+        /// (in the format the panel shows: the order item's own default, which the trade logic must support).
+        /// </summary>
         [Fact]
         public void OrderTabPlacesALimitOrder()
         {
             var order = Open("EURUSD").OrderModel;
             SelectTab(TradeTicketViewConstants.OrderView);
+            var amount = (IAmountPanelViewModel)Field("_viewModel", Field("panelAmount", Field("_orderViewControl")));
             PriceModuleHost.WaitFor(() => host.Run(() => !double.IsNaN(order.DealerBid.Value)), "the order's price");
             double price = Math.Round(host.Run(() => order.DealerBid.Value) - 0.01, 4);
             host.Run(() =>
             {
                 order.SetPrimaryOrderType(OrderType.Limit, true);
-                order.PrimaryOrder.SetAmount(10000, AmountInputFormat.Plain);
+                amount.AmountValue = 10000;
                 order.PrimaryOrder.SetPrice(price, true);
             });
             PriceModuleHost.WaitFor(() => host.Run(() => order.CanPlaceOrder), "a valid order");
             host.Run(() => order.ProcessEditOrder());
             PriceModuleHost.WaitFor(() => Cached(true, "EURUSD", InstrumentTypes.ForexSpot).Contains(price), "the order");
+        }
+
+        /// <summary>The order tab's liquidity panel, opened, lists the live best bid (one value per depth grid column).</summary>
+        [Fact]
+        public void TheLiquidityPanelShowsTheBestBid()
+        {
+            Open("EURUSD");
+            SelectTab(TradeTicketViewConstants.OrderView);
+            var panel = Field("panelMarketDepth", Field("_orderViewControl"));
+            var bids = (DataGridView)Field("gridViewBid", Field("marketDepth", panel));
+            host.Run(() => ((CollapsiblePanel)Field("collapsiblePanel", panel)).Collapsed = false);
+            PriceModuleHost.WaitFor(() => host.Run(() => bids.Rows.Count > 0 && bids.Rows[0].Cells.Count == bids.ColumnCount && !string.IsNullOrEmpty(bids.Rows[0].Cells[bids.ColumnCount - 1].Value as string)), "the best bid");
         }
 
         /// <summary>A share opens on the stock adapter's order tab; its spot tab buys at market.</summary>
