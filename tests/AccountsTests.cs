@@ -208,6 +208,32 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
+		public void OpenPositionsValueAStockAtItsLastTradedPrice()
+		{
+			var trade = _connection.GetService<IStockTrade>();
+			bool priced = false;
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPriceUpdate += (s, e) => priced = true;
+			trade.OrderPlaced += (s, e) => placed = e;
+			trade.SetOrderInstrument(AccountId, new Instrument("AAPL:xnas", InstrumentTypes.Shares, false), 7);
+			WaitFor(() => priced);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 7, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				PositionModelItem position = null;
+				WaitFor(() => (position = grid.PositionsList.AllItems.OfType<PositionModelItem>().FirstOrDefault(p => p.Amount == 7 && p.InstrumentData.Symbol == "AAPL:xnas")) != null);
+				// A share is valued at its last traded price, typed as StockTrade reports a live exchange price (indicative).
+				Assert.Equal(PositionModelItemBase.ProfitLossPriceType.LastTraded, position.ProfitLossPrice);
+				WaitFor(() => !double.IsNaN(position.RateProfitLossInstrumentCurrency));
+				Assert.Equal(7 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), position.RateProfitLossInstrumentCurrency, 6);
+			}
+		}
+
+		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{
 			int orderId = PlaceForexOrder(BuySellType.Sell, OrderType.Limit, 20000, 2.5);

@@ -78,7 +78,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Delayed = OldIndicative,
         NotAvailable = NoAccess,
         NoPrice = NoMarket,
-        Last = LastTrade,
+        Last = Indicative,   // a last traded price as StockTrade reports a live exchange price (TradeHelper.GetLastTradedPriceType keeps it)
         Trade = LastTrade,
         ALL = 17,
         AdjOffHours = 18,
