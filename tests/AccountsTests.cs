@@ -368,6 +368,20 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
+		public void APositionSquaredByATradeNamingNoneShowsInTheClosedPositionsOfAClientNettingInRealTime()
+		{
+			const string account = "1003/USD";
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 9000, 0, "USDJPY", 0, account);
+			PlaceForexOrder(BuySellType.Sell, OrderType.Market, 9000, 0, "USDJPY", 0, account);
+			using (var form = new Form())
+			using (var module = Shown<ClosedPositions>(form, "Account.ClosedPositions.List", account))
+			{
+				var grid = Find<ClosedPositionsGridView>(module);
+				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.Amount == 9000));
+			}
+		}
+
+		[Fact]
 		public void AccountToolbarShowsBalanceAndMarginThatATradeChanges()
 		{
 			Func<string[]> figures = () =>

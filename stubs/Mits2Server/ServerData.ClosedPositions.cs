@@ -1,10 +1,12 @@
 // Stand-in for the trading server: closing positions. A trade that names an open position
 // (TradeData.OtherPositionId) closes that position by the traded amount, up to its size; each
 // closing is kept as a netting detail (opening and closing position, amount, prices, realized
-// profit/loss), and the realized profit/loss is booked to the account's cash.
+// profit/loss), and the realized profit/loss is booked to the account's cash. A client netting in real
+// time has a new position netted so against the opposite ones.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -45,6 +47,20 @@ namespace Dalneza.Mits2.Server
 			opening.Amount -= amount;
 			closing.Amount -= amount;
 			_positions.RemoveAll(p => p.Amount <= 0);
+		}
+
+		/// <summary>
+		/// Called under the lock by Fill for a position that names none to close: a client netting in real time
+		/// (PositionNettingMode 1) has it netted against the account's opposite positions in the instrument, oldest first.
+		/// </summary>
+		private void NetIntraday(PositionData position)
+		{
+			XElement client = Accounts.First(a => (string)a.Attribute("AccountID") == position.Account).Parent;
+			if ((int?)client.Attribute("PositionNettingMode") != 1)
+				return;
+			foreach (PositionData opening in _positions.Where(p => p.Account == position.Account && p.Instrument == position.Instrument && p.BuySell != position.BuySell).OrderBy(p => p.Opened).ToList())
+				if (position.Amount > 0)
+					Close(position, opening.Id);
 		}
 	}
 }

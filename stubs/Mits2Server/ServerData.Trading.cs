@@ -184,6 +184,8 @@ namespace Dalneza.Mits2.Server
 			_positions.Add(position);
 			if (order.ClosePositionId > 0)
 				Close(position, order.ClosePositionId);
+			else
+				NetIntraday(position);
 			var filled = Filled;
 			if (filled != null)
 				filled(order, position);
