@@ -208,6 +208,32 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
+		public void OpenPositionsValueAStockAtItsLastTradedPrice()
+		{
+			var trade = _connection.GetService<IStockTrade>();
+			bool priced = false;
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPriceUpdate += (s, e) => priced = true;
+			trade.OrderPlaced += (s, e) => placed = e;
+			trade.SetOrderInstrument(AccountId, new Instrument("AAPL:xnas", InstrumentTypes.Shares, false), 7);
+			WaitFor(() => priced);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 7, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				PositionModelItem position = null;
+				WaitFor(() => (position = grid.PositionsList.AllItems.OfType<PositionModelItem>().FirstOrDefault(p => p.Amount == 7 && p.InstrumentData.Symbol == "AAPL:xnas")) != null);
+				// A share is valued at its last traded price, typed as StockTrade reports a live exchange price (indicative).
+				Assert.Equal(PositionModelItemBase.ProfitLossPriceType.LastTraded, position.ProfitLossPrice);
+				WaitFor(() => !double.IsNaN(position.RateProfitLossInstrumentCurrency));
+				Assert.Equal(7 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), position.RateProfitLossInstrumentCurrency, 6);
+			}
+		}
+
+		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{
 			int orderId = PlaceForexOrder(BuySellType.Sell, OrderType.Limit, 20000, 2.5);
@@ -339,6 +365,20 @@ namespace Dalneza.Tests
 			// The connection lists the closed positions (module and menu entry) only while a client nets intraday, as this one does.
 			ModuleInfo closedPositions = _connection.ModuleList.Single(m => m.ModuleName == "Account.ClosedPositions.List");
 			Assert.Contains(_connection.MenuItemList, m => m.ModuleItemId == closedPositions.Id);
+		}
+
+		[Fact]
+		public void APositionSquaredByATradeNamingNoneShowsInTheClosedPositionsOfAClientNettingInRealTime()
+		{
+			const string account = "1003/USD";
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 9000, 0, "USDJPY", 0, account);
+			PlaceForexOrder(BuySellType.Sell, OrderType.Market, 9000, 0, "USDJPY", 0, account);
+			using (var form = new Form())
+			using (var module = Shown<ClosedPositions>(form, "Account.ClosedPositions.List", account))
+			{
+				var grid = Find<ClosedPositionsGridView>(module);
+				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.Amount == 9000));
+			}
 		}
 
 		[Fact]
