@@ -202,6 +202,12 @@ namespace Dalneza.Mits2.Server
 			return (double?)instrument.Record.Element("MarginRate") ?? 0.1;
 		}
 
+		/// <summary>The margin of an amount of the instrument at its price, in the currency given.</summary>
+		public double Margin(InstrumentData instrument, double amount, string currency)
+		{
+			return Convert(Math.Abs(amount) * instrument.Price, instrument.Currency, currency) * MarginRate(instrument);
+		}
+
 		public sealed class Balance
 		{
 			public double Cash, MarketValue, ProfitLoss, Margin, Exposure;

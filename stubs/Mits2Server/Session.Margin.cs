@@ -27,7 +27,7 @@ namespace Dalneza.Mits2.Server
 		/// <summary>The account's margin (in its currency) once its net amount of the instrument moves by the signed amount.</summary>
 		private double MarginAfter(string account, InstrumentData instrument, double signedAmount, string currency, double margin)
 		{
-			double unit = Data.Convert(instrument.Price, instrument.Currency, currency) * Data.MarginRate(instrument);
+			double unit = Data.Margin(instrument, 1, currency);
 			var own = Data.PositionsOf(new[] { account }).Where(p => p.Instrument == instrument).ToList();
 			return margin + (Math.Abs(own.Sum(p => p.SignedAmount) + signedAmount) - own.Sum(p => Math.Abs(p.SignedAmount))) * unit;
 		}

@@ -42,7 +42,7 @@ namespace Dalneza.Mits2.Server
 				if (instrument == null)
 					error = RejectReason.IllegalInstrumentId;
 				else
-					margin += Data.Convert(Math.Abs(amount) * instrument.Price, instrument.Currency, currency) * Data.MarginRate(instrument);
+					margin += Data.Margin(instrument, amount, currency);
 			}
 			var keys = new int[body.ReadByte()];
 			body.ReadIntArray(keys, keys.Length);

@@ -396,7 +396,7 @@ namespace Dalneza.Mits2.Server
 			}
 			string currency = Data.AccountCurrency(account);
 			ServerData.Balance b = Data.ComputeBalance(new[] { account }, currency);
-			double impact = Data.Convert(Math.Abs(amount) * instrument.Price, instrument.Currency, currency) * Data.MarginRate(instrument);
+			double impact = Data.Margin(instrument, amount, currency);
 			double free = b.Cash + b.ProfitLoss - b.Margin;
 			reply.WriteInt(0);
 			reply.WriteByte((byte)keys.Length);
