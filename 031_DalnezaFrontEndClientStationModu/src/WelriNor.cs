@@ -1376,7 +1376,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 ModuleSetToolTip(lblLastUpdated, ClientStation.Strings.ColumnHeadingLastUpdated);
                 instrumentSelector.BeforeDragAndDrop += instrumentSelector_BeforeDragAndDrop;
 
-                ModuleProperties.SupportedInstrumentTypes = InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup;
+                // With the instruments of the module's own row (a stock ticket's shares), which the restore looks up.
+                ModuleProperties.SupportedInstrumentTypes = InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup | ModuleItem.CompatibleInstruments;
                 // Launch parameters are imported after the supported types are set, so restoring
                 // can filter instruments against them.
                 ModuleProperties.ImportParameters(Parameters);
