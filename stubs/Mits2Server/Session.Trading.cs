@@ -83,6 +83,9 @@ namespace Dalneza.Mits2.Server
 				case MessageTypes.TradeSupport:
 					HandleTradeSupport(handle, body);
 					break;
+				case MessageTypes.msgAlgorithmicOrderEnabledInstrumentTypes:
+					SendAlgorithmicOrderEnabledTypes(handle, body.ReadInt());
+					break;
 			}
 		}
 
