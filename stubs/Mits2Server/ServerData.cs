@@ -73,7 +73,7 @@ namespace Dalneza.Mits2.Server
 
 		public static ServerData Load(string path)
 		{
-			return new ServerData(XElement.Load(path));
+			return new ServerData(RollExpiredSeries(XElement.Load(path)));
 		}
 
 		public string Version

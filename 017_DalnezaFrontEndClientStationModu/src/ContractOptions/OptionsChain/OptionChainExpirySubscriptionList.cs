@@ -41,7 +41,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
             TradeFeedField.Gamma,
             TradeFeedField.Vega,
             TradeFeedField.Theta,
-            TradeFeedField.Rho
+            TradeFeedField.Rho,
+            TradeFeedField.PriceTypeBid,
+            TradeFeedField.PriceTypeAsk
         };
                 
         /// <summary>

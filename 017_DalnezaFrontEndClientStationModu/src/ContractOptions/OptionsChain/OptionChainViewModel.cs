@@ -623,9 +623,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 
 		private static readonly TradeFeedField[] s_underlyingDataFieldSubscriptions = new[]
 			{
-				TradeFeedField.LastTraded,
+				TradeFeedField.LastPrice,
 				TradeFeedField.AskPrice,
-				TradeFeedField.BidPrice
+				TradeFeedField.BidPrice,
+				TradeFeedField.PriceTypeBid,
+				TradeFeedField.PriceTypeAsk
 			};
 
 		private static readonly List<int> s_strikeDropDown = new List<int>
