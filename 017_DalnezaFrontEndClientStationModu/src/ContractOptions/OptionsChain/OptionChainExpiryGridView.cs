@@ -1002,7 +1002,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
                 // A button is active only while trading is available and the option on that side
                 // exists and can be traded. ViewModel_PropertyChanged repaints the grid when
                 // TradingState changes.
-                if (_viewModel.TradingState == TradingState.TradingAvailable && optionTradable)
+                if (_viewModel.TradingState == TradingState.Enabled && optionTradable)
                 {
                     return GridViewButtonColumn.ButtonCellState.Normal;
                 }
