@@ -38,12 +38,12 @@ namespace Dalneza.Tests
         public void ChainOfTheOptionRootListsItsCallsAndPutsByExpiryAndStrike()
         {
             var chain = host.Open<ContractOptionsChain>("Price.ContractOptions.Chain", new ModuleParameters { Account = "1001/USD" });
-            host.Run(() => chain.Visible = false);   // 012's grouped grid cells do not paint under Mono yet
+            host.Run(() => chain.Visible = false);
             var items = (OptionChainExpirySubscriptionList)TradeModuleHost.Field(TradeModuleHost.Field(chain, "_viewModel"), "_expiryModelItems");
             host.Run(() => typeof(ContractOptionsChain).GetMethod("SelectInstrument", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(chain, new object[] { ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, -1, InstrumentTypes.StockOptions) }));
             TradeModuleHost.WaitFor(() => host.Run(() => items.AllItems.Count() == 14), "the chain");
-            List<string> symbols = host.Run(() => items.AllItems.Where(i => i.Expiry.ActualDate.Year == 2027).Select(i => i.Symbol).ToList());
+            List<string> symbols = host.Run(() => items.AllItems.Where(i => i.Expiry.ActualDate.Month != 12).Select(i => i.Symbol).ToList());
             Assert.Equal(12, symbols.Count);
             Assert.Contains("AAPL/15F27C190", symbols);
             Assert.Contains("AAPL/19H27P200", symbols);
@@ -55,7 +55,7 @@ namespace Dalneza.Tests
         {
             var ticket = host.Open<ContractOptionsAdvancedTrade>("Trade.ContractOptions.AdvancedTrade", new ModuleParameters { Account = "1001/USD" });
             var chain = host.Open<ContractOptionsChain>("Price.ContractOptions.Chain", new ModuleParameters { Account = "1001/USD" });
-            host.Run(() => chain.Visible = false);   // as in the chain test above
+            host.Run(() => chain.Visible = false);
             foreach (object box in new[] { TradeModuleHost.Field(TradeModuleHost.Field(ticket, "optionSelector"), "instrumentSelector"), TradeModuleHost.Field(chain, "_instrumentSelector") })
             {
                 TradeModuleHost.WaitFor(() => host.Run(() => ((InstrumentDataList)TradeModuleHost.Field(box, "_instrumentDataList"))?.Any(i => i.Symbol == "AAPL" && i.IsOptionRoot) == true), "the AAPL option root in " + ((Control)box).Parent.Name);
