@@ -106,5 +106,21 @@ namespace Dalneza.Tests
             host.Run(() => Assert.All(vm.ExpiryGridViewModel.TopLevelItems.Cast<IGridGroupItem>(),
                 g => Assert.True(OptionChainViewModel.GetExpiryForGroup(g).Expiry.ActualDate >= DateTime.Today)));
         }
+
+        /// <summary>
+        /// The chain lays its call columns left of the strike and its puts right of it (CorrectColumnOrder moves each column
+        /// in turn, which a grid must do as .NET's does: taking the column out and putting it in at its new place).
+        /// </summary>
+        [Fact]
+        public void ChainLaysItsCallsLeftOfTheStrikeAndItsPutsRight()
+        {
+            var chain = OpenChain(out var vm, out var row);
+            var view = (OptionChainExpiryGridView)TradeModuleHost.Field(chain, "_optionChainGridView");
+            host.Run(() =>
+            {
+                Assert.True((bool)typeof(OptionChainExpiryGridView).GetMethod("ColumnOrderIsValid", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(view, null));
+                Assert.Equal(view.GridView.Columns.Count, view.GridView.Columns.Select(c => c.DisplayIndex).Distinct().Count());
+            });
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 
@@ -130,7 +132,28 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         public int DisplayIndex
         {
             get { return _dgvColumn.DisplayIndex; }
-            set { _dgvColumn.DisplayIndex = value; }
+            set
+            {
+                DataGridView grid = _dgvColumn.DataGridView;
+                List<DataGridViewColumn> order = grid == null ? null : grid.Columns.Cast<DataGridViewColumn>().OrderBy(c => c.DisplayIndex).ToList();
+                _dgvColumn.DisplayIndex = value;
+                if (order == null)
+                {
+                    return;
+                }
+                // The column is taken out of its place and put in at the new one, as .NET's DataGridView does. Mono's sorts
+                // the columns by their new values and breaks a tie by their index: there each column in turn is moved to the
+                // end, which never ties.
+                order.Remove(_dgvColumn);
+                order.Insert(value, _dgvColumn);
+                if (order.Where((column, index) => column.DisplayIndex != index).Any())
+                {
+                    foreach (DataGridViewColumn column in order)
+                    {
+                        column.DisplayIndex = order.Count;
+                    }
+                }
+            }
         }
 
         public bool ReadOnly
