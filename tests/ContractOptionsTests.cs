@@ -42,9 +42,9 @@ namespace Dalneza.Tests
             var items = (OptionChainExpirySubscriptionList)TradeModuleHost.Field(TradeModuleHost.Field(chain, "_viewModel"), "_expiryModelItems");
             host.Run(() => typeof(ContractOptionsChain).GetMethod("SelectInstrument", BindingFlags.Instance | BindingFlags.NonPublic)
                 .Invoke(chain, new object[] { ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, -1, InstrumentTypes.StockOptions) }));
-            TradeModuleHost.WaitFor(() => host.Run(() => items.AllItems.Count() == 14), "the chain");
+            TradeModuleHost.WaitFor(() => host.Run(() => items.AllItems.Count() == 15), "the chain");
             List<string> symbols = host.Run(() => items.AllItems.Where(i => i.Expiry.ActualDate.Year == 2027).Select(i => i.Symbol).ToList());
-            Assert.Equal(12, symbols.Count);
+            Assert.Equal(13, symbols.Count);
             Assert.Contains("AAPL/15F27C190", symbols);
             Assert.Contains("AAPL/19H27P200", symbols);
         }
@@ -70,11 +70,11 @@ namespace Dalneza.Tests
             {
                 Assert.Equal("AAPL", selector.OptionRootInstrument.Symbol);
                 Assert.Equal(3, selector.Expiries.Count);
-                Assert.Equal(new[] { 180.0, 190.0, 200.0 }, selector.Strikes.Select(s => s.RawStrike).ToArray());
+                Assert.Equal(new[] { 140.0, 180.0, 190.0, 200.0 }, selector.Strikes.Select(s => s.RawStrike).ToArray());
                 Assert.Equal(PutCallType.Call, selector.SelectedCallPut);
 
                 selector.SelectedExpiry = selector.Expiries.Last();
-                selector.SelectedStrike = selector.Strikes.First();
+                selector.SelectedStrike = selector.Strikes.First(k => k.RawStrike == 180);
             });
             TradeModuleHost.WaitFor(() => host.Run(() => selector.SpecificOption.Symbol == "AAPL/19H27C180"), "the March 180 call");
         }
@@ -175,6 +175,73 @@ namespace Dalneza.Tests
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));
             TradeModuleHost.WaitFor(() => NetCalls() == before - 2, "the closed position");
             Assert.Empty(host.Messages);
+        }
+            /// <summary>Opens the options orders form (on an order, or on a series selected in it as a linked chain does) and waits for its primary order's prices.</summary>
+        private IOrderTradeLogic OpenOrdersForm(ModuleParameters parameters, int uic, string symbol, out ContractOptionsOrders form)
+        {
+            var opened = form = host.Open<ContractOptionsOrders>("Trade.ContractOptions.Orders", parameters);
+            var items = (IOrderTradeLogic)typeof(OrdersFormBase).GetProperty("OrderTradeLogic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(opened);
+            if (uic != 0)
+            {
+                var vm = (OptionSelectorViewModel)TradeModuleHost.Field(opened, "_optionSelectorViewModel");
+                host.Run(() => vm.SelectInstrument(ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, uic, InstrumentTypes.StockOptions)));
+                TradeModuleHost.WaitFor(() => host.Run(() => vm.SpecificOption.Symbol == symbol && !vm.Waiting), symbol);
+            }
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderPrimary != null && items.TradeLogic.IsTradeDataValid), "order prices");
+            return items;
+        }
+
+        /// <summary>Places an order for 2 of the series from the orders form (a limit when a price is given) and returns it once listed.</summary>
+        private OrderInfo PlaceFromOrdersForm(int uic, string symbol, Func<IOrderTradeLogic, double> limit, out IOrderTradeLogic items)
+        {
+            int[] before = host.Orders("1001/USD", symbol, InstrumentTypes.StockOptions).Select(o => o.OrderId).ToArray();
+            var logic = items = OpenOrdersForm(new ModuleParameters { Account = "1001/USD" }, uic, symbol, out ContractOptionsOrders form);
+            double price = host.Run(() => limit(logic));
+            host.Run(() =>
+            {
+                logic.OrderPrimary.OrderType = double.IsNaN(price) ? OrderType.Market : OrderType.Limit;
+                logic.OrderPrimary.SetAmount(2, AmountInputFormat.Plain);
+                logic.OrderPrimary.IsPriceSetByUser = !double.IsNaN(price);
+                if (!double.IsNaN(price))
+                    logic.OrderPrimary.Price = price;
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExecuteOrders), "the order to send");
+            host.Run(() => typeof(OrdersFormBase).GetMethod("ActionButtonClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty }));
+            OrderInfo placed = null;
+            TradeModuleHost.WaitFor(() => (placed = host.Orders("1001/USD", symbol, InstrumentTypes.StockOptions).FirstOrDefault(o => !before.Contains(o.OrderId))) != null || double.IsNaN(price), "the order");
+            return placed;
+        }
+
+        /// <summary>The options orders form places a limit order for a call below the market; a form opened on the order cancels it.</summary>
+        [Fact]
+        public void OrdersFormPlacesALimitOrderForACallThatCanBeCancelled()
+        {
+            OrderInfo placed = PlaceFromOrdersForm(770005, "AAPL/15F27C190", l => Math.Round(l.TradeLogic.DealerBidPrice - 1, 2), out IOrderTradeLogic items);
+            Assert.Equal(OrderType.Limit, placed.OrderType);
+            items = OpenOrdersForm(new ModuleParameters { Account = "1001/USD", OrderId = placed.OrderId }, 0, null, out ContractOptionsOrders form);
+            host.Run(() => items.TradeLogic.RequestCancelOrder(placed.OrderId));
+            TradeModuleHost.WaitFor(() => host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).All(o => o.OrderId != placed.OrderId), "the order to be cancelled");
+        }
+
+        /// <summary>
+        /// A long call whose ask is priced from the underlying cash (it lies below its intrinsic value) is exercised from
+        /// the exercise window: the position goes and the underlying shares are delivered, 100 a contract.
+        /// </summary>
+        [Fact]
+        public void ExerciseWindowExercisesALongCallIntoTheUnderlying()
+        {
+            Func<double> calls = () => host.NetAmount("1001/USD", "AAPL/15F27C140", InstrumentTypes.StockOptions);
+            PlaceFromOrdersForm(770015, "AAPL/15F27C140", l => double.NaN, out _);
+            TradeModuleHost.WaitFor(() => calls() == 2, "the bought calls");
+            double shares = host.NetAmount("1001/USD", "AAPL:xnas", InstrumentTypes.Shares);
+            PositionInfo position = host.Positions("1001/USD", "AAPL/15F27C140", InstrumentTypes.StockOptions).Single();
+            var exercise = host.Open("Trade.ContractOptions.Exercise", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsExercisePosition"), new ModuleParameters { Account = "1001/USD", PositionId = position.PositionId });
+            var logic = (ContractOptionsExerciseLogic)TradeModuleHost.Field(exercise, "_exerciseLogic");
+            var ok = (Control)TradeModuleHost.Field(exercise, "buttonOK");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExercise && ok.Enabled), "the exercise to be allowed");
+            host.Run(() => TradeModuleHost.Call(exercise, "ButtonOkClick"));
+            TradeModuleHost.WaitFor(() => calls() == 0, "the exercised calls");
+            Assert.Equal(shares + 200, host.NetAmount("1001/USD", "AAPL:xnas", InstrumentTypes.Shares));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the trading server: listed options. Their trade messages carry the boxed price (the
-// price the option last traded at, its walking price); ContractOptionExercise requests are answered
-// with the reject code the exercise gets from ServerData.
+// price the option last traded at, its walking price) and an ask no lower than the intrinsic value;
+// ContractOptionExercise requests are answered with the reject code the exercise gets from ServerData.
+using System;
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -9,10 +10,23 @@ namespace Dalneza.Mits2.Server
 	{
 		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
 
-		private static void QuoteOption(TradeData trade, InstrumentData instrument)
+		/// <summary>
+		/// An option's ask never lies below its intrinsic value (exercising it and dealing the underlying
+		/// at its cash price): such an ask is offered at that value, priced from the underlying cash.
+		/// </summary>
+		private void QuoteOption(TradeData trade, InstrumentData instrument)
 		{
-			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) != 0)
-				trade.BoxedPrice = instrument.Price;
+			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) == 0)
+				return;
+			trade.BoxedPrice = instrument.Price;
+			InstrumentData underlying = Data.FindInstrument((int)instrument.Record.Element("UnderlyingUIC"));
+			double strike = (double)instrument.Record.Element("Strike");
+			double intrinsic = Math.Round((string)instrument.Record.Element("PutCall") == "C" ? ServerData.Bid(underlying) - strike : strike - ServerData.Ask(underlying), instrument.Decimals);
+			if (trade.DealerAsk < intrinsic)
+			{
+				trade.DealerAsk = intrinsic;
+				trade.PriceTypeAsk = Communication.Clients.PriceType.UnderlyingCash;
+			}
 		}
 
 		/// <summary>u8 exercise type, ustr account, ustr instrument, then i32 position id or double amount; reply: i32 reject reason.</summary>
