@@ -235,6 +235,7 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => calls() == 2, "the bought calls");
             double shares = host.NetAmount("1001/USD", "AAPL:xnas", InstrumentTypes.Shares);
             PositionInfo position = host.Positions("1001/USD", "AAPL/15F27C140", InstrumentTypes.StockOptions).Single();
+            Assert.Equal(PutCallType.Call, position.PutCall);   // the open positions list offers exercise for a call position
             var exercise = host.Open("Trade.ContractOptions.Exercise", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsExercisePosition"), new ModuleParameters { Account = "1001/USD", PositionId = position.PositionId });
             var logic = (ContractOptionsExerciseLogic)TradeModuleHost.Field(exercise, "_exerciseLogic");
             var ok = (Control)TradeModuleHost.Field(exercise, "buttonOK");

@@ -318,7 +318,8 @@ namespace Dalneza.Mits2.Server
 		/// <summary>
 		/// PositionList: request u8 list, ustr entity, i32 clientId; reply u8 list, ustr entity,
 		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill; its OrderID
-		/// is the position id, as 018's PositionInfo reads it and as closing trades and netting details name it) or
+		/// is the position id, as 018's PositionInfo reads it and as closing trades and netting details name it;
+		/// an option's BuySell ends with its C or P, where PositionInfo reads the put/call side) or
 		/// NetPositionsList (one row per account and instrument, amounts summed, prices averaged).
 		/// </summary>
 		private void SendPositions(int handle, byte list, string entityId)
@@ -332,7 +333,7 @@ namespace Dalneza.Mits2.Server
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
-						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", p.BuySell == BuySellType.Buy ? "Buy" : "Sell",
+						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", (p.BuySell == BuySellType.Buy ? "Buy" : "Sell") + (string)p.Instrument.Record.Element("PutCall"),
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
