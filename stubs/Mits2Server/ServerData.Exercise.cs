@@ -1,7 +1,7 @@
 // Stand-in for the trading server: exercising exchange-traded options. A long option position
 // (whole, by position id, or part, by amount) is reduced by the exercised contracts, and the
 // underlying is delivered at the strike: bought for a call, sold for a put, the contracts times
-// the option root's contract size.
+// the option root's contract size. An option's ask is no lower than its intrinsic value.
 using System;
 using System.Linq;
 using System.Xml.Linq;
@@ -11,6 +11,20 @@ namespace Dalneza.Mits2.Server
 {
 	public sealed partial class ServerData
 	{
+		/// <summary>
+		/// The ask an instrument is offered at. An option's never lies below its intrinsic value (exercising it and
+		/// dealing the underlying at its cash price): a lower ask is offered at that value, priced from the underlying cash.
+		/// </summary>
+		public double Offer(InstrumentData i)
+		{
+			if (i.Record.Element("UnderlyingUIC") == null || i.Record.Element("Strike") == null)
+				return Ask(i);
+			InstrumentData underlying = FindInstrument((int)i.Record.Element("UnderlyingUIC"));
+			double strike = (double)i.Record.Element("Strike");
+			double intrinsic = (string)i.Record.Element("PutCall") == "C" ? Bid(underlying) - strike : strike - Ask(underlying);
+			return Math.Max(Ask(i), Math.Round(intrinsic, i.Decimals));
+		}
+
 		/// <summary>Exercises <paramref name="amount"/> contracts (all of the position when a position id is given).</summary>
 		public RejectReason Exercise(string account, InstrumentData option, int positionId, double amount)
 		{

@@ -77,7 +77,7 @@ namespace Dalneza.Mits2.Server
 		{
 			lock (this)
 			{
-				order.Price = order.BuySell == BuySellType.Buy ? Ask(order.Instrument) : Bid(order.Instrument);
+				order.Price = order.BuySell == BuySellType.Buy ? Offer(order.Instrument) : Bid(order.Instrument);
 				return Fill(order);
 			}
 		}
@@ -139,7 +139,7 @@ namespace Dalneza.Mits2.Server
 			{
 				if (!_orders.Contains(order) || IsWaitingForMaster(order) || order.LinkId != 0)
 					continue;
-				double ask = Ask(order.Instrument), bid = Bid(order.Instrument);
+				double ask = Offer(order.Instrument), bid = Bid(order.Instrument);
 				bool buy = order.BuySell == BuySellType.Buy;
 				bool crossed;
 				switch (order.OrderType)

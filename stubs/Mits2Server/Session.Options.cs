@@ -1,7 +1,6 @@
 // Stand-in for the trading server: listed options. Their trade messages carry the boxed price (the
 // price the option last traded at, its walking price) and an ask no lower than the intrinsic value;
 // ContractOptionExercise requests are answered with the reject code the exercise gets from ServerData.
-using System;
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -10,21 +9,16 @@ namespace Dalneza.Mits2.Server
 	{
 		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
 
-		/// <summary>
-		/// An option's ask never lies below its intrinsic value (exercising it and dealing the underlying
-		/// at its cash price): such an ask is offered at that value, priced from the underlying cash.
-		/// </summary>
+		/// <summary>An option's ask priced from the underlying cash (ServerData.Offer) carries that price type.</summary>
 		private void QuoteOption(TradeData trade, InstrumentData instrument)
 		{
 			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) == 0)
 				return;
 			trade.BoxedPrice = instrument.Price;
-			InstrumentData underlying = Data.FindInstrument((int)instrument.Record.Element("UnderlyingUIC"));
-			double strike = (double)instrument.Record.Element("Strike");
-			double intrinsic = Math.Round((string)instrument.Record.Element("PutCall") == "C" ? ServerData.Bid(underlying) - strike : strike - ServerData.Ask(underlying), instrument.Decimals);
-			if (trade.DealerAsk < intrinsic)
+			double offer = Data.Offer(instrument);
+			if (offer > trade.DealerAsk)
 			{
-				trade.DealerAsk = intrinsic;
+				trade.DealerAsk = offer;
 				trade.PriceTypeAsk = Communication.Clients.PriceType.UnderlyingCash;
 			}
 		}
