@@ -1,6 +1,6 @@
 // Stand-in for the trading server: listed options. Their trade messages carry the boxed price (the
-// price the option last traded at, its walking price); ContractOptionExercise requests are answered
-// with the reject code the exercise gets from ServerData.
+// price the option last traded at, its walking price) and an ask no lower than the intrinsic value;
+// ContractOptionExercise requests are answered with the reject code the exercise gets from ServerData.
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -9,10 +9,18 @@ namespace Dalneza.Mits2.Server
 	{
 		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
 
-		private static void QuoteOption(TradeData trade, InstrumentData instrument)
+		/// <summary>An option's ask priced from the underlying cash (ServerData.Offer) carries that price type.</summary>
+		private void QuoteOption(TradeData trade, InstrumentData instrument)
 		{
-			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) != 0)
-				trade.BoxedPrice = instrument.Price;
+			if ((instrument.Type & InstrumentTypes.ContractOptionsAll) == 0)
+				return;
+			trade.BoxedPrice = instrument.Price;
+			double offer = Data.Offer(instrument);
+			if (offer > trade.DealerAsk)
+			{
+				trade.DealerAsk = offer;
+				trade.PriceTypeAsk = Communication.Clients.PriceType.UnderlyingCash;
+			}
 		}
 
 		/// <summary>u8 exercise type, ustr account, ustr instrument, then i32 position id or double amount; reply: i32 reject reason.</summary>
