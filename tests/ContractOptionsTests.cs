@@ -240,6 +240,7 @@ namespace Dalneza.Tests
             var logic = (ContractOptionsExerciseLogic)TradeModuleHost.Field(exercise, "_exerciseLogic");
             var ok = (Control)TradeModuleHost.Field(exercise, "buttonOK");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExercise && ok.Enabled), "the exercise to be allowed");
+            Assert.DoesNotContain(host.Run(() => logic.ValidationResult.ValidationEntries.ToList()), e => e.Source == "ProfitLoss");   // the call is in the money
             host.Run(() => TradeModuleHost.Call(exercise, "ButtonOkClick"));
             TradeModuleHost.WaitFor(() => calls() == 0, "the exercised calls");
             Assert.Equal(shares + 200, host.NetAmount("1001/USD", "AAPL:xnas", InstrumentTypes.Shares));

@@ -172,13 +172,13 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		private static bool ExerciseIsOutTheMoney(InstrumentData instrument, ExerciseValidationMarketData exerciseMarketData)
 		{
-			// Anything not a put is treated as a call: out of the money when the strike is below
+			// Anything not a put is treated as a call: out of the money when the strike is above
 			// the underlying's last value.
 			if (instrument.ContractOptionTradeType != PutCallType.Put)
 			{
-				return instrument.ContractOptionStrike < exerciseMarketData.UnderlyingLastValue;
+				return instrument.ContractOptionStrike > exerciseMarketData.UnderlyingLastValue;
 			}
-			return instrument.ContractOptionStrike > exerciseMarketData.UnderlyingLastValue;
+			return instrument.ContractOptionStrike < exerciseMarketData.UnderlyingLastValue;
 		}
 
 		protected override bool CheckOrderPriceAgainstMarket(double p, BuySellType buySellType, OrderType orderType, double marketBidPrice, double marketAskPrice, PriceFactors maxInMarket, PriceFactors maxFromMarket, InstrumentData instrument, PriceType bidPriceType, PriceType askPriceType, out string message)
