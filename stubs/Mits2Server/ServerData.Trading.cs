@@ -90,6 +90,7 @@ namespace Dalneza.Mits2.Server
 				_orders.Add(order);
 				if (order.OrderType == OrderType.Market && !IsWaitingForMaster(order))
 					Execute(order);
+				OnOrdersChanged(order.Account);
 			}
 		}
 
@@ -110,6 +111,7 @@ namespace Dalneza.Mits2.Server
 				order.Price = price;
 				if (orderType == OrderType.Market)
 					order.OrderType = orderType;   // changed to market: the next price move fills it
+				OnOrdersChanged(order.Account);
 				return true;
 			}
 		}
@@ -123,6 +125,7 @@ namespace Dalneza.Mits2.Server
 					return false;
 				_orders.RemoveAll(o => o.RelatedOrderId == orderId && IsWaitingForMaster(o));
 				_orders.Remove(order);
+				OnOrdersChanged(order.Account);
 				return true;
 			}
 		}

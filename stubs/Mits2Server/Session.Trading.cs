@@ -96,6 +96,7 @@ namespace Dalneza.Mits2.Server
 			Action<OrderData, PositionData> filled = OnFilled;
 			Data.Filled += filled;
 			_onClose += () => Data.Filled -= filled;
+			ListenOrders();
 		}
 
 		private Action _onClose = () => { };
@@ -272,13 +273,15 @@ namespace Dalneza.Mits2.Server
 			string account = body.ReadBoolean() ? "" : body.ReadUnicodeString();
 			var table = new AdoTable("OrderID", 0, "AccountID", "", "ClientID", 0, "Instrument", "", "ContractType", "", "BuySell", "",
 				"Amount", 0.0, "FilledAmount", 0.0, "Price", 0.0, "OrderTypeID", 0, "DurationID", 0, "OpenOrderRelation", 0,
-				"RelatedOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0, "LinkID", 0, "LinkType", 0);
-			foreach (OrderData o in Data.OrdersOf(EntityAccounts(account)))
+				"RelatedOrderID", 0, "RelatedSecondOrderID", 0, "RegistrationTime", DateTime.MinValue, "UnderlyingPrice", 0.0, "LinkID", 0, "LinkType", 0);
+			List<OrderData> orders = Data.OrdersOf(EntityAccounts(account));
+			foreach (OrderData o in orders)
 			{
+				int[] related = RelatedIds(o, orders);
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
 					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", o.RelatedOrderId, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
+					"RelatedOrderID", related[0], "RelatedSecondOrderID", related[1], "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
 					"LinkID", o.LinkId, "LinkType", (int)(o.LinkId != 0 ? LinkType.MultiLegOrder : LinkType.None));
 			}
 			var reply = new MsgStream();

@@ -1,0 +1,54 @@
+// Stand-in for the trading server: the open-orders server event. When an order of one of the user's
+// accounts is placed, changed or cancelled, the client gets ForceInfoExt (15) with <msg type="OO"/>,
+// on which 019's Connection refreshes the client's open orders list; and the open-orders rows name
+// the orders related to each (an if-done master its waiting orders).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Dalneza.Mits2.Communication;
+
+namespace Dalneza.Mits2.Server
+{
+	internal sealed partial class Session
+	{
+		private const int ServerEvent = 0x1000;   // 018 NotificationMessageTypes.ServerEvent (XmlBlobMessage)
+
+		/// <summary>Hooks this session to order changes of its accounts (from ListenOnce).</summary>
+		private void ListenOrders()
+		{
+			Action<string> changed = account =>
+			{
+				if (OwnAccounts.Contains(account))
+					PushOrdersEvent(account);
+			};
+			Data.OrdersChanged += changed;
+			_onClose += () => Data.OrdersChanged -= changed;
+		}
+
+		/// <summary>ForceInfoExt (15, handle 0): i32 type, i32 id, i32 user, i32 client, i32 order, ustr account, ustr time, ustr text.</summary>
+		private void PushOrdersEvent(string account)
+		{
+			var body = new MsgStream();
+			body.WriteInt(ServerEvent);
+			body.WriteInt(0);
+			body.WriteInt(User.UserId);
+			body.WriteInt(User.ClientId);
+			body.WriteInt(0);
+			body.WriteUnicodeString(account);
+			body.WriteUnicodeString(DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+			body.WriteUnicodeString("<msg type=\"OO\"/>");
+			Send(MessageTypes.msgForceInfoExt, 0, body);
+		}
+
+		/// <summary>
+		/// The related order ids of an open-order row: the order it was placed against, then the orders
+		/// placed against it (an if-done master's take profit and stop loss, in the order placed).
+		/// </summary>
+		private static int[] RelatedIds(OrderData order, List<OrderData> orders)
+		{
+			return new[] { order.RelatedOrderId }.Concat(orders.Where(o => o.RelatedOrderId == order.Id).Select(o => o.Id))
+				.Where(id => id != 0).Concat(new[] { 0, 0 }).ToArray();
+		}
+	}
+}
