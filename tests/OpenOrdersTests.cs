@@ -82,23 +82,19 @@ namespace Dalneza.Tests
             TradeModuleHost.WaitFor(() => host.Run(() => list.AllItems.All(o => o.OrderId != listed.OrderId)), "the cancelled order to leave the list");
         }
 
-        /// <summary>A limit with an if-done stop: each names the other, so the open orders list takes the two as related (Change edits them together).</summary>
+        /// <summary>A limit with an if-done stop: the orders form opened on the limit to change it, as the open orders list opens it, has the stop loss.</summary>
         [Fact]
-        public void ALimitAndItsStopLossNameEachOtherAsRelated()
+        public void TheChangeFormOfALimitHasItsIfDoneStopLoss()
         {
             int[] before = host.Orders(Account, Symbol, InstrumentTypes.Cfd).Select(o => o.OrderId).ToArray();
             double limit = PlaceLimit(true);
             Func<OrderInfo[]> placed = () => host.Orders(Account, Symbol, InstrumentTypes.Cfd).Where(o => !before.Contains(o.OrderId)).ToArray();
             TradeModuleHost.WaitFor(() => placed().Length == 2, "the limit and its stop");
-            OrderInfo primary = placed().Single(o => o.Price == limit);
-
-            var module = host.Open<OpenOrders>("Account.OpenOrders.List", new ModuleParameters { Account = Account });
-            OpenOrdersList list = ((OpenOrdersGridView)TradeModuleHost.Field(module, "_orderGridView")).OpenOrdersList;
-            var pair = new System.Collections.Generic.List<IOpenOrdersModelItem>();
-            TradeModuleHost.WaitFor(() => host.Run(() => (pair = list.AllItems.Where(o => placed().Any(p => p.OrderId == o.OrderId)).OrderBy(o => o.OrderId).ToList<IOpenOrdersModelItem>()).Count == 2), "the pair in the list");
-            Assert.True(host.Run(() => (bool)typeof(OpenOrders).GetMethod("AreOrdersRelated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { pair })));
+            OrderInfo primary = placed().Single(o => o.Price == limit), stop = placed().Single(o => o.Price == limit - 50);
 
             var items = OpenOrdersForm(new ModuleParameters { Account = Account, OrderId = primary.OrderId }, out CfdOrders form);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderSecondaryStopLoss?.OrderId == stop.OrderId), "the stop loss in the form");
+            Assert.Equal(limit - 50, host.Run(() => items.OrderSecondaryStopLoss.Price));
             host.Run(() => items.TradeLogic.RequestCancelOrder(primary.OrderId));
             TradeModuleHost.WaitFor(() => placed().Length == 0, "the limit and its stop to be cancelled");
         }

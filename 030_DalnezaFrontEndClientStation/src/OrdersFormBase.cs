@@ -2143,8 +2143,9 @@ namespace Dalneza.FrontEnd.ClientStation
 			Instrument instr = orderInfo.Instrument;
 
 			// The relation of the loaded order decides which related orders are fetched. IfDone
-			// loads both related ids, Done and Related load only the second, and Oco loads only
-			// the first. With no relation, the requested module mode is kept.
+			// and IfDoneOco (an if-done master, as the trade logic places one) load both related
+			// ids, Done and Related load only the second, and Oco loads only the first. With no
+			// relation, the requested module mode is kept.
 			if (TryInitItems(instr, orderInfo.AllocationKeyId, orderInfo.PositionBuildUp))
 			{
 				order.IsPriceSetByUser = true;
@@ -2165,6 +2166,7 @@ namespace Dalneza.FrontEnd.ClientStation
 							Controller.Items.Mode = OrderTradeLogicMode.Primary;
 						}
 			            break;
+			        case OpenOrderRelation.IfDoneOco:
 			        case OpenOrderRelation.IfDone:
 			            Controller.Items.Mode = OrderTradeLogicMode.IfDoneOco;
 			            if (relatedSecondOrderId != 0)

@@ -1,7 +1,7 @@
 // Stand-in for the trading server: the open-orders server event. When an order of one of the user's
 // accounts is placed, changed or cancelled, the client gets ForceInfoExt (15) with <msg type="OO"/>,
 // on which 019's Connection refreshes the client's open orders list; and the open-orders rows name
-// the orders related to each (an if-done master its waiting orders).
+// the orders related to each (an if-done master its take profit and stop loss).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,13 +42,18 @@ namespace Dalneza.Mits2.Server
 		}
 
 		/// <summary>
-		/// The related order ids of an open-order row: the order it was placed against, then the orders
-		/// placed against it (an if-done master's take profit and stop loss, in the order placed).
+		/// The relation and related order ids of an open-order row. An order that if-done orders wait on is
+		/// their master (IfDoneOco, as the client's trade logic places one) and names its take profit (the
+		/// limit) first and its stop loss second, where 030's OrderTradeLogic.ExpectedOrderId looks for them;
+		/// any other order names the order it was placed against, or the OCO partner placed against it.
 		/// </summary>
-		private static int[] RelatedIds(OrderData order, List<OrderData> orders)
+		private static Tuple<OpenOrderRelation, int, int> Related(OrderData order, List<OrderData> orders)
 		{
-			return new[] { order.RelatedOrderId }.Concat(orders.Where(o => o.RelatedOrderId == order.Id).Select(o => o.Id))
-				.Where(id => id != 0).Concat(new[] { 0, 0 }).ToArray();
+			List<OrderData> waiting = orders.Where(o => o.RelatedOrderId == order.Id && (o.Relation == OpenOrderRelation.IfDoneSlave || o.Relation == OpenOrderRelation.IfDoneLimit)).ToList();
+			Func<bool, int> slave = limit => waiting.Where(o => (o.OrderType == OrderType.Limit) == limit).Select(o => o.Id).FirstOrDefault();
+			if (waiting.Count > 0)
+				return Tuple.Create(OpenOrderRelation.IfDoneOco, slave(true), slave(false));
+			return Tuple.Create(order.Relation, order.RelatedOrderId != 0 ? order.RelatedOrderId : orders.Where(o => o.RelatedOrderId == order.Id).Select(o => o.Id).FirstOrDefault(), 0);
 		}
 	}
 }

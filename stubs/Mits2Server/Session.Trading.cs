@@ -277,11 +277,11 @@ namespace Dalneza.Mits2.Server
 			List<OrderData> orders = Data.OrdersOf(EntityAccounts(account));
 			foreach (OrderData o in orders)
 			{
-				int[] related = RelatedIds(o, orders);
+				Tuple<OpenOrderRelation, int, int> related = Related(o, orders);
 				table.Add("OrderID", o.Id, "AccountID", o.Account, "ClientID", User.ClientId, "Instrument", o.Instrument.Symbol,
 					"ContractType", (string)o.Instrument.Record.Attribute("ContractType"), "BuySell", o.BuySell == BuySellType.Buy ? "Buy" : "Sell", "Amount", o.Amount, "FilledAmount", 0.0,
-					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)o.Relation,
-					"RelatedOrderID", related[0], "RelatedSecondOrderID", related[1], "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
+					"Price", o.Price, "OrderTypeID", (int)o.OrderType, "DurationID", (int)o.Duration, "OpenOrderRelation", (int)related.Item1,
+					"RelatedOrderID", related.Item2, "RelatedSecondOrderID", related.Item3, "RegistrationTime", o.Placed, "UnderlyingPrice", o.Price,
 					"LinkID", o.LinkId, "LinkType", (int)(o.LinkId != 0 ? LinkType.MultiLegOrder : LinkType.None));
 			}
 			var reply = new MsgStream();
