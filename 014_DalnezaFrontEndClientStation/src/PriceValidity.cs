@@ -21,7 +21,6 @@ namespace Dalneza.FrontEnd.ClientStation
         IsValid,
         Live,
         NoValidPrice,
-        None,
         Normal,
         NotApplicable,
         OK,
@@ -35,5 +34,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
         // The actual price of an order, as the TradeMaker order panel shows it, is a valid one.
         Actual = Valid,
+
+        // An order price that takes no validity from a quote (OrderTradeLogic gives limit and stop orders None) is a valid one.
+        None = Valid,
     }
 }

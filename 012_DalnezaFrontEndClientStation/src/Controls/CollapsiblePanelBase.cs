@@ -140,6 +140,18 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             PerformLayout();
         }
 
+        /// <summary>
+        /// A row shown or hidden changes the content's height: an auto-sized parent sizes to it again.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs e)
+        {
+            base.OnLayout(e);
+            if (e.AffectedProperty == "Visible" && e.AffectedControl != this && Parent != null && Parent.AutoSize)
+            {
+                Parent.PerformLayout();
+            }
+        }
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
