@@ -48,7 +48,8 @@ namespace Dalneza.Mits2.Communication.Clients
         String = 38,
         Tick = 39,
         Undefined = 40,
-        Unit = 41,
+        // The amount-format label names the base-unit format Unit (StringHelper: the unit text of the instrument).
+        Unit = BaseUnits,
         Units = BaseUnits,
         Unknown = 43,
         Value = 44,
