@@ -17,9 +17,10 @@ namespace Dalneza.FrontEnd.ClientStation.Types
         EnableTac = 7,
         // The Shell's name of the TradeMaker feature (on when the TradeMaker dialog module is listed).
         OldMarketMaker = TradeMaker,
-        OptionParameters = 9,
+        // The Shell's and the FX ticket's names of the FX options feature (on when a Trade.Forex.Options ticket module is listed).
+        OptionParameters = NonOptionBoardForexOptions,
         OptionTradeMaker = 10,
-        OptionsEnabled = 11,
+        OptionsEnabled = NonOptionBoardForexOptions,
         PreAllocation = 12,
         PreviewPositionBuildUp = 13,
         TradeMakerAdvertising = 14,
