@@ -167,7 +167,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		{
 			// All forex option types are accepted here, which can be wider than the fixed filter
 			// above.
-			return type == InstrumentTypes.FxSpot || type == InstrumentTypes.FxForward || Instrument.IsForexOption(type);
+			return type == InstrumentTypes.FxSpot || type == InstrumentTypes.FxForward || Dalneza.Mits2.Communication.Clients.Instrument.IsForexOption(type);
 		}
 
 		private bool SupportsOrders(InstrumentTypes type)
