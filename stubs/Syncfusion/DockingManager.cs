@@ -133,6 +133,7 @@ namespace Syncfusion.Windows.Forms.Tools
 		private bool _initializing;
 		private bool _hidingPopup;
 		private MemoryStream _pendingLayout;
+		private bool _placing;
 
 		// Whether floating a control shows its window (the Shell turns it off through reflection, then
 		// shows the window with FloatingForm.Enable).
@@ -349,7 +350,10 @@ namespace Syncfusion.Windows.Forms.Tools
 		public void SetControlSize(Control control, Size size)
 		{
 			var c = Find(control);
-			if (c == null)
+			var group = c == null ? null : c.ParentController as DockTabController;
+			// Asked while a docking change or another sizing lays the window out (the sizes read are not final
+			// yet), or by a tab that is not shown: no change, else the window swings and a panel drops to size 0.
+			if (c == null || _placing || (group != null && group.TabControl.SelectedTab != c.Host.Parent))
 			{
 				return;
 			}
@@ -359,7 +363,15 @@ namespace Syncfusion.Windows.Forms.Tools
 				c.DockSize = c.DockStyle == DockingStyle.Left || c.DockStyle == DockingStyle.Right ? size.Width : size.Height;
 				return;
 			}
-			((DockStateControllerBase)(c.ParentController as DockTabController) ?? c).SizeContent(control, size);
+			_placing = true;
+			try
+			{
+				((DockStateControllerBase)group ?? c).SizeContent(control, size);
+			}
+			finally
+			{
+				_placing = false;
+			}
 		}
 
 		public void SetControlMinimumSize(Control control, Size size)
@@ -664,7 +676,16 @@ namespace Syncfusion.Windows.Forms.Tools
 		internal void Transition(Control[] controls, Action change)
 		{
 			DockStateChanging?.Invoke(this, new DockStateChangeEventArgs(controls));
-			change();
+			bool placing = _placing;
+			_placing = true;
+			try
+			{
+				change();
+			}
+			finally
+			{
+				_placing = placing;
+			}
 			DockStateChanged?.Invoke(this, new DockStateChangeEventArgs(controls));
 		}
 
