@@ -1,0 +1,47 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using Syncfusion.Windows.Forms.Tools;
+using Xunit;
+
+namespace Dalneza.Tests
+{
+    /// <summary>
+    /// Part 013 docks a module onto its parent module's floating panel as a tab (FX orders onto the FX ticket).
+    /// The crash (Mono recursing while showing a panel that grows from height 0) kills the test run, so the rule
+    /// the docking stand-in keeps against it is tested: a module asking its size while the window is being laid
+    /// out, or from a tab that is not shown, does not resize the floating window.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ShellDockingTests
+    {
+        [Fact]
+        public void TabIntoFloatingPanelKeepsTheWindowSize()
+        {
+            using (var main = new Form())
+            {
+                var manager = new DockingManager(null) { HostControl = main };
+                main.Show();
+                var ticket = new Form { TopLevel = false, Name = "Trade.Forex.Unified.1" };
+                var orders = new Form { TopLevel = false, Name = "Trade.Forex.Orders" };
+                manager.SetEnableDocking(ticket, true);
+                manager.FloatControl(ticket, new Rectangle(300, 150, 290, 440), true);
+                ticket.Visible = true;
+                var window = ticket.Parent.FindForm();
+                var size = window.Size;
+
+                // the ticket asks its preferred size when the docking change resizes it, as ModuleSetPreferredSize does
+                EventHandler once = null;
+                once = (s, e) => { ticket.Resize -= once; manager.SetControlSize(ticket, new Size(276, 800)); };
+                ticket.Resize += once;
+                manager.DockControl(orders, ticket, DockingStyle.Tabbed, 100);
+                Application.DoEvents();
+                Assert.Equal(size, window.Size);
+
+                manager.SetControlSize(ticket, new Size(276, 800));
+                Assert.Equal(size, window.Size);
+                Assert.True(manager.IsFloating(orders));
+            }
+        }
+    }
+}
