@@ -8,6 +8,7 @@ using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
+using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Xunit;
@@ -96,6 +97,48 @@ namespace Dalneza.Tests
         {
             InstrumentData eurusd = host.Run(() => host.Shell.Instruments.GetInstrument(21, InstrumentTypes.ForexSpot));
             Assert.Equal(UIHelper.GetUnitText(eurusd, string.Empty, LabelFormat.Title), StringHelper.GetString(AmountInputFormat.BaseUnits, eurusd));
+        }
+
+        /// <summary>
+        /// With the user's take-profit and stop-loss distances for FX set (200 ticks each), ticking Limit and Stop suggests
+        /// prices on the right side of the market: for a buy a sell limit above and a sell stop below, for a sell the other
+        /// way round; the order can be placed without typing a price.
+        /// </summary>
+        [Fact]
+        public void TheSuggestedRelatedOrdersLieOnTheRightSide()
+        {
+            object defaults = Field("_amountData", host.Shell.Instruments);
+            FieldInfo store = defaults.GetType().GetField("_amountService", BindingFlags.Instance | BindingFlags.NonPublic);
+            object shared = store.GetValue(defaults);
+            store.SetValue(defaults, new InstrumentDefaultsDataStoreService());   // the host stores no settings; the program's own store does
+            var distances = new PriceDistanceData(PriceDistanceData.Default) { TakeProfitDistanceFormat = DistanceFormat.Ticks, TakeProfitDistance = 200, StopLossDistanceFormat = DistanceFormat.Ticks, StopLossDistance = 200 };
+            host.Run(() => host.Shell.Instruments.SavePriceDistanceData(InstrumentTypes.ForexSpot, distances));
+            try
+            {
+                var order = OpenOrderTab("EURUSD", out Control panel).OrderModel;
+                var related = (IRelatedOrdersViewModel)Field("_viewModel", panel);
+                PriceModuleHost.WaitFor(() => host.Run(() => !double.IsNaN(order.DealerBid.Value)), "the order's price");
+                host.Run(() => ((IAmountPanelViewModel)Field("_viewModel", Field("panelAmount", Field("_orderViewControl")))).AmountValue = 10000);
+                foreach (int side in new[] { 1, -1 })
+                {
+                    host.Run(() =>
+                    {
+                        related.LimitOrderActive = related.StopOrderActive = false;
+                        order.SetPrimaryOrderBuySellOpenCloseType(side > 0 ? BuySellType.Buy : BuySellType.Sell, OpenCloseType.Open);
+                    });
+                    PriceModuleHost.WaitFor(() => host.Run(() => !double.IsNaN(order.DealerBid.Value + order.DealerAsk.Value)), "the order's prices");
+                    host.Run(() => related.LimitOrderActive = related.StopOrderActive = true);
+                    PriceModuleHost.WaitFor(() => host.Run(() => !(order.TakeProfitOrder.Price.IsNaNOrAutoSuggestPriceValue() || order.StopLossOrder.Price.IsNaNOrAutoSuggestPriceValue())), "the suggested prices");
+                    double market = host.Run(() => side > 0 ? order.DealerBid.Value : order.DealerAsk.Value);
+                    Assert.InRange(side * (host.Run(() => order.TakeProfitOrder.Price) - market), 0.0015, 0.0025);
+                    Assert.InRange(side * (market - host.Run(() => order.StopLossOrder.Price)), 0.0015, 0.0025);
+                    PriceModuleHost.WaitFor(() => host.Run(() => order.CanPlaceOrder), "a valid order");
+                }
+            }
+            finally
+            {
+                store.SetValue(defaults, shared);
+            }
         }
     }
 }

@@ -13,9 +13,9 @@ namespace Dalneza.FrontEnd.ClientStation
         CloseOrderToMarket,
         StopOrderToMarket,
         TrailingStop,
-        ProfitDistance,
-        LossDistance,
         OrderPriceDistance,
         Pips,
+        ProfitDistance = CloseOrderToMarket,
+        LossDistance = StopOrderToMarket,
     }
 }
