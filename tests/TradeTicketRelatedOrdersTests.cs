@@ -140,5 +140,16 @@ namespace Dalneza.Tests
                 store.SetValue(defaults, shared);
             }
         }
+
+        /// <summary>The stock's order tab offers the related orders too (AAPL's data gives the Exclusive relation).</summary>
+        [Fact]
+        public void AStocksOrderTabOffersRelatedOrders()
+        {
+            OpenOrderTab("EURUSD", out Control panel);
+            var related = (IRelatedOrdersViewModel)Field("_viewModel", panel);
+            host.Run(() => _ticket.SelectInstrument(host.Shell.Instruments.GetInstrument(211, InstrumentTypes.Shares), true));
+            PriceModuleHost.WaitFor(() => host.Run(() => related.Instrument?.Uic == 211), "the stock");
+            Assert.True(host.Run(() => related.CanModifyLimitOrder && related.CanModifyStopOrder));
+        }
     }
 }
