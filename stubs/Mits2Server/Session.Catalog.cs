@@ -64,6 +64,8 @@ namespace Dalneza.Mits2.Server
 				modules.Add(module);
 			foreach (XElement file in Data.Root.Elements("InstrumentCache").Elements("File"))
 				modules.Add(file, "FileNameOrUrl", Path.Combine(Data.CacheDirectory, (string)file.Attribute("ModuleName")));
+			foreach (XElement defaults in Data.Root.Elements("DefaultAmounts"))
+				modules.Add(defaults, "FileNameOrUrl", Data.WriteDefaultAmounts(defaults));
 			var moduleList = new MsgStream();
 			moduleList.WriteShort(OneChunkLevel10);
 			modules.WriteTo(moduleList);
