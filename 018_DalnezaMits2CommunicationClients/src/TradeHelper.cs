@@ -267,6 +267,12 @@ namespace Dalneza.Mits2.Communication.Clients
                             return OptionType.MarUsdJpySpxVanillaPut;
                     }
                     break;
+                case InstrumentTypes.FxOption:
+                    if (putCall == PutCallType.Call)
+                        return OptionType.VanillaCall;
+                    else if (putCall == PutCallType.Put)
+                        return OptionType.VanillaPut;
+                    break;
                 case InstrumentTypes.SpotIndex:
                     if (upperBarrier > 0 && lowerBarrier > 0 && lowerBarrier != upperBarrier)
                         return OptionType.SpotIndexRangeTrade;
@@ -293,6 +299,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 case OptionType.MarUsdJpySpxVanillaPut:
                 case OptionType.MarGbpUsdSpxRangePut:
                 case OptionType.MarUsdJpySpxRangePut:
+                case OptionType.VanillaPut:
                     return PutCallType.Put;
                 case OptionType.CommodityCall:
                 case OptionType.IndexCall:
@@ -300,6 +307,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 case OptionType.MarUsdJpySpxVanillaCall:
                 case OptionType.MarGbpUsdSpxRangeCall:
                 case OptionType.MarUsdJpySpxRangeCall:
+                case OptionType.VanillaCall:
                     return PutCallType.Call;
                 case OptionType.None:
                 case OptionType.SpotIndexFlatOrOneTouch:

@@ -25,6 +25,7 @@ namespace Dalneza.Mits2.Server
 		public int ClosePositionId;
 		public DateTime Placed;
 		public int LinkId;
+		public double Premium;   // an FX option's premium, its fill price
 	}
 
 	public sealed class PositionData
@@ -77,7 +78,7 @@ namespace Dalneza.Mits2.Server
 		{
 			lock (this)
 			{
-				order.Price = order.BuySell == BuySellType.Buy ? Offer(order.Instrument) : Bid(order.Instrument);
+				order.Price = order.Premium > 0 ? order.Premium : order.BuySell == BuySellType.Buy ? Offer(order.Instrument) : Bid(order.Instrument);
 				return Fill(order);
 			}
 		}

@@ -242,6 +242,7 @@ namespace Dalneza.Mits2.Server
 				RelatedOrderId = trade.OtherOrderId,
 				ClosePositionId = trade.OtherPositionId,
 				Placed = DateTime.Now,
+				Premium = FxOptionPremium(trade, instrument, trade.BuySell),
 			};
 		}
 
@@ -259,6 +260,7 @@ namespace Dalneza.Mits2.Server
 				trade.PriceCurrency = instrument.Currency;
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				QuoteOption(trade, instrument);
+				QuoteFxOption(trade, instrument);
 			}
 			var stream = new MsgStream();
 			trade.ToStream(stream);

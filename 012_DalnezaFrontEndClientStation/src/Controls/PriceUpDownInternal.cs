@@ -667,7 +667,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 }
             }
 
-            textBox.Select(startSelectionIndex, selectionLength);
+            textBox.Select(startSelectionIndex, Math.Max(0, selectionLength));
 
             args.Handled = true;
         }
