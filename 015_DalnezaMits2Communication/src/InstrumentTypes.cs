@@ -493,7 +493,8 @@ namespace Dalneza.Mits2.Communication
 		FxSynthetic = MultiLeg | ForexSpot,
 		CFDAndSynCFD = ContractsForDifference | MultiLeg,
 		CFD_AUS = ContractsForDifference | Cash,
-		Call = ForexSpotOTCOptionEU,
+		// The binary call (a strike, no put/call: 030 ForexTradeValidator), 030's one-touch type for BinaryUpCall.
+		Call = ForexOneTouchOption,
 		CallOption = ForexSpotOTCOptionEU,
 		Range = ForexBinaryOption | ForexKnockInOption,
 		OutRange = ForexBinaryOption | ForexKnockOutOption,
