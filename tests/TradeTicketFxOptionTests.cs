@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Model;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
@@ -92,6 +94,57 @@ namespace Dalneza.Tests
             Open("Trade.Forex.OptionsUnified");
             Assert.False(_tabs.TabPages.ContainsKey(TradeTicketViewConstants.OptionView));
             Assert.False(_shell.IsFeatureEnabled(ClientStationFeature.OptionsEnabled));
+        }
+
+        /// <summary>The account's amount of EURGBP FX options, from the positions cache refreshed as the open positions window does.</summary>
+        private double OptionAmount()
+        {
+            bool done = false;
+            var cache = host.Connection.GetService<IPositionsAndOrdersCache>();
+            CacheResult result = cache.RefreshPositionsList("1001/EUR", (s, e) => done = true, new CacheLookAheadData { AccountId = "1001/EUR" });
+            PriceModuleHost.WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache");
+            return cache.GetPositionInfoList("1001/EUR", "EURGBP", InstrumentTypes.FxOption, out int error).Sum(p => p.Amount);
+        }
+
+        /// <summary>The option tab prices the pair's vanilla call at its suggested strike (a premium, not the spot), asks a quote and buys it: the account holds the FX option.</summary>
+        [Fact]
+        public void TheOptionTabPricesAnFxCallAndBuysIt()
+        {
+            var controller = Open("Trade.Forex.Options");
+            Select(controller, TradeTicketViewConstants.OptionView);
+            IForexOptionModel option = controller.ForexOptionModel;
+            var logic = (ForexTradeLogic)controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic;
+            option.AmountValue = 100000;
+            PriceModuleHost.WaitFor(() => logic.Strike > 0 && logic.DealerAskPrice > 0, "the option's price");
+            Assert.Equal(PutCallType.Call, logic.PutCallType);
+            Assert.Equal(ValidationStatus.OK, logic.ValidationResult.Status);
+            Assert.True(logic.DealerAskPrice < logic.SpotBid / 10);
+            double before = OptionAmount();
+            Assert.True(option.ProcessLink());
+            PriceModuleHost.WaitFor(() => option.CanQuickTrade(BuySellType.Buy), "the quote");
+            Assert.True(option.ProcessTrade(BuySellType.Buy));
+            PriceModuleHost.WaitFor(() => OptionAmount() == before + 100000, "the option position");
+        }
+
+        /// <summary>A vanilla FX option's put or call is its option type and back (the tab's "Vanilla call" sets the put/call the price request needs).</summary>
+        [Fact]
+        public void AVanillaFxOptionsPutOrCallIsItsOptionTypeAndBack()
+        {
+            Assert.Equal(OptionType.VanillaCall, TradeHelper.GetOptionType(InstrumentTypes.FxOption, PutCallType.Call, 0, 0));
+            Assert.Equal(PutCallType.Put, TradeHelper.GetPutCall(TradeHelper.GetOptionType(InstrumentTypes.FxOption, PutCallType.Put, 0, 0)));
+        }
+
+        /// <summary>Clicking into the strike box while the strike is auto-suggested (an empty box) selects without throwing: Mono refuses a negative selection length, and the unhandled exception closed the Shell.</summary>
+        [Fact]
+        public void AnEmptyAutoSuggestedStrikeBoxTakesTheClick()
+        {
+            var strike = new PriceUpDown { Price = -double.Epsilon };
+            _form.Controls.Add(strike);
+            _form.Show();
+            object box = TradeModuleHost.Field(strike, "priceUpDownInternal");
+            var args = new System.ComponentModel.HandledEventArgs();
+            box.GetType().GetMethod("OnTextBoxSelectionRequired", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { box, args });
+            Assert.True(args.Handled);
         }
     }
 }
