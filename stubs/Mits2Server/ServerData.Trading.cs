@@ -26,6 +26,7 @@ namespace Dalneza.Mits2.Server
 		public DateTime Placed;
 		public int LinkId;
 		public double Premium;   // an FX option's premium, its fill price
+		public TradeData Option;   // an FX option's contract: put/call, strike, expiry
 	}
 
 	public sealed class PositionData
@@ -39,6 +40,7 @@ namespace Dalneza.Mits2.Server
 		public double Amount;
 		public double OpenPrice;
 		public DateTime Opened;
+		public TradeData Option;
 
 		public double SignedAmount
 		{
@@ -184,6 +186,7 @@ namespace Dalneza.Mits2.Server
 				Amount = order.Amount,
 				OpenPrice = order.Price,
 				Opened = DateTime.Now,
+				Option = order.Option,
 			};
 			_positions.Add(position);
 			if (order.ClosePositionId > 0)

@@ -243,6 +243,7 @@ namespace Dalneza.Mits2.Server
 				ClosePositionId = trade.OtherPositionId,
 				Placed = DateTime.Now,
 				Premium = FxOptionPremium(trade, instrument, trade.BuySell),
+				Option = Communication.Clients.Instrument.IsForexOption(trade.InstrumentType) ? new TradeData(trade) : null,
 			};
 		}
 
@@ -337,11 +338,14 @@ namespace Dalneza.Mits2.Server
 			if (list == OpenPositions)
 			{
 				table = new AdoTable("NetPositionID", "", "OrderID", 0, "AccountID", "", "ClientId", 0, "Instrument", "", "InstrumentType", 0,
-					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue, "ToOpenClose", "");
+					"ContractType", "", "BuySell", "", "Amount", 0.0, "OpenPrice", 0.0, "MarketValue", 0.0, "CurrencyCode", "", "ExecutionTime", DateTime.MinValue, "ValueDate", DateTime.MinValue, "ToOpenClose", "",
+					"Strike", 0.0, "ExpiryDate", DateTime.MinValue);
 				foreach (PositionData p in positions)
 				{
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
-						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(), "BuySell", (p.BuySell == BuySellType.Buy ? "Buy" : "Sell") + (string)p.Instrument.Record.Element("PutCall"),
+						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(),
+						"BuySell", (p.BuySell == BuySellType.Buy ? "Buy" : "Sell") + (p.Option != null ? (p.Option.PutCall == PutCallType.Call ? "C" : "P") : (string)p.Instrument.Record.Element("PutCall")),
+						"Strike", p.Option?.Strike ?? 0.0, "ExpiryDate", p.Option?.ExpiryDate ?? DateTime.MinValue,
 						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
