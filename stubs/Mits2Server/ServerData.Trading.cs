@@ -25,6 +25,8 @@ namespace Dalneza.Mits2.Server
 		public int ClosePositionId;
 		public DateTime Placed;
 		public int LinkId;
+		public double Premium;   // an FX option's premium, its fill price
+		public TradeData Option;   // an FX option's contract: put/call, strike, expiry
 	}
 
 	public sealed class PositionData
@@ -38,6 +40,7 @@ namespace Dalneza.Mits2.Server
 		public double Amount;
 		public double OpenPrice;
 		public DateTime Opened;
+		public TradeData Option;
 
 		public double SignedAmount
 		{
@@ -77,7 +80,7 @@ namespace Dalneza.Mits2.Server
 		{
 			lock (this)
 			{
-				order.Price = order.BuySell == BuySellType.Buy ? Offer(order.Instrument) : Bid(order.Instrument);
+				order.Price = order.Premium > 0 ? order.Premium : order.BuySell == BuySellType.Buy ? Offer(order.Instrument) : Bid(order.Instrument);
 				return Fill(order);
 			}
 		}
@@ -183,6 +186,7 @@ namespace Dalneza.Mits2.Server
 				Amount = order.Amount,
 				OpenPrice = order.Price,
 				Opened = DateTime.Now,
+				Option = order.Option,
 			};
 			_positions.Add(position);
 			if (order.ClosePositionId > 0)
