@@ -16,6 +16,7 @@ namespace Dalneza.Mits2.Server
 		private readonly Server _server;
 		private readonly TcpClient _client;
 		private readonly System.Collections.Generic.Queue<byte[]> _queue = new System.Collections.Generic.Queue<byte[]>();
+		private DateTime _lastWrite = DateTime.UtcNow;
 		private SslStream _stream;
 
 		public Session(Server server, TcpClient client)
@@ -49,7 +50,13 @@ namespace Dalneza.Mits2.Server
 				{
 					FlushQueue();
 					if (!_client.Client.Poll(20000, SelectMode.SelectRead))
+					{
+						// Mono's SslStream can hold a client's write back while its read waits for data: a ping
+						// echo after half a second without a frame ends that read (the client takes it as an echo).
+						if (DateTime.UtcNow - _lastWrite > TimeSpan.FromMilliseconds(500))
+							Send(MessageTypes.msgPing, 0, new MsgStream(new byte[] { 0xff }));
 						continue;
+					}
 					int read = _stream.Read(buffer, length, buffer.Length - length);
 					if (read <= 0)
 						break;
@@ -112,6 +119,7 @@ namespace Dalneza.Mits2.Server
 					frame = _queue.Dequeue();
 				}
 				_stream.Write(frame, 0, frame.Length);
+				_lastWrite = DateTime.UtcNow;
 			}
 		}
 
