@@ -55,13 +55,13 @@ namespace Dalneza.Tests
             return owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
-        private double Shares()
+        private PositionInfo[] Shares()
         {
             bool done = false;
             var cache = host.Run(() => host.Connection.GetService<IPositionsAndOrdersCache>());
             CacheResult result = host.Run(() => cache.RefreshPositionsList(Account, (s, e) => done = true, new CacheLookAheadData { AccountId = Account }));
             PriceModuleHost.WaitFor(() => result == CacheResult.DataAlreadyCached || done, "the positions cache");
-            return host.Run(() => cache.GetPositionInfoList(Account, "AAPL:xnas", InstrumentTypes.Shares, out int error).Sum(p => p.Amount));
+            return host.Run(() => cache.GetPositionInfoList(Account, "AAPL:xnas", InstrumentTypes.Shares, out int error).ToArray());
         }
 
         /// <summary>The stock ticket row takes the stock from its parameters; its spot tab buys it at market.</summary>
@@ -76,10 +76,10 @@ namespace Dalneza.Tests
             host.Run(() => tabs.SelectedTab = tabs.TabPages[TradeTicketViewConstants.SpotTradeView]);
             var spot = controller.SpotTradeModel;
             host.Run(() => spot.AmountValue = 10);
-            double before = Shares();
+            int[] before = Shares().Select(p => p.PositionId).ToArray();   // other tests' AAPL orders may fill meanwhile
             PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable price");
             Assert.True(host.Run(() => spot.ProcessTrade(BuySellType.Buy)));
-            PriceModuleHost.WaitFor(() => Shares() == before + 10, "the position");
+            PriceModuleHost.WaitFor(() => Shares().Any(p => !before.Contains(p.PositionId) && p.Amount == 10), "the position");
         }
 
         /// <summary>A row of other instruments (the FX ticket's) keeps to the ticket's own FX and option types.</summary>
