@@ -92,6 +92,7 @@ namespace Dalneza.Tests
             var close = host.Open("Trade.Forex.Close", typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ForexClosePosition"), new ModuleParameters { Account = Account, NetPositionId = position.NetPositionId });
             var logic = (IForexTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell) || logic.CanQuickTrade(BuySellType.Buy)), "the close window's price: " + string.Join("|", host.Messages));
+            Assert.Equal(host.Run(() => logic.Amount), host.Run(() => ((AmountSelector)TradeModuleHost.Field(close, "amountSelector")).Amount));   // the box shows the net amount the logic squares
             string format = (string)typeof(ForexAdvancedTrade).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.Strings")
                 .GetProperty("ForexCloseNetPositionSummaryWithForwardAndOrders6", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).GetValue(null);
             Assert.StartsWith(format.Substring(0, format.IndexOf("{0}")), host.Run(() => ((Control)TradeModuleHost.Field(close, "textBoxPositionSummary")).Text));   // a spot summary, not an option's

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Netting;
@@ -31,6 +32,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
                 _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
                 UpdateParentFormButtons();
+                _tradeLogic.PropertyChanged += TradeLogic_PropertyChanged;
                 _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
                 _tradeLogic.TradeStateUpdated += TradeLogic_TradeStateUpdated;
                 _tradeLogic.UserMessage += TradeLogic_UserMessage;
@@ -88,6 +90,25 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 Log.Error("ForexClosePosition.ModuleInitialize() - error initializing module.", exception);
                 UserMessage.Error(string.Format(CultureInfo.CurrentCulture, ClientStation.Strings.ErrorInitializingModule1, ModuleItem.ModuleName), exception);
+            }
+        }
+
+        /// <summary>
+        /// Keeps both amount boxes on the trade logic's amount (selecting a net position sets it to
+        /// the net amount) and their net position entry on the logic's net position.
+        /// </summary>
+        private void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case TradeLogic.PropertyNameAmount:
+                    amountSelectorOrder.Amount = amountSelector.Amount = _tradeLogic.Amount;
+                    UpdateActionButtonText();
+                    break;
+                case TradeLogic.PropertyNameNetPosition:
+                    amountSelectorOrder.NetPositionAmount = amountSelector.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+                    PopulateToCover();
+                    break;
             }
         }
     }
