@@ -610,7 +610,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				_instrument = null;
 				AllocationKeyId = 0;
 				_orderAmount = 0;
-				_orderBuySell = BuySellType.None;
+				_orderBuySell = BuySellType.Buy;
 				_orderDuration = 0;
 				_orderDurationPeriod = 0;
 				_orderExpiryDate = DateTime.MinValue;
