@@ -87,6 +87,25 @@ namespace Dalneza.Tests
             return placed;
         }
 
+        /// <summary>The order tab offers buy and sell (its side started as none, which left the list empty); the stand-in answers its order with the limit price as the estimated CFD price and the data's CFD commission (0.05 % of the nominal) as its cost, not the client's -1 placeholders.</summary>
+        [Fact]
+        public void OrderTabOffersTheSidesAndEstimatesTheOrdersPriceAndCost()
+        {
+            var ticket = OpenTicket(1);
+            var orders = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            Assert.Equal(2, host.Run(() => ((ComboBox)TradeModuleHost.Field(TradeModuleHost.Field(ticket, "buySellSelector"), "comboBoxBuySell")).Items.Count));
+            host.Run(() => TradeModuleHost.PickOrderType(ticket, OrderType.Limit));
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+            double limit = host.Run(() => Math.Round(orders.DealerBidPrice - 100, 1));
+            host.Run(() =>
+            {
+                TradeModuleHost.EnterPrice(ticket, "priceUpDownOrderPrice", limit);
+                EnterAmount(ticket, "amountOrder", 20);
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.EstimatedCfdPrice == limit), "the estimated CFD price");
+            Assert.Equal(20 * limit * 0.0005, host.Run(() => orders.CostBuy), 6);
+        }
+
         [Fact]
         public void TicketPlacesALimitOrderThatIsListedAndCancelled()
         {

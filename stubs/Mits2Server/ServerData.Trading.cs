@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Xml.Linq;
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -207,6 +208,13 @@ namespace Dalneza.Mits2.Server
 		public double MarginRate(InstrumentData instrument)
 		{
 			return (double?)instrument.Record.Element("MarginRate") ?? 0.1;
+		}
+
+		/// <summary>The commission of a trade of the type (its Commission row: Rate of the nominal value plus PerUnit a unit, at least Minimum, in the instrument's currency); 0 for a type without a row.</summary>
+		public double Commission(InstrumentTypes type, double amount, double price)
+		{
+			XElement row = _root.Elements("Commission").FirstOrDefault(c => ParseTypes((string)c.Attribute("Type")) == type);
+			return row == null ? 0 : Math.Max((double)row.Attribute("Minimum"), Math.Abs(amount) * ((double)row.Attribute("Rate") * price + (double)row.Attribute("PerUnit")));
 		}
 
 		/// <summary>The margin of an amount of the instrument at its price, in the currency given.</summary>

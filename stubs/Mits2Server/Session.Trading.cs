@@ -260,12 +260,30 @@ namespace Dalneza.Mits2.Server
 				trade.DealerAsk = ServerData.Ask(instrument);
 				trade.PriceCurrency = instrument.Currency;
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
+				PriceAndCosts(trade, instrument);
 				QuoteOption(trade, instrument);
 				QuoteFxOption(trade, instrument);
 			}
 			var stream = new MsgStream();
 			trade.ToStream(stream);
 			Send(MessageTypes.msgTrade, handle, stream);
+		}
+
+		/// <summary>
+		/// The price and costs in place of the client's -1 placeholders: the order price, or the market price of
+		/// the side (019 CfdTrade reads it as the estimated CFD price); the commission of the amount as the cost
+		/// if filled, and of a buy and a sell where the share and CFD trades read their side costs (SwapAsk, SwapBid).
+		/// </summary>
+		private void PriceAndCosts(TradeData trade, InstrumentData instrument)
+		{
+			if (!(trade.Price > 0))
+				trade.Price = OrderPrice(trade) > 0 ? OrderPrice(trade) : trade.BuySell == BuySellType.Sell ? ServerData.Bid(instrument) : ServerData.Ask(instrument);
+			trade.UpFrontCost = trade.CommissionIfFilled = Data.Commission(trade.InstrumentType, trade.Amount, trade.Price);
+			if (trade.InstrumentType == InstrumentTypes.Shares || trade.InstrumentType == InstrumentTypes.Cfd)
+			{
+				trade.SwapAsk = Data.Commission(trade.InstrumentType, trade.Amount, ServerData.Ask(instrument));
+				trade.SwapBid = Data.Commission(trade.InstrumentType, trade.Amount, ServerData.Bid(instrument));
+			}
 		}
 
 		/// <summary>
