@@ -209,6 +209,18 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ASharesRowShowsItsOwnPrices()
+        {
+            // The list converts an instrument of a forex entry's types (InstrumentTypes.Everything) to that entry; a share keeps its row.
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            var parameters = new ModuleParameters { Account = Account };
+            parameters.Instruments.Add(new Instrument("AAPL:xnas", InstrumentTypes.Shares, false));
+            host.Run(() => list.ModuleInitializeForReuse(parameters, list.ModuleItem));
+            PriceListInstrument aapl = Instrument(list, "AAPL:xnas");
+            PriceModuleHost.WaitFor(() => host.Run(() => aapl.HasValidPrice(MarketSide.Ask)), "the share's price");
+        }
+
+        [Fact]
         public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
         {
             var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");

@@ -121,7 +121,8 @@ namespace Dalneza.Mits2.Communication
 		All = AllInstruments,
 		EnableAll = AllInstruments,
 		AllAll = AllInstruments,
-		Everything = AllInstruments,
+		// The types one forex entry holds: 027 PricesModuleBase converts an instrument of these types to that entry.
+		Everything = ForexAll,
 		AllMTS2Instruments = AllInstruments,
 		VP_AllTypes = AllInstruments,
 		// The types one forex entry holds (InstrumentBuilder): a narrowed copy is converted back to that entry
