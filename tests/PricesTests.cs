@@ -221,6 +221,21 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ThePriceListKeepsStreamingBesideASuspendedTradeBoardOfTheSameInstrument()
+        {
+            // Each module's price feed numbers its subscriptions from the same id and suspends only its own.
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(list, "EURUSD");
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument tile = Instrument(board, "EURUSD");
+            PriceModuleHost.WaitFor(() => host.Run(() => tile.HasValidPrice(MarketSide.Bid)), "the board's price");
+            host.Run(() => board.Suspend());
+
+            double first = host.Run(() => eurusd.Bid);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.Bid != first), "the list's price to move");
+        }
+
+        [Fact]
         public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
         {
             var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");

@@ -19,8 +19,9 @@ namespace Dalneza.Mits2.Server
 			public List<ushort> Fields;
 		}
 
-		private readonly Dictionary<int, PriceSubscription> _prices = new Dictionary<int, PriceSubscription>();
-		private bool _pricesSuspended;
+		// Keyed by the sub-object (each client price feed) and its id: every feed numbers its ids from 1000000.
+		private readonly Dictionary<Tuple<int, int>, PriceSubscription> _prices = new Dictionary<Tuple<int, int>, PriceSubscription>();
+		private readonly HashSet<int> _suspendedFeeds = new HashSet<int>();
 
 		/// <summary>
 		/// Subscribe: u8 function, 00 00, u8 n, n x [i32 type, ustr symbol, ustr account, f64 amount,
@@ -42,11 +43,14 @@ namespace Dalneza.Mits2.Server
 			{
 				if (body.Length == 1)
 				{
-					_pricesSuspended = bytes[0] == Suspend || (bytes[0] != Resume && _pricesSuspended);
-					if (bytes[0] != Suspend && bytes[0] != Resume)
+					if (bytes[0] == Suspend)
+						_suspendedFeeds.Add(handle);
+					else if (bytes[0] == Resume)
+						_suspendedFeeds.Remove(handle);
+					else
 					{
 						foreach (var s in _prices.Values.Where(p => p.Handle == handle).ToList())
-							_prices.Remove(s.Id);
+							_prices.Remove(Tuple.Create(handle, s.Id));
 					}
 				}
 				else if (bytes[1] == 0 && bytes[2] == 0)
@@ -63,7 +67,7 @@ namespace Dalneza.Mits2.Server
 						var subscription = new PriceSubscription { Handle = handle, Id = body.ReadInt(), Instrument = Data.FindInstrument(symbol), Fields = new List<ushort>() };
 						for (int f = body.ReadByte(); f > 0; f--)
 							subscription.Fields.Add(body.ReadUShort());
-						_prices[subscription.Id] = subscription;
+						_prices[Tuple.Create(handle, subscription.Id)] = subscription;
 						added.Add(subscription);
 					}
 				}
@@ -72,7 +76,7 @@ namespace Dalneza.Mits2.Server
 					for (int n = body.ReadByte(); n > 0; n--)
 					{
 						PriceSubscription subscription;
-						int id = body.ReadInt();
+						var id = Tuple.Create(handle, body.ReadInt());
 						int fields = body.ReadByte();
 						_prices.TryGetValue(id, out subscription);
 						if (fields == 0)
@@ -92,7 +96,7 @@ namespace Dalneza.Mits2.Server
 			lock (_prices)
 			{
 				foreach (var rejected in added.Where(s => s.Instrument == null))
-					_prices.Remove(rejected.Id);
+					_prices.Remove(Tuple.Create(handle, rejected.Id));
 			}
 		}
 
@@ -101,9 +105,7 @@ namespace Dalneza.Mits2.Server
 			List<PriceSubscription> all;
 			lock (_prices)
 			{
-				if (_pricesSuspended)
-					return;
-				all = _prices.Values.ToList();
+				all = _prices.Values.Where(s => !_suspendedFeeds.Contains(s.Handle)).ToList();
 			}
 			PushPrices(all);
 		}
