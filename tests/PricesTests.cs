@@ -236,6 +236,27 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void AClickInsideAPriceListRowsAskBuysItsAmount()
+        {
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(list, "EURUSD");
+            var grid = (GridDisplay)host.Run(() => Display(list).CurrentView);
+            host.Run(() => { eurusd.Amount = 5000; Display(list).OnCurrentAmountChanged(eurusd); eurusd.TradeEnabled = true; });
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "tradable prices");
+            double before = host.NetAmount(Account, "EURUSD");
+
+            host.Run(() =>
+            {
+                // The mouse stands in the middle of the row's Ask button when the grid reports the click.
+                System.Drawing.Rectangle cell = grid.GridView.GetCellBounds(0, grid.GridView.GetColumnBounds(PriceListGridColumn.Ask.ToString()));
+                Cursor.Position = grid.GridView.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+                PriceModuleHost.Call(grid, "Column_ButtonClicked", grid, new Dalneza.FrontEnd.ClientStation.Controls.Grid.View.CellEventArgs
+                    { ColumnName = PriceListGridColumn.Ask.ToString(), GridItem = grid.GridView.ViewModel.DisplayList[0], RowIndex = 0 });
+            });
+            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 5000, "the buy");
+        }
+
+        [Fact]
         public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
         {
             var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");

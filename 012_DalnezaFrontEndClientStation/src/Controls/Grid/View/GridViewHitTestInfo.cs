@@ -54,9 +54,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         }
         public Point PositionWithinCell
         {
-            // Offset from the cell's top-left corner. Example: client point (130, 62) in a cell at
-            // ColumnX 100, RowY 40 gives (30, 22). Empty for anything that is not a cell.
-            get { return Type == GridViewHitTestType.Cell ? new Point(_clientPoint.X - ColumnX, _clientPoint.Y - RowY) : Point.Empty; }
+            // Offset from the cell's top-left corner, taken from the cell's bounds (Mono's hit test
+            // gives the point itself as ColumnX and RowY). Example: client point (130, 62) in a cell
+            // at (100, 40) gives (30, 22). Empty for anything that is not a cell.
+            get { return Type == GridViewHitTestType.Cell ? _clientPoint - (Size)GetCellDisplayRectangle(false).Location : Point.Empty; }
         }
         public bool InTopHalfOfRow
         {
