@@ -209,6 +209,54 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ASharesRowShowsItsOwnPrices()
+        {
+            // The list converts an instrument of a forex entry's types (InstrumentTypes.Everything) to that entry; a share keeps its row.
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            var parameters = new ModuleParameters { Account = Account };
+            parameters.Instruments.Add(new Instrument("AAPL:xnas", InstrumentTypes.Shares, false));
+            host.Run(() => list.ModuleInitializeForReuse(parameters, list.ModuleItem));
+            PriceListInstrument aapl = Instrument(list, "AAPL:xnas");
+            PriceModuleHost.WaitFor(() => host.Run(() => aapl.HasValidPrice(MarketSide.Ask)), "the share's price");
+        }
+
+        [Fact]
+        public void ThePriceListKeepsStreamingBesideASuspendedTradeBoardOfTheSameInstrument()
+        {
+            // Each module's price feed numbers its subscriptions from the same id and suspends only its own.
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(list, "EURUSD");
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument tile = Instrument(board, "EURUSD");
+            PriceModuleHost.WaitFor(() => host.Run(() => tile.HasValidPrice(MarketSide.Bid)), "the board's price");
+            host.Run(() => board.Suspend());
+
+            double first = host.Run(() => eurusd.Bid);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.Bid != first), "the list's price to move");
+        }
+
+        [Fact]
+        public void AClickInsideAPriceListRowsAskBuysItsAmount()
+        {
+            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(list, "EURUSD");
+            var grid = (GridDisplay)host.Run(() => Display(list).CurrentView);
+            host.Run(() => { eurusd.Amount = 5000; Display(list).OnCurrentAmountChanged(eurusd); eurusd.TradeEnabled = true; });
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "tradable prices");
+            double before = host.NetAmount(Account, "EURUSD");
+
+            host.Run(() =>
+            {
+                // The mouse stands in the middle of the row's Ask button when the grid reports the click.
+                System.Drawing.Rectangle cell = grid.GridView.GetCellBounds(0, grid.GridView.GetColumnBounds(PriceListGridColumn.Ask.ToString()));
+                Cursor.Position = grid.GridView.PointToScreen(new System.Drawing.Point(cell.X + cell.Width / 2, cell.Y + cell.Height / 2));
+                PriceModuleHost.Call(grid, "Column_ButtonClicked", grid, new Dalneza.FrontEnd.ClientStation.Controls.Grid.View.CellEventArgs
+                    { ColumnName = PriceListGridColumn.Ask.ToString(), GridItem = grid.GridView.ViewModel.DisplayList[0], RowIndex = 0 });
+            });
+            PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before + 5000, "the buy");
+        }
+
+        [Fact]
         public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
         {
             var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
