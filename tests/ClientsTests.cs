@@ -280,6 +280,14 @@ namespace Dalneza.Tests
                     Assert.True(balanceRead.Wait(30000));
                     Assert.Equal("1001/EUR", balance.CalculationEntityId);
                     Assert.Equal(StandIn.Started.Value.Data.ComputeBalance(new[] { "1001/EUR" }, "EUR").Cash, balance.Balance.CashBalance);   // 100000 less what other tests realised
+
+                    // A position bought counts in the account value with its profit/loss, as on a margin account, not with its value.
+                    ServerData data = StandIn.Started.Value.Data;
+                    data.Execute(new OrderData { Id = data.NextId(), Account = "1001/BLK", Instrument = data.FindInstrument("EURUSD"), Type = InstrumentTypes.ForexSpot, BuySell = BuySellType.Buy, Amount = 100000, Price = 1.05 });
+                    balanceRead.Reset();
+                    ui.Run(() => Assert.True(clientInformation.RequestBalance(clientInformation.GetAccount("1001/BLK"), (s, e) => { balance = e; balanceRead.Set(); })));
+                    Assert.True(balanceRead.Wait(30000));
+                    Assert.Equal(balance.Balance.CashBalance + balance.Balance.UnrealizedMarginProfitLoss, balance.Balance.AccountValue, 6);
                 }
                 finally
                 {

@@ -217,10 +217,10 @@ namespace Dalneza.Mits2.Server
 
 		public sealed class Balance
 		{
-			public double Cash, MarketValue, ProfitLoss, Margin, Exposure;
+			public double Cash, ProfitLoss, Margin, Exposure;
 		}
 
-		/// <summary>Cash, position values, profit/loss and margin of the accounts at current prices, in the currency.</summary>
+		/// <summary>Cash, profit/loss, margin and exposure of the accounts' positions at current prices, in the currency.</summary>
 		public Balance ComputeBalance(IEnumerable<string> accounts, string currency)
 		{
 			var result = new Balance();
@@ -232,7 +232,6 @@ namespace Dalneza.Mits2.Server
 					foreach (PositionData p in _positions.Where(p => p.Account == account))
 					{
 						double value = Convert(p.SignedAmount * p.Instrument.Price, p.Instrument.Currency, currency);
-						result.MarketValue += value;
 						result.ProfitLoss += Convert(p.SignedAmount * (p.Instrument.Price - p.OpenPrice), p.Instrument.Currency, currency);
 						result.Margin += Math.Abs(value) * MarginRate(p.Instrument);
 						result.Exposure += Math.Abs(value);

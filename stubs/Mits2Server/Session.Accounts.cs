@@ -116,12 +116,12 @@ namespace Dalneza.Mits2.Server
 			double equity = b.Cash + b.ProfitLoss;
 			foreach (double value in new[]
 			{
-				b.MarketValue,              // collateral market value
+				0.0,                        // collateral market value (every position is a margin position: its P/L counts, not its value)
 				b.ProfitLoss,               // margin products P/L
 				0.0,                        // cost to close positions
 				b.Cash,                     // cash balance
 				0.0,                        // transactions not booked
-				b.MarketValue,              // securities
+				0.0,                        // securities
 				0.0,                        // maintenance collateral deduction
 				b.Margin,                   // maintenance margin required
 				b.Exposure,                 // net exposure
@@ -134,7 +134,7 @@ namespace Dalneza.Mits2.Server
 				b.ProfitLoss,               // margin products P/L of open positions
 				0.0,                        // margin products P/L of closed positions
 				0.0,                        // market value of option positions
-				b.MarketValue,              // collateral market value
+				0.0,                        // collateral market value
 			})
 			{
 				reply.WriteDouble(value);
