@@ -188,6 +188,29 @@ namespace Dalneza.Tests
             Assert.Equal(new object[] { ClientStationEvent.PlaySound, "CustomPriceAlert" }, new[] { shell.Notified.Single().EventType, shell.Notified.Single().Data });
         }
 
+        [Fact]
+        public void TheAlertsListAsksForItsAlertsAgainWhenTheServiceTellsOfAnExpiredAlert()
+        {
+            var shell = new NotifiedShell();
+            IShell other = ClientStation.Shell;
+            ClientStation.Shell = (IShell)shell.GetTransparentProxy();
+            try
+            {
+                var expired = new AlertTriggerInfo(new AlertDefinition { AlertDefinitionID = 7 }, 0, DateTime.UtcNow, null, "exp", false, null, null, "");
+                typeof(LanveFenCommunication).GetMethod("RefreshExpiredAlert", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new LanveFenCommunication(), new object[] { expired });
+            }
+            finally
+            {
+                ClientStation.Shell = other;
+            }
+            using (var list = new Dalneza.FrontEnd.ClientStation.Modules.PriceAlerterList())
+            {
+                typeof(Dalneza.FrontEnd.ClientStation.Modules.PriceAlerterList).GetMethod("ModuleOnNotify", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { null, shell.Notified.Single() });
+                // The list's query of the user's alerts is on its way (its timer runs).
+                Assert.True(((System.Windows.Forms.Timer)typeof(Dalneza.FrontEnd.ClientStation.Modules.PriceAlerterList).GetField("_alertListQueryTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(list)).Enabled);
+            }
+        }
+
         /// <summary>A thread that runs the connection's calls and events one after the other, as a UI thread does.</summary>
         private sealed class UiThread : ISynchronizeInvoke, IDisposable
         {

@@ -85,8 +85,6 @@ namespace Dalneza.FrontEnd.ClientStation
         AccountsUpdated,
         ActivateClientStation,
         AddedInstrument,
-        AlertDeleted,
-        AlertDeletedNotification,
         AllocationDataRefresh,
         AllocationKey,
         AllocationKeyChanged,
@@ -254,7 +252,11 @@ namespace Dalneza.FrontEnd.ClientStation
         PreferencesAdded,
         PreferencesChanged,
         PriceAlertDefinitionStatusChanged,
-        PriceAlerterAlertDeleted,
+        // One event under the names its senders and listeners use: an alert deleted, met or disabled
+        // (AlertDeletedNotificationInfo), from the alerts service, the list, the details or the popup.
+        AlertDeleted = PriceAlertDefinitionStatusChanged,
+        AlertDeletedNotification = PriceAlertDefinitionStatusChanged,
+        PriceAlerterAlertDeleted = PriceAlertDefinitionStatusChanged,
         PriceColorSettingsChanged,
         PriceColorsSettingsChanged,
         PriceDistanceAccessUpdated,
