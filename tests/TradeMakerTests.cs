@@ -270,6 +270,28 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TheDisclaimerIsAcceptedOnceItsPageIsHandedToTheBrowser()
+        {
+            bool stored = false;
+            var shell = (IShell)new Answers(typeof(IShell), host.Shell, call =>
+            {
+                stored |= call.MethodName == "SetTradeMakerDisclaimerAccepted";
+                return null;
+            }).GetTransparentProxy();
+            DialogResult result = host.Run(() =>
+            {
+                using (var form = new Dalneza.FrontEnd.ClientStation.Dialogs.TradeMakerDisclaimerForm(shell))
+                {
+                    form.Show();   // its load hands the disclaimer to the browser
+                    form.GetType().GetMethod("buttonAccept_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                    return form.DialogResult;
+                }
+            });
+            Assert.Equal(DialogResult.OK, result);
+            Assert.True(stored);
+        }
+
+        [Fact]
         public void TheSettingsMenuOffersTheTradeMakerSettingsWhenThePartnerHasEmailNotifications()
         {
             var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());

@@ -42,6 +42,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         protected void ShowHtml(string html)
         {
+            DocumentDisplayed = true;
             if (webBrowser.Document == null)
             {
                 _pendingHtml = html;
@@ -52,11 +53,10 @@ namespace Dalneza.FrontEnd.ClientStation
             _pendingHtml = null;
             webBrowser.Document.OpenNew(true);
             webBrowser.Document.Write(html);
-            DocumentDisplayed = true;
         }
 
         /// <summary>
-        /// True once the HTML given to ShowHtml is in the browser.
+        /// True once ShowHtml handed its HTML to the browser.
         /// </summary>
         protected bool DocumentDisplayed { get; private set; }
 

@@ -40,9 +40,12 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
 
         private void webBrowser_Navigating(object sender, WebBrowserNavigatingEventArgs e)
         {
-            // Every navigation inside the embedded browser is cancelled, so the disclaimer stays
+            // The disclaimer's own page (about:blank, which ShowHtml writes it into) loads. Every
+            // other navigation inside the embedded browser is cancelled, so the disclaimer stays
             // on screen. Only schemes starting with "http" (which covers https) go to the shell;
             // other links are dropped.
+            if (e.Url.AbsoluteUri == "about:blank")
+                return;
             e.Cancel = true;
 
             if (e.Url.Scheme.StartsWith("http", StringComparison.InvariantCultureIgnoreCase))
