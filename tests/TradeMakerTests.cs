@@ -270,6 +270,18 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TheAppleIdeaIsTradedOnTheCfdPanel()
+        {
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            TradeIdea apple = null;
+            TradeModuleHost.WaitFor(() => (apple = host.Run(() => host.Connection.GetService<ITradeMakerSupport>().TradeIdeaList?.Find(3))) != null, "the Apple idea");
+            Assert.Equal(InstrumentTypes.ContractsForDifference, apple.Instrument.Type);
+            var cfd = (OrderPanelBase)TradeModuleHost.Field(module, "copCFD");
+            host.Run(() => cfd.SetSelectedTradeIdea(apple));
+            Assert.True(host.Run(() => cfd.Visible));
+        }
+
+        [Fact]
         public void TheDisclaimerIsAcceptedOnceItsPageIsHandedToTheBrowser()
         {
             bool stored = false;

@@ -7,9 +7,10 @@ namespace Dalneza.Mits2.Communication.Clients
 	public sealed class TradeIdea : IEquatable<TradeIdea>, IComparable<TradeIdea>
 	{
 		/// <summary>
-		/// This is a flags mask that limits the instrument types a trade idea may carry.
+		/// This is a flags mask that limits the instrument types a trade idea may carry (TradeMaker's order
+		/// panels trade FX and CFDs).
 		/// </summary>
-		public const InstrumentTypes SupportedInstrumentTypes = InstrumentTypes.Stock|InstrumentTypes.Option|InstrumentTypes.Spot;
+		public const InstrumentTypes SupportedInstrumentTypes = InstrumentTypes.Stock|InstrumentTypes.Option|InstrumentTypes.Spot|InstrumentTypes.ContractsForDifference;
 
 		#region Column Name Constants
 		/// <summary>

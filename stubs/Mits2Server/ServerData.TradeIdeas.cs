@@ -30,7 +30,7 @@ namespace Dalneza.Mits2.Server
 				table.Add("RecommendationID", (int)idea.Attribute("RecommendationID"), "RecommendationTypesID", (int)idea.Attribute("RecommendationTypesID"),
 					"TypeName", (string)idea.Attribute("TypeName"), "BuySell", (string)idea.Attribute("BuySell"), "Description", (string)idea.Attribute("Description"),
 					"Author", (string)idea.Attribute("Author"), "AnalysisUrl", (string)idea.Attribute("AnalysisUrl"), "Active", (bool)idea.Attribute("Active"),
-					"ClosedType", (int)idea.Attribute("ClosedType"), "InstrumentName", instrument.Symbol, "ContractType", (string)instrument.Record.Attribute("ContractType"), "UIC", instrument.Uic,
+					"ClosedType", (int)idea.Attribute("ClosedType"), "InstrumentName", instrument.Symbol, "ContractType", (string)idea.Attribute("ContractType") ?? (string)instrument.Record.Attribute("ContractType"), "UIC", instrument.Uic,
 					"EntryPrice", price("EntryPercent"), "CloseLimit", price("TargetPercent"), "CloseStop", Math.Round(instrument.Seed * (1 - sign * (double)idea.Attribute("StopPercent") / 100), instrument.Decimals),
 					"OrderTypeEntry", (double)(int)Enum.Parse(typeof(OrderType), (string)idea.Attribute("EntryOrderType")), "OrderTypeCloseLimit", (double)(int)OrderType.Limit, "OrderTypeCloseStop", (double)(int)OrderType.Stop,
 					"CreateTime", created, "UpdateTime", created, "Expiration", created.AddDays(7), "RecommendationState", state);
