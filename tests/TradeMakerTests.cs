@@ -270,6 +270,40 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TheAppleIdeaIsTradedOnTheCfdPanel()
+        {
+            var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
+            TradeIdea apple = null;
+            TradeModuleHost.WaitFor(() => (apple = host.Run(() => host.Connection.GetService<ITradeMakerSupport>().TradeIdeaList?.Find(3))) != null, "the Apple idea");
+            Assert.Equal(InstrumentTypes.ContractsForDifference, apple.Instrument.Type);
+            var cfd = (OrderPanelBase)TradeModuleHost.Field(module, "copCFD");
+            host.Run(() => cfd.SetSelectedTradeIdea(apple));
+            Assert.True(host.Run(() => cfd.Visible));
+        }
+
+        [Fact]
+        public void TheDisclaimerIsAcceptedOnceItsPageIsHandedToTheBrowser()
+        {
+            bool stored = false;
+            var shell = (IShell)new Answers(typeof(IShell), host.Shell, call =>
+            {
+                stored |= call.MethodName == "SetTradeMakerDisclaimerAccepted";
+                return null;
+            }).GetTransparentProxy();
+            DialogResult result = host.Run(() =>
+            {
+                using (var form = new Dalneza.FrontEnd.ClientStation.Dialogs.TradeMakerDisclaimerForm(shell))
+                {
+                    form.Show();   // its load hands the disclaimer to the browser
+                    form.GetType().GetMethod("buttonAccept_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                    return form.DialogResult;
+                }
+            });
+            Assert.Equal(DialogResult.OK, result);
+            Assert.True(stored);
+        }
+
+        [Fact]
         public void TheSettingsMenuOffersTheTradeMakerSettingsWhenThePartnerHasEmailNotifications()
         {
             var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
