@@ -92,7 +92,8 @@ namespace Dalneza.Tests
 
         /// <summary>
         /// The algorithmic tab offers the stand-in's VWAP for the stock. Its start time is mandatory: with "default start
-        /// time" chosen in the tab, the order is refused with the strategy validator's own message; a custom start time passes.
+        /// time" chosen in the tab, the order is refused with the strategy validator's own message; a custom start time passes,
+        /// for a market order of 100 (no price yet: the strategy's minimum order value of 0 asks nothing of it).
         /// </summary>
         [Fact]
         public void AnAlgorithmicOrderWithoutItsMandatoryStartTimeIsRefused()
@@ -107,6 +108,7 @@ namespace Dalneza.Tests
             Assert.Equal("VWAP", host.Run(() => algo.Strategy.Name));
             var time = Field(Field(_ticket, "_algorithmicOrderViewControl"), "panelTimeConfiguration");
             string[] Errors() => host.Run(() => algo.Validator.ValidationResult.ValidationEntries.Where(v => v.Status == ValidationStatus.Error).Select(v => v.Message).ToArray());
+            host.Run(() => algo.AmountValue = 100);
             host.Run(() => ((RadioButton)Field(time, "radioStartCustom")).Checked = true);
             Assert.Empty(Errors());
             host.Run(() => ((RadioButton)Field(time, "radioStart")).Checked = true);

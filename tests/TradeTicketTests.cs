@@ -14,6 +14,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Panels.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels.Interfaces;
+using Dalneza.FrontEnd.ClientStation.SettingsStore;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
@@ -132,6 +133,35 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => host.Run(() => order.CanPlaceOrder), "a valid order");
             host.Run(() => order.ProcessEditOrder());
             PriceModuleHost.WaitFor(() => Cached(true, "EURUSD", InstrumentTypes.ForexSpot).Contains(price), "the order");
+        }
+
+        /// <summary>
+        /// With the program's own amount defaults (a row that names no format, as the server's defaults file gives),
+        /// the spot tab takes the amount typed in its amount panel, so a quick trade can go; a zero amount is refused.
+        /// </summary>
+        [Fact]
+        public void SpotTabTakesTheTypedAmountWithTheProgramsAmountDefaults()
+        {
+            object defaults = Field("_amountData", host.Shell.Instruments);
+            FieldInfo store = defaults.GetType().GetField("_amountService", BindingFlags.Instance | BindingFlags.NonPublic);
+            object shared = store.GetValue(defaults);
+            var own = new InstrumentDefaultsDataStoreService();
+            own.ReadXml(System.Xml.XmlReader.Create(new System.IO.StringReader("<AmountData><Instrument><UIC>21</UIC><InstrumentType>1</InstrumentType><DefaultAmount>5000</DefaultAmount></Instrument></AmountData>")));
+            store.SetValue(defaults, own);
+            try
+            {
+                var spot = Open("EURUSD").SpotTradeModel;
+                var amount = (IAmountPanelViewModel)Field("_viewModel", Field("panelAmount", Field("_spotTradeViewControl")));
+                host.Run(() => amount.AmountValue = 10000);
+                PriceModuleHost.WaitFor(() => host.Run(() => spot.CanQuickTrade(BuySellType.Buy)), "a tradable amount");
+                Assert.Equal(10000, host.Run(() => spot.AmountValue));
+                host.Run(() => amount.AmountValue = 0);
+                Assert.False(host.Run(() => spot.CanQuickTrade(BuySellType.Buy)));
+            }
+            finally
+            {
+                store.SetValue(defaults, shared);
+            }
         }
 
         /// <summary>The order tab's liquidity panel, opened, lists the live best bid (one value per depth grid column).</summary>

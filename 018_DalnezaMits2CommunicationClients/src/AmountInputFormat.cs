@@ -14,7 +14,8 @@ namespace Dalneza.Mits2.Communication.Clients
         Amount = 4,
         AmountInBaseCurrency = 5,
         AmountNominalValueMargin = 6,
-        AmountText = 7,
+        // The amount list of the amount defaults (013 InstrumentDefaultsDataStoreService), which 012 InstrumentDefaultsHandler reads as base units.
+        AmountText = BaseUnits,
         AmountValue = 8,
         Apo = 9,
         BaseUnit = 10,

@@ -692,7 +692,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
             IList<IValidationInfo> validationResult
         )
         {
-            if (instrument != null)
+            // A market order's price is the auto-suggest marker (no price, as NaN), not a price to value the order at.
+            if (instrument != null && !PriceHelper.IsNaNOrAutoSuggestPriceValue(price))
             {
                 // A figure size of zero or less is treated as 1. The scaled price is also what the
                 // message's minimum quantity is based on.
