@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
@@ -64,7 +65,10 @@ namespace Dalneza.Tests
             return host.Run(() => cache.GetPositionInfoList(Account, "AAPL:xnas", InstrumentTypes.Shares, out int error).ToArray());
         }
 
-        /// <summary>The stock ticket row takes the stock from its parameters; its spot tab buys it at market.</summary>
+        /// <summary>
+        /// The stock ticket row takes the stock from its parameters, and its instrument box (which offers the row's
+        /// instruments) shows it; its spot tab buys it at market.
+        /// </summary>
         [Fact]
         public void TheStockTicketOpensWithTheStockAndBuysItAtMarket()
         {
@@ -72,6 +76,7 @@ namespace Dalneza.Tests
             var controller = Open("Trade.Shares.Unified", InstrumentTypes.Shares, aapl);
             Assert.IsType<StockTradeAdapter>(controller.CurrentInstrumentTradeAdapter);
             Assert.Equal(aapl.Symbol, host.Run(() => controller.CurrentInstrumentTradeAdapter.Instrument.Symbol));
+            Assert.Equal(aapl.Symbol, host.Run(() => ((InstrumentSelectorSingle)Field(_ticket, "instrumentSelector")).SelectedInstrumentData?.Symbol));
             var tabs = (TabControl)Field(_ticket, "tabControlViews");
             host.Run(() => tabs.SelectedTab = tabs.TabPages[TradeTicketViewConstants.SpotTradeView]);
             var spot = controller.SpotTradeModel;

@@ -1372,7 +1372,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 SubscribeToPropertiesForCurrentInstrumentViewModel();
 
                 _tradeMakerAlerter = _instrumentAlerterFactory.CreateTradeMakerAlerter();
-                instrumentSelector.Initialize(Shell, _tradeMakerAlerter, Shell.Instruments, InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup, ForexOptionStrategyTypes.None, InstrumentDisplayMode.Default, null);
+                instrumentSelector.Initialize(Shell, _tradeMakerAlerter, Shell.Instruments, InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup | ModuleItem.CompatibleInstruments, ForexOptionStrategyTypes.None, InstrumentDisplayMode.Default, null);
                 ModuleSetToolTip(lblLastUpdated, ClientStation.Strings.ColumnHeadingLastUpdated);
                 instrumentSelector.BeforeDragAndDrop += instrumentSelector_BeforeDragAndDrop;
 
