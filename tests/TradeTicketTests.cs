@@ -164,6 +164,15 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>A closed ticket no longer handles its trade adapter's trade state updates (its view model is gone).</summary>
+        [Fact]
+        public void AClosedTicketNoLongerHandlesTradeStateUpdates()
+        {
+            var adapter = Open("EURUSD").CurrentInstrumentTradeAdapter;
+            host.Run(() => _ticket.Dispose());
+            host.Run(() => PriceModuleHost.Call(adapter, "OnTradeStateUpdated"));
+        }
+
         /// <summary>The order tab's liquidity panel, opened, lists the live best bid (one value per depth grid column).</summary>
         [Fact]
         public void TheLiquidityPanelShowsTheBestBid()

@@ -3021,11 +3021,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 if (_viewModel != null)
                 {
+                    UnsubscribeToPropertiesForCurrentInstrumentViewModel();
                     _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
                     _viewModel.CacheUpdated -= ViewModel_CacheUpdated;
                     _viewModel.ShellMessageChanged -= TabView_ShellMessage;
                     _viewModel.Dispose();
                     _viewModel = null;
+                }
+
+                if (_controller != null)
+                {
+                    _controller.Dispose();
                 }
 
                 if (_instrumentNotifier != null)
