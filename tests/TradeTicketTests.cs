@@ -164,6 +164,25 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>
+        /// Sell chosen with the keys in the order tab's buy/sell box (Mono's combo box changes the item, raises no commit)
+        /// stays chosen when the box loses the focus: the order is a sell.
+        /// </summary>
+        [Fact]
+        public void AKeyedSellInTheOrderTabIsKept()
+        {
+            var order = Open("EURUSD").OrderModel;
+            SelectTab(TradeTicketViewConstants.OrderView);
+            var combo = (ComboBox)Field("comboBoxBuySell", Field("buySellSelector", Field("_orderViewControl")));
+            host.Run(() =>
+            {
+                combo.SelectedIndex = combo.Items.Cast<SimpleComboItem>().ToList().FindIndex(i => i.IntData == OrderBuySellType.Sell.Id);
+                PriceModuleHost.Call(combo, "OnKeyUp", new KeyEventArgs(Keys.Down));
+                PriceModuleHost.Call(combo, "OnLostFocus", EventArgs.Empty);
+            });
+            Assert.Equal(BuySellType.Sell, host.Run(() => order.PrimaryOrder.BuySell));
+        }
+
         /// <summary>A closed ticket no longer handles its trade adapter's trade state updates (its view model is gone).</summary>
         [Fact]
         public void AClosedTicketNoLongerHandlesTradeStateUpdates()

@@ -67,6 +67,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			// LostFocus is not wired by the designer, so it is hooked here to snap the combo back
 			// to the committed value.
 			comboBoxBuySell.LostFocus += comboBoxBuySell_LostFocus;
+			// Mono's combo box raises no SelectionChangeCommitted for a choice made with the keys (.NET does), so
+			// such a choice is committed when its key is released.
+			comboBoxBuySell.KeyUp += comboBoxBuySell_KeyUp;
 		}
 
 		/// <summary>
@@ -692,6 +695,15 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			// discarding an uncommitted choice.
 			if (comboBoxBuySell.SelectedIndex != -1 && ((SimpleComboItem)comboBoxBuySell.Items[comboBoxBuySell.SelectedIndex]).IntData != OrderBuySell.Id)
 				UIHelper.SelectComboBoxValueItem(comboBoxBuySell, OrderBuySell.Id, 0);
+		}
+
+		/// <summary>
+		/// Commits a choice made with the keys once the list is closed, unless it is the committed value already
+		/// </summary>
+		private void comboBoxBuySell_KeyUp(object sender, KeyEventArgs e)
+		{
+			if (!comboBoxBuySell.DroppedDown && comboBoxBuySell.SelectedIndex != -1 && ((SimpleComboItem)comboBoxBuySell.SelectedItem).IntData != OrderBuySell.Id)
+				comboBoxBuySell_SelectionChangeCommitted(sender, e);
 		}
 
 		/// <summary>
