@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
@@ -64,7 +65,10 @@ namespace Dalneza.Tests
             return host.Run(() => cache.GetPositionInfoList(Account, "AAPL:xnas", InstrumentTypes.Shares, out int error).ToArray());
         }
 
-        /// <summary>The stock ticket row takes the stock from its parameters; its spot tab buys it at market.</summary>
+        /// <summary>
+        /// The stock ticket row takes the stock from its parameters, and its instrument box (which offers the row's
+        /// instruments) shows it; its spot tab buys it at market.
+        /// </summary>
         [Fact]
         public void TheStockTicketOpensWithTheStockAndBuysItAtMarket()
         {
@@ -72,6 +76,7 @@ namespace Dalneza.Tests
             var controller = Open("Trade.Shares.Unified", InstrumentTypes.Shares, aapl);
             Assert.IsType<StockTradeAdapter>(controller.CurrentInstrumentTradeAdapter);
             Assert.Equal(aapl.Symbol, host.Run(() => controller.CurrentInstrumentTradeAdapter.Instrument.Symbol));
+            Assert.Equal(aapl.Symbol, host.Run(() => ((InstrumentSelectorSingle)Field(_ticket, "instrumentSelector")).SelectedInstrumentData?.Symbol));
             var tabs = (TabControl)Field(_ticket, "tabControlViews");
             host.Run(() => tabs.SelectedTab = tabs.TabPages[TradeTicketViewConstants.SpotTradeView]);
             var spot = controller.SpotTradeModel;
@@ -92,7 +97,8 @@ namespace Dalneza.Tests
 
         /// <summary>
         /// The algorithmic tab offers the stand-in's VWAP for the stock. Its start time is mandatory: with "default start
-        /// time" chosen in the tab, the order is refused with the strategy validator's own message; a custom start time passes.
+        /// time" chosen in the tab, the order is refused with the strategy validator's own message; a custom start time passes,
+        /// for a market order of 100 (no price yet: the strategy's minimum order value of 0 asks nothing of it).
         /// </summary>
         [Fact]
         public void AnAlgorithmicOrderWithoutItsMandatoryStartTimeIsRefused()
@@ -107,6 +113,7 @@ namespace Dalneza.Tests
             Assert.Equal("VWAP", host.Run(() => algo.Strategy.Name));
             var time = Field(Field(_ticket, "_algorithmicOrderViewControl"), "panelTimeConfiguration");
             string[] Errors() => host.Run(() => algo.Validator.ValidationResult.ValidationEntries.Where(v => v.Status == ValidationStatus.Error).Select(v => v.Message).ToArray());
+            host.Run(() => algo.AmountValue = 100);
             host.Run(() => ((RadioButton)Field(time, "radioStartCustom")).Checked = true);
             Assert.Empty(Errors());
             host.Run(() => ((RadioButton)Field(time, "radioStart")).Checked = true);

@@ -1372,7 +1372,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 SubscribeToPropertiesForCurrentInstrumentViewModel();
 
                 _tradeMakerAlerter = _instrumentAlerterFactory.CreateTradeMakerAlerter();
-                instrumentSelector.Initialize(Shell, _tradeMakerAlerter, Shell.Instruments, InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup, ForexOptionStrategyTypes.None, InstrumentDisplayMode.Default, null);
+                instrumentSelector.Initialize(Shell, _tradeMakerAlerter, Shell.Instruments, InstrumentTypes.SpotOrForwardFX | InstrumentTypes.OptionGroup | ModuleItem.CompatibleInstruments, ForexOptionStrategyTypes.None, InstrumentDisplayMode.Default, null);
                 ModuleSetToolTip(lblLastUpdated, ClientStation.Strings.ColumnHeadingLastUpdated);
                 instrumentSelector.BeforeDragAndDrop += instrumentSelector_BeforeDragAndDrop;
 
@@ -3021,11 +3021,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 if (_viewModel != null)
                 {
+                    UnsubscribeToPropertiesForCurrentInstrumentViewModel();
                     _viewModel.PropertyChanged -= ViewModel_PropertyChanged;
                     _viewModel.CacheUpdated -= ViewModel_CacheUpdated;
                     _viewModel.ShellMessageChanged -= TabView_ShellMessage;
                     _viewModel.Dispose();
                     _viewModel = null;
+                }
+
+                if (_controller != null)
+                {
+                    _controller.Dispose();
                 }
 
                 if (_instrumentNotifier != null)
