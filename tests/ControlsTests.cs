@@ -104,5 +104,15 @@ namespace Dalneza.Tests
                 Assert.True(dropDown.ClientRectangle.Contains(list.Items[1].Bounds));
             }
         }
+
+        /// <summary>A key the price box refuses beeps and is swallowed: user32's MessageBeep, which Mono lacks, threw and closed the Shell.</summary>
+        [Fact]
+        public void ARefusedKeyInAPriceBoxBeepsWithoutThrowing()
+        {
+            object box = TradeModuleHost.Field(new PriceUpDown(), "priceUpDownInternal");
+            var args = new KeyPressEventArgs('x');
+            box.GetType().GetMethod("OnTextBoxKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(box, new object[] { box, args });
+            Assert.True(args.Handled);
+        }
     }
 }

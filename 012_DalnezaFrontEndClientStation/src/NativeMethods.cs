@@ -138,9 +138,26 @@ namespace Dalneza.FrontEnd.ClientStation
             Information = 0x00000040,
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
+        [DllImport("user32.dll", EntryPoint = "MessageBeep", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
-        public static extern bool MessageBeep(MessageBeepType type);
+        private static extern bool MessageBeepNative(MessageBeepType type);
+
+        /// <summary>
+        /// Plays the sound of <paramref name="type"/>. Where user32 has no MessageBeep (Mono), the
+        /// system's beep plays instead.
+        /// </summary>
+        public static bool MessageBeep(MessageBeepType type)
+        {
+            try
+            {
+                return MessageBeepNative(type);
+            }
+            catch (EntryPointNotFoundException)
+            {
+                Util.MessageBeep(global::Dalneza.FrontEnd.ClientStation.MessageBeepType.Default);
+                return true;
+            }
+        }
 
         [DllImport("user32.dll", EntryPoint = "DestroyIcon", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
