@@ -7,6 +7,7 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
@@ -233,6 +234,56 @@ namespace Dalneza.Tests
 			}
 		}
 
+		/// <summary>
+		/// A short position shows its amount and its close price (the close button's state takes the types prices carry);
+		/// after a partial close of a netting client the net row's P/L is that of its trades.
+		/// </summary>
+		[Fact]
+		public void APartlyClosedNetPositionShowsItsTradesAmountsPricesAndProfitLoss()
+		{
+			PlaceForexOrder(BuySellType.Sell, OrderType.Market, 10000, 0, "EURGBP");
+			PlaceForexOrder(BuySellType.Sell, OrderType.Market, 5000, 0, "EURGBP");
+			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 4000, 0, "EURGBP");
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				NetPositionModelItem net = null;
+				WaitFor(() => (net = grid.PositionsList.AllItems.OfType<NetPositionModelItem>().FirstOrDefault(p => p.Symbol == "EURGBP")) != null
+					&& net.RelatedPositions.Count == 2 && !double.IsNaN(net.ProfitLossIncludingCostsAccountCurrency) && !double.IsNaN(net.RelatedPositions.Sum(p => p.ProfitLossIncludingCostsAccountCurrency)));
+				Assert.Equal(new[] { 5000.0, 6000.0 }, net.RelatedPositions.Where(p => p.BuySell == BuySellType.Sell).Select(p => p.Amount).OrderBy(a => a));
+				var closeState = ((GridViewButtonColumn)grid.GridView.GetColumnByName("ClosePrice")).CellStateProvider;
+				IGridRowItem row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().First(r => r.WrappedObject == net);
+				Assert.True((closeState.GetButtonState(net.ClosePrice, row) & GridViewButtonColumn.ButtonCellState.ShowValue) != 0);
+				Assert.Equal(net.RelatedPositions.Sum(p => p.ProfitLossIncludingCostsAccountCurrency), net.ProfitLossIncludingCostsAccountCurrency, 6);
+			}
+		}
+
+		/// <summary>A bought stock option shows its series' strike and expiry.</summary>
+		[Fact]
+		public void OpenPositionsShowAStockOptionsStrikeAndExpiry()
+		{
+			const string account = "1003/USD";
+			var trade = _connection.GetService<IOptionTrade>();
+			bool priced = false;
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPriceUpdate += (s, e) => priced = true;
+			trade.OrderPlaced += (s, e) => placed = e;
+			trade.SetOrderInstrument(account, new Instrument("AAPL/15F27C190", InstrumentTypes.StockOptions, false), 2);
+			WaitFor(() => priced);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 2, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList, account))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				IGridRowItem row = null;
+				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "AAPL/15F27C190")) != null);
+				Assert.Equal(new object[] { 190.0, new DateTime(2027, 1, 15) }, new[] { row["Strike"], ((DateTime)row["Expiry"]).Date });
+			}
+		}
+
 		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{
@@ -342,7 +393,7 @@ namespace Dalneza.Tests
 			{
 				var grid = Find<OpenPositionsGridView>(module);
 				IGridItem row = null;
-				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.FirstOrDefault(i => (i.WrappedObject as PositionModelItem)?.Amount == -17000)) != null);
+				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.FirstOrDefault(i => (i.WrappedObject as PositionModelItem)?.Amount == 17000)) != null);
 				positionId = ((PositionModelItem)row.WrappedObject).OpeningPositionId;
 				netPositionId = ((PositionModelItem)row.WrappedObject).NetPositionId;
 				Find<DataGridView>(grid.GridView).Rows[grid.GridView.ViewModel.DisplayList.IndexOf(row)].Selected = true;

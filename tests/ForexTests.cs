@@ -113,7 +113,7 @@ namespace Dalneza.Tests
             Assert.Equal("1001/BLK", host.Run(() => logic.Account));
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Sell)), "the close all window's price");
             host.Run(() => TradeModuleHost.Call(closeAll, "buttonOK_Click"));
-            TradeModuleHost.WaitFor(() => host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).All(p => p.Amount < 0), "the key's long positions closed");
+            TradeModuleHost.WaitFor(() => host.Positions(Account, Symbol, InstrumentTypes.ForexSpot).All(p => p.BuySell == BuySellType.Sell), "the key's long positions closed");
             Assert.Empty(host.Messages);
         }
 

@@ -31,6 +31,21 @@ namespace Dalneza.Mits2.Server
 		}
 
 		/// <summary>
+		/// The amount a position is listed with: for a client netting intraday, whose list carries the day's trades
+		/// (018's cache takes the netting details off them), the amount its trade opened; else what is left of it.
+		/// </summary>
+		public double ListedAmount(PositionData position)
+		{
+			lock (this)
+				return position.Amount + (NetsIntraday(position.Account) ? _nettings.Where(n => n.Opening == position || n.Closing == position).Sum(n => n.Amount) : 0);
+		}
+
+		private bool NetsIntraday(string account)
+		{
+			return (int?)Accounts.First(a => (string)a.Attribute("AccountID") == account).Parent.Attribute("PositionNettingMode") == 1;
+		}
+
+		/// <summary>
 		/// Called under the lock by Fill: nets the new position against the open position it names
 		/// (same account and instrument, other side). Positions left with no amount are removed.
 		/// </summary>
@@ -55,8 +70,7 @@ namespace Dalneza.Mits2.Server
 		/// </summary>
 		private void NetIntraday(PositionData position)
 		{
-			XElement client = Accounts.First(a => (string)a.Attribute("AccountID") == position.Account).Parent;
-			if ((int?)client.Attribute("PositionNettingMode") != 1)
+			if (!NetsIntraday(position.Account))
 				return;
 			foreach (PositionData opening in _positions.Where(p => p.Account == position.Account && p.Instrument == position.Instrument && p.BuySell != position.BuySell).OrderBy(p => p.Opened).ToList())
 				if (position.Amount > 0)

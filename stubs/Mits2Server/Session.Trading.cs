@@ -328,7 +328,8 @@ namespace Dalneza.Mits2.Server
 		/// PositionList: request u8 list, ustr entity, i32 clientId; reply u8 list, ustr entity,
 		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill; its OrderID
 		/// is the position id, as 018's PositionInfo reads it and as closing trades and netting details name it;
-		/// an option's BuySell ends with its C or P, where PositionInfo reads the put/call side) or
+		/// an option's BuySell ends with its C or P, where PositionInfo reads the put/call side; Amount is unsigned,
+		/// the side is BuySell, as PositionInfo's remaining amount and the cache's netting take it: ServerData.ListedAmount) or
 		/// NetPositionsList (one row per account and instrument, amounts summed, prices averaged).
 		/// </summary>
 		private void SendPositions(int handle, byte list, string entityId)
@@ -345,14 +346,17 @@ namespace Dalneza.Mits2.Server
 					table.Add("NetPositionID", NetPositionId(p), "OrderID", p.Id, "AccountID", p.Account, "ClientId", User.ClientId,
 						"Instrument", p.Instrument.Symbol, "InstrumentType", (int)p.Type, "ContractType", ((int)p.Type).ToString(),
 						"BuySell", (p.BuySell == BuySellType.Buy ? "Buy" : "Sell") + (p.Option != null ? (p.Option.PutCall == PutCallType.Call ? "C" : "P") : (string)p.Instrument.Record.Element("PutCall")),
-						"Strike", p.Option?.Strike ?? 0.0, "ExpiryDate", p.Option?.ExpiryDate ?? DateTime.MinValue,
-						"Amount", p.SignedAmount, "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
+						"Strike", p.Option?.Strike ?? (double?)p.Instrument.Record.Element("Strike") ?? 0.0,   // an FX option's contract, a listed option's series
+						"ExpiryDate", p.Option?.ExpiryDate ?? (DateTime?)p.Instrument.Record.Element("ExpiryDate") ?? DateTime.MinValue,
+						"Amount", Data.ListedAmount(p), "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
 			}
 			else
 			{
-				table = new AdoTable("NetPositionID", "", "Instrument", "", "InstrumentType", 0, "Amount", 0.0, "OpenPriceAvg", 0.0, "ValueDate", DateTime.MinValue);
+				// Close cost columns as 018's NetPositionInfo reads them (one left out counts -1): 0 in each row, as the stand-in charges none.
+				table = new AdoTable("NetPositionID", "", "Instrument", "", "InstrumentType", 0, "Amount", 0.0, "OpenPriceAvg", 0.0, "ValueDate", DateTime.MinValue,
+					"CloseCostCommission", 0.0, "CloseCostExchangeFee", 0.0, "CloseCostStampDuty", 0.0);
 				foreach (var net in positions.GroupBy(NetPositionId))
 				{
 					double amount = net.Sum(p => p.SignedAmount);

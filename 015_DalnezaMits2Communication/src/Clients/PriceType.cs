@@ -82,8 +82,8 @@ namespace Dalneza.Mits2.Communication.Clients
         Trade = LastTrade,
         ALL = 17,
         AdjOffHours = 18,
-        Ask = 19,
-        Bid = 20,
+        Ask = Indicative,   // the close price of a position valued at an indicative (exchange) price: live, as the open positions' close button takes it
+        Bid = Stream,   // a price streamed by the feed (the type a streamed last or high/low price carries): live
         CFDSynthetic = 21,
         CFDSyntheticFixedSpread = 22,
         Cfd = 23,
@@ -106,7 +106,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Locked = 40,
         Market = Indicative,   // the live price of an exchange-traded instrument (StockTrade reports it as indicative)
         MarketPriceUnavailable = 42,
-        Mid = 43,
+        Mid = Tradable,   // a live tradable price (a mid of tradable bid and ask is tradable): shown as real-time
         NoTickets = 44,
         NonMarketValue = 45,
         Nonexistent = 46,

@@ -143,7 +143,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         // instrument data, FX options and bonds, and hidden for everything else.
                         // The CfdOnFutures test needs every bit of that flag, while the other
                         // flags need any one bit.
-                        if (positionItem.InstrumentCategory != InstrumentCategory.Future && positionItem.InstrumentCategory != InstrumentCategory.Option &&
+                        if (positionItem.InstrumentCategory != InstrumentCategory.Future && positionItem.InstrumentCategory != InstrumentCategory.Option && positionItem.InstrumentCategory != InstrumentCategory.StockOption &&
                             (((int)positionItem.InstrumentType & (int)InstrumentTypes.CfdOnFutures) != (int)InstrumentTypes.CfdOnFutures || !positionItem.InstrumentData.IsValid)
                             && ((int)positionItem.InstrumentType & (int)InstrumentTypes.ForexOption) == 0
                             && ((int)positionItem.InstrumentType & (int)InstrumentTypes.Bond) == 0
@@ -154,7 +154,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         return positionItem.ExpiryDate;
                     case "Strike":
                         // Strike is limited to futures, options and FX options.
-                        if (positionItem.InstrumentCategory != InstrumentCategory.Future && positionItem.InstrumentCategory != InstrumentCategory.Option &&
+                        if (positionItem.InstrumentCategory != InstrumentCategory.Future && positionItem.InstrumentCategory != InstrumentCategory.Option && positionItem.InstrumentCategory != InstrumentCategory.StockOption &&
                             ((int)positionItem.InstrumentType & (int)InstrumentTypes.ForexOption) == 0)
                         {
                             return null;
