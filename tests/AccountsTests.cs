@@ -429,6 +429,11 @@ namespace Dalneza.Tests
 			{
 				var grid = Find<ClosedPositionsGridView>(module);
 				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.Amount == 9000));
+				// Its P/L in the account's currency is the instrument's converted at the row's rate (USD per JPY), its expiry the value date.
+				ClosedPositionModelItem closed = grid.NettingDetailsList.AllItems.Last(p => p.Amount == 9000);
+				Assert.Equal(closed.ProfitLossIncludingCostsInstrumentCurrency * closed.CloseExchangeRate, closed.ProfitLossIncludingCosts, 6);
+				Assert.InRange(closed.CloseExchangeRate, 0.001, 0.1);
+				Assert.Equal(DateTime.Today, closed.ExpiryDate);
 			}
 		}
 

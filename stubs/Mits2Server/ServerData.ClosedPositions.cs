@@ -18,6 +18,8 @@ namespace Dalneza.Mits2.Server
 		public double Amount;
 		public double ProfitLoss;
 		public DateTime Closed;
+		/// <summary>The instrument's currency to the account's at the closing: the rate its profit/loss is booked at.</summary>
+		public double Rate;
 	}
 
 	public sealed partial class ServerData
@@ -57,8 +59,9 @@ namespace Dalneza.Mits2.Server
 				return;
 			double amount = Math.Min(opening.Amount, closing.Amount);
 			double profitLoss = (opening.BuySell == BuySellType.Buy ? 1 : -1) * amount * (closing.OpenPrice - opening.OpenPrice);
-			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now });
-			_cash[closing.Account] += Convert(profitLoss, closing.Instrument.Currency, AccountCurrency(closing.Account));
+			double rate = Convert(1, closing.Instrument.Currency, AccountCurrency(closing.Account));
+			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now, Rate = rate });
+			_cash[closing.Account] += profitLoss * rate;
 			opening.Amount -= amount;
 			closing.Amount -= amount;
 			_positions.RemoveAll(p => p.Amount <= 0);

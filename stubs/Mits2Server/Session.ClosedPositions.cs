@@ -18,14 +18,19 @@ namespace Dalneza.Mits2.Server
 			var table = new AdoTable("AccountId", "", "InstrumentName", "", "InstrumentType", 0, "ValueDate", System.DateTime.MinValue,
 				"OpeningPositionId", 0, "OpeningExecutionTime", System.DateTime.MinValue, "OpeningPrice", 0.0,
 				"ClosingPositionId", 0, "ClosingExecutionTime", System.DateTime.MinValue, "ClosingPrice", 0.0,
-				"IsExplicitClose", false, "AmountClosed", 0.0, "ClosedProfitLoss", 0.0, "ClosedValue", 0.0, "TradeDate", System.DateTime.MinValue);
+				"IsExplicitClose", false, "AmountClosed", 0.0, "ClosedProfitLoss", 0.0, "ClosedValue", 0.0, "TradeDate", System.DateTime.MinValue,
+				"OpeningInstrumentToEntityCurrencyConversionRate", 0.0, "ClosingInstrumentToEntityCurrencyConversionRate", 0.0, "ExpiryDate", System.DateTime.MinValue);
 			foreach (NettingData n in Data.NettingsOf(EntityAccounts(entityId)))
 			{
 				table.Add("AccountId", n.Opening.Account, "InstrumentName", n.Opening.Instrument.Symbol, "InstrumentType", (int)n.Opening.Type,
 					"ValueDate", n.Opening.Opened.Date, "OpeningPositionId", n.Opening.Id, "OpeningExecutionTime", n.Opening.Opened,
 					"OpeningPrice", n.Opening.OpenPrice, "ClosingPositionId", n.Closing.Id, "ClosingExecutionTime", n.Closed,
 					"ClosingPrice", n.Closing.OpenPrice, "IsExplicitClose", true, "AmountClosed", n.Amount, "ClosedProfitLoss", n.ProfitLoss,
-					"ClosedValue", n.Amount * n.Closing.OpenPrice, "TradeDate", n.Closed.Date);
+					"ClosedValue", n.Amount * n.Closing.OpenPrice, "TradeDate", n.Closed.Date,
+					// 018's NettingDetails converts both sides at these (read as 0 when left out, so every P/L was 0): the rate the profit/loss was booked at;
+					// the expiry: an FX option's, a listed option's series', else the value date a spot settles on
+					"OpeningInstrumentToEntityCurrencyConversionRate", n.Rate, "ClosingInstrumentToEntityCurrencyConversionRate", n.Rate,
+					"ExpiryDate", n.Opening.Option?.ExpiryDate ?? (System.DateTime?)n.Opening.Instrument.Record.Element("ExpiryDate") ?? n.Opening.Opened.Date);
 			}
 			var reply = new MsgStream();
 			reply.WriteByte(NettingDetails);
