@@ -411,7 +411,7 @@ namespace Dalneza.Tests
 			using (var module = Shown<ClosedPositions>(form, "Account.ClosedPositions.List", account))
 			{
 				var grid = Find<ClosedPositionsGridView>(module);
-				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.OpeningPositionId == positionId && p.Amount == 17000));
+				WaitFor(() => grid.NettingDetailsList.AllItems.Any(p => p.OpeningPositionId == positionId && p.Amount == 17000 && p.BuySell == BuySellType.Sell));
 			}
 			// The connection lists the closed positions (module and menu entry) only while a client nets intraday, as this one does.
 			ModuleInfo closedPositions = _connection.ModuleList.Single(m => m.ModuleName == "Account.ClosedPositions.List");
