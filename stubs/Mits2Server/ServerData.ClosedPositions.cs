@@ -18,6 +18,8 @@ namespace Dalneza.Mits2.Server
 		public double Amount;
 		public double ProfitLoss;
 		public DateTime Closed;
+		/// <summary>The instrument's currency to the account's at the closing: the rate its profit/loss is booked at.</summary>
+		public double Rate;
 	}
 
 	public sealed partial class ServerData
@@ -28,6 +30,21 @@ namespace Dalneza.Mits2.Server
 		{
 			lock (this)
 				return _nettings.Where(n => accounts.Contains(n.Opening.Account)).ToList();
+		}
+
+		/// <summary>
+		/// The amount a position is listed with: for a client netting intraday, whose list carries the day's trades
+		/// (018's cache takes the netting details off them), the amount its trade opened; else what is left of it.
+		/// </summary>
+		public double ListedAmount(PositionData position)
+		{
+			lock (this)
+				return position.Amount + (NetsIntraday(position.Account) ? _nettings.Where(n => n.Opening == position || n.Closing == position).Sum(n => n.Amount) : 0);
+		}
+
+		private bool NetsIntraday(string account)
+		{
+			return (int?)Accounts.First(a => (string)a.Attribute("AccountID") == account).Parent.Attribute("PositionNettingMode") == 1;
 		}
 
 		/// <summary>
@@ -42,8 +59,9 @@ namespace Dalneza.Mits2.Server
 				return;
 			double amount = Math.Min(opening.Amount, closing.Amount);
 			double profitLoss = (opening.BuySell == BuySellType.Buy ? 1 : -1) * amount * (closing.OpenPrice - opening.OpenPrice);
-			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now });
-			_cash[closing.Account] += Convert(profitLoss, closing.Instrument.Currency, AccountCurrency(closing.Account));
+			double rate = Convert(1, closing.Instrument.Currency, AccountCurrency(closing.Account));
+			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now, Rate = rate });
+			_cash[closing.Account] += profitLoss * rate;
 			opening.Amount -= amount;
 			closing.Amount -= amount;
 			_positions.RemoveAll(p => p.Amount <= 0);
@@ -55,8 +73,7 @@ namespace Dalneza.Mits2.Server
 		/// </summary>
 		private void NetIntraday(PositionData position)
 		{
-			XElement client = Accounts.First(a => (string)a.Attribute("AccountID") == position.Account).Parent;
-			if ((int?)client.Attribute("PositionNettingMode") != 1)
+			if (!NetsIntraday(position.Account))
 				return;
 			foreach (PositionData opening in _positions.Where(p => p.Account == position.Account && p.Instrument == position.Instrument && p.BuySell != position.BuySell).OrderBy(p => p.Opened).ToList())
 				if (position.Amount > 0)
