@@ -92,6 +92,18 @@ namespace Dalneza.Tests
             });
         }
 
+        /// <summary>A stock or index option position (its own type, as the open positions list asks) closes and takes orders in the options windows.</summary>
+        [Fact]
+        public void OptionPositionsCloseAndTakeOrdersInTheOptionsWindows()
+        {
+            foreach (InstrumentTypes type in new[] { InstrumentTypes.StockOptions, InstrumentTypes.StockIndexOptions })
+            {
+                Assert.Equal("Trade.ContractOptions.Close", ModuleNames.GetClosePositionModuleName(type));
+                Assert.Equal("Trade.ContractOptions.CloseNet", ModuleNames.GetCloseNetPositionModuleName(type));
+                Assert.Equal("Trade.ContractOptions.Orders", ModuleNames.GetAddEditRelatedOrdersModuleName(type));
+            }
+        }
+
         [Fact]
         public void TicketPlacesALimitOrderForTheCallThatCanBeCancelled()
         {

@@ -308,6 +308,8 @@ namespace Dalneza.FrontEnd.ClientStation
 					name = TradeSharesPreferred;
 					break;
 				case InstrumentTypes.ContractOption:
+				case InstrumentTypes.StockOptions:
+				case InstrumentTypes.StockIndexOptions:
 				case InstrumentTypes.ContractSynthetic:
 				case InstrumentTypes.ContractFuturesOption:
 					name = TradeContractOptionsPreferred;
@@ -355,6 +357,8 @@ namespace Dalneza.FrontEnd.ClientStation
 					name = SharesAddEditOrders;
 					break;
 				case InstrumentTypes.ContractOption:
+				case InstrumentTypes.StockOptions:
+				case InstrumentTypes.StockIndexOptions:
 				case InstrumentTypes.ContractSynthetic:
 				case InstrumentTypes.ContractFuturesOption:
 					name = ContractOptionsAddEditOrders;
@@ -406,6 +410,8 @@ namespace Dalneza.FrontEnd.ClientStation
 					name = SharesClosePosition;
 					break;
 				case InstrumentTypes.ContractOption:
+				case InstrumentTypes.StockOptions:
+				case InstrumentTypes.StockIndexOptions:
 				case InstrumentTypes.ContractSynthetic:
 				case InstrumentTypes.ContractFuturesOption:
 					name = ContractOptionsClosePosition;
@@ -448,6 +454,8 @@ namespace Dalneza.FrontEnd.ClientStation
 					name = SharesCloseNetPosition;
 					break;
 				case InstrumentTypes.ContractOption:
+				case InstrumentTypes.StockOptions:
+				case InstrumentTypes.StockIndexOptions:
 				case InstrumentTypes.ContractSynthetic:
 				case InstrumentTypes.ContractFuturesOption:
 					name = ContractOptionsCloseNetPosition;
