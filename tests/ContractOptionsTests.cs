@@ -119,6 +119,7 @@ namespace Dalneza.Tests
             });
             int[] before = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).Select(o => o.OrderId).ToArray();
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "a valid order");
+            Assert.Equal(host.Run(() => area.OrderPrice) * 2 * 100, host.Run(() => logic.OrderNominalValue), 6);   // the premium of 2 contracts of 100 shares
             host.Run(() => area.RequestPlaceOrder());
             OrderInfo placed = null;
             TradeModuleHost.WaitFor(() => (placed = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
