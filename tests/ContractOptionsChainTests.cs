@@ -122,5 +122,16 @@ namespace Dalneza.Tests
                 Assert.Equal(view.GridView.Columns.Count, view.GridView.Columns.Select(c => c.DisplayIndex).Distinct().Count());
             });
         }
+
+        /// <summary>The heading's calls and puts labels stand over the first visible call and put columns (the hidden columns left out).</summary>
+        [Fact]
+        public void HeadingLabelsStandOverTheirColumns()
+        {
+            var heading = TradeModuleHost.Field(OpenChain(out _, out _), "_optionChainHeading");
+            var grid = (GridView)TradeModuleHost.Field(heading, "_gridView");
+            Func<string, int> left = label => ((Label)TradeModuleHost.Field(heading, label)).Left;
+            TradeModuleHost.WaitFor(() => host.Run(() => left("_putsLabel") == grid.GetColumnBounds("PutBidSize").Left), "the puts heading");
+            Assert.Equal(host.Run(() => grid.GetColumnBounds("CallOpenInt").Left), host.Run(() => left("_callsLabel")));
+        }
     }
 }

@@ -59,8 +59,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
             // Sorting by DisplayIndex makes First and Last the outermost columns on screen, even
             // after the user reorders columns.
             gridViewColumns.Sort(GridViewColumnIndexComparer.Instance);
-            // Columns that are not on screen report Rectangle.Empty and are left out.
-            IList<Rectangle> bounds = gridViewColumns.Select(col => _gridView.GetColumnBounds(col.Name)).Where(bound => bound != Rectangle.Empty).ToList();
+            // Columns that are not on screen report no width (Mono gives a hidden column a zero-width
+            // rectangle past the last column, not Rectangle.Empty) and are left out.
+            IList<Rectangle> bounds = gridViewColumns.Select(col => _gridView.GetColumnBounds(col.Name)).Where(bound => bound.Width > 0).ToList();
             if (bounds.Count == 0)
             {
                 return Rectangle.Empty;
