@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
 using Dalneza.Mits2.Communication;
@@ -171,6 +172,14 @@ namespace Dalneza.Tests
                 Assert.Equal(2, logic.Amount);
                 Assert.InRange(logic.UnderlyingLastValue, 150, 250);
                 Assert.DoesNotContain(logic.ValidationResult.ValidationEntries, v => v.Source == "Amount");
+            });
+            // Its amount box shows the amount beside the spinner, not under it.
+            var box = (Control)TradeModuleHost.Field(exercise, "amountUpDown");
+            host.Run(() =>
+            {
+                Control text = box.Controls.OfType<TextBoxPlus>().Single();
+                Assert.Equal("2", text.Text);
+                Assert.All(box.Controls.Cast<Control>().Where(c => c.Visible && c != text), c => Assert.True(text.Right <= c.Left));
             });
         }
 

@@ -62,6 +62,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 newTextBox.TextChanged += OnTextBoxTextChanged;
 
                 Controls.Add(newTextBox);
+                // Docked after the spinner, so a docked box (Mono's is docked Fill) is not laid under it.
+                newTextBox.BringToFront();
 
                 // The original box stays in Controls so the base class can keep laying it out, but
                 // it is hidden and sent behind the new one.
@@ -292,7 +294,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private void UpDownEdit_SizeChanged(object sender, EventArgs e)
         {
-            if (_theOriginalTextBox != null)
+            // A docked box (Mono's is docked Fill) is sized by the layout, not by the hidden one.
+            if (_theOriginalTextBox != null && _theNewTextBox.Dock == DockStyle.None)
                 _theNewTextBox.Size = _theOriginalTextBox.Size;
         }
 
