@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
+using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
 using Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain;
 using Dalneza.Mits2.Communication;
@@ -92,6 +93,18 @@ namespace Dalneza.Tests
             });
         }
 
+        /// <summary>A stock or index option position (its own type, as the open positions list asks) closes and takes orders in the options windows.</summary>
+        [Fact]
+        public void OptionPositionsCloseAndTakeOrdersInTheOptionsWindows()
+        {
+            foreach (InstrumentTypes type in new[] { InstrumentTypes.StockOptions, InstrumentTypes.StockIndexOptions })
+            {
+                Assert.Equal("Trade.ContractOptions.Close", ModuleNames.GetClosePositionModuleName(type));
+                Assert.Equal("Trade.ContractOptions.CloseNet", ModuleNames.GetCloseNetPositionModuleName(type));
+                Assert.Equal("Trade.ContractOptions.Orders", ModuleNames.GetAddEditRelatedOrdersModuleName(type));
+            }
+        }
+
         [Fact]
         public void TicketPlacesALimitOrderForTheCallThatCanBeCancelled()
         {
@@ -107,6 +120,7 @@ namespace Dalneza.Tests
             });
             int[] before = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).Select(o => o.OrderId).ToArray();
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "a valid order");
+            Assert.Equal(host.Run(() => area.OrderPrice) * 2 * 100, host.Run(() => logic.OrderNominalValue), 6);   // the premium of 2 contracts of 100 shares
             host.Run(() => area.RequestPlaceOrder());
             OrderInfo placed = null;
             TradeModuleHost.WaitFor(() => (placed = host.Orders("1001/USD", "AAPL/15F27C190", InstrumentTypes.StockOptions).SingleOrDefault(o => !before.Contains(o.OrderId))) != null, "the order", 6000);
@@ -158,6 +172,14 @@ namespace Dalneza.Tests
                 Assert.Equal(2, logic.Amount);
                 Assert.InRange(logic.UnderlyingLastValue, 150, 250);
                 Assert.DoesNotContain(logic.ValidationResult.ValidationEntries, v => v.Source == "Amount");
+            });
+            // Its amount box shows the amount beside the spinner, not under it.
+            var box = (Control)TradeModuleHost.Field(exercise, "amountUpDown");
+            host.Run(() =>
+            {
+                Control text = box.Controls.OfType<TextBoxPlus>().Single();
+                Assert.Equal("2", text.Text);
+                Assert.All(box.Controls.Cast<Control>().Where(c => c.Visible && c != text), c => Assert.True(text.Right <= c.Left));
             });
         }
 
