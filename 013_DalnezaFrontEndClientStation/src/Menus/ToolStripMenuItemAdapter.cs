@@ -131,6 +131,14 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
             else if (e.PropertyName == MenuItemModelProperties.ShortCut)
             {
                 _menuUI.ShortcutKeys = MenuItem.Shortcut;
+                // Mono takes a shortcut up only as the item is added to its menu: it is added again in its place.
+                ToolStrip owner = _menuUI.Owner;
+                if (owner != null)
+                {
+                    int index = owner.Items.IndexOf(_menuUI);
+                    owner.Items.Remove(_menuUI);
+                    owner.Items.Insert(index, _menuUI);
+                }
             }
             else
             {
