@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
+using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menus;
 using Xunit;
 
@@ -49,6 +51,48 @@ namespace Dalneza.Tests
                 loginItems.ForEach(item => item.PerformClick());
 
                 Assert.Equal((int)SystemMenuItem.FileLogin, executed.MenuItemId);
+            }
+        }
+
+        /// <summary>
+        /// The default key bindings (Ctrl+S, Ctrl+P, Ctrl+O) are set on the menu bar after it is built, as the Shell
+        /// does when its key bindings change: pressing them runs File save, print and open.
+        /// </summary>
+        [Fact]
+        public void DefaultKeyBindingsRunFileSavePrintAndOpenFromTheShellsMenuBar()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                var settings = new Settings();
+                using (var shell = new Shell(settings))
+                using (var adapter = new MenuStripAdapter())
+                {
+                    IMenuModel menu = new MenuFactory().CreateMenu(settings, false, null, null);
+                    adapter.Init(menu, null, settings);
+                    shell.Controls.Add(adapter.MenuUI);
+                    var ids = new[] { SystemMenuItem.FileSave, SystemMenuItem.FilePrint, SystemMenuItem.FileOpen };
+                    foreach (var id in ids)
+                        menu.Search(id).Enabled = true;
+                    var executed = new List<SystemMenuItem>();
+                    menu.MenuItemExecute += (sender, e) => executed.Add((SystemMenuItem)e.MenuItem.MenuItemId);
+
+                    typeof(Shell).GetField("_menuModel", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, menu);
+                    typeof(Shell).GetField("_updatingKeybindings", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, true);
+                    ((KeyHandler)TradeModuleHost.Field(shell, "_keyHandler")).Actions = new KeybindingSettingsService().DefaultActions;
+
+                    MethodInfo processCmdKey = typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
+                    foreach (Keys key in new[] { Keys.S, Keys.P, Keys.O })
+                    {
+                        var message = Message.Create(shell.Handle, 0x100, (System.IntPtr)key, System.IntPtr.Zero);
+                        processCmdKey.Invoke(shell, new object[] { message, Keys.Control | key });
+                    }
+                    Assert.Equal(ids, executed.ToArray());
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
             }
         }
 

@@ -129,8 +129,8 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         OpenDrawing = -808,
         ChooseTemplate = -809,
         NextSnapshotModule = -810,
-        SystemMenuFindSymbol = -811,
-        SystemMenuQuickTrade = -812,
-        SystemMenuWatchInstruments = -813,
+        SystemMenuFindSymbol = FilePrint,
+        SystemMenuQuickTrade = FileSave,
+        SystemMenuWatchInstruments = FileOpen,
     }
 }
