@@ -96,6 +96,44 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>Help about and the data disclaimer open the partner part's forms; the disclaimer shows the partner's legal notice.</summary>
+        [Fact]
+        public void TheShellOpensThePartnersAboutBoxAndDataDisclaimerWithTheLegalNotice()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    var shown = new List<Form>();
+                    string legal = null;
+                    var timer = new Timer { Interval = 50 };
+                    timer.Tick += (sender, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms.OfType<Form>().Where(f => f != shell && f.Visible).ToList())
+                        {
+                            shown.Add(form);
+                            if (form is DataDisclaimer)
+                                legal = form.Controls.OfType<TextBox>().Single().Text;
+                            form.Close();
+                        }
+                    };
+                    timer.Start();
+                    foreach (string method in new[] { "ShowAboutBox", "ShowDataDisclaimerBox" })
+                        typeof(Shell).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, null);
+                    timer.Dispose();
+
+                    Assert.IsType<Dalneza.FrontEnd.ClientStation.Partner.AboutBox>(shown[0]);
+                    Assert.IsType<Dalneza.FrontEnd.ClientStation.Partner.DataDisclaimer>(shown[1]);
+                    Assert.Equal(ClientStation.Resources.GetString("Legal_Notice"), legal);
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
         public class Row
         {
             public string Name { get; set; }

@@ -811,7 +811,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
         private void ShowAboutBox()
         {
-            using (var aboutBox = new AboutBox { Modules = _moduleHandler.Modules })
+            using (var aboutBox = new Partner.AboutBox { Modules = _moduleHandler.Modules })
             {
                 aboutBox.ShowDialog(this);
             }
@@ -819,7 +819,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
         private void ShowDataDisclaimerBox()
         {
-            using (var dataDisclaimer = new DataDisclaimer())
+            using (var dataDisclaimer = new Partner.DataDisclaimer())
             {
                 dataDisclaimer.ShowDialog(this);
             }
