@@ -1,8 +1,12 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Xml;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.Trade;
 using Xunit;
 using Formatting = Dalneza.FrontEnd.ClientStation.Formatting;
 
@@ -107,6 +111,32 @@ namespace Dalneza.Tests
         {
             Assert.Equal("Process 64 bit", ClientStation.Strings.Process64Bit);
             Assert.Contains("{0}", ClientStation.Strings.ErrorServerErrorCode1);
+        }
+
+        /// <summary>A market buy's trade confirmation from the server splits into its heading, fill time and body.</summary>
+        [Fact]
+        public void ATradesConfirmationSplitsIntoHeadingTimeAndBody()
+        {
+            using (var host = new TradeModuleHost())
+            {
+                var received = new List<NotificationMessage>();
+                host.Connection.NotificationMessageReceived += (sender, e) => received.Add(e.Message);
+                var trade = host.Connection.GetService<IForexTrade>();
+                bool priced = false;
+                OrderPlacedEventArgs placed = null;
+                trade.SpotPriceUpdate += (sender, e) => priced = true;
+                trade.OrderPlaced += (sender, e) => placed = e;
+                trade.SetInstrument("1001/EUR", new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), null, 100000, 0);
+                TradeModuleHost.WaitFor(() => priced, "a price");
+                Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.GoodTillCancel), 10000, 0, 0, 0, 0, 0), null, false, false));
+                TradeModuleHost.WaitFor(() => placed != null && received.Any(m => m.OrderId == placed.OrderId), "the trade confirmation");
+                trade.Dispose();
+
+                var confirmation = new TradeConfirmation(ClientStation.Log, received.First(m => m.OrderId == placed.OrderId));
+                Assert.Contains("Bought 10000 EURUSD@", confirmation.Heading);
+                Assert.NotEmpty(confirmation.TimeText);
+                Assert.StartsWith("Position #", confirmation.BodyText);
+            }
         }
 
         [Fact]

@@ -118,7 +118,10 @@ namespace Dalneza.Mits2.Server
 			PushPrices();
 		}
 
-		/// <summary>TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text.</summary>
+		/// <summary>
+		/// TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text in the lines 014 TradeConfirmation
+		/// splits: "Order #id Confirmation: Bought amount symbol@price", the fill time, then the body.
+		/// </summary>
 		private void OnFilled(OrderData order, PositionData position)
 		{
 			if (!OwnAccounts.Contains(order.Account))
@@ -126,7 +129,8 @@ namespace Dalneza.Mits2.Server
 			var confirmation = new MsgStream();
 			confirmation.WriteUnicodeString(order.Account);
 			confirmation.WriteInt(order.Id);
-			confirmation.WriteUnicodeString(string.Format("{0} {1} {2} at {3}", order.BuySell, ServerData.Text(order.Amount), order.Instrument.Symbol, ServerData.Text(position.OpenPrice)));
+			confirmation.WriteUnicodeString(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Order #{0} Confirmation: {1} {2} {3}@{4}\r\n{5:MMM dd HH:mm:ss}\r\nPosition #{6} on account {7}.",
+				order.Id, order.BuySell == BuySellType.Sell ? "Sold" : "Bought", ServerData.Text(order.Amount), order.Instrument.Symbol, ServerData.Text(position.OpenPrice), position.Opened, position.Id, order.Account));
 			Send(MessageTypes.msgTradeConfirmation, 0, confirmation);
 		}
 
