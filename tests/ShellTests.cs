@@ -110,7 +110,7 @@ namespace Dalneza.Tests
                     var timer = new Timer { Interval = 50 };
                     timer.Tick += (sender, e) =>
                     {
-                        foreach (Form form in Application.OpenForms.OfType<Form>().Where(f => f != shell && f.Visible).ToList())
+                        foreach (Form form in Application.OpenForms.OfType<Form>().Where(f => f is AboutBox || f is DataDisclaimer).ToList())
                         {
                             shown.Add(form);
                             if (form is DataDisclaimer)
