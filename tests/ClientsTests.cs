@@ -378,7 +378,9 @@ namespace Dalneza.Tests
                     ui.Run(() =>
                     {
                         int errorCode;
-                        Assert.Equal(-50000, cache.GetPositionInfoList("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot, out errorCode).Single().Amount);
+                        var open = cache.GetPositionInfoList("1001/EUR", "EURUSD", InstrumentTypes.ForexSpot, out errorCode).Single();
+                        Assert.Equal(50000, open.Amount);   // unsigned, the side in BuySell
+                        Assert.Equal(BuySellType.Sell, open.BuySell);
                     });
                 }
                 finally
