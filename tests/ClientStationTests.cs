@@ -126,7 +126,7 @@ namespace Dalneza.Tests
                 OrderPlacedEventArgs placed = null;
                 trade.SpotPriceUpdate += (sender, e) => priced = true;
                 trade.OrderPlaced += (sender, e) => placed = e;
-                trade.SetInstrument("1001/EUR", new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), null, 100000, 0);
+                trade.SetInstrument("1001/USD", new Instrument("EURUSD", InstrumentTypes.ForexSpot, false), null, 100000, 0);
                 TradeModuleHost.WaitFor(() => priced, "a price");
                 Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.GoodTillCancel), 10000, 0, 0, 0, 0, 0), null, false, false));
                 TradeModuleHost.WaitFor(() => placed != null && received.Any(m => m.OrderId == placed.OrderId), "the trade confirmation");
