@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard;
 using Dalneza.FrontEnd.ClientStation.Modules.Model;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
@@ -25,6 +26,7 @@ namespace Dalneza.Tests
         private readonly IShell _previous = ClientStation.Shell;
         private Shell _shell;
         private TabControl _tabs;
+        private ModuleParameters _launched;   // the parameters a module launch handed over (Open opens the ticket with them)
 
         public TradeTicketFxOptionTests(PriceModuleHost host)
         {
@@ -44,8 +46,9 @@ namespace Dalneza.Tests
             var shell = (IShellMethods)new TradeModuleHost.Answering(typeof(IShellMethods), call => call.MethodName == "IsFeatureEnabled"
                 ? _shell.IsFeatureEnabled((ClientStationFeature)call.Args[0]) : call.MethodBase.Invoke(host.Shell, call.Args)).GetTransparentProxy();
             ClientStation.Shell = host.Shell;
-            var parameters = new ModuleParameters { Account = "1001/EUR" };
-            parameters.Instruments.Add(new Instrument("EURGBP", InstrumentTypes.ForexSpot, false));
+            var parameters = _launched ?? new ModuleParameters { Account = "1001/EUR" };
+            if (_launched == null)
+                parameters.Instruments.Add(new Instrument("EURGBP", InstrumentTypes.ForexSpot, false));
             var ticket = (WelriNor)Activator.CreateInstance(typeof(WelriNor), true);
             ticket.Shell = shell;
             ticket.Host = (IModuleHost)new TradeModuleHost.Answering(typeof(IModuleHost), c => null).GetTransparentProxy();
@@ -124,6 +127,33 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => option.CanQuickTrade(BuySellType.Buy), "the quote");
             Assert.True(option.ProcessTrade(BuySellType.Buy));
             PriceModuleHost.WaitFor(() => OptionAmount() == before + 100000, "the option position");
+        }
+
+        /// <summary>A call tile of the FX options board with 100,000 entered on the board opens the ticket on its option tab with that amount and the tile's expiry and strike.</summary>
+        [Fact]
+        public void AnOptionsBoardTileOpensTheTicketOnItsOptionTabWithTheBoardsAmount()
+        {
+            var board = host.Open<ForexOptionsBoard>("Price.Forex.OptionsBoard", "1001/EUR", 0);
+            var calls = (IOptionsBoardViewModel)TradeModuleHost.Field(board, "_callViewModel");
+            PriceModuleHost.WaitFor(() => host.Run(() => calls.HasContracts), "the board's call layout");
+            host.Run(() => ((AmountSelector)TradeModuleHost.Field(board, "_amountSelector")).Amount = 100000);
+            host.Run(() => PriceModuleHost.Call(board, "AmountSelectorAmountSelected", board, EventArgs.Empty));
+            IOptionViewModelItem tile = host.Run(() => calls[0, 1]);
+            board.Shell = (IShellMethods)new TradeModuleHost.Answering(typeof(IShellMethods), call =>
+            {
+                if (call.MethodName != "LaunchModule")
+                    return call.MethodBase.Invoke(host.Shell, call.Args);
+                _launched = (ModuleParameters)call.Args[1];   // the ticket the tile opens, opened below as the Shell would
+                return null;
+            }).GetTransparentProxy();
+            host.Run(() => PriceModuleHost.Call(board, "ForexOptionBoardControlTradeRequested", board, new OptionTileTradeRequestedEventArgs(tile, BuySellType.Buy, null)));
+            var controller = Open("Trade.Forex.Options");
+            Assert.Equal(TradeTicketViewConstants.OptionView, _tabs.SelectedTab.Name);
+            Assert.Equal(TradeInterfaceType.Option, controller.CurrentInstrumentTradeAdapter.CurrentTradeInterfaceType);
+            Assert.Equal(100000, controller.ForexOptionModel.Amount);
+            var logic = (ForexTradeLogic)controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic;
+            Assert.Equal(tile.StrikePrice, logic.Strike);
+            Assert.Equal(tile.ExpiryDate, logic.ExpiryDate);
         }
 
         /// <summary>A vanilla FX option's put or call is its option type and back (the tab's "Vanilla call" sets the put/call the price request needs).</summary>

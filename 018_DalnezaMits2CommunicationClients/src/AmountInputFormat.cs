@@ -30,7 +30,8 @@ namespace Dalneza.Mits2.Communication.Clients
         Lots = 19,
         LotsAndMoney = 20,
         Nominal = 21,
-        Normal = 22,
+        // A plain number (031 OptionView's raw amount; the FX option tab restores its saved amount in it): base units.
+        Normal = BaseUnits,
         NotSet = 23,
         Note = 24,
         NumberOfContracts = BaseUnits,

@@ -1787,12 +1787,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // Options-board mode needs all four conditions: a forex-option instrument in the
             // parameters, a contract id, a forex-option instrument type, and a real buy or sell
-            // side. Missing any one leaves the mode as it was.
+            // side. Missing any one leaves the mode as it was. The mode opens on the option view,
+            // as an imported option order does.
             if (UIHelper.GetInstrumentsFromModuleParameters(parameters, InstrumentTypes.ForexOption, InstrumentOptions.CreateIfNotFound, 1, out InstrumentDataList optionInstruments)
                 && parameters.IsContractIdValid && Dalneza.Mits2.Communication.Clients.Instrument.IsForexOption(ActualInstrumentType)
                 && parameters.IsBuySellValid && parameters.BuySell != BuySellType.None)
             {
                 ForexOptionModuleMode = ForexOptionModuleMode.OptionsBoard;
+                SelectedView = "OptionView";
             }
 
             if (parameters.AreContractsValid)

@@ -17,13 +17,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
 
         /// <summary>
         /// Makes the screen type current: its trade logic becomes the current one and receives
-        /// the adapter's account, allocations and instrument.
+        /// the adapter's account, allocations and instrument. CurrentView is raised, as
+        /// NoInstrumentSelectedTradeAdapter does, so the ticket selects the tab of its view.
         /// </summary>
         private void InitializeCurrentTradeInterfaceType(TradeInterfaceType tradeInterfaceType)
         {
             CurrentTradeInterfaceType = tradeInterfaceType;
             SetCurrentTradeLogic(GetTradeLogic(tradeInterfaceType));
-            OnPropertyChanged("CurrentTradeInterfaceType");
+            OnPropertyChanged("CurrentView");
         }
     }
 }
