@@ -1,6 +1,12 @@
 using System;
 using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.Windows.Forms;
+using Dalneza.FrontEnd.ClientStation;
+using View = Dalneza.FrontEnd.ClientStation.View;
+using Syncfusion.Runtime.Serialization;
 using Syncfusion.Windows.Forms.Tools;
 using Xunit;
 
@@ -41,6 +47,46 @@ namespace Dalneza.Tests
                 manager.SetControlSize(ticket, new Size(276, 800));
                 Assert.Equal(size, window.Size);
                 Assert.True(manager.IsFloating(orders));
+            }
+        }
+
+        /// <summary>
+        /// View add hides the first view of a new workspace (made current without a view change): its docking
+        /// state is saved as it hides, so the workspace file keeps its modules' places (they came back at the left).
+        /// </summary>
+        [Fact]
+        public void ViewAddKeepsTheHiddenFirstViewsLayoutForTheWorkspaceFile()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    shell.Show();
+                    var ws = new WorkSpace();
+                    ws.AddView();   // as the Shell makes a new workspace current
+                    ws.ResumeCurrentView();
+                    View first = ws.SelectedView;
+                    var prices = new Panel { Name = "Price.All.List.1" };
+                    first.GetDockingManager().SetEnableDocking(prices, true);
+                    first.GetDockingManager().DockControl(prices, first, DockingStyle.Bottom, 200);
+
+                    ws.AddView();
+                    var info = new SerializationInfo(typeof(View), new FormatterConverter());
+                    first.GetObjectData(info, new StreamingContext());
+                    var layout = (MemoryStream)info.GetValue("DockingManager", typeof(MemoryStream));
+                    layout.Position = 0;
+                    var saved = (DockStateInfo[])new AppStateSerializer(SerializeMode.BinaryFmtStream, layout).DeserializeObject("DockingManager.DockState");
+
+                    Assert.False(first.Visible);
+                    Assert.NotNull(saved);
+                    Assert.Equal(DockingStyle.Bottom, saved.Single(i => i.Name == prices.Name).Style);
+                    ws.Clear();
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
             }
         }
     }

@@ -267,6 +267,7 @@ namespace Dalneza.FrontEnd.ClientStation
             if (_currentView != null)
             {
                 _currentView.ResumeView();
+                _previousView = _currentView;
             }
         }
 
