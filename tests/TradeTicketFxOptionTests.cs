@@ -129,7 +129,7 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => OptionAmount() == before + 100000, "the option position");
         }
 
-        /// <summary>A call tile of the FX options board with 100,000 entered on the board opens the ticket on its option tab with that amount and the tile's expiry and strike.</summary>
+        /// <summary>A call tile of the FX options board with 100,000 entered on the board opens the ticket on its option tab with that amount, the tile's expiry and strike, and the tile's side (a buy shows the ask).</summary>
         [Fact]
         public void AnOptionsBoardTileOpensTheTicketOnItsOptionTabWithTheBoardsAmount()
         {
@@ -151,6 +151,7 @@ namespace Dalneza.Tests
             Assert.Equal(TradeTicketViewConstants.OptionView, _tabs.SelectedTab.Name);
             Assert.Equal(TradeInterfaceType.Option, controller.CurrentInstrumentTradeAdapter.CurrentTradeInterfaceType);
             Assert.Equal(100000, controller.ForexOptionModel.Amount);
+            Assert.True(controller.ForexOptionModel.ShowAskPrice && !controller.ForexOptionModel.ShowBidPrice);   // the Buy tile's ticket buys at the ask
             var logic = (ForexTradeLogic)controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic;
             Assert.Equal(tile.StrikePrice, logic.Strike);
             Assert.Equal(tile.ExpiryDate, logic.ExpiryDate);

@@ -131,7 +131,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     return true;
                 }
 
-                return ModuleProperties.OptionsBoardBuySell != BuySellType.Ask;
+                return ModuleProperties.OptionsBoardBuySell != BuySellType.Buy;
             }
         }
 
@@ -152,7 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                     return true;
                 }
 
-                return ModuleProperties.OptionsBoardBuySell != BuySellType.Bid;
+                return ModuleProperties.OptionsBoardBuySell != BuySellType.Sell;
             }
         }
 
@@ -735,7 +735,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         {
             get
             {
-                return CalculateBreakeven(BuySellType.Ask);
+                return CalculateBreakeven(BuySellType.Buy);
             }
         }
 
@@ -746,7 +746,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         {
             get
             {
-                return CalculateBreakeven(BuySellType.Bid);
+                return CalculateBreakeven(BuySellType.Sell);
             }
         }
 
@@ -781,11 +781,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             {
                 if (PutCallType == PutCallType.Call)
                 {
-                    breakeven = buySell == BuySellType.Bid ? Strike + DealerBid.Value : Strike + DealerAsk.Value;
+                    breakeven = buySell == BuySellType.Sell ? Strike + DealerBid.Value : Strike + DealerAsk.Value;
                 }
                 else if (PutCallType == PutCallType.Put)
                 {
-                    breakeven = buySell == BuySellType.Bid ? Strike - DealerBid.Value : Strike - DealerAsk.Value;
+                    breakeven = buySell == BuySellType.Sell ? Strike - DealerBid.Value : Strike - DealerAsk.Value;
                 }
             }
 
@@ -803,7 +803,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// Returns information if return if buy should be shown in Information Panel
         /// </summary>
         public override bool ShowReturnIfBuy => (ModuleProperties.OptionType == OptionType.Touch || ModuleProperties.OptionType == OptionType.Digital)
-                    && (ModuleProperties.ForexOptionModuleMode == Enums.ForexOptionModuleMode.Trade || ModuleProperties.OptionsBoardBuySell == BuySellType.Ask);
+                    && (ModuleProperties.ForexOptionModuleMode == Enums.ForexOptionModuleMode.Trade || ModuleProperties.OptionsBoardBuySell == BuySellType.Buy);
 
         /// <summary>
         /// Returns the return if bought
@@ -839,12 +839,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
         /// <summary>
         /// Returns information if buy side of allocation preview is valid.
         /// </summary>
-        public override bool AllocationPreviewBuy => TradeInterface.CanDirectTrade(BuySellType.Ask);
+        public override bool AllocationPreviewBuy => TradeInterface.CanDirectTrade(BuySellType.Buy);
 
         /// <summary>
         /// Returns information if sell side of allocation preview is valid.
         /// </summary>
-        public override bool AllocationPreviewSell => TradeInterface.CanDirectTrade(BuySellType.Bid);
+        public override bool AllocationPreviewSell => TradeInterface.CanDirectTrade(BuySellType.Sell);
 
         /// <summary>
         /// Sets the allocation key
@@ -871,7 +871,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 Account = Account.AccountId,
                 Amount = Amount,
                 BuySell = buysell,
-                OrderPrice = buysell == BuySellType.Ask ? DealerAsk.Value : DealerBid.Value,
+                OrderPrice = buysell == BuySellType.Buy ? DealerAsk.Value : DealerBid.Value,
                 Cost = double.NaN
             };
 
