@@ -211,6 +211,31 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void TheAlertsListsCurrentValueShowsAStocksLivePriceAndAForexQuote()
+        {
+            using (var grid = new Dalneza.FrontEnd.ClientStation.Modules.Components.PriceAlerterGridView())
+            {
+                var column = (Dalneza.FrontEnd.ClientStation.Controls.Grid.View.GridViewButtonColumn)grid.GridView.GetColumnByName("CurrentValue");
+                Func<string, InstrumentTypes, InstrumentType, bool, bool> shown = (symbol, type, alertType, dealerQuote) =>
+                {
+                    var instrument = new Dalneza.Mits2.Communication.Clients.InstrumentData(symbol, type, new Dalneza.Mits2.Communication.Clients.Internal.InstrumentBaseData { Uic = 211, Symbol = symbol, InstrumentTypes = type }, type, type, true, null, null, null, null, null);
+                    var alert = new Dalneza.FrontEnd.ClientStation.Modules.Components.PriceAlerterModelItem(new AlertDefinition
+                    {
+                        AlertDefinitionID = 1, AccountId = "1001/EUR",
+                        TriggerCondition = Language.ConstructExpression(211, (int)alertType, Language.PriceType.Bid, Language.InstrumentFunction.Tick, Language.Operator.GreaterOrEqual, 200),
+                    }, instrument);
+                    // The live bid as the trade feed brings it: a stock's is priced without a dealer quote (019 StockTrade), a forex quote with one.
+                    PriceType priceType = Dalneza.Mits2.Communication.Clients.Trade.PriceTypeHelper.CreatePriceType(190.45, 190.47, dealerQuote, false, RejectReason.Accepted);
+                    alert.CurrentInstrumentPrice.Update(new[] { new FeedData(TradeFeedField.PriceTypeBid, (int)priceType), new FeedData(TradeFeedField.Delay, 0.0), new FeedData(TradeFeedField.Bid, 190.45) });
+                    var state = column.CellStateProvider.GetButtonState(alert.CurrentValue, null);
+                    return (state & Dalneza.FrontEnd.ClientStation.Controls.Grid.View.GridViewButtonColumn.ButtonCellState.ShowValue) != 0;
+                };
+                Assert.True(shown("AAPL:xnas", InstrumentTypes.Shares, InstrumentType.Stocks, false));
+                Assert.True(shown("EURUSD", InstrumentTypes.ForexSpot, InstrumentType.Forex, true));
+            }
+        }
+
         /// <summary>A thread that runs the connection's calls and events one after the other, as a UI thread does.</summary>
         private sealed class UiThread : ISynchronizeInvoke, IDisposable
         {

@@ -72,14 +72,14 @@ namespace Dalneza.Mits2.Communication.Clients
         Firm = Indicative,   // the live price of a contract future (ContractFuturesTrade reports it as indicative, as StockTrade does for Market)
         Valid = Tradable,
         RealTime = Tradable,
-        Realtime = Tradable,
+        Realtime = Indicative,   // an exchange's real-time price, live unless delayed (012 GridViewPriceColumn draws it live at delay 0): the indicative price StockTrade reports
         Streaming = Tradable,
         Stale = OldIndicative,
         Delayed = OldIndicative,
         NotAvailable = NoAccess,
         NoPrice = NoMarket,
         Last = Indicative,   // a last traded price as StockTrade reports a live exchange price (TradeHelper.GetLastTradedPriceType keeps it)
-        Trade = LastTrade,
+        Trade = Tradable,   // a price to trade on (a dealer's live quote), which the price grids draw as live
         ALL = 17,
         AdjOffHours = 18,
         Ask = Indicative,   // the close price of a position valued at an indicative (exchange) price: live, as the open positions' close button takes it
