@@ -272,6 +272,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheAppleIdeaIsTradedOnTheCfdPanel()
         {
+            int[] before = host.Orders("1001/EUR", "AAPL:xnas", InstrumentTypes.None).Select(o => o.OrderId).ToArray();
             var module = host.Open<TradeMaker>("Trade.All.TradeMaker", new ModuleParameters());
             TradeIdea apple = null;
             TradeModuleHost.WaitFor(() => (apple = host.Run(() => host.Connection.GetService<ITradeMakerSupport>().TradeIdeaList?.Find(3))) != null, "the Apple idea");
@@ -279,6 +280,23 @@ namespace Dalneza.Tests
             var cfd = (OrderPanelBase)TradeModuleHost.Field(module, "copCFD");
             host.Run(() => cfd.SetSelectedTradeIdea(apple));
             Assert.True(host.Run(() => cfd.Visible));
+
+            // The idea buys at market; its stop is checked against the CFD's market bid, then entry, target and stop go out.
+            OrderTradeLogic logic = null;
+            TradeModuleHost.WaitFor(() => (logic = host.Run(() => (OrderTradeLogic)Field(cfd, "_orderTradeLogic"))) != null && host.Run(() => logic.TradeLogic.IsTradeDataValid), "the idea's orders");
+            host.Run(() =>
+            {
+                typeof(OrderPanelBase).GetField("_shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cfd, new Answers(typeof(IShell), module.Shell, call => null).GetTransparentProxy());
+                var amount = (AmountSelector)Field(cfd, "amount");
+                amount.Amount = 10;
+                typeof(AmountSelector).GetMethod("OnAmountSelected", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(amount, null);
+            });
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanExecuteOrders), "the place button");
+            double target = host.Run(() => logic.OrderSecondaryTakeProfit.Price), stop = host.Run(() => logic.OrderSecondaryStopLoss.Price);
+            host.Run(() => Call(cfd, "btnPlaceOrders_Click"));
+
+            Func<double, bool> open = price => host.Orders("1001/EUR", "AAPL:xnas", InstrumentTypes.None).Any(o => !before.Contains(o.OrderId) && o.BuySell == BuySellType.Sell && o.Price == price && o.Amount == 10);
+            TradeModuleHost.WaitFor(() => open(target) && open(stop), "the idea's target and stop in the open orders");
         }
 
         [Fact]

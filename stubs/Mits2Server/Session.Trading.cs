@@ -258,6 +258,11 @@ namespace Dalneza.Mits2.Server
 			{
 				trade.DealerBid = ServerData.Bid(instrument);
 				trade.DealerAsk = ServerData.Ask(instrument);
+				if (trade.InstrumentType == InstrumentTypes.Cfd)
+				{
+					trade.SpotBid = trade.DealerBid;   // a CFD's underlying market prices: 019 CfdTrade reports them as the market bid and ask
+					trade.SpotAsk = trade.DealerAsk;
+				}
 				trade.PriceCurrency = instrument.Currency;
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				PriceAndCosts(trade, instrument);
