@@ -222,6 +222,8 @@ namespace Dalneza.Tests
             host.Run(() =>
             {
                 logic.OrderPrimary.OrderType = double.IsNaN(price) ? OrderType.Market : OrderType.Limit;
+                if (double.IsNaN(price))
+                    logic.OrderPrimary.OrderDuration = new OrderDuration(DurationType.Day);   // a market order is a day order (the form's duration may be another order's GTC)
                 logic.OrderPrimary.SetAmount(2, AmountInputFormat.Plain);
                 logic.OrderPrimary.IsPriceSetByUser = !double.IsNaN(price);
                 if (!double.IsNaN(price))
