@@ -24,9 +24,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         ContractOptionsTradeLogic _contractOptionTradeLogic = null;
         ContractOptionsTradeLogic _contractOptionOrderTradeLogic = null;
         ContractOptionsTradeLogic[] _contractOptionTradeLogics;
-        private readonly Helpers.IModuleLinkingNotificationHelper<InstrumentContract> _instrumentNotifier;
-        private readonly Helpers.IModuleLinkingNotificationHelper<Account> _accountNotifier;
-        private readonly Helpers.IModuleLinkingNotificationHelper<AllocationKeyInfo> _allocationKeyNotifier;
+        private readonly FrontEnd.ClientStation.Helpers.IModuleLinkingNotificationHelper<InstrumentContract> _instrumentNotifier;
+        private readonly FrontEnd.ClientStation.Helpers.IModuleLinkingNotificationHelper<Account> _accountNotifier;
+        private readonly FrontEnd.ClientStation.Helpers.IModuleLinkingNotificationHelper<AllocationKeyInfo> _allocationKeyNotifier;
         /// <summary>
         /// -1 is never a real default amount, so the first UpdateAmountFromDefault always counts as
         /// a change.
@@ -75,9 +75,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // The notifiers route linked-module events to the handlers, and they exist before any
             // notification can arrive.
-            _instrumentNotifier = new Helpers.ModuleLinkingNotificationHelper<InstrumentContract>(HandleInstrumentContractNotification);
-            _accountNotifier = new Helpers.ModuleLinkingNotificationHelper<Account>(SelectAccount);
-            _allocationKeyNotifier = new Helpers.ModuleLinkingNotificationHelper<AllocationKeyInfo>(HandleAllocationKeyNotification);
+            _instrumentNotifier = new FrontEnd.ClientStation.Helpers.ModuleLinkingNotificationHelper<InstrumentContract>(HandleInstrumentContractNotification);
+            _accountNotifier = new FrontEnd.ClientStation.Helpers.ModuleLinkingNotificationHelper<Account>(SelectAccount);
+            _allocationKeyNotifier = new FrontEnd.ClientStation.Helpers.ModuleLinkingNotificationHelper<AllocationKeyInfo>(HandleAllocationKeyNotification);
         }
 
         #endregion
@@ -286,7 +286,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                e.ModuleParameters,
                                e.LaunchState,
                                ModuleStatistics,
-                               Helpers.ModuleLaunchHelper.LocationOf(this));
+                               FrontEnd.ClientStation.Helpers.ModuleLaunchHelper.LocationOf(this));
         }
 
         /// <summary>
@@ -1058,7 +1058,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                               _contractOptionTradeLogic.Account,
                               _contractOptionTradeLogic.Amount,
                               ModuleStatistics,
-                              Helpers.ModuleLaunchHelper.LocationOf(this),
+                              FrontEnd.ClientStation.Helpers.ModuleLaunchHelper.LocationOf(this),
                               _moduleProperties.ClientId);
         }
 

@@ -317,8 +317,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             InitializeComponent();
 
-            _instrumentNotifier = new Helpers.ModuleLinkingNotificationHelper<InstrumentContract>(SelectInstrumentContract);
-            _accountNotifier = new Helpers.ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
+            _instrumentNotifier = new ModuleLinkingNotificationHelper<InstrumentContract>(SelectInstrumentContract);
+            _accountNotifier = new ModuleLinkingNotificationHelper<Account>(account => _clientAccountSelector.SetSelectedAccountId(account.AccountId));
         }
 
         /// <summary>
