@@ -183,7 +183,7 @@ namespace Dalneza.Tests
             });
         }
 
-        /// <summary>The close window sells the position at the bid; its price control paints (its layout leaves the price button room).</summary>
+        /// <summary>The close window shows and sells the position's amount at the bid; its price control paints (its layout leaves the price button room).</summary>
         [Fact]
         public void CloseWindowSellsABoughtCall()
         {
@@ -192,6 +192,7 @@ namespace Dalneza.Tests
             var close = host.Open("Trade.ContractOptions.Close", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsClosePosition"), new ModuleParameters { Account = "1001/USD", PositionId = position.PositionId });
             var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(close, "_tradeLogic");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanPlaceOrder), "the close window's price");
+            Assert.Equal(2, host.Run(() => ((AmountSelector)TradeModuleHost.Field(close, "amountSelector")).Amount));   // the box shows the amount it closes
             var price = (Control)TradeModuleHost.Field(close, "priceBidAsk");
             host.Run(() => price.DrawToBitmap(new System.Drawing.Bitmap(price.Width, price.Height), price.ClientRectangle));
             host.Run(() => TradeModuleHost.Call(close, "buttonOK_Click"));

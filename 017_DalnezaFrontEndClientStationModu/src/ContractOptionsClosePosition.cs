@@ -106,6 +106,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _tradeLogic.TradeMode = TradeMode.Orders;
             _tradeLogic.IsTradingEnabled = Shell.IsTradingEnabled;
             _tradeLogic.TradingSafetySettings = Shell.Settings.TradingSafetySettings;
+            _tradeLogic.PropertyChanged += TradeLogic_PropertyChanged;
             _tradeLogic.TradeDataUpdated += TradeLogic_TradeDataUpdated;
             _tradeLogic.TradeStateUpdated += TradeLogic_TradeStateUpdated;
             _tradeLogic.UserMessage += TradeLogic_UserMessage;
@@ -1340,6 +1341,20 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
 
             Cursor = Cursors.Default;
+        }
+
+        void TradeLogic_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            switch (e.PropertyName)
+            {
+                case TradeLogic.PropertyNameAmount:
+                    amountSelector.Amount = _tradeLogic.Amount;
+                    break;
+                case TradeLogic.PropertyNameNetPosition:
+                    amountSelector.NetPositionAmount = _tradeLogic.NetPosition?.Overall ?? double.NaN;
+                    PopulateToCover();
+                    break;
+            }
         }
 
         void TradeLogic_TradeDataUpdated(object sender, EventArgs e)
