@@ -9,7 +9,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte PriceUpdate = 2, Suspend = 4, Resume = 5;   // 019 SubscribeSubFunc / SendPriceFeedSubFunc
+		private const byte PriceUpdate = 2, Suspend = 4, Resume = 5, DisposeFeed = 6;   // 019 SubscribeSubFunc / SendPriceFeedSubFunc
 
 		private sealed class PriceSubscription
 		{
@@ -27,7 +27,7 @@ namespace Dalneza.Mits2.Server
 		/// Subscribe: u8 function, 00 00, u8 n, n x [i32 type, ustr symbol, ustr account, f64 amount,
 		/// (date for forwards), i32 id, u8 n, u16 fields]. Unsubscribe: u8 function, u8 n, n x [i32 id,
 		/// u8 n (0 = all), u16 fields]. A one-byte body suspends (4), resumes (5) or drops every
-		/// subscription of the sub-object (unsubscribe all, dispose).
+		/// subscription of the sub-object (unsubscribe all, dispose: 6 also ends its suspension).
 		/// </summary>
 		private void HandlePriceFeed(int handle, MsgStream body)
 		{
@@ -49,6 +49,8 @@ namespace Dalneza.Mits2.Server
 						_suspendedFeeds.Remove(handle);
 					else
 					{
+						if (bytes[0] == DisposeFeed)
+							_suspendedFeeds.Remove(handle);   // the client gives a closed feed's handle to a later one
 						foreach (var s in _prices.Values.Where(p => p.Handle == handle).ToList())
 							_prices.Remove(Tuple.Create(handle, s.Id));
 					}
