@@ -44,6 +44,9 @@ namespace Dalneza.Tests
 		internal static void WatchNetwork()
 		{
 			NetworkChange.NetworkAvailabilityChanged += delegate { };
+			// Each class makes its own connection. Under Mono one whose TLS write waits on its read keeps a pool
+			// thread per ping waiting behind it; the pool then adds threads too slowly for the other connections.
+			System.Threading.ThreadPool.SetMinThreads(256, 256);
 		}
 	}
 
