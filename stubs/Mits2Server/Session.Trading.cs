@@ -285,8 +285,9 @@ namespace Dalneza.Mits2.Server
 		/// </summary>
 		private void PriceAndCosts(TradeData trade, InstrumentData instrument)
 		{
+			double orderPrice = OrderPrice(trade);
 			if (!(trade.Price > 0))
-				trade.Price = OrderPrice(trade) > 0 ? OrderPrice(trade) : trade.BuySell == BuySellType.Sell ? ServerData.Bid(instrument) : ServerData.Ask(instrument);
+				trade.Price = orderPrice > 0 ? orderPrice : trade.BuySell == BuySellType.Sell ? ServerData.Bid(instrument) : ServerData.Ask(instrument);
 			trade.UpFrontCost = trade.CommissionIfFilled = Data.Commission(trade.InstrumentType, trade.Amount, trade.Price);
 			if (trade.InstrumentType == InstrumentTypes.Shares || trade.InstrumentType == InstrumentTypes.Cfd)
 			{
