@@ -75,6 +75,18 @@ namespace Dalneza.Tests
             Assert.Equal(host.Run(() => Formatting.FormatCurrency(logic.InitialMargin, "EUR", true) + " / " + Formatting.FormatCurrency(logic.MaintenanceMargin, "EUR", true)), shown());
         }
 
+        [Fact]
+        public void NominalValueIsThePriceTimesTheContractSize()
+        {
+            var ticket = host.Open<FuturesAdvancedTrade>("Trade.Futures.AdvancedTrade", Parameters(2));
+            var logic = (FuturesTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+            // A Euro-Bund contract is 100,000 EUR quoted per 100: 1,000 EUR a point.
+            double price = 0, nominal = 0;
+            host.Run(() => { price = logic.AdvancedTradeBuyPrice; nominal = logic.NominalValueBuy; });
+            Assert.Equal(price * 1000 * 2, nominal, 6);
+        }
+
         /// <summary>Opens the orders form as the Shell does, and waits for its primary order's prices.</summary>
         private IOrderTradeLogic OpenOrdersForm(ModuleParameters parameters, out ModulePlugIn form)
         {

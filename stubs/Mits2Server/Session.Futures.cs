@@ -1,6 +1,6 @@
 // Stand-in for the trading server: contract futures. A futures trade sub-object learns the margin of
 // one contract (TradeExt, NewInstrBasic) before its first price: initial and maintenance margin are
-// the contract's current price times the margin rates of its record.
+// the contract's current value (its price times its FigureSize) times the margin rates of its record.
 using Dalneza.Mits2.Communication;
 
 namespace Dalneza.Mits2.Server
@@ -20,8 +20,8 @@ namespace Dalneza.Mits2.Server
 			ext.WriteByte(TradeDataExtSubFunction);
 			ext.WriteByte((byte)ExtTradeDataTypes.NewInstrBasic);
 			ext.WriteByte(0);
-			ext.WriteDouble(instrument.Price * initialRate);
-			ext.WriteDouble(instrument.Price * maintenanceRate);
+			ext.WriteDouble(instrument.Price * FigureSize(instrument) * initialRate);
+			ext.WriteDouble(instrument.Price * FigureSize(instrument) * maintenanceRate);
 			ext.WriteDouble(0);    // max from market: no limit
 			ext.WriteDouble(0);    // max in market
 			ext.WriteDouble(0);    // max guaranteed stop size
@@ -31,6 +31,12 @@ namespace Dalneza.Mits2.Server
 			ext.WriteDouble(0);
 			ext.WriteBoolean(false);
 			Send(MessageTypes.msgTradeExt, handle, ext);
+		}
+
+		/// <summary>The price-to-contract factor of the instrument: its record's FigureSize (a Euro-Bund's 1,000 EUR a point), 1 where it has none.</summary>
+		private static double FigureSize(InstrumentData instrument)
+		{
+			return (double?)instrument.Record.Element("FigureSize") ?? 1;
 		}
 	}
 }

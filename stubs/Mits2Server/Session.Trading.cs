@@ -268,6 +268,7 @@ namespace Dalneza.Mits2.Server
 					trade.SpotAsk = trade.DealerAsk;
 				}
 				trade.PriceCurrency = instrument.Currency;
+				trade.MarketPriceToContractPrice = FigureSize(instrument);   // 019 ContractFuturesTrade reads it as the price-to-contract factor
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				PriceAndCosts(trade, instrument);
 				QuoteOption(trade, instrument);
