@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Keybindings;
 using Dalneza.FrontEnd.ClientStation.Menus;
+using Dalneza.Mits2.Communication;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -88,6 +90,52 @@ namespace Dalneza.Tests
                         processCmdKey.Invoke(shell, new object[] { message, Keys.Control | key });
                     }
                     Assert.Equal(ids, executed.ToArray());
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
+        /// <summary>
+        /// A key bound to launch a module, pressed in a box of a module docked in the Shell's main window, opens the
+        /// bound module (nothing handled the main window's previewed keys); a key with no binding still reaches the box.
+        /// </summary>
+        [Fact]
+        public void AKeyBoundToLaunchAModuleOpensItFromAModuleDockedInTheMainWindow()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    shell.Show();
+                    var items = new List<ModuleItem>();
+                    foreach (string name in new[] { "Test.Docked", "Test.Bound" })
+                        items.Add(new ModuleItem(ClientModuleType.Module, items.Count + 1, 0, name, name, typeof(HostedTestModule).FullName, typeof(HostedTestModule).Assembly.Location,
+                            "", ObjectAttributes.None, default(CompatibleParameters), default(InstrumentTypes), 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes)));
+                    object handler = TradeModuleHost.Field(shell, "_moduleHandler");
+                    handler.GetType().GetMethod("SetModuleList", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { items });
+                    var ws = new WorkSpace();
+                    shell.CurrentWorkspace = ws;
+                    var box = new TextBox();
+                    ((Control)shell.LaunchModule("Test.Docked")).Controls.Add(box);
+                    // Mono takes a key message's modifiers from the keyboard, so the bound key here has none.
+                    var actions = new SerializableKeyActionDictionary();
+                    actions.Add(KeyHandler.MapKeys(Keys.F12), new LaunchModuleAction("Test.Bound", new ModuleParameters()));
+                    typeof(Shell).GetField("_updatingKeybindings", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shell, true);
+                    ((KeyHandler)TradeModuleHost.Field(shell, "_keyHandler")).Actions = actions;
+                    var reached = new List<Keys>();
+                    box.KeyDown += (sender, e) => reached.Add(e.KeyData);
+
+                    MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
+                    foreach (Keys key in new[] { Keys.F12, Keys.A })
+                        wndProc.Invoke(box, new object[] { Message.Create(box.Handle, 0x100, (IntPtr)key, IntPtr.Zero) });
+
+                    Assert.NotNull(ws.SelectedView.SearchModuleSocket(items[1]));
+                    Assert.Equal(Keys.A, Assert.Single(reached));
+                    ws.Clear();
                 }
             }
             finally

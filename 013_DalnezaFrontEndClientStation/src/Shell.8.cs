@@ -431,6 +431,11 @@ namespace Dalneza.FrontEnd.ClientStation
 			}
 		}
 
+		private void Shell_KeyDown(object sender, KeyEventArgs e)
+		{
+			e.Handled = PerformKeyAction(e.KeyData);
+		}
+
 		private void timerShell_Tick(object sender, EventArgs e)
 		{
 			HandleTimerFlash();

@@ -284,6 +284,7 @@ namespace Dalneza.FrontEnd.ClientStation {
             this.Load += new System.EventHandler(this.Shell_Load);
             this.DragDrop += new System.Windows.Forms.DragEventHandler(this.Shell_DragDrop);
             this.DragEnter += new System.Windows.Forms.DragEventHandler(this.Shell_DragEnter);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.Shell_KeyDown);
             this.pnlBackground.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.tabViews)).EndInit();
             this.statusStrip.ResumeLayout(false);
