@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
@@ -102,6 +104,39 @@ namespace Dalneza.Tests
                 var list = dropDown.Controls.OfType<ListView>().Single();
                 // The drop-down is sized to its rows plus a thin border: Mono's tool-window caption left no room for them.
                 Assert.True(dropDown.ClientRectangle.Contains(list.Items[1].Bounds));
+            }
+        }
+
+        /// <summary>
+        /// A click on a row of the selector's drop-down chooses it: Mono's list view shows its rows in a window of its own that
+        /// its Controls leave out, so the drop-down took the press for a click outside and closed with no choice.
+        /// </summary>
+        [Fact]
+        public void AClickOnARowOfTheSelectorsDropDownChoosesIt()
+        {
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
+            {
+                var selector = new OpenableSelector { Width = 200 };
+                form.Controls.Add(selector);
+                form.Show();
+                selector.SetItems(new object[] { "GER40.I", "AAPL" });
+                selector.Open();
+                Application.DoEvents();
+                var list = Application.OpenForms.OfType<ItemSelectorListViewDropDown>().Single().Controls.OfType<ListView>().Single();
+                // The press and release reach the window under the mouse through the message loop, as X's do (Mono's own calls).
+                var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                Cursor.Position = list.PointToScreen(list.Items[1].Bounds.Location + new Size(5, 3));
+                Point at = rows.PointToClient(Cursor.Position);
+                IntPtr window = rows.Handle;
+                Type msg = typeof(Control).Assembly.GetType("System.Windows.Forms.Msg");
+                MethodInfo post = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("PostMessage", BindingFlags.Static | BindingFlags.NonPublic, null, new[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null);
+                foreach (int message in new[] { 0x0201, 0x0202 }) // WM_LBUTTONDOWN, WM_LBUTTONUP
+                {
+                    post.Invoke(null, new object[] { window, Enum.ToObject(msg, message), (IntPtr)(message == 0x0201 ? 1 : 0), (IntPtr)((at.Y << 16) | at.X) });
+                    Application.DoEvents();
+                }
+                Application.DoEvents();
+                Assert.Equal(new object[] { "AAPL" }, selector.GetSelectedItems());
             }
         }
 

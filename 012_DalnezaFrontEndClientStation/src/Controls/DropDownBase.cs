@@ -578,7 +578,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 return false;
             }
 
-            if (hWnd == c.Handle)
+            // Mono keeps a control's own inner windows (the rows of a list view, its scroll bars) out of Controls:
+            // such a window is c's when the control it belongs to lies within c.
+            Control clicked = Control.FromChildHandle(hWnd);
+            if (hWnd == c.Handle || (clicked != null && c.Contains(clicked)))
             {
                 return true;
             }
