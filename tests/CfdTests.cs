@@ -121,6 +121,28 @@ namespace Dalneza.Tests
             Assert.Empty(host.Messages);
         }
 
+        /// <summary>
+        /// An order type and a duration chosen with the keys in the order panel (Mono's combo box changes the item, raises no commit)
+        /// are the order's: the box showed limit while a market order was placed.
+        /// </summary>
+        [Fact]
+        public void KeyedOrderTypeAndDurationAreTheOrders()
+        {
+            var ticket = OpenTicket(1);
+            var orders = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            host.Run(() =>
+            {
+                var type = (ComboBox)TradeModuleHost.Field(ticket, "orderTypeSelector");
+                type.SelectedIndex = type.Items.Cast<SimpleComboItem>().ToList().FindIndex(i => i.IntData == (int)OrderType.Limit);
+                PriceModuleHost.Call(type, "OnKeyUp", new KeyEventArgs(Keys.Down));
+                var duration = (ComboBox)TradeModuleHost.Field(ticket, "orderDurationSelector");
+                duration.SelectedIndex = duration.Items.Cast<object>().ToList().FindIndex(i => (DurationType)i.GetType().GetProperty("AddedDurationType").GetValue(i) == DurationType.DayOrder);
+                PriceModuleHost.Call(duration, "OnKeyUp", new KeyEventArgs(Keys.Down));
+            });
+            Assert.Equal(OrderType.Limit, host.Run(() => orders.OrderType));
+            Assert.Equal(DurationType.DayOrder, host.Run(() => orders.OrderDuration.Duration));
+        }
+
         /// <summary>A window hands the ticket a share's CFD or an index CFD (kept under index | CFD) in its parameters: the ticket takes the CFD.</summary>
         [Theory]
         [InlineData("AAPL:xnas", InstrumentTypes.Cfd)]

@@ -54,6 +54,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			SelectionChangeCommitted += comboBoxOrderDuration_SelectionChangeCommitted;
 			DropDown += comboBoxOrderDuration_DropDown;
 			LostFocus += comboBoxOrderDuration_LostFocus;
+			// Mono's combo box raises no SelectionChangeCommitted for a choice made with the keys (.NET does), so
+			// such a choice is committed when its key is released.
+			KeyUp += comboBoxOrderDuration_KeyUp;
 
 			// The default range runs from tomorrow to ten years ahead. The local calendar date is
 			// labelled UTC.
@@ -507,6 +510,19 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 				// values.
 				if(item.AddedDurationType!=_duration || item.AddedDurationPeriod!=_durationPeriod || item.Date != _date)
 					UpdateSelection();
+			}
+		}
+
+		/// <summary>
+		/// Commits a choice made with the keys once the list is closed, unless it is the committed duration already
+		/// </summary>
+		private void comboBoxOrderDuration_KeyUp(object sender, KeyEventArgs e)
+		{
+			if (!DroppedDown && SelectedIndex != -1)
+			{
+				var item = (DurationComboItem) Items[SelectedIndex];
+				if (item.AddedDurationType != _duration || item.AddedDurationPeriod != _durationPeriod || item.Date != _date)
+					comboBoxOrderDuration_SelectionChangeCommitted(sender, e);
 			}
 		}
 		#endregion

@@ -27,6 +27,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			DropDownStyle = ComboBoxStyle.DropDownList;
 			Name = "OrderTypeSelector";
 			SelectionChangeCommitted += OrderTypeSelector_SelectionChangeCommitted;
+			// Mono's combo box raises no SelectionChangeCommitted for a choice made with the keys (.NET does), so
+			// such a choice is committed when its key is released.
+			KeyUp += OrderTypeSelector_KeyUp;
 		}
 
 		protected override void Dispose(bool disposing)
@@ -146,6 +149,15 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			_orderType = (OrderType)item.IntData;
 			UpdateTooltip();
 			SelectionChanged.SafeInvoke(this, new SelectorEventArgs(true));
+		}
+
+		/// <summary>
+		/// Commits a choice made with the keys once the list is closed, unless it is the committed order type already
+		/// </summary>
+		private void OrderTypeSelector_KeyUp(object sender, KeyEventArgs e)
+		{
+			if (!DroppedDown && SelectedIndex != -1 && ((SimpleComboItem)SelectedItem).IntData != (int)_orderType)
+				OrderTypeSelector_SelectionChangeCommitted(sender, e);
 		}
 	}
 }
