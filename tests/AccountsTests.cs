@@ -284,6 +284,36 @@ namespace Dalneza.Tests
 			}
 		}
 
+		/// <summary>
+		/// A bought CFD (3 lots of the index CFD) shows its instrument, side and amount, and a close price and P/L from the
+		/// live price (the price manager subscribes a CFD through the CFD trade feed; the forex feed refuses it).
+		/// </summary>
+		[Fact]
+		public void OpenPositionsShowABoughtCfdsClosePriceAndProfitLoss()
+		{
+			var trade = _connection.GetService<ICfdTrade>();
+			bool priced = false;
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPriceUpdate += (s, e) => priced = true;
+			trade.OrderPlaced += (s, e) => placed = e;
+			trade.SetOrderInstrument(AccountId, new Instrument("GER40.I", InstrumentTypes.Cfd, false), BuySellType.Buy, OrderType.Market, 3, 0, 0);
+			WaitFor(() => priced);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 3, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				IGridRowItem row = null;
+				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "GER40.I")) != null);
+				Assert.Equal(new object[] { "Germany 40 CFD", BuySellType.Buy, 3.0 }, new[] { ((InstrumentColumnInfo)row["Instrument"]).Description, row["LongShort"], row["Amount"] });
+				var position = (PositionModelItemBase)row.WrappedObject;
+				WaitFor(() => Dalneza.FrontEnd.ClientStation.Prices.PriceAid.PriceTypeToPriceValidity(((IPrice)row["ClosePrice"]).PriceType) == PriceValidity.Valid && !double.IsNaN((double)row["TradeProfitLoss"]));
+				Assert.Equal(3 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), (double)row["TradeProfitLoss"], 6);
+			}
+		}
+
 		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{

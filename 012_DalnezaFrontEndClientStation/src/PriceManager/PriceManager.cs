@@ -480,8 +480,7 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
 
 			// The branches are tested in order, and an instrument type matching several flag
 			// groups is served by the first match. An instrument with no match returns false.
-			if ((state.Instrument.Type & (InstrumentTypes.CFD |
-			                              InstrumentTypes.CorporateBond | InstrumentTypes.Coin |
+			if ((state.Instrument.Type & (InstrumentTypes.CorporateBond | InstrumentTypes.Coin |
 			                              InstrumentTypes.Currency | InstrumentTypes.ForexPair)) > 0)
 			{
 				// An existing feed is reused; if it is of a different interface type, the cast
@@ -576,7 +575,7 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
                 return Subscribe(trade);
             }
 
-            if ((state.Instrument.Type & InstrumentTypes.CfdFuturesPair) > 0)
+            if ((state.Instrument.Type & (InstrumentTypes.CFD | InstrumentTypes.CfdFuturesPair)) > 0)
             {
                 var trade = tempTrade != null ? tempTrade as ICfdTrade : ServiceProvider.GetService<ICfdTrade>();
                 if (trade == null)
