@@ -285,8 +285,8 @@ namespace Dalneza.Tests
 		}
 
 		/// <summary>
-		/// A bought CFD (3 lots of the index CFD) shows its instrument, side and amount, and a close price and P/L from the
-		/// live price (the price manager subscribes a CFD through the CFD trade feed; the forex feed refuses it).
+		/// A bought CFD (3 lots of the index CFD) shows its instrument, side and amount, and a close price, P/L and exposure
+		/// (its nominal value) from the live price (the price manager subscribes a CFD through the CFD trade feed; the forex feed refuses it).
 		/// </summary>
 		[Fact]
 		public void OpenPositionsShowABoughtCfdsClosePriceAndProfitLoss()
@@ -311,6 +311,7 @@ namespace Dalneza.Tests
 				var position = (PositionModelItemBase)row.WrappedObject;
 				WaitFor(() => Dalneza.FrontEnd.ClientStation.Prices.PriceAid.PriceTypeToPriceValidity(((IPrice)row["ClosePrice"]).PriceType) == PriceValidity.Valid && !double.IsNaN((double)row["TradeProfitLoss"]));
 				Assert.Equal(3 * (position.ClosePriceForProfitLossCalculation - position.OpenPriceForProfitLossCalculation), (double)row["TradeProfitLoss"], 6);
+				Assert.Equal(3 * position.ClosePriceForProfitLossCalculation, (double)row["Exposure"], 6);
 			}
 		}
 

@@ -428,6 +428,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                     case InstrumentTypes.FxOption:
                         // FX options report the delta-adjusted signed amount.
                         return FxoSpecialFields.GetDeltaAmount((BuySell == BuySellType.Buy ? 1 : -1) * Amount) * FigureSize;
+                    case InstrumentTypes.CFD:
                     case InstrumentTypes.CfdEquity:
                     case InstrumentTypes.UniversalOption:
                     case InstrumentTypes.Equity:
