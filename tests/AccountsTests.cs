@@ -315,6 +315,47 @@ namespace Dalneza.Tests
 			}
 		}
 
+		/// <summary>
+		/// Bought futures (2 Euro-Bund contracts, 1,000 EUR a point: the instrument's FigureSize) count in the account's balance with the
+		/// P/L their row shows, and the row shows their exposure (the nominal value, as a CFD's).
+		/// </summary>
+		[Fact]
+		public void ABoughtFutureCountsInTheBalanceWithTheProfitLossOfItsRow()
+		{
+			const string account = "1003/USD";   // the other tests here square their FX trades in it: its balance's P/L is the future's (and cents of an option's)
+			var clientInformation = _connection.GetService<IClientInformation>();
+			bool entity = false, priced = false;
+			clientInformation.RequestCalculationEntityIdForAccount(clientInformation.GetAccount(account), (s, e) => entity = true);
+			var trade = _connection.GetService<IContractFuturesTrade>();
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPriceUpdate += (s, e) => priced = true;
+			trade.OrderPlaced += (s, e) => placed = e;
+			trade.SetOrderInstrument(account, new Instrument("FGBLH7", InstrumentTypes.Future, false), 2, false);
+			WaitFor(() => priced && entity);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 2, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+			using (var form = new Form())
+			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList, account))
+			{
+				var grid = Find<OpenPositionsGridView>(module);
+				IGridRowItem row = null;
+				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "FGBLH7")) != null);
+				var position = (PositionModelItemBase)row.WrappedObject;
+				WaitFor(() => !double.IsNaN((double)row["TradeProfitLossBaseCurrency"]));
+				Assert.Equal(2 * 1000 * position.ClosePriceForProfitLossCalculation, (double)row["Exposure"], 6);
+
+				// The balance values the future at its mid price, the row at its close price a tick off. The stand-in moves its prices once a
+				// second: the balance is asked for right after a move that takes the P/L further off (3 ticks more allowed, should one come between).
+				double tolerance = 2 * 1000 * 4 * position.InstrumentData.GetTickSize() * position.CurrentExchangeRateInstrumentToAccountRaw, shown = double.NaN;
+				WaitFor(() => Math.Abs(shown = (double)row["TradeProfitLossBaseCurrency"]) > 1.1 * tolerance);
+				BalanceReceivedEventArgs balance = null;
+				Assert.True(clientInformation.RequestBalance(clientInformation.GetAccount(account), (s, e) => balance = e));
+				WaitFor(() => balance != null);
+				Assert.Equal(shown, balance.Balance.UnrealizedMarginProfitLoss, tolerance);
+			}
+		}
+
 		[Fact]
 		public void OpenOrdersShowAPlacedLimitOrder()
 		{

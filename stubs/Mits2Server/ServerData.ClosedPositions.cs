@@ -58,7 +58,7 @@ namespace Dalneza.Mits2.Server
 			if (opening == null)
 				return;
 			double amount = Math.Min(opening.Amount, closing.Amount);
-			double profitLoss = (opening.BuySell == BuySellType.Buy ? 1 : -1) * amount * (closing.OpenPrice - opening.OpenPrice);
+			double profitLoss = (opening.BuySell == BuySellType.Buy ? 1 : -1) * amount * FigureSize(closing.Instrument) * (closing.OpenPrice - opening.OpenPrice);
 			double rate = Convert(1, closing.Instrument.Currency, AccountCurrency(closing.Account));
 			_nettings.Add(new NettingData { Opening = opening, Closing = closing, Amount = amount, ProfitLoss = profitLoss, Closed = DateTime.Now, Rate = rate });
 			_cash[closing.Account] += profitLoss * rate;

@@ -210,6 +210,12 @@ namespace Dalneza.Mits2.Server
 			return (double?)instrument.Record.Element("MarginRate") ?? 0.1;
 		}
 
+		/// <summary>The price-to-contract factor of the instrument: its record's FigureSize (a Euro-Bund's 1,000 EUR a point), 1 where it has none.</summary>
+		public static double FigureSize(InstrumentData instrument)
+		{
+			return (double?)instrument.Record.Element("FigureSize") ?? 1;
+		}
+
 		/// <summary>The commission of a trade of the type (its Commission row: Rate of the nominal value plus PerUnit a unit, at least Minimum, in the instrument's currency); 0 for a type without a row.</summary>
 		public double Commission(InstrumentTypes type, double amount, double price)
 		{
@@ -217,10 +223,10 @@ namespace Dalneza.Mits2.Server
 			return row == null ? 0 : Math.Max((double)row.Attribute("Minimum"), Math.Abs(amount) * ((double)row.Attribute("Rate") * price + (double)row.Attribute("PerUnit")));
 		}
 
-		/// <summary>The margin of an amount of the instrument at its price, in the currency given.</summary>
+		/// <summary>The margin of an amount of the instrument at its price (times its FigureSize), in the currency given.</summary>
 		public double Margin(InstrumentData instrument, double amount, string currency)
 		{
-			return Convert(Math.Abs(amount) * instrument.Price, instrument.Currency, currency) * MarginRate(instrument);
+			return Convert(Math.Abs(amount) * FigureSize(instrument) * instrument.Price, instrument.Currency, currency) * MarginRate(instrument);
 		}
 
 		public sealed class Balance
@@ -239,8 +245,8 @@ namespace Dalneza.Mits2.Server
 					result.Cash += Convert(_cash[account], AccountCurrency(account), currency);
 					foreach (PositionData p in _positions.Where(p => p.Account == account))
 					{
-						double value = Convert(p.SignedAmount * p.Instrument.Price, p.Instrument.Currency, currency);
-						result.ProfitLoss += Convert(p.SignedAmount * (p.Instrument.Price - p.OpenPrice), p.Instrument.Currency, currency);
+						double value = Convert(p.SignedAmount * FigureSize(p.Instrument) * p.Instrument.Price, p.Instrument.Currency, currency);
+						result.ProfitLoss += Convert(p.SignedAmount * FigureSize(p.Instrument) * (p.Instrument.Price - p.OpenPrice), p.Instrument.Currency, currency);
 						result.Margin += Math.Abs(value) * MarginRate(p.Instrument);
 						result.Exposure += Math.Abs(value);
 					}

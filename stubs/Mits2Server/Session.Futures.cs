@@ -20,8 +20,8 @@ namespace Dalneza.Mits2.Server
 			ext.WriteByte(TradeDataExtSubFunction);
 			ext.WriteByte((byte)ExtTradeDataTypes.NewInstrBasic);
 			ext.WriteByte(0);
-			ext.WriteDouble(instrument.Price * FigureSize(instrument) * initialRate);
-			ext.WriteDouble(instrument.Price * FigureSize(instrument) * maintenanceRate);
+			ext.WriteDouble(instrument.Price * ServerData.FigureSize(instrument) * initialRate);
+			ext.WriteDouble(instrument.Price * ServerData.FigureSize(instrument) * maintenanceRate);
 			ext.WriteDouble(0);    // max from market: no limit
 			ext.WriteDouble(0);    // max in market
 			ext.WriteDouble(0);    // max guaranteed stop size
@@ -31,12 +31,6 @@ namespace Dalneza.Mits2.Server
 			ext.WriteDouble(0);
 			ext.WriteBoolean(false);
 			Send(MessageTypes.msgTradeExt, handle, ext);
-		}
-
-		/// <summary>The price-to-contract factor of the instrument: its record's FigureSize (a Euro-Bund's 1,000 EUR a point), 1 where it has none.</summary>
-		private static double FigureSize(InstrumentData instrument)
-		{
-			return (double?)instrument.Record.Element("FigureSize") ?? 1;
 		}
 	}
 }

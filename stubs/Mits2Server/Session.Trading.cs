@@ -268,7 +268,7 @@ namespace Dalneza.Mits2.Server
 					trade.SpotAsk = trade.DealerAsk;
 				}
 				trade.PriceCurrency = instrument.Currency;
-				trade.MarketPriceToContractPrice = FigureSize(instrument);   // 019 ContractFuturesTrade reads it as the price-to-contract factor
+				trade.MarketPriceToContractPrice = ServerData.FigureSize(instrument);   // 019 ContractFuturesTrade reads it as the price-to-contract factor
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				PriceAndCosts(trade, instrument);
 				QuoteOption(trade, instrument);
@@ -377,7 +377,7 @@ namespace Dalneza.Mits2.Server
 						"BuySell", (p.BuySell == BuySellType.Buy ? "Buy" : "Sell") + (p.Option != null ? (p.Option.PutCall == PutCallType.Call ? "C" : "P") : (string)p.Instrument.Record.Element("PutCall")),
 						"Strike", p.Option?.Strike ?? (double?)p.Instrument.Record.Element("Strike") ?? 0.0,   // an FX option's contract, a listed option's series
 						"ExpiryDate", p.Option?.ExpiryDate ?? (DateTime?)p.Instrument.Record.Element("ExpiryDate") ?? DateTime.MinValue,
-						"Amount", Data.ListedAmount(p), "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * p.Instrument.Price,
+						"Amount", Data.ListedAmount(p), "OpenPrice", p.OpenPrice, "MarketValue", p.SignedAmount * ServerData.FigureSize(p.Instrument) * p.Instrument.Price,
 						"CurrencyCode", p.Instrument.Currency, "ExecutionTime", p.Opened, "ValueDate", p.Opened.Date, "ToOpenClose", "ToOpen");   // a kept position is an opening one: closes reduce it
 				}
 			}
