@@ -429,6 +429,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         // FX options report the delta-adjusted signed amount.
                         return FxoSpecialFields.GetDeltaAmount((BuySell == BuySellType.Buy ? 1 : -1) * Amount) * FigureSize;
                     case InstrumentTypes.CFD:
+                    case InstrumentTypes.Future:
                     case InstrumentTypes.CfdEquity:
                     case InstrumentTypes.UniversalOption:
                     case InstrumentTypes.Equity:
