@@ -579,9 +579,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             }
 
             // Mono keeps a control's own inner windows (the rows of a list view, its scroll bars) out of Controls:
-            // such a window is c's when the control it belongs to lies within c.
+            // such a window is c's when the control it belongs to has c as its parent (the children are searched below).
             Control clicked = Control.FromChildHandle(hWnd);
-            if (hWnd == c.Handle || (clicked != null && c.Contains(clicked)))
+            if (hWnd == c.Handle || (clicked != null && clicked.Parent == c))
             {
                 return true;
             }

@@ -504,13 +504,21 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		{
 			if(SelectedIndex!=-1)
 			{
-				var item = (DurationComboItem) Items[SelectedIndex];
 				// If the shown item disagrees with the stored selection, for example after the
 				// calendar was dismissed without a choice, the combo is re-synced to the stored
 				// values.
-				if(item.AddedDurationType!=_duration || item.AddedDurationPeriod!=_durationPeriod || item.Date != _date)
+				if(ShownItemDiffersFromSelection())
 					UpdateSelection();
 			}
+		}
+
+		/// <summary>
+		/// Whether the shown item (SelectedIndex is not -1) disagrees with the stored duration, period and date
+		/// </summary>
+		private bool ShownItemDiffersFromSelection()
+		{
+			var item = (DurationComboItem) Items[SelectedIndex];
+			return item.AddedDurationType!=_duration || item.AddedDurationPeriod!=_durationPeriod || item.Date != _date;
 		}
 
 		/// <summary>
@@ -518,12 +526,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// </summary>
 		private void comboBoxOrderDuration_KeyUp(object sender, KeyEventArgs e)
 		{
-			if (!DroppedDown && SelectedIndex != -1)
-			{
-				var item = (DurationComboItem) Items[SelectedIndex];
-				if (item.AddedDurationType != _duration || item.AddedDurationPeriod != _durationPeriod || item.Date != _date)
-					comboBoxOrderDuration_SelectionChangeCommitted(sender, e);
-			}
+			if (!DroppedDown && SelectedIndex != -1 && ShownItemDiffersFromSelection())
+				comboBoxOrderDuration_SelectionChangeCommitted(sender, e);
 		}
 		#endregion
 	}
