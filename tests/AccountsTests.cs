@@ -170,6 +170,25 @@ namespace Dalneza.Tests
 			return placed.OrderId;
 		}
 
+		/// <summary>Buys the amount at market through the trade service once <paramref name="ready"/> holds (its instrument priced), and waits until the order is placed.</summary>
+		private static void BuyAtMarket(IOrderTrade trade, double amount, Func<bool> ready)
+		{
+			OrderPlacedEventArgs placed = null;
+			trade.OrderPlaced += (s, e) => placed = e;
+			WaitFor(ready);
+			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), amount, 0, 0, 0, 0, 0), null, false, false));
+			WaitFor(() => placed != null);
+			trade.Dispose();
+		}
+
+		/// <summary>Waits for the open positions grid to show a row of the symbol, and returns it.</summary>
+		private static IGridRowItem WaitForRow(OpenPositionsGridView grid, string symbol)
+		{
+			IGridRowItem row = null;
+			WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == symbol)) != null);
+			return row;
+		}
+
 		[Fact]
 		public void OpenPositionsShowATradeAndExportAsCsv()
 		{
@@ -213,14 +232,9 @@ namespace Dalneza.Tests
 		{
 			var trade = _connection.GetService<IStockTrade>();
 			bool priced = false;
-			OrderPlacedEventArgs placed = null;
 			trade.OrderPriceUpdate += (s, e) => priced = true;
-			trade.OrderPlaced += (s, e) => placed = e;
 			trade.SetOrderInstrument(AccountId, new Instrument("AAPL:xnas", InstrumentTypes.Shares, false), 7);
-			WaitFor(() => priced);
-			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 7, 0, 0, 0, 0, 0), null, false, false));
-			WaitFor(() => placed != null);
-			trade.Dispose();
+			BuyAtMarket(trade, 7, () => priced);
 			using (var form = new Form())
 			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
 			{
@@ -266,20 +280,14 @@ namespace Dalneza.Tests
 			const string account = "1003/USD";
 			var trade = _connection.GetService<IOptionTrade>();
 			bool priced = false;
-			OrderPlacedEventArgs placed = null;
 			trade.OrderPriceUpdate += (s, e) => priced = true;
-			trade.OrderPlaced += (s, e) => placed = e;
 			trade.SetOrderInstrument(account, new Instrument("AAPL/15F27C190", InstrumentTypes.StockOptions, false), 2);
-			WaitFor(() => priced);
-			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 2, 0, 0, 0, 0, 0), null, false, false));
-			WaitFor(() => placed != null);
-			trade.Dispose();
+			BuyAtMarket(trade, 2, () => priced);
 			using (var form = new Form())
 			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList, account))
 			{
 				var grid = Find<OpenPositionsGridView>(module);
-				IGridRowItem row = null;
-				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "AAPL/15F27C190")) != null);
+				IGridRowItem row = WaitForRow(grid, "AAPL/15F27C190");
 				Assert.Equal(new object[] { 190.0, new DateTime(2027, 1, 15) }, new[] { row["Strike"], ((DateTime)row["Expiry"]).Date });
 			}
 		}
@@ -293,20 +301,14 @@ namespace Dalneza.Tests
 		{
 			var trade = _connection.GetService<ICfdTrade>();
 			bool priced = false;
-			OrderPlacedEventArgs placed = null;
 			trade.OrderPriceUpdate += (s, e) => priced = true;
-			trade.OrderPlaced += (s, e) => placed = e;
 			trade.SetOrderInstrument(AccountId, new Instrument("GER40.I", InstrumentTypes.Cfd, false), BuySellType.Buy, OrderType.Market, 3, 0, 0);
-			WaitFor(() => priced);
-			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 3, 0, 0, 0, 0, 0), null, false, false));
-			WaitFor(() => placed != null);
-			trade.Dispose();
+			BuyAtMarket(trade, 3, () => priced);
 			using (var form = new Form())
 			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList))
 			{
 				var grid = Find<OpenPositionsGridView>(module);
-				IGridRowItem row = null;
-				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "GER40.I")) != null);
+				IGridRowItem row = WaitForRow(grid, "GER40.I");
 				Assert.Equal(new object[] { "Germany 40 CFD", BuySellType.Buy, 3.0 }, new[] { ((InstrumentColumnInfo)row["Instrument"]).Description, row["LongShort"], row["Amount"] });
 				var position = (PositionModelItemBase)row.WrappedObject;
 				WaitFor(() => Dalneza.FrontEnd.ClientStation.Prices.PriceAid.PriceTypeToPriceValidity(((IPrice)row["ClosePrice"]).PriceType) == PriceValidity.Valid && !double.IsNaN((double)row["TradeProfitLoss"]));
@@ -327,20 +329,14 @@ namespace Dalneza.Tests
 			bool entity = false, priced = false;
 			clientInformation.RequestCalculationEntityIdForAccount(clientInformation.GetAccount(account), (s, e) => entity = true);
 			var trade = _connection.GetService<IContractFuturesTrade>();
-			OrderPlacedEventArgs placed = null;
 			trade.OrderPriceUpdate += (s, e) => priced = true;
-			trade.OrderPlaced += (s, e) => placed = e;
 			trade.SetOrderInstrument(account, new Instrument("FGBLH7", InstrumentTypes.Future, false), 2, false);
-			WaitFor(() => priced && entity);
-			Assert.True(trade.RequestPlaceOrder(new OrderParameters(BuySellType.Buy, OpenCloseType.ToOpen, OrderType.Market, new OrderDuration(DurationType.DayOrder), 2, 0, 0, 0, 0, 0), null, false, false));
-			WaitFor(() => placed != null);
-			trade.Dispose();
+			BuyAtMarket(trade, 2, () => priced && entity);
 			using (var form = new Form())
 			using (var module = Shown<OpenPositions>(form, ModuleNames.OpenPositionsList, account))
 			{
 				var grid = Find<OpenPositionsGridView>(module);
-				IGridRowItem row = null;
-				WaitFor(() => (row = grid.GridView.ViewModel.DisplayList.OfType<IGridRowItem>().FirstOrDefault(r => ((IPositionModelItem)r.WrappedObject).Symbol == "FGBLH7")) != null);
+				IGridRowItem row = WaitForRow(grid, "FGBLH7");
 				var position = (PositionModelItemBase)row.WrappedObject;
 				WaitFor(() => !double.IsNaN((double)row["TradeProfitLossBaseCurrency"]));
 				Assert.Equal(2 * 1000 * position.ClosePriceForProfitLossCalculation, (double)row["Exposure"], 6);

@@ -89,17 +89,24 @@ namespace Dalneza.Tests
             public void Open() { Controller.ActivateDropDownHandler(); }
         }
 
+        /// <summary>Shows a selector of two rows on the form and opens its drop-down.</summary>
+        private static OpenableSelector OpenSelector(Form form)
+        {
+            var selector = new OpenableSelector { Width = 200 };
+            form.Controls.Add(selector);
+            form.Show();
+            selector.SetItems(new object[] { "GER40.I", "AAPL" });
+            selector.Open();
+            Application.DoEvents();
+            return selector;
+        }
+
         [Fact]
         public void TheSelectorsDropDownShowsEveryRowInItsClientArea()
         {
             using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
             {
-                var selector = new OpenableSelector { Width = 200 };
-                form.Controls.Add(selector);
-                form.Show();
-                selector.SetItems(new object[] { "GER40.I", "AAPL" });
-                selector.Open();
-                Application.DoEvents();
+                var selector = OpenSelector(form);
                 var dropDown = Application.OpenForms.OfType<ItemSelectorListViewDropDown>().Single();
                 var list = dropDown.Controls.OfType<ListView>().Single();
                 // The drop-down is sized to its rows plus a thin border: Mono's tool-window caption left no room for them.
@@ -116,12 +123,7 @@ namespace Dalneza.Tests
         {
             using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
             {
-                var selector = new OpenableSelector { Width = 200 };
-                form.Controls.Add(selector);
-                form.Show();
-                selector.SetItems(new object[] { "GER40.I", "AAPL" });
-                selector.Open();
-                Application.DoEvents();
+                var selector = OpenSelector(form);
                 var list = Application.OpenForms.OfType<ItemSelectorListViewDropDown>().Single().Controls.OfType<ListView>().Single();
                 // The press and release reach the window under the mouse through the message loop, as X's do (Mono's own calls).
                 var rows = (Control)typeof(ListView).GetField("item_control", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
