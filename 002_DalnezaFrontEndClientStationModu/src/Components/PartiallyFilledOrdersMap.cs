@@ -88,11 +88,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 }
                 else
                 {
+                    _partiallyFilledOrdersMap[key].OnFirstLinkedItemAppeared -= value_OnFirstLinkedItemAppeared;
                     if (_partiallyFilledOrdersMap[key].HasLinkedItems)
                     {
                         _partialFillCount--;
                     }
                     _partiallyFilledOrdersMap[key] = value;
+                    value.OnFirstLinkedItemAppeared += value_OnFirstLinkedItemAppeared;
                     if (value.HasLinkedItems)
                     {
                         _partialFillCount++;
