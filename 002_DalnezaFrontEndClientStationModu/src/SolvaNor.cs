@@ -325,17 +325,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 {
                     // create id string
                     var id = MakeDictionaryKey(info);
-                    // A known key replaces the stored TradeInfo. Only these replacements are
+                    // A known key replaces the stored TradeInfo. Only new keys are
                     // gathered into list, and list is what gets alerter subscriptions further
                     // down.
                     if (_tradeDictionary.ContainsKey(id))
                     {
                         _tradeDictionary[id] = info;
-                        list.Add(info);
                     }
                     else
                     {
                         _tradeDictionary.Add(id, info);
+                        list.Add(info);
                         // Only live updates highlight new rows. Rows from the initial snapshot
                         // (isUpdate false) are added without a highlight.
                         if (isUpdate)
@@ -689,13 +689,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // "to" part is shown.
                 var customPeriod = toPeriod.Date.Year < DateTime.MaxValue.Date.Year;
                 // Times are shown only when a bound is not at midnight in display time. The
-                // formatted values below still use the raw fromPeriod and toPeriod, not the
-                // shifted values.
+                // formatted values below use the display-time from and to values.
                 var showCustomTimes = from.Date != from || (customPeriod && to.Date != to);
 
-                sb.Append(showCustomTimes ? Formatting.FormatDateTimeWithoutSeconds(fromPeriod) : Formatting.FormatDate(fromPeriod));
+                sb.Append(showCustomTimes ? Formatting.FormatDateTimeWithoutSeconds(from) : Formatting.FormatDate(from));
                 if (customPeriod)
-                    sb.Append(" " + Strings.DataPeriodToPart + " " + Formatting.FormatDateTimeWithoutSeconds(toPeriod));
+                    sb.Append(" " + Strings.DataPeriodToPart + " " + Formatting.FormatDateTimeWithoutSeconds(to));
             }
 
             // IB client part
