@@ -661,7 +661,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		{
 			// Bitwise test against the derived class's accepted types; the base returns Undefined,
 			// so a class that does not override it accepts nothing, if Undefined has no bits set.
-			return (SelectedTradeIdea.Instrument.Type & GetAcceptableInstrumentTypes()) != 0;
+			return SelectedTradeIdea != null && (SelectedTradeIdea.Instrument.Type & GetAcceptableInstrumentTypes()) != 0;
 		}
 
 		protected virtual OrderTradeLogic CreateOrderTradeLogic()
