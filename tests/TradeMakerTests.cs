@@ -189,6 +189,40 @@ namespace Dalneza.Tests
                 }
             }
         }
+
+        [Fact]
+        public void AReadOfTheUsersSettingsWhileTheServiceIsOfflineCompletesWithTheError()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ManagementService.asmx";
+            free.Stop();
+            // The wrappers share one static service; the one the other tests use is put back afterwards.
+            FieldInfo shared = typeof(ManagementServiceWrapper).GetField("s_managementService", BindingFlags.NonPublic | BindingFlags.Static);
+            object previous = shared.GetValue(null);
+            try
+            {
+                using (var service = new ManagementServiceWrapper(null))
+                {
+                    bool offline = false;
+                    service.ConnectionStatusChanged += (status, method) => offline |= status.ToString() == "Offline";
+                    service.InitializeConnection(new Dalneza.FrontEnd.ClientStation.Services.PriceAlerter.TMCommunicationSettings(new Uri(url)), new UserInfo { UserId = 701, ClientId = 1001 });
+                    service.GetUserSettingsTM();
+                    Assert.True(SpinWait.SpinUntil(() => { Application.DoEvents(); return offline; }, 30000), "offline");
+
+                    Exception error = Await<Exception>(done =>
+                    {
+                        service.UserSettingsGetCompleted += (r, settings, c, e) => done(e);
+                        service.GetUserSettingsTM();
+                    });
+                    Assert.NotNull(error);
+                }
+            }
+            finally
+            {
+                shared.SetValue(null, previous);
+            }
+        }
     }
 
     /// <summary>TradeMaker (part 003) hosted as the Shell hosts it: orders placed from an idea's order panel, and its settings entry.</summary>

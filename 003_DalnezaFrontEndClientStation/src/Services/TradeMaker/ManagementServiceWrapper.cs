@@ -336,9 +336,9 @@ namespace Dalneza.FrontEnd.ClientStation.Services.TradeMaker
 			}
 			else
 			{
-				// While Offline this returns true, and the caller raises no completion event. When
-				// attempts run out while Online it returns false, and the error is reported.
-				return (_connectionStatus != ConnectionStatus.Online);
+				// While Offline, or when attempts run out while Online, it returns false, and the
+				// error is reported.
+				return false;
 			}
 		}
 
