@@ -213,8 +213,8 @@ namespace Dalneza.FrontEnd.Utils
         /// <param name="equivalent">Функция для сравнения элементов коллекции</param>
         public static bool AreEquivalent<T>(ICollection<T> list1, ICollection<T> list2, Predicate2<T> equivalent) where T : class
         {
-            // Only two nulls return true; a null set against any non-null list gives false.
-            if (list1 == null && list2 == null) return true;
+            // Null and empty lists count as equal; a null list against a non-empty list gives false.
+            if ((list1 == null || list1.Count == 0) && (list2 == null || list2.Count == 0)) return true;
             if (list1 == null || list2 == null || equivalent == null) return false;
             // Repeats are not counted, so {a,a,b} and {a,b} count as equivalent. The item from
             // list1 is always the first argument.
