@@ -120,9 +120,9 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
 		private static void OnAllocationKeySelectorModelChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			var control = d as AllocationKeySelector;
-			// Initialize reads the model's members directly, so only a non-null model may be
-			// assigned.
-			if (control != null && e.NewValue != e.OldValue)
+			// Initialize reads the model's members directly, so it runs only for a non-null
+			// model.
+			if (control != null && e.NewValue != null && e.NewValue != e.OldValue)
 				control.Initialize();
 		}
 
