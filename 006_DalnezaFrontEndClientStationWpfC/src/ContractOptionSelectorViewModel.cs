@@ -358,7 +358,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         }
 
         /// <summary>
-        /// This is locked because the price callback may clear it on another thread. The change
+        /// This is locked so that it can be read safely from any thread. The change
         /// notification is raised inside the lock.
         /// </summary>
         private bool WaitingForPrice
@@ -667,8 +667,20 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
             // the callback has made its selection.
             _priceProvider.RequestPrice(AccountId ?? "", underlying, 0, price =>
             {
-                callback(price);
-                WaitingForPrice = false;
+                Action apply = () =>
+                {
+                    callback(price);
+                    WaitingForPrice = false;
+                };
+
+                if (_synchronizeObject.InvokeRequired)
+                {
+                    _synchronizeObject.BeginInvoke(apply, null);
+                }
+                else
+                {
+                    apply();
+                }
             });
         }
 
