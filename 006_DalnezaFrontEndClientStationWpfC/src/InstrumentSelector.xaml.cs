@@ -167,9 +167,9 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         private static void OnInstrumentSelectorModelChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
             InstrumentSelector control = dependencyObject as InstrumentSelector;
-            // Reassigning the same model instance does not reinitialize. A null new value still
-            // reaches Initialize, which reads members of the model and would throw there.
-            if (control != null && e.NewValue != e.OldValue)
+            // Reassigning the same model instance does not reinitialize, and a null new value
+            // leaves the hosted selector as it is.
+            if (control != null && e.NewValue != null && e.NewValue != e.OldValue)
             {
                 // All hosted selector setup happens here, so the hosted control stays
                 // uninitialized until a model is supplied.
