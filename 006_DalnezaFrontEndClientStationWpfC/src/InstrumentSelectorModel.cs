@@ -119,9 +119,9 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         {
             get
             {
-                // Throws if the model was built without a ContractOptionSelectorViewModel, even
-                // though the constructor accepts null for it.
-                return this.ContractOptionSelectorViewModel.ValidationResult;
+                // Returns null if the model was built without a ContractOptionSelectorViewModel,
+                // which the constructor accepts as null.
+                return this.ContractOptionSelectorViewModel == null ? null : this.ContractOptionSelectorViewModel.ValidationResult;
             }
         }
 
