@@ -86,6 +86,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
             // so until then the id is kept in _pendingAccountId.
             if (AccountSelectorModel != null && clientAccountSelector.IsInitialized)
             {
+                _pendingAccountId = null;
                 clientAccountSelector.SetSelectedAccountId(accountId, allowNoAccount: false);
             }
             else
@@ -216,8 +217,8 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
             {
               Initialize(AccountSelectorModel.ClientInformation, AccountSelectorModel.SupportedInstrumentTypes, AccountSelectorModel.ToolTipProvider, "", -1);
 
-              // Replays an id that was bound before the model was set; the pending value is not
-              // cleared, so a later model change replays it again.
+              // Replays an id that was bound before the model was set; SetSelectedAccountId clears
+              // the pending value once the hosted selector takes it.
               if (string.IsNullOrEmpty(_pendingAccountId) == false)
                 {
                     SetSelectedAccountId(_pendingAccountId);

@@ -282,6 +282,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         {
             if (id  != null)
             {
+                this._pendingInstrument = InstrumentData.NoInstrument;
                 // Option types are routed to the option view model. Anything else becomes
                 // DisplayInstrument directly and clears the option root, so the option combo boxes
                 // empty out.
@@ -391,8 +392,8 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
 
             this.AdministerInstrumentSelectorModelRegistration(RegistrationState.Register);
 
-            // _pendingInstrument is not cleared after replay, so it is applied again on every
-            // later model change.
+            // SetInstrument clears _pendingInstrument and parks it again only if there is still
+            // no option view model.
             if (_pendingInstrument != null &&
                   _pendingInstrument != InstrumentData.NoInstrument)
             {
