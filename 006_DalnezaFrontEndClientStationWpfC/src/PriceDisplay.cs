@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
                 "Price",
                 typeof(IPrice),
                 typeof(PriceDisplay),
-                new PropertyMetadata(null, null, OnCoercePrice));
+                new PropertyMetadata(null, OnPriceChanged, OnCoercePrice));
 
             // Makes the control look up its own default style instead of the TextBox one.
             DefaultStyleKeyProperty.OverrideMetadata(typeof(PriceDisplay), new FrameworkPropertyMetadata(typeof(PriceDisplay)));
@@ -24,6 +24,16 @@ namespace Dalneza.FrontEnd.ClientStation.Wpf.Controls
         {
             get { return (IPrice)GetValue(PriceProperty); }
             set { SetValue(PriceProperty, value); }
+        }
+
+        private static void OnPriceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var priceDisplay = d as PriceDisplay;
+            if (priceDisplay != null)
+            {
+                priceDisplay.UpdateFormattedPrice();
+                priceDisplay.UpdateToolTip();
+            }
         }
 
         private static object OnCoercePrice(DependencyObject d, object baseValue)
