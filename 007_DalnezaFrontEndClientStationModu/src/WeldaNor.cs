@@ -2539,11 +2539,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void UpdateListsIcons(InstrumentList listsToUpdate, bool showTM2Icons, bool flashing)
         {
+            bool lockTaken = false;
             try
             {
                 // TryEnter rather than Enter: if the dictionary is being rebuilt, this icon pass
                 // is skipped instead of blocking the UI thread.
-                if (!Monitor.TryEnter(_instrumentElementInfoDict))
+                Monitor.TryEnter(_instrumentElementInfoDict, ref lockTaken);
+                if (!lockTaken)
                 {
                     return;
                 }
@@ -2646,9 +2648,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
             finally
             {
-                // Monitor.Exit also runs after the early return above, when TryEnter failed and
-                // the lock is not held; this path throws SynchronizationLockException.
-                Monitor.Exit(_instrumentElementInfoDict);
+                // Monitor.Exit runs only when TryEnter above took the lock.
+                if (lockTaken)
+                {
+                    Monitor.Exit(_instrumentElementInfoDict);
+                }
             }
         }
 
