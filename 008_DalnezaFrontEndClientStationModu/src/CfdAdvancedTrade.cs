@@ -149,9 +149,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     private bool AllocationPanelVisible
     {
-      // This reads SelectedAccount with no null check, so it must only be called once the account
-      // selector holds an account.
-      get { return clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
+      // This returns false while the account selector holds no account.
+      get { return clientAccountSelector.SelectedAccount != null && clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
     }
 
     private bool EnableAddRelatedOrders

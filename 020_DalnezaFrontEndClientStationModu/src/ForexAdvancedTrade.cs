@@ -157,9 +157,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		[DesignerSerializationVisibility( DesignerSerializationVisibility.Hidden )]
 		protected internal bool AllocationPanelVisible
 		{
-			// This depends on the selected account, so it must not be read before the account
-			// selector has been initialized.
-			get { return clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
+			// This returns false while the account selector holds no account.
+			get { return clientAccountSelector.SelectedAccount != null && clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
 		}
 
 		private bool EnableAddRelatedOrders

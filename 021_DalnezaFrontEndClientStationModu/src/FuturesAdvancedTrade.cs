@@ -135,7 +135,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         private bool AllocationPanelVisible
         {
-            get { return clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
+            get { return clientAccountSelector.SelectedAccount != null && clientAccountSelector.SelectedAccount.IsPreAllocationAccount; }
         }
 
 
