@@ -52,7 +52,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			var tempChar = e.KeyChar;
 			// Control characters such as backspace or enter fail this check and are never
 			// appended.
-			if (IsValidTextInput(tempChar))
+			if (!char.IsControl(tempChar) && IsValidTextInput(tempChar))
 				Text += "" + tempChar;
 
 			// Moves the caret to the end so the next forwarded character follows the text.
