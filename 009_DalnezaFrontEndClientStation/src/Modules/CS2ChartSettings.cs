@@ -169,7 +169,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     }
                     else if (t== typeof(InstrumentPersistData))
                     {
-                        propInfo.SetValue(_chartSettings, data.GetValue(key, false), null);
+                        propInfo.SetValue(_chartSettings, data.GetValue(key, (InstrumentPersistData)null), null);
                     }
                     else
                     {
