@@ -440,10 +440,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
           foreach (PictureManager.TradePicture image in Enum.GetValues(typeof(PictureManager.TradePicture)))
           {
             string save = image.ToString();
-            // The index starts at 0 and stays 0 unless a branch sets it, so OpenOrder, CancelOrder
-            // and unmatched pictures use icon 0.
+            // The index starts at 0 and stays 0 unless a branch sets it, so OpenOrder and
+            // unmatched pictures use icon 0. Names defined in OtherIcon, such as CancelOrder, use
+            // that icon.
             int index = 0;
-            if (Enum.IsDefined(typeof(ChartIcon), save))
+            if (Enum.IsDefined(typeof(OtherIcon), save))
             {
               index = (int)Enum.Parse(typeof(OtherIcon), save);
               AddIconToImageListExt(res, instance.ImagesForTrade, index);
