@@ -610,9 +610,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Components
                 _positionsInfoList = FilterPositionsToExcludeAccounts(_positionsInfoList, ExcludedAccountIds);
                 if (_subscribedToPositions) //if module has stopped subscription, we should not update it, because Chart is already closed and ISynchronizeInvoke is already disposed
                 {
-                    // Unlike orders, positions are raised on the calling thread with no
-                    // marshalling.
-                    RaisePositionsUpdated(_positionsInfoList);
+                    // As with orders, positions are marshalled to the chart through
+                    // ISynchronizeInvoke.
+                    _synchronizeInvoke.BeginInvoke(new Action<IEnumerable<IPositionInfo>>(RaisePositionsUpdated),
+                        new object[] { _positionsInfoList });
                 }
             }
         }
