@@ -39,9 +39,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration.StudyConfigurat
             
             if (isPercentMode)
             {
-                longValue = longValue * 100.0;
-                shortValue = shortValue * 100.0;
-                triggerValue = triggerValue * 100.0;
+                longValue = (double)((decimal)longValue * 100m);
+                shortValue = (double)((decimal)shortValue * 100m);
+                triggerValue = (double)((decimal)triggerValue * 100m);
             }
             // The cast to int truncates, so 0.255 becomes 25.5 and then 25.
             configurationValues.Add(new StudyPropertyNameValue("LongPeriod", (int)longValue));
