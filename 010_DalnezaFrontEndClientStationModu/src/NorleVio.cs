@@ -675,6 +675,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         protected override void ModuleParentHierarchyChanged()
         {
             base.ModuleParentHierarchyChanged();
+            if (_chartWithToolbar == null) return;
             ((_chartWithToolbar.InstrumentSelectorHost.Child as InstrumentSelectorSingle)).ToolTipProvider = this.ModuleToolTip;
         }
 
