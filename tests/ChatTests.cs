@@ -89,6 +89,20 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TwoMessagesOfTheSameTimeAreBothReadBackFromTheHistoryInTheirOrder()
+        {
+            string time = DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture);
+            File.WriteAllText(Path.Combine(_folder, "Chat" + _host.Connection.UserId + ".127.0.0.1.log"),
+                "<chathistory><message time=\"" + time + "\" server=\"False\">EURUSD price?</message>" +
+                "<message time=\"" + time + "\" server=\"True\">Dealing desk: EURUSD 1.08499 / 1.08501</message></chathistory>");
+            using (ElveTix chat = OpenChat())
+            {
+                var messages = (SortedSet<ChatMessage>)TradeModuleHost.Field(chat, "_chatMessages");
+                Assert.Equal(new[] { true, false }, messages.Select(m => m.IsFromClient));
+            }
+        }
+
+        [Fact]
         public void TheContextMenuWithThePopupAndSoundSwitchesOpensWhileTheBrowserHasNoDocument()
         {
             using (ElveTix chat = OpenChat())

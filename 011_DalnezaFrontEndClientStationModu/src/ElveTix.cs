@@ -12,6 +12,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	using System.Globalization;
 	using System.IO;
 	using System.Linq;
+	using System.Runtime.CompilerServices;
 	using System.Text.RegularExpressions;
 	using System.Threading;
 	using System.Windows.Forms;
@@ -1243,6 +1244,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		private class ChatMessageComparer : IComparer<ChatMessage>
 		{
+			private readonly ConditionalWeakTable<ChatMessage, object> _sequence = new ConditionalWeakTable<ChatMessage, object>();
+			private long _nextSequence;
+
+			private long GetSequence(ChatMessage message)
+			{
+				return (long)_sequence.GetValue(message, m => Interlocked.Increment(ref _nextSequence));
+			}
+
 			public int Compare(ChatMessage x, ChatMessage y)
 			{
 				if (x == y)
@@ -1256,10 +1265,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				if (y == null)
 					return -1;
 
-				// Messages are ordered by time alone, so the SortedSet treats two messages with
-				// the same Time as duplicates and keeps only the first. A received message stamped
-				// identically to an existing one is silently dropped from history and display.
-				return DateTime.Compare(x.Time, y.Time);
+				// Messages are ordered by time. Distinct messages with the same Time are ordered
+				// by the order in which the comparer first saw them, so none is treated as a
+				// duplicate. SortedSet passes the added message as x, so y is numbered first and
+				// a message added later sorts after an earlier one of the same Time.
+				int result = DateTime.Compare(x.Time, y.Time);
+				if (result != 0)
+					return result;
+
+				long ySequence = GetSequence(y);
+				return GetSequence(x).CompareTo(ySequence);
 			}
 		}
 	}
