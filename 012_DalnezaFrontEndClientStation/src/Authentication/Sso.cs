@@ -335,9 +335,8 @@ namespace Dalneza.FrontEnd.ClientStation.Authentication
 
 		    string xmlString = samlRequest.ToStringXml();
             string samlRequestString = ToEscapedBase64String(xmlString);
-            // This uses CurrentCulture, not the culture the authentication body receives as a
-            // parameter.
-            string cultureString = string.Format(LanguageFormat, CultureInfo.CurrentCulture.Name);
+            // This uses the culture passed in, as the authentication body does.
+            string cultureString = string.Format(LanguageFormat, culture.Name);
             // User name and password are URL-escaped so characters such as "&" or "=" cannot split
             // the form fields.
             string postData = string.Format(RequestLoginPostDataFormat, Uri.EscapeDataString(userLogin), Uri.EscapeDataString(password), samlRequestString, ToEscapedBase64String(cultureString));
