@@ -851,9 +851,9 @@ namespace Dalneza.FrontEnd.ClientStation
                                 return -1;
                             if (y == null)
                                 return 1;
-                            // Items in different groups always answer -1, whichever side is asked.
+                            // Items in different groups are ordered by their group id.
                             if (x.MenuLevel0Id != y.MenuLevel0Id)
-                                return -1;
+                                return x.MenuLevel0Id.CompareTo(y.MenuLevel0Id);
                             foreach (var selectedInstrumentType in selectTypes)
                             {
                                 if ((x.CompatibleInstruments & selectedInstrumentType.Key) != 0 && (y.CompatibleInstruments & selectedInstrumentType.Key) == 0)
