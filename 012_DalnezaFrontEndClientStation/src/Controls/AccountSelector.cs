@@ -520,7 +520,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 return false;
 
             // Groups belonging to an IB client are refused unless EnableIBGroupSelection is set.
-            if (!group.IsGroup || !EnableGroupSelection || (group.IsGroup && !EnableIBGroupSelection && _clientInformation.GetClient(_selectedClientId).ClientType == ClientTypes.Ib))
+            if (!group.IsGroup || !EnableGroupSelection || (group.IsGroup && !EnableIBGroupSelection && _clientInformation.GetClient(_selectedClientId != -1 ? _selectedClientId : _clientInformation.ClientInfo.ClientId).ClientType == ClientTypes.Ib))
                 return false;
 
             // The group must be in the current list, and trial or individually margined groups
