@@ -766,7 +766,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 //
                 if (key.Status == AllocationKeyStatus.Invalid || key.Status == AllocationKeyStatus.Deleted)
                 {
-                    comboBoxAllocationKey.SelectedItem = key;
+                    AllocationKeyComboItem keyItem = new AllocationKeyComboItem(key);
+                    comboBoxAllocationKey.Items.Insert(0, keyItem);
+                    comboBoxAllocationKey.SelectedItem = keyItem;
                     keySelected = true;
                 }
                 else
