@@ -198,7 +198,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
             // Every item is expected to be a SpeedAmountComboItem; any other item type throws on
             // this cast.
-            SpeedAmountComboItem comboItem = (SpeedAmountComboItem) Items[e.Index];
+            SpeedAmountComboItem comboItem = e.Index >= 0 && e.Index < Items.Count ? (SpeedAmountComboItem) Items[e.Index] : null;
             if (comboItem != null)
             {
                 Font newFont = null;
@@ -285,10 +285,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
             BeginUpdate();
 
-            if (Items != null && Items.Count > 0)
+            if (Items != null && Items.Count > 0 && Items[Items.Count - 1] is SpeedAmountComboItem
+                && ((SpeedAmountComboItem) Items[Items.Count - 1]).CurrentDataType == SpeedAmountComboItem.DataType.EditAmount)
             {
-                // Removes the last item on close, which is the edit entry when the instrument is
-                // valid.
+                // Removes the last item on close when it is the edit entry, which is present only
+                // when the instrument is valid.
                 Items.RemoveAt(Items.Count - 1);
             }
             EndUpdate();
