@@ -8,6 +8,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
+using Dalneza.Mits2.Communication;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -73,6 +74,33 @@ namespace Dalneza.Tests
             Assert.Equal("cba", names());
             grid.ClickHeader("Name");
             Assert.True(grid.ViewModel.SortDescriptions == null || grid.ViewModel.SortDescriptions.Count == 0);
+        }
+
+        /// <summary>A shift-click on a header whose glyph is set by the module, with no sort of its own yet, sorts by it: the step threw.</summary>
+        [Fact]
+        public void AShiftClickOnAHeaderWithAnOverriddenGlyphSortsByIt()
+        {
+            var viewModel = new ObjectViewModel<Row>();
+            var grid = new ClickableGrid { ViewModel = viewModel };
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Name", "Name"));
+            grid.Columns.Add(GridViewConfigHelper.CreateColumn("Amount", "Amount", ColumnSetting.NumericField));
+            viewModel.SetDatasource(new[] { new Row { Name = "b", Amount = 2 }, new Row { Name = "a", Amount = 10 }, new Row { Name = "a", Amount = 9 } });
+            grid.ClickHeader("Name");
+            grid.Columns["Amount"].SortGlyphOverrideOrder = SortOrder.Descending;
+
+            grid.PressShift();
+            grid.ClickHeader("Amount");
+            Assert.Equal(new[] { 9.0, 10, 2 }, grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Amount));
+        }
+
+        /// <summary>Setting the side back to none leaves none: the Buy button, checked only to show something, was read back as the side.</summary>
+        [Fact]
+        public void ASideSetBackToNoneStaysNone()
+        {
+            var selector = new BuySellSelector();
+            selector.BuySell = BuySellType.Sell;
+            selector.BuySell = BuySellType.None;
+            Assert.Equal(BuySellType.None, selector.BuySell);
         }
 
         [Fact]

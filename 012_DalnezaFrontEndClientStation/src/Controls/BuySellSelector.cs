@@ -574,10 +574,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 				// Reset in finally so an exception while checking buttons cannot leave
 				// CheckedChanged ignored for good.
 				_deferRadioButtonUpdates = false;
-				// Radio changes made during the deferred window are applied once, treated as a
-				// change of side.
-				if (_radioButtonUpdateRequired)
-					UpdateFromRadioButtons(true);
+				// Radio changes made during the deferred window come from the checks above and
+				// are not written back into the selection.
+				_radioButtonUpdateRequired = false;
 			}
 		}
 
