@@ -180,7 +180,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             {
                 // Falls back from client to account to the logged-in client info; -1 cast to the
                 // enum signals that no netting mode could be determined.
-                if (SelectedClient != Client.None)
+                if (SelectedClient != null && SelectedClient != Client.None)
                     return SelectedClient.NettingMode;
                 if (SelectedAccount != Account.None)
                     return SelectedAccount.NettingMode;
@@ -1017,7 +1017,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             if (_originalSize.IsEmpty)
                 _originalSize = Size;
 
-            if (AutoSwitchToDoubleRows && !AutoSize)
+            if (AutoSwitchToDoubleRows && !AutoSize && Parent != null && Parent.Width < _originalSize.Width)
             {
                 Size preferredDoubleRowSize = GetPreferredDoubleRowSize();
 
@@ -1040,6 +1040,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             }
             else
             {
+                // Back to the single-row presentation at the original size.
+                if (AutoSwitchToDoubleRows && !AutoSize && Size != _originalSize)
+                    SetBounds(Int32.MinValue, Int32.MinValue, _originalSize.Width, _originalSize.Height, BoundsSpecified.Size);
                 // Without a ManualSizingRequired subscriber the selectors are shrunk to fit the
                 // remaining width; with one, sizing is left to the subscriber.
                 if (ManualSizingRequired == null)
