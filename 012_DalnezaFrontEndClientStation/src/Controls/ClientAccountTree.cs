@@ -216,6 +216,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 				// automatic level, and lets it reselect the element that was selected before the
 				// rebuild.
 				SetExpandLevel(expandLevel, nodeToSelect, restoreState);
+				nodeToSelect = treeViewClientAccount.DynamicSelectedNode;
 			}
 			treeViewClientAccount.DynamicSelectedNode = nodeToSelect;
 			// A shallow copy is kept because the elements are replaced on the next rebuild;
