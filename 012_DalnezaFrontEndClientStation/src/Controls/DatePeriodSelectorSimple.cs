@@ -416,7 +416,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 if (selItem != null)
                 {
                     if (selItem.IntData == (int)DateRanges.CustomDate)
-                        OpenForm(CustomFromDate, CustomToDate);
+                        OpenForm(GetFromDateTimeByDatesRange(_lastSelectedDateRange, CustomFromDate),
+                            GetToDateTimeByDatesRange(_lastSelectedDateRange, CustomToDate));
                     else
                     {
                         SetupFromToDates((DateRanges)selItem.IntData);
