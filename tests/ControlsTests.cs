@@ -103,6 +103,32 @@ namespace Dalneza.Tests
             Assert.Equal(BuySellType.None, selector.BuySell);
         }
 
+        /// <summary>A custom period ending at 23:59:45 opens its popup: the slider got minute 1440 of 0..1439 and the popup threw.</summary>
+        [Fact]
+        public void ACustomPeriodEndingInTheLastHalfMinuteOpensItsPopup()
+        {
+            using (var form = new Form { StartPosition = FormStartPosition.Manual, Location = new Point(100, 100) })
+            {
+                var selector = new DatePeriodSelectorSimple();
+                selector.Initialize();
+                form.Controls.Add(selector);
+                form.Show();
+                DateTime today = DateTime.SpecifyKind(DateTime.UtcNow.Date, DateTimeKind.Utc);
+                selector.SetSelectedDateRange(DatePeriodSelectorSimple.DateRanges.CustomDate, today.AddHours(8), today.AddHours(23).AddMinutes(59).AddSeconds(45));
+                try
+                {
+                    // The custom item is chosen again, as the user does to change the period.
+                    typeof(DatePeriodSelectorSimple).GetMethod("comboBox_SelectionChangeCommitted", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(selector, new object[] { selector, EventArgs.Empty });
+                    Assert.Single(Application.OpenForms.OfType<Form>().Where(f => f.GetType().Name == "DateRangeSelectionPopup"));
+                }
+                finally
+                {
+                    foreach (var popup in Application.OpenForms.OfType<Form>().Where(f => f.GetType().Name == "DateRangeSelectionPopup").ToArray())
+                        popup.Dispose();
+                }
+            }
+        }
+
         [Fact]
         public void NumericColumnsAlignRightAndStayOutOfTheGroupSelector()
         {

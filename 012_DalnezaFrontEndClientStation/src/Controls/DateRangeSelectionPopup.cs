@@ -156,9 +156,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			// Convert.ToInt32 rounds: 13:45:40 is 825.67 minutes, so the slider gets 826 of
 			// 0..1439.
 			dtpFrom.Value = s_baseDate.Add(dateSelectedFrom.TimeOfDay);
-			trbFrom.Value = Convert.ToInt32(dateSelectedFrom.TimeOfDay.TotalMinutes);
+			trbFrom.Value = Math.Min(Convert.ToInt32(dateSelectedFrom.TimeOfDay.TotalMinutes), trbFrom.Maximum);
 			dtpTo.Value = s_baseDate.Add(dateSelectedTo.TimeOfDay);
-			trbTo.Value = Convert.ToInt32(dateSelectedTo.TimeOfDay.TotalMinutes);
+			trbTo.Value = Math.Min(Convert.ToInt32(dateSelectedTo.TimeOfDay.TotalMinutes), trbTo.Maximum);
 
 			DisplayDateLabel(lblFrom, SelecetedDateFrom, Strings.LabelTextFrom1);
 			DisplayDateLabel(lblTo, SelecetedDateTo, Strings.LabelTextTo1);
@@ -331,7 +331,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 					bool a = _trackerEventsActive;
 					_trackerEventsActive = false;
 
-					trbFrom.Value = Convert.ToInt32(tb.Value.TimeOfDay.TotalMinutes);
+					trbFrom.Value = Math.Min(Convert.ToInt32(tb.Value.TimeOfDay.TotalMinutes), trbFrom.Maximum);
 					// Times only constrain each other on the same date.
 					if (tb.Value.TimeOfDay > dtpTo.Value.TimeOfDay)
 					{
@@ -358,7 +358,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 					bool a = _trackerEventsActive;
 					_trackerEventsActive = false;
 
-					trbTo.Value = Convert.ToInt32(tb.Value.TimeOfDay.TotalMinutes);
+					trbTo.Value = Math.Min(Convert.ToInt32(tb.Value.TimeOfDay.TotalMinutes), trbTo.Maximum);
 					if (dtpFrom.Value.TimeOfDay > tb.Value.TimeOfDay)
 					{
 						if (SelecetedDateFrom.Date == SelecetedDateTo.Date)
