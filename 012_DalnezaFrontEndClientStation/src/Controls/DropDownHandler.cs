@@ -55,7 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
             get { return _captureAcceptButton; }
             // Throws once Dispose has cleared the filter.
-            set { _rat.Enabled = _captureAcceptButton = value; }
+            set { _rat.Enabled = (_captureAcceptButton = value) && _dropDown != null; }
         }
 
         public bool ActivateOnKeyboard
