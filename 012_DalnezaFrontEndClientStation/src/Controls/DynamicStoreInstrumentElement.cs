@@ -112,6 +112,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         /// </summary>
         protected override DynamicStoreTreeElement ShallowCopyInternal()
         {
+            if (this.Instrument == null)
+            {
+                return new DynamicStoreInstrumentElement(this.Text, this.ElementType);
+            }
             return new DynamicStoreInstrumentElement(this.Instrument, this.ElementType);
         }
 
@@ -132,9 +136,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 return false;
             }
             DynamicStoreInstrumentElement other = (DynamicStoreInstrumentElement)obj;
-            // Equality rests on the instrument hash alone, which keeps it consistent with
-            // GetHashCode.
-            return this.GetHashCode() == other.GetHashCode();
+            // Equality compares the instrument hash first, which keeps it consistent with
+            // GetHashCode, then the instrument itself and the element type.
+            return this.GetHashCode() == other.GetHashCode()
+                && object.Equals(this.Instrument, other.Instrument)
+                && this.ElementType == other.ElementType;
         }
 
         /// <summary>
