@@ -59,9 +59,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		}
 
 		/// <summary>
-		/// Non-tradable instruments are drawn in GrayText. Needs a non-null Instrument.
+		/// Non-tradable instruments are drawn in GrayText. Elements without an Instrument use the base color.
 		/// </summary>
-		public override Color ForeColor => this.Instrument.IsTradable ? base.ForeColor : SystemColors.GrayText;
+		public override Color ForeColor => this.Instrument == null || this.Instrument.IsTradable ? base.ForeColor : SystemColors.GrayText;
 
 		public override bool IsSimilar(DynamicStoreTreeElement other)
 		{
@@ -87,8 +87,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
 		protected override DynamicStoreTreeElement ShallowCopyInternal()
 		{
-			// Throws ArgumentNullException when Instrument is null.
-			return new DynamicStoreInstrumentTreeElement(this.Instrument, this.ElementType);
+			// Uses the text constructor when Instrument is null.
+			return this.Instrument != null
+				? new DynamicStoreInstrumentTreeElement(this.Instrument, this.ElementType)
+				: new DynamicStoreInstrumentTreeElement(this.Text, this.ElementType);
 		}
 
 		public static bool IsElementTypeInstrument(ElementType type)
