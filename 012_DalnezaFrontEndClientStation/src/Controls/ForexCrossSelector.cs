@@ -512,7 +512,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			{
 				string symbol, tooltipText;
 
-				if (_controller.SelectedInstrument != null && _controller.SelectedInstrument.IsValid)
+				if (_controller != null && _controller.SelectedInstrument != null && _controller.SelectedInstrument.IsValid)
 				{
 					tooltipText = _controller.SelectedInstrument.Description;
 					// This cast assumes every valid selected instrument is an Instrument, or it
