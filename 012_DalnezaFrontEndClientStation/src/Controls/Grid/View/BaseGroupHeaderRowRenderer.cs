@@ -289,7 +289,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                 rect.Intersect(colRect);
 
                                 // ...but ensure that the resulting height doesn't shrink when a sub column header is empty
-                                if (rect.Height < rowBounds.Height)
+                                if (!rect.Equals(Rectangle.Empty) && rect.Height < rowBounds.Height)
                                     rect.Height = rowBounds.Height;
 
                                 // Rectangle.Empty marks the first heading found; after that the
@@ -298,7 +298,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                 {
                                     unionRect = rect;
                                 }
-                                else
+                                else if (!rect.Equals(Rectangle.Empty))
                                 {
                                     // The variable named height holds the lower edge, so the
                                     // height becomes height - top.
@@ -324,8 +324,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                 IPaintableCell ipc = cell as IPaintableCell;
 
                                 // A nested column outside the row intersects to an empty rectangle
-                                // and is not painted, though it still counted toward the area
-                                // above.
+                                // and is neither painted nor counted toward the area above.
                                 if (!rect.Equals(Rectangle.Empty))
                                 {
                                     CellPaintMethodArgs args = new CellPaintMethodArgs(
