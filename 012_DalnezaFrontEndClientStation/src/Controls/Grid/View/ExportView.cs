@@ -58,6 +58,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     }
                     else // render cell in row
                     {
+                        if (rowIndex >= viewModel.DisplayList.Count)
+                        {
+                            sb.Append(FormatCell(currentFirstCell, inFirstRow, currentLastCell, inLastRow, false, null, format));
+                            continue;
+                        }
                         IGridItem item = viewModel.DisplayList[rowIndex];
                         DataGridViewCell dataGridViewCell = groupedColumn.GetMappedCell(item, childColumn);
 
