@@ -88,13 +88,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             firstcolRect.X -= dgv.FirstDisplayedScrollingColumnHiddenWidth;
             int firstcolMinDisplayIndex = dgv.Columns[dgv.FirstDisplayedScrollingColumnIndex].DisplayIndex;
             int colLeft = firstcolRect.X;
-            // For a column scrolled off to the left, colLeft starts at the first column's width
-            // and takes off the widths of it and of each visible column before it, down to the
-            // target. The result is zero or negative.
+            // For a column scrolled off to the left, colLeft starts at the first column's right
+            // edge and takes off the widths of it and of each visible column before it, down to
+            // the target. The result is left of the first column's true left edge.
             if (colMinDisplayIndex < firstcolMinDisplayIndex)
             {
                 var cursorCol = dgv.Columns[dgv.FirstDisplayedScrollingColumnIndex];
-                colLeft = firstcolRect.Width;
+                colLeft = firstcolRect.X + cursorCol.Width;
                 // This walks by GetPreviousColumn, which only returns visible columns. Each width
                 // taken off moves the left edge one column further left.
                 while (cursorCol.Index >= columnIndex)
@@ -608,9 +608,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                             GraphicsUnit.Pixel, ia);
                         if (!drawRect.Contains(drawRectPt))
                         {
-                            drawRect = new Rectangle(1, Math.Min(drawRectPt.Y, drawRect.Y),
-                                Math.Max(drawRectPt.Width, drawRect.Width),
-                                Math.Max(drawRectPt.Height, drawRect.Height));
+                            drawRect = drawRect.IsEmpty ? drawRectPt : Rectangle.Union(drawRect, drawRectPt);
                         }
                     }
                 }
