@@ -51,6 +51,11 @@ namespace Dalneza.Tests
                 var grid = Controls.OfType<DataGridView>().Single();
                 HandleColumnHeaderClick(grid.Columns.Cast<DataGridViewColumn>().Single(c => c.Tag == Columns[name]).Index);
             }
+
+            public void PressShift()
+            {
+                typeof(Control).GetMethod("OnKeyDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Controls.OfType<DataGridView>().Single(), new object[] { new KeyEventArgs(Keys.ShiftKey) });
+            }
         }
 
         [Fact]

@@ -3421,7 +3421,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 		            SortOrder newOrder = GetNextSortOrder(currentOrder.Value, column.SortMode, column.InitialSortOrder);
 		            
 		            GridSortDescription sortDescription = sortDescriptions.GetSortDescriptionForProperty(propertyName);
-		            sortDescription.SortOrder = newOrder;
+		            if (sortDescription != null)
+		            {
+		                sortDescription.SortOrder = newOrder;
+		            }
+		            else
+		            {
+		                sortDescriptions.Add(new GridSortDescription { PropertyName = propertyName, SortOrder = newOrder });
+		            }
 		            _viewModel.ApplySorts(sortDescriptions);
 		        }
 		        else
@@ -4617,11 +4624,16 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 				{
 					//need to get the columns skipped over
 					int width = 0;
-					_spanProvider.GetCellColumnSpan(rowIndex, column.DataGridViewColumn.Index, out width);
+					int span = _spanProvider.GetCellColumnSpan(rowIndex, column.DataGridViewColumn.Index, out width);
 
-					for (int i = 0; i < width; i++)
+					DataGridViewColumn nextcol = column.DataGridViewColumn;
+					for (int i = 1; i < span; i++)
 					{
-						DataGridViewColumn nextcol = _dataGridView.Columns.GetNextColumn(column.DataGridViewColumn, DataGridViewElementStates.Visible, DataGridViewElementStates.None);
+						nextcol = _dataGridView.Columns.GetNextColumn(nextcol, DataGridViewElementStates.Visible, DataGridViewElementStates.None);
+						if (nextcol == null)
+						{
+							break;
+						}
 						InvalidateCell(nextcol.Index, rowIndex);
 					}
 				}
