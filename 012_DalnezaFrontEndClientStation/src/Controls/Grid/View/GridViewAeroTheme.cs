@@ -235,11 +235,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     graphics.DrawLine(borderColor, rowBounds.X, rowBounds.Bottom - s_bottomBorderThickness, rowBounds.Right - 1, rowBounds.Bottom - s_bottomBorderThickness);
                 }
 
+                System.Drawing.Font originalFont = style.Font;
                 using (System.Drawing.Font boldFont = new System.Drawing.Font(style.Font, UIHelper.GetBoldStyle(style.Font)))
                 {
-                    // style.Font is set to a font disposed at the end of this block, so the style
-                    // keeps a disposed font after Render returns.
+                    // style.Font is set to a font disposed at the end of this block, so the
+                    // original font is put back before the block ends.
                     style.Font = boldFont;
+                    try
+                    {
                     // Requires a column named "Expand/Collapse" on the grid; the text and focus
                     // rectangle start right of it.
                     int width = gridView.DataGridView.Columns["Expand/Collapse"].Width;
@@ -247,6 +250,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                     rowBounds.X += width;
                     DrawTextAndImage(graphics, rowBounds, style, groupItem, gridView);
                     DrawFocusRectangle(graphics, rowBounds, gridView, style.BorderStyle, rowHasFocus);
+                    }
+                    finally
+                    {
+                        style.Font = originalFont;
+                    }
                 }
             }
         }
