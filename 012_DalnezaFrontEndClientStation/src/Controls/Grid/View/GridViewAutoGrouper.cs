@@ -77,9 +77,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 					return;
 				}
 
-				// A null sort list clears the auto groups; an empty list matches neither branch
-				// and leaves the groups as they are.
-				if (e.SortDescriptions == null)
+				// A null or empty sort list clears the auto groups.
+				if (e.SortDescriptions == null || e.SortDescriptions.Count == 0)
 				{
 					_viewModel.ApplyGroups(null);
 					return;
