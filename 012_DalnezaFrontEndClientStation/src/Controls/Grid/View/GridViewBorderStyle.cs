@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         static GridViewBorderStyle()
         {
             s_styleMapping = new Dictionary<CellBorderStyle, DataGridViewAdvancedCellBorderStyle>();
-            s_styleMapping.Add(CellBorderStyle.NotSet, DataGridViewAdvancedCellBorderStyle.NotSet);
+            s_styleMapping.Add(CellBorderStyle.NotSet, DataGridViewAdvancedCellBorderStyle.None);
             s_styleMapping.Add(CellBorderStyle.Single, DataGridViewAdvancedCellBorderStyle.Single);
             s_styleMapping.Add(CellBorderStyle.None, DataGridViewAdvancedCellBorderStyle.None);
         }
