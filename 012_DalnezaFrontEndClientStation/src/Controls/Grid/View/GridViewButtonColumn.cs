@@ -529,7 +529,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 
                 // The colour spot takes the CellColorProvider and an image for the row; the spot
                 // fills the icon's rectangle less one pixel on each side.
-                if (OwningColumn.PaintColorSpot && gridItem != null)
+                if (OwningColumn.PaintColorSpot && gridItem != null && image != null && OwningColumn.CellColorProvider != null)
                 {
                     PaintSpot(args.Graphics, new Rectangle(iconLocation, image.Size),
                         OwningColumn.CellColorProvider.GetButtonColor(args.Value, gridItem));
