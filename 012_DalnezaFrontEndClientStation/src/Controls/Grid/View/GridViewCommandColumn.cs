@@ -215,6 +215,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             {
                 DisplayTooltip(text, location);
                 TooltipTimer.Stop();
+                _tooltipData = new TooltipData {Text = text, Location = location};
             }
             else if (_tooltipData != null)
             {
