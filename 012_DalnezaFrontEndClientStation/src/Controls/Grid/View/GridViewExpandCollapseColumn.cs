@@ -312,6 +312,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 				// level.
 				int level = itemIsGroup != null ? itemIsGroup.GroupInstanceValue.Level - 1 : maximumIndent;
 				int iteratorIndent = gridView.GroupHeaderStyles.GetIndentForGroup(level - 1);
+				if (viewModel.ItemLinkageProvider != null && viewModel.ItemLinkageProvider.HasLinkedItems)
+					if (viewModel.GroupDescriptions == null || viewModel.GroupDescriptions.Count == 0 ||
+						viewModel.GroupDescriptions.Count > 1 || gridView.GroupHeaderStyles[0].HeaderType != GroupHeaderType.FullWidth)
+						maximumIndent++;
 
 				// If this item is a group and it's not collapsed, then draw a vertical line from our box's bottom to the bottom
 				// of the cell to let the first child of this group to draw its vertical line freely
