@@ -83,7 +83,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             for (int i = 0; i <= groupIndex; i++)
             {
                 GridViewGroupHeaderStyle groupHeaderStyle = GetConfiguredStyleForGroup(i);
-                if (groupHeaderStyle.UsesIndentedExpandCollapseTree == true)
+                if ((groupHeaderStyle != null) && (groupHeaderStyle.UsesIndentedExpandCollapseTree == true))
                 {
                     //remember whether the first group is full-width
                     if ((i == 0) && (groupHeaderStyle.HeaderType == GroupHeaderType.FullWidth))
