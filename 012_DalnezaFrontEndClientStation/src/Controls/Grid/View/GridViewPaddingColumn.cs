@@ -97,6 +97,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         /// </summary>
         private void RecalculateColumnWidth()
         {
+            _suppressDGVEventHandling = false;
             if (_gridView.PaddingColumnVisible)
             {
                 // Summed from the columns: Mono's GetColumnsWidth leaves out columns shown after being hidden.
