@@ -574,9 +574,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                                         style.Alignment == DataGridViewContentAlignment.BottomCenter ||
                                         style.Alignment == DataGridViewContentAlignment.TopCenter)
                                     {
-                                        int offset = (priceBounds.X - dipipsSize.Width)/2;
+                                        int offset = (priceBounds.Width - dipipsSize.Width)/2;
                                         priceBounds.X += offset;
-                                        priceBounds.X -= offset;
+                                        priceBounds.Width -= offset;
                                     }
 
                                     priceBounds.X += dipipsSize.Width;
