@@ -379,9 +379,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 // rectangle.
                 Rectangle rect = DataGridView.GetCellDisplayRectangle(cell.ColumnIndex, cell.RowIndex, false);
 
-                // A cell at the grid's client origin also gives Point.Empty, so no popup opens for
+                // A cell that is not displayed gives an empty rectangle, so no popup opens for
                 // it.
-                if (cell.Visible && rect.Location != Point.Empty)
+                if (cell.Visible && !rect.IsEmpty)
                 {
                     Point location = rect.Location;
                     location = DataGridView.PointToScreen(location);
