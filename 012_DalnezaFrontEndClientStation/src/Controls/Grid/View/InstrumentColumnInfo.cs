@@ -147,7 +147,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                         result = InstrumentData.CompareTo(other.InstrumentData);
                     else
                     {
-                        result = other.InstrumentData == null ? -1 : InstrumentData == null ? 1 : 0;                            
+                        result = InstrumentData == null ? (other.InstrumentData == null ? 0 : 1) : -1;
                     }
                 }
                 return result;
