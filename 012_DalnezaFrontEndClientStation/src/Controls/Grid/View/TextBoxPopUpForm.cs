@@ -69,13 +69,16 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
         }
 
         /// <summary>
-        /// Turns every close request into a submit and cancels the close. The instance is never
-        /// closed here, only hidden, so Show can reuse it.
+        /// Turns every close request into a submit and cancels a close requested by the user. In
+        /// that case the instance is not closed here, only hidden, so Show can reuse it.
         /// </summary>
         void TextBoxPopUpForm_FormClosing(object sender, FormClosingEventArgs e)
         {
             Submit();
-            e.Cancel = true;
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+            }
         }
 
         private void TextBox_KeyDown(object sender, KeyEventArgs e)
@@ -149,13 +152,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
             }
             // The left and top limits are applied last, so they win when the form is larger than
             // the screen.
-            if (location.X < s_screenPadding)
+            if (location.X < screen.WorkingArea.X + s_screenPadding)
             {
-                location.X = s_screenPadding;
+                location.X = screen.WorkingArea.X + s_screenPadding;
             }
-            if (location.Y < s_screenPadding)
+            if (location.Y < screen.WorkingArea.Y + s_screenPadding)
             {
-                location.Y = s_screenPadding;
+                location.Y = screen.WorkingArea.Y + s_screenPadding;
             }
             Location = location;
             TextBoxText = contentText;
