@@ -143,6 +143,27 @@ namespace Dalneza.Tests
             Assert.True(column.AppearsInColumnSelector);
         }
 
+        /// <summary>A row dragged onto itself keeps its place in the grid; at the top it threw.</summary>
+        [Fact]
+        public void ARowMovedBeforeItselfKeepsItsPlace()
+        {
+            var grid = CreateGrid(new Row { Name = "a" }, new Row { Name = "b" }, new Row { Name = "c" });
+            System.Func<string> names = () => string.Concat(grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name));
+            grid.ViewModel.MoveItemToBefore(1, 1);
+            Assert.Equal("abc", names());
+            grid.ViewModel.MoveItemToBefore(0, 0);
+            Assert.Equal("abc", names());
+        }
+
+        /// <summary>A row dragged past the last row stays where it is: the target index read the list out of range.</summary>
+        [Fact]
+        public void ARowMovedAfterTheEndOfTheListStaysPut()
+        {
+            var grid = CreateGrid(new Row { Name = "a" }, new Row { Name = "b" });
+            Assert.Equal(0, grid.ViewModel.MoveItemToAfter(0, grid.ViewModel.DisplayList.Count));
+            Assert.Equal("ab", string.Concat(grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name)));
+        }
+
         private class OpenableSelector : ItemSelector
         {
             public void Open() { Controller.ActivateDropDownHandler(); }

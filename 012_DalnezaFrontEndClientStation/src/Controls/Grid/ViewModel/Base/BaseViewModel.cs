@@ -1326,7 +1326,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
 		/// <param name="toIndex"></param>
 		public int MoveItemToAfter(int fromIndex, int toIndex)
 		{
-			IGridRowItem rowItem = DisplayList[toIndex] as IGridRowItem;
+			IGridRowItem rowItem = (toIndex > -1 && toIndex < DisplayList.Count) ? DisplayList[toIndex] as IGridRowItem : null;
 			if (rowItem != null && rowItem.IsLinkedChildItem)
 				toIndex = rowItem.ParentItem.DisplayListIndex;
 			return MoveItem(fromIndex, toIndex, moveToAfter: true);
@@ -1500,8 +1500,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
 		public IEnumerable<IGridItem> GetDisplayListForSelectedRowItems(Predicate<IGridItem> itemSelectorPredicate)
 		{
 			List<IGridItem> newDisplayList = new List<IGridItem>();
-			// For each selected row that passes the predicate, the first ancestor group not yet
-			// listed is added, then the row itself. Groups follow the order of the selection.
+			// For each selected row that passes the predicate, the nearest ancestor group that passes
+			// the predicate is added if not yet listed, then the row itself. Groups follow the order
+			// of the selection.
 			foreach (IGridRowItem row in _selectedRowItems)
 			{
 				if (itemSelectorPredicate(row))
@@ -1510,9 +1511,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
 					IGridItem parentItem = row.ParentItem;
 					while (parentItem != null)
 					{
-						if ((parentItem is IGridGroupItem) && !newDisplayList.Contains(parentItem) && itemSelectorPredicate(parentItem))
+						if ((parentItem is IGridGroupItem) && itemSelectorPredicate(parentItem))
 						{
-							newDisplayList.Add(parentItem);
+							if (!newDisplayList.Contains(parentItem))
+							{
+								newDisplayList.Add(parentItem);
+							}
 							break;
 						}
 						parentItem = parentItem.ParentItem;
