@@ -180,6 +180,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Base
             if (toIndex < 0 || toIndex >= _sortedList.Count)
                 throw new ArgumentException("Invalid toIndex");
 
+            // Moving an item before or after itself leaves it where it is.
+            if (fromIndex == toIndex)
+                return;
             T item = _sortedList[fromIndex];
             _sortedList.RemoveAt(fromIndex);
             // After removal every index above fromIndex shifts down one; for example moving index
