@@ -25,6 +25,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.DataTableModel
 	        {
 		        return null;
 	        }
+	        catch (System.Data.DeletedRowInaccessibleException)
+	        {
+		        return null;
+	        }
         }
 
         public void SetValueTyped(DataRow obj, string PropertyName, object value)
