@@ -92,11 +92,16 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.DataTableModel
         }
 
         /// <summary>
-        /// Assumes DefaultView is unsorted and unfiltered, so that a row's index in Rows is the
-        /// same as its index in the view. A sort or filter on the view would return the wrong view.
+        /// Scans DefaultView for the view that wraps the row. Only if the row is not in the view
+        /// (for example filtered out) does it fall back to the row's index in Rows.
         /// </summary>
         DataRowView FindViewForRow(DataRow row)
         {
+            foreach (DataRowView view in _dataTable.DefaultView)
+            {
+                if (view.Row == row)
+                    return view;
+            }
             int index = _dataTable.Rows.IndexOf(row);
             return _dataTable.DefaultView[index];
         }
@@ -184,14 +189,12 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.DataTableModel
         }
 
         /// <summary>
-        /// Uses the same row-to-view index mapping as FindViewForRow, with the same reliance on an
-        /// unsorted, unfiltered default view.
+        /// Uses the same row-to-view lookup as FindViewForRow.
         /// </summary>
         protected override IModelItem<DataRow> CreateModelItem(DataRow item)
         {
             DataRow row = item;
-            int index = _dataTable.Rows.IndexOf(row);
-            DataRowView rowView = _dataTable.DefaultView[index];
+            DataRowView rowView = FindViewForRow(row);
             return new DataRowModelItem(rowView);
         }
         #endregion
