@@ -85,7 +85,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
             {
                 for (int i = 0; i < groupDescriptions.Count; i++)
                 {
-                    // If this groupDescription is not sorting, don't even look - we only differentiate
+                    // If this groupDescription is not sorting, don't compare - we only differentiate
                     // by sorting groups
                     if (groupDescriptions[i].SortOrder != System.Windows.Forms.SortOrder.None)
                     {
@@ -104,11 +104,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
                                 IComparable thisGroupValue = groupItem.GroupInstanceValue.Value as IComparable;
 
                                 // Nulls sort after non-null values. For example, candidate null
-                                // against "B" gives 1, so the walk moves past "B".
+                                // against "B" gives 1, so the walk moves past "B". A descending
+                                // level reverses the result, nulls included, as the group sort does.
                                 int sort = ReferenceEquals(candidateGroupValue, thisGroupValue) ? 0
                                     : candidateGroupValue == null ? 1
                                     : thisGroupValue == null ? -1
                                     : candidateGroupValue.CompareTo(thisGroupValue);
+                                if (groupDescriptions[i].SortOrder == System.Windows.Forms.SortOrder.Descending)
+                                    sort = -sort;
 
                                 if (sort < 0)
                                 {
@@ -147,6 +150,35 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
                         {
                             break;
                         }
+                    }
+                    else
+                    {
+                        // An unsorted level does not order the groups, but the walk still goes
+                        // down into the equal group so the next level is matched at its own level.
+                        int levelIndex = -1;
+                        for (int x = 0; x < itemList.Count && levelIndex < 0; x++)
+                        {
+                            if (itemList[x] is IGridGroupItem && itemList[x].Visible
+                                && ((IGridGroupItem)itemList[x]).GroupInstanceValue.Equals(candidateItemGIVs[i]))
+                            {
+                                levelIndex = x;
+                            }
+                        }
+
+                        if (levelIndex < 0)
+                        {
+                            break;
+                        }
+
+                        for (int j = levelIndex + 1; j < itemList.Count; j++)
+                        {
+                            if (itemList[j].Visible)
+                            {
+                                insertPoint = itemList[j].DisplayListIndex - 1;
+                                break;
+                            }
+                        }
+                        itemList = ((IGridGroupItem)itemList[levelIndex]).ChildItems;
                     }
                 }
             }
