@@ -185,7 +185,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.Windowed
 
             if (bottomRectangle.Height == 0)
             {
-                Point p = new Point(0, topRectangle.Top - topRectangle.Height * groupItem.WindowSize);
+                Point p = new Point(0, topRectangle.Top + topRectangle.Height * (groupItem.WindowSize - 1));
                 bottomRectangle = new Rectangle(p, topRectangle.Size);
             }
 
