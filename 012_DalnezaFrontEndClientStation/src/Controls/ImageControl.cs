@@ -241,7 +241,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 					return (int)width;
 				}
 			}
-			else if( ImageControlSizeMode.ProportionalIntegerFactored==this._imageSizeMode )
+			else if( ImageControlSizeMode.ProportionalIntegerFactored==this._imageSizeMode && this._image!=null )
 			{
 				// The image is scaled only by whole multiples and never below 1. For a 100x40
 				// control with a 16x16 image, min(2, 6) = 2 gives a width of 32.
@@ -256,14 +256,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// </summary>
 		public int GetPrefferedHeight()
 		{
-			if( xyRelation!=0 )
+			if( xyRelation!=0 && ImageControlSizeMode.ProportionalIntegerFactored!=this._imageSizeMode )
 			{
 				// The height keeps the image's proportions at the current width. With a width of
 				// 100 and a ratio of 2.0, the height is 50.
 				float height=this.Width/xyRelation;
 				return (int)height;
 			}
-			else if( ImageControlSizeMode.ProportionalIntegerFactored==this._imageSizeMode )
+			else if( ImageControlSizeMode.ProportionalIntegerFactored==this._imageSizeMode && this._image!=null )
 			{
 				int factor=Math.Max( Math.Min( this.Height/this._image.Height, this.Width/this._image.Width ), 1 );
 				return this._image.Height*factor;
