@@ -207,7 +207,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.InformationDetails
 
             // A layout is applied only on a switch between single and stacked modes, or when
             // forced. Width changes within the same mode leave positions as they are.
-            if (result && !_singleLine || _forceLayoutRefresh) // check if changed layout setting
+            if (result && (!_singleLine || _forceLayoutRefresh)) // check if changed layout setting
             {
                 textBoxValue.Width = this.Width - lblSize.Width - Padding.Horizontal - space;
                 textBoxValue.Location = new Point(Padding.Left + lblSize.Width + space, 0);
