@@ -884,7 +884,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             // btnSelect
             // 
             resources.ApplyResources(this.btnSelect, "btnSelect");
-            this.btnSelect.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.btnSelect.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnSelect.Name = "btnSelect";
             this.btnSelect.Click += new System.EventHandler(this.btnSelect_Click);
             // 
