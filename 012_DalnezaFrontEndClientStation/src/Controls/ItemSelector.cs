@@ -1304,7 +1304,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                     throw new InvalidOperationException("Embedded resource BrowseButtonImage.png could not be found.");
                 }
 
-                buttonDialog.BackgroundImage = Image.FromStream(imageStream);
+                using (var streamImage = Image.FromStream(imageStream))
+                {
+                    buttonDialog.BackgroundImage = new Bitmap(streamImage);
+                }
                 // The text "..." from the designer is cleared so that only the background image
                 // shows.
                 buttonDialog.ResetText();
