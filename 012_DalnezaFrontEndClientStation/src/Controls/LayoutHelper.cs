@@ -31,8 +31,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 case ContentAlignment.MiddleCenter:
                 case ContentAlignment.BottomCenter:
                     // Centring subtracts both margins from the free width. For example, width 100,
-                    // margins 10 and 10, and a 40-wide rectangle give x = Left + 25.
-                    x = bounds.Left + (bounds.Width - margin.Horizontal - rectangle.Width) / 2;
+                    // margins 10 and 10, and a 40-wide rectangle give x = Left + 30.
+                    x = bounds.Left + margin.Left + (bounds.Width - margin.Horizontal - rectangle.Width) / 2;
                     break;
                 default:
                     x = bounds.Left + (bounds.Width - rectangle.Width) - margin.Right;
@@ -45,7 +45,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 case ContentAlignment.MiddleLeft:
                 case ContentAlignment.MiddleCenter:
                 case ContentAlignment.MiddleRight:
-                    y = bounds.Top + (bounds.Height - margin.Vertical - rectangle.Height) / 2;
+                    y = bounds.Top + margin.Top + (bounds.Height - margin.Vertical - rectangle.Height) / 2;
                     break;                
                 case ContentAlignment.BottomLeft:
                 case ContentAlignment.BottomCenter:
@@ -74,7 +74,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                     x = bounds.Left + margin.Left;
                     break;
                 case HorizontalAlignment.Center:
-                    x = bounds.Left + (bounds.Width - margin.Horizontal - rectangle.Width) / 2;
+                    x = bounds.Left + margin.Left + (bounds.Width - margin.Horizontal - rectangle.Width) / 2;
                     break;
                 default:
                     x = bounds.Left + (bounds.Width - rectangle.Width) - margin.Right;
