@@ -174,6 +174,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 case "InitialMarginChangeSell":
                 case "MaintenanceMarginChangeBuy":
                 case "MaintenanceMarginChangeSell":
+                case "InitialNetFreeBalance":
                 case "BaseCurrency":
                     // Value changes are ignored while info is unavailable, so the placeholders are
                     // not overwritten until availability returns.
