@@ -144,7 +144,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             }
             else
             {
-                this.textBox.Text = _multiLanguageString.Text;
+                this.textBox.Text = MultiLanguageString.Text;
             }
         }
 
