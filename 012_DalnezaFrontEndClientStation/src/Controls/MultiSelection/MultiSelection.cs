@@ -200,7 +200,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 			try
 			{
 				// Mirror of AddItems: items leave the selectee first, then go back to the selector
-				// only if it is a TreeSelectionBase.
+				// when it is a TreeSelectionBase or a ListSelectionBase.
 				if ((_selectee is TreeSelectionBase) || (_selectee is ListSelectionBase))
 				{
 					// Get selected items from Selectee
@@ -210,7 +210,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 						// Remove items from Selectee ...
 						((ISelectable)_selectee).RemoveItems(items);
 						// ... and move them to Selector
-						if (_selector is TreeSelectionBase)
+						if ((_selector is TreeSelectionBase) || (_selector is ListSelectionBase))
 						{
 							((ISelectable)_selector).AddItems(items);
 						}
