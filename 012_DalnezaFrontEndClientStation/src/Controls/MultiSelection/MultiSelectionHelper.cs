@@ -189,11 +189,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
             if (isShiftKeyDown)
             {
                 List<TreeNode> allMidNodes = new List<TreeNode>();
-                TreeNode startNode = _firstNode;
+                TreeNode startNode = _firstNode ?? e.Node;
                 TreeNode endNode = e.Node;
                 // If one end is an ancestor of the other, swap so startNode is the ancestor. Then
                 // select the chain from endNode up to startNode inclusive.
-                bool isParent = IsParent(_firstNode, e.Node);
+                bool isParent = IsParent(startNode, e.Node);
                 if (!isParent)
                 {
                     isParent = IsParent(endNode, startNode);
