@@ -170,14 +170,19 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 
 			MultiSelectionListViewItem multiSelectionListViewItem = (MultiSelectionListViewItem)obj;
 
-			// Equality rests only on the cached hash, which comes from Id or else from
-			// InstrumentPersistData.
+			// The cached hash, which comes from Id or else from InstrumentPersistData, is checked
+			// first; the same key is then compared directly.
 			if(GetHashCode() != multiSelectionListViewItem.GetHashCode())
 			{
 				return false;
 			}
 
-			return true;
+			if(!string.IsNullOrEmpty(Id) || !string.IsNullOrEmpty(multiSelectionListViewItem.Id))
+			{
+				return string.Equals(Id, multiSelectionListViewItem.Id, StringComparison.Ordinal);
+			}
+
+			return Equals(InstrumentPersistData, multiSelectionListViewItem.InstrumentPersistData);
 		}
 
 		public override int GetHashCode()
