@@ -98,14 +98,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
 		{
 			if (obj == null) return false;
 
-			// Only the type and the hash of Id are compared; Text, Location and Enabled play no
+			// Only the type and Id are compared; Text, Location and Enabled play no
 			// part.
 			if (GetType() != obj.GetType())
 				return false;
 
 			var item = (MultiSelectionStringTreeNode)obj;
 
-			if (GetHashCode() != item.GetHashCode())
+			if (!string.Equals(Id, item.Id, StringComparison.Ordinal))
 				return false;
 
 			return true;
