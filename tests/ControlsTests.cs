@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,8 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.ObjectModel;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.Properties;
+using Dalneza.FrontEnd.ClientStation.Controls.MultiSelection;
+using Dalneza.FrontEnd.ClientStation.Controls.MultiSelection.Interfaces.Items;
 using Dalneza.Mits2.Communication;
 using Xunit;
 
@@ -162,6 +165,41 @@ namespace Dalneza.Tests
             var grid = CreateGrid(new Row { Name = "a" }, new Row { Name = "b" });
             Assert.Equal(0, grid.ViewModel.MoveItemToAfter(0, grid.ViewModel.DisplayList.Count));
             Assert.Equal("ab", string.Concat(grid.ViewModel.DisplayList.OfType<IGridRowItem>().Select(r => ((Row)r.WrappedObject).Name)));
+        }
+
+        /// <summary>The spinner's down button snaps a negative off-grid value down to the next multiple, not up.</summary>
+        [Fact]
+        public void TheSpinnersDownButtonStepsANegativeValueDown()
+        {
+            using (var spinner = new NumericSpinControl { Minimum = -100, Maximum = 100, Increment = 5 })
+            {
+                spinner.Value = -7;
+                spinner.DownButton();
+                Assert.Equal(-10m, spinner.Value);
+            }
+        }
+
+        /// <summary>Two sibling groups added to a tree picker both come with their members: the second was skipped.</summary>
+        [Fact]
+        public void TwoSiblingGroupsAddedToATreePickerBothBringTheirMembers()
+        {
+            var root = new MultiSelectionStringTreeNode();
+            var regions = new MultiSelectionStringTreeNode("regions", "Regions");
+            root.Children.Add(regions);
+            foreach (string region in new[] { "europe", "asia" })
+            {
+                var node = new MultiSelectionStringTreeNode(region, region);
+                node.Children.Add(new MultiSelectionStringTreeNode(region + "-1", region + " 1"));
+                regions.Children.Add(node);
+            }
+            using (var picker = new StringTreeSelection { ElementsRemovable = true })
+            {
+                picker.Initialize(new List<IMultiSelectionItem> { root }, false);
+                picker.AddItems(new List<IMultiSelectionItem> { new StringItemData("europe"), new StringItemData("asia") });
+                var ids = picker.GetItems().Cast<IMultiSelectionStringItem>().Select(i => i.Id).ToList();
+                Assert.Contains("europe-1", ids);
+                Assert.Contains("asia-1", ids);
+            }
         }
 
         private class OpenableSelector : ItemSelector

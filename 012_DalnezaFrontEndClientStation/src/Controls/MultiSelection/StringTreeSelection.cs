@@ -547,7 +547,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
                 }
             }
 
-            foreach (MultiSelectionStringTreeNode childNode in node.Nodes)
+            TreeNode[] childNodes = new TreeNode[node.Nodes.Count];
+            node.Nodes.CopyTo(childNodes, 0);
+            foreach (MultiSelectionStringTreeNode childNode in childNodes)
             {
                 FillBranchesIfNecessary(childNode);
             }
