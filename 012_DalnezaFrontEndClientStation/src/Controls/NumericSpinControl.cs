@@ -54,7 +54,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             // becomes 10, and are capped at Maximum.
             if (Value % increment != 0)
             {
-                decimal delta = increment - Value % increment;
+                decimal delta = increment - ((Value % increment) + increment) % increment;
 
                 if (Value + delta <= Maximum)
                 {
@@ -79,7 +79,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             {
                 // Snaps down to the previous multiple, e.g. Value 7 with Increment 5 becomes 5,
                 // and is floored at Minimum.
-                decimal delta = Value % increment;
+                decimal delta = ((Value % increment) + increment) % increment;
 
                 if (Value - delta >= Minimum)
                 {
