@@ -54,7 +54,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// </summary>
 		public static readonly OrderSettingsControlConfig[] OrderSettingsControlConfigs = new[]
 		{
-			new OrderSettingsControlConfig(InstrumentTypes.Fx, TradeSubTypes.Spot, true, false, true, true, true, true, true, false, new[] {OrderType.Limit, OrderType.LimitIfDone, OrderType.Market}),
+			new OrderSettingsControlConfig(InstrumentTypes.Fx, TradeSubTypes.Spot, true, false, true, true, true, true, true, false, new[] {OrderType.Stop, OrderType.StopIfDone, OrderType.Market}),
 			new OrderSettingsControlConfig(InstrumentTypes.Fx, TradeSubTypes.Forward, true, false, false, true, true, true, true, false, new[] {OrderType.Stop, OrderType.StopIfDone, OrderType.Market}),
 			new OrderSettingsControlConfig(InstrumentTypes.FxSwap, TradeSubTypes.Forward, true, false, false, false, false, false, true, false, new OrderType[0]),
 			new OrderSettingsControlConfig(InstrumentTypes.CFD, TradeSubTypes.None, false, true, false, true, true, true, true, false, new[] {OrderType.LimitStock, OrderType.LimitStockIfDone, OrderType.Market}),
