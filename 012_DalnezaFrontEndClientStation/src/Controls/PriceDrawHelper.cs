@@ -73,7 +73,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 {
                     // The price and pips slots may point at the same Font when only the price font
                     // shrank, so a shared instance is left alive.
-                    if (_priceFont != null && !ReferenceEquals(_priceFont, _pipsFont))
+                    if (_priceFont != null && !ReferenceEquals(_priceFont, _pipsFont) && !ReferenceEquals(_priceFont, _deciPipsFont))
                     {
                         _priceFont.Dispose();
                     }
@@ -85,7 +85,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 get { return _pipsFont; }
                 set
                 {
-                    if (_pipsFont != null && !ReferenceEquals(_pipsFont, _priceFont))
+                    if (_pipsFont != null && !ReferenceEquals(_pipsFont, _priceFont) && !ReferenceEquals(_pipsFont, _deciPipsFont))
                     {
                         _pipsFont.Dispose();
                     }
@@ -97,9 +97,9 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                 get { return _deciPipsFont; }
                 set
                 {
-                    // The deci-pips font is checked against the price font only, because fallback
-                    // never sets this slot.
-                    if (_deciPipsFont != null && !ReferenceEquals(_deciPipsFont, _priceFont))
+                    // Fallback may share the deci-pips font with the price and pips slots, so a
+                    // shared instance is left alive.
+                    if (_deciPipsFont != null && !ReferenceEquals(_deciPipsFont, _priceFont) && !ReferenceEquals(_deciPipsFont, _pipsFont))
                     {
                         _deciPipsFont.Dispose();
                     }
@@ -337,6 +337,10 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                                     // When pips used the same size as the price, they are kept on
                                     // the same new font so they stay merged.
                                     fallbackInfo.PipsFont = fallbackInfo.PriceFont;
+                                    if (object.Equals(deciPipsFont, priceFont))
+                                    {
+                                        fallbackInfo.DeciPipsFont = fallbackInfo.PriceFont;
+                                    }
                                 }
                             }
                         }
