@@ -269,5 +269,23 @@ namespace Dalneza.Tests
             box.GetType().GetMethod("OnTextBoxKeyPress", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(box, new object[] { box, args });
             Assert.True(args.Handled);
         }
+
+        /// <summary>Types text into a price box's editor as a key press does: the editor's text changes and the up/down base reports the change.</summary>
+        private static void TypeIntoPriceBox(PriceUpDown price, string text)
+        {
+            object box = TradeModuleHost.Field(price, "priceUpDownInternal");
+            box.GetType().GetProperty("Text").SetValue(box, text);
+            box.GetType().GetMethod("OnChanged", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(box, new object[] { box, EventArgs.Empty });
+        }
+
+        /// <summary>A price typed in the box, then the box made read-only: the read-only copy kept showing the old price.</summary>
+        [Fact]
+        public void AReadOnlyPriceBoxShowsThePriceTypedBeforeIt()
+        {
+            var price = new PriceUpDown();
+            TypeIntoPriceBox(price, "1.5");
+            price.ReadOnly = true;
+            Assert.Equal("1.5", ((TextBox)TradeModuleHost.Field(price, "textBoxPrice")).Text);
+        }
     }
 }

@@ -331,6 +331,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
 		private void priceUpDown_PriceChanged(object sender, EventArgs e)
 		{
+			this.textBoxPrice.Text = this.priceUpDownInternal.Text;
 			this.OnPriceChanged();
 		}
 
