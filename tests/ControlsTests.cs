@@ -287,5 +287,19 @@ namespace Dalneza.Tests
             price.ReadOnly = true;
             Assert.Equal("1.5", ((TextBox)TradeModuleHost.Field(price, "textBoxPrice")).Text);
         }
+
+        /// <summary>A price above the box's minimum typed digit by digit: each first digit was below the minimum, snapped to it and rewrote the text.</summary>
+        [Fact]
+        public void APriceAboveTheMinimumCanBeTypedDigitByDigit()
+        {
+            var price = new PriceUpDown { Minimum = 100 };
+            TypeIntoPriceBox(price, "");
+            foreach (char digit in "150")
+            {
+                TypeIntoPriceBox(price, price.Text + digit);
+            }
+            Assert.Equal("150", price.Text);
+            Assert.Equal(150, price.Price);
+        }
     }
 }

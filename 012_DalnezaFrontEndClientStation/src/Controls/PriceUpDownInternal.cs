@@ -989,7 +989,18 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
             if (!this._internalTextChange)
             {
-                ValidateEditText();
+                // Input that does not parse yet or lies outside Minimum..Maximum, such as the
+                // first digits of a larger price, is left as typed and checked when focus leaves
+                // or Price is read; any other input is taken at once.
+                double value;
+                if (GetParsedValue(out value) && (PriceHelper.IsNaNOrAutoSuggestPriceValue(value) || (value >= this._minimum && value <= this._maximum)))
+                {
+                    ValidateEditText();
+                }
+                else
+                {
+                    this.UserEdit = true;
+                }
             }
         }
 
