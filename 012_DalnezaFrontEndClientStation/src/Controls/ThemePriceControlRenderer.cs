@@ -336,7 +336,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
                     gp.AddArc(r.Right - adjustedCornerRadius * 2, r.Bottom - adjustedCornerRadius * 2, adjustedCornerRadius * 2, adjustedCornerRadius * 2, 0, 90);
                     gp.AddLine(r.Left + adjustedCornerRadius, r.Bottom, r.Right - adjustedCornerRadius, r.Bottom);
                     gp.AddArc(r.Left, r.Bottom - adjustedCornerRadius * 2, adjustedCornerRadius * 2, adjustedCornerRadius * 2, 90, 90);
-                    gp.AddLine(r.Left, r.Bottom - adjustedCornerRadius, r.Left, r.Bottom - (int)(r.Height * theMiddleBottom));
+                    gp.AddLine(r.Left, r.Bottom - adjustedCornerRadius, r.Left, r.Top + (int)(r.Height * theMiddleBottom));
                     break;
                 // Only Top and Bottom are supported; Left and Right throw.
                 default:
