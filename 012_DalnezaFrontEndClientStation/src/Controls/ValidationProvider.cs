@@ -29,6 +29,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         private ErrorProvider errorProvider;
         private ErrorProvider warningProvider;
         private ErrorProvider infoProvider;
+        private Icon _defaultIcon;
 
         /// <summary>
         /// Инициализация компонента
@@ -45,6 +46,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             }
 
             this.InitializeComponent();
+            _defaultIcon = this.errorProvider.Icon;
         }
 
         /// <summary>
@@ -55,11 +57,11 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
             if (disposing)
             {
-                // Frees the native handles behind the three provider icons before the container
-                // disposes the providers themselves.
-                NativeMethods.DestroyIcon(this.errorProvider.Icon.Handle);
-                NativeMethods.DestroyIcon(this.infoProvider.Icon.Handle);
-                NativeMethods.DestroyIcon(this.warningProvider.Icon.Handle);
+                // Frees the icons cloned in SetIcons before the container
+                // disposes the providers themselves; the shared default icon is left alone.
+                if (this.errorProvider.Icon != _defaultIcon) this.errorProvider.Icon.Dispose();
+                if (this.infoProvider.Icon != _defaultIcon) this.infoProvider.Icon.Dispose();
+                if (this.warningProvider.Icon != _defaultIcon) this.warningProvider.Icon.Dispose();
 
                 if (components != null) components.Dispose();
             }
