@@ -344,9 +344,16 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 			// if we want to make the new date, selected
 			if (customDate)
 			{
-				// Writes the new custom date into the tenor array at the same index, so the array
-				// and the items stay aligned. This assumes the array is at least index + 1 long.
-				_forwardDates[index] = ((ForwardComboItem)this.Items[index]).ForwardDate;
+				// Writes the new custom date into the tenor array at the same index, replacing an
+				// old custom date or inserting before the trailing item, so the array and the items
+				// stay aligned.
+				List<ForwardDate> dates = new List<ForwardDate>(_forwardDates);
+				ForwardDate newDate = ((ForwardComboItem)this.Items[index]).ForwardDate;
+				if (index < dates.Count && dates[index].Type == ForwardDateType.Custom)
+					dates[index] = newDate;
+				else
+					dates.Insert(index, newDate);
+				_forwardDates = dates.ToArray();
 				this.SelectedIndex = index;
 			}
 
@@ -395,6 +402,14 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
 			if (inputList.Count > 0)
 				this.Items.AddRange(inputList.ToArray());
+
+			// The rebuilt list holds a custom date item only if the tenor list itself has one.
+			_addedDate = "none";
+			foreach (ForwardComboItem listItem in inputList)
+			{
+				if (listItem.ForwardDate.Type == ForwardDateType.Custom)
+					_addedDate = Formatting.FormatDate(listItem.ForwardDate.Date, DateTimeFormatFlags.ShortDate);
+			}
 
 			this.DisplayMember = ForwardComboItem.DisplayPropertyName;
 			this.ValueMember = ForwardComboItem.ValuePropertyName;
