@@ -64,7 +64,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
         {
             // An entry edited and later deleted is reported only as deleted, so the caller never
             // gets it in both lists.
-            DeletedItems.ForEach( env => EditedItems.Remove( env ) );
+            DeletedItems.ForEach( env => EditedItems.RemoveAll( x => EqualityComparer<EnvironmentInfo>.Default.Equals( x, env ) ) );
             Close();
         }
 
