@@ -419,9 +419,8 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
 
                 var isOption = (Instrument.Type & (InstrumentTypes.FxVanillaOption | InstrumentTypes.FxOneTouchOption | InstrumentTypes.FxNoTouchOption | InstrumentTypes.FxRangeAccrualOption)) != 0;
                 var isFuture = (Instrument.Type & InstrumentTypes.Future) != 0;
-                // Note that this flag tests the Index bit, not the FuturesStrategy value. It
-                // controls both expiry display and whether the expiry time is shown.
-                var isFuturesStrategy = (Instrument.Type & InstrumentTypes.Index) != 0;
+                // This flag controls both expiry display and whether the expiry time is shown.
+                var isFuturesStrategy = Instrument.Type == InstrumentTypes.FuturesStrategy;
 
                 _useUnderlyingLegs = Instrument.HasUnderlyingLegs;
                 _useInstrumentExpiry = isOption || isFuture || isFuturesStrategy;
@@ -1999,7 +1998,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                             // TryParse uses the current culture. A value that fails to parse
                             // formats as 0.
                             double.TryParse(valueAsString, out minVolumeValue);
-                            string minVolume = FormatPercentage(minVolumeValue, parameterInfo.DataType);
+                            string minVolume = FormatPercentage(minVolumeValue, parameterInfo?.DataType);
                             CreateOrderElement(doc, orderElement, "AlgorithmicOrderMinVolume", minVolume, false, false);
                             break;
 
@@ -2020,7 +2019,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                         case AlgorithmicOrderMetaParameter.VolumeLimit:
                             double value;
                             double.TryParse(valueAsString, out value);
-                            string volumeLimitDisplay = FormatPercentage(value, parameterInfo.DataType);
+                            string volumeLimitDisplay = FormatPercentage(value, parameterInfo?.DataType);
                             CreateOrderElement(doc, orderElement, "AlgorithmicOrderVolumeLimit", volumeLimitDisplay, false, false);
                             break;
 
@@ -2119,7 +2118,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                         case AlgorithmicOrderMetaParameter.DisplayQuantityDepth:
                             double displayValue;
                             double.TryParse(valueAsString, out displayValue);
-                            var depth = FormatPercentage(displayValue, parameterInfo.DataType);
+                            var depth = FormatPercentage(displayValue, parameterInfo?.DataType);
                             CreateOrderElement(doc, orderElement, "AlgorithmicOrderDisplayQuantityDepth", depth, false, false);
                             break;
 
@@ -2149,7 +2148,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                         case AlgorithmicOrderMetaParameter.NighthawkAllocationRate:
                             double nighthawkValue;
                             double.TryParse(valueAsString, out nighthawkValue);
-                            var ratevalue = FormatPercentage(nighthawkValue, parameterInfo.DataType);
+                            var ratevalue = FormatPercentage(nighthawkValue, parameterInfo?.DataType);
                             CreateOrderElement(doc, orderElement, "AlgorithmicOrderNighthawkAllocationRate", ratevalue, false, false);
                             break;
 
