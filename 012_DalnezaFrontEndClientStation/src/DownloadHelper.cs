@@ -117,8 +117,14 @@ namespace Dalneza.FrontEnd.ClientStation
 
         // wait for the response while showing progress updates until cancel request is received or timeout happens
         bool cancel = false;
+        var waitTimer = System.Diagnostics.Stopwatch.StartNew();
         while (!cancel && !asyncResult.AsyncWaitHandle.WaitOne(100, false))
         {
+          if (waitTimer.ElapsedMilliseconds >= RequestTimeout)
+          {
+            request.Abort(); // EndGetResponse then throws WebException
+            break;
+          }
           FireDownloadProgress(progressHandler, 0, 100, filename, ref cancel);
         }
         // handle cancellation, close connection
