@@ -145,9 +145,8 @@ namespace Dalneza.FrontEnd.ClientStation {
 		public static bool DeleteFile(string filename, bool throwOnError) {
 			var success = false;
 			try {
-				// SetFileWriteable throws ClientStationException on its own failures, which none
-				// of these catch clauses handle, so that exception reaches the caller whatever
-				// throwOnError is.
+				// SetFileWriteable throws ClientStationException on its own failures, which is
+				// caught below and handled according to throwOnError like the other errors.
 				FileHelper.SetFileWriteable(filename);
 				File.Delete(filename);
 				success = true;
@@ -159,6 +158,9 @@ namespace Dalneza.FrontEnd.ClientStation {
 				FileHelper.DeleteFileFailed(filename, throwOnError, e);
 			}
 			catch (ArgumentException e) {
+				FileHelper.DeleteFileFailed(filename, throwOnError, e);
+			}
+			catch (ClientStationException e) {
 				FileHelper.DeleteFileFailed(filename, throwOnError, e);
 			}
 			return success;
