@@ -43,11 +43,11 @@ namespace Dalneza.FrontEnd.ClientStation.IO
 
 		private void LoadArchive()
 		{
-			// Only files named like the log plus a dot are picked up; the order returned is taken
-			// as the archive order.
-			var archives = Directory.GetFiles(Path.GetDirectoryName(_fullPath), Path.GetFileName(_fullPath) + ".*", SearchOption.TopDirectoryOnly);
-			// The log itself is dropped only when it comes first in the list; if it is elsewhere
-			// it stays in the archive list.
+			// Only files named like the log plus a dot are picked up; they are ordered by their
+			// numeric suffix to form the archive order.
+			var archives = Directory.GetFiles(Path.GetDirectoryName(_fullPath), Path.GetFileName(_fullPath) + ".*", SearchOption.TopDirectoryOnly)
+				.OrderBy(GetArchiveIndex).ThenBy(f => f, StringComparer.Ordinal).ToArray();
+			// The log itself sorts first and is dropped from the archive list.
 			if (archives.FirstOrDefault() == _fullPath)
 			{
 				_archives = archives.Skip(1).ToArray();
@@ -85,6 +85,17 @@ namespace Dalneza.FrontEnd.ClientStation.IO
 			}
 		}
 
+		private int GetArchiveIndex(string file)
+		{
+			if (file == _fullPath) return 0;
+			int index;
+			if (file.Length > _fullPath.Length + 1 && int.TryParse(file.Substring(_fullPath.Length + 1), out index) && index > 0)
+			{
+				return index;
+			}
+			return int.MaxValue;
+		}
+
 		private string GetNextArchiveFileName(int counter)
 		{
 			return _fullPath + "." + counter;
@@ -97,11 +108,13 @@ namespace Dalneza.FrontEnd.ClientStation.IO
 			sources.AddRange(_archives);
 
 			// Moves run oldest first so each target is free before the next file moves into it;
-			// the oldest goes to the empty target and is deleted.
+			// anything at or past the empty target is deleted.
 			for (int i = sources.Count - 1; i >= 0; i--)
 			{
-				MoveFile(sources[i], targets[i]);
+				MoveFile(sources[i], i < targets.Count ? targets[i] : string.Empty);
 			}
+
+			LoadArchive();
 		}
 
 		private List<string> CreateDestinationArchives()
