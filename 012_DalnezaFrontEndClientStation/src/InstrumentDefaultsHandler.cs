@@ -132,10 +132,9 @@ namespace Dalneza.FrontEnd.ClientStation
                 }
 
                 double defaultIncrement = amountData.GetIncrement(AmountInputFormat.BaseUnits);
-                // This replaces any XAU or XAG increment chosen above; only the overridden amount
-                // survives. The increment is the largest of the stored default, the lot size and
-                // 1. For example, lot 500 with default 1 gives 500.
-                increment = Math.Max(defaultIncrement, Math.Max(instrument.LotSize, 1));
+                // The increment is the largest of the one chosen above (stored default or XAU/XAG
+                // override), the lot size and 1. For example, lot 500 with default 1 gives 500.
+                increment = Math.Max(increment, Math.Max(instrument.LotSize, 1));
                 if (amount != amountData.GetDefaultAmount(AmountInputFormat.BaseUnits) ||
                     increment != defaultIncrement)
                 {
