@@ -789,7 +789,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         // invariant comparison. An empty txtFilter matches every item, because
                         // IndexOf of an empty string returns 0.
                         string instrumentIdSearchString = id.Symbol + " - " + id.Description;
-                        if (instrumentIdSearchString.IndexOf(txtFilter, StringComparison.InvariantCultureIgnoreCase) != -1
+                        if (instrumentIdSearchString.IndexOf(txtFilter ?? string.Empty, StringComparison.InvariantCultureIgnoreCase) != -1
                             && (id.InstrumentTypes & instrumentBitmask) != 0)
                         {
                             // Check that the instrument is tradable (if not tradable we want none-tradable to be added if we show more than tradable instruments only)
@@ -2133,9 +2133,8 @@ namespace Dalneza.FrontEnd.ClientStation
                     InstrumentData inst = GetInstrument(instrument);
                     if (inst.IsValid && inst.IsOption && !inst.IsOptionRoot)
                     {
-                        // GetOptionRoot can return null. Only the shown validity checks on inst
-                        // guard this assignment.
-                        mruInstrument = GetOptionRoot(inst.OptionRootId, inst.Type);
+                        // GetOptionRoot can return null. The instrument is then kept as given.
+                        mruInstrument = GetOptionRoot(inst.OptionRootId, inst.Type) ?? instrument;
                     }
                     else
                     {
@@ -2515,9 +2514,9 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (folder != null)
                 {
                     // Favourites point at the folder instance, so renaming it moves them along.
-                    // The dirty flag is not set here, so the new name is written only on the next
-                    // change that marks favourites unsaved.
+                    // The favourites are marked unsaved, so the next save writes the new name.
                     folder.FolderName = newName;
+                    _favoriteInstrumentsSaved = false;
                     branch.Text = newName;
                     return true;
                 }
