@@ -61,7 +61,8 @@ namespace Dalneza.FrontEnd.ClientStation.Netting
     /// </summary>
     public bool IsLong => Long > DblTol;
     public bool IsShort => Short > DblTol;
-    public bool IsZero => this.Equals(Zero);
+    public bool IsZero => !MathHelper.DoublesDiffer(Long, Zero.Long, DblDigits) &&
+                          !MathHelper.DoublesDiffer(Short, Zero.Short, DblDigits);
     public bool IsValid { get; }
     public bool IsDualPosition => IsShort && IsLong;
 
