@@ -312,7 +312,7 @@ namespace Dalneza.FrontEnd.ClientStation.Netting
                 {
                     return ((_instrument != null ? _instrument.GetHashCode() : 0) * 397) ^
                            (_contractParams != null ? _contractParams.GetHashCode() : 0) ^
-                           (_accountId != null ? _accountId.GetHashCode() : 0);
+                           (_accountId != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(_accountId) : 0);
                 }
             }
 
