@@ -822,16 +822,17 @@ namespace Dalneza.FrontEnd.ClientStation
             ProfitLossRelation relation, OrderDistanceType distanceType, double defaultTickSize, double pipSize, ITickSizeScheme tickSizeScheme, 
             PriceDistanceData pdd, ref double orderPrice, ref double orderDistance, bool canBeNegativeOrZeroPrice = false)
         {
-            // instrument.Type is read here, so instrument must not be null in this overload.
-            double basePrice = GetBaseOrderPrice(buySell, orderType, instrument.Type, bidPrice, askPrice,
+            // A null instrument is treated as InstrumentTypes.Unknown.
+            InstrumentTypes instrumentType = instrument != null ? instrument.Type : InstrumentTypes.Unknown;
+            double basePrice = GetBaseOrderPrice(buySell, orderType, instrumentType, bidPrice, askPrice,
                 positionOrOrderPrice, relation);
 
             // If both inputs are unset, price and distance are both suggested. If one is set, the
             // other is derived from it. If both are set, they are left unchanged.
             if (IsNaNOrAutoSuggestPriceValue(orderPrice) && IsNaNOrAutoSuggestPriceValue(orderDistance))
             {
-                double suggestedDistanceTicks = GetSuggestedTickDistance(buySell, orderType, distanceType, basePrice, defaultTickSize, pipSize, tickSizeScheme, pdd, instrument.Type); 
-                CalculateOrderPriceAndDistance(buySell, orderType, instrument.Type, bidPrice, askPrice,
+                double suggestedDistanceTicks = GetSuggestedTickDistance(buySell, orderType, distanceType, basePrice, defaultTickSize, pipSize, tickSizeScheme, pdd, instrumentType); 
+                CalculateOrderPriceAndDistance(buySell, orderType, instrumentType, bidPrice, askPrice,
                     positionOrOrderPrice, relation, suggestedDistanceTicks, defaultTickSize, tickSizeScheme, out orderPrice, out orderDistance, canBeNegativeOrZeroPrice);
             }
             else if ( IsNaNOrAutoSuggestPriceValue( orderPrice))
@@ -961,7 +962,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				}
 				else if (valueAs == DistanceFormat.Percentage)
 				{
-					price = orderPrice*value;
+					price = orderPrice*value*0.01;
 				}
 			}
 		    return price;
