@@ -156,7 +156,7 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
 			// state clears the row's price instead.
 			if (e.IsLoggedInStandard)
 			{
-				Resume(trade);
+				Subscribe(trade);
 				return;
 			}
 			
@@ -265,6 +265,7 @@ namespace Dalneza.FrontEnd.ClientStation.PriceManager
 				// A failed subscribe resets the id to -1, so the next attempt is given a new id.
 				if (! Subscribe(item))
 				{
+					Unsubscribe(item.SubscriptionId);
 					item.SubscriptionId = -1;
 				}
 			}
