@@ -36,12 +36,25 @@ namespace Dalneza.FrontEnd.ClientStation
 
         /// <summary>
         /// Static, so one failure marks the whole workspace load; it is never reset here.
+        /// Setting it back to NoError also clears the collected errors.
         /// </summary>
-        public static ErrorLevel SerializationState { get; set; }
+        private static ErrorLevel s_serializationState;
+        public static ErrorLevel SerializationState
+        {
+            get { return s_serializationState; }
+            set
+            {
+                if (value == ErrorLevel.NoError)
+                {
+                    s_errorList.Clear();
+                }
+                s_serializationState = value;
+            }
+        }
 
         /// <summary>
-        /// Shared across all handlers and never cleared here, so errors from every load accumulate
-        /// until the process ends.
+        /// Shared across all handlers; cleared when SerializationState is reset to NoError, so
+        /// each load reports only its own errors.
         /// </summary>
         private static readonly List<string> s_errorList = new List<string>();
 
