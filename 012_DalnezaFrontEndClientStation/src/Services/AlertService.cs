@@ -49,7 +49,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 					if (!_alertSubscribers.TryGetValue(ap.Key, out handlers))
 						break;
 
-					foreach(var h in handlers)
+					foreach(var h in handlers.ToArray())
 					{
 						h(sender, e);
 					}
@@ -94,9 +94,9 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 				{
 					kvp.Value.Remove(handler);
 					// When the last handler goes, the service unhooks from the provider, passing
-					// the whole requested type list on.
+					// only that type on.
 					if (kvp.Value.Count == 0)
-						_alertProviders[kvp.Key].RemoveAlertHandler(types, provider_AlertsChanged);
+						_alertProviders[kvp.Key].RemoveAlertHandler(new List<AlertType> { kvp.Key }, provider_AlertsChanged);
 				}
 			}
 		}
