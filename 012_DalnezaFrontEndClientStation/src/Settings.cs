@@ -2056,11 +2056,11 @@ namespace Dalneza.FrontEnd.ClientStation
             // search name in dictinary keys
             Dictionary<string, T>.KeyCollection keys = dictinary.Keys;
             string foundKey = "";
-            // Keys are matched by prefix, so the first hit depends on dictionary enumeration
-            // order.
+            // Keys are matched by the name alone or the name followed by ';', so the first hit
+            // depends on dictionary enumeration order.
             foreach (string key in keys)
             {
-                if (key.StartsWith(name))
+                if (key == name || key.StartsWith(name + ";"))
                 {
                     foundKey = key;
                     break;
@@ -2138,7 +2138,7 @@ namespace Dalneza.FrontEnd.ClientStation
             string foundKey = "";
             foreach (string key in keys)
             {
-                if (key.StartsWith(name))
+                if (key == name || key.StartsWith(name + ";"))
                 {
                     foundKey = key;
                     break;
