@@ -55,7 +55,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
     protected virtual void btnHelp_Click(object sender, EventArgs e)
     {
-      DoLaunchHelp();
+      if (ClientStation.Shell != null)
+        DoLaunchHelp();
     }
 
     protected virtual void DoLaunchHelp()
