@@ -248,7 +248,14 @@ namespace Dalneza.FrontEnd.ClientStation
 			// preferred Windows zone first in each mapping.
 			foreach (var windowsTimeZoneId in timeZoneMapping.WindowsNames)
 			{
-				timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(windowsTimeZoneId);
+				try
+				{
+					timeZoneInfo = TimeZoneInfo.FindSystemTimeZoneById(windowsTimeZoneId);
+				}
+				catch (TimeZoneNotFoundException)
+				{
+					continue;
+				}
 				if (timeZoneInfo != null)
 				{
 					break;
