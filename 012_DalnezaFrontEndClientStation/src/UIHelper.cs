@@ -145,8 +145,8 @@ namespace Dalneza.FrontEnd.ClientStation
                 comboBox.DropDownWidth = maxWidth;
                 if (comboBox.Items.Count > 0)
                 {
-                    // Here the visible row count becomes the full item count, with no upper limit.
-                    comboBox.MaxDropDownItems = comboBox.Items.Count;
+                    // Here the visible row count becomes the full item count, up to the limit of 100.
+                    comboBox.MaxDropDownItems = Math.Min(comboBox.Items.Count, 100);
                 }
             }
         }
