@@ -375,7 +375,11 @@ namespace Dalneza.FrontEnd.ClientStation
                     {
                         if (bitmapStream != null)
                         {
-                            return Image.FromStream(bitmapStream);
+                            // the image keeps reading from its source stream, so hand it an in-memory copy that stays open
+                            MemoryStream imageStream = new MemoryStream();
+                            bitmapStream.CopyTo(imageStream);
+                            imageStream.Position = 0;
+                            return Image.FromStream(imageStream);
                         }
                     }
                 }
