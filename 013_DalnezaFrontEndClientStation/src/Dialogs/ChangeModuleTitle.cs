@@ -71,7 +71,11 @@ public class ChangeModuleTitle : Form {
         SelectNextControl(_lblTitle, true, true, true, true);
 
         // Reads the field, not the property, so the editor gets exactly what MultilingualTitle was
-        // given.
+        // given; when nothing was given, one is made from Title.
+        if (_multilingualTitle == null) {
+            _multilingualTitle = new MultiLanguageString();
+            _multilingualTitle.Text = _title;
+        }
         multiLanguageTextBoxTitle.MultiLanguageString = _multilingualTitle;
         UIHelper.SetMultiLanguageStringControl(multiLanguageTextBoxTitle, _multilingualTitle, (IEnumerable<string>)null, ClientStation.Shell.EditMode);
 
