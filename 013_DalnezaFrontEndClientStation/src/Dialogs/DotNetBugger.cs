@@ -231,7 +231,16 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
                         break;
 
                     case DotNetDownloadResult.Failed:
-                        UserMessageBox.Show (this, Strings.DotNetDownloadFailed, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    default:
+                        if (result == DotNetDownloadResult.Failed)
+                        {
+                            UserMessageBox.Show (this, Strings.DotNetDownloadFailed, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+
+                        SetTexts();
+
+                        _btnDownload.Visible = _dotNetBuggerLogic.SystemSupportsUserAccountControl() || _dotNetBuggerLogic.IsAdministator();
+                        _linkLabelDownload.Visible = true;
                         break;
                 }        
             }
