@@ -178,7 +178,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
 				SaveSettings();
 				// The just-saved dictionary becomes the new restore point, so a later Cancel only
 				// undoes changes made after this Apply.
-				_originalActions = ((Shell)_shell).KeyHandler.Actions;
+				_originalActions = ((Shell)_shell).KeyHandler.Actions.DeepCopy();
 
 				if (currentAction != null)
 					keybindingConfigurator.SelectedAction = currentAction;
