@@ -64,8 +64,8 @@ public class ProtocolSettingsForm : Form {
     public ProxyInfo ProxyInfo {
         get { return _proxyInfo; }
         set {
-            _proxyInfo = value;
-            // A null value is stored but leaves the text boxes as they are.
+            _proxyInfo = value ?? new ProxyInfo();
+            // A null value is replaced by an empty instance and leaves the text boxes as they are.
             if (value != null) {
                 tbProxyHost.Text = _proxyInfo.Host;
                 // Port 0 is shown as an empty box.
