@@ -8,8 +8,8 @@ using Dalneza.Mits2.Communication.Clients;
 namespace Dalneza.FrontEnd.ClientStation.Keybindings
 {
     /// <summary>
-    /// Holds the user's keyboard shortcuts for the settings store and reloads the trading key
-    /// settings whenever they are read.
+    /// Holds the user's keyboard shortcuts for the settings store and loads the trading key
+    /// settings on first read and whenever the settings are read.
     /// </summary>
     internal class KeybindingSettingsService : IKeybindingSettingsProvider, IClientStationService, IDisposable, ISettingsStoreConsumer
     {
@@ -34,17 +34,20 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
 
         public ISerializableKeyActionDictionary TradingBindings
         {
-            // Every read reloads the trading key stream, so a load failure can show an error
-            // message on each access.
+            // The first read loads the trading key stream if ReadXml has not already done so.
             get
             {
-                ReadTradingSettings();
+                if (!_tradingSettingsLoaded)
+                {
+                    ReadTradingSettings();
+                }
                 return _tradingBindings;
             }
             // Unlike Bindings, this setter leaves HasChanges alone, because WriteXml only saves
             // the user bindings.
             set
             {
+                _tradingSettingsLoaded = true;
                 _tradingBindings = value;
                 OnBindingsChanged();
             }
@@ -52,6 +55,7 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
 
         private ISerializableKeyActionDictionary _bindings;
         private ISerializableKeyActionDictionary _tradingBindings;
+        private bool _tradingSettingsLoaded;
         private ISettingsStore _settingsStoreService;
 
         public event EventHandler BindingsChanged;
@@ -118,6 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
         /// </summary>
         private void ReadTradingSettings()
         {
+            _tradingSettingsLoaded = true;
             try
             {
                 ISerializableKeyActionDictionary newBindings = CreateSerializableDictionary();
