@@ -83,6 +83,11 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         /// </summary>
         protected override void Dispose(bool disposing)
         {        
+            if (!disposing)
+            {
+                return;
+            }
+
             if (MenuItem != null)
             {
                 MenuItem.PropertyChanged -= MenuItemPropertyChanged;
