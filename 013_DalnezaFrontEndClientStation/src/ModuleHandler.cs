@@ -1031,7 +1031,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             // IndexOf finds the first slash, so a trailing slash is removed only when it is the
             // only one: "a.com/" loses it, "a.com/x/" keeps it.
-            if (url.IndexOf("/", StringComparison.Ordinal) == url.Length - 1)
+            if (url.Length > 0 && url.IndexOf("/", StringComparison.Ordinal) == url.Length - 1)
             {
                 url = url.Substring(0, url.Length - 1);
             }
@@ -1049,7 +1049,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     if (url2.IndexOf("https://", StringComparison.Ordinal) == 0) url2 = url2.Substring(8);
                     if (url2.IndexOf("http://", StringComparison.Ordinal) == 0) url2 = url2.Substring(7);
                     if (url2.IndexOf("//", StringComparison.Ordinal) == 0) url2 = url2.Substring(2);
-                    if (url2.IndexOf("/", StringComparison.Ordinal) == url2.Length - 1) url2 = url2.Substring(0, url2.Length - 1);
+                    if (url2.Length > 0 && url2.IndexOf("/", StringComparison.Ordinal) == url2.Length - 1) url2 = url2.Substring(0, url2.Length - 1);
 
                     // Using >= lets a later module of equal prefix length replace an earlier one.
                     // A module with an empty address matches everything with length 0.
