@@ -88,6 +88,7 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
 			instrumentTable.Columns.Add("OptionRootId", typeof(int));
 			instrumentTable.Columns.Add("InstrumentType", typeof(int));
 			AddAmountColumns(instrumentTable);
+			AddPriceDistanceColumns(instrumentTable);
 
 			var baseCurrencyTable = new DataTable(BaseCurrencyTable);
 			baseCurrencyTable.Columns.Add("InstrumentType", typeof(int));
