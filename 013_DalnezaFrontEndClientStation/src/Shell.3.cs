@@ -331,9 +331,9 @@ namespace Dalneza.FrontEnd.ClientStation
             for (int cModule = 0; cModule < _moduleSocketShellList.Count; cModule++)
             {
                 ModuleSocket socket = _moduleSocketShellList[cModule];
-                // Shell-list modules match by module name only; this assumes every socket in the
-                // list has a non-null PlugIn.
-                if (socket.PlugIn.ModuleItem.ModuleName == moduleItem.ModuleName)
+                // Shell-list modules match by module name only; a socket whose PlugIn failed to
+                // load is skipped.
+                if (socket.PlugIn != null && socket.PlugIn.ModuleItem.ModuleName == moduleItem.ModuleName)
                 {
                     return socket.PlugIn;
                 }
@@ -1082,6 +1082,8 @@ namespace Dalneza.FrontEnd.ClientStation
             // during construction or Initialize are captured; it is detached again after the
             // dialog returns.
             Notification += ClientResponseModalDialogShellNotification;
+            try
+            {
 
             Form dialogForm = new Form();
 
@@ -1212,12 +1214,16 @@ namespace Dalneza.FrontEnd.ClientStation
                 }
             }
 
-            // Cleanup runs in the reverse order of setup so the next modal call is allowed again;
-            // it is not in a finally block, so an exception above leaves the guard set.
-            Notification -= ClientResponseModalDialogShellNotification;
-            _modalModuleWebError = null;
-            _modalModuleItem = null;
             return retValue;
+            }
+            finally
+            {
+                // Cleanup runs in the reverse order of setup so the next modal call is allowed again;
+                // it is in a finally block, so an exception above does not leave the guard set.
+                Notification -= ClientResponseModalDialogShellNotification;
+                _modalModuleWebError = null;
+                _modalModuleItem = null;
+            }
         }
 
         private void ClientResponseModalDialogShellNotification(object sender, NotifyEventArgs e)
