@@ -122,7 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // records that a notification is waiting to be shown later.
                 if (show)
                 {
-                    if (MainWindow.WindowState == FormWindowState.Minimized)
+                    if (MainWindow == null || MainWindow.WindowState == FormWindowState.Minimized)
                     {
                         _notificationArrivedWhileMinimized = true;
                     }
