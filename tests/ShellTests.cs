@@ -182,6 +182,37 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>Middle-clicking the header of a view tab that is not selected closes that view, not the selected one.</summary>
+        [Fact]
+        public void MiddleClickingAViewTabThatIsNotSelectedClosesThatView()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    shell.Show();
+                    var ws = new WorkSpace();
+                    shell.CurrentWorkspace = ws;
+                    ws.AddView();
+                    var second = ws.ViewList[1];
+                    Assert.Same(second, ws.SelectedView);
+
+                    // The first header starts at the strip's left edge; the close the click defers is run here.
+                    typeof(Shell).GetMethod("tabViews_MouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(shell, new object[] { shell.TabViews, new MouseEventArgs(MouseButtons.Middle, 1, 5, 5, 0) });
+                    typeof(Shell).GetMethod("OnViewDelete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(shell, null);
+
+                    Assert.Equal(new[] { second }, ws.ViewList.ToArray());
+                    ws.Clear();
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
         public class Row
         {
             public string Name { get; set; }

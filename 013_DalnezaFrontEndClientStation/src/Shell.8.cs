@@ -357,6 +357,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				TabPageAdv pageHit = tabViews.GetTabPageAdvByPoint(pt);
 				if (pageHit != null)
 				{
+					tabViews.SelectedTab = pageHit;
 					pageHit.Closing -= new TabPageAdvClosingEventHandler(tabPage_Closing);
 					this.BeginInvoke(new MethodInvoker(OnViewDelete));
 				}
