@@ -237,11 +237,13 @@ namespace Dalneza.FrontEnd.ClientStation
             _keyHandler = new KeyHandler(this);
             _keyHandler.KeybindingsUpdated += KeyHandler_KeybindingsUpdated;
 
-            // The settings object is dereferenced here and in the constructor, so the
-            // parameterless constructor, which passes null, fails unless the settings are supplied
-            // some other way.
-            _settings.PropertyChanged += settings_PropertyChanged;
-            UpdateDateTimeDisplaySettings();
+            // The settings object is dereferenced here only when present, since the
+            // parameterless constructor passes null.
+            if (_settings != null)
+            {
+                _settings.PropertyChanged += settings_PropertyChanged;
+                UpdateDateTimeDisplaySettings();
+            }
 
             // The date rollover time is set once during construction; _nextDateRollover holds the
             // next point in time at which it applies.
