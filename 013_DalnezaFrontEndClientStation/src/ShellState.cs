@@ -110,6 +110,8 @@ namespace Dalneza.FrontEnd.ClientStation
             NoMainWindow = false;
             ForceQuit = false;
             RestartAutomatically = false;
+            AuthenticationTokenReceived = false;
+            ActiveAuthenticationServiceUrl = null;
             TradingDisabledHandled = false;
             ShowingKeyGenDialogs = false;
             // Reset also clears TradingDisabledHandled and ShowingKeyGenDialogs again, so clearing
