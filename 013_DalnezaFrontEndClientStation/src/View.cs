@@ -1030,7 +1030,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
 			if (tabDocument.TabPages != null)
 			{
-				foreach (TabPageAdv doc in tabDocument.TabPages)
+				foreach (TabPageAdv doc in tabDocument.TabPages.Cast<TabPageAdv>().ToList())
 				{
 					DeleteDocument(GetModuleSocketOnTab(doc));
 				}
@@ -2985,7 +2985,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     var socket = GetModuleSocketOnTab(tabPage);
                     if (socket != null && socket.ModuleItem.CheckOA(ObjectAttributes.LocalShellCommand))
                     {
-                        BeginInvoke(new MethodInvoker(DeleteDocumentOnSelectedTab));    // defer close until we get out of the event handlers
+                        BeginInvoke(new MethodInvoker(() => { DeleteDocument(socket); RaiseViewHasChanged(socket); Debug_ShowPanelInfo(); }));    // defer close until we get out of the event handlers
                     }
                 }
 			}
