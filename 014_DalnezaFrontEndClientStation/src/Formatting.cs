@@ -559,9 +559,9 @@ namespace Dalneza.FrontEnd.ClientStation
             // The clock style is found by formatting the current time and looking for an AM or PM
             // marker. Cultures with other day-period markers fall to the 24-hour pattern.
             if (converted.Contains("PM") || converted.Contains("AM"))
-                return DateFormatString + " hh:mm tt";
+                return DateFormatString + " hh:mm:ss tt";
             else
-                return DateFormatString + " HH:mm";
+                return DateFormatString + " HH:mm:ss";
         }
 
         public static string FormatPercent(double value)
