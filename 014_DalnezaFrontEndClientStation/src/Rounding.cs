@@ -135,13 +135,23 @@ namespace Dalneza.FrontEnd.ClientStation
 				return value;
 			}
 
-			value /= tickSize;
+			value = SnapToWhole(value / tickSize);
 			// Any rounding type other than Up rounds down, toward negative infinity. Example:
 			// 18.203 with a tick of 0.005 rounds down to 18.2.
 			value = (roundingType == RoundingType.Up ? Math.Ceiling(value) : Math.Floor(value)) * tickSize;
 
 			int decimals = MathHelper.NumberOfDecmalPlaces(tickSize);
 			return RoundToDecimals(value, decimals);
+		}
+
+		/// <summary>
+		/// Returns the nearest whole number if <paramref name="value"/> lies within <see cref="RoundingUlps"/> of it, else the value itself.
+		/// </summary>
+		private static double SnapToWhole(double value)
+		{
+			double nearest = Math.Round(value);
+			long diff = BitConverter.DoubleToInt64Bits(value) - BitConverter.DoubleToInt64Bits(nearest);
+			return Math.Abs(diff) <= RoundingUlps ? nearest : value;
 		}
 	}
 }
