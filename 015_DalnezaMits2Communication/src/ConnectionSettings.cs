@@ -128,6 +128,7 @@ namespace Dalneza.Mits2.Communication
 			// gives HttpProxy its own instance.
 			HttpProxy = source.HttpProxy != null ? new ProxyInfo(source.HttpProxy) : new ProxyInfo();
 			HttpProxyDetectionMethod = source.HttpProxyDetectionMethod;
+			CloseApplicationOnLoginFailed = source.CloseApplicationOnLoginFailed;
 		}
 	}
 }
