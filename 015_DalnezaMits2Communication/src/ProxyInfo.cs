@@ -138,9 +138,9 @@ namespace Dalneza.Mits2.Communication
 		public override int GetHashCode()
 		{
 			// A null field contributes 0; the four values are combined with XOR.
-			int hostHash = Host != null ? Host.GetHashCode() : 0;
-			int userNameHash = UserName != null ? UserName.GetHashCode() : 0;
-			int pwHash = Password != null ? Password.GetHashCode() : 0;
+			int hostHash = Host != null ? StringComparer.InvariantCultureIgnoreCase.GetHashCode(Host) : 0;
+			int userNameHash = UserName != null ? StringComparer.InvariantCultureIgnoreCase.GetHashCode(UserName) : 0;
+			int pwHash = Password != null ? StringComparer.InvariantCultureIgnoreCase.GetHashCode(Password) : 0;
 			return Port ^ hostHash ^ userNameHash ^ pwHash;
 		}
 
