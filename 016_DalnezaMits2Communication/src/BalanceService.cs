@@ -231,6 +231,7 @@ namespace Dalneza.Mits2.Communication
 			catch(System.Net.ProtocolViolationException ex)
 			{
 				LogError("BalanceInformation.TreatMessage() - error processing incoming message.", ex);
+				_callback = null;
 			}
 			catch(System.Exception ex)
 			{
