@@ -346,6 +346,7 @@ namespace Dalneza.Mits2.Communication
         private bool InternalSend(byte[] buffer, Action callback, bool skipIncrement)
         {
             bool ret = false;
+            bool counted = skipIncrement;
             try
             {
                 // Prepare HTTP/POST request
@@ -393,6 +394,7 @@ namespace Dalneza.Mits2.Communication
                 if (!skipIncrement)
                 {
                     Interlocked.Increment(ref _pendingHttpRequests);
+                    counted = true;
                 }
 
                 if (buffer != null && buffer.Length > 0)
@@ -424,8 +426,9 @@ namespace Dalneza.Mits2.Communication
             catch (Exception ex)
             {
                 // Non-critical failures are reported as connection errors and give false. The
-                // pending count is not given back here.
+                // pending count taken for this request is given back here.
                 if (IsCriticalException(ex)) { throw; }
+                if (counted) { ReleasePendingRequest(); }
 
                 int errorCode = GetErrorCode(ex);
                 string errorText = ex.Message;
@@ -469,6 +472,7 @@ namespace Dalneza.Mits2.Communication
                 // stay queued for a later poll or send.
                 if (_pendingHttpRequests >= MaxPendingHttpRequests || _waitingHttpMsgs.Count == 0)
                 {
+                    if (skipIncrement) { ReleasePendingRequest(); }
                     return true;
                 }
 
@@ -534,6 +538,10 @@ namespace Dalneza.Mits2.Communication
                         }
                     }, skipIncrement);
             }
+            else if (skipIncrement)
+            {
+                ReleasePendingRequest();
+            }
 
             return ret;
         }
@@ -545,6 +553,17 @@ namespace Dalneza.Mits2.Communication
         private bool SendGetRequest(bool skipIncrement)
         {
             return InternalSend(null, null, skipIncrement);
+        }
+
+        /// <summary>
+        /// Gives back one pending request slot, never going below zero.
+        /// </summary>
+        private void ReleasePendingRequest()
+        {
+            if (Interlocked.Decrement(ref _pendingHttpRequests) < 0)
+            {
+                Interlocked.Exchange(ref _pendingHttpRequests, 0);
+            }
         }
 
         #endregion
@@ -605,6 +624,7 @@ namespace Dalneza.Mits2.Communication
         private void OnGetRequestStreamCompleted(IAsyncResult result)
         {
             // Called when this client sends data to a server.
+            bool responsePending = false;
             try
             {
                 AsyncRequestState requestState = (AsyncRequestState)result.AsyncState;
@@ -620,6 +640,7 @@ namespace Dalneza.Mits2.Communication
 
                 // Get the response, but don't close before we read the data.
                 request.BeginGetResponse(OnGetResponseCompleted, request);
+                responsePending = true;
 
                 // Get transaction confirmation callback.
                 Action callback = requestState.Callback;
@@ -632,6 +653,7 @@ namespace Dalneza.Mits2.Communication
             catch (Exception ex)
             {
                 if (IsCriticalException(ex)) { throw; }
+                if (!responsePending) { ReleasePendingRequest(); }
 
                 int errorCode = GetErrorCode(ex);
                 string errorText = ex.Message;
@@ -647,6 +669,7 @@ namespace Dalneza.Mits2.Communication
         {
             // Called when this client receives data from a server.
             HttpWebResponse resp = null;
+            bool released = false;
             try
             {
                 HttpWebRequest req = (HttpWebRequest)result.AsyncState;
@@ -686,6 +709,7 @@ namespace Dalneza.Mits2.Communication
                 {
                     Interlocked.Exchange(ref _pendingHttpRequests, 0);
                 }
+                released = true;
 
                 // If more responses are pending, issue a new request.
                 if (pendingResponses > 0)
@@ -704,6 +728,7 @@ namespace Dalneza.Mits2.Communication
             catch (Exception ex)
             {
                 if (IsCriticalException(ex)) { throw; }
+                if (!released) { ReleasePendingRequest(); }
 
                 int errorCode = GetErrorCode(ex);
                 string errorText = ex.Message;
