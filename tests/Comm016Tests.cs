@@ -59,6 +59,32 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TradableBitmaskReadsAnIdSpreadOverThreeMessages()
+        {
+            // id 3 (no one-bit, a zero-bit, 3 bits), then 19173968 = 3 + 19173960 + 5 (eight
+            // one-bits, 32 bits): its one-bits start in the first message's byte and end in the
+            // second's, whose last four bits begin the 32 bits that the third message completes.
+            var bitmask = new TradableBitmask();
+            Assert.False(bitmask.ReceiveTradableMsg(BitmaskMessage(true, 1, Bits(0, 1, 3, 3, 15, 4))));
+            Assert.False(bitmask.ReceiveTradableMsg(BitmaskMessage(true, 1, Bits(15, 4, 0, 4))));
+            Assert.True(bitmask.ReceiveTradableMsg(BitmaskMessage(false, 1, Bits(5, 28))));
+            Assert.True(bitmask.IsTradable(3));
+            Assert.True(bitmask.IsTradable(19173968));
+        }
+
+        private static MitsMessage BitmaskMessage(bool moreData, int idCount, byte[] blob)
+        {
+            var body = new MsgStream();
+            body.WriteBoolean(moreData);
+            body.WriteInt(16);
+            body.WriteByteArray(new byte[16]);
+            body.WriteInt(idCount);
+            body.WriteInt(blob.Length);
+            body.WriteByteArray(blob);
+            return new MitsMessage(MessageTypes.msgTradableInstruments, 0, body.ToBytes());
+        }
+
+        [Fact]
         public void TradeDataRoundTrips()
         {
             var sent = new TradeData

@@ -43,13 +43,15 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 		/// <param name="bytes"></param>
 		public void AddMoreBytes(byte[] bytes)
 		{
-			int remaining = _currentBytes.Length - _nextByteIndex;
+			// Keep the partly read byte so that a mark inside it can still be reached
+			int start = (_nextBitIndex < 8 && _nextByteIndex > 0) ? _nextByteIndex - 1 : _nextByteIndex;
+			int remaining = _currentBytes.Length - start;
 			if (remaining > 0)
 			{
 				// Let's create a new array
 				byte[] newArray = new byte[remaining + bytes.Length];
 				// Let's move existing stuf
-				Array.Copy(_currentBytes, _nextByteIndex, newArray, 0, remaining);
+				Array.Copy(_currentBytes, start, newArray, 0, remaining);
 				// Let's move add new stuf
 				Array.Copy(bytes, 0, newArray, remaining, bytes.Length);
 				// Let's swap current bytes with the new array
@@ -60,9 +62,9 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 				_currentBytes = bytes;
 			}
 
-			_nextByteIndex = 0;
+			_nextByteIndex -= start;
 
-			// By default, we consider that mark is at the very beginning of the stream ( = the very 1st bit of the very 1st loaded byte)
+			// By default, we consider that mark is at the current position of the stream
 			Mark();
 		}
 
