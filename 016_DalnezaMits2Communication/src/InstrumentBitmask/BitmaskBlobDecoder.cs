@@ -39,7 +39,7 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 			_bitStream.AddMoreBytes(bytes);
 
 			// Let's retrieve a full id for a while.
-			var newId = GetNextId();
+			var newId = idCount > 0 ? GetNextId() : -1;
 
 			// As long as we found an id and didn't consider all announced ids since last reset.
 			for (int i = 0; newId >= 0 && i < idCount; i++)
@@ -47,7 +47,7 @@ namespace Dalneza.Mits2.Communication.InstrumentBitmask
 				// Let's mark it down.
 				OutputId(newId);
 				// Let's find here a next one.
-				newId = GetNextId();
+				newId = i + 1 < idCount ? GetNextId() : -1;
 			}
 		}
 
