@@ -296,16 +296,22 @@ namespace Dalneza.Mits2.Communication
                     case ExtTradeDataTypes.RawAlgorithmicStrategyData:
                         {
                             AlgorithmicData.AlgorithmicStrategyID = stream.ReadInt32();
-                            // A length of zero or less reads no items. Items is not cleared, so
-                            // reading into the same instance appends to earlier items.
+                            // A length of zero or less reads no items. Items is cleared first, so
+                            // only the items of this message remain.
+                            AlgorithmicData.Items.Clear();
                             int length = stream.ReadInt32();
-                            // Checks at least length bytes remain, then reads length items; each
-                            // item reads at least one byte only if its own reader does so.
+                            // Checks at least length bytes remain, then reads items until their
+                            // sizes add up to length bytes.
                             if (length > 0 && !stream.CanReadBytes(length))
                                 return false;
-                            for (int i = 0; i < length; i++)
+                            int readSize = 0;
+                            while (readSize < length)
                             {
-                                AlgorithmicData.Items.Add(RawAlgorithmicStrategyDataItem.ReadFromStream(stream));
+                                var item = RawAlgorithmicStrategyDataItem.ReadFromStream(stream);
+                                if (item == null)
+                                    return false;
+                                AlgorithmicData.Items.Add(item);
+                                readSize += item.Size;
                             }
                         }
                         break;
