@@ -1359,6 +1359,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             if(args.CutRequest.CurrencyPair == new CurrencyPair(InstrumentCurrencyCode, AccountBaseCurrencyCode) &&
                _tradeLogic.AccountObject.CurrencyCutProfileId != 0 &&
                args.CutRequest.CurrencyCutProfileId == _tradeLogic.AccountObject.CurrencyCutProfileId &&
+               _tradeLogic.Instrument != null &&
                string.CompareOrdinal(args.CutRequest.ContractTypeOfPosition, InstrumentData.GetContractType(_tradeLogic.Instrument.Type)) == 0 &&
                CurrentExchangeRateInstrumentToAccountCutPercent != args.CutPercentage / 100.0) {
                 CurrentExchangeRateInstrumentToAccountCutPercent = args.CutPercentage / 100.0;

@@ -1445,7 +1445,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // instrument-to-account pair, the account's non-zero cut profile and the instrument's
             // contract type. The percent is scaled to a fraction, so 150 becomes 1.5 and 0.25
             // becomes 0.0025. The view refreshes only when the stored fraction actually changes.
-            if (args.CutRequest.CurrencyPair == new CurrencyPair(InstrumentCurrencyCode, AccountBaseCurrencyCode) && _tradeLogic.AccountObject.CurrencyCutProfileId != 0 && args.CutRequest.CurrencyCutProfileId == _tradeLogic.AccountObject.CurrencyCutProfileId && String.CompareOrdinal(args.CutRequest.ContractTypeOfPosition, InstrumentData.GetContractType(_tradeLogic.Instrument.Type)) == 0 && CurrentExchangeRateInstrumentToAccountCutPercent != args.CutPercentage / 100.0)
+            if (args.CutRequest.CurrencyPair == new CurrencyPair(InstrumentCurrencyCode, AccountBaseCurrencyCode) && _tradeLogic.AccountObject.CurrencyCutProfileId != 0 && args.CutRequest.CurrencyCutProfileId == _tradeLogic.AccountObject.CurrencyCutProfileId && _tradeLogic.Instrument != null && String.CompareOrdinal(args.CutRequest.ContractTypeOfPosition, InstrumentData.GetContractType(_tradeLogic.Instrument.Type)) == 0 && CurrentExchangeRateInstrumentToAccountCutPercent != args.CutPercentage / 100.0)
             {
                 CurrentExchangeRateInstrumentToAccountCutPercent = args.CutPercentage / 100.0;
                 UpdateUIData();
