@@ -183,6 +183,21 @@ namespace Dalneza.Tests
             });
         }
 
+        /// <summary>An exercise window opened on a position alone (no account) keeps that position when the positions list updates.</summary>
+        [Fact]
+        public void ExerciseWindowOnAPositionAloneKeepsItWhenThePositionsUpdate()
+        {
+            PositionInfo position = BuyCall();
+            var exercise = host.Open("Trade.ContractOptions.Exercise", typeof(ContractOptionsChain).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.ContractOptionsExercisePosition"), new ModuleParameters { PositionId = position.PositionId });
+            var logic = (ContractOptionsExerciseLogic)TradeModuleHost.Field(exercise, "_exerciseLogic");
+            Func<bool> valid = () => host.Run(() => ((IExercisePositionData)TradeModuleHost.Field(exercise, "_positionData")).IsValid);
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanValidate), "the position");
+            BuyCall();
+            double calls = NetCalls();
+            TradeModuleHost.WaitFor(() => !valid() || host.Run(() => logic.NetPosition?.Long == calls), "the positions update");
+            Assert.True(valid());
+        }
+
         /// <summary>The close window shows and sells the position's amount at the bid; its price control paints (its layout leaves the price button room).</summary>
         [Fact]
         public void CloseWindowSellsABoughtCall()

@@ -465,7 +465,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 CreatePositionData(
                     this.ExercisePositionModuleProperties.PositionId,
                     (this.ExercisePositionModuleProperties.AccountIsValid) ? this.ExercisePositionModuleProperties.AccountId : string.Empty,
-                    -1,
+                    (this.ExercisePositionModuleProperties.ClientIdIsValid) ? this.ExercisePositionModuleProperties.ClientId : this.ServerConnection.ClientId,
                     this.ExercisePositionModuleProperties.Instrument,
                     this.ExercisePositionModuleProperties.AllowPartialExercise);
 
