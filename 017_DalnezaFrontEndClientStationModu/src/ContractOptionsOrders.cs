@@ -457,7 +457,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         protected override void DoSetupGreeksFields()
         {
-            base.DoSetupInfoFields();
+            base.DoSetupGreeksFields();
 
             greeksDetails.AddItem("GreeksVolatilityBid", ClientStation.Strings.InformationItemGreeksVolatilityBid, false);
             greeksDetails.SetVisibility("GreeksVolatilityBid", true);
