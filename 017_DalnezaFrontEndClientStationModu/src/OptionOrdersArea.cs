@@ -164,11 +164,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void UpdateAllocationVisibility(bool forceUpdate = false)
         {
-            // Visible is written only on a real change, so no extra layout pass runs when the
-            // value is the same.
-            if (panelOrderAllocationKey.Visible != IsAllocationVisible)
+            // Visible is written only on a real change or a forced update, so no extra layout
+            // pass runs when the value is the same.
+            if (forceUpdate || panelOrderAllocationKey.Visible != IsAllocationVisible)
             {
                 panelOrderAllocationKey.Visible = IsAllocationVisible;
+                UpdateHeight();
             }
         }
 
