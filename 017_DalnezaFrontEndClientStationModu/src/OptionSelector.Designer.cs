@@ -20,6 +20,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(OptionSelector));
             this.minSizePanel = new Dalneza.FrontEnd.ClientStation.Controls.MinSizePanel();
             this.summaryPanel = new Dalneza.FrontEnd.ClientStation.Controls.SummaryPanel();
