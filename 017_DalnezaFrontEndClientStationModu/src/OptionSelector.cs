@@ -85,6 +85,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         public void IntializeViewModel(OptionSelectorViewModel viewModel, string initiallySelectedAccountId = "", int initiallySelectedClientId = -1)
         {
+            bool firstInitialization = _viewModel == null;
             if (_viewModel != null)
             {
                 _viewModel.PropertyChanged -= ViewModelPropertyChanged;
@@ -96,12 +97,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _viewModel.MruInstumentListUpdated += ViewModelMRUInstumentListUpdated;
 
             InitializeBindings();
-            // These selector subscriptions are added on every call and never removed, so repeated
-            // initialization adds duplicate handlers.
-            clientAccountSelector.AccountListUpdated += AccountSelectorAccountListUpdated;
-            clientAccountSelector.AccountSelected += AccountSelectorAccountSelected;
-            clientAccountSelector.ClientSelected += AccountSelectorClientSelected;
-            clientAccountSelector.ManualSizingRequired += clientAccountSelector_ManualSizingRequired;
+            // These selector subscriptions are added on the first call only, so repeated
+            // initialization does not add duplicate handlers.
+            if (firstInitialization)
+            {
+                clientAccountSelector.AccountListUpdated += AccountSelectorAccountListUpdated;
+                clientAccountSelector.AccountSelected += AccountSelectorAccountSelected;
+                clientAccountSelector.ClientSelected += AccountSelectorClientSelected;
+                clientAccountSelector.ManualSizingRequired += clientAccountSelector_ManualSizingRequired;
+            }
             // Initialize can raise the account events above, so they are wired before it runs.
             clientAccountSelector.Initialize(_viewModel.ClientInformation, _viewModel.InstrumentTypes,
                 initiallySelectedAccountId, initiallySelectedClientId, -3);
