@@ -86,6 +86,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void InitializeBindings()
         {
+            textBoxOrderNominalValue.DataBindings.Clear();
+            textBoxOrderCost.DataBindings.Clear();
+            panelOrderSummary.DataBindings.Clear();
+            textBoxNetPosition.DataBindings.Clear();
             textBoxOrderNominalValue.DataBindings.Add("Text", _viewModel, "NominalValue");
             textBoxOrderNominalValue.DataBindings.Add("TextAlign", _viewModel, "NominalValueAlign");
             textBoxOrderCost.DataBindings.Add("Text", _viewModel, "Cost");
