@@ -326,9 +326,12 @@ namespace Dalneza.Mits2.Communication.Clients
         /// <returns>A hash code</returns>
         public override int GetHashCode()
         {
-            // Combines every field Equals could look at. For group accounts the account id is
-            // always empty, so the hash still agrees with equality.
-            return AccountId.GetHashCode() ^ IsGroup.GetHashCode() ^ AccountGroup.GetHashCode();
+            // Uses only the fields Equals looks at: the group for group accounts and the id for
+            // plain accounts. For group accounts the account id is always empty, so the hash still
+            // agrees with equality.
+            return IsGroup
+                ? IsGroup.GetHashCode() ^ AccountGroup.GetHashCode()
+                : AccountId.GetHashCode() ^ IsGroup.GetHashCode();
         }
 
         /// <summary>
