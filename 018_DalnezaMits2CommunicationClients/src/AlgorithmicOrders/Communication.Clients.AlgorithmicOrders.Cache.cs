@@ -338,11 +338,11 @@ namespace Dalneza.Mits2.Communication.Clients.AlgorithmicOrders
             else
             {
                 // The comparison is an invariant-culture string comparison on DataType.
-                // Description is compared only when this instance has one.
+                // Description is always compared, with null treated the same as empty.
                 var result = DataType.Equals( other.DataType, StringComparison.InvariantCulture );
-                if ( result && !string.IsNullOrEmpty( Description ) )
+                if ( result )
                 {
-                    result = Description.Equals( other.Description, StringComparison.InvariantCulture );
+                    result = ( Description ?? string.Empty ).Equals( other.Description ?? string.Empty, StringComparison.InvariantCulture );
                 }
 
                 return result;
