@@ -360,7 +360,7 @@ namespace Dalneza.Mits2.Communication.Clients.AlgorithmicOrders
 
         public override int DoGetHashCode()
         {
-            return ParameterId.GetHashCode();
+            return ConditionId.GetHashCode();
         }
 
         public override bool Equals( AlgorithmicOrderParameterConditionInfo other )
