@@ -401,7 +401,7 @@ namespace Dalneza.Mits2.Communication.Clients.Internal
                         // A string is parsed by name or number, ignoring case; a string that fails
                         // to parse keeps the default.
                         var sv = val as string;
-                        if (!string.IsNullOrEmpty(sv))
+                        if (sv != null)
                         {// string value
                             T tempRes;
                             if (Enum.TryParse(sv, true, out tempRes))
