@@ -7,6 +7,7 @@ namespace Dalneza.Mits2.Communication.Clients
     /// Pairs the bid and ask sides of a market depth snapshot; TotalMarketSize sums the sizes of
     /// every level on both sides.
     /// </summary>
+    [Serializable]
     public sealed class MarketDepthInfo
     {
         private readonly MarketInfo _bidInfo;
