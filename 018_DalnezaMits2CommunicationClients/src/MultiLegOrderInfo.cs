@@ -134,8 +134,8 @@ namespace Dalneza.Mits2.Communication.Clients
 
         public OrderInfo OrderInfo
         {
-            // The combined remaining amount is passed in the filled argument.
-            get { return new OrderInfo(_legs[0], Amount, Remaining, OrderPrice, BuySell, OrderType, new OrderDuration(DurationType)); }
+            // The combined filled amount is passed in the filled argument.
+            get { return new OrderInfo(_legs[0], Amount, Filled, OrderPrice, BuySell, OrderType, new OrderDuration(DurationType)); }
         }
 
         public OrderType OrderType
@@ -241,9 +241,9 @@ namespace Dalneza.Mits2.Communication.Clients
             result = result*0x3f ^ LinkType.GetHashCode();
             result = result*0x3f ^ Amount.GetHashCode();
             result = result*0x3f ^ OrderPrice.GetHashCode();
-            // The legs are hashed as a list object, while equality compares them with
-            // AreEquivalent.
-            result = result*0x3f ^ _legs.GetHashCode();
+            // The legs are hashed by their count, which equivalent leg lists share, since equality
+            // compares them with AreEquivalent.
+            result = result*0x3f ^ _legs.Count();
             return result;
         }
 
