@@ -98,7 +98,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
     public override int GetHashCode()
     {
-      return DisplayDay ^ DisplayMonth ^ DisplayYear;
+      return ActualDate.GetHashCode();
     }
 
     #endregion
