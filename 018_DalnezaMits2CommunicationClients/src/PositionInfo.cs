@@ -683,8 +683,8 @@ namespace Dalneza.Mits2.Communication.Clients
 		}
 
 		/// <summary>
-		/// Unlike Equals, the hash always includes the market value and uses case-sensitive string
-		/// hashes, while Equals compares the ids, account and currency ignoring case.
+		/// Unlike Equals, the hash uses case-sensitive string hashes, while Equals compares the ids,
+		/// account and currency ignoring case.
 		/// </summary>
 		public override int GetHashCode()
 		{
@@ -717,7 +717,7 @@ namespace Dalneza.Mits2.Communication.Clients
 			hashcode = (hashcode * 63) ^ _positionBuildUp.GetHashCode();
 			hashcode = (hashcode * 63) ^ _correlationType.GetHashCode();
 			hashcode = (hashcode * 63) ^ _cashSettled.GetHashCode();
-			hashcode = (hashcode * 63) ^ _marketValue.GetHashCode();
+			hashcode = (hashcode * 63) ^ MarketValue.GetHashCode();
 			hashcode = (hashcode * 63) ^ _closeAccruedInterest.GetHashCode();
 			hashcode = (hashcode * 63) ^ _openAccruedInterest.GetHashCode();
 			hashcode = (hashcode * 63) ^ _bondDuration.GetHashCode();
