@@ -348,7 +348,7 @@ namespace Dalneza.Mits2.Communication.Clients
 			       ^ _typeId.GetHashCode()
 			       ^ _buySell.GetHashCode()
 			       ^ _instrument.GetHashCode()
-			       ^ _typeName.GetHashCode()
+			       ^ (_typeName ?? "").GetHashCode()
 			       ^ _entryPrice.GetHashCode()
 			       ^ _limitPrice.GetHashCode()
 			       ^ _stopPrice.GetHashCode()
@@ -356,11 +356,11 @@ namespace Dalneza.Mits2.Communication.Clients
 			       ^ _limitOrderType.GetHashCode()
 			       ^ _entryOrderType.GetHashCode()
 			       ^ _stopOrderType.GetHashCode()
-			       ^ _analysisUrl.GetHashCode()
-			       ^ _author.GetHashCode()
+			       ^ (_analysisUrl ?? "").GetHashCode()
+			       ^ (_author ?? "").GetHashCode()
 			       ^ _closedType.GetHashCode()
 			       ^ _createdTime.GetHashCode()
-			       ^ _description.GetHashCode()
+			       ^ (_description ?? "").GetHashCode()
 			       ^ _userState.GetHashCode()
 			       ^ _expiration.GetHashCode();
 				
