@@ -71,9 +71,9 @@ internal class AlgorithmicOrderStrategiesCache : ConnectionSubObject, IAlgorithm
     {
         get
         {
-            // The filtered list is built once and kept until disposal. CleanUpCache does not clear
-            // it, so after a reload this getter still returns the list built from the earlier
-            // _strategies.
+            // The filtered list is built once and kept until the loaded strategies are cleared or
+            // replaced, after which it is built again from the current _strategies.
+            this.CheckState();
             if (_filteredStrategies != null)
                 return _filteredStrategies;
 
@@ -208,6 +208,7 @@ internal class AlgorithmicOrderStrategiesCache : ConnectionSubObject, IAlgorithm
     {
         _filesReady = false;
         _strategies = null;
+        _filteredStrategies = null;
         _strategyGroups = null;
         _strategyExchanges = null;
         _stpBrokerNamesAndIds = null;
@@ -371,6 +372,7 @@ internal class AlgorithmicOrderStrategiesCache : ConnectionSubObject, IAlgorithm
         if (!errorOccured)
         {
             _strategies = newStrategies.AsReadOnly();
+            _filteredStrategies = null;
             _strategyGroups = newStrategyGroups.AsReadOnly();
             _strategyExchanges = newStrategyExchanges.AsReadOnly();
             _stpBrokerNamesAndIds = newStpBrokerNamesAndIds.AsReadOnly();
