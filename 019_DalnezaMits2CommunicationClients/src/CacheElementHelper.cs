@@ -304,12 +304,15 @@ namespace Dalneza.Mits2.Communication.Clients
     {
       int now = Environment.TickCount;
       // Handles TickCount wrapping to a negative value. Example: then = Int32.MaxValue - 10 and
-      // now = 5 gives 15.
+      // now = Int32.MinValue + 5 gives 16.
       if (now >= then)
       {
         return now - then;
       }
-      return now + (Int32.MaxValue - then);
+      int elapsed = unchecked(now - then);
+      // A negative difference means more than Int32.MaxValue ms have passed, as for the stamp 0
+      // (never) once TickCount has turned negative.
+      return elapsed >= 0 ? elapsed : Int32.MaxValue;
     }
 
     private Boolean IsUpdateRequiered(TElement e)
@@ -330,8 +333,8 @@ namespace Dalneza.Mits2.Communication.Clients
 
     public Boolean IsDataValid(TElement e, int dataValidityTimeout)
     {
-      // DataReceived of 0 or less counts as no data.
-      return e.DataReceived > 0 && TicksSince( e.DataReceived ) < dataValidityTimeout;
+      // DataReceived of 0 counts as no data.
+      return e.DataReceived != 0 && TicksSince( e.DataReceived ) < dataValidityTimeout;
     }
 
     public Boolean IsRequestSend(TElement e)

@@ -1493,7 +1493,7 @@ namespace Dalneza.Mits2.Communication.Clients
 			bool found = TryGetPositionCacheElement(calculationEntityId, out e);
 			// An element whose answer has not yet arrived (DataReceived 0) is never served from
 			// cache, even when it exists.
-			if (found == true && e != null && e.DataReceived > 0)
+			if (found == true && e != null && e.DataReceived != 0)
 			{
 				if (_positionCacheElementHelper.IsDataValid(e, (_alwaysReceiveEvents ? PositionsCacheUpdateAfter_Long : PositionsCacheUpdateAfter_Short)) == true)
 				{
@@ -1712,7 +1712,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
 			CacheElement<NettingDetailsList> e;
 			bool found = TryGetNettingDetailsCacheElement(calculationEntityId, out e);
-			if (found == true && e != null && e.DataReceived > 0)
+			if (found == true && e != null && e.DataReceived != 0)
 			{
 				if ( _nettingDetailsCacheElementHelper.IsDataValid( e, ( _alwaysReceiveEvents ? NettingDetailsCacheUpdateAfter_Long : NettingDetailsCacheUpdateAfter_Short ) ) == true )
 				{
@@ -1802,7 +1802,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
 			CacheElement<OrderInfoList> e;
 			bool found = TryGetOrderCacheElement(clientId, out e);
-			if (found == true && e != null && e.DataReceived > 0)
+			if (found == true && e != null && e.DataReceived != 0)
 			{
 				if (skipRefresh == true || _orderCacheElementHelper.IsDataValid(e, (_alwaysReceiveEvents ? OrdersCacheUpdateAfter_Long : OrdersCacheUpdateAfter_Short)) == true)
 				{
@@ -1843,7 +1843,7 @@ namespace Dalneza.Mits2.Communication.Clients
 				// no (do not have foccussed) data for a client, but top client data might do
 
 				found = TryGetOrderCacheElement(this.TopClientId, out e);
-				if (found == true && e != null && e.DataReceived > 0)
+				if (found == true && e != null && e.DataReceived != 0)
 				{
 					if (_orderCacheElementHelper.IsDataValid(e, (_alwaysReceiveEvents ? OrdersCacheUpdateAfter_Long : OrdersCacheUpdateAfter_Short)) == true)
 					{
@@ -2567,7 +2567,7 @@ namespace Dalneza.Mits2.Communication.Clients
 								if (dataModifiedCount)
 								{
 									CacheElement<NetPositionInfoList> e2;
-									if (TryGetNetPositionCacheElement(e.CalculationEntityId, out e2) && e2 != null && e2.DataReceived > 0)
+									if (TryGetNetPositionCacheElement(e.CalculationEntityId, out e2) && e2 != null && e2.DataReceived != 0)
 									{
 										// Net positions are refetched only if they are stale and
 										// no request is already pending, so a burst of position
@@ -2598,7 +2598,7 @@ namespace Dalneza.Mits2.Communication.Clients
 														this.IsTrialAmongNonTrialAccounts(account) == false)
 													{
 														string ceid = _clientInformation.GetCalculationEntityId(account, e.ClientId);
-														if (TryGetNetPositionCacheElement(ceid, out e2) && e2 != null && e2.DataReceived > 0)
+														if (TryGetNetPositionCacheElement(ceid, out e2) && e2 != null && e2.DataReceived != 0)
 														{
 															if (!_netPositionCacheElementHelper.IsDataValid(e2, (this._alwaysReceiveEvents ? NetPositionsCacheUpdateAfter_Long : NetPositionsCacheUpdateAfter_Short)) &&
 																!_netPositionCacheElementHelper.IsRequestSend(e2))
