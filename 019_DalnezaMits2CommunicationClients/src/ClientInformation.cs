@@ -2003,8 +2003,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
         /// <summary>
         /// Stores every received entity ID in the lookup maps and answers the pending callbacks.
-        /// Dictionary.Add throws on a key that is already present, so a second list for the same
-        /// client reaches TreatMessage's catch.
+        /// A second list for the same client overwrites the entries that are already present.
         /// </summary>
         private void HandleCalculationEntityIdListReceived(int clientId, IEnumerable<Tuple<string, string, byte>> records)
         {
@@ -2013,11 +2012,11 @@ namespace Dalneza.Mits2.Communication.Clients
                 var id = r.Item2;
                 var request = new CalculationEntityIdRequest((CalculationEntityIdRequestType)r.Item3, clientId, r.Item1);
 
-                _calculationEntityIds.Add(request, id);
-                _calculationEntityIdToClientId.Add(id, clientId);
+                _calculationEntityIds[request] = id;
+                _calculationEntityIdToClientId[id] = clientId;
                 if (request.RequestType == CalculationEntityIdRequestType.SpecificAccount)
                 {
-                    _calculationEntityIdToAccountId.Add(id, r.Item1);
+                    _calculationEntityIdToAccountId[id] = r.Item1;
                 }
 
                 if (request.RequestType == CalculationEntityIdRequestType.AllAccounts)
