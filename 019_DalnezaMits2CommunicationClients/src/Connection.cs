@@ -569,7 +569,6 @@ namespace Dalneza.Mits2.Communication.Clients
             _streamHandler.Clear();
 
             // clear everything in this class
-            ConnectDataUpdated = null;
             _moduleItemList = null;
             _menuItemList = null;
             _releaseNoteList = null;
