@@ -158,12 +158,14 @@ namespace Dalneza.Mits2.Communication.Clients
                 return false;
             }
 
-            // _connectAttempts is only set by InitiateConnect.
+            // _connectAttempts is reset by InitiateConnect and on login, and counts each scheduled retry.
             if (_connectAttempts >= MaxConnectAttempts && MaxConnectAttempts != 0)
             {
                 OnAutomaticReconnectFailed(ConnectionManagerErrors.ReconnectAttemptsUsedUp, "MaxConnectionAttempts reached");
                 return false;
             }
+
+            _connectAttempts++;
 
             State = ConnectionManagerState.WatingToReconnect;
             _reconnectTimer.Interval = ReconnectWaitTime * 1000;
@@ -225,6 +227,7 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             if (e.IsLoggedIn)
             {
+                _connectAttempts = 1;
                 State = ConnectionManagerState.Idle;
             }
         }
