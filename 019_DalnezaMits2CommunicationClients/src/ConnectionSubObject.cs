@@ -108,15 +108,16 @@ namespace Dalneza.Mits2.Communication.Clients
 
         /// <summary>
         /// Milliseconds since an earlier Environment.TickCount value. When TickCount has wrapped
-        /// past Int32.MaxValue to negative, the difference is approximated. For example, then =
-        /// MaxValue - 10 and now = -5 gives -5 + 10 = 5.
+        /// past Int32.MaxValue to Int32.MinValue, unchecked subtraction still gives the elapsed time.
+        /// For example, then = MaxValue - 10 and now = MinValue + 4 gives 15.
         /// </summary>
         protected static int TicksSince(int then)
         {
             int now = Environment.TickCount;
-            return now >= then
-                       ? now - then
-                       : now + (Int32.MaxValue - then);
+            int elapsed = unchecked(now - then);
+            // A negative difference means more than Int32.MaxValue ms have passed, as for the stamp 0
+            // (never) once TickCount has turned negative.
+            return elapsed >= 0 ? elapsed : Int32.MaxValue;
         }
 
         #endregion Operations
