@@ -17,7 +17,7 @@ namespace Dalneza.Mits2.Communication.Clients.ExchangeRates
         private readonly List<TradeFeedField> _defaultFields = new List<TradeFeedField>
         {
             TradeFeedField.XRateSymbol_1,
-            TradeFeedField.XRateSymbol_1,
+            TradeFeedField.XRateSymbol_2,
             TradeFeedField.Mid,
             TradeFeedField.BankSpread
         };

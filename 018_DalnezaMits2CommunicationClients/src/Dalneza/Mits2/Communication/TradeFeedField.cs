@@ -303,6 +303,7 @@ namespace Dalneza.Mits2.Communication
         MarginRate = 1051,
         TimeToExpiry = 1052,
         XRateSymbol_1 = 1053,
+        XRateSymbol_2 = 1055,
         BankSpread = 1054,
         TradeDataBase = AllFieldsForTrade,
         TradeDataFlags = 32790, // 0x00008016
