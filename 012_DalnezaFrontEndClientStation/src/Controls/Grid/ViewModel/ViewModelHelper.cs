@@ -86,99 +86,75 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel
                 for (int i = 0; i < groupDescriptions.Count; i++)
                 {
                     // If this groupDescription is not sorting, don't compare - we only differentiate
-                    // by sorting groups
-                    if (groupDescriptions[i].SortOrder != System.Windows.Forms.SortOrder.None)
+                    // by sorting groups. The walk still goes down into an equal group, so the next
+                    // level is matched at its own level.
+                    bool sorting = groupDescriptions[i].SortOrder != System.Windows.Forms.SortOrder.None;
+
+                    // candidateItemGIVs is indexed by grouping level, so it needs one value for
+                    // each group description.
+                    IComparable candidateGroupValue = candidateItemGIVs[i].Value as IComparable;
+
+                    bool foundGroup = false;
+                    for (int x = 0; x < itemList.Count; x++)
                     {
-
-                        // candidateItemGIVs is indexed by grouping level, so it needs at least one
-                        // value for each group description up to the last sorting one.
-                        IComparable candidateGroupValue = candidateItemGIVs[i].Value as IComparable;
-
-                        bool foundGroup = false;
-                        for (int x = 0; x < itemList.Count; x++)
+                        if (itemList[x] is IGridGroupItem && itemList[x].Visible)
                         {
-                            if (itemList[x] is IGridGroupItem && itemList[x].Visible)
+                            IGridGroupItem groupItem = (IGridGroupItem)itemList[x];
+
+                            IComparable thisGroupValue = groupItem.GroupInstanceValue.Value as IComparable;
+
+                            // An unsorted level only looks for the equal group.
+                            if (!sorting && !groupItem.GroupInstanceValue.Equals(candidateItemGIVs[i]))
                             {
-                                IGridGroupItem groupItem = (IGridGroupItem)itemList[x];
+                                continue;
+                            }
 
-                                IComparable thisGroupValue = groupItem.GroupInstanceValue.Value as IComparable;
+                            // Nulls sort after non-null values. For example, candidate null
+                            // against "B" gives 1, so the walk moves past "B". A descending
+                            // level reverses the result, nulls included, as the group sort does.
+                            int sort = !sorting || ReferenceEquals(candidateGroupValue, thisGroupValue) ? 0
+                                : candidateGroupValue == null ? 1
+                                : thisGroupValue == null ? -1
+                                : candidateGroupValue.CompareTo(thisGroupValue);
+                            if (groupDescriptions[i].SortOrder == System.Windows.Forms.SortOrder.Descending)
+                                sort = -sort;
 
-                                // Nulls sort after non-null values. For example, candidate null
-                                // against "B" gives 1, so the walk moves past "B". A descending
-                                // level reverses the result, nulls included, as the group sort does.
-                                int sort = ReferenceEquals(candidateGroupValue, thisGroupValue) ? 0
-                                    : candidateGroupValue == null ? 1
-                                    : thisGroupValue == null ? -1
-                                    : candidateGroupValue.CompareTo(thisGroupValue);
-                                if (groupDescriptions[i].SortOrder == System.Windows.Forms.SortOrder.Descending)
-                                    sort = -sort;
-
-                                if (sort < 0)
+                            if (sort < 0)
+                            {
+                                // The new group sorts before this one, so it goes just before
+                                // this group's header.
+                                insertPoint = groupItem.DisplayListIndex - 1;
+                                break;
+                            }
+                            else if (sort == 0)
+                            {
+                                // An equal group already exists at this level. The insert
+                                // point moves to just before the next visible sibling, and the
+                                // walk goes down into this group's children for the next
+                                // level.
+                                if (x < itemList.Count - 1)
                                 {
-                                    // The new group sorts before this one, so it goes just before
-                                    // this group's header.
-                                    insertPoint = groupItem.DisplayListIndex - 1;
-                                    break;
-                                }
-                                else if (sort == 0)
-                                {
-                                    // An equal group already exists at this level. The insert
-                                    // point moves to just before the next visible sibling, and the
-                                    // walk goes down into this group's children for the next
-                                    // level.
-                                    if (x < itemList.Count - 1)
+                                    for (int j = x + 1; j < itemList.Count; j++)
                                     {
-                                        for (int j = x + 1; j < itemList.Count; j++)
+                                        if (itemList[j].Visible)
                                         {
-                                            if (itemList[j].Visible)
-                                            {
-                                                insertPoint = itemList[j].DisplayListIndex - 1;
-                                                break;
-                                            }
+                                            insertPoint = itemList[j].DisplayListIndex - 1;
+                                            break;
                                         }
                                     }
-                                    itemList = groupItem.ChildItems;
-                                    foundGroup = true;
-                                    break;
                                 }
-                            }
-                        }
-
-                        // No equal group exists at this level, so the lower levels cannot be
-                        // matched. The insert point found so far is kept.
-                        if (!foundGroup)
-                        {
-                            break;
-                        }
-                    }
-                    else
-                    {
-                        // An unsorted level does not order the groups, but the walk still goes
-                        // down into the equal group so the next level is matched at its own level.
-                        int levelIndex = -1;
-                        for (int x = 0; x < itemList.Count && levelIndex < 0; x++)
-                        {
-                            if (itemList[x] is IGridGroupItem && itemList[x].Visible
-                                && ((IGridGroupItem)itemList[x]).GroupInstanceValue.Equals(candidateItemGIVs[i]))
-                            {
-                                levelIndex = x;
-                            }
-                        }
-
-                        if (levelIndex < 0)
-                        {
-                            break;
-                        }
-
-                        for (int j = levelIndex + 1; j < itemList.Count; j++)
-                        {
-                            if (itemList[j].Visible)
-                            {
-                                insertPoint = itemList[j].DisplayListIndex - 1;
+                                itemList = groupItem.ChildItems;
+                                foundGroup = true;
                                 break;
                             }
                         }
-                        itemList = ((IGridGroupItem)itemList[levelIndex]).ChildItems;
+                    }
+
+                    // No equal group exists at this level, so the lower levels cannot be
+                    // matched. The insert point found so far is kept.
+                    if (!foundGroup)
+                    {
+                        break;
                     }
                 }
             }
