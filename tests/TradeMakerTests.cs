@@ -154,13 +154,20 @@ namespace Dalneza.Tests
             });
         }
 
-        [Fact]
-        public void TheSettingsDialogSavesTheUsersTradeMakerEmailSettingsWithTheService()
+        /// <summary>A ManagementService address on a free port of this machine.</summary>
+        private static string FreeServiceUrl()
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ManagementService.asmx";
             free.Stop();
+            return url;
+        }
+
+        [Fact]
+        public void TheSettingsDialogSavesTheUsersTradeMakerEmailSettingsWithTheService()
+        {
+            string url = FreeServiceUrl();
             new SoapEndpoint(new AlertStore(null)).Start(url);
             using (var service = new ManagementServiceWrapper(null))
             {
@@ -193,10 +200,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AReadOfTheUsersSettingsWhileTheServiceIsOfflineCompletesWithTheError()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ManagementService.asmx";
-            free.Stop();
+            string url = FreeServiceUrl();
             // The wrappers share one static service; the one the other tests use is put back afterwards.
             FieldInfo shared = typeof(ManagementServiceWrapper).GetField("s_managementService", BindingFlags.NonPublic | BindingFlags.Static);
             object previous = shared.GetValue(null);
