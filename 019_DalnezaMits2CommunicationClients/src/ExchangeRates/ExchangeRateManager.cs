@@ -266,10 +266,9 @@ namespace Dalneza.Mits2.Communication.Clients.ExchangeRates
             ExchangeRateSubscriptionData sd;
             Dictionary<EventHandler<ExchangeRateUpdateEventArgs>, bool> d;
 
-            // Returns false if the pair has no feed, which includes a pair whose handlers are all
+            // Returns false if the handler is not registered for the pair, whether active or
             // suspended.
-            if (_feedSubscriptions.TryGetValue(currencyPair, out sd)
-                && _handlers.TryGetValue(currencyPair, out d))
+            if (_handlers.TryGetValue(currencyPair, out d))
             {
                 bool unsubscribedItem = d.Remove(handler);
 
@@ -278,10 +277,13 @@ namespace Dalneza.Mits2.Communication.Clients.ExchangeRates
                 if (d.Count == 0)
                 {
                     _handlers.Remove(currencyPair);
-                    sd.Feed.ExchangeRateFeedUpdate -= Feed_ExchangeRateUpdate;
-                    sd.Feed.InvalidInstrument -= Feed_InvalidInstrument;
-                    sd.Feed.Dispose();
-                    _feedSubscriptions.Remove(currencyPair);
+                    if (_feedSubscriptions.TryGetValue(currencyPair, out sd))
+                    {
+                        sd.Feed.ExchangeRateFeedUpdate -= Feed_ExchangeRateUpdate;
+                        sd.Feed.InvalidInstrument -= Feed_InvalidInstrument;
+                        sd.Feed.Dispose();
+                        _feedSubscriptions.Remove(currencyPair);
+                    }
                 }
 
                 return unsubscribedItem;
