@@ -103,6 +103,24 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void AnEmptyRecordOrAFileCutShortKeepsTheOtherRecords()
+        {
+            string exchanges = "<Exchanges><ExchangeID>1</ExchangeID><ShortDescription>NASDAQ</ShortDescription></Exchanges>";
+            string stock = "<Stocks><UIC>{0}</UIC><Symbol>{1}</Symbol><ExchangeID>1</ExchangeID><CurrencyCode>USD</CurrencyCode><LegalTradeTypes>"
+                + (int)InstrumentTypes.Shares + "</LegalTradeTypes></Stocks>\n";
+
+            // A record written as an empty element does not swallow the records after it.
+            InstrumentCacheData cache = Build("InstrumentCache.Exchanges.xic", exchanges,
+                "InstrumentCache.Stocks.xic", "<Stocks/>\n" + string.Format(stock, 211, "ABC:xnas") + string.Format(stock, 212, "XYZ:xnas"));
+            Assert.Equal(new[] { 211, 212 }, cache.Instruments.Select(i => i.Uic).Where(uic => uic > 0).OrderBy(uic => uic));
+
+            // A file cut short inside a tag keeps the records before it, and the cache is marked incomplete.
+            cache = Build("InstrumentCache.Exchanges.xic", exchanges, "InstrumentCache.Stocks.xic", string.Format(stock, 211, "ABC:xnas") + "<Sto");
+            Assert.True(cache.Incomplete);
+            Assert.Equal("ABC:xnas", cache.Instruments.Single(i => i.Uic == 211).Symbol);
+        }
+
+        [Fact]
         public void TypesMapToCategoriesAndPreferredTypes()
         {
             Assert.Equal(InstrumentCategory.CFD, InstrumentData.GetInstrumentCategory(InstrumentTypes.IndexCfd));

@@ -44,7 +44,14 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
                 {
                     break;
                 }
-                reader.Read();
+                try
+                {
+                    reader.Read();
+                }
+                catch (XmlException)
+                {
+                    break;
+                }
             }
             return !reader.EOF && !(reader.ReadState == ReadState.Error);
         }
@@ -150,8 +157,8 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
             if ((reader.NodeType == XmlNodeType.Element) && (reader.Name == xmlElementName))
             {
                 data = CreateDataObject(instrumentTypes);
+                bool bRead = reader.IsEmptyElement;
                 reader.Read();
-                bool bRead = false;
                 while (!bRead && !reader.EOF && reader.ReadState != ReadState.Error)
                 {
                     try
