@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
+using System.Threading;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients.Internal;
 
@@ -27,6 +28,7 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 		private IClientInformation _clientInformation;
 
 		private static DynamicTickSizeSchemeManager s_tickSchemeManager;
+		private static int s_tickSchemeManagerUsers;
 
 		#region Constructors
 
@@ -50,6 +52,7 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 
 			// Create static objects.
 			s_tickSchemeManager = new DynamicTickSizeSchemeManager();
+			Interlocked.Increment(ref s_tickSchemeManagerUsers);
 			
 			// Subscribe to build new instruments when the connection has been made and we have an instrument list.
 			this.Connection.InstrumentBitmapUpdated += Connection_InstrumentBitmapUpdated;
@@ -110,9 +113,12 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 					this._positionsAndOrdersCache.UnsubscribeAll(this);
 					this._positionsAndOrdersCache = null;
 				}
-				// The tick scheme manager is static and shared. Disposing any instance clears it
-				// for all instances, and each constructor replaces it.
-				s_tickSchemeManager = null;
+				// The tick scheme manager is static and shared. It is cleared when the last
+				// instance is disposed, and each constructor replaces it.
+				if (Interlocked.Decrement(ref s_tickSchemeManagerUsers) == 0)
+				{
+					s_tickSchemeManager = null;
+				}
 			}
 			base.Dispose(disposing);
 		}
@@ -260,8 +266,11 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 			get
 			{
 				var types = ForexOptionStrategyTypes.None;
-				// This property reads the cache without the readiness check, so it fails when the
-				// cache is null.
+				// Check if cache is ready.
+				if (!IsInstrumentDataReady || HasInstrumentCacheBuildingFailed)
+				{
+					return types;
+				}
 				foreach (var i in _cache.Instruments)
 				{
 					// Backspread types are collected only from instruments tradable both as stock
@@ -509,6 +518,7 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 										for (int i = 0; i <= indexToUse; i++)
 										{
 											relatedInstrument = instrumentGroup.InstrumentList[i];
+											instrumentType = InstrumentTypes.None;
 
 											if (!useTradable || relatedInstrument.IsTradableAs(instrumentPersistDataAccess.FilterType))
 											{
@@ -1940,9 +1950,18 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 						return;
 					}
 					// Invoked
-					var del = (RefreshCacheDelegate)_newCacheDataAsyncResult.AsyncState;
-					InstrumentCacheData newCache = del.EndInvoke(_newCacheDataAsyncResult);
+					var asyncResult = _newCacheDataAsyncResult;
 					_newCacheDataAsyncResult = null;
+					InstrumentCacheData newCache = null;
+					try
+					{
+						var del = (RefreshCacheDelegate)asyncResult.AsyncState;
+						newCache = del.EndInvoke(asyncResult);
+					}
+					catch (Exception ex)
+					{
+						Log.DebugFormat("InstrumentCache - cache build failed: {0}", ex.Message);
+					}
 					InsertInstrumentCache(newCache);
 				}
 			}
