@@ -88,7 +88,8 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 
                         // Leg expiry is only consulted once leg 0 matched, and only for the first
                         // differing leg after it, because cmp is fixed once set.
-                        if (isFirstLeg && cmp == 0 && _cache != null)
+                        if (isFirstLeg && cmp == 0 && _cache != null
+                            && i < ix.UnderlyingLegs.Legs.Count && i < iy.UnderlyingLegs.Legs.Count)
                         {
                             var cachedLegX = InstrumentCache.GetInstrument(ixLeft, ix.UnderlyingLegs.Legs[i].InstrumentType, _cache, InstrumentTypes.Undefined);
                             if (cachedLegX.IsValid)
