@@ -147,9 +147,12 @@ namespace Dalneza.Mits2.Communication.Clients
             }
 
             OptionRootCacheElement ocele;
-            if (!_optionRootCache.TryGetValue(optionRootId, out ocele))
+            lock (_optionRootCache)
             {
-                return false;
+                if (!_optionRootCache.TryGetValue(optionRootId, out ocele))
+                {
+                    return false;
+                }
             }
 
             ocele.LastError = error;
@@ -159,7 +162,10 @@ namespace Dalneza.Mits2.Communication.Clients
                 // removed. The next lookup for this root creates a new element, and an empty hash
                 // never passes HashArrayMatch.
                 ocele.ReceiveData(new List<IOptionInfo>(), new byte[0]);
-                _optionRootCache.Remove(optionRootId);
+                lock (_optionRootCache)
+                {
+                    _optionRootCache.Remove(optionRootId);
+                }
                 RaiseRootExpansionError(optionRootId);
             }
             else
@@ -425,7 +431,10 @@ namespace Dalneza.Mits2.Communication.Clients
         public bool ValidHashMatch(int optionRootId, byte[] dataHash)
         {
             OptionRootCacheElement oce;
-            _optionRootCache.TryGetValue(optionRootId, out oce);
+            lock (_optionRootCache)
+            {
+                _optionRootCache.TryGetValue(optionRootId, out oce);
+            }
             // An uncached root gives false, so fresh data is processed.
             return oce != null && HashArrayMatch(dataHash, oce.DataHash);
         }
@@ -433,7 +442,11 @@ namespace Dalneza.Mits2.Communication.Clients
         public void KeepExistingData(int optionRootId)
         {
             // Precondition: the root must be cached, or the indexer throws KeyNotFoundException.
-            OptionRootCacheElement oce = _optionRootCache[optionRootId];
+            OptionRootCacheElement oce;
+            lock (_optionRootCache)
+            {
+                oce = _optionRootCache[optionRootId];
+            }
             oce.KeepExistingData();
             if (_specificOptionCache != null)
             {
