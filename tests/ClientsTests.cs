@@ -192,7 +192,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>Creates the connection on the UI thread, logs in as the demo user and reads the clients and accounts.</summary>
-        private static IConnectionControl LogIn(UiThread ui, Server server)
+        private static IConnectionControl LogIn(UiThread ui, Server server, Action<IConnectionControl> beforeConnect = null)
         {
             IConnectionControl connection = null;
             var loggedIn = new ManualResetEventSlim();
@@ -204,6 +204,8 @@ namespace Dalneza.Tests
                 connection.LoginCompleted += (s, e) => loggedIn.Set();
                 connection.LoginFailed += (s, e) => { failure = "login failed " + e.ErrorCode + " " + e.Text + " " + e.Exception; loggedIn.Set(); };
                 connection.Disconnected += (s, e) => { failure = failure ?? "disconnected " + e.ErrorCode + " " + e.Text + " " + e.Exception; loggedIn.Set(); };
+                if (beforeConnect != null)
+                    beforeConnect(connection);
                 connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
             });
             Assert.True(loggedIn.Wait(30000));
@@ -429,6 +431,36 @@ namespace Dalneza.Tests
                     Assert.True(update.GetFieldData(Dalneza.Mits2.Communication.Clients.PriceFeed.PriceFeedField.Ask, out ask));
                     Assert.InRange(bid.Value, 0.8, 1.4);
                     Assert.True(bid.Value < ask.Value);
+                }
+                finally
+                {
+                    if (connection != null)
+                        ui.Run(connection.Dispose);
+                }
+            }
+        }
+
+        [Fact]
+        public void OptionRootAskedForBeforeLoginIsFetchedOnceLoggedIn()
+        {
+            Server server = StandIn.Started.Value;
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                IOptionCache options = null;
+                try
+                {
+                    // Not connected yet: the request cannot be sent, so the caller is told not to wait for it.
+                    connection = LogIn(ui, server, c =>
+                    {
+                        options = c.GetService<IOptionCache>();
+                        Assert.False(options.GetExpiryDates(77, true, e => { }));
+                    });
+                    IEnumerable<OptionExpiryDate> expiries = null;
+                    var answered = new ManualResetEventSlim();
+                    ui.Run(() => options.GetExpiryDates(77, true, e => { expiries = e; answered.Set(); }));
+                    Assert.True(answered.Wait(30000));
+                    Assert.NotEmpty(expiries);
                 }
                 finally
                 {

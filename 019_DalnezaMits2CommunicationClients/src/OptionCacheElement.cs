@@ -52,9 +52,14 @@ namespace Dalneza.Mits2.Communication.Clients
                             
                     case CacheDataStatus.NoData:
                     case CacheDataStatus.RequiresRefresh:
+                        var previousStatus = _dataStatus;
                         _callbacks.Add(callback);
                         _dataStatus = CacheDataStatus.WaitingForData;
-                        return RequestData();
+                        if (RequestData())
+                            return true;
+                        _callbacks.Remove(callback);
+                        _dataStatus = previousStatus;
+                        return false;
                 }
                 // Callbacks run while the lock is held, so a callback that calls back into this
                 // element from another thread will block.
@@ -87,16 +92,16 @@ namespace Dalneza.Mits2.Communication.Clients
         }
 
         /// <summary>
-        /// Queued callers are dropped without being called, and a request already in flight stays
-        /// waiting so its reply can still be stored.
+        /// Queued callers are kept while a request is in flight, and that request stays waiting so
+        /// its reply can still be stored and release them.
         /// </summary>
         public void  Invalidate()
         {
             lock (_lockObject)
             {
-                _callbacks.Clear();
                 if (_dataStatus == CacheDataStatus.WaitingForData)
                     return;
+                _callbacks.Clear();
                 _dataStatus  = CacheDataStatus.RequiresRefresh;
             }
         }
