@@ -80,6 +80,20 @@ namespace Dalneza.Tests
             Assert.Null(AdoHelper.ReadDataTableFromAdoFormat(new MsgStream(new byte[] { 1 }), "Broken"));
         }
 
+        [Fact]
+        public void NegatedPackedFieldsKeepTheirSignWithoutAScale()
+        {
+            var stream = new MsgStream();
+            stream.WriteShort(1234);
+            stream.WriteInt(56);
+            MsgStream readable = Readable(stream);
+
+            Assert.Equal(-1234, PackHelper.ReadPackedField(readable, PackSizeType.NInt16, 0));
+            Assert.Equal(-56, PackHelper.ReadPackedField(readable, PackSizeType.NInt32, 0));
+            Assert.Equal(2, PackHelper.GetDataSize(PackSizeType.NInt16));
+            Assert.Equal(4, PackHelper.GetDataSize(PackSizeType.NInt32));
+        }
+
         private static IConnectionInternal NewConnection()
         {
             return (IConnectionInternal)ConnectionFactory.GetConnection(new SynchronizationContext());

@@ -125,9 +125,11 @@ namespace Dalneza.Mits2.Communication.Clients
 				case PackSizeType.Byte:
 					return 1;
 				case PackSizeType.Int16:
+				case PackSizeType.NInt16:
 				case PackSizeType.UInt16:
 					return 2;
 				case PackSizeType.Int32:
+				case PackSizeType.NInt32:
 				case PackSizeType.UInt32:
 					return 4;
 				case PackSizeType.None:
@@ -219,10 +221,10 @@ namespace Dalneza.Mits2.Communication.Clients
 
 		public static double AdjustToScale(double value, int scaleFactor, bool negate)
 		{
-			// A zero exponent returns the value untouched, which skips the negate flag as well.
+			// A zero exponent skips scaling; only the negate flag is applied.
 			if (scaleFactor == 0)
 			{
-				return value;
+				return negate ? -value : value;
 			}
 
 			// Example: value 1234 with scale -2 gives 12.34; with scale 3 it gives 1234000.
