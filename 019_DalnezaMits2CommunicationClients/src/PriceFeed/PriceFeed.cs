@@ -985,14 +985,21 @@ namespace Dalneza.Mits2.Communication.Clients.PriceFeed
         private static bool IsNewServerSubscriptionRequired(PriceSubscription subscription,
                                                  PriceFeedSubscriptionParameters parameters)
         {
-            // Contract parameters are compared by reference, and the subscription keeps its own
-            // copy of them, so a forward resubscribed with this method is treated as changed
-            // whenever parameters are given.
+            // Contract parameters are compared by their forward date, the only part sent to the
+            // server, because the subscription keeps its own copy of them.
             return subscription.UniqueId == parameters.SubscriptionId &&
                    (subscription.Instrument != parameters.Instrument ||
                     subscription.AccountId != parameters.AccountId ||
                     subscription.Amount != parameters.Amount ||
-                    subscription.ContractParameters != parameters.ContractParameters);
+                    !AreContractParametersEqual(subscription.ContractParameters, parameters.ContractParameters));
+        }
+
+
+        private static bool AreContractParametersEqual(ContractParameters a, ContractParameters b)
+        {
+            if (a == null || b == null)
+                return a == null && b == null;
+            return a.ForwardDate.Date.Date == b.ForwardDate.Date.Date;
         }
 
 
