@@ -362,7 +362,9 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             int numOfOffers = marketDepthBook.NoOfOffers;
             // A side counts as old when either side of the book is empty or either top-level size
             // is not positive; the flag then marks both sides, not only the empty one.
-            bool oldPrice = numOfBids <= 0 || numOfOffers <= 0 || marketDepthBook.BidSizesArray[0] <= 0 || marketDepthBook.AskSizesArray[0] <= 0;
+            bool oldPrice = numOfBids <= 0 || numOfOffers <= 0 ||
+                            marketDepthBook.BidSizesArray.Length == 0 || marketDepthBook.BidSizesArray[0] <= 0 ||
+                            marketDepthBook.AskSizesArray.Length == 0 || marketDepthBook.AskSizesArray[0] <= 0;
             bool price = false;
             double bid;
             double ask;
