@@ -77,18 +77,15 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             if (Instrument.Length > 255 - 1)
                 return false;
 
-            int nStartPosition = stream.Position;
             // The book is written first with room held back for both strings and their length
-            // bytes, then the position is rewound, so the book bytes written here are overwritten
-            // by the fields below.
+            // bytes, and the fields below follow it.
             if (false == MarketDepthBook.ToStream(stream, maxSize - Account.Length - 1 - Instrument.Length - 1))
                 return false;
-            stream.Position = nStartPosition;
 
-            // The 29 fixed bytes are the double, date, two state bytes, int type, flags byte and
-            // three trailing ints, plus the two-byte error code; each string adds its length and
+            // The 41 fixed bytes are the double, date, two state bytes, int type, flags byte and
+            // four trailing ints, plus the two-byte error code; each string adds its length and
             // one length byte.
-            if (maxSize - stream.Position < 29 + Account.Length + 1 + Instrument.Length + 1)
+            if (maxSize - stream.Position < 41 + Account.Length + 1 + Instrument.Length + 1)
                 return false;
 
             stream.WriteDouble(LastTradedPrice);
