@@ -394,7 +394,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 			EventHandler<RequestChangeOrderRejectedEventArgs> requestChangeOrderRejected = this.RequestChangeOrderRejected;
 			if (requestChangeOrderRejected != null)
 			{
-				base.RaiseConnectionEvent<RequestChangeOrderRejectedEventArgs>(requestChangeOrderRejected, new RequestChangeOrderRejectedEventArgs(account, new Instrument(instrumentSymbol, instrumentType, isSpread: true), orderParameters, reason, null), "StockTrade.RequestChangeOrderRejected");
+				base.RaiseConnectionEvent<RequestChangeOrderRejectedEventArgs>(requestChangeOrderRejected, new RequestChangeOrderRejectedEventArgs(account, new Instrument(instrumentSymbol, instrumentType, isSpread: false), orderParameters, reason, null), "StockTrade.RequestChangeOrderRejected");
 			}
 		}
 
