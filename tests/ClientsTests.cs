@@ -484,6 +484,60 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void TradeInfoSubscribersOfOtherTypesKeepTheTradesTheyAskedFor()
+        {
+            Server server = StandIn.Started.Value;
+            using (var ui = new UiThread())
+            {
+                IConnectionControl connection = null;
+                try
+                {
+                    connection = LogIn(ui, server);
+                    ITradeInfoSupport tradeInfo = null;
+                    var snapshot = new ManualResetEventSlim();
+                    var updates = new List<TradeInfo>();
+                    var updated = new ManualResetEventSlim();
+                    EventHandler<TradeInfoUpdatedEventArgs> trades = (s, e) =>
+                    {
+                        if (e.ClearCachedData)
+                            snapshot.Set();
+                        if (e.IsUpdate)
+                        {
+                            lock (updates)
+                                updates.AddRange(e.Data);
+                            updated.Set();
+                        }
+                    };
+                    // The clients' information follows the balances already; a trades subscriber comes next.
+                    ui.Run(() =>
+                    {
+                        tradeInfo = connection.GetService<ITradeInfoSupport>();
+                        tradeInfo.RefreshTradeInfoList(TradeInfoTypes.Trades, 1, 0, trades);
+                    });
+                    Assert.True(snapshot.Wait(30000));
+
+                    // Another subscriber of balances does not take the trades away from the first one.
+                    ui.Run(() => tradeInfo.RefreshTradeInfoList(TradeInfoTypes.Balance, 0, 0, (s, e) => { }));
+                    ServerData data = server.Data;
+                    PositionData fill = data.Execute(new OrderData { Id = data.NextId(), Account = "1001/BLK", Instrument = data.FindInstrument("EURUSD"), Type = InstrumentTypes.ForexSpot, BuySell = BuySellType.Buy, Amount = 1000 });
+                    Assert.True(updated.Wait(30000));
+                    lock (updates)
+                        Assert.Contains(updates, t => t.Id == fill.Id);
+
+                    // A subscriber of several types gets the trades among them.
+                    TradeInfoList both = null;
+                    ui.Run(() => tradeInfo.RefreshTradeInfoList(TradeInfoTypes.Trades | TradeInfoTypes.Balance, 1, 0, (s, e) => both = e.Data));
+                    Assert.Contains(both, t => t.Id == fill.Id);
+                }
+                finally
+                {
+                    if (connection != null)
+                        ui.Run(connection.Dispose);
+                }
+            }
+        }
+
         /// <summary>A thread that runs queued delegates one after the other, standing in for a UI thread.</summary>
         private sealed class UiThread : ISynchronizeInvoke, IDisposable
         {

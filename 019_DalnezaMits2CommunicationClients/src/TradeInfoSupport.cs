@@ -101,9 +101,8 @@ namespace Dalneza.Mits2.Communication.Clients
 						.AddHours(tradeInfo.ExecutionTime.Hour)
 						.AddMinutes(tradeInfo.ExecutionTime.Minute);
 
-					// The type must equal the subscriber's mask exactly, so a mask that combines
-					// several flags matches no single trade.
-					if(tradeInfo.Type!=_typeMask)
+					// The trade's type must be one of the flags in the subscriber's mask.
+					if((tradeInfo.Type & _typeMask)==0)
 						continue;
 					// DateTime.MaxValue.Date acts as "no bound": when a bound holds that value,
 					// the range test on that side is skipped.
@@ -465,17 +464,16 @@ namespace Dalneza.Mits2.Communication.Clients
 					{
 						int daysBack = DateTimeHelper.GetDaysBackFromDate(keyValuePair.Value.FirstUtcTimeInSubscription);
 
-						// The widest request among subscribers is meant to drive the
-						// resubscription after login. Here, though, any subscriber that is not
-						// covered replaces the stored mask, days and limit outright rather than
-						// merging with them.
+						// The widest request among subscribers drives the resubscription after
+						// login. Any subscriber that is not covered is merged into the stored
+						// mask, days and limit.
 						if ((_typeSubscrMask & keyValuePair.Value.TypeMask) != keyValuePair.Value.TypeMask
 							|| daysBack > _daysBackInSnapshot
 							|| keyValuePair.Value.MaxRecordsInSnapshot > _maxRecordsInSnapshot)
 						{
-							_typeSubscrMask= keyValuePair.Value.TypeMask;
-							_daysBackInSnapshot = daysBack;
-							_maxRecordsInSnapshot = keyValuePair.Value.MaxRecordsInSnapshot;
+							_typeSubscrMask |= keyValuePair.Value.TypeMask;
+							_daysBackInSnapshot = Math.Max(_daysBackInSnapshot, daysBack);
+							_maxRecordsInSnapshot = Math.Max(_maxRecordsInSnapshot, keyValuePair.Value.MaxRecordsInSnapshot);
 						}	
 					}
 				}
@@ -864,9 +862,10 @@ namespace Dalneza.Mits2.Communication.Clients
 				|| daysBackInSnapshot> _daysBackInSnapshot
 				|| maxRecordsInSnapshot > _maxRecordsInSnapshot)
 			{
-				// When the send fails, the result stays None, which means neither loading nor up
-				// to date.
-				if (Subscribe(typeMask, daysBackInSnapshot, maxRecordsInSnapshot))
+				// The request is merged into the stored mask, days and limit, so the other
+				// subscribers keep what they asked for. When the send fails, the result stays
+				// None, which means neither loading nor up to date.
+				if (Subscribe(_typeSubscrMask | typeMask, Math.Max(_daysBackInSnapshot, daysBackInSnapshot), Math.Max(_maxRecordsInSnapshot, maxRecordsInSnapshot)))
 				{
 					cacheResult = CacheResult.NeedToLoad;
 				}
