@@ -82,7 +82,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 
         protected override void OnSizeChanged(EventArgs e)
         {
-            base.OnResize(e);
+            base.OnSizeChanged(e);
         }
 
         protected virtual void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
