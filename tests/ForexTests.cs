@@ -155,5 +155,21 @@ namespace Dalneza.Tests
             int shown = host.Run(() => panel.Controls.OfType<Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.OptionTileControl>().Count(t => t.Bounds.IntersectsWith(panel.ClientRectangle)));
             Assert.True(shown > 0, "no call tile lies in the board's visible panel");
         }
+
+        /// <summary>Another account clears the call board's layout and lays it out again: its tiles, hidden while it was empty, show again.</summary>
+        [Fact]
+        public void OptionsBoardShowsItsTilesAgainAfterTheAccountChanges()
+        {
+            var board = host.Open<ForexOptionsBoard>("Price.Forex.OptionsBoard", new ModuleParameters());
+            var calls = (Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.IOptionsBoardViewModel)TradeModuleHost.Field(board, "_callViewModel");
+            var panel = (Control)TradeModuleHost.Field(TradeModuleHost.Field(TradeModuleHost.Field(board, "_callBoard"), "_optionGrid"), "_tilePanel");
+            Func<int> shown = () => host.Run(() => panel.Controls.OfType<Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.OptionTileControl>().Count(t => t.Visible && t.Bounds.IntersectsWith(panel.ClientRectangle)));
+            TradeModuleHost.WaitFor(() => host.Run(() => calls.HasContracts) && shown() > 0, "the board's call tiles");
+
+            // As the board's account selection hands the account to its boards.
+            host.Run(() => calls.AccountId = "1001/USD");
+            TradeModuleHost.WaitFor(() => host.Run(() => calls.AccountId == "1001/USD" && calls.HasContracts), "the layout for the other account");
+            TradeModuleHost.WaitFor(() => shown() > 0, "the call tiles to show again");
+        }
     }
 }

@@ -186,9 +186,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 						}
 						else
 						{
-							// Existing tiles keep their handlers and are only rebound to the
-							// current item.
+							// Existing tiles keep their handlers; they are rebound to the current
+							// item and shown again, as empty axes hide them.
 							tile.ViewModelItem = viewModelItem;
+							tile.Visible = true;
 						}
 					}
 				}
@@ -439,6 +440,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 					tile.TradeRequested -= TileTradeRequested;
 					tile.Dispose();
 				}
+				_tileIndex.Clear();
 			}
 			OnExceptionUpdatingUI();
 		}
@@ -464,7 +466,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
 
 		private void UpdateAllTileValues()
 		{
-			foreach (OptionTileControl tile in _tileIndex.Values)
+			// A copy, as a tile whose refresh fails clears the index.
+			foreach (OptionTileControl tile in new List<IOptionTileControl>(_tileIndex.Values))
 			{
 				tile.RefreshTile(false);
 			}
