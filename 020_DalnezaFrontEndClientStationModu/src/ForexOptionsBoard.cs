@@ -1195,7 +1195,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             OptionTileControl optionTileControl = this.ModuleContextMenuStrip.SourceControl as OptionTileControl;
             // Copy adds the tile's contract only when invoked from a tile.
-            ContractParameters contract = optionTileControl == null ? null : optionTileControl.ViewModelItem.CreateContractParameters();
+            ContractParameters contract = optionTileControl == null || optionTileControl.ViewModelItem == null ? null : optionTileControl.ViewModelItem.CreateContractParameters();
 
             this.CopySelectionToClipboard(contract);
         }
@@ -1283,7 +1283,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             if (instrument != null && this._clientAccountSelector.SelectedAccountId != null)
             {
                 OptionTileControl optionTileControl = this.ModuleContextMenuStrip.SourceControl as OptionTileControl;
-                ContractParameters contract = optionTileControl == null ? null : optionTileControl.ViewModelItem.CreateContractParameters();
+                ContractParameters contract = optionTileControl == null || optionTileControl.ViewModelItem == null ? null : optionTileControl.ViewModelItem.CreateContractParameters();
                 IList<ContractParameters> contracts = contract == null ? null : new[] { contract };
 
                 // Use the IB no touch instrument for a no touch contract.
