@@ -102,9 +102,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             {
                 //prevent trade while market depth is being loaded
                 case ClientStationEvent.BeginLoadMarketDepth:
-                    // Both begin and end recompute Enabled from the same property rather than
-                    // hard-coding false and true.
-                    this.Enabled = IsTradeLogicPropertyChangeAllowed;
+                    // Begin disables the module, and end recomputes Enabled from the property
+                    // rather than hard-coding true.
+                    this.Enabled = false;
                     break;
                 case ClientStationEvent.EndLoadMarketDepth:
                     this.Enabled = IsTradeLogicPropertyChangeAllowed;
