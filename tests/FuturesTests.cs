@@ -87,6 +87,35 @@ namespace Dalneza.Tests
             Assert.Equal(price * 1000 * 2, nominal, 6);
         }
 
+        /// <summary>The ticket's max slippage is saved with the workspace: a ticket the Shell restores from it (state, then Initialize) has it again.</summary>
+        [Fact]
+        public void MaxSlippageComesBackWithTheWorkspace()
+        {
+            var ticket = host.Open<FuturesAdvancedTrade>("Trade.Futures.AdvancedTrade", Parameters(2));
+            var logic = (FuturesTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy)), "tradable prices");
+            host.Run(() =>
+            {
+                logic.MaxSlippageFormat = DistanceFormat.Percentage;
+                logic.MaxSlippageValue = 0.5;
+            });
+            ModuleSettings state = host.Run(() => ticket.GetModuleState());
+
+            var restored = host.Run(() =>
+            {
+                var module = new FuturesAdvancedTrade { Shell = host.Shell, Parameters = Parameters(2), ModuleItem = ticket.ModuleItem };
+                module.Host = (IModuleHost)new TradeModuleHost.Answering(typeof(IModuleHost), call => null).GetTransparentProxy();
+                module.SetModuleState(state);
+                ticket.Parent.Controls.Add(module);
+                module.Initialize();
+                return module;
+            });
+            var restoredLogic = (FuturesTradeLogic)TradeModuleHost.Field(restored, "_tradeLogic");
+            Assert.Equal(DistanceFormat.Percentage, host.Run(() => restoredLogic.MaxSlippageFormat));
+            Assert.Equal(0.5, host.Run(() => restoredLogic.MaxSlippageValue));
+            host.Run(() => restored.Dispose());
+        }
+
         /// <summary>Opens the orders form as the Shell does, and waits for its primary order's prices.</summary>
         private IOrderTradeLogic OpenOrdersForm(ModuleParameters parameters, out ModulePlugIn form)
         {

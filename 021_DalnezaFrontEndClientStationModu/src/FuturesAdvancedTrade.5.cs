@@ -448,6 +448,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 data.SetValue("TradeSummaryPanelCollapsed", PanelTradeSummaryCollapsed);
                 data.SetValue("PanelTradingVisible", PanelTradingVisible);
                 data.SetEnumValue("TrailingStopMode", OrderTrailingStopMode);
+                data.SetValue("UseMaxSlippage", UseMaxSlippage);
+                data.SetEnumValue("MaxSlippageFormat", MaxSlippageFormat);
+                data.SetValue("MaxSlippageValue", MaxSlippageValue);
             }
 
             /// <summary>
