@@ -252,6 +252,7 @@ namespace Dalneza.FrontEnd.ClientStation.Module {
 			if (!IsSimilarTo(moduleItem)) {
 				return false;
 			}
+			ModuleItem = moduleItem;
 			var ret = ModuleInitializeForReuse(parameters);
 			FocusStartupControl();
 			return ret;
