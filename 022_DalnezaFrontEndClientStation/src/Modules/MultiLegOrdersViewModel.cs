@@ -678,8 +678,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         protected override void OkCommand_Execute(Object obj)
         {
             // IsBusy is cleared by the callbacks that end an order: a rejection, a placed order
-            // outside a dialog, or an approval that is declined. A placed order in a dialog closes
-            // the module instead.
+            // outside a dialog, a changed order, or an approval that is declined. A placed order
+            // in a dialog closes the module instead.
             this.IsBusy = true;
             ModuleShell.ModuleStatistics.Track("PlaceOrder");
             this._model.ExecuteOrders();
@@ -1154,6 +1154,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 case OrderAction.Changed:
                     ModuleShell.ShowMessage(Core.Strings.OrderWasChanged, UserMessageType.Info);
+                    this.IsBusy = false;
                     break;
 
                 case OrderAction.Closed:
