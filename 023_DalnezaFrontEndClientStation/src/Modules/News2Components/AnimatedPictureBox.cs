@@ -74,7 +74,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
 						_timeInterval.Add(BitConverter.ToInt32(propItem.Value, j));
 					}
 					ShowGif();
-					changeFrameTimer.Interval = _timeInterval[_currentFrameIndex] * 10;
+					changeFrameTimer.Interval = Math.Max(1, _timeInterval[_currentFrameIndex] * 10);
 					changeFrameTimer.Start();
 					_currentlyAnimating = true;
 				}
@@ -120,7 +120,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
 				_currentFrameIndex = 0;
 			}
 			ShowGif();
-			changeFrameTimer.Interval = _timeInterval[_currentFrameIndex] * 10;
+			changeFrameTimer.Interval = Math.Max(1, _timeInterval[_currentFrameIndex] * 10);
 		}
 
 		protected override void Dispose(bool disposing)
