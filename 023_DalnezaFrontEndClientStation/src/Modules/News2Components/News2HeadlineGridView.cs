@@ -617,8 +617,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
                     return ReadState.None;
 
                 // Reading or setting the read state uses _readNewsService without a null check, so
-                // Initialize must have supplied a service first; the cell styling below needs it
-                // too.
+                // Initialize must have supplied a service first.
                 if (!_readNewsService.IsItemRead(selectedHeadlineModelItem.Id))
                     return ReadState.Unread;
 
@@ -719,7 +718,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
                     }
 
                     // Dim read items
-                    if (_readNewsService.IsItemRead(headline.Id))
+                    if (_readNewsService != null && _readNewsService.IsItemRead(headline.Id))
                     {
                         e.CellStyle.ForeColor = ColorHelper.GetDimmedColor(e.CellStyle.ForeColor);
                     }
