@@ -103,8 +103,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
                 var cssFiles = new Dictionary<string, string>();
                 // Both stylesheets share one map, so a resource referenced by both is extracted
                 // once.
-                ResolveFiles(cssFileContents, zipFile, tempDirectory, cssFiles);
-                ResolveFiles(cssReducedFileContents, zipFile, tempDirectory, cssFiles);
+                cssFileContents = ResolveFiles(cssFileContents, zipFile, tempDirectory, cssFiles);
+                cssReducedFileContents = ResolveFiles(cssReducedFileContents, zipFile, tempDirectory, cssFiles);
 
                 CssFilePath = Path.Combine(tempDirectory, Path.GetFileName(CssFile));
                 using (var streamCss = new StreamWriter(CssFilePath, true))
