@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
@@ -63,9 +64,20 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				headerIcon = newsResources.DefaultSmallNewsImage;
 			if (headerIcon != null)
 			{
-				Bitmap bitmap = new Bitmap(headerIcon);
-				IntPtr Hicon = bitmap.GetHicon();
-				Icon = Icon.FromHandle(Hicon);
+				using (Bitmap bitmap = new Bitmap(headerIcon))
+				{
+					IntPtr Hicon = bitmap.GetHicon();
+					using (Icon tempIcon = Icon.FromHandle(Hicon))
+						Icon = (Icon)tempIcon.Clone();
+					try
+					{
+						DestroyIcon(Hicon);
+					}
+					catch (EntryPointNotFoundException)
+					{
+						// Where user32 has no DestroyIcon (Mono), the handle is left to the runtime.
+					}
+				}
 			}
 
 			_storyBrowser = new StoryBrowser(owner, item, _newsResources.LoadingURL, stats);
@@ -170,6 +182,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 			return true;
 		}
+
+		[DllImport("user32.dll", SetLastError = true)]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 
 		protected override void Dispose(bool disposing)
 		{
