@@ -183,6 +183,25 @@ namespace Dalneza.Tests
 		}
 
 		[Fact]
+		public void AnInstrumentWhoseTermIsPartOfAnEarlierOnesStillJoinsTheAssets()
+		{
+			var exchange = new ExchangeData(new ExchangeBaseData { ExchangeId = 2 });
+			Func<int, string, InstrumentData> share = (uic, symbol) => new InstrumentData(symbol, InstrumentTypes.Shares,
+				new InstrumentBaseData { Uic = uic, Symbol = symbol, InstrumentTypes = InstrumentTypes.Shares }, InstrumentTypes.Shares, InstrumentTypes.Shares, true, exchange, null, null, null, null);
+			IShell shell = ClientStation.Shell;
+			ClientStation.Shell = (IShell)new ShellProxy(typeof(IShell), InstrumentTypes.AllInstruments).GetTransparentProxy();
+			try
+			{
+				string assets = News2Utils.InstrumentDataToAssetString(new[] { share(211, "AAPL:xnas"), share(212, "APL:xnas") });
+				Assert.EndsWith(@"\212\APL:2", assets);
+			}
+			finally
+			{
+				ClientStation.Shell = shell;
+			}
+		}
+
+		[Fact]
 		public void AStoryOpensInItsOwnWindowWithItsBodyAndRelatedNewsLinks()
 		{
 			var resources = new NewsResourcesLoader();

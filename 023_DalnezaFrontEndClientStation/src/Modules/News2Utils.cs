@@ -264,7 +264,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 if(addition != null) {
                     if(String.IsNullOrEmpty(text)) {
                         text = "";
-                    } else if(text.IndexOf(addition) >= 0) {
+                    } else if((text + " ").IndexOf(@"\" + addition + " ") >= 0) {
                         continue; //no duplicates
                     } else {
                         text += " ";
