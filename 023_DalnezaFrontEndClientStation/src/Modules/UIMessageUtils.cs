@@ -186,7 +186,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		public static void Information(ModulePlugIn modulePlugin,
 			DisplayMethod displayAs, string message)
 		{
-			DoMessage(modulePlugin, displayAs, MessageType.Information, message, null);
+			DoMessage(modulePlugin, displayAs, MessageType.Information, message, null, null);
 		}
 		public static void Information(ModulePlugIn modulePlugin,
 			DisplayMethod displayAs, string message, params object[] descriptionParams)

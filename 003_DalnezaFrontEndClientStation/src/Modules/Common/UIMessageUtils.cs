@@ -227,9 +227,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
 
         public static void Information(ModulePlugIn modulePlugin, DisplayMethod displayAs, string message)
         {
-            // Here descriptionParams arrives as an empty array, not null, so the message still
-            // goes through string.Format and any braces in it must be escaped.
-            DoMessage(modulePlugin, displayAs, MessageType.Information, message, null);
+            DoMessage(modulePlugin, displayAs, MessageType.Information, message, null, null);
         }
 
         public static void Information(ModulePlugIn modulePlugin, DisplayMethod displayAs, string message, params object[] descriptionParams)

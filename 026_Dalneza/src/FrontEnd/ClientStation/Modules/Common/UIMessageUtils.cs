@@ -441,7 +441,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
         /// <param name="message">Base message to be displayed</param>
         public static void Warning(ModulePlugIn modulePlugin, UIMessageUtils.DisplayMethod displayAs, string message)
         {
-            DoMessage(modulePlugin, displayAs, MessageType.Warning, message, null);
+            DoMessage(modulePlugin, displayAs, MessageType.Warning, message, null, null);
         }
 
         /// <summary>
@@ -452,9 +452,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
         /// <param name="message">Base message to be displayed</param>
         public static void Information(ModulePlugIn modulePlugin, DisplayMethod displayAs, string message)
         {
-            // Passes an empty parameter array, so string.Format still runs and literal braces must
-            // be doubled.
-            DoMessage(modulePlugin, displayAs, MessageType.Information, message, null);
+            DoMessage(modulePlugin, displayAs, MessageType.Information, message, null, null);
         }
 
         /// <summary>
