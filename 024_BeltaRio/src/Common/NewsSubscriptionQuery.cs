@@ -59,7 +59,7 @@ namespace BeltaRio.Common
 
         /// <summary>
         /// Compares the ToArray slots one by one, treating null the same as "". GetHashCode does
-        /// not do this, so equal queries can still give different hash codes.
+        /// the same by skipping both null and "" values.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -92,7 +92,7 @@ namespace BeltaRio.Common
             int number = 0;
             foreach (object arrayValue in originalArray)
             {
-                if (arrayValue != null)
+                if (arrayValue != null && !"".Equals(arrayValue))
                 {
                     // XOR ignores the order of values, so two fields that swap the same value give
                     // the same hash.
