@@ -134,7 +134,16 @@ namespace BeltaRio.Feed.AcquireMedia
                 return;
             }
 
-            var story = CreateStory(eventArgs.ResourceID, eventArgs.Content, _newsTrade.AccountInfo.EntitledWires, _newsTrade.CxnInfo.ServerName, true);
+            Story story;
+            try
+            {
+                story = CreateStory(eventArgs.ResourceID, eventArgs.Content, _newsTrade.AccountInfo.EntitledWires, _newsTrade.CxnInfo.ServerName, true);
+            }
+            catch (Exception e) // Don't miss
+            {
+                this.OnNewsErrorOccurred(e);
+                return;
+            }
 
             // Only raising the event is guarded here, so exceptions thrown by subscribers are
             // logged on this worker thread.
@@ -164,7 +173,7 @@ namespace BeltaRio.Feed.AcquireMedia
             story.StoryText = FixStoryText(storyText, isRunningInCS2);
 
             // resourceId = news:Ax.AWBI.0070351011156082252221305
-            Match match = Regex.Match(story.StoryText, "<xn:resourceID>(.*)</xn:resourceID>");
+            Match match = Regex.Match(story.StoryText, "<xn:resourceID>([^<]*)</xn:resourceID>");
 
             // Regex.Match never returns null. A failed match yields an empty group 1, which the
             // IsNullOrEmpty check below skips.
@@ -173,12 +182,13 @@ namespace BeltaRio.Feed.AcquireMedia
                 var resourceId = match.Groups[1].ToString();
 
                 // service name = AWBI
-                if (!string.IsNullOrEmpty(resourceId))
+                if (!string.IsNullOrEmpty(resourceId) && resourceId.IndexOf('.') >= 0)
                 {
-                    // Takes 8 characters from index 20, so a resource id shorter than 28
-                    // characters makes Substring throw. The first entitled wire with that service
-                    // name sets ProviderId; if none matches, it stays unset.
-                    var serviceName = resourceId.Substring(20, 8);
+                    // Takes the part before the last dot, the one the sequence number follows. The
+                    // first entitled wire with that service name sets ProviderId; if none matches,
+                    // it stays unset.
+                    var parts = resourceId.Split('.');
+                    var serviceName = parts[parts.Length - 2];
                     foreach (var wire in entitledWires)
                     {
                         if (wire.ServiceName == serviceName)
@@ -199,7 +209,7 @@ namespace BeltaRio.Feed.AcquireMedia
             // Group 1 is the provider code and group 2 the relevance; the other two numbers are
             // ignored. Example: "ABC#85#3#1" gives code ABC with relevance 85. int.Parse throws
             // OverflowException for a score beyond Int32.
-            foreach (Match companyMatch in Regex.Matches(story.StoryText, @"<xn:companyCode>(.*)#(\d+)#\d+#\d+</xn:companyCode>"))
+            foreach (Match companyMatch in Regex.Matches(story.StoryText, @"<xn:companyCode>([^<]*)#(\d+)#\d+#\d+</xn:companyCode>"))
             {
                 var amCode = companyMatch.Groups[1].ToString();
                 string amCodeOverride;
@@ -224,7 +234,7 @@ namespace BeltaRio.Feed.AcquireMedia
             story.AssetMap = assetMap;
 
             var sectorMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (Match industryMatch in Regex.Matches(story.StoryText, @"<xn:industryCode>(.*)#(\d+)#\d+#\d+</xn:industryCode>"))
+            foreach (Match industryMatch in Regex.Matches(story.StoryText, @"<xn:industryCode>([^<]*)#(\d+)#\d+#\d+</xn:industryCode>"))
             {
                 var amIndustryCode = industryMatch.Groups[1].ToString();
                 // Sector, subject and region codes with no node in their tree are left out of both
@@ -240,7 +250,7 @@ namespace BeltaRio.Feed.AcquireMedia
             story.SectorMap = sectorMap;
 
             var subjectMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (Match subjectMatch in Regex.Matches(story.StoryText, @"<xn:subjectCode>(.*)#(\d+)#\d+#\d+</xn:subjectCode>"))
+            foreach (Match subjectMatch in Regex.Matches(story.StoryText, @"<xn:subjectCode>([^<]*)#(\d+)#\d+#\d+</xn:subjectCode>"))
             {
                 var amSubjectCode = subjectMatch.Groups[1].ToString();
                 var node = DataStructureResources.Instance.Subjects.GetNode(amSubjectCode);
@@ -254,7 +264,7 @@ namespace BeltaRio.Feed.AcquireMedia
             story.SubjectMap = subjectMap;
 
             var regionMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (Match countryMatch in Regex.Matches(story.StoryText, @"<xn:locationCode>(.*)#(\d+)#\d+#\d+</xn:locationCode>"))
+            foreach (Match countryMatch in Regex.Matches(story.StoryText, @"<xn:locationCode>([^<]*)#(\d+)#\d+#\d+</xn:locationCode>"))
             {
                 var amCountryCode = countryMatch.Groups[1].ToString();
                 var node = DataStructureResources.Instance.Countries.GetNode(amCountryCode);
