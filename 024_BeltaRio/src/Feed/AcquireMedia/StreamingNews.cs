@@ -133,8 +133,15 @@ namespace BeltaRio.Feed.AcquireMedia
             }
 
             // The handler is attached before streaming starts so the first batch is not missed.
-            this._alert.AlertReady += StreamingHeadlineHandler;
-            this._alert.StartStreamingAsync( null );
+            lock (this._alertSyncRoot)
+            {
+                if (null == this._alert)
+                {
+                    return;
+                }
+                this._alert.AlertReady += StreamingHeadlineHandler;
+                this._alert.StartStreamingAsync( null );
+            }
         }
 
         public void Stop()
