@@ -29,7 +29,10 @@ namespace BeltaRio.Feed.Common
 		public T GetService<T>() where T : class
 		{
 			object result;
-			_services.TryGetValue(typeof(T), out result);
+			lock (_lock)
+			{
+				_services.TryGetValue(typeof(T), out result);
+			}
 			return (T) result;
 		}
 
