@@ -152,6 +152,9 @@ namespace BeltaRio.Manager
             // call.
             LimitSizeOfCache();
 
+            // Only report headlines that survived the size limit.
+            listHeadlines.RemoveAll(h => !_headlines.Contains(h));
+
             return listHeadlines;
         }
 
