@@ -106,7 +106,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AccountToolbarComponents
                 // The used amount is shown net of the intraday discount, e.g. required 10,000
                 // minus discount 2,500 gives 7,500, but the colour follows the gross required
                 // figure.
-                this.cvsInitialUsedForMargin.Value = AccountToolbarUtil.FormatCurrency(this.Balance.InitialMarginRequired - this.Balance.MaintenanceIntradayMarginDiscount, true);
+                this.cvsInitialUsedForMargin.Value = AccountToolbarUtil.FormatCurrency(this.Balance.InitialMarginRequired - this.Balance.InitialIntradayMarginDiscount, true);
                 this.cvsInitialUsedForMargin.ValueForeColor = AccountToolbarUtil.GetValueColor(this.Balance.InitialMarginRequired);
 
                 // A discount within 10 units of tolerance of zero hides its row even in initial
