@@ -117,15 +117,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 {
                     if (orderInfo.RelatedOrderId > 0)
                     {
-                        // Dictionary.Add throws if a related id is already a key, so two OSO
-                        // orders in the list naming the same related order would fail the whole
-                        // filter; each related id must map to exactly one parent.
-                        _ordersToSkipDueRelation.Add(orderInfo.RelatedOrderId, orderInfo.OrderId);
+                        // When two OSO orders in the list name the same related order, the later
+                        // one is kept as its parent.
+                        _ordersToSkipDueRelation[orderInfo.RelatedOrderId] = orderInfo.OrderId;
                     }
 
                     if (orderInfo.RelatedSecondOrderId > 0)
                     {
-                        _ordersToSkipDueRelation.Add(orderInfo.RelatedSecondOrderId, orderInfo.OrderId);
+                        _ordersToSkipDueRelation[orderInfo.RelatedSecondOrderId] = orderInfo.OrderId;
                     }
                 }
             }
