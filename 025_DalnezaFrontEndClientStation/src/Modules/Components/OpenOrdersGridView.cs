@@ -1351,9 +1351,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 		{
 			protected override bool EmptyPriceCondition(IOpenOrdersModelItem openOrder)
 			{
-				// Price is dereferenced without a null check here; the visibility check in
-				// UpdateDynamicPriceColumnVisibility guards against a null Price, this does not.
-				return !openOrder.IsNonMarketCFD || openOrder.Price.Value == openOrder.SharePrice;
+				// A null Price gives an empty cell, matching the visibility check in
+				// UpdateDynamicPriceColumnVisibility.
+				return !openOrder.IsNonMarketCFD || openOrder.Price == null || openOrder.Price.Value == openOrder.SharePrice;
 			}
 
 			protected override int GetDecimals(IOpenOrdersModelItem openOrder)
@@ -1756,10 +1756,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 			{
 				set
 				{
-					// Only the id map is cleared on each assignment; the combination master map
-					// keeps entries from earlier lists and is overwritten per link id, so a master
-					// that has left the list can still be returned as a parent.
+					// Both maps are cleared on each assignment, so only a master in the current
+					// list can be returned as a parent.
 					_ordersById.Clear();
+					_combinationOrderMasterByLinkId.Clear();
 					bool hasLinkedItems = false;
 
 					// Map parent orders in the order list:
