@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -97,6 +98,34 @@ namespace Dalneza.Tests
             Assert.Equal(limit - 50, host.Run(() => items.OrderSecondaryStopLoss.Price));
             host.Run(() => items.TradeLogic.RequestCancelOrder(primary.OrderId));
             TradeModuleHost.WaitFor(() => placed().Length == 0, "the limit and its stop to be cancelled");
+        }
+
+        /// <summary>
+        /// Of three linked orders (one link id) the first changes and the third leaves: the list reports the items it holds for
+        /// the link's orders as changed (removed and added again), and not the one that left as added.
+        /// </summary>
+        [Fact]
+        public void AChangedLinkedOrderReportsTheListsOwnItemsOfItsLink()
+        {
+            var rows = new DataTable();
+            rows.Columns.Add("OrderID", typeof(int));
+            rows.Columns.Add("AccountID", typeof(string));
+            rows.Columns.Add("Amount", typeof(double));
+            rows.Columns.Add("OpenOrderRelation", typeof(int));
+            rows.Columns.Add("LinkID", typeof(int));
+            var instruments = host.Run(() => host.Connection.GetService<IInstrumentCache>());
+            var account = host.Run(() => host.Connection.GetService<IClientInformation>().GetAccount(Account));
+            Func<int, double, OpenOrdersModelItem> order = (id, amount) => new OpenOrdersModelItem(
+                new OrderInfo(rows.Rows.Add(id, Account, amount, (int)OpenOrderRelation.Linked, 7), instruments, null, null), null, account, null, null);
+            var list = new OpenOrdersList();
+            list.Update(new[] { order(1, 1000), order(2, 1000), order(3, 1000) }, false);
+            OpenOrdersListChangedEventArgs changed = null;
+            list.ListChanged += (s, e) => changed = e;
+
+            list.Update(new[] { order(1, 2000), order(2, 1000) }, false);
+
+            Assert.Equal(new[] { "1", "2" }, changed.AddedOrders.Select(o => o.OrderKey).OrderBy(k => k));
+            Assert.All(changed.AddedOrders, o => Assert.Contains(list.AllItemsAndLinkItems, held => ReferenceEquals(held, o)));
         }
     }
 }

@@ -114,8 +114,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                             case OpenOrderRelation.Linked:
                             {
                                 // A changed linked order pulls in every incoming order that shares
-                                // its LinkId.
-                                updatedOrders.AddRange(openOrders.Where(o => o.LinkId == openOrder.LinkId));
+                                // its LinkId, as the item this list holds for it.
+                                updatedOrders.AddRange(openOrders.Where(o => o.LinkId == openOrder.LinkId).Select(o => _items.ContainsKey(o.OrderKey) ? _items[o.OrderKey] : o));
                                 continue;
                             }
                         }
