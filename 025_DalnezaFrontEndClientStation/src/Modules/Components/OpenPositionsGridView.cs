@@ -129,9 +129,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                         }
                         return null;
                     case "LowerBarrier":
-                        return positionItem.ContractParameters.LowerBarrier == 0 ? null : (object)positionItem.ContractParameters.LowerBarrier;
+                        return positionItem.ContractParameters == null || positionItem.ContractParameters.LowerBarrier == 0 ? null : (object)positionItem.ContractParameters.LowerBarrier;
                     case "UpperBarrier":
-                        return  positionItem.ContractParameters.UpperBarrier == 0 ? null : (object)positionItem.ContractParameters.UpperBarrier;
+                        return  positionItem.ContractParameters == null || positionItem.ContractParameters.UpperBarrier == 0 ? null : (object)positionItem.ContractParameters.UpperBarrier;
                     case "ProfitLossBaseCurrency":
                         return positionItem.ProfitLossIncludingCosts;
                     case "TradeProfitLossBaseCurrency":
@@ -2896,11 +2896,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         }
 
         /// <summary>
-        /// This assumes a list is assigned. The observer can fire before PositionsList is set, and
-        /// there is no null check here.
+        /// The observer can fire before PositionsList is set, so nothing is done until a list is
+        /// assigned.
         /// </summary>
         private void VisibleRowsObserver_RowsChanged(object sender, VisibleRowsChangedEventArgs<PositionModelItemBase> e)
         {
+            if (this._positionsList == null)
+            {
+                return;
+            }
+
             this._positionsList.ItemsInView = e.VisibleModelItems;
         }
 
@@ -3103,6 +3108,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 if (_positionsList != null)
                 {
                     _positionsList.ListChanged -= OpenPositionsList_ListChanged;
+                    _positionsList.PriceChanged -= PositionsList_PriceChanged;
                 }
 
                 if(_marketIconSortHelper != null)
