@@ -1334,7 +1334,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
         public override void UpdatePrice(List<FeedData> tradeFeedDataList)
         {
-            CurrentInstrumentPrice.Update(tradeFeedDataList);
+            CurrentInstrumentPrice?.Update(tradeFeedDataList);
 
             if (tradeFeedDataList != null)
             {
