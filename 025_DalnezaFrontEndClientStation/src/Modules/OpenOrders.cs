@@ -910,7 +910,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         netOrders = netDetails?.NetOrders;
                         if (UseInstrumentFilter)
                         {
-                            netOrderCache.Add(orderInfo.Account, netOrders);
+                            netOrderCache[orderInfo.Account] = netOrders;
                         }
                     }
                 }
