@@ -1463,6 +1463,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				}
 				// Not existing or don't exist in the list of visible positions or code branches in conditions
 				CurrencyPair[] allCurrencyPairS = new[] {removedAccountPair, removedClientPair};
+				bool[] pairInUse = new bool[allCurrencyPairS.Length];
 				foreach (PositionModelItemBase item in _positionsList.AllItems)
 				{
 					// Have the same calculation as a above
@@ -1492,12 +1493,20 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 						}
 					}
 
-					foreach (CurrencyPair pair in allCurrencyPairS)
+					for (int i = 0; i < allCurrencyPairS.Length; i++)
 					{
-						if (pair != null && pair != accountPair && pair != clientPair)
+						CurrencyPair pair = allCurrencyPairS[i];
+						if (pair != null && (pair == accountPair || pair == clientPair))
 						{
-							_exchangeRateManager.Unsubscribe(pair, ExchangeRateManager_PriceChanged);
+							pairInUse[i] = true;
 						}
+					}
+				}
+				for (int i = 0; i < allCurrencyPairS.Length; i++)
+				{
+					if (allCurrencyPairS[i] != null && !pairInUse[i])
+					{
+						_exchangeRateManager.Unsubscribe(allCurrencyPairS[i], ExchangeRateManager_PriceChanged);
 					}
 				}
 			}
