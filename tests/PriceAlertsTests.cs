@@ -189,6 +189,45 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void PopupOnlySettingsAreSavedWhenNoSettingsWereLoaded()
+        {
+            var handlers = new Dictionary<string, Delegate>();
+            UserSettings saved = null;
+            var service = (IPriceAlerterCommunication)new TradeModuleHost.Answering(typeof(IPriceAlerterCommunication), call =>
+            {
+                if (call.MethodName.StartsWith("add_"))
+                    handlers[call.MethodName.Substring(4)] = (Delegate)call.Args[0];
+                else if (call.MethodName == "UpdateUserSettings")
+                    saved = (UserSettings)call.Args[0];
+                return null;
+            }).GetTransparentProxy();
+            object connection = new TradeModuleHost.Answering(typeof(IConnectionControl), call => call.MethodName == "get_PartnerInfo" ? new PartnerInfo() : null).GetTransparentProxy();
+            var shell = (IShellMethods)new TradeModuleHost.Answering(typeof(IShellMethods), call => call.MethodName == "get_Connection" ? connection : null).GetTransparentProxy();
+            int errorDialogs = 0;
+            using (var module = new ModulePlugIn { Shell = shell })
+            using (var settings = new Dalneza.FrontEnd.ClientStation.Modules.Common.PriceAlerterSettings(module, service))
+            using (var closer = new System.Windows.Forms.Timer { Interval = 50 })
+            {
+                // An error dialog is counted and closed.
+                closer.Tick += (s, e) =>
+                {
+                    foreach (var box in System.Windows.Forms.Application.OpenForms.OfType<UserMessageBox>().ToList())
+                    {
+                        errorDialogs++;
+                        box.Close();
+                    }
+                };
+                closer.Start();
+                // The service answers the settings query without settings; the user keeps popups only and clicks OK.
+                handlers["UserSettingsGetCompleted"].DynamicInvoke(0, null, false, null);
+                settings.Show();
+                ((System.Windows.Forms.Button)settings.Controls.Find("_btnOK", true).Single()).PerformClick();
+            }
+            Assert.Equal(0, errorDialogs);
+            Assert.Equal(NotificationType.Popup, saved.NotificationType);
+        }
+
+        [Fact]
         public void TheAlertsListAsksForItsAlertsAgainWhenTheServiceTellsOfAnExpiredAlert()
         {
             var shell = new NotifiedShell();

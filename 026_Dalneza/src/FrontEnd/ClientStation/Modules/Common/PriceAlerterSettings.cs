@@ -109,15 +109,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
             else if (_cbPopup.Checked)
             {
                 notificationType = NotificationType.Popup;
-                // Popup-only and None send back the stored address rather than the box text, so
-                // unchecking mail does not overwrite the address the service already holds or its
-                // verification state.
-                notificationEmail = _oldUserSettings.Email;
+                // Popup-only and None send back the stored address, when one was loaded, rather than
+                // the box text, so unchecking mail does not overwrite the address the service already
+                // holds or its verification state.
+                notificationEmail = _oldUserSettings != null ? _oldUserSettings.Email : _tbEmail.Text;
             }
             else
             {
                 notificationType = NotificationType.None;
-                notificationEmail = _oldUserSettings.Email;
+                notificationEmail = _oldUserSettings != null ? _oldUserSettings.Email : _tbEmail.Text;
             }
 
             userSettings.NotificationType = notificationType;
