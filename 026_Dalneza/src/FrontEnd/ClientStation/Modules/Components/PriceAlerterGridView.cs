@@ -102,6 +102,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                     _marketIconSortHelper = null;
                 }
 
+                if (_priceAlerterList != null)
+                {
+                    _priceAlerterList.ListChanged -= PriceAlerterList_ListChanged;
+                    _priceAlerterList.PriceChanged -= PriceAlerterList_PriceChanged;
+                }
+
             }
 
             base.Dispose(disposing);
@@ -306,8 +312,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         private void VisibleRowsObserver_RowsChanged(object sender, VisibleRowsChangedEventArgs<PriceAlerterModelItem> e)
         {
             // Passes the rows currently on screen back to the list. This runs whenever the visible
-            // rows change, and it dereferences the list directly.
-            _priceAlerterList.ItemsInView = e.VisibleModelItems;
+            // rows change, and does nothing while no list is assigned.
+            if (_priceAlerterList != null)
+            {
+                _priceAlerterList.ItemsInView = e.VisibleModelItems;
+            }
         }
 
         private void CreateColumns()
