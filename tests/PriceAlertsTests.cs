@@ -275,6 +275,23 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void ADeletedAlertLeavesTheRowsInView()
+        {
+            var list = new Dalneza.FrontEnd.ClientStation.Modules.Components.PriceAlertsList();
+            var alerts = new[] { Alert(21, 1.25, 601), Alert(21, 1.30, 601) }.Select((a, i) =>
+            {
+                a.AlertDefinitionID = i + 1;
+                return new Dalneza.FrontEnd.ClientStation.Modules.Components.PriceAlerterModelItem(a, null);
+            }).ToList();
+            list.Update(alerts);
+            list.ItemsInView = alerts;
+
+            list.Remove(new List<Dalneza.FrontEnd.ClientStation.Modules.Components.PriceAlerterModelItem> { alerts[0] });
+            // The price manager subscribes the rows in view: the deleted alert's row is no longer one of them.
+            Assert.Equal(new[] { alerts[1] }, list.ItemsInView);
+        }
+
         /// <summary>A thread that runs the connection's calls and events one after the other, as a UI thread does.</summary>
         private sealed class UiThread : ISynchronizeInvoke, IDisposable
         {

@@ -319,7 +319,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 && AlertDefinitionID == otherItem.AlertDefinitionID
                 && Comment == otherItem.Comment
                 && Condition == otherItem.Condition
-                && InstrumentCategory == otherItem.InstrumentCategory
+                && (InstrumentData == null || otherItem.InstrumentData == null || InstrumentCategory == otherItem.InstrumentCategory)
                 && InstrumentData == otherItem.InstrumentData
                 && Repeat == otherItem.Repeat
                 && Type == otherItem.Type
@@ -566,10 +566,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
         public void Remove(List<PriceAlerterModelItem> items)
         {
+            var inView = new List<PriceAlerterModelItem>(ItemsInView);
             foreach (var item in items)
             {
+                inView.RemoveAll(v => v.AlertDefinitionID == item.AlertDefinitionID);
                 _items.Remove(item.AlertDefinitionID);
             }
+            if (inView.Count != ItemsInView.Count())
+                ItemsInView = inView;
             var eventargs = new PriceAlerterListChangedEventArgs(new List<PriceAlerterModelItem>(), items, new List<PriceAlerterModelItem>());
             OnListChanged(eventargs);
             OnPropertyChanged("ItemsInView");
