@@ -153,6 +153,38 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void APopupThatCannotShowItsAlertTriesAgainOnlyForTheNextAlert()
+        {
+            int lookups = 0;
+            var instruments = new TradeModuleHost.Answering(typeof(IInstrumentHandler), call =>
+            {
+                lookups++;
+                throw new InvalidOperationException("The instrument is not known.");
+            }).GetTransparentProxy();
+            IShell other = ClientStation.Shell;
+            IShell shell = ClientStation.Shell = (IShell)new TradeModuleHost.Answering(typeof(IShell), call => call.MethodName == "get_Instruments" ? instruments : null).GetTransparentProxy();
+            try
+            {
+                // The popup of triggered alerts, as the alerts service makes it (an internal form).
+                Type type = typeof(LanveFenCommunication).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter.AlertConfirmationForm");
+                using (var popup = (System.Windows.Forms.Form)Activator.CreateInstance(type, shell))
+                {
+                    var definition = Alert(21, 1.25, 601);
+                    definition.AlertDefinitionID = 9;
+                    type.GetMethod("AddAlerts").Invoke(popup, new object[] { new[] { new AlertTriggerInfo(definition, 1.26, DateTime.UtcNow, null, "trg", true, null, false, "") } });
+                    for (DateTime end = DateTime.Now.AddSeconds(2); DateTime.Now < end; Thread.Sleep(10))
+                        System.Windows.Forms.Application.DoEvents();
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = other;
+            }
+            // The popup looked the instrument up for the alert (twice where its first pass came after the alert), then waits for the next alert.
+            Assert.InRange(lookups, 1, 2);
+        }
+
         /// <summary>The shell as the alerts service sees it: the notifications it is sent are kept.</summary>
         private sealed class NotifiedShell : RealProxy
         {

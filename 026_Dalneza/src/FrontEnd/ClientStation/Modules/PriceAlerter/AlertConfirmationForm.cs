@@ -778,6 +778,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter
                 catch (Exception err)
                 {
                     ClientStation.Log.Debug("PriceAlerter.DisplayMessagesCore unexpected error.", err);
+
+                    // A failed render still waits for new alerts before the next attempt.
+                    lock (_synchronizationObject)
+                    {
+                        if (_isRunning && _displayWaiter != null)
+                        {
+                            _ = _displayWaiter.WaitOne();
+                        }
+                    }
                 }
 
             } while (_isRunning);
