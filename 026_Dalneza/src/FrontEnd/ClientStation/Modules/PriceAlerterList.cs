@@ -489,11 +489,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         private void PriceAlerterCommunication_AlertsListUpdated(AlertDefinition[] alertDefinitions, bool cancelled,
             Exception error) {
             if (!cancelled && error == null) {
-                // The model items are created lazily from the definitions.
-                var modelItems = CreateModelItems(alertDefinitions);
-                // The same lazy sequence is run again below, so each definition's trigger
-                // condition is parsed a second time and the subscription loop sees new item
-                // objects.
+                // The model items are created once from the definitions.
+                var modelItems = CreateModelItems(alertDefinitions).ToList();
+                // The same item objects are used below, so a new alert's TradeMaker state goes to
+                // the row that is in the list.
                 _priceAlerterList.Update(modelItems);
 
                 foreach (var modelItem in modelItems) {
