@@ -104,8 +104,8 @@ namespace Dalneza.FrontEnd.ClientStation.Services.PriceAlerter
         }
 
         /// <summary>
-        /// Throws when accountIdField, triggerConditionField or descriptionField is null, so a
-        /// definition with any of these unset cannot be a dictionary key. XOR of fields means
+        /// A null accountIdField, triggerConditionField or descriptionField contributes 0 to the
+        /// hash. XOR of fields means
         /// swapped equal values collide.
         /// </summary>
         public override int GetHashCode()
@@ -113,11 +113,11 @@ namespace Dalneza.FrontEnd.ClientStation.Services.PriceAlerter
             return this.alertDefinitionIDField.GetHashCode() ^
                 this.userIDField.GetHashCode() ^
                 this.clientIdField.GetHashCode() ^
-                this.accountIdField.GetHashCode() ^
+                (this.accountIdField == null ? 0 : this.accountIdField.GetHashCode()) ^
                 this.stateField.GetHashCode() ^
-                this.triggerConditionField.GetHashCode() ^
+                (this.triggerConditionField == null ? 0 : this.triggerConditionField.GetHashCode()) ^
                 this.isRecurringField.GetHashCode() ^
-                this.descriptionField.GetHashCode() ^
+                (this.descriptionField == null ? 0 : this.descriptionField.GetHashCode()) ^
                 this.evaluatorIDField.GetHashCode() ^
                 this.expiryDateField.GetHashCode();
         }
