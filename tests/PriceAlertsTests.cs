@@ -92,6 +92,13 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void AnAddressWhoseNameIsALoneQuotationMarkIsRefused()
+        {
+            Assert.False(EmailSyntaxValidator.IsValidEmail("\"@example.com"));
+            Assert.True(EmailSyntaxValidator.IsValidEmail("\"J Doe\"@example.com"));
+        }
+
+        [Fact]
         public void AnAlertCreatedThroughTheServiceIsListedBackAndDeleted()
         {
             using (var service = Connect(StartAlertService(), 601, 1001))

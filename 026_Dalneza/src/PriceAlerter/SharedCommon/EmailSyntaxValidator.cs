@@ -46,9 +46,9 @@ namespace Dalneza.PriceAlerter.SharedCommon
             }
             else
             {
-                // A lone '"' both starts and ends the name; Substring(1, -1) would then throw
-                // instead of returning false.
-                if (name.StartsWith(QuotationMark.ToString()) && name.EndsWith(QuotationMark.ToString()))
+                // A lone '"' both starts and ends the name, so a quoted name needs at least two
+                // characters; a lone '"' is checked as unquoted and rejected there.
+                if (name.Length > 1 && name.StartsWith(QuotationMark.ToString()) && name.EndsWith(QuotationMark.ToString()))
                 {
                     isValid = IsQuotedEmailNameValid(name.Substring(1, name.Length - 2));
                 }
