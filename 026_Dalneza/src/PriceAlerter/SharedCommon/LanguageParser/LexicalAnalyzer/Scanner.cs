@@ -129,11 +129,11 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser.LexicalAnalyzer
             {
                 result.Type = TokenType.Operator;
             } 
-            else if (CheckToken(result, subExpression, "OR|CA|CB", 2))
+            else if (CheckToken(result, subExpression, "OR|CA|CB", 2) && !IsIdentifierChar(subExpression, result.Value.Length))
             {
                 result.Type = TokenType.Operator;
             }
-            else if (CheckToken(result, subExpression, "AND|NOT", 3))
+            else if (CheckToken(result, subExpression, "AND|NOT", 3) && !IsIdentifierChar(subExpression, result.Value.Length))
             {
                 result.Type = TokenType.Operator;
             }
@@ -303,6 +303,14 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser.LexicalAnalyzer
 		#endregion
 
 		private readonly TokenCollection _scannedTokens = new TokenCollection();
+
+		private static bool IsIdentifierChar(string text, int index)
+		{
+			if (index >= text.Length)
+				return false;
+			char c = text[index];
+			return (c >= 'A' && c <= 'Z') || (c >= 'a' && c <= 'z') || (c >= '0' && c <= '9') || c == '_';
+		}
 
 		private static int FindNextTokenStart(string expression, int index)
 		{
