@@ -176,7 +176,7 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser
             // Before going to another derived rule, need to store current state. 
             ParserTrans trans = new ParserTrans(_parserState);
 
-            // The result of the left term is never checked, because Term always returns true.
+            // The result of the left term is never checked.
             trans.CheckingResult = Term();
 
             PolishOperatorType operatorType;
@@ -264,7 +264,7 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser
             else
             {
                 // <function call> = <identifier> (<expression list>) 
-                FunctionCall();
+                return FunctionCall();
             }
 
             return true;
