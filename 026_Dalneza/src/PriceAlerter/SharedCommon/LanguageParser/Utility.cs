@@ -44,10 +44,10 @@ namespace Dalneza.PriceAlerter.SharedCommon.LanguageParser
             // check is skipped.
             if (maxTokenLength != int.MaxValue)
             {
-                // if maxTokenLength is larger than text length, return 0
+                // if maxTokenLength is larger than text length, search only up to the text length
                 if (maxTokenLength > text.Length)
                 {
-                    return tokenLength;
+                    maxTokenLength = text.Length;
                 }
             }
 
