@@ -113,6 +113,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				{
 					pnlDisplay.Controls.Remove(DisplayHost);
 				}
+
+				if (DisplayHost != null)
+				{
+					DisplayHost.CurrentAmountChanged -= Host_CurrentAmountChanged;
+					DisplayHost.CurrentMaxSlippageSetupChanged -= Host_CurrentMaxSlippageSetupChanged;
+					DisplayHost.SelectionChanged -= Host_SelectionChanged;
+					DisplayHost.PersistenceStateChanged -= Host_PersistentSettingsChanged;
+				}
 			}
 
 			base.Dispose(disposing);

@@ -504,6 +504,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                     this.Shell.TimerFlash -= this.Shell_TimerFlash;
                 }
 
+                if (this.DisplayHost != null)
+                {
+                    this.DisplayHost.CurrentAmountChanged -= this.Host_CurrentAmountChanged;
+                    this.DisplayHost.CurrentInstrumentChanged -= this.Host_CurrentInstrumentChanged;
+                }
+
                 if (this._netPositionPriceFeed != null)
                 {
                     this._netPositionPriceFeed.Dispose();
