@@ -261,11 +261,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
             }
 
-            // Every info field must have an entry in the lookup. Provider has none, so it throws
-            // and aborts the legacy conversion into the import's catch.
+            // Info fields without an entry in the lookup, such as Provider, have no grid column
+            // and are skipped.
             foreach (var field in visibleInfoFields)
             {
-                visibleColumns.Add(infoFieldLookup[field]);
+                if (infoFieldLookup.TryGetValue(field, out var column))
+                {
+                    visibleColumns.Add(column);
+                }
             }
                
             return visibleColumns;
