@@ -360,6 +360,30 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ChangingTheAmountOfATileWithQuickTradeEnabledAsksForItAgain()
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(board, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
+            host.Run(() => tile.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "a price");
+            var ask = (Dalneza.FrontEnd.ClientStation.Controls.PriceControl)typeof(Tile).GetField("priceAsk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
+
+            // The user enables quick trade; after its pause of five pulses the buy button shows.
+            host.Run(() => PriceModuleHost.Call(tile, "PriceControl_LinkLabelClicked", ask, EventArgs.Empty));
+            host.Run(() => Enumerable.Range(0, 5).ToList().ForEach(i => tile.TimerPulse()));
+            Assert.True(host.Run(() => ask.PriceButtonVisible));
+
+            // A double-click on the net position box sets the amount this way; once the new amount
+            // is priced, the tile asks again before it buys.
+            host.Run(() => tile.Amount = 20000);
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "a price of the new amount");
+            host.Run(() => tile.PriceUpdate());
+            Assert.False(host.Run(() => ask.PriceButtonVisible));
+            Assert.True(host.Run(() => ask.LinkLabelVisible));
+        }
+
+        [Fact]
         public void APriceControlDrawsItsLinkText()
         {
             using (var form = new Form { ShowInTaskbar = false })

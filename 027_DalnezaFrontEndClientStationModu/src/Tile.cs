@@ -353,6 +353,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				if (_instrument.Amount != value)
 				{
 					_instrument.Amount = value;
+					ResetTimer();
 
 					OnAmountChanged();
 					UpdateUI();
@@ -450,7 +451,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				{
 					_tradingSafetySettings = value;
 					ResetTimer();
-					UpdateButtons();
+					if (_instrument != null)
+					{
+						UpdateButtons();
+					}
 				}
 			}
 		}
