@@ -21,6 +21,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         private readonly Dictionary<int, ToolStripMenuItem> _menuItems = new Dictionary<int, ToolStripMenuItem>();
         private readonly List<ToolStripItemAdapterBase> _mruItemAdapterList = new List<ToolStripItemAdapterBase>();
         private readonly List<ToolStripItem> _mruItems = new List<ToolStripItem>();
+        private readonly List<IMenuItemModel> _mruModels = new List<IMenuItemModel>();
         private readonly List<WindowMenuItemAdapterBase> _windowItemAdapterList = new List<WindowMenuItemAdapterBase>();
         private MenuStrip _menuStrip;
         private ToolStripMenuItem _mruMenu;
@@ -130,6 +131,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
             {
                 var adapter = new ToolStripMenuItemAdapter(model);
                 model.Execute += MruModelExecute;
+                _mruModels.Add(model);
                 _mruItemAdapterList.Add(adapter);
                 _mruItems.Add(adapter.MenuUI);
             }
@@ -195,6 +197,8 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
             }
             _mruItems.Clear();
             _mruItemAdapterList.ClearAndDispose();
+            _mruModels.ForEach(model => model.Execute -= MruModelExecute);
+            _mruModels.Clear();
         }
 
         private void MruModelExecute(object sender, EventArgs e)

@@ -15,6 +15,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.Mru
         }
 
         private List<RibbonMruMenuItemAdapter> MruAdapters { get; set; }
+        private readonly List<IMenuItemModel> _mruModels = new List<IMenuItemModel>();
         private bool IsFirstRefresh { get; set; }
         /// <summary>
         /// Each call replaces all previous entries; an empty list leaves only the separator, once
@@ -33,6 +34,7 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.Mru
             foreach (IMenuItemModel model in mruMenuModels)
             {
                 model.Execute += MruMenuItemModelOnExecute;
+                _mruModels.Add(model);
                 RibbonMruMenuItemAdapter adapter = new RibbonMruMenuItemAdapter(model, RibbonAdapter);
                 MruAdapters.Add(adapter);
                 if (RibbonAdapter.MenuUI != null)
@@ -82,6 +84,13 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI.Mru
                 MruAdapters[0].Dispose();
                 MruAdapters.RemoveAt(0);
             }
+
+            foreach (IMenuItemModel model in _mruModels)
+            {
+                model.Execute -= MruMenuItemModelOnExecute;
+            }
+
+            _mruModels.Clear();
         }
 
     }
