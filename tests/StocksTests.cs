@@ -164,6 +164,22 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>A click on a row of the market depth enters a limit order at the row's price (it entered a market order, which ignores the price).</summary>
+        [Fact]
+        public void MarketDepthClickEntersALimitOrderAtTheRowsPrice()
+        {
+            var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+            var orders = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+            double price = Math.Round(host.Run(() => orders.DealerBidPrice) - 1, 2);
+
+            host.Run(() => TradeModuleHost.Call(ticket, "MarketDepth_Clicked", new MarketDepthEventArgs(MarketSide.Bid, 1, price, 300, 500, 2)));
+
+            Assert.Equal(OrderType.Limit, host.Run(() => orders.OrderType));
+            Assert.Equal(price, host.Run(() => orders.OrderPrice));
+            Assert.Equal(500, host.Run(() => orders.Amount));
+        }
+
         [Fact]
         public void ClosePositionWindowClosesABoughtPositionAndItself()
         {

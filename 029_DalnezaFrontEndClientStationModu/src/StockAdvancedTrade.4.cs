@@ -161,7 +161,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _tradeLogicOrders.BeginChanges();
 
             _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
-            _tradeLogicOrders.OrderType = OrderType.Market;
+            _tradeLogicOrders.OrderType = OrderType.Limit;
 
             // Amount and price are taken only when the depth row flags them valid; otherwise the
             // values already held are kept.
