@@ -413,6 +413,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             data.SetEnumValue("OrderDurationPeriod", OrderDurationPeriod);
             data.SetValue("OrderExpiryDate", OrderExpiryDate);
             data.SetEnumValue("OrderType", OrderType);
+            data.SetValue("UseMaxSlippage", UseMaxSlippage);
+            data.SetEnumValue("MaxSlippageFormat", MaxSlippageFormat);
+            data.SetValue("MaxSlippageValue", MaxSlippageValue);
             data.SetValue("PanelAccountCollapsed", PanelAccountCollapsed);
             data.SetValue("PanelInformationCollapsed", PanelInformationCollapsed);
             data.SetValue("PanelInformationVisible", PanelInformationVisible);
@@ -463,9 +466,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _orderExpiryDate = data.GetValue("OrderExpiryDate", _orderExpiryDate);
             _orderType = data.GetEnumValue("OrderType", _orderType);
             _orderTrailingStopMode = data.GetEnumValue("TrailingStopMode", _orderTrailingStopMode);
-            // UseMaxSlippage, MaxSlippageFormat and MaxSlippageValue are read here but
-            // DoExportModuleState never writes them, so a restore finds these keys only if some
-            // other writer stored them; otherwise the current field values are kept.
+            // UseMaxSlippage, MaxSlippageFormat and MaxSlippageValue are written by
+            // DoExportModuleState; when a key is missing, the current field value is kept.
             _useMaxSlippage = data.GetValue("UseMaxSlippage", _useMaxSlippage);
             _maxSlippageFormat = data.GetEnumValue("MaxSlippageFormat", _maxSlippageFormat);
             _maxSlippageValue = data.GetValue("MaxSlippageValue", _maxSlippageValue);
