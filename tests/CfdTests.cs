@@ -167,6 +167,22 @@ namespace Dalneza.Tests
             Assert.Contains("AAPL:xnas " + InstrumentTypes.Cfd, listed);
         }
 
+        /// <summary>A borrowing cost the server sent for one CFD is not taken as valid for the next CFD picked (it was kept until another update).</summary>
+        [Fact]
+        public void BorrowingCostOfOneCfdIsDroppedWhenAnotherIsPicked()
+        {
+            var ticket = OpenTicket(1);
+            var logic = (CfdTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.IsTradeDataValid), "prices");
+            host.Run(() => TradeModuleHost.Call(logic, "CfdTrade_BorrowingCostUpdate",
+                new Dalneza.Mits2.Communication.Clients.Trade.CfdBorrowingCostUpdateEventArgs(new Instrument(logic.Instrument.Symbol, logic.Instrument.Type, false), 0.0001)));
+            Assert.True(host.Run(() => logic.IsBorrowingCostValid));
+
+            host.Run(() => ticket.Notify(null, new NotifyEventArgs(ClientStationEvent.CurrentInstrumentContractChanged, new InstrumentContract(host.Shell.Instruments.GetInstrument("AAPL:xnas", InstrumentTypes.Cfd)))));
+            TradeModuleHost.WaitFor(() => host.Run(() => logic.Instrument.Symbol == "AAPL:xnas"), "the other CFD");
+            Assert.False(host.Run(() => logic.IsBorrowingCostValid));
+        }
+
         [Fact]
         public void TicketRefusesAnEmptyAmountWithTheTradeLogicsMessage()
         {

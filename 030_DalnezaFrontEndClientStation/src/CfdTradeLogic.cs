@@ -49,8 +49,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             _cfdTrade.ConnectionStateChanged += CfdTrade_ConnectionStateChanged;
             // Rate and borrowing-cost handlers only set the cached rates and raise a data update;
-            // nothing resets the borrowing-cost rate or its valid flag when the instrument
-            // changes.
+            // OnInstrumentChanged clears the borrowing-cost rate and its valid flag.
             _cfdTrade.InterestRateUpdate += CfdTrade_InterestRateExUpdate;
             // Borrowing-cost updates for other instruments are dropped inside the handler by
             // comparing symbol and type with the current instrument.
@@ -753,6 +752,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
         protected override void OnInstrumentChanged()
         {
+            // The borrowing cost has no request of its own, so only another instrument drops it.
+            _borrowingCostRate = double.NaN;
+            _borrowingCostRateValid = false;
             base.OnInstrumentChanged();
             // With RTC prices in Orders mode, only good-till-cancel is allowed; instrument and
             // trade-mode changes must apply the same filter.
@@ -994,7 +996,7 @@ namespace Dalneza.FrontEnd.ClientStation
         private void CfdTrade_BorrowingCostUpdate(object sender, CfdBorrowingCostUpdateEventArgs e)
         {
             // The handler ignores updates for any instrument other than the current one; the flag
-            // stays set until the next update.
+            // stays set until the instrument changes.
             if (Instrument == null || Instrument.Symbol != e.Instrument.Symbol || Instrument.Type != e.Instrument.Type)
                 return;
             _borrowingCostRate = e.OneDayBorrowingCost;
