@@ -523,6 +523,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 // A short position needs a non-indicative bid and a long one a non-indicative ask.
                 // This matches when OptionTradeOrderPriceUpdate sets CostOfExercise to NaN.
                 if (Instrument != null // instrument is set
+                    && NetPosition != null // net position is available
                     && !double.IsNaN(UnderlyingLastValue) // underlying price is available
                     && !double.IsNaN(CostOfExercise) // cost of exercise is available
                     && (NetPosition.Overall >= 0 || _priceTypeBid != PriceType.Indicative) // price type for bid is valid
@@ -747,8 +748,8 @@ namespace Dalneza.FrontEnd.ClientStation
 
             // The cost is hidden (NaN) while the side relevant to the position only has an
             // indicative price. Otherwise the server estimate is taken.
-            if (NetPosition.Overall < 0 && _priceTypeBid == PriceType.Indicative
-                || NetPosition.Overall > 0 && _priceTypeAsk == PriceType.Indicative)
+            if (NetPosition != null && NetPosition.Overall < 0 && _priceTypeBid == PriceType.Indicative
+                || NetPosition != null && NetPosition.Overall > 0 && _priceTypeAsk == PriceType.Indicative)
             {
                 CostOfExercise = Double.NaN;
                 OnPropertyChanged(CostOfExercisePropertyName);
