@@ -2039,7 +2039,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		public bool CanEvaluateOptionsTrade(MarketSide side)
 		{
-			if (IsInstrumentSetPending || !Connection.IsLoggedInStandard || TradeMode != TradeMode.Advanced || IsTradePending || side != MarketSide.None)
+			if (IsInstrumentSetPending || !Connection.IsLoggedInStandard || TradeMode != TradeMode.Advanced || IsTradePending)
+				return false;
+			if (side != MarketSide.None)
 				return HasValidPrice(side) && ArePricesValidForTrade && AllowDirectTradeOnTradablePrice &&
 					Amount > 0 && ValidationResult.Status != ValidationStatus.Failed && IsForexOptionInfoValid;
 			else
