@@ -670,6 +670,11 @@ namespace Dalneza.FrontEnd.ClientStation
 
 			bool ok = true;
 
+			if (PriceHelper.IsNaNOrAutoSuggestPriceValue(price))
+			{
+				return ok;
+			}
+
 			double tickSize = instrument.GetTickSize(price, tickSizeType);
 			double roundedPrice = Rounding.RoundPriceToTickSize(price, tickSize);
 
