@@ -2383,8 +2383,8 @@ namespace Dalneza.FrontEnd.ClientStation
             _order.Parent.Instrument,
             _order.GetBasePrice(),
             PriceValueFormat.Percentile,
-            PrimaryOrderIsBuy,
-            IsStopOrder);
+            IsStopOrder,
+            PrimaryOrderIsBuy);
         }
 
         return GetTickSize(price, direction);
