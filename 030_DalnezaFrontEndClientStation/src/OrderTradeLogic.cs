@@ -151,11 +151,14 @@ namespace Dalneza.FrontEnd.ClientStation
                 // logic into this object, under a single deferred price update.
                 UpdateOrderTradeLogicFromTradeLogic();
             }
-            OrderTrade.RequestChangeOrderRejected += OrderRequestChangeOrderRejected;
-            OrderTrade.OrderPlaced += OrderPlacedOrChanged;
-            OrderTrade.RequestPlaceOrderRejected += OrderRequestPlaceOrderRejected;
-            OrderTrade.OrderCanceled += OrderCanceled;
-            OrderTrade.RequestCancelOrderRejected += OrderRequestCanceledOrderRejected;
+            if (OrderTrade != null)
+            {
+                OrderTrade.RequestChangeOrderRejected += OrderRequestChangeOrderRejected;
+                OrderTrade.OrderPlaced += OrderPlacedOrChanged;
+                OrderTrade.RequestPlaceOrderRejected += OrderRequestPlaceOrderRejected;
+                OrderTrade.OrderCanceled += OrderCanceled;
+                OrderTrade.RequestCancelOrderRejected += OrderRequestCanceledOrderRejected;
+            }
 
             // DirectTrade is a cast of the trade object and is null when that object does not
             // implement IDirectTrade.
@@ -265,6 +268,8 @@ namespace Dalneza.FrontEnd.ClientStation
                     OrderTrade.RequestChangeOrderRejected -= OrderRequestChangeOrderRejected;
                     OrderTrade.RequestPlaceOrderRejected -= OrderRequestPlaceOrderRejected;
                     OrderTrade.OrderPlaced -= OrderPlacedOrChanged;
+                    OrderTrade.OrderCanceled -= OrderCanceled;
+                    OrderTrade.RequestCancelOrderRejected -= OrderRequestCanceledOrderRejected;
                 }
                 if (DirectTrade != null)
                 {
@@ -447,7 +452,7 @@ namespace Dalneza.FrontEnd.ClientStation
             get
             {
                 CheckNotDisposed();
-                return TradeLogic.TradeObjectBase as IOrderTrade;
+                return TradeLogic?.TradeObjectBase as IOrderTrade;
             }
         }
 
@@ -459,7 +464,7 @@ namespace Dalneza.FrontEnd.ClientStation
             get
             {
                 CheckNotDisposed();
-                return TradeLogic.TradeObjectBase as IDirectTrade;
+                return TradeLogic?.TradeObjectBase as IDirectTrade;
             }
         }
 
@@ -1885,7 +1890,7 @@ namespace Dalneza.FrontEnd.ClientStation
             // stop-loss waits for the block after the stop-loss.
             if (OrderSecondaryTakeProfit != null && OrderSecondaryTakeProfit.OrderId > 0)
             {
-                if ((OrderSecondaryTakeProfit.Active || (!OrderSecondaryStopLoss.Active && OrderSecondaryTakeProfit.OrderId > 0)) && OrderSecondaryTakeProfit.State == OpenOrderItemState.Processing)
+                if ((OrderSecondaryTakeProfit.Active || ((OrderSecondaryStopLoss == null || !OrderSecondaryStopLoss.Active) && OrderSecondaryTakeProfit.OrderId > 0)) && OrderSecondaryTakeProfit.State == OpenOrderItemState.Processing)
                 {
                     SetOrderRelation(OrderSecondaryTakeProfit, OrderSecondaryStopLoss);
                     QueueOrder(OrderSecondaryTakeProfit);
@@ -2789,7 +2794,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         {
                             // A suggestion that came back unset is raised to one tick where zero
                             // and negative prices cannot be traded. Example: tick 0.25 gives 0.25.
-                            if ((Instrument == null) || !Instrument.CanTradeZeroAndNegativePrices)
+                            if ((Instrument != null) && !Instrument.CanTradeZeroAndNegativePrices)
                             {
                                 suggestPrice = Math.Max(Instrument.GetTickSize(), suggestPrice);
                             }
