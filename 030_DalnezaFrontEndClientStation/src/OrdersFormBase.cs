@@ -2030,7 +2030,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				// are active, the parameter is ignored.
 				if (takeProfitItem.Active && !stopLossItem.Active)
 				{
-					if (Parameters[OrderPriceParameter] != "" && !PriceHelper.IsNaNOrAutoSuggestPriceValue(Convert.ToDouble(Parameters[OrderPriceParameter])))
+					if (!string.IsNullOrEmpty(Parameters[OrderPriceParameter]) && !PriceHelper.IsNaNOrAutoSuggestPriceValue(Convert.ToDouble(Parameters[OrderPriceParameter])))
 					{
 						takeProfitItem.IsPriceSetByUser = true;
 						takeProfitItem.Price = Convert.ToDouble(Parameters[OrderPriceParameter]);
@@ -2043,7 +2043,7 @@ namespace Dalneza.FrontEnd.ClientStation
 				}
 				if (stopLossItem.Active && !takeProfitItem.Active)
 				{
-					if (Parameters[OrderPriceParameter] != "" && !PriceHelper.IsNaNOrAutoSuggestPriceValue(Convert.ToDouble(Parameters[OrderPriceParameter])))
+					if (!string.IsNullOrEmpty(Parameters[OrderPriceParameter]) && !PriceHelper.IsNaNOrAutoSuggestPriceValue(Convert.ToDouble(Parameters[OrderPriceParameter])))
 					{
 						stopLossItem.IsPriceSetByUser = true;
 						stopLossItem.Price = Convert.ToDouble(Parameters[OrderPriceParameter]);
