@@ -93,6 +93,10 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (_orderTradeLogic == null
                     || _orderTradeLogic.Position == null)
                 {
+                    if (_positionUIAdapter != null)
+                    {
+                        _positionUIAdapter.Dispose();
+                    }
                     _positionUIAdapter = null;
                 }
                 else if (_positionUIAdapter == null
@@ -116,6 +120,10 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (_orderTradeLogic == null
                     || _orderTradeLogic.OrderPrimary == null)
                 {
+                    if (_orderPrimaryUIAdapter != null)
+                    {
+                        _orderPrimaryUIAdapter.Dispose();
+                    }
                     _orderPrimaryUIAdapter = null;
                 }
                 else if (_orderPrimaryUIAdapter == null
@@ -141,6 +149,10 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (_orderTradeLogic == null
                     || _orderTradeLogic.OrderSecondaryOco == null)
                 {
+                    if (_orderSecondaryOcoUIAdapter != null)
+                    {
+                        _orderSecondaryOcoUIAdapter.Dispose();
+                    }
                     _orderSecondaryOcoUIAdapter = null;
                 }
                 else if (_orderSecondaryOcoUIAdapter == null
@@ -166,6 +178,10 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (_orderTradeLogic == null
                     || _orderTradeLogic.OrderSecondaryTakeProfit == null)
                 {
+                    if (_orderSecondaryTakeProfitUIAdapter != null)
+                    {
+                        _orderSecondaryTakeProfitUIAdapter.Dispose();
+                    }
                     _orderSecondaryTakeProfitUIAdapter = null;
                 }
                 else if (_orderSecondaryTakeProfitUIAdapter == null
@@ -190,6 +206,10 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (_orderTradeLogic == null
                     || _orderTradeLogic.OrderSecondaryStopLoss == null)
                 {
+                    if (_orderSecondaryStopLossUIAdapter != null)
+                    {
+                        _orderSecondaryStopLossUIAdapter.Dispose();
+                    }
                     _orderSecondaryStopLossUIAdapter = null;
                 }
                 else if (_orderSecondaryStopLossUIAdapter == null
