@@ -180,6 +180,29 @@ namespace Dalneza.Tests
             Assert.Equal(500, host.Run(() => orders.Amount));
         }
 
+        /// <summary>
+        /// A day order meets an algo strategy whose durations hold no day order: the order takes the strategy's first duration
+        /// (it took the instrument's first, the day order); with no instrument yet it has none (it threw).
+        /// </summary>
+        [Fact]
+        public void AlgoDurationsWithoutADayOrderGiveTheOrderTheFirstOfThem()
+        {
+            var ticket = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", Parameters(5));
+            var orders = (StockTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogicOrders");
+            TradeModuleHost.WaitFor(() => host.Run(() => orders.IsTradeDataValid), "order prices");
+            host.Run(() =>
+            {
+                orders.OrderDuration = new OrderDuration(DurationType.Day);
+                orders.AlgorithmicOrderSupportedDurations = new[] { DurationType.GoodTillCancel };
+            });
+            Assert.Equal(DurationType.GoodTillCancel, host.Run(() => orders.OrderDuration.Duration));
+
+            var empty = host.Open<StockAdvancedTrade>("Trade.Shares.AdvancedTrade", new ModuleParameters { Account = Account });
+            orders = (StockTradeLogic)TradeModuleHost.Field(empty, "_tradeLogicOrders");
+            host.Run(() => orders.AlgorithmicOrderSupportedDurations = new[] { DurationType.GoodTillCancel });
+            Assert.Equal(DurationType.None, host.Run(() => orders.OrderDuration.Duration));
+        }
+
         [Fact]
         public void ClosePositionWindowClosesABoughtPositionAndItself()
         {

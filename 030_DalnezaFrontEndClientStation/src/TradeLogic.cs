@@ -2247,9 +2247,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>
 		/// The algo durations are stored separately. When the current duration is not among them,
-		/// the order duration falls back to Day if allowed. Otherwise it takes the first general
-		/// supported duration, which relies on the algo durations being a subset of
-		/// SupportedOrderDurations.
+		/// the order duration falls back to Day if allowed. Otherwise it takes the first algo
+		/// duration, which is also a general one because the algo durations are a subset of
+		/// SupportedOrderDurations. With no general durations (no instrument yet) it becomes None.
 		/// </summary>
 		protected virtual void SetSupportedDurationTypes(DurationType[] durationTypes)
 		{
@@ -2267,12 +2267,12 @@ namespace Dalneza.FrontEnd.ClientStation
 				// If the current OrderDuration.Duration is not valid, but there are some supported durations, then it should be mapped to one of the supported values.
 				if (!IsSupportedAlgoOrderDuration(OrderDuration.Duration))
 				{
-					if (AlgorithmicOrderSupportedDurations.Length > 0)
+					if (AlgorithmicOrderSupportedDurations.Length > 0 && SupportedOrderDurations.Length > 0)
 					{
 						// Map one duration type to one of the supported, AlgorithmicOrderSupportedDurations are subset of SupportedOrderDurations so we are sure we do not break days of the week constraints.
 						OrderDuration = IsSupportedAlgoOrderDuration(DurationType.Day) ?
 							new OrderDuration(DurationType.Day, OrderDuration.ExpiryDate, DurationPeriod.None) :
-							new OrderDuration(SupportedOrderDurations[0], OrderDuration.ExpiryDate, DurationPeriod.None);
+							new OrderDuration(AlgorithmicOrderSupportedDurations[0], OrderDuration.ExpiryDate, DurationPeriod.None);
 					}
 					else
 					{
@@ -4337,12 +4337,12 @@ namespace Dalneza.FrontEnd.ClientStation
 
 		/// <summary>
 		/// The timer raises Elapsed on the sync control's thread (SynchronizingObject), so the
-		/// handler can touch UI-bound state. It is stopped during the tick so a slow handler cannot
-		/// overlap the next tick.
+		/// handler can touch UI-bound state. It is stopped while a pending instrument is set so a
+		/// slow set cannot overlap the next tick.
 		/// </summary>
 		private void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			// put the timer on hold while handling the tick; it is restarted at the end.
+			// put the timer on hold while handling the tick; it is restarted before the trade state updates.
 			StopTimer();
 			if (IsDisposed)
 				return;
@@ -4358,9 +4358,9 @@ namespace Dalneza.FrontEnd.ClientStation
 			{
 				AllowAdvancedOrderTrade = true;
 			}
+			StartTimer();
 			UpdateDirectTradeState();
 			UpdateOrderTradeState();
-			StartTimer();
 		}
 
 		private void ConvertValuesInternal()
