@@ -12,9 +12,9 @@ namespace Dalneza.Tests
     /// <summary>Part 030: order validation, profit/loss and exercise rules the trading windows rest on.</summary>
     public class TradeLogicTests
     {
-        private static InstrumentData Instrument(InstrumentTypes type)
+        private static InstrumentData Instrument(InstrumentTypes type, bool shortDisabled = false)
         {
-            var data = new InstrumentBaseData { Uic = 1, Symbol = "ABC", CurrencyCode = "USD", Decimals = 2, TickSize = 0.05, InstrumentTypes = type };
+            var data = new InstrumentBaseData { Uic = 1, Symbol = "ABC", CurrencyCode = "USD", Decimals = 2, TickSize = 0.05, InstrumentTypes = type, CfdShortTradeDisabled = shortDisabled };
             return new InstrumentData("ABC", type, data, type, type, true, null, null, null, null, null);
         }
 
@@ -26,13 +26,13 @@ namespace Dalneza.Tests
         }
 
         private static ValidationResult ValidateOrder(BuySellType buySell, OrderType type, double price, double priceLevel2 = double.NaN,
-            OrderValidationOptions options = OrderValidationOptions.MarketPrices)
+            OrderValidationOptions options = OrderValidationOptions.MarketPrices, bool shortDisabled = false)
         {
             var order = new OrderParameters(buySell, OpenCloseType.Undefined, type, new OrderDuration(DurationType.DayOrder), 100, 0, price, priceLevel2, double.NaN, double.NaN);
             var market = new TradeValidationMarketData { BidPrice = 99.95, AskPrice = 100, BidPriceType = PriceType.Tradable, AskPriceType = PriceType.Tradable };
             var data = new OrderValidationData
             {
-                Account = Account.None, Instrument = Instrument(InstrumentTypes.Shares), SupportedInstrumentTypes = InstrumentTypes.Shares,
+                Account = Account.None, Instrument = Instrument(InstrumentTypes.Shares, shortDisabled), SupportedInstrumentTypes = InstrumentTypes.Shares,
                 SupportedOrderTypes = new[] { OrderType.Limit, OrderType.Stop }, SupportedOrderDurations = new[] { DurationType.DayOrder },
                 // A limit may pass the market by 1%, and stay within 10% of it.
                 MaxInMarket = new PriceFactors(0.01, 0, PriceValueFormat.Percentage), MaxFromMarket = new PriceFactors(0.10, 0, PriceValueFormat.Percentage),
@@ -72,6 +72,15 @@ namespace Dalneza.Tests
             Assert.Contains("below", Entries(ValidateOrder(BuySellType.Sell, OrderType.StopLimit, 99, 99.5), "PriceLevel2").Single());
             // A buy stop under the market would trigger at once.
             Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 98, 98.5), "OrderPrice").Single());
+        }
+
+        /// <summary>With no position, a sale of an instrument that cannot be shorted would open a short: the side is warned of (only a long position was checked).</summary>
+        [Fact]
+        public void SaleWithoutAPositionOfAnInstrumentThatCannotBeShortedIsWarnedOf()
+        {
+            string warning = "Warning: " + TradeModuleHost.TradeLogicString("ValidationWarningInstrumentNotShorted");
+            Assert.Equal(new[] { warning }, Entries(ValidateOrder(BuySellType.Sell, OrderType.Limit, 100, shortDisabled: true), "BuySell"));
+            Assert.Empty(Entries(ValidateOrder(BuySellType.Sell, OrderType.Limit, 100), "BuySell"));
         }
 
         [Fact]

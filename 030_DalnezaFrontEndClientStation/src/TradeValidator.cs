@@ -637,9 +637,9 @@ namespace Dalneza.FrontEnd.ClientStation
 
 
 				// The check applies when selling more than the entry order amount, or when there
-				// is no entry order and the position is long.
+				// is no entry order.
 				if (((entryOrderAmount > 0) && (amount > entryOrderAmount)) ||
-					((entryOrderAmount == 0) && netPosition.IsLong))
+					(entryOrderAmount == 0))
 				{
 					// The close amount is the entry amount plus the overall net position. With no
 					// entry and net +500, selling 700 warns on the amount. A close amount of zero
