@@ -37,11 +37,15 @@ namespace Dalneza.FrontEnd.ClientStation.Validation.ContractOptions
     }
 
     /// <summary>
-    /// Amount available to close once the entry order fills. Here NetPosition is used without a
-    /// null check.
+    /// Amount available to close once the entry order fills. Without position data nothing is
+    /// checked, as in the main path.
     /// </summary>
     private void ValidateBuyToCloseIfDoneSlave(ValidationResult result)
     {
+      if (ContractOptionValidationData.NetPosition == null)
+      {
+        return;
+      }
       var amount = ContractOptionValidationData.EntryOrderInfo.Amount;
       switch (ContractOptionValidationData.EntryOrderInfo.Status)
       {
