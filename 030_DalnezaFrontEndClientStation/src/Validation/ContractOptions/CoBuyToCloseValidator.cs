@@ -122,7 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation.Validation.ContractOptions
         }
 
         // Example: pending 8, own remaining 3, so 5 conflict.
-        return ContractOptionValidationData.NetOrders.BuyToClose - originalOrderAmount;
+        return ContractOptionValidationData.NetOrders == null ? 0 : ContractOptionValidationData.NetOrders.BuyToClose - originalOrderAmount;
       }
     }
   }

@@ -37,11 +37,15 @@ namespace Dalneza.FrontEnd.ClientStation.Validation.ContractOptions
     }
 
     /// <summary>
-    /// Amount available to close once the entry order fills. Here NetPosition is used without a
-    /// null check.
+    /// Amount available to close once the entry order fills. Without position data nothing is
+    /// checked, as in the main path.
     /// </summary>
     private void ValidateSellToCloseIfDoneSlave(ValidationResult result)
     {
+      if (ContractOptionValidationData.NetPosition == null)
+      {
+        return;
+      }
       var amount = ContractOptionValidationData.EntryOrderInfo.Amount;
       switch (ContractOptionValidationData.EntryOrderInfo.Status)
       {
@@ -118,7 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation.Validation.ContractOptions
         }
 
         // Example: pending 8, own remaining 3, so 5 conflict.
-        return ContractOptionValidationData.NetOrders.SellToClose - originalOrderAmount;
+        return ContractOptionValidationData.NetOrders == null ? 0 : ContractOptionValidationData.NetOrders.SellToClose - originalOrderAmount;
       }
     }
   }
