@@ -128,7 +128,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
 
 					// Dictionary.Add throws on a second configuration for the same meta parameter,
 					// which fails the whole constructor.
-					_parameters.Add((AlgorithmicOrderMetaParameter)newParam.OrderMetaParameterInfo.MetaParameterId, newParam);
+					if(newParam.OrderMetaParameterInfo != null)
+						_parameters.Add((AlgorithmicOrderMetaParameter)newParam.OrderMetaParameterInfo.MetaParameterId, newParam);
 				}
 
 				// Validation only runs when a parameter list was given. At this point no trade
