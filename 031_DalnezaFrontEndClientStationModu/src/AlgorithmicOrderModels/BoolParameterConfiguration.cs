@@ -28,10 +28,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
             if (Enabled)
                 return TypedValue ? 'Y' : 'N';
 
-            // When disabled, a default of "Y" gives true, any other non-null default gives false,
+            // When disabled, a default of "Y" gives 'Y', any other non-null default gives 'N',
             // and null stays null.
             var defaultValue = GetDefaultValue(activeParams);
-            return defaultValue == null ? null : (object)(defaultValue == "Y");
+            return defaultValue == null ? null : (object)(defaultValue == "Y" ? 'Y' : 'N');
         }
 
         public override void SetValueToDefaultConstValue()
