@@ -1,15 +1,19 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules;
+using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels;
 using Dalneza.FrontEnd.ClientStation.Modules.Model.Interfaces;
 using Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters;
 using Dalneza.FrontEnd.ClientStation.Modules.ViewModels;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 using Xunit;
 
 namespace Dalneza.Tests
@@ -119,6 +123,30 @@ namespace Dalneza.Tests
             host.Run(() => ((RadioButton)Field(time, "radioStart")).Checked = true);
             Assert.Equal(new[] { "Mandatory parameter error" }, Errors());
             Assert.False(host.Run(() => algo.CanPlaceOrder));
+        }
+
+        /// <summary>
+        /// A strategy parameter's constant comes from the strategy files with a dot as its decimal mark: under a
+        /// comma-decimal culture a number constant of 1.5 still gives 1.5, and a percentage of 0.5 gives 50%.
+        /// </summary>
+        [Fact]
+        public void AStrategysDecimalConstantReadsTheSameUnderACommaDecimalCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var number = new DoubleParameterConfiguration(new AlgorithmicOrderParameterInfo { ConstValue = "1.5" }, null, null, null, null);
+                var percentage = new PercentageParameterConfiguration(new AlgorithmicOrderParameterInfo { ConstValue = "0.5" }, null, null, null, null);
+                number.SetValueToDefaultConstValue();
+                percentage.SetValueToDefaultConstValue();
+                Assert.Equal(1.5, number.TypedValue);
+                Assert.Equal(0.5, percentage.TypedValue);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels.Interfaces;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 
@@ -27,9 +28,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
             if (Enabled)
                 return TypedValue;
 
-            // double.TryParse uses the current culture, so "1.5" may fail or parse differently
-            // under a comma-decimal locale. A failed parse gives null.
-            if (double.TryParse(GetDefaultValue(activeParams), out var defaultValue))
+            // The default is parsed with the invariant culture, so "1.5" reads the same
+            // under any locale. A failed parse gives null.
+            if (double.TryParse(GetDefaultValue(activeParams), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var defaultValue))
                 return defaultValue;
 
             return null;
@@ -40,7 +41,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
 
              // A null or unparsable constant leaves TypedValue unchanged instead of setting it to
              // 0.
-             if (double.TryParse(this.OrderParameterInfo?.ConstValue, out var result))
+             if (double.TryParse(this.OrderParameterInfo?.ConstValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out var result))
              {
                    TypedValue = result;
              }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels.Interfaces;
 using Dalneza.Mits2.Communication.Clients.AlgorithmicOrders;
 
@@ -34,7 +35,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
             // When disabled, the default text is parsed and clamped the same way; unparsable text
             // sends null.
             double tmp;
-            if (double.TryParse(GetDefaultValue(activeParams), out tmp))
+            if (double.TryParse(GetDefaultValue(activeParams), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp))
             {
                 tmp = KeepValueWithinRange(tmp);
                 return tmp;
@@ -47,7 +48,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
         {
             double tmp;
             // An unparsable or missing const value leaves TypedValue unchanged.
-            if (double.TryParse(OrderParameterInfo != null ? OrderParameterInfo.ConstValue : null, out tmp))
+            if (double.TryParse(OrderParameterInfo != null ? OrderParameterInfo.ConstValue : null, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out tmp))
             {
                 tmp = KeepValueWithinRange(tmp);
                 TypedValue = tmp;
