@@ -27,7 +27,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
             if (Enabled)
             {
                 // An empty list sends no value rather than an empty string.
-                if (TypedValue.Count < 1)
+                if (TypedValue == null || TypedValue.Count < 1)
                 {
                     return null;
                 }
