@@ -303,19 +303,25 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Helpers
                     string selectedAccountId = _moduleOnKeyActionInfoProvider.GetSelectedAccountId();
                     if (accounts != null && selectedAccountId!=null)
                     {
-                        // The cycle requires every entry of the legal type map to match an
-                        // account, because the loop indexes the map by account id.
-                        if(accounts.Count>0 && accounts.Where(accountLegalInstrumentTypes.ContainsKey).Count() == accountLegalInstrumentTypes.Count)
+                        // The cycle requires every account to have an entry in the legal
+                        // type map, because the loop indexes the map by account id.
+                        if(accounts.Count>0 && accounts.All(accountLegalInstrumentTypes.ContainsKey))
                         {
                             // If the selected id is not in the list, IndexOf returns -1 and the
                             // pre-increment starts the search at index 0. The loop ends at the
-                            // latest on returning to the selected id, which is in the list by
-                            // then.
+                            // latest once every account has been checked, and then falls back
+                            // to the selected id.
                             int selectedAccountIndex = accounts.IndexOf(selectedAccountId);
                             string nextAccount = accounts[++selectedAccountIndex % accounts.Count];
+                            int checkedAccounts = 0;
                             while (nextAccount != selectedAccountId &&
                                    (accountLegalInstrumentTypes[nextAccount] & _moduleOnKeyActionInfoProvider.GetInstrument().Type) == InstrumentTypes.None)
                             {
+                                if (++checkedAccounts >= accounts.Count)
+                                {
+                                    nextAccount = selectedAccountId;
+                                    break;
+                                }
                                 nextAccount = accounts[++selectedAccountIndex % accounts.Count];
                             }
                             
