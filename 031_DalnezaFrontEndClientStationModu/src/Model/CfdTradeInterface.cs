@@ -61,15 +61,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 _typedTradeLogic.TradeObject.TradeExecuted += TradeObjectTradeExecuted;
                 _typedTradeLogic.TradeObject.OrderCanceled += TradeObjectOrderCanceled;
                 _typedTradeLogic.TradeObject.OrderPlaced += TradeObjectOrderPlaced;
-                _typedTradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
-                _typedTradeLogic.TradeStateUpdated += TradeLogicTradeStateUpdated;
-                _typedTradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
-                _typedTradeLogic.ApproveOrderTrade += TradeLogicApproveOrderTrade;
-                _typedTradeLogic.ShowPreTradeDisclaimer += TradeLogicShowPreTradeDisclaimer;
-                _typedTradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
-                _typedTradeLogic.UserMessage += TradeLogicUserMessage;
-                _typedTradeLogic.ValidationResultChanged += TradeLogicValidationResultChanged;
             }
+            _typedTradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
+            _typedTradeLogic.TradeStateUpdated += TradeLogicTradeStateUpdated;
+            _typedTradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
+            _typedTradeLogic.ApproveOrderTrade += TradeLogicApproveOrderTrade;
+            _typedTradeLogic.ShowPreTradeDisclaimer += TradeLogicShowPreTradeDisclaimer;
+            _typedTradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
+            _typedTradeLogic.UserMessage += TradeLogicUserMessage;
+            _typedTradeLogic.ValidationResultChanged += TradeLogicValidationResultChanged;
         }
 
         /// <summary>

@@ -61,23 +61,22 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 throw new ArgumentException("TradeLogic is null or unexpected type");
             _typedTradeLogic = typedTradeLogic;
 
-            // Every handler, including the ones on the trade logic itself, is attached only when a
-            // TradeObject exists. Without a TradeObject this interface receives no trade logic
-            // events at all.
+            // The TradeObject handlers are attached only when a TradeObject exists; the handlers on
+            // the trade logic itself are always attached.
             if (_typedTradeLogic.TradeObject != null)
             {
                 _typedTradeLogic.TradeObject.TradeExecuted += TradeObjectTradeExecuted;
                 _typedTradeLogic.TradeObject.OrderCanceled += TradeObjectOrderCanceled;
                 _typedTradeLogic.TradeObject.OrderPlaced += TradeObjectOrderPlaced;
-                _typedTradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
-                _typedTradeLogic.TradeStateUpdated += TradeLogicTradeStateUpdated;
-                _typedTradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
-                _typedTradeLogic.ApproveOrderTrade += TradeLogicApproveOrderTrade;
-                _typedTradeLogic.ShowPreTradeDisclaimer += TradeLogicShowPreTradeDisclaimer;
-                _typedTradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
-                _typedTradeLogic.UserMessage += TradeLogicUserMessage;
-                _typedTradeLogic.ValidationResultChanged += TradeLogicValidationResultChanged;
             }
+            _typedTradeLogic.TradeDataUpdated += TradeLogicTradeDataUpdated;
+            _typedTradeLogic.TradeStateUpdated += TradeLogicTradeStateUpdated;
+            _typedTradeLogic.PropertyChanged += TradeLogicOnPropertyChanged;
+            _typedTradeLogic.ApproveOrderTrade += TradeLogicApproveOrderTrade;
+            _typedTradeLogic.ShowPreTradeDisclaimer += TradeLogicShowPreTradeDisclaimer;
+            _typedTradeLogic.TradeFeedUpdate += TradeLogicTradeFeedUpdate;
+            _typedTradeLogic.UserMessage += TradeLogicUserMessage;
+            _typedTradeLogic.ValidationResultChanged += TradeLogicValidationResultChanged;
         }
 
         #endregion
