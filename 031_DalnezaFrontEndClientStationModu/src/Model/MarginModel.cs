@@ -660,8 +660,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             // Treat as a rejection when both sides failed, or when every side being shown failed;
             // a failure on a hidden side alone is ignored.
             if ((lastBuyCallRetCode != 0 && lastSellCallRetCode != 0) ||
-                ((!ShowSellMargin || lastBuyCallRetCode != 0) &&
-                 (!ShowBuyMargin || lastSellCallRetCode != 0)))
+                ((!ShowBuyMargin || lastBuyCallRetCode != 0) &&
+                 (!ShowSellMargin || lastSellCallRetCode != 0)))
             {
                 // With both sides failing, the buy code is the one reported.
                 int lastCallRetCode =
