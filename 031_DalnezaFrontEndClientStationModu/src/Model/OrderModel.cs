@@ -741,7 +741,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 		{
 			get
 			{
-				if (!_orderTradeLogic.TradeLogic.IsTradeDataValid)
+				if (_orderTradeLogic == null || _orderTradeLogic.TradeLogic == null || !_orderTradeLogic.TradeLogic.IsTradeDataValid)
 				{
 					return double.NaN;
 				}
