@@ -274,7 +274,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             {
                 case "TabIsSelected":
                     // Validation icons are shown only while this tab is the selected one.
-                    _currentValidationProvider.IsEnabled = _viewModel.TabIsSelected;
+                    if (_currentValidationProvider != null)
+                    {
+                        _currentValidationProvider.IsEnabled = _viewModel.TabIsSelected;
+                    }
                     break;
                 case "Instrument":
                     // Suppresses size notifications while every list, selector and value is
@@ -766,7 +769,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         {
             // ContainsMapping guards against a double removal when two price edits arrive before
             // the view model answers.
-            if (_currentValidationProvider.ContainsMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName()))
+            if (_currentValidationProvider != null && _currentValidationProvider.ContainsMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName()))
             {
                 _currentValidationProvider.RemoveMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName(), limitPriceControl);
             }
@@ -774,7 +777,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 
         private void ReenablePriceValidation()
         {
-            if (!_currentValidationProvider.ContainsMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName()))
+            if (_currentValidationProvider != null && !_currentValidationProvider.ContainsMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName()))
             {
                 _currentValidationProvider.AddMapping(AlgorithmicOrderMetaParameter.Limit.ValidationSourceName(), limitPriceControl);
             }
