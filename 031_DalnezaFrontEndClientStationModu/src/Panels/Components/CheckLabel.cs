@@ -89,7 +89,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels.Components
       }
     }
 
-    [DefaultValue(true),
+    [DefaultValue(false),
     Category("Appearance"),
     Description("Determines whether the checkbox is checked.")]
     public bool Checked
