@@ -122,10 +122,19 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels.Components
       (minute) = Math.Min(minute, 59);
       (minute) = Math.Max(minute, 0);
 
-      spinHour.Value = hour;
-      spinMinute.Value = minute;
-      _oldHours = hour;
-      _oldMinutes = minute;
+      bool wasUpdating = _updating;
+      try
+      {
+        _updating = true;
+        spinHour.Value = hour;
+        spinMinute.Value = minute;
+        _oldHours = hour;
+        _oldMinutes = minute;
+      }
+      finally
+      {
+        _updating = wasUpdating;
+      }
     }
 
     public event EventHandler ValueChanged;
