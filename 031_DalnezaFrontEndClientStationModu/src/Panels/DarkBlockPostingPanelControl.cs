@@ -211,7 +211,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 _viewModel.EnableParameter(AlgorithmicOrderMetaParameter.UserMarketable, chkDarkBlockPosting.Checked);
             }
             else
+            {
                 _viewModel.EnableParameter(AlgorithmicOrderMetaParameter.DarkBlockLimitPrice, false);
+                _viewModel.EnableParameter(AlgorithmicOrderMetaParameter.UserMarketable, false);
+            }
 
             SetEnabledParameters();
             OnUserChangedTradeData();
@@ -234,8 +237,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
         {
             SetPanelVisibility();
             PopulateCross();
-            PopulatePosting();
             PopulateLimitPrice();
+            PopulatePosting();
             PopulateNighthawkAllocationRate();
         }
 
