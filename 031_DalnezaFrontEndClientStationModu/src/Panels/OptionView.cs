@@ -953,10 +953,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             optionLowerBarrierLabel.Text = Strings.ForexOptionsBarrierLabel;
             optionLowerBarrierLabel.Visible = true;
             optionLowerBarrierUpDown.Visible = true;
+            panelLowerBarrier.Visible = true;
             _viewModel.IsLowerBarrierActive = true;
 
             optionUpperBarrierLabel.Visible = false;
             optionUpperBarrierUpDown.Visible = false;
+            panelUpperBarrier.Visible = false;
             _viewModel.IsUpperBarrierActive = false;
         }
 
