@@ -605,7 +605,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             {
                 case nameof(IOrderViewModel.TabIsSelected):
                     // Validation icons are shown only while this tab is selected.
-                    _currentValidationProvider.IsEnabled = _viewModel.TabIsSelected;
+                    if (_currentValidationProvider != null)
+                    {
+                        _currentValidationProvider.IsEnabled = _viewModel.TabIsSelected;
+                    }
                     break;
                 case "SupportedOrderTypes":
                     PopulateOrderType();
