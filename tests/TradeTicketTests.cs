@@ -265,6 +265,16 @@ namespace Dalneza.Tests
             PriceModuleHost.WaitFor(() => host.Run(() => margin.InitialNetFreeBalance) < free - buyMargin / 2, "the free balance after the buy");
         }
 
+        /// <summary>A spot ticket for an instrument that needs no price request opens without the request-price button (the height the tab counts).</summary>
+        [Fact]
+        public void TheSpotTabShowsNoRequestPriceButtonForAStreamingInstrument()
+        {
+            Open("EURUSD");
+            var view = Field("_spotTradeViewControl");
+            Assert.False(host.Run(() => ((ISpotTradeViewModel)Field("_viewModel", view)).PriceRequestHasSpecialUi));
+            Assert.False(host.Run(() => ((Panel)Field("panelRequestPrice", view)).Visible));
+        }
+
         /// <summary>A mandatory strategy parameter left out refuses the order with the validator's message; given, it passes.</summary>
         [Fact]
         public void AlgorithmicOrderRefusesAMissingMandatoryParameter()

@@ -152,6 +152,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             UpdateJoinBidOfferButtons();
             UpdateToolTips();
             UpdateValueDateSelectorVisibility();
+            UpdateRequestPriceVisibility();
             UpdateMaxSlippageVisibility();
 
             // Selectors are filled last, after the visibility updates, so they read the view
