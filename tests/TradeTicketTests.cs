@@ -275,6 +275,33 @@ namespace Dalneza.Tests
             Assert.False(host.Run(() => ((Panel)Field("panelRequestPrice", view)).Visible));
         }
 
+        /// <summary>
+        /// In the algorithmic tab's auction exclusion list Space with no auction focused yet does nothing (it threw),
+        /// and Enter leaves the focused auction where it is: only Tab moves to the next one.
+        /// </summary>
+        [Fact]
+        public void TheAuctionExclusionListTakesSpaceAndEnterWithoutMovingOn()
+        {
+            var form = new Form { ShowInTaskbar = false };
+            var panel = new Dalneza.FrontEnd.ClientStation.Modules.Panels.TimeConfigurationPanelControl();
+            var list = (ListView)Field("listExclude", panel);
+            Func<Keys, bool> command = key => (bool)list.GetType().GetMethod("ProcessCmdKey", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new Message(), key });
+            host.Run(() =>
+            {
+                form.Controls.Add(panel);
+                form.Show();
+                list.Items.Add("Opening auction");
+                list.Items.Add("Closing auction");
+                PriceModuleHost.Call(list, "OnKeyDown", new KeyEventArgs(Keys.Space));
+                list.FocusedItem = list.Items[0];
+                command(Keys.Enter);
+                Assert.Same(list.Items[0], list.FocusedItem);
+                Assert.True(command(Keys.Tab));
+                Assert.Same(list.Items[1], list.FocusedItem);
+            });
+            form.Dispose();
+        }
+
         /// <summary>A mandatory strategy parameter left out refuses the order with the validator's message; given, it passes.</summary>
         [Fact]
         public void AlgorithmicOrderRefusesAMissingMandatoryParameter()

@@ -186,6 +186,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
 		    SetExcludedAuctions();
 		    SetIncludedAuctions();
 		    SetTargetScheduleEnabled();
+		    SetIncludedAuctionsEnabled();
 	    }
 
 	    private void ViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -1047,7 +1048,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
                 // Inside the list, Tab moves to the next item and Shift+Tab to the previous one.
                 // On the last item (or the first, with Shift), the key goes to the base handler,
                 // so focus leaves the list.
-                if ((keyData & Keys.Tab) != 0)
+                if ((keyData & Keys.KeyCode) == Keys.Tab)
                 {
                     var shift = (keyData & Keys.Shift) != 0;
                     var selectedItem = this.FocusedItem;
@@ -1078,7 +1079,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Panels
             {
                 // Space toggles the focused item's check box, and the key press is suppressed so
                 // the default handling does not toggle it again.
-                if (e.KeyData == Keys.Space)
+                if (e.KeyData == Keys.Space && FocusedItem != null)
                 {
                     FocusedItem.Checked = !FocusedItem.Checked;
                     e.Handled = true;
