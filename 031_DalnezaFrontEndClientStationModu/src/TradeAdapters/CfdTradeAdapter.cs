@@ -51,19 +51,19 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
 
         /// <summary>
         /// The lookup keeps the symbol but narrows to the CFD, equity and cash types, and allows
-        /// non-tradable results.
+        /// only tradable results.
         /// </summary>
         protected override InstrumentData ChangeInstrumentToTradableType(InstrumentData instrument)
         {
             if (!instrument.IsTradable) 
             {
                 // if instrument is not tradable then get 
-                // the non-tradable instrument so that trade can 
+                // the tradable instrument so that trade can 
                 // be returned to trade on it.
                 instrument = Shell.Instruments.GetInstrument(
                     instrument.Symbol,
                     BasicInstrumentTypesSupported,
-                    InstrumentOptions.IncludeNonTradableInstruments);
+                    InstrumentOptions.None);
             }
             return instrument;
         }
