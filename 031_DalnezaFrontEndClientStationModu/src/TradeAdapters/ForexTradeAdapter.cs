@@ -189,9 +189,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
         }
 
         /// <summary>
-        /// Reads from the typed trade logic without a null check, unlike PriceAskVisible below.
+        /// Reads from the typed trade logic, returning null when no typed trade logic is current.
         /// </summary>
-        public override ContractParameters ContractParameters => CurrentTypedTradeLogic.GetContractParameters();
+        public override ContractParameters ContractParameters => CurrentTypedTradeLogic?.GetContractParameters();
 
         public bool PriceAskVisible 
         { 
