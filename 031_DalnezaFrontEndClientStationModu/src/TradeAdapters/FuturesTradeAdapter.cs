@@ -44,12 +44,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
             if (!instrument.IsTradable)
             {
                 // if instrument is not tradable then get 
-                // the non-tradable instrument so that trade can 
+                // the tradable instrument so that trade can 
                 // be returned to trade on it.
                 instrument = Shell.Instruments.GetInstrument(
                     instrument.Symbol,
                     BasicInstrumentTypesSupported,
-                    InstrumentOptions.IncludeNonTradableInstruments);
+                    InstrumentOptions.None);
             }
             return instrument;
         }
