@@ -157,6 +157,20 @@ namespace Dalneza.Tests
             Assert.Equal(tile.ExpiryDate, logic.ExpiryDate);
         }
 
+        /// <summary>A disclaimer rule for FX options that changes while the option tab trades revalidates the option screen; the spot screen, of another type, is passed over.</summary>
+        [Fact]
+        public void AnFxOptionsDisclaimerChangeReachesTheOptionTab()
+        {
+            var controller = Open("Trade.Forex.Options");
+            Select(controller, TradeTicketViewConstants.OptionView);
+            ITradeLogic option = controller.CurrentInstrumentTradeAdapter.CurrentTradeLogic;
+            int updates = 0;
+            option.TradeStateUpdated += (s, e) => updates++;
+            controller.PreTradedeDisclaimersChanged(new PreTradeDisclaimerRule(1, "FxOptions", 1, 0, InstrumentTypes.FxOption, Dalneza.Mits2.Communication.Enums.InstrumentSubTypeMask.Etf,
+                "en", "http://127.0.0.1/disclaimer", false, 0, 0, false, null));
+            Assert.True(updates > 0);
+        }
+
         /// <summary>A vanilla FX option's put or call is its option type and back (the tab's "Vanilla call" sets the put/call the price request needs).</summary>
         [Fact]
         public void AVanillaFxOptionsPutOrCallIsItsOptionTypeAndBack()

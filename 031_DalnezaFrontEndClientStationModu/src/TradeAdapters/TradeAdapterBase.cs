@@ -270,8 +270,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
         }
 
         /// <summary>
-        /// The first logic with no instrument, or not matching the rule, ends the whole loop, so
-        /// the interfaces after it are not notified.
+        /// A logic with no instrument, or not matching the rule, is skipped; the other interfaces
+        /// are still notified.
         /// </summary>
         public void PreTradedeDisclaimersChanged(PreTradeDisclaimerRule rule)
         {
@@ -279,10 +279,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters
             {
                 ITradeLogic tradeLogic = keyValuePair.Value.TradeLogic;
                 if (tradeLogic == null || tradeLogic.Instrument == null)
-                    return;
+                    continue;
 
                 if (rule != null && !rule.IsCompatibleInstrumentTypes(tradeLogic.Instrument.Type) && !rule.IsCompatibleSubTypes(tradeLogic.Instrument.SubType))
-                    return;
+                    continue;
 
                 tradeLogic.PreTradedeDisclaimersChanged();
             }
