@@ -302,6 +302,53 @@ namespace Dalneza.Tests
             form.Dispose();
         }
 
+        /// <summary>A launch for the same pair and account with another amount is not the open ticket; with its amount it is.</summary>
+        [Fact]
+        public void ALaunchWithAnotherAmountIsNotTheOpenTicket()
+        {
+            Open("EURUSD");
+            Func<double, ModuleParameters> launch = amount =>
+            {
+                var parameters = new ModuleParameters { Account = Account, Amount = amount };
+                parameters.Instruments.Add(new Instrument("EURUSD", InstrumentTypes.ForexSpot, false));
+                return parameters;
+            };
+            Assert.True(host.Run(() => _ticket.IsThisYou(_ticket.ModuleItem, launch(10000))));
+            Assert.False(host.Run(() => _ticket.IsThisYou(_ticket.ModuleItem, launch(20000))));
+        }
+
+        /// <summary>
+        /// The ticket reused for a launch with a take-profit, then for one without related orders, no longer
+        /// puts that take-profit into an order it edits.
+        /// </summary>
+        [Fact]
+        public void AReusedTicketForgetsTheLastLaunchsTakeProfit()
+        {
+            Open("EURUSD");
+            Func<bool, ModuleParameters> launch = takeProfit =>
+            {
+                var parameters = new ModuleParameters { Account = Account, Amount = 10000 };
+                parameters.Instruments.Add(new Instrument("EURUSD", InstrumentTypes.ForexSpot, false));
+                if (takeProfit)
+                    parameters[ModuleParameters.OrderModuleModeExtendedParameterName] = ModuleParameters.TakeProfitMode;
+                return parameters;
+            };
+            var activated = new List<object>();
+            var takeProfitItem = (Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces.IOpenOrderItemAdapter)new TradeModuleHost.Answering(
+                typeof(Dalneza.FrontEnd.ClientStation.Modules.TradeAdapters.Interfaces.IOpenOrderItemAdapter),
+                call => { if (call.MethodName == "set_Active") activated.Add(call.Args[0]); return null; }).GetTransparentProxy();
+            host.Run(() =>
+            {
+                Assert.True(_ticket.ModuleInitializeForReuse(launch(true), _ticket.ModuleItem));
+                _ticket.ModuleProperties.PopulateTakeProfitOrder(takeProfitItem);
+                Assert.Single(activated);
+                activated.Clear();
+                Assert.True(_ticket.ModuleInitializeForReuse(launch(false), _ticket.ModuleItem));
+                _ticket.ModuleProperties.PopulateTakeProfitOrder(takeProfitItem);
+            });
+            Assert.Empty(activated);
+        }
+
         /// <summary>A mandatory strategy parameter left out refuses the order with the validator's message; given, it passes.</summary>
         [Fact]
         public void AlgorithmicOrderRefusesAMissingMandatoryParameter()

@@ -1903,10 +1903,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             if (isEqual && castProperties.Amount > 0.0)
             {
-                // The amounts match when both are NaN or both are not NaN, or when they are
-                // exactly equal. Because NaN fails the positive check above, this branch only runs
-                // for a real amount on the other side.
-                isEqual = (double.IsNaN(Amount) == double.IsNaN(castProperties.Amount) || castProperties.Amount == Amount);
+                // The amounts match when both are NaN, or when they are exactly equal. Because
+                // NaN fails the positive check above, this branch only runs for a real amount on
+                // the other side.
+                isEqual = ((double.IsNaN(Amount) && double.IsNaN(castProperties.Amount)) || castProperties.Amount == Amount);
             }
 
             if (isEqual && castProperties.OrderId != 0)
@@ -2239,6 +2239,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             _useMaxSlippage = null;
             _maxSlippageFormat = DistanceFormat.Pips;
             _maxSlippageValue = double.NaN;
+            _limitActive = false;
+            _stopActive = false;
         }
     }
 }
