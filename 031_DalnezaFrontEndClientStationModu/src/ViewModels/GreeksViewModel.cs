@@ -146,8 +146,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
 				{
 					_isCollapsed = value;
 					// The state is mirrored into the model. If the model answers with
-					// "GreeksPanelCollapsed", the handler only raises IsCollapsed and does not
-					// call this setter, so there is no loop.
+					// "GreeksPanelCollapsed", the handler refreshes the field and raises IsCollapsed
+					// without calling this setter, so there is no loop.
 					_model.GreeksPanelCollapsed = value;
 					OnPropertyChanged("IsCollapsed");
 				}
@@ -503,6 +503,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
 					break;
 				case "GreeksPanelCollapsed":
 				case "VisualState":
+					_isCollapsed = _model.GreeksPanelCollapsed;
 					OnPropertyChanged("IsCollapsed");
 					break;
 			}
