@@ -83,7 +83,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ViewModels
 			get { return ((_model as IOrderModel)?.DealerAsk); }
 		}
 
-		public int DisplayExchangeId { get { return (_model as IOrderModel).DisplayExchangeId; } }
+		public int DisplayExchangeId { get { return (_model as IOrderModel)?.DisplayExchangeId ?? default(int); } }
 
 		public MarketInfo BidInfo
 		{
