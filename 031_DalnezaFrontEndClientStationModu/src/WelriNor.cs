@@ -2156,6 +2156,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // nothing to change, as we aren't changing instrument
                 return;
             }
+            var resubscribeNeeded = false;
             // try - finally to suppress ICommand.CanExecuteChanged events until we are done adjusting things
             try
             {
@@ -2170,6 +2171,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // it, then resubscribe below to the new one; otherwise the old adapter keeps
                 // calling into this module.
                 UnsubscribeToPropertiesForCurrentInstrumentViewModel();
+                resubscribeNeeded = true;
                 // Validators are cleared while the adapter changes and reattached in the finally
                 // block, so validation never runs against half-switched views.
                 DisableValidationLogic();
@@ -2196,6 +2198,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // Resubscribe after the adapter switch but before SetInstrument, so the Instrument
                 // and PriceDelay changes raised by SetInstrument reach this module.
                 SubscribeToPropertiesForCurrentInstrumentViewModel();
+                resubscribeNeeded = false;
                 InstrumentData resultingInstrument = _viewModel.SetInstrument(instrument, contractParameters);
                 _tradeMakerAlerter.SetSingleSubscription(resultingInstrument);
                 ResetDelayIconAndLastUpdateTimeStamp();
@@ -2259,7 +2262,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
 
                 SetTitle();
-                ResumeLayout();
             }
             catch (ArgumentException ex)
             {
@@ -2273,6 +2275,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // Cleared in finally so one failed selection cannot block every later instrument
                 // change.
                 _suppressInstrumentUpdates = false;
+
+                if (resubscribeNeeded) SubscribeToPropertiesForCurrentInstrumentViewModel();
+                ResumeLayout();
 
                 // Always paired with SuppressSizeChanged above; any size change requested
                 // meanwhile is applied now.
