@@ -764,8 +764,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                 // Reuse the existing module - we already have ADF for level 2 connected to the stream.
                 var noReuseOfModuleNow = moduleParameters["noreuseofmodule"];
-                // An existing module is reused only when noreuseofmodule is "1".
-                reuseExisting = noReuseOfModuleNow == "1";
+                // An existing module is reused unless noreuseofmodule is "1".
+                reuseExisting = noReuseOfModuleNow != "1";
                 // Only London symbols with the ".L" suffix are mapped, becoming ":xlon". Any other
                 // symbol is cleared and a warning is shown.
                 if (symbol.EndsWith(".L", StringComparison.Ordinal))
@@ -1034,7 +1034,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
           // the web page is ready
         {
           ClientStation.Shell.Notify(this,
-            new NotifyEventArgs(ClientStationEvent.ModuleOnDestroy,
+            new NotifyEventArgs(ClientStationEvent.ModuleInitialized,
             ModuleItem.ModuleName));
         }
         else
@@ -1281,9 +1281,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       }
 
       double scale = UIHelper.Get96DpiScaleFactor(webBrowser).Width;
-      // The scale factor is applied twice. At 1.25 the zoom is (int)(1.25 * 1.25 * 100) = 156
+      // The scale factor is applied once. At 1.25 the zoom is (int)(1.25 * 100) = 125
       // percent.
-      webBrowser.SetZoomFactor((int)(scale * scale * 100));
+      webBrowser.SetZoomFactor((int)(scale * 100));
     }
 
     #endregion

@@ -252,9 +252,9 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
         private void SetDefaultZoomFactor()
         {
             double scaleFactorUsed = UIHelper.Get96DpiScaleFactor(WebBrowser).Width;
-            // The factor is applied twice, so at 1.25 the zoom is 156 percent and at 1.5 it is 225
+            // The factor is applied once, so at 1.25 the zoom is 125 percent and at 1.5 it is 150
             // percent; the cast truncates the fraction.
-            WebBrowser.SetZoomFactor((int)(scaleFactorUsed * scaleFactorUsed * 100));
+            WebBrowser.SetZoomFactor((int)(scaleFactorUsed * 100));
         }
 
         /// <summary>
