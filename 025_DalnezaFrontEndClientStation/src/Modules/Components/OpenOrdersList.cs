@@ -115,7 +115,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                             {
                                 // A changed linked order pulls in every incoming order that shares
                                 // its LinkId, as the item this list holds for it.
-                                updatedOrders.AddRange(openOrders.Where(o => o.LinkId == openOrder.LinkId).Select(o => _items.ContainsKey(o.OrderKey) ? _items[o.OrderKey] : o));
+                                updatedOrders.AddRange(openOrders.Where(o => o.LinkId == openOrder.LinkId).Select(o => _items.TryGetValue(o.OrderKey, out var held) ? held : o));
                                 continue;
                             }
                         }
