@@ -195,6 +195,17 @@ namespace Dalneza.Tests
             return host.Run(() => Display(module).GetAllInstrumentsNotOrdered().Single(i => i.InstrumentData.Symbol == symbol));
         }
 
+        /// <summary>Opens a board with an EURUSD tile that asks before a quick trade, waits for a price, and returns the tile's ask control.</summary>
+        private Dalneza.FrontEnd.ClientStation.Controls.PriceControl AskOfATileAskingBeforeQuickTrade(out PriceListInstrument eurusd, out Tile tile)
+        {
+            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            PriceListInstrument instrument = eurusd = Instrument(board, "EURUSD");
+            Tile opened = tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(instrument));
+            host.Run(() => opened.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
+            PriceModuleHost.WaitFor(() => host.Run(() => instrument.CanDirectTrade(BuySellType.Buy)), "a price");
+            return (Dalneza.FrontEnd.ClientStation.Controls.PriceControl)typeof(Tile).GetField("priceAsk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(opened);
+        }
+
         [Fact]
         public void PriceListShowsTheMovingPricesOfItsInstruments()
         {
@@ -347,13 +358,8 @@ namespace Dalneza.Tests
         [Fact]
         public void ATileAskingBeforeQuickTradeOffersTheEnableLinkOnALivePrice()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
-            PriceListInstrument eurusd = Instrument(board, "EURUSD");
-            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
-            host.Run(() => tile.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
-            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "a price");
+            var ask = AskOfATileAskingBeforeQuickTrade(out PriceListInstrument eurusd, out _);
 
-            var ask = (Dalneza.FrontEnd.ClientStation.Controls.PriceControl)typeof(Tile).GetField("priceAsk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
             Assert.Equal(PriceType.Tradable, host.Run(() => eurusd.PriceTypeAsk));
             Assert.True(host.Run(() => ask.LinkLabelVisible));
             Assert.Equal(ClientStation.Strings.LabelEnableQuickTrade, host.Run(() => ask.LinkLabelText));
@@ -362,12 +368,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ChangingTheAmountOfATileWithQuickTradeEnabledAsksForItAgain()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
-            PriceListInstrument eurusd = Instrument(board, "EURUSD");
-            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
-            host.Run(() => tile.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
-            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Buy)), "a price");
-            var ask = (Dalneza.FrontEnd.ClientStation.Controls.PriceControl)typeof(Tile).GetField("priceAsk", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
+            var ask = AskOfATileAskingBeforeQuickTrade(out PriceListInstrument eurusd, out Tile tile);
 
             // The user enables quick trade; after its pause of five pulses the buy button shows.
             host.Run(() => PriceModuleHost.Call(tile, "PriceControl_LinkLabelClicked", ask, EventArgs.Empty));
