@@ -2,10 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using BeltaRio.Common;
-using BeltaRio.Feed.AcquireMedia;
-using BeltaRio.Feed.Common;
-using BeltaRio.Manager;
+using News.Common;
+using News.Feed.AcquireMedia;
+using News.Feed.Common;
+using News.Manager;
 using Xunit;
 
 namespace Dalneza.Tests

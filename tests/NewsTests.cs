@@ -7,9 +7,9 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
-using BeltaRio.Common;
-using BeltaRio.Feed.Common;
-using BeltaRio.Manager;
+using News.Common;
+using News.Feed.Common;
+using News.Manager;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel;
 using Dalneza.FrontEnd.ClientStation.Modules;
@@ -41,7 +41,7 @@ namespace Dalneza.Tests
 				ServerAddress = "127.0.0.1", Port = "8443", AuthenticationType = SessionTokenAuthType.NoAuth, UserId = "501", SessionCookie = "cookie",
 				Credentials = new List<AMCredential> { new AMCredential { UserName = "demo", Password = "demo" } },
 			};
-			var manager = new NewsManager(BeltaRio.Common.NullLog.Instance, 0, 500);
+			var manager = new NewsManager(News.Common.NullLog.Instance, 0, 500);
 			manager.Initialize((callback, log) => new AsyncNewsFeed(log, callback, info, null));
 			return manager;
 		}

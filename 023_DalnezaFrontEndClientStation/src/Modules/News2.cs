@@ -18,7 +18,7 @@ using Dalneza.FrontEnd.ClientStation.Statistics;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Internal;
-using BeltaRio.Common;
+using News.Common;
 using SortOrder = System.Windows.Forms.SortOrder;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules

@@ -8,7 +8,7 @@ using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components.Events;
 using Dalneza.FrontEnd.ClientStation.Statistics;
-using BeltaRio.Common;
+using News.Common;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {

@@ -33,7 +33,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
             /// child holding three leaves gives 5.
             /// </summary>
             private int SelectionCount { get { if (IsLeaf) return 1; int selections = 0; foreach (var child in _children) selections += child.SelectionCount; return selections; } }
-            public BeltaRio.Common.NodeData Data { get; set; }
+            public News.Common.NodeData Data { get; set; }
             public List<SelectedNodeData> Children { get { return _children; } set { _children = value; } }
             private List<SelectedNodeData> _children = new List<SelectedNodeData>();
 
@@ -89,9 +89,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                                 instrument = ClientStation.Shell.Instruments.GetInstrument(assetParts[0], Dalneza.Mits2.Communication.InstrumentTypes.CompanyShares);
                             }
                         }
-                    } else if(assetParts[0] == BeltaRio.Common.NewsSubscriptionQuery.AssetForexPrefix) {
+                    } else if(assetParts[0] == News.Common.NewsSubscriptionQuery.AssetForexPrefix) {
                         instrument = ClientStation.Shell.Instruments.GetInstrument(assetParts[1], Dalneza.Mits2.Communication.InstrumentTypes.Forex);
-                    } else if(assetParts[0] == BeltaRio.Common.NewsSubscriptionQuery.AssetFuturesPrefix) {
+                    } else if(assetParts[0] == News.Common.NewsSubscriptionQuery.AssetFuturesPrefix) {
                         // Futures assets are written with spaces turned into underscores, so they
                         // are turned back before the lookup.
                         instrument = ClientStation.Shell.Instruments.GetInstrument(assetParts[1].Replace('_', ' '), Dalneza.Mits2.Communication.InstrumentTypes.Future);
@@ -211,13 +211,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 group.GroupType == Dalneza.Mits2.Communication.Clients.InstrumentGroupType.StocksAndContracts) {
                 if((group.InstrumentTypes & visibleInstruments) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
                     if(group.InstrumentTypes == Dalneza.Mits2.Communication.Clients.InstrumentData.GetInstrumentTypes(Dalneza.Mits2.Communication.Clients.InstrumentCategory.Stock)) {
-                        asset = @"\\" + BeltaRio.Common.NewsSubscriptionQuery.AssetSharesCategory;
+                        asset = @"\\" + News.Common.NewsSubscriptionQuery.AssetSharesCategory;
                     } else if(group.InstrumentTypes == Dalneza.Mits2.Communication.Clients.InstrumentData.GetInstrumentTypes(Dalneza.Mits2.Communication.Clients.InstrumentCategory.Future)) {
-                        asset = @"\\" + BeltaRio.Common.NewsSubscriptionQuery.AssetFuturesCategory;
+                        asset = @"\\" + News.Common.NewsSubscriptionQuery.AssetFuturesCategory;
                     } else if(group.InstrumentTypes == Dalneza.Mits2.Communication.Clients.InstrumentData.GetInstrumentTypes(Dalneza.Mits2.Communication.Clients.InstrumentCategory.Cfd)) {
-                        asset = @"\\" + BeltaRio.Common.NewsSubscriptionQuery.AssetCfdsCategory;
+                        asset = @"\\" + News.Common.NewsSubscriptionQuery.AssetCfdsCategory;
                     } else if((group.InstrumentTypes & Dalneza.Mits2.Communication.InstrumentTypes.Forex) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                        asset = @"\\" + BeltaRio.Common.NewsSubscriptionQuery.AssetForexCategory;
+                        asset = @"\\" + News.Common.NewsSubscriptionQuery.AssetForexCategory;
                     } else if((group.InstrumentTypes & Dalneza.Mits2.Communication.InstrumentTypes.Contract) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
                         asset = InstrumentDataToAssetString(group.InstrumentList);
                     }
@@ -227,7 +227,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 (group.InstrumentTypes & (Dalneza.Mits2.Communication.InstrumentTypes.Stock | Dalneza.Mits2.Communication.InstrumentTypes.Index)) > Dalneza.Mits2.Communication.InstrumentTypes.None &&
                 group.SubType == Dalneza.Mits2.Communication.Enums.InstrumentSubTypes.Unknown) {
                 if((group.InstrumentTypes & visibleInstruments) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                    asset = @"\\" + BeltaRio.Common.NewsSubscriptionQuery.AssetExchangePrefix + "/" + group.ExchangeId;
+                    asset = @"\\" + News.Common.NewsSubscriptionQuery.AssetExchangePrefix + "/" + group.ExchangeId;
                 }
             } else {
                 // Any other group is expanded into its individual instruments.
@@ -248,15 +248,15 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 if(instrument == null || !instrument.IsValid || (instrument.InstrumentTypes & visibleInstrumentTypes) == Dalneza.Mits2.Communication.InstrumentTypes.None) { continue; }
                 string addition = null;
                 if((instrument.Type & Dalneza.Mits2.Communication.InstrumentTypes.Forex) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                    addition = BeltaRio.Common.NewsSubscriptionQuery.AssetForexPrefix + "/" + instrument.Symbol;
+                    addition = News.Common.NewsSubscriptionQuery.AssetForexPrefix + "/" + instrument.Symbol;
                 } else if((instrument.Type & (Dalneza.Mits2.Communication.InstrumentTypes.Stock | Dalneza.Mits2.Communication.InstrumentTypes.Index | Dalneza.Mits2.Communication.InstrumentTypes.Cfd)) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
                     // Stocks, indices and CFDs use the symbol part before any ':' plus the numeric
                     // exchange id, e.g. "ABC:X" on exchange 12 gives "ABC:12".
                     addition = instrument.Symbol.Split(':')[0] + ":" + instrument.Exchange.Id.ToString();
                 } else if((instrument.Type & Dalneza.Mits2.Communication.InstrumentTypes.Future) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                    addition = BeltaRio.Common.NewsSubscriptionQuery.AssetFuturesPrefix + "/" + instrument.Description.Replace(' ', '_');
+                    addition = News.Common.NewsSubscriptionQuery.AssetFuturesPrefix + "/" + instrument.Description.Replace(' ', '_');
                 } else if((instrument.Type & Dalneza.Mits2.Communication.InstrumentTypes.Commodity) > Dalneza.Mits2.Communication.InstrumentTypes.None) {
-                    addition = BeltaRio.Common.NewsSubscriptionQuery.AssetCommoditiesPrefix + "/" + instrument.Description.Replace(' ', '_');
+                    addition = News.Common.NewsSubscriptionQuery.AssetCommoditiesPrefix + "/" + instrument.Description.Replace(' ', '_');
                 } else {
                     addition = instrument.Symbol;
                 }
@@ -279,17 +279,17 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         /// A specific caption is returned only when exactly one criterion is set; two or more, or
         /// none, give the advanced search caption.
         /// </summary>
-        public static string GetModuleCaptionForQuery(Dalneza.FrontEnd.ClientStation.Modules.News2Components.News2Query query, BeltaRio.Common.INewsManager newsManager) {
+        public static string GetModuleCaptionForQuery(Dalneza.FrontEnd.ClientStation.Modules.News2Components.News2Query query, News.Common.INewsManager newsManager) {
             int count = 0;
             string value = null;
             string advancedSearch = Strings.AdvancedSearch;
 
             if(!string.IsNullOrEmpty(query.SearchTerms)) { value = advancedSearch; count++; }
-            var filterData = new Dictionary<BeltaRio.Common.FilterTreeType, string>();
-            filterData.Add(BeltaRio.Common.FilterTreeType.Sectors, query.Sectors);
-            filterData.Add(BeltaRio.Common.FilterTreeType.Subjects, query.Subjects);
-            filterData.Add(BeltaRio.Common.FilterTreeType.Countries, query.Countries);
-            filterData.Add(BeltaRio.Common.FilterTreeType.Sources, query.Sources);
+            var filterData = new Dictionary<News.Common.FilterTreeType, string>();
+            filterData.Add(News.Common.FilterTreeType.Sectors, query.Sectors);
+            filterData.Add(News.Common.FilterTreeType.Subjects, query.Subjects);
+            filterData.Add(News.Common.FilterTreeType.Countries, query.Countries);
+            filterData.Add(News.Common.FilterTreeType.Sources, query.Sources);
             foreach(var entry in filterData) {
                 var type = entry.Key;
                 var filterString = entry.Value;
@@ -329,7 +329,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         /// <summary>
         /// Display text for the selected codes in a filter tree; empty selection means all items.
         /// </summary>
-        internal static string BuildFilterText(BeltaRio.Common.NodeData rootNode, string selectedCodes, bool includeSquareBrackets) {
+        internal static string BuildFilterText(News.Common.NodeData rootNode, string selectedCodes, bool includeSquareBrackets) {
             StringBuilder text = new StringBuilder();
             if(String.IsNullOrEmpty(selectedCodes)) {
                 text.Append(Strings.AllItems);
@@ -373,9 +373,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         /// Walks the tree depth first and removes matched codes from selectedItems, so each code
         /// marks only the first node found that matches it; the caller's list is changed.
         /// </summary>
-        private static SelectedNodeData GetSelectedNodeData(List<string> selectedItems, BeltaRio.Common.NodeData node) {
+        private static SelectedNodeData GetSelectedNodeData(List<string> selectedItems, News.Common.NodeData node) {
             List<SelectedNodeData> sons = new List<SelectedNodeData>();
-            foreach(BeltaRio.Common.NodeData child in node.Children) {
+            foreach(News.Common.NodeData child in node.Children) {
                 SelectedNodeData childData = GetSelectedNodeData(selectedItems, child);
                 if(childData != null) { sons.Add(childData); }
             }

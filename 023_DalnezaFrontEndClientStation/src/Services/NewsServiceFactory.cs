@@ -9,11 +9,11 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
-using BeltaRio.Common;
-using BeltaRio.Feed.Common;
-using BeltaRio.Feed.AcquireMedia;
-using BeltaRio.Feed.Common.Exception;
-using BeltaRio.Manager;
+using News.Common;
+using News.Feed.Common;
+using News.Feed.AcquireMedia;
+using News.Feed.Common.Exception;
+using News.Manager;
 
 namespace Dalneza.FrontEnd.ClientStation.Services
 {
@@ -155,7 +155,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
             // returns null.
             if (serviceType == typeof(INewsManager))
             {
-                BeltaRio.Common.ILog logger = new NewsLoggingFacade(ClientStation.LogManager.GetLogger(LoggerBaseName));
+                News.Common.ILog logger = new NewsLoggingFacade(ClientStation.LogManager.GetLogger(LoggerBaseName));
                 INewsManager newsManager = new NewsManager(logger, 60, HeadlineCacheSizeLimit);
                 return newsManager;
             }
@@ -241,7 +241,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
         }
     }
 
-    public class NewsLoggingFacade : BeltaRio.Common.ILog
+    public class NewsLoggingFacade : News.Common.ILog
     {
         private readonly Dalneza.FrontEnd.ClientStation.ILog _wrappedLogger;
 
@@ -342,13 +342,13 @@ namespace Dalneza.FrontEnd.ClientStation.Services
         private bool _isConnectStarted;
         private bool _isDisposed;
         private AMConnectionInfo _connectionInfo;
-        private readonly BeltaRio.Common.ILog _logger;
+        private readonly News.Common.ILog _logger;
         public event EventHandler<EventArgs> ConnectionErrorOccurred;
 
         private readonly Queue<MethodInvoker> _actionQueue = new Queue<MethodInvoker>();
         private readonly object _actionQueueDrainLock = new object();
 
-        public AsyncNewsFeed(BeltaRio.Common.ILog logger,
+        public AsyncNewsFeed(News.Common.ILog logger,
             INewsFeedCallback callback,
             AMConnectionInfo connectionInfo,
             string sourcesXml)
@@ -489,7 +489,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 
                     // Only connection failures raise the event, which leads the factory to fetch a
                     // fresh session and reconnect.
-                    if (ex is BeltaRio.Feed.Common.Exception.ConnectionException)
+                    if (ex is News.Feed.Common.Exception.ConnectionException)
                     {
                         OnConnectionErrorOccurred();
                     }

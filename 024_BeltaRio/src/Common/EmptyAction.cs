@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Callback that takes no arguments and returns nothing.

@@ -1,6 +1,6 @@
 using AcquireMedia.NewsEdge.API.News;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Selects which tree GetTree returns and keys the LoadFilterTrees result.

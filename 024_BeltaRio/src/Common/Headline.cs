@@ -1,6 +1,6 @@
 using System;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class Headline
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Logging contract: Error, Warn and Info take a NewsLogEventId for grouping, while Debug and

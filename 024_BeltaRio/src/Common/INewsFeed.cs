@@ -4,7 +4,7 @@ using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Xml.Xsl;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Creates an instance of a INewsFeed implementor.

@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public interface INewsFeedCallback
     {

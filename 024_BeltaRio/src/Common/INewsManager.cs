@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Client-facing contract: after Initialize, subscriptions are addressed by the string id that

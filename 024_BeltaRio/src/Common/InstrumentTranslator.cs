@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Delegate with the same shape as IInstrumentTranslator.MapAssets.

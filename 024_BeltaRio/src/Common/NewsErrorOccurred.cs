@@ -1,6 +1,6 @@
 using System;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// errorStopsSubscription tells the receiver whether the subscription ends with this error.

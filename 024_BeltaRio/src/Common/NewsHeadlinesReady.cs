@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// clearExistingHeadlines tells the receiver to drop headlines already shown; page carries the

@@ -1,10 +1,10 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
-    /// These constants are used with the logging tool box.  They should only be used from BeltaRio.Common.ILog.
+    /// These constants are used with the logging tool box.  They should only be used from News.Common.ILog.
     /// Users of ILog should pass the appropriate value as the first argument.  All Event IDs must contains 4 digits.
     /// The first three digits correspond to the category of the message, while the last one corresponds to a 
     /// category-specific identifier.  Callers of ILog should never branch their code based on an event ID value.

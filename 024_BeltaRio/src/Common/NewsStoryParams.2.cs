@@ -1,5 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
 }

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class NewsStoryParams
     {

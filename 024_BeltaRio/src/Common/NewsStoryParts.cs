@@ -1,7 +1,7 @@
 using System;
 using AcquireMedia.NewsEdge.API.News;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Bit flags meant to be combined with |; each part is a distinct power of two, and no member

@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Receives the fetched story, as FetchStory's storyReadyCallback.

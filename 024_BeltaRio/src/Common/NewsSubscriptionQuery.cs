@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Text;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class NewsSubscriptionQuery
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class NodeData
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class NodeData
     {

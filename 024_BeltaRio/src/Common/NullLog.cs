@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Security;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Logger that discards every call, so code that requires an ILog, such as a NewsFeedCreator,

@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Immutable description of one displayed page: its first and last item ids and which

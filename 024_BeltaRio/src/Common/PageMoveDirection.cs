@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     public enum PageMoveDirection
     {

@@ -1,4 +1,4 @@
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Translator that applies no mapping; MapAssets returns its input as is, null included.

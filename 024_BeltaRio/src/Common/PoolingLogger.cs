@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Text;
 using System.Threading;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class PoolingLogger : ILog, IDisposable
     {
@@ -293,7 +293,7 @@ namespace BeltaRio.Common
                 // This runs outside the lock. As an Error, with the timer still set, it is pooled
                 // under NewsLoggerError like any other entry.
                 ErrorException(NewsLogEventId.NewsLoggerError,
-                    "BeltaRio.Common:: MainLogger.Flush(), Exception: = {0}", ex);
+                    "News.Common:: MainLogger.Flush(), Exception: = {0}", ex);
             }
         }
 

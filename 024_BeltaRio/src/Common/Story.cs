@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class Story
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     public class SubscriptionInfo
     {

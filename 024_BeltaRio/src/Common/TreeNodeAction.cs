@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BeltaRio.Common
+namespace News.Common
 {
     /// <summary>
     /// Receives one node and its path of NodeData; the bool result is for the caller to interpret.

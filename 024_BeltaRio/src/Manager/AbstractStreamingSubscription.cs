@@ -1,8 +1,8 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     using System.ComponentModel;
 
-    using BeltaRio.Common;
+    using News.Common;
 
     /// <summary>
     /// Subscription that provides a stream of headlines.

@@ -1,9 +1,9 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     using System.ComponentModel;
     using System.Globalization;
 
-    using BeltaRio.Common;
+    using News.Common;
 
     /// <summary>
     /// Subscription that provides a stream of assets-only headlines.

@@ -1,9 +1,9 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     using System.Collections.Generic;
     using System.Globalization;
 
-    using BeltaRio.Common;
+    using News.Common;
 
     /// <summary>
     /// Headline cache which allows fast lookup of ID indexes.

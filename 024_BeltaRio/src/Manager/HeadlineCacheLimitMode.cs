@@ -1,4 +1,4 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     /// The <see cref="HeadlineCacheLimitMode"/> enumeration represents the mode that should
     /// be used to remove excess cached headlines if a limit is in force.

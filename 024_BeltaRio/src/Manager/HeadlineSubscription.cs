@@ -1,9 +1,9 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     using System.Collections.Generic;
     using System.ComponentModel;
 
-    using BeltaRio.Common;
+    using News.Common;
 
     /// <summary>
     /// Specifically handles subscriptions which have notificatons of headline updates.

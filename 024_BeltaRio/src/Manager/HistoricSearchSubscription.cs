@@ -1,10 +1,10 @@
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
 
-    using BeltaRio.Common;
+    using News.Common;
 
     /// <summary>
     /// Provides access to a paged set of headlines from the past.

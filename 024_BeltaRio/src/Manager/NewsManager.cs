@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using BeltaRio.Common;
-using BeltaRio.Feed.Common.Exception;
+using News.Common;
+using News.Feed.Common.Exception;
 
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     public sealed class NewsManager : INewsManager, INewsFeedCallback, IDisposable
     {

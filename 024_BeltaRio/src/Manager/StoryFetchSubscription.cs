@@ -6,9 +6,9 @@ using System.Xml;
 using System.Xml.Xsl;
 using System.Diagnostics.CodeAnalysis;
 
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     /// <summary>
     /// Serves one story: it requests the story by resource id, transforms the matching delivery

@@ -4,9 +4,9 @@ using System.ComponentModel;
 using System.Xml.XPath;
 using System.Diagnostics.CodeAnalysis;
 
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     /// <summary>
     /// Extension object for the story stylesheet. Its public methods are called from the XSLT.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using BeltaRio.Common;
+using News.Common;
 using System.Globalization;
 
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     /// <summary>
     /// Serves a live headline stream as pages over a bounded cache. New headlines are appended at

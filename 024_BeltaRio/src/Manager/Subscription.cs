@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Manager
+namespace News.Manager
 {
     /// <summary>
     /// Base for feed subscriptions. It holds the feed, logger and handlers, and the Lock object

@@ -13,7 +13,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
   using Dalneza.FrontEnd.ClientStation.Modules.Components.Events;
   using Dalneza.FrontEnd.ClientStation.Modules.News2Components.Events;
   using Dalneza.Mits2.Communication.Clients;
-  using BeltaRio.Common;
+  using News.Common;
 
   [OwnerModule(typeof(AdvancedSearchControl))]
   public class AdvancedSearchControl : SettingsControl

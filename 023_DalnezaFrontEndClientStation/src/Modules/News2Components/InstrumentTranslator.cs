@@ -1,6 +1,6 @@
 using System.Text;
 using Dalneza.Mits2.Communication;
-using BeltaRio.Common;
+using News.Common;
 
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components

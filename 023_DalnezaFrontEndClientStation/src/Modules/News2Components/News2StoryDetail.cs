@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation.Controls;
 using Dalneza.FrontEnd.ClientStation.Modules.Components;
 using Dalneza.FrontEnd.ClientStation.Modules.News2Components.Events;
-using BeltaRio.Common;
+using News.Common;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
 {
@@ -122,7 +122,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
 			e.Cancel = true;
 		}
 
-		public void NewsManager_NewsStoryReady(BeltaRio.Common.Story storyToShow)
+		public void NewsManager_NewsStoryReady(News.Common.Story storyToShow)
 		{
 			if (storyToShow == null)
 			{

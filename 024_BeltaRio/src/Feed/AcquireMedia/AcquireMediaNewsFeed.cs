@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     using System;
     using System.Collections.Generic;
@@ -6,8 +6,8 @@ namespace BeltaRio.Feed.AcquireMedia
     using System.Xml;
     using System.Xml.Xsl;
 
-    using BeltaRio.Common;
-    using BeltaRio.Feed.Common;
+    using News.Common;
+    using News.Feed.Common;
 
     /// <summary>
     /// The INewsFeed over the AcquireMedia NewsEdge API: requests go to the subscriptions of a

@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     public enum AcquireMediaResourceType
     {

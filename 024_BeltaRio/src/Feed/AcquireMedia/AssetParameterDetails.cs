@@ -1,11 +1,11 @@
-using BeltaRio.Common;
-using BeltaRio.Feed.AcquireMedia.FilterString;
+using News.Common;
+using News.Feed.AcquireMedia.FilterString;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     class AssetParameterDetails : IParameterDetails
     {

@@ -5,11 +5,11 @@ using System.Globalization;
 using System.Text;
 using System.Threading;
 using ANN = AcquireMedia.NewsEdge.API.News;
-using BeltaRio.Common;
-using BeltaRio.Feed.Common;
-using BeltaRio.Feed.Common.Exception;
+using News.Common;
+using News.Feed.Common;
+using News.Feed.Common.Exception;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// Represents a connection channel to the AcquireMedia server.
@@ -108,7 +108,7 @@ namespace BeltaRio.Feed.AcquireMedia
         /// </summary>
         public void Connect()
         {
-            Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("BeltaRio.Feed.AcquireMedia:: Connection.Connect()");
+            Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("News.Feed.AcquireMedia:: Connection.Connect()");
 
             string userId = string.Empty;
             string password = string.Empty;
@@ -149,7 +149,7 @@ namespace BeltaRio.Feed.AcquireMedia
             {
                 _newsTrade.Start(null);
 
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Connect(), after NewsEdgeSession.Start");
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Connect(), after NewsEdgeSession.Start");
 
                 // The wait ends either when a successful status event sets the handle or after 30
                 // seconds. IsConnected is checked as well because a failure status arriving after
@@ -162,7 +162,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 // Set event logger routing back to level Debug
                 eventListener.LogAsDebug = false;
 
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Connect(), after NewsEdgeSession connected");
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Connect(), after NewsEdgeSession connected");
 
                 ANN.IAlertMgr alertManager = _newsTrade.GetAlertMgr();
                 // A null result from CallSynchronously is treated as a failure here, so the
@@ -190,12 +190,12 @@ namespace BeltaRio.Feed.AcquireMedia
                     {
                         ANN.IAlert alertInfo = enumerator.Current;
 
-                        Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Connect(), deleting old persisted alert. Alert UID = {0}", alertInfo.UID);
+                        Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Connect(), deleting old persisted alert. Alert UID = {0}", alertInfo.UID);
 
                         ANN.DeleteCompletedEventArgs ar2 = Utilities.CallSynchronously<ANN.DeleteCompletedEventArgs>(eventhandler => alertInfo.DeleteAsync(null, eventhandler));
                         if (ar2 == null)
                         {
-                            Singleton<ServiceLocator>.Instance.GetService<ILog>().Warn(NewsLogEventId.NewsFeedTimeoutRemovingAlert, "BeltaRio.Feed.AcquireMedia:: Connection.Connect(), Timeout deleting profile '{0}'", alertInfo.UID);
+                            Singleton<ServiceLocator>.Instance.GetService<ILog>().Warn(NewsLogEventId.NewsFeedTimeoutRemovingAlert, "News.Feed.AcquireMedia:: Connection.Connect(), Timeout deleting profile '{0}'", alertInfo.UID);
                             continue;
                         }
                         if (ar2.Error != null)
@@ -214,7 +214,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 // Any failure, including the timeout above, goes through Close. Close stops and
                 // drops the session even when IsConnected is false, so a failed Connect leaves no
                 // live session behind.
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().DebugException("BeltaRio.Feed.AcquireMedia:: Connection.Connect(), error occured connecting - closing connection before throwing exception.", ex);
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().DebugException("News.Feed.AcquireMedia:: Connection.Connect(), error occured connecting - closing connection before throwing exception.", ex);
                 Close();
                 throw; // We want to preserve stack trace
             }
@@ -230,7 +230,7 @@ namespace BeltaRio.Feed.AcquireMedia
             if(IsConnected)
             {
                 // make sure the code below is called once only.
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("BeltaRio.Feed.AcquireMedia:: Connection.Close()");
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("News.Feed.AcquireMedia:: Connection.Close()");
                 IsConnected = false;
 
                 // Need to copy subscription collections before we close them 
@@ -248,7 +248,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 {
                     foreach (KeyValuePair<string, Subscription> subscription in subscriptionsCopy)
                     {
-                        Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Close(), disposing a search object, subscriptionId = {0}.", subscription.Key);
+                        Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Close(), disposing a search object, subscriptionId = {0}.", subscription.Key);
                         subscription.Value.Dispose();
                     }
 
@@ -270,7 +270,7 @@ namespace BeltaRio.Feed.AcquireMedia
 
             if(_newsTrade != null)
             {
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Close(), disposing _newsTrade object.");
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Close(), disposing _newsTrade object.");
                 // The handler is detached before Stop, so status changes from the stopped session
                 // no longer reach this object.
                 _newsTrade.ConnectionStatusChanged -= Connection_ConnectionStatus;
@@ -419,7 +419,7 @@ namespace BeltaRio.Feed.AcquireMedia
                         wire.ServiceName);
                 }
 
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Info(NewsLogEventId.NewsFeedProviderConnectionEstablished, "BeltaRio.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Connection to News server established. ServerAddress: {0}, PortNumber: {1}, UserName: {2}, UserId: {3}, SessionCookie: {4}, AuthType: {5}, TimeZone: {6}, FilterMaxLength: {7}, HistoricalDepth: {8}",
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Info(NewsLogEventId.NewsFeedProviderConnectionEstablished, "News.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Connection to News server established. ServerAddress: {0}, PortNumber: {1}, UserName: {2}, UserId: {3}, SessionCookie: {4}, AuthType: {5}, TimeZone: {6}, FilterMaxLength: {7}, HistoricalDepth: {8}",
                    _connectionSettings.ServerAddress,
                    _connectionSettings.PortNumber,
                    _connectionAccount == null ? "" : _connectionAccount.UserName,
@@ -430,7 +430,7 @@ namespace BeltaRio.Feed.AcquireMedia
                    statusInfo.ServerInfo.FilterMaxLength,
                    statusInfo.ServerInfo.HistoricalDepth); 
 
-                Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("BeltaRio.Feed.AcquireMedia:: Connection.OnConnectionStatus() - All available wires for this server: \n{0}", sb.ToString());
+                Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("News.Feed.AcquireMedia:: Connection.OnConnectionStatus() - All available wires for this server: \n{0}", sb.ToString());
 
                 // IsConnected is set before the handle, so a thread woken in Connect sees it as
                 // true.
@@ -475,12 +475,12 @@ namespace BeltaRio.Feed.AcquireMedia
                     // Only the first failure after a success is logged as an error. Later failures
                     // go to debug until a success status clears _connectionFailed.
                     _connectionFailed = true;
-                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Error(NewsLogEventId.NewsFeedProviderConnectionError, "BeltaRio.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Cannot connect to News server. Error type = {0}, Error message = '{1}', serverAddress = {2}, portNumber = {3}, userName = {4}, authentication = {5}",
+                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Error(NewsLogEventId.NewsFeedProviderConnectionError, "News.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Cannot connect to News server. Error type = {0}, Error message = '{1}', serverAddress = {2}, portNumber = {3}, userName = {4}, authentication = {5}",
                         statusInfo.Error.GetType().ToString(), statusInfo.Error.Message, _connectionSettings.ServerAddress, _connectionSettings.PortNumber, _connectionAccount == null ? "" : _connectionAccount.UserName, _sessionAuthenticationForLog);
                 }
                 else 
                 {
-                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("BeltaRio.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Cannot connect to News server. Error type = {0}, Error message = '{1}', serverAddress = {2}, portNumber = {3}, userName = {4}, authentication = {5}",
+                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("News.Feed.AcquireMedia:: Connection.OnConnectionStatus() - Cannot connect to News server. Error type = {0}, Error message = '{1}', serverAddress = {2}, portNumber = {3}, userName = {4}, authentication = {5}",
                         statusInfo.Error.GetType().ToString(), statusInfo.Error.Message, _connectionSettings.ServerAddress, _connectionSettings.PortNumber, _connectionAccount == null ? "" : _connectionAccount.UserName, _sessionAuthenticationForLog);
                 }
             }
@@ -528,7 +528,7 @@ namespace BeltaRio.Feed.AcquireMedia
 
                 if (_connected != null)
                 {
-                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: Connection.Dispose(), disposing _connected ManualResetEvent.");
+                    Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: Connection.Dispose(), disposing _connected ManualResetEvent.");
                     _connected.Close();
                     _connected = null;
                 }

@@ -1,13 +1,13 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     using System;
     using System.Collections.Generic;
     using System.Globalization;
     using System.Threading;
 
-    using BeltaRio.Common;
-    using BeltaRio.Feed.Common;
-    using BeltaRio.Feed.Common.Exception;
+    using News.Common;
+    using News.Feed.Common;
+    using News.Feed.Common.Exception;
 
     /// <summary>
     /// Handles news connections.
@@ -104,7 +104,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 var connection = GetConnection(NewsSubscriptionType.Story);
                 subscription = connection.CreateFetchNewsStory(subscriptionInfo);
                 _subscriptions.Add(subscription.SubscriptionId, connection);
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: ConnectionManager.CreateFetchNewsStory(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: ConnectionManager.CreateFetchNewsStory(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
             }
 
             return subscription;
@@ -126,7 +126,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 var connection = GetConnection(NewsSubscriptionType.Historic);
                 subscription = connection.CreateHistoricSearch(subscriptionInfo, newsSubscriptionQuery);
                 _subscriptions.Add(subscription.SubscriptionId, connection);
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: ConnectionManager.CreateHistoricSearch(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: ConnectionManager.CreateHistoricSearch(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
             }
 
             return subscription;
@@ -149,7 +149,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 var connection = GetConnection(NewsSubscriptionType.Streaming);
                 subscription = connection.CreateStreamingNews(subscriptionInfo, filter);
                 _subscriptions.Add(subscription.SubscriptionId, connection);
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: ConnectionManager.CreateStreamingNews(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: ConnectionManager.CreateStreamingNews(), subscription with id '{0}' created. Number of subscriptions: {1}.", subscriptionInfo.SubscriptionId, _subscriptions.Count);
             }
 
             return subscription;
@@ -510,7 +510,7 @@ namespace BeltaRio.Feed.AcquireMedia
             // on the same thread.
             if (_subscriptions.ContainsKey(subscriptionId))
             {
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: ConnectionManager.RemoveOrphanSubscription(), removing orphan subscription. subscriptionId = {0}", subscriptionId);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: ConnectionManager.RemoveOrphanSubscription(), removing orphan subscription. subscriptionId = {0}", subscriptionId);
 
                 StreamingNews streamingNews = GetSubscription(subscriptionId) as StreamingNews;
                 if (streamingNews != null)
@@ -546,7 +546,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 }
                 catch (Exception e)   // Handle external exceptions
                 {
-                    ServiceLocator.Instance.GetService<ILog>().TraceException("BeltaRio.Feed.AcquireMedia:: ConnectionManager.Close()", e);
+                    ServiceLocator.Instance.GetService<ILog>().TraceException("News.Feed.AcquireMedia:: ConnectionManager.Close()", e);
                 }
             }
 
@@ -583,7 +583,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 _subscriptions.Remove(subscriptionId);
                 connection.RemoveSubscription(subscriptionId);
 
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: ConnectionManager.RemoveSubscriptionNoLock(), subscription with id '{0}' removed. Number of subscriptions: {1}.", subscriptionId, _subscriptions.Count);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: ConnectionManager.RemoveSubscriptionNoLock(), subscription with id '{0}' removed. Number of subscriptions: {1}.", subscriptionId, _subscriptions.Count);
             }
         }
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using BeltaRio.Feed.Common;
+using News.Feed.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// The code trees and maps built from a feed's resources: the filter trees and their

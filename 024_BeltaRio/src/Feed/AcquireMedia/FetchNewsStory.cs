@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     using System;
     using System.Collections.Generic;
@@ -7,9 +7,9 @@ namespace BeltaRio.Feed.AcquireMedia
     using System.Xml;
     using System.Xml.XPath;
 
-    using BeltaRio.Common;
-    using BeltaRio.Feed.Common;
-    using BeltaRio.Feed.Common.Exception;
+    using News.Common;
+    using News.Feed.Common;
+    using News.Feed.Common.Exception;
 
     using global::AcquireMedia.NewsEdge.API.News;
 
@@ -84,7 +84,7 @@ namespace BeltaRio.Feed.AcquireMedia
         /// <param name="useXmlNews">Indicates if stylesheet should be XMLNEWS instead of HTML.</param>
         public void GetStory(string resourceId, bool useXmlNews)
         {
-            ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: FetchNewsStory.GetStory(), subscriptionId = {0}, resourceId = {1}, useXmlNews = {2}.", SubscriptionId, resourceId, useXmlNews);
+            ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: FetchNewsStory.GetStory(), subscriptionId = {0}, resourceId = {1}, useXmlNews = {2}.", SubscriptionId, resourceId, useXmlNews);
 
             if (string.IsNullOrEmpty(resourceId))
             {
@@ -393,7 +393,7 @@ namespace BeltaRio.Feed.AcquireMedia
         {
             if (disposing)
             {
-                ServiceLocator.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: FetchNewsStory.Dispose(), Releasing subscription '{0}'", SubscriptionId);
+                ServiceLocator.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: FetchNewsStory.Dispose(), Releasing subscription '{0}'", SubscriptionId);
                 _newsTrade = null;
                 // Nulled after disposal, so a second Dispose skips this block and the counter is
                 // decremented only once per instance.

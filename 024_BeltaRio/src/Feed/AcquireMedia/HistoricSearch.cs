@@ -1,13 +1,13 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     using System;
     using System.Collections.Generic;
     using global::AcquireMedia.NewsEdge.API.News;
-    using BeltaRio.Common;
-    using BeltaRio.Feed.Common;
-    using BeltaRio.Feed.Common.Exception;
-    using Singleton = BeltaRio.Feed.Common.Singleton<Feed.Common.ServiceLocator>;
-    using Counters = BeltaRio.Feed.Common.Singleton<Feed.Common.PerformanceCounters>;
+    using News.Common;
+    using News.Feed.Common;
+    using News.Feed.Common.Exception;
+    using Singleton = News.Feed.Common.Singleton<Feed.Common.ServiceLocator>;
+    using Counters = News.Feed.Common.Singleton<Feed.Common.PerformanceCounters>;
 
 
     /// <summary>
@@ -127,7 +127,7 @@ namespace BeltaRio.Feed.AcquireMedia
         /// </summary>
         public void GetFirstPage()
         {
-            Singleton.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: HistoricalSearch.GetFirstPage(), subscriptionId = {0}, filter = {1}, fromDate = {2}, toDate = {3}, _includedWires = {4}.",
+            Singleton.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: HistoricalSearch.GetFirstPage(), subscriptionId = {0}, filter = {1}, fromDate = {2}, toDate = {3}, _includedWires = {4}.",
                 this.SubscriptionId, this._filter, this._query.FromDate, this._query.ToDate, this._includedWires);
 
             // With no wires nothing is sent and no results or error event is raised, so the caller
@@ -154,7 +154,7 @@ namespace BeltaRio.Feed.AcquireMedia
         /// </summary>
         public void GetNextPage()
         {
-            Singleton.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: HistoricalSearch.GetNextPage(), _subscriptionId = {0}.", this.SubscriptionId);
+            Singleton.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: HistoricalSearch.GetNextPage(), _subscriptionId = {0}.", this.SubscriptionId);
 
             // Same guard as the first page: nothing is sent when no wires are included.
             if (string.IsNullOrEmpty(this._includedWires))
@@ -169,7 +169,7 @@ namespace BeltaRio.Feed.AcquireMedia
 
         private void OnSearchResult(object sender, HistoricalSearchCompletedEventArgs eventArgs)
         {
-            Singleton.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: HistoricalSearch.OnSearchResult(), received headlines from subscription: {0}",
+            Singleton.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: HistoricalSearch.OnSearchResult(), received headlines from subscription: {0}",
                 this.SubscriptionId);
             // Runs the worker on a thread pool thread so the provider's Completed callback returns
             // without waiting for subscribers; the worker catches everything itself because no
@@ -249,7 +249,7 @@ namespace BeltaRio.Feed.AcquireMedia
         {
             if (disposing)
             {
-                Singleton.Instance.GetService<ILog>().Trace("BeltaRio.Feed.AcquireMedia:: HistoricalSearch.Dispose(), Releasing subscription '{0}'",
+                Singleton.Instance.GetService<ILog>().Trace("News.Feed.AcquireMedia:: HistoricalSearch.Dispose(), Releasing subscription '{0}'",
                     this.SubscriptionId);
 
                 this._newsTrade = null;

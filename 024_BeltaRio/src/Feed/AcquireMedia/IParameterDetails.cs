@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using BeltaRio.Feed.AcquireMedia.FilterString;
+using News.Feed.AcquireMedia.FilterString;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     internal interface IParameterDetails
     {

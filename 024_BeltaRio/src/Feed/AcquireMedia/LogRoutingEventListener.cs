@@ -1,8 +1,8 @@
 using System;
-using BeltaRio.Common;
+using News.Common;
 using ANN = AcquireMedia.NewsEdge.API.News;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// Routes the NewsEdge library's events to the feed's log. While LogAsDebug is set (retrying a

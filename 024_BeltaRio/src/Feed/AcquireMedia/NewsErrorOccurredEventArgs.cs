@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// An error for one or more subscriptions, passed on to INewsFeedCallback.ErrorOccurred.

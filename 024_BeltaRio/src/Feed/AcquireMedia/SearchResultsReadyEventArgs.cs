@@ -1,6 +1,6 @@
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// One page of a historic search. The headlines replace those shown before, so

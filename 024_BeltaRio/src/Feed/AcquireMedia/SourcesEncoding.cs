@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// Turns the sources of a query into the wire codes the server takes. The leaves of the sources

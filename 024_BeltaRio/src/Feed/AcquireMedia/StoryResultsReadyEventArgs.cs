@@ -1,6 +1,6 @@
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// A story fetched for one subscription.

@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     using System;
     using System.Collections.Generic;
@@ -6,10 +6,10 @@ namespace BeltaRio.Feed.AcquireMedia
     using System.Threading;
 
     using global::AcquireMedia.NewsEdge.API.News;
-    using BeltaRio.Common;
-    using Exception = BeltaRio.Feed.Common.Exception;
+    using News.Common;
+    using Exception = News.Feed.Common.Exception;
 
-    using BeltaRio.Feed.Common;
+    using News.Feed.Common;
 
     /// <summary>
     /// Binds one subscription to one server-side alert whose UID is the subscription id, so a
@@ -99,7 +99,7 @@ namespace BeltaRio.Feed.AcquireMedia
         public void Start()
         {
             Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                "BeltaRio.Feed.AcquireMedia:: StreamingNews.Start(), subscriptionId = {0}, _filter = {1}, _includedWires = {2}", 
+                "News.Feed.AcquireMedia:: StreamingNews.Start(), subscriptionId = {0}, _filter = {1}, _includedWires = {2}", 
                 SubscriptionId, this._filter, this._includedWires);
 
             if (String.IsNullOrEmpty(this._includedWires))
@@ -174,7 +174,7 @@ namespace BeltaRio.Feed.AcquireMedia
                     if (null != this._alert)
                     {
                         Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                            "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                            "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                             "stopping streaming news from server, subscriptionId = '{0}'.",
                             this.SubscriptionId);
 
@@ -203,7 +203,7 @@ namespace BeltaRio.Feed.AcquireMedia
                             {
                                 Singleton<ServiceLocator>.Instance.GetService<ILog>().Warn(
                                     NewsLogEventId.NewsFeedStopStreamingNewsFailed,
-                                    "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                    "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                     "stopping streaming news from server timed out.");
                             }
                             else
@@ -212,7 +212,7 @@ namespace BeltaRio.Feed.AcquireMedia
                                 {
                                     Singleton<ServiceLocator>.Instance.GetService<ILog>().ErrorException(
                                         NewsLogEventId.NewsFeedStopStreamingNewsFailed, 
-                                        "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                        "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                         "stopping streaming news from server failed.", 
                                         deleteCompleted.Error);
                                 }
@@ -222,28 +222,28 @@ namespace BeltaRio.Feed.AcquireMedia
                         {
                             Singleton<ServiceLocator>.Instance.GetService<ILog>().WarnException(
                                 NewsLogEventId.NewsFeedStopStreamingNewsFailed, 
-                                "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                 "cannot clean up as AM Alert is busy.", ex);
                         }
                         catch (InvalidOperationException ex)
                         {
                             Singleton<ServiceLocator>.Instance.GetService<ILog>().WarnException(
                                 NewsLogEventId.NewsFeedStopStreamingNewsFailed, 
-                                "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                 "cannot clean up as AM Alert as it is still streaming.", ex);
                         }
                         catch (NotLoggedInException ex)
                         {
                             Singleton<ServiceLocator>.Instance.GetService<ILog>().InfoException(
                                 NewsLogEventId.NewsFeedStopStreamingNewsFailed, 
-                                "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                 "cannot clean up as not logged in.", ex);
                         }
                         catch (System.Exception ex )
                         {
                             Singleton<ServiceLocator>.Instance.GetService<ILog>().WarnException(
                                 NewsLogEventId.NewsFeedStopStreamingNewsFailed,
-                                "BeltaRio.Feed.AcquireMedia:: StreamingNews.Stop(), " +
+                                "News.Feed.AcquireMedia:: StreamingNews.Stop(), " +
                                 "stopping streaming news from server failed, exception thrown.",
                                 ex);
                         }
@@ -268,7 +268,7 @@ namespace BeltaRio.Feed.AcquireMedia
         private void StreamingHeadlineHandler( object sender, AlertEventArgs alertEvent )
         {
             Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                "BeltaRio.Feed.AcquireMedia:: StreamingNews.StreamingHeadlineHandler(), received headlines from alert: {0}",
+                "News.Feed.AcquireMedia:: StreamingNews.StreamingHeadlineHandler(), received headlines from alert: {0}",
                 this._alert.UID);
 
             StreamingNewsHandler handler = SearchResultsAsyncWorker;
@@ -278,7 +278,7 @@ namespace BeltaRio.Feed.AcquireMedia
         private void CreateAlert()
         {
             Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                "BeltaRio.Feed.AcquireMedia:: StreamingNews.CreateAlert() for UID '{0}'...", 
+                "News.Feed.AcquireMedia:: StreamingNews.CreateAlert() for UID '{0}'...", 
                 AlertUID);
 
             IAlertMgr alertMgr = this._newsTrade.GetAlertMgr();
@@ -329,7 +329,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 {
                     Singleton<ServiceLocator>.Instance.GetService<ILog>().Error(
                         NewsLogEventId.NewsFeedProviderAlertError,
-                        "BeltaRio.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
+                        "News.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
                         "Unable to call UpdateAsync on AcquireMedia alert profile for alert {0}: Call timed out.", 
                         AlertUID);
 
@@ -346,7 +346,7 @@ namespace BeltaRio.Feed.AcquireMedia
                         String errorMessage = String.IsNullOrEmpty(updateCompleted.Error.Message) ? "Unknown Error" : updateCompleted.Error.Message;
                         Singleton<ServiceLocator>.Instance.GetService<ILog>().Error
                             (NewsLogEventId.NewsFeedProviderAlertError,
-                             "BeltaRio.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
+                             "News.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
                              "Unable to call UpdateAsync on AcquireMedia alert profile for alert {0}: {1}",
                              AlertUID, errorMessage);
 
@@ -363,7 +363,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 // the inner exception.
                 Singleton<ServiceLocator>.Instance.GetService<ILog>().ErrorException(
                     NewsLogEventId.NewsFeedProviderAlertError,
-                    "BeltaRio.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
+                    "News.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
                     "Unable to call UpdateAsync on AcquireMedia alert profile for alert " + AlertUID,
                     ex);
 
@@ -374,7 +374,7 @@ namespace BeltaRio.Feed.AcquireMedia
             }
 
             Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                "BeltaRio.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
+                "News.Feed.AcquireMedia:: StreamingNews.UpdateAlert(): " + 
                 "Successfully called UpdateAsync on AcquireMedia alert profile for alert {0}",
                 AlertUID) ;
         }
@@ -427,7 +427,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 //  Update the AM server about our alert
                 //
                 Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                    "BeltaRio.Feed.AcquireMedia:: StreamingNews.NotifyReconnected(): " + 
+                    "News.Feed.AcquireMedia:: StreamingNews.NotifyReconnected(): " + 
                     "Calling UpdateAlert for alert {0} to sync with server",
                     this.AlertUID);
                 UpdateAlert();
@@ -469,7 +469,7 @@ namespace BeltaRio.Feed.AcquireMedia
                     //
                     StreamingNewsReadyEventArgs e = new StreamingNewsReadyEventArgs ( 
                         SubscriptionId,
-                        new BeltaRio.Common.Headline[0]);
+                        new News.Common.Headline[0]);
                     // A zero-length batch tells subscribers the stream has been resynced; the
                     // streaming path never sends one.
                     this.OnSearchResultsReady( e );
@@ -516,7 +516,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 //
                 // Dispose of managed resources.
                 Singleton<ServiceLocator>.Instance.GetService<ILog>().Trace(
-                    "BeltaRio.Feed.AcquireMedia:: StreamingNews.Dispose(), " + 
+                    "News.Feed.AcquireMedia:: StreamingNews.Dispose(), " + 
                     "Releasing subscription '{0}'", 
                     SubscriptionId);
                 // Stop does the server-side clean-up, so it runs before the event handle below is

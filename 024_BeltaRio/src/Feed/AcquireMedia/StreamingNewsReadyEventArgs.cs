@@ -1,6 +1,6 @@
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// Carries one subscription's headlines. The array is stored as given rather than copied, so

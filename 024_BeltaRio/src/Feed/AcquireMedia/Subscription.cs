@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 using AcquireMedia.NewsEdge.API.News;
 
-using BeltaRio.Common;
+using News.Common;
 
-using BeltaRio.Feed.Common;
+using News.Feed.Common;
 
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     abstract class Subscription : IDisposable
     {
@@ -54,7 +54,7 @@ namespace BeltaRio.Feed.AcquireMedia
                 errorType = NewsErrorType.SystemError;
             }
 
-            Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("BeltaRio.Feed.AcquireMedia:: Subscription.OnNewsErrorOccurred() handling exception of class {0} as error type {1}", error.GetType(), errorType);
+            Singleton<ServiceLocator>.Instance.GetService<ILog>().Debug("News.Feed.AcquireMedia:: Subscription.OnNewsErrorOccurred() handling exception of class {0} as error type {1}", error.GetType(), errorType);
             
             NewsErrorOccurredEventArgs e = new NewsErrorOccurredEventArgs(SubscriptionAsList(), errorType, error.Message);
             // Copying the event to a local before the null check means a handler removed on

@@ -1,6 +1,6 @@
 using System;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     /// <summary>
     /// T must derive from EventArgs, as EventHandler&lt;T&gt; requires in .NET 4.0.

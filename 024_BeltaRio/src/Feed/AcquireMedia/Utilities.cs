@@ -6,9 +6,9 @@ using System.Reflection;
 
 using AcquireMedia.NewsEdge.API.News;
 
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     static class Utilities
     {

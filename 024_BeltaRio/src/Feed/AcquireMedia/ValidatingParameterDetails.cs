@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-using BeltaRio.Feed.AcquireMedia.FilterString;
+using News.Feed.AcquireMedia.FilterString;
 
-namespace BeltaRio.Feed.AcquireMedia
+namespace News.Feed.AcquireMedia
 {
     class ValidatingParameterDetails : IParameterDetails
     {

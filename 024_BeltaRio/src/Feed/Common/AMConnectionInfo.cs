@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
 	/// <summary>
 	/// What the client knows of its news server connection: address and port, how it logs in

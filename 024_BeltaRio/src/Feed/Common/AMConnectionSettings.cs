@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using BeltaRio.Common;
-using BeltaRio.Feed.Common.Exception;
+using News.Common;
+using News.Feed.Common.Exception;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// Validated at construction. All properties have private setters.

@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
 	public class AMCredential
 	{

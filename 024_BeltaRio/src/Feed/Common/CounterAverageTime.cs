@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// An average time (AverageTimer32) with the base counter it needs, named counterName + " base".

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// A writable count of items (NumberOfItems64) in a custom performance counter category.

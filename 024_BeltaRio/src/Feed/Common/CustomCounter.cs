@@ -1,6 +1,6 @@
 using System.Diagnostics;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// Empty base type, so both counter kinds can be returned through CreateCounter.

@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// Provides common helper methods.

@@ -1,6 +1,6 @@
 using System;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     public interface ISubscription : IDisposable
     {

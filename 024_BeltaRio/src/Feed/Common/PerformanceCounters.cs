@@ -1,7 +1,7 @@
 using System.Diagnostics;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
     /// <summary>
     /// The feed's performance counters, in one custom category created on first use. Creating the

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace BeltaRio.Feed.Common
+namespace News.Feed.Common
 {
 	public class ServiceLocator : Singleton<ServiceLocator>
 	{

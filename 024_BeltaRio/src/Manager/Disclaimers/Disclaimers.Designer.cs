@@ -1,4 +1,4 @@
-namespace BeltaRio.Manager.Disclaimers {
+namespace News.Manager.Disclaimers {
     
     
     /// <summary>
@@ -28,7 +28,7 @@ namespace BeltaRio.Manager.Disclaimers {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("BeltaRio.Manager.Disclaimers.Disclaimers", typeof(Disclaimers).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("News.Manager.Disclaimers.Disclaimers", typeof(Disclaimers).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

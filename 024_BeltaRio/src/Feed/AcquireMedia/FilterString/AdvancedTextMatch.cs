@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     // https://www.acquiremedia.com/newscube/v3/#advanced_search
     //

@@ -1,4 +1,4 @@
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     internal enum BracketBehaviour
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     /// <summary>
     /// Writes its terms separated by spaces, wrapped in brackets unless there is only one term or

@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     /// <summary>
     /// Writes a search term as one filter-string match, quoting it when it holds symbols,

@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     internal interface IMatch
     {

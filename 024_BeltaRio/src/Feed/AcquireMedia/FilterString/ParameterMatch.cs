@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using BeltaRio.Feed.Common;
+using News.Feed.Common;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     internal class ParameterMatch
     {
@@ -19,8 +19,8 @@ namespace BeltaRio.Feed.AcquireMedia.FilterString
                 }
                 else
                 {
-                    Singleton<ServiceLocator>.Instance.GetService<BeltaRio.Common.ILog>().Debug(
-                        "BeltaRio.Feed.AcquireMedia.FilterString:: ParameterMatch.GetMatches(), unknown / invalid parameter value, ignoring: {0}", word);
+                    Singleton<ServiceLocator>.Instance.GetService<News.Common.ILog>().Debug(
+                        "News.Feed.AcquireMedia.FilterString:: ParameterMatch.GetMatches(), unknown / invalid parameter value, ignoring: {0}", word);
                 }
             }
             return matches;

@@ -1,6 +1,6 @@
 using System.Text;
 
-namespace BeltaRio.Feed.AcquireMedia.FilterString
+namespace News.Feed.AcquireMedia.FilterString
 {
     /// <summary>
     /// A match that is not going to be changed. It will be written exactly as it is to the filter string.

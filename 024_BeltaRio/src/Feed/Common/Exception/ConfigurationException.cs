@@ -1,6 +1,6 @@
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common.Exception
+namespace News.Feed.Common.Exception
 {
     /// <summary>
     /// Connection settings that cannot be used.

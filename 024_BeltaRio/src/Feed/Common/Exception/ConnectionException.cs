@@ -1,7 +1,7 @@
 using System.Globalization;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common.Exception
+namespace News.Feed.Common.Exception
 {
     /// <summary>
     /// No connection to the news server could be made or used.

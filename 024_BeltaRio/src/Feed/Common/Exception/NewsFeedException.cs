@@ -1,6 +1,6 @@
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common.Exception
+namespace News.Feed.Common.Exception
 {
     /// <summary>
     /// Base of the feed's own exceptions. ErrorType is the error the subscriber is told about when

@@ -1,7 +1,7 @@
 using System.Globalization;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common.Exception
+namespace News.Feed.Common.Exception
 {
     /// <summary>
     /// A story that came back unusable. The message is a format string for args.

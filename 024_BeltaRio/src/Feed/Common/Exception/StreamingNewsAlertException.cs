@@ -1,7 +1,7 @@
 using System.Globalization;
-using BeltaRio.Common;
+using News.Common;
 
-namespace BeltaRio.Feed.Common.Exception
+namespace News.Feed.Common.Exception
 {
     /// <summary>
     /// The server-side alert behind a streaming subscription could not be created, saved or
