@@ -20,7 +20,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
         #region Private Constants
 
         //Default Resources
-        private const string ZipFileName = "BeltaRioResources.rxz";
+        private const string ZipFileName = "NewsResources.rxz";
         private const string Default = "default";
 
         //Providers Resources
