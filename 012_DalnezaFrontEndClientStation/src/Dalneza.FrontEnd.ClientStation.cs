@@ -383,7 +383,7 @@ namespace Dalneza.FrontEnd.ClientStation {
 		ClosedPositions = 163,
 
 		// Further module icons.
-		BeltaRioSource = 164,
+		NewsSource = 164,
 		NewsUnread = 165,
 		TradeMakerFollower = 166,
 	}

@@ -635,7 +635,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
         nodeData,
         this._currentQuery.Sources,
         string.Empty,
-        ClientStation.Resources.GetIconIndex(ModuleIcon.BeltaRioSource));
+        ClientStation.Resources.GetIconIndex(ModuleIcon.NewsSource));
 
       if ((multiSelectionControl as Form).ShowDialog(this) == DialogResult.OK)
       {
