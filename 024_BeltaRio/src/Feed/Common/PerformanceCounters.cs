@@ -10,8 +10,8 @@ namespace News.Feed.Common
     /// </summary>
     public class PerformanceCounters : Singleton<PerformanceCounters>
     {
-        private const string CategoryName = "BeltaRio News Feed";
-        private const string CategoryHelp = "Connections and subscriptions of the BeltaRio news feed.";
+        private const string CategoryName = "News Feed";
+        private const string CategoryHelp = "Connections and subscriptions of the news feed.";
 
         private static readonly string[,] Counters =
         {
