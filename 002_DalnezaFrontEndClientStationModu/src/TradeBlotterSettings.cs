@@ -21,7 +21,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         public event EventHandler<EventArgs> DataChanged;
 
-        public SolvaNor.ModuleProperties Data { get; set; }
+        public TradeBlotter.ModuleProperties Data { get; set; }
 
         public string TabCaption { get; set; }
 

@@ -18,7 +18,7 @@ using Strings = Dalneza.FrontEnd.ClientStation.Modules.Strings;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-    public partial class SolvaNor : ModulePlugIn
+    public partial class TradeBlotter : ModulePlugIn
     {
         /// <summary>
         /// Upper limit on rows requested from the server for one history query.
@@ -75,12 +75,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
        
 
-        public SolvaNor()
+        public TradeBlotter()
             : this(ClientStation.Services.GetService<IClientInformation>(), ClientStation.Services.GetService<ITradeInfoSupport>())
         {
         }
 
-        public SolvaNor(IClientInformation clientInformation, ITradeInfoSupport tradeInfoSupport)
+        public TradeBlotter(IClientInformation clientInformation, ITradeInfoSupport tradeInfoSupport)
         {
             InitializeComponent();
 
@@ -506,7 +506,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // would fail, so the request is logged and dropped.
             if (IsDisposed)
             {
-                ClientStation.Log.Debug("SolvaNor.RefreshView() - disposed, ignoring request");
+                ClientStation.Log.Debug("TradeBlotter.RefreshView() - disposed, ignoring request");
                 return;
             }
 
@@ -523,7 +523,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             if (IsDisposed)
             {
-                ClientStation.Log.Debug("SolvaNor.UpdateView() - disposed, ignoring request");
+                ClientStation.Log.Debug("TradeBlotter.UpdateView() - disposed, ignoring request");
                 return;
             }
 
@@ -969,7 +969,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SolvaNor));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TradeBlotter));
             this._filterHighlightControl = new Dalneza.FrontEnd.ClientStation.Controls.Grid.View.FilterAndHighlightControl();
             this._clientAccountSelector = new Dalneza.FrontEnd.ClientStation.Controls.ClientAccountSelector();
             this.pnlList = new System.Windows.Forms.Panel();
@@ -1058,13 +1058,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this._btnSettings.UseVisualStyleBackColor = true;
             this._btnSettings.Click += new System.EventHandler(this.ContextMenuDefaultSettings_OnClick);
             // 
-            // SolvaNor
+            // TradeBlotter
             // 
             resources.ApplyResources(this, "$this");
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.pnlList);
             this.Controls.Add(this._pnlHeader);
-            this.Name = "SolvaNor";
+            this.Name = "TradeBlotter";
             this.pnlList.ResumeLayout(false);
             this._pnlHeader.ResumeLayout(false);
             this._pnlHeader.PerformLayout();
