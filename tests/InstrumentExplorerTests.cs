@@ -69,7 +69,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>Opens the explorer on a shell whose instruments come from the cache and whose data store is <paramref name="store"/>.</summary>
-        private static WeldaNor Open(Dictionary<string, object> store, string search, InstrumentTypes visible = InstrumentTypes.None)
+        private static InstrumentExplorer Open(Dictionary<string, object> store, string search, InstrumentTypes visible = InstrumentTypes.None)
         {
             InstrumentHandler handler = null;
             var shell = Proxy.Of<IShellMethods>(c =>
@@ -82,15 +82,15 @@ namespace Dalneza.Tests
             handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(visible == InstrumentTypes.None ? InstrumentTypes.AllInstruments : visible),
                 Proxy.Of<IConnection>(c => c.MethodName == "get_ClientVisibleInstruments" ? (object)visible : null));
             handler.LoadFavorites();
-            var explorer = new WeldaNor { Shell = shell };
+            var explorer = new InstrumentExplorer { Shell = shell };
             explorer.ModuleInitializeState(Proxy.Of<IPersistedDataGetter>(c => (string)c.Args[0] == "Search" ? search : c.ArgCount > 1 ? c.Args[1] : null));
             explorer.Initialize();
             return explorer;
         }
 
-        private static T Field<T>(WeldaNor explorer, string name)
+        private static T Field<T>(InstrumentExplorer explorer, string name)
         {
-            return (T)typeof(WeldaNor).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(explorer);
+            return (T)typeof(InstrumentExplorer).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(explorer);
         }
 
         [Fact]
@@ -105,8 +105,8 @@ namespace Dalneza.Tests
         public void ANewFavouritesFolderIsAddedToTheTreeAndSaved()
         {
             var store = new Dictionary<string, object>();
-            WeldaNor explorer = Open(store, "");
-            typeof(WeldaNor).GetMethod("mnuNewFavorite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, new object[] { null, EventArgs.Empty });
+            InstrumentExplorer explorer = Open(store, "");
+            typeof(InstrumentExplorer).GetMethod("mnuNewFavorite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, new object[] { null, EventArgs.Empty });
 
             TreeNode top = Field<TreeView>(explorer, "treeViewFavorites").Nodes[0];
             Assert.Contains(ClientStation.Strings.InstrumentTreeNewFolder, top.Nodes.Cast<TreeNode>().Select(n => n.Text));
@@ -119,16 +119,16 @@ namespace Dalneza.Tests
         public void InstrumentsDroppedOnANewFavouritesFolderGoIntoIt()
         {
             var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
-            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+            InstrumentExplorer explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
             var args = new object[] { Field<TreeView>(explorer, "treeViewInstrument").Nodes, new List<Dalneza.Mits2.Communication.Clients.InstrumentData>() };
-            typeof(WeldaNor).GetMethod("GetInstrumentsBelowTreeNodes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, args);
+            typeof(InstrumentExplorer).GetMethod("GetInstrumentsBelowTreeNodes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, args);
             var data = new DataObject();
             DragAssist.Create((List<Dalneza.Mits2.Communication.Clients.InstrumentData>)args[1]).PrepareDataObject(data);
-            typeof(WeldaNor).GetMethod("mnuNewFavorite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, new object[] { null, EventArgs.Empty });
+            typeof(InstrumentExplorer).GetMethod("mnuNewFavorite_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(explorer, new object[] { null, EventArgs.Empty });
             var tree = Field<TreeView>(explorer, "treeViewFavorites");
             TreeNode folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == ClientStation.Strings.InstrumentTreeNewFolder);
             System.Drawing.Point at = tree.PointToScreen(new System.Drawing.Point(folder.Bounds.X + 2, folder.Bounds.Y + 2));
-            typeof(WeldaNor).GetMethod("treeViewFavorites_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
+            typeof(InstrumentExplorer).GetMethod("treeViewFavorites_DragDrop", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(explorer, new object[] { null, new DragEventArgs(data, 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.Copy) });
 
             folder = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == ClientStation.Strings.InstrumentTreeNewFolder);
@@ -140,7 +140,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheForexFilterButtonTakesTheForexCrossesOffTheSearch()
         {
-            WeldaNor explorer = Open(new Dictionary<string, object>(), "usd");
+            InstrumentExplorer explorer = Open(new Dictionary<string, object>(), "usd");
             var list = Field<ListView>(explorer, "lviSearch");
             Assert.Equal(2, list.VirtualListSize);
 
@@ -160,7 +160,7 @@ namespace Dalneza.Tests
         public void TheInstrumentTreeHasNoUnnamedGroupOfForexSpotsCountedAsSwaps()
         {
             var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
-            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+            InstrumentExplorer explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
 
             Assert.DoesNotContain("", Field<TreeView>(explorer, "treeViewInstrument").Nodes.Cast<TreeNode>().Select(n => n.Text.Trim()));
         }
@@ -169,7 +169,7 @@ namespace Dalneza.Tests
         public void TheInstrumentTreeShowsTheForexCategoryToAClientSeeingTheStandInPartnersTypes()
         {
             var partner = System.Xml.Linq.XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml")).Root.Element("Partner");
-            WeldaNor explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
+            InstrumentExplorer explorer = Open(new Dictionary<string, object>(), "", ServerData.ParseTypes((string)partner.Attribute("Instruments")));
 
             Assert.Contains(ClientStation.Strings.MarketForex,
                 Field<TreeView>(explorer, "treeViewInstrument").Nodes.Cast<TreeNode>().Select(n => n.Text));

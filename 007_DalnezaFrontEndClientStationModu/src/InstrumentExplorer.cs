@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// three share one set of asset-class filters, _treeFilters, and trade-idea icons are kept in
     /// step across them.
     /// </summary>
-    public class WeldaNor : ModulePlugIn
+    public class InstrumentExplorer : ModulePlugIn
     {
         private enum ExpandLevel
         {
@@ -160,7 +160,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private ToolStripButton tsbShowForexOptions_Search;
         #endregion
 
-        public WeldaNor()
+        public InstrumentExplorer()
         {
             // The notifier's callback does nothing; it is used only to send delayed notifications
             // out to linked modules.
@@ -880,7 +880,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception error)
             {
                 if (Util.IsCriticalException(error)) throw;
-                ClientStation.Log.Warn("WeldaNor.mnuNewFavorite_Click error", error);
+                ClientStation.Log.Warn("InstrumentExplorer.mnuNewFavorite_Click error", error);
             }
         }
 
@@ -1128,12 +1128,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         #endregion
 
         #region Module Events
-        private void WeldaNor_Load(object sender, EventArgs e)
+        private void InstrumentExplorer_Load(object sender, EventArgs e)
         {
 
         }
 
-        private void WeldaNor_VisibleChanged(object sender, EventArgs e)
+        private void InstrumentExplorer_VisibleChanged(object sender, EventArgs e)
         {
             // update favorites in case they have changed
             if (_favoritesUpdated)
@@ -1558,7 +1558,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception ex)
             {
                 if (Util.IsCriticalException(ex)) throw;
-                ClientStation.Log.Warn("WeldaNor.LaunchTTByNodeDoubleClick error", ex);
+                ClientStation.Log.Warn("InstrumentExplorer.LaunchTTByNodeDoubleClick error", ex);
             }
         }
 
@@ -1577,7 +1577,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception ex)
             {
                 if (Util.IsCriticalException(ex)) throw;
-                ClientStation.Log.Warn("WeldaNor.LaunchTMModuleByDoubleCick error", ex);
+                ClientStation.Log.Warn("InstrumentExplorer.LaunchTMModuleByDoubleCick error", ex);
             }
         }
         #endregion
@@ -1759,7 +1759,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception ex)
             {
                 if (Util.IsCriticalException(ex)) throw;
-                ClientStation.Log.Warn("WeldaNor.lviSearch_MouseDoubleClick error", ex);
+                ClientStation.Log.Warn("InstrumentExplorer.lviSearch_MouseDoubleClick error", ex);
             }
         }
         #endregion List View
@@ -1839,7 +1839,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 catch (Exception ex)
                 {
                     if (Util.IsCriticalException(ex)) throw;
-                    ClientStation.Log.Warn("WeldaNor.Shell_TimerFlash error", ex);
+                    ClientStation.Log.Warn("InstrumentExplorer.Shell_TimerFlash error", ex);
                 }
             }
             // delete timer if search is finished and if no other animation is active
@@ -2529,7 +2529,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception ex)
             {
                 if (Util.IsCriticalException(ex)) throw;
-                ClientStation.Log.Warn("WeldaNor.UpdateInstrumentElementInfoDictionary error", ex);
+                ClientStation.Log.Warn("InstrumentExplorer.UpdateInstrumentElementInfoDictionary error", ex);
             }
             finally
             {
@@ -2644,7 +2644,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             catch (Exception ex)
             {
                 if (Util.IsCriticalException(ex)) throw;
-                ClientStation.Log.Warn("WeldaNor.UpdateListsWithTM2Icon error", ex);
+                ClientStation.Log.Warn("InstrumentExplorer.UpdateListsWithTM2Icon error", ex);
             }
             finally
             {
@@ -3567,7 +3567,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(WeldaNor));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(InstrumentExplorer));
             this.tsbGroupByMixedMode = new System.Windows.Forms.ToolStripButton();
             this.tsbGroupByExchanges = new System.Windows.Forms.ToolStripButton();
             this.tsbGroupBySectors = new System.Windows.Forms.ToolStripButton();
@@ -3999,13 +3999,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.tsbShowForexOptions_Search.Name = "tsbShowForexOptions_Search";
             this.tsbShowForexOptions_Search.Click += new System.EventHandler(this.mnuForexOptionsFilter_Click);
             // 
-            // WeldaNor
+            // InstrumentExplorer
             // 
             this.Controls.Add(this.tabControlInstrument);
             resources.ApplyResources(this, "$this");
-            this.Name = "WeldaNor";
-            this.Load += new System.EventHandler(this.WeldaNor_Load);
-            this.VisibleChanged += new System.EventHandler(this.WeldaNor_VisibleChanged);
+            this.Name = "InstrumentExplorer";
+            this.Load += new System.EventHandler(this.InstrumentExplorer_Load);
+            this.VisibleChanged += new System.EventHandler(this.InstrumentExplorer_VisibleChanged);
             this.tabControlInstrument.ResumeLayout(false);
             this.tabInstrument.ResumeLayout(false);
             this.tabInstrument.PerformLayout();
