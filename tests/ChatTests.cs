@@ -31,7 +31,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>Opens the chat on the host's connection; its settings keep the history in the test's folder and the Shell's notifications are recorded.</summary>
-        private ElveTix OpenChat()
+        private Chat OpenChat()
         {
             object settings = new TradeModuleHost.Answering(typeof(ISettings), call => call.MethodName == "GetApplicationDataFolder" ? _folder : call.MethodName == "get_Host" ? "127.0.0.1" : null).GetTransparentProxy();
             var shell = (IShellMethods)new TradeModuleHost.Answering(typeof(IShellMethods), call =>
@@ -40,13 +40,13 @@ namespace Dalneza.Tests
                     _notified.Add((NotifyEventArgs)call.Args[1]);
                 return call.MethodName == "get_Settings" ? settings : call.MethodName == "Notify" ? null : call.MethodBase.Invoke(_host.Shell, call.Args);
             }).GetTransparentProxy();
-            var chat = new ElveTix { Shell = shell };
+            var chat = new Chat { Shell = shell };
             chat.Initialize();
             return chat;
         }
 
         /// <summary>Types the text and sends it, then waits for the desk's answer.</summary>
-        private static SortedSet<ChatMessage> Send(ElveTix chat, string text)
+        private static SortedSet<ChatMessage> Send(Chat chat, string text)
         {
             var messages = (SortedSet<ChatMessage>)TradeModuleHost.Field(chat, "_chatMessages");
             int count = messages.Count;
@@ -59,7 +59,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheDesksAnswerIsReceivedIntoTheHistoryAndAsksTheShellForTheChatNotification()
         {
-            using (ElveTix chat = OpenChat())
+            using (Chat chat = OpenChat())
             {
                 ChatMessage answer = Send(chat, "EURUSD price?").Max;
 
@@ -72,7 +72,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheHistoryIsExportedAsXmlToTheUsersFileAndTheNextChatReadsItBack()
         {
-            using (ElveTix chat = OpenChat())
+            using (Chat chat = OpenChat())
             {
                 Send(chat, "hello desk");
             }
@@ -82,7 +82,7 @@ namespace Dalneza.Tests
 
             Assert.Equal(new[] { "hello desk", "Dealing desk: Received \"hello desk\"" }, rows.Select(r => r.InnerText));
             Assert.Equal(new[] { "False", "True" }, rows.Select(r => r.GetAttribute("server")));
-            using (ElveTix next = OpenChat())
+            using (Chat next = OpenChat())
             {
                 Assert.Equal(2, ((SortedSet<ChatMessage>)TradeModuleHost.Field(next, "_chatMessages")).Count);
             }
@@ -95,7 +95,7 @@ namespace Dalneza.Tests
             File.WriteAllText(Path.Combine(_folder, "Chat" + _host.Connection.UserId + ".127.0.0.1.log"),
                 "<chathistory><message time=\"" + time + "\" server=\"False\">EURUSD price?</message>" +
                 "<message time=\"" + time + "\" server=\"True\">Dealing desk: EURUSD 1.08499 / 1.08501</message></chathistory>");
-            using (ElveTix chat = OpenChat())
+            using (Chat chat = OpenChat())
             {
                 var messages = (SortedSet<ChatMessage>)TradeModuleHost.Field(chat, "_chatMessages");
                 Assert.Equal(new[] { true, false }, messages.Select(m => m.IsFromClient));
@@ -105,11 +105,11 @@ namespace Dalneza.Tests
         [Fact]
         public void TheContextMenuWithThePopupAndSoundSwitchesOpensWhileTheBrowserHasNoDocument()
         {
-            using (ElveTix chat = OpenChat())
+            using (Chat chat = OpenChat())
             using (var menu = new ContextMenuStrip())
             {
-                typeof(ElveTix).GetMethod("CreateBrowser", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, null);
-                typeof(ElveTix).GetMethod("ModuleBuildContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, new object[] { null, menu });
+                typeof(Chat).GetMethod("CreateBrowser", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, null);
+                typeof(Chat).GetMethod("ModuleBuildContextMenu", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, new object[] { null, menu });
 
                 Assert.False(menu.Items[0].Enabled);
                 var notifications = (ToolStripMenuItem)menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Notifications");
@@ -191,11 +191,11 @@ namespace Dalneza.Tests
         [Fact]
         public void AReceivedMessageIsRenderedThroughChatXsl()
         {
-            using (var chat = new ElveTix())
+            using (var chat = new Chat())
             {
-                var messages = (SortedSet<ChatMessage>)typeof(ElveTix).GetField("_chatMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chat);
+                var messages = (SortedSet<ChatMessage>)typeof(Chat).GetField("_chatMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chat);
                 messages.Add(ChatMessage.FromServer("Dealing desk: EURUSD 1.08499 / 1.08501"));
-                string html = (string)typeof(ElveTix).GetMethod("GetMessageHistoryHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, null);
+                string html = (string)typeof(Chat).GetMethod("GetMessageHistoryHtml", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chat, null);
 
                 Assert.Contains("Dealing desk:</span>", html);
                 Assert.Contains("EURUSD 1.08499 / 1.08501", html);

@@ -1,5 +1,5 @@
 <?xml version="1.0" encoding="utf-8"?>
-<!-- The chat history (ElveTix.GetMessageHistoryXml) as the page the chat window shows: a line per
+<!-- The chat history (Chat.GetMessageHistoryXml) as the page the chat window shows: a line per
      message with its time, sender and text, oldest first ("down") or newest first ("up"); trade
      ideas carry their recommendationid so a click opens the idea; the page ends at "bottomobj". -->
 <xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">

@@ -23,7 +23,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 	/// <summary>
 	/// Class with a main functionality to chat.
 	/// </summary>
-	public class ElveTix : ModulePlugIn
+	public class Chat : ModulePlugIn
 	{
 		#region Fields
 
@@ -51,7 +51,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		public ElveTix()
+		public Chat()
 		{
 			// The comparer orders by message time, so iteration, the exported file and the
 			// rendered history all follow chronological order regardless of arrival order.
@@ -902,7 +902,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			catch (Exception ex)
 			{
 				ShellShowMessage(Strings.ErrorRecievingMessage, 304);
-				ClientStation.Log.Error("ElveTix ChatReceived", ex);
+				ClientStation.Log.Error("Chat ChatReceived", ex);
 			}
 		}
 
@@ -1129,7 +1129,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		private void InitializeComponent()
 		{
 			this.components = new Container();
-			ComponentResourceManager resources = new ComponentResourceManager(typeof(ElveTix));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(Chat));
 			this.pnlInput = new Panel();
 			this.txtMessage = new TextBox();
 			this.panelButton = new Panel();
@@ -1223,12 +1223,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			this.splitContainer.Panel1.Controls.Add(this.pnlOutput);
 			this.splitContainer.Panel2.Controls.Add(this.pnlInput);
 			// 
-			// ElveTix
+			// Chat
 			// 
 			this.Controls.Add(this.splitContainer);
 			this.Controls.Add(this.pnlMifidDisclaimer);
 			resources.ApplyResources(this, "$this");
-			this.Name = "ElveTix";
+			this.Name = "Chat";
 			this.pnlInput.ResumeLayout(false);
 			this.pnlInput.PerformLayout();
 			this.panelButton.ResumeLayout(false);
