@@ -36,7 +36,7 @@ namespace Dalneza.Tests
         {
             var shell = new ShellRecorder();
             // Not disposed: its Dispose notifies the static ClientStation.Shell, which only the running program sets.
-            var module = new ValsaLix();
+            var module = new WebPage();
             module.ModuleItem = new ModuleItem(ClientModuleType.Url, 11321, 0, "http://127.0.0.1/web/start.htm", "Web page", "", "http://127.0.0.1/web/start.htm", "",
                 ObjectAttributes.None, default(CompatibleParameters), default(InstrumentTypes), 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
             module.Shell = (IShellMethods)shell.GetTransparentProxy();

@@ -22,9 +22,9 @@ using Timer = System.Windows.Forms.Timer;
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
   /// <summary>
-  /// Summary description for ValsaLix.
+  /// Summary description for WebPage.
   /// </summary>
-  public partial class ValsaLix: ModulePlugIn, 
+  public partial class WebPage: ModulePlugIn, 
     Interop.IDocHostUIHandler, 
     IWebExternal
   {
@@ -61,7 +61,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     #endregion
 
     #region Construction
-    public ValsaLix()
+    public WebPage()
     {
       InitializeComponent();
       // Loading about:blank at once gives the browser a document to attach the UI handler to
@@ -107,7 +107,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 throw;
             }
             
-            ClientStation.Log.Warn("ValsaLix.Dispose() - WebBrowser failed to stop", ex);
+            ClientStation.Log.Warn("WebPage.Dispose() - WebBrowser failed to stop", ex);
                 // The exception we fail to stop the web browser.
                 // Not sure why, but we may be failing from reentrancy. 
                 // We are disposing regardless.
@@ -260,7 +260,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
           }
           catch(Exception ex)
           {
-            ClientStation.Log.Error("ValsaLix.ModuleSuspend: Error calling JavaScript", ex);
+            ClientStation.Log.Error("WebPage.ModuleSuspend: Error calling JavaScript", ex);
             if (Util.IsCriticalException(ex))
             {
                 throw;
@@ -351,7 +351,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
           }
           catch(Exception ex)
           {
-            ClientStation.Log.Error("ValsaLix.ModuleSuspend: Error calling JavaScript", ex);
+            ClientStation.Log.Error("WebPage.ModuleSuspend: Error calling JavaScript", ex);
             if (Util.IsCriticalException(ex))
             {
                 throw;
@@ -397,7 +397,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         // set there.
         if(_normalSuspendResumeMechanismUsed == false)
         {
-          // ValsaLix implements suspend/resume scripting notifications (only module on web
+          // WebPage implements suspend/resume scripting notifications (only module on web
           // that should use this mechanism)
           _suspendResumeAcknowledged = false;
           if(Document != null)
@@ -408,7 +408,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
             catch(Exception ex)
             {
-              ClientStation.Log.Error("ValsaLix.ModuleResume: Error calling JavaScript", ex);
+              ClientStation.Log.Error("WebPage.ModuleResume: Error calling JavaScript", ex);
               if (Util.IsCriticalException(ex))
               {
                   throw;
@@ -517,7 +517,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 catch(Exception ex)
                 {
-                  ClientStation.Log.Error("ValsaLix.ModuleOnNotify: Error calling JavaScript", ex);
+                  ClientStation.Log.Error("WebPage.ModuleOnNotify: Error calling JavaScript", ex);
                   if (Util.IsCriticalException(ex))
                   {
                       throw;
@@ -559,7 +559,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       }
       catch(COMException ex)
       {
-        ClientStation.Log.Debug("ValsaLix.ModuleOnNotify() - exception trying to navigate", ex);
+        ClientStation.Log.Debug("WebPage.ModuleOnNotify() - exception trying to navigate", ex);
       }
       catch(Exception ex)
       {
@@ -567,7 +567,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             throw;
         }
-        ClientStation.Log.Warn("ValsaLix.ModuleOnNotify() - exception trying to navigate", ex);
+        ClientStation.Log.Warn("WebPage.ModuleOnNotify() - exception trying to navigate", ex);
       }
     }
     #endregion
@@ -599,7 +599,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       }
       else
       {
-        ClientStation.Log.Debug("ValsaLix.Refresh2() - Refresh");
+        ClientStation.Log.Debug("WebPage.Refresh2() - Refresh");
         // Unless the refresh is forced, a page that is still loading is not refreshed, and the
         // request is dropped rather than queued.
         if(   forceRefresh 
@@ -611,7 +611,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         }
         else
         {
-          ClientStation.Log.Info("ValsaLix.Refresh2() - skipped Refresh. Was busy");
+          ClientStation.Log.Info("WebPage.Refresh2() - skipped Refresh. Was busy");
         }
       }
     }
@@ -658,14 +658,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             case "activex":
                 if (!HandleMibeVioLevel2TradeModuleUrl(url, ref moduleName, ref queryString, ref reuseExisting))
                 {
-                    ClientStation.Log.Error("ValsaLix: Unsupported protocol type: " + e.Url);
+                    ClientStation.Log.Error("WebPage: Unsupported protocol type: " + e.Url);
                     UserMessage.Error(ClientStation.Strings.BrowserUnsupportedProtocolType);
                 }
                 break;
 
             case "help":
             default:
-                ClientStation.Log.Error("ValsaLix: Unsupported protocol type: " + e.Url);
+                ClientStation.Log.Error("WebPage: Unsupported protocol type: " + e.Url);
                 UserMessage.Error(ClientStation.Strings.BrowserUnsupportedProtocolType);
                 break;
           }
@@ -1003,7 +1003,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
           catch (FormatException ex)
           {
             ClientStation.Log.Warn(
-            "ValsaLix.webBrowser_TitleChange(). Title: \"" + webBrowser.DocumentTitle + "\"",
+            "WebPage.webBrowser_TitleChange(). Title: \"" + webBrowser.DocumentTitle + "\"",
             ex);
           }
         }
@@ -1250,13 +1250,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // was for: "An invalid target frame was specified.  The target frame must have already been created.
         // Workitem 11461: This is causing intermittent crashes of ClientStaion?
-        ClientStation.Log.Warn("ValsaLix.SetUrl() - Navigate2 failed", ex);
+        ClientStation.Log.Warn("WebPage.SetUrl() - Navigate2 failed", ex);
       }
       catch(COMException ex)
       {
         // don't raise an exception for this, just the error log
         // was for: "An invalid target frame was specified.  The target frame must have already been created.
-        ClientStation.Log.Warn("ValsaLix.SetUrl() - Navigate2 failed", ex);
+        ClientStation.Log.Warn("WebPage.SetUrl() - Navigate2 failed", ex);
       }
       finally
       {
@@ -1495,7 +1495,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       // An unknown or null name returns an empty string, never null.
       return "";
     }
-    #region IValsaLixContent Members
+    #region IWebPageContent Members
 
     bool IWebExternal.IsModulePresent(string moduleName)
     {
@@ -1633,7 +1633,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     void IWebExternal.Notify(string eventType,string parameter)
     {
       if(string.IsNullOrEmpty(eventType))
-          ClientStation.Log.ErrorFormat("ValsaLix.Notify() - Parameter eventType cannot be null or empty.");
+          ClientStation.Log.ErrorFormat("WebPage.Notify() - Parameter eventType cannot be null or empty.");
       if (StringHelper.AreEqual(ExternalNotifyEvents.RefreshAllocationData, eventType))
       {
         Shell.Notify(this, new NotifyEventArgs(ClientStationEvent.RefreshAllocationData));
@@ -2008,7 +2008,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       }
     }
 
-    private void ValsaLix_DragEnter(object sender, DragEventArgs e)
+    private void WebPage_DragEnter(object sender, DragEventArgs e)
     {
       e.Effect = DragDropEffects.None;
 
@@ -2018,7 +2018,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       }
     }
 
-    private void ValsaLix_DragDrop(object sender, DragEventArgs e)
+    private void WebPage_DragDrop(object sender, DragEventArgs e)
     {
       InstrumentDataList instruments;
       // Only the first dropped instrument is used.

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-  partial class ValsaLix
+  partial class WebPage
   {
     #region Designer generated code
 
@@ -96,14 +96,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
       this.instrumentSelector.ToolTipProvider = base.ModuleToolTip;
       this.instrumentSelector.InstrumentSelected += instrumentSelector_InstrumentSelected;
       // 
-      // ValsaLix
+      // WebPage
       // 
       this.Controls.Add(this.webBrowser);
       this.Controls.Add(this.panelToolBar);
-      this.Name = "ValsaLix";
+      this.Name = "WebPage";
       this.Size = new Size(314, 184);
-      this.DragDrop += ValsaLix_DragDrop;
-      this.DragEnter += ValsaLix_DragEnter;
+      this.DragDrop += WebPage_DragDrop;
+      this.DragEnter += WebPage_DragEnter;
       panelToolBar.ResumeLayout(false);
       panelToolBar.PerformLayout();
       panelInstrument.ResumeLayout(false);
