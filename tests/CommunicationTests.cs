@@ -13,9 +13,9 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Part 016: message framing and field encodings, the tradable bitmask, TradeData, test-mode signing.</summary>
+    /// <summary>The protocol library: message framing and field encodings, the tradable bitmask, TradeData, test-mode signing.</summary>
     [Collection(StandIn.Collection)]
-    public class Comm016Tests
+    public class CommunicationTests
     {
         [Fact]
         public void FrameIsReadBackOnlyWhenComplete()
