@@ -39,7 +39,7 @@ namespace Dalneza.Tests
             _shell = new Shell(new Settings());
             var items = new List<ModuleItem>();
             foreach (string name in modules)
-                items.Add(new ModuleItem(ClientModuleType.Module, 1, 0, name, name, typeof(WelriNor).FullName, "", "", ObjectAttributes.None,
+                items.Add(new ModuleItem(ClientModuleType.Module, 1, 0, name, name, typeof(TradeTicket).FullName, "", "", ObjectAttributes.None,
                     default(CompatibleParameters), InstrumentTypes.ForexSpotOTCOptionEU, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes)));
             object handler = TradeModuleHost.Field(_shell, "_moduleHandler");
             handler.GetType().GetMethod("SetModuleList", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { items });
@@ -49,11 +49,11 @@ namespace Dalneza.Tests
             var parameters = _launched ?? new ModuleParameters { Account = "1001/EUR" };
             if (_launched == null)
                 parameters.Instruments.Add(new Instrument("EURGBP", InstrumentTypes.ForexSpot, false));
-            var ticket = (WelriNor)Activator.CreateInstance(typeof(WelriNor), true);
+            var ticket = (TradeTicket)Activator.CreateInstance(typeof(TradeTicket), true);
             ticket.Shell = shell;
             ticket.Host = (IModuleHost)new TradeModuleHost.Answering(typeof(IModuleHost), c => null).GetTransparentProxy();
             ticket.Parameters = parameters;
-            ticket.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, "Trade.Forex.Unified", "Trade.Forex.Unified", typeof(WelriNor).FullName, "", "", ObjectAttributes.None,
+            ticket.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, "Trade.Forex.Unified", "Trade.Forex.Unified", typeof(TradeTicket).FullName, "", "", ObjectAttributes.None,
                 default(CompatibleParameters), InstrumentTypes.AllInstruments, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
             _form.Controls.Add(ticket);
             _form.Show();

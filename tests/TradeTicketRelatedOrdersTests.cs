@@ -21,7 +21,7 @@ namespace Dalneza.Tests
     {
         private const string Account = "1001/USD";
         private readonly PriceModuleHost host;
-        private WelriNor _ticket;
+        private TradeTicket _ticket;
 
         public TradeTicketRelatedOrdersTests(PriceModuleHost host)
         {
@@ -37,7 +37,7 @@ namespace Dalneza.Tests
         /// <summary>Opens the ticket on the order tab; gives its controller and the related-orders panel.</summary>
         private ITradeTicketController OpenOrderTab(string symbol, out Control panel)
         {
-            _ticket = host.Open<WelriNor>("Trade.All.Unified", Account, 10000, symbol);
+            _ticket = host.Open<TradeTicket>("Trade.All.Unified", Account, 10000, symbol);
             var tabs = (TabControl)Field("tabControlViews");
             host.Run(() => tabs.SelectedTab = tabs.TabPages[TradeTicketViewConstants.OrderView]);
             panel = (Control)Field("panelRelatedStopLimit", Field("_orderViewControl"));

@@ -25,7 +25,7 @@ namespace Dalneza.Tests
         private const string Account = "1001/EUR";
         private readonly PriceModuleHost host;
         private readonly Form _form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(420, 1000) };
-        private WelriNor _ticket;
+        private TradeTicket _ticket;
 
         public TradeTicketStockTests(PriceModuleHost host)
         {
@@ -41,11 +41,11 @@ namespace Dalneza.Tests
             parameters.Instruments.Add(instrument);
             _ticket = host.Run(() =>
             {
-                var ticket = (WelriNor)Activator.CreateInstance(typeof(WelriNor), true);
+                var ticket = (TradeTicket)Activator.CreateInstance(typeof(TradeTicket), true);
                 ticket.Shell = host.Shell;
                 ticket.Host = (IModuleHost)new TradeModuleHost.Answering(typeof(IModuleHost), c => null).GetTransparentProxy();
                 ticket.Parameters = parameters;
-                ticket.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, moduleName, moduleName, typeof(WelriNor).FullName, "", "", ObjectAttributes.None,
+                ticket.ModuleItem = new ModuleItem(ClientModuleType.Module, 1, 0, moduleName, moduleName, typeof(TradeTicket).FullName, "", "", ObjectAttributes.None,
                     default(CompatibleParameters), compatible, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
                 _form.Controls.Add(ticket);
                 _form.Show();

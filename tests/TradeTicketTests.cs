@@ -29,7 +29,7 @@ namespace Dalneza.Tests
     {
         private const string Account = "1001/USD";
         private readonly PriceModuleHost host;
-        private WelriNor _ticket;
+        private TradeTicket _ticket;
 
         public TradeTicketTests(PriceModuleHost host)
         {
@@ -38,7 +38,7 @@ namespace Dalneza.Tests
 
         private ITradeTicketController Open(string symbol)
         {
-            _ticket = host.Open<WelriNor>("Trade.All.Unified", Account, 10000, symbol);
+            _ticket = host.Open<TradeTicket>("Trade.All.Unified", Account, 10000, symbol);
             return (ITradeTicketController)Field("_controller");
         }
 

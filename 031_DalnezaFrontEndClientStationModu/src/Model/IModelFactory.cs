@@ -16,7 +16,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 	/// </summary>
 	public interface IModelFactory
 	{
-		ModulePropertiesBase CreateModuleProperties(WelriNor tradeTicket); 
+		ModulePropertiesBase CreateModuleProperties(TradeTicket tradeTicket); 
 		/// <summary>
 		/// The controller receives this same factory so it can create the sub models later. The
 		/// synchronize object ties the controller to the UI thread.

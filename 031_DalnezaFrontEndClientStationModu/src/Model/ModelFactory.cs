@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
     {
         #region Interface IModelFactory
 
-        public ModulePropertiesBase CreateModuleProperties(WelriNor tradeTicket)
+        public ModulePropertiesBase CreateModuleProperties(TradeTicket tradeTicket)
         {
             return new TradeTicketModuleProperties(tradeTicket);
         }

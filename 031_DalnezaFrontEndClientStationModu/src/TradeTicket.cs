@@ -26,7 +26,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// <summary>
     /// Trade Ticket module for FX spot, forward, order, option and algorithmic trades
     /// </summary>
-    public class WelriNor : ModulePlugIn, IModuleOnKeyActionInfoProvider
+    public class TradeTicket : ModulePlugIn, IModuleOnKeyActionInfoProvider
     {
         #region Fields
         #region Adjust control style
@@ -167,7 +167,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// <summary>
         /// Default constructor used when the module is loaded
         /// </summary>
-        public WelriNor()
+        public TradeTicket()
             : this(new ModelFactory(), new ViewModelFactory(), new InstrumentAlerterFactory())
         {
         }
@@ -175,7 +175,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// <summary>
         /// Initializes the trade ticket with the specified factories
         /// </summary>
-        public WelriNor(IModelFactory modelFactory, IViewModelFactory viewModelFactory, IInstrumentAlerterFactory instrumentAlerterFactory)
+        public TradeTicket(IModelFactory modelFactory, IViewModelFactory viewModelFactory, IInstrumentAlerterFactory instrumentAlerterFactory)
         {
             if (modelFactory == null)
                 throw new ArgumentNullException("modelFactory");
@@ -1420,7 +1420,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // partly set-up module.
                 if (Util.IsCriticalException(ex)) throw;
 
-                ClientStation.Log.Error("WelriNor: Unable to initialize module.", ex);
+                ClientStation.Log.Error("TradeTicket: Unable to initialize module.", ex);
             }
             finally
             {
@@ -1928,7 +1928,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // critical exceptions still propagate.
                 if (Util.IsCriticalException(ex)) throw;
 
-                ClientStation.Log.Warn("WelriNor.ModuleInitialize() - invalid module settings/parameters", ex);
+                ClientStation.Log.Warn("TradeTicket.ModuleInitialize() - invalid module settings/parameters", ex);
             }
         }
 
@@ -2268,7 +2268,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 // On an ArgumentException the selector goes back to the previous instrument so it
                 // matches the trade logic, which still holds the old one.
                 instrumentSelector.SetSelectedInstrumentData(oldInstrument);
-                ClientStation.Log.Error("WelriNor: Unable to select an instrument.", ex);
+                ClientStation.Log.Error("TradeTicket: Unable to select an instrument.", ex);
             }
             finally
             {
@@ -3114,7 +3114,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private void InitializeComponent()
         {
             this.components = new Container();
-            ComponentResourceManager resources = new ComponentResourceManager(typeof(WelriNor));
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(TradeTicket));
             this.labelInstrument = new Label();
             this.validationProviderSpot = new ValidationProvider(this.components);
             this.validationProviderOrders = new ValidationProvider(this.components);
@@ -3269,7 +3269,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.tabControlViews.SelectedIndexChanged += new EventHandler(this.TabControlViews_SelectedIndexChanged);
             this.tabControlViews.Selected += new TabControlEventHandler(this.TabControlViews_Selected);
             //
-            // WelriNor
+            // TradeTicket
             //
             this.AllowDrop = true;
             this.Controls.Add(this.panelLastUpdateInfo);
@@ -3279,7 +3279,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             resources.ApplyResources(this, "$this");
             this.MinimumSize = new Size(276, 0);
             this.ModuleResizable = false;
-            this.Name = "WelriNor";
+            this.Name = "TradeTicket";
             this.DragDrop += new DragEventHandler(this.TradeTicket_DragDrop);
             this.DragEnter += new DragEventHandler(this.TradeTicket_DragEnter);
             ((ISupportInitialize)(this.validationProviderSpot)).EndInit();
