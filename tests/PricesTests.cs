@@ -198,7 +198,7 @@ namespace Dalneza.Tests
         /// <summary>Opens a board with an EURUSD tile that asks before a quick trade, waits for a price, and returns the tile's ask control.</summary>
         private Dalneza.FrontEnd.ClientStation.Controls.PriceControl AskOfATileAskingBeforeQuickTrade(out PriceListInstrument eurusd, out Tile tile)
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             PriceListInstrument instrument = eurusd = Instrument(board, "EURUSD");
             Tile opened = tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(instrument));
             host.Run(() => opened.TradingSafetySettings = TradingSafetyFlags.AskBeforeQuickTrade);
@@ -209,7 +209,7 @@ namespace Dalneza.Tests
         [Fact]
         public void PriceListShowsTheMovingPricesOfItsInstruments()
         {
-            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD", "USDJPY");
+            var list = host.Open<PriceList>("Price.All.List", Account, 10000, "EURUSD", "USDJPY");
             PriceListInstrument eurusd = Instrument(list, "EURUSD");
             PriceModuleHost.WaitFor(() => host.Run(() => eurusd.HasValidPrice(MarketSide.Bid)), "a price");
             double first = host.Run(() => eurusd.Bid);
@@ -223,7 +223,7 @@ namespace Dalneza.Tests
         public void ASharesRowShowsItsOwnPrices()
         {
             // The list converts an instrument of a forex entry's types (InstrumentTypes.Everything) to that entry; a share keeps its row.
-            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            var list = host.Open<PriceList>("Price.All.List", Account, 10000, "EURUSD");
             var parameters = new ModuleParameters { Account = Account };
             parameters.Instruments.Add(new Instrument("AAPL:xnas", InstrumentTypes.Shares, false));
             host.Run(() => list.ModuleInitializeForReuse(parameters, list.ModuleItem));
@@ -235,9 +235,9 @@ namespace Dalneza.Tests
         public void ThePriceListKeepsStreamingBesideASuspendedTradeBoardOfTheSameInstrument()
         {
             // Each module's price feed numbers its subscriptions from the same id and suspends only its own.
-            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            var list = host.Open<PriceList>("Price.All.List", Account, 10000, "EURUSD");
             PriceListInstrument eurusd = Instrument(list, "EURUSD");
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             PriceListInstrument tile = Instrument(board, "EURUSD");
             PriceModuleHost.WaitFor(() => host.Run(() => tile.HasValidPrice(MarketSide.Bid)), "the board's price");
             host.Run(() => board.Suspend());
@@ -249,7 +249,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AClickInsideAPriceListRowsAskBuysItsAmount()
         {
-            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
+            var list = host.Open<PriceList>("Price.All.List", Account, 10000, "EURUSD");
             PriceListInstrument eurusd = Instrument(list, "EURUSD");
             var grid = (GridDisplay)host.Run(() => Display(list).CurrentView);
             host.Run(() => { eurusd.Amount = 5000; Display(list).OnCurrentAmountChanged(eurusd); eurusd.TradeEnabled = true; });
@@ -270,7 +270,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TradeBoardShowsATilePerInstrumentAndSwitchesToTheGridAndBack()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
             var view = host.Run(() => Display(board).CurrentView) as BoardDisplay;
             Assert.NotNull(view);
             Assert.All(host.Run(() => Display(board).GetAllInstrumentsNotOrdered().Select(view.GetTileForInstrument).ToList()), Assert.NotNull);
@@ -284,7 +284,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AnInstrumentOpenedInTheListIsAddedAndDeleteRemovesTheSelectedOne()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
             // As the Shell does when an instrument is opened in a price list that is already open.
             var parameters = new ModuleParameters { Account = Account };
@@ -302,7 +302,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ClickOnATilesAskPriceBuysTheAmountAtOnce()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             PriceListInstrument eurusd = Instrument(board, "EURUSD");
             Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
             host.Run(() => tile.Amount = 20000);
@@ -332,7 +332,7 @@ namespace Dalneza.Tests
         [Fact]
         public void HidingHighAndLowTakesThemOffTheTilesAndTheBoardsFields()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
             Tile tile = host.Run(() => view.GetTileForInstrument(Instrument(board, "EURUSD")));
             bool shown = host.Run(() => tile.ShowHighLowPrices);
@@ -346,7 +346,7 @@ namespace Dalneza.Tests
         [Fact]
         public void GroupedInstrumentsGetAHeaderAndAnEndStripPerGroupBeforeTheirTiles()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD", "USDJPY");
             var view = (BoardDisplay)host.Run(() => Display(board).CurrentView);
             host.Run(() => Display(board).ViewModel.ApplyGroups(new GridGroupDescriptions { new GridGroupDescription(PriceListGridColumn.Currency.ToString(), SortOrder.Ascending) }));
 
@@ -408,8 +408,8 @@ namespace Dalneza.Tests
         [Fact]
         public void ThePriceListsHeaderShowsItsAccountAndInstrumentRowWhole()
         {
-            var list = host.Open<DalbeMex>("Price.All.List", Account, 10000, "EURUSD");
-            Func<string, Control> field = name => (Control)typeof(DalbeMex).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+            var list = host.Open<PriceList>("Price.All.List", Account, 10000, "EURUSD");
+            Func<string, Control> field = name => (Control)typeof(PriceList).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
             Assert.True(host.Run(() => field("panelAccountInstrument").Bottom <= field("pnlHeader").ClientSize.Height));
         }
 
@@ -430,7 +430,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ATilesInfoBoxShowsItsTextOnAPriceBackground()
         {
-            var board = host.Open<DalbeMex>("Price.All.Board", Account, 10000, "EURUSD");
+            var board = host.Open<PriceList>("Price.All.Board", Account, 10000, "EURUSD");
             Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(Instrument(board, "EURUSD")));
             var info = (TextBox)typeof(Tile).GetField("txtInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tile);
             Assert.NotEqual(host.Run(() => info.ForeColor.ToArgb()), host.Run(() => info.BackColor.ToArgb()));

@@ -9,9 +9,9 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View.Formatter;
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
     /// <summary>
-    /// Ties this settings tab to the DalbeMex module type.
+    /// Ties this settings tab to the PriceList module type.
     /// </summary>
-    [OwnerModule(typeof(DalbeMex))]
+    [OwnerModule(typeof(PriceList))]
     public class PriceListSettings : SettingsControl
     {
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.StyleCop.CSharp.MaintainabilityRules", "SA1401:FieldsMustBePrivate", Justification = "Legacy use if this field and setting it via reflection prohibits the protected fields to be private")]

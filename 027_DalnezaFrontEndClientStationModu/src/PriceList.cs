@@ -18,7 +18,7 @@ using Dalneza.FrontEnd.ClientStation.Netting;
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
 	/// <summary />
-	public partial class DalbeMex : PricesModuleBase
+	public partial class PriceList : PricesModuleBase
 	{
 		#region Fields
 		private NetPositionInfoList _netPositions = new NetPositionInfoList();
@@ -46,7 +46,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#region Constructors
 		/// <summary />
-		public DalbeMex()
+		public PriceList()
 		{
 			InitializeComponent();
 			AutoScaleDimensions = new SizeF(6F, 13F);
@@ -1793,7 +1793,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		}
 
-		private void DalbeMex_DragDrop(object sender, DragEventArgs e)
+		private void PriceList_DragDrop(object sender, DragEventArgs e)
 		{
 			IList<PriceListInstrument> selectedInstruments;
 			try
@@ -2034,7 +2034,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			}
 		}
 
-		private void DalbeMex_DragEnter(object sender, DragEventArgs e)
+		private void PriceList_DragEnter(object sender, DragEventArgs e)
 		{
 			// Accept instruments only
 			if (DisplayHost.CurrentView.IsDragInProgress)

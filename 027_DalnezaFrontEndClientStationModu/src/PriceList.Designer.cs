@@ -6,7 +6,7 @@ using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
 
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
-	partial class DalbeMex
+	partial class PriceList
 	{
 		/// <summary>
 		/// Required designer variable.
@@ -44,7 +44,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DalbeMex));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PriceList));
 			this.pnlHeader = new Dalneza.FrontEnd.ClientStation.Controls.SummaryPanel();
 			this.panelAllocationKey = new System.Windows.Forms.Panel();
 			this.allocationKeySelector = new Dalneza.FrontEnd.ClientStation.Controls.AllocationKeySelector();
@@ -214,7 +214,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			resources.ApplyResources(this.labelPriceDataNote, "labelPriceDataNote");
 			this.labelPriceDataNote.Name = "labelPriceDataNote";
 			// 
-			// DalbeMex
+			// PriceList
 			// 
 			this.AllowDrop = true;
 			this.Controls.Add(this.pnlDisplay);
@@ -222,9 +222,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			this.Controls.Add(this.panelProviderInformation);
 			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.Name = "DalbeMex";
-			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.DalbeMex_DragDrop);
-			this.DragEnter += new System.Windows.Forms.DragEventHandler(this.DalbeMex_DragEnter);
+			this.Name = "PriceList";
+			this.DragDrop += new System.Windows.Forms.DragEventHandler(this.PriceList_DragDrop);
+			this.DragEnter += new System.Windows.Forms.DragEventHandler(this.PriceList_DragEnter);
 			this.pnlHeader.ResumeLayout(false);
 			this.panelAllocationKey.ResumeLayout(false);
 			this.panelAccountInstrument.ResumeLayout(false);
