@@ -21,8 +21,6 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    using DravaRia = Dalneza.FrontEnd.ClientStation.Modules.DravaRia;
-
     /// <summary>The legacy chart (part 009) against the server stand-in and its chart server.</summary>
     [Collection("WinForms")]
     public class ChartTests : IClassFixture<PriceModuleHost>, IDisposable
@@ -40,7 +38,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AChartOpenedForAnInstrumentShowsItsBarsFromTheChartServer()
         {
-            DravaRia chart = Open(null);
+            Chart chart = Open(null);
 
             Assert.NotNull(host.Run(() => chart.ChartControl));
         }
@@ -48,19 +46,19 @@ namespace Dalneza.Tests
         [Fact]
         public void TheChartTypeChosenInTheChartsMenuIsDrawnAndMarksTheChartChanged()
         {
-            DravaRia chart = Open(null);
+            Chart chart = Open(null);
 
             host.Run(() => Item(chart, ChartType.Bars).PerformClick());
 
             Assert.Equal(ChartType.Bars, host.Run(() => chart.ChartControl.ChartManager.AllInstrumentsInfos[0].ChartType));
-            object settings = typeof(DravaRia).GetField("_cs2ChartSettings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart);
+            object settings = typeof(Chart).GetField("_cs2ChartSettings", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart);
             Assert.True(host.Run(() => ((CS2ChartSettings)settings).HasChanged));
         }
 
         [Fact]
         public void AStudyDroppedOnTheChartIsAddedToIt()
         {
-            DravaRia chart = Open(null);
+            Chart chart = Open(null);
 
             host.Run(() => PriceModuleHost.Call(chart, "AcceptData", new DataObject(Studies.BOLL), 0));
 
@@ -70,7 +68,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheChartsMenuOpensATradeWindowForItsInstrumentThroughTheShell()
         {
-            DravaRia chart = Open(null);
+            Chart chart = Open(null);
 
             host.Run(() => ((ChartControl)chart.ChartControl).DALNEZAMenu.TSMI.OfType<ToolStripMenuItem>().Single(i => i.Tag is ModuleItem).PerformClick());
 
@@ -82,7 +80,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TheChartsSettingsAreSavedWithTheWorkspaceAndRestored()
         {
-            DravaRia chart = Open(null);
+            Chart chart = Open(null);
             host.Run(() =>
             {
                 Item(chart, ChartType.LineClosed).PerformClick();
@@ -91,7 +89,7 @@ namespace Dalneza.Tests
             });
 
             ModuleSettings state = host.Run(() => chart.GetModuleState());
-            DravaRia restored = Open(state);
+            Chart restored = Open(state);
 
             host.Run(() =>
             {
@@ -107,7 +105,7 @@ namespace Dalneza.Tests
         }
 
         /// <summary>Opens a chart of EURUSD as the Shell does, from a workspace's state when one is given, and waits for its bars.</summary>
-        private DravaRia Open(ModuleSettings state)
+        private Chart Open(ModuleSettings state)
         {
             // The Shell's session carries the chart server the trading server named at login, here
             // served on a free port of this machine.
@@ -147,11 +145,11 @@ namespace Dalneza.Tests
             ClientStation.Shell = shell;
             var parameters = new ModuleParameters();
             parameters.Instruments.Add(new Instrument("EURUSD", InstrumentTypes.ForexSpot, false));
-            DravaRia chart = host.Run(() =>
+            Chart chart = host.Run(() =>
             {
-                var module = new DravaRia { Shell = shell, Parameters = state == null ? parameters : null, Dock = DockStyle.Fill };
+                var module = new Chart { Shell = shell, Parameters = state == null ? parameters : null, Dock = DockStyle.Fill };
                 module.Host = (IModuleHost)new Answering(typeof(IModuleHost), call => null).GetTransparentProxy();
-                module.ModuleItem = new ModuleItem(ClientModuleType.Module, 1090, 0, ModuleNames.ChartOld, "Chart", typeof(DravaRia).FullName, "", "", ObjectAttributes.None,
+                module.ModuleItem = new ModuleItem(ClientModuleType.Module, 1090, 0, ModuleNames.ChartOld, "Chart", typeof(Chart).FullName, "", "", ObjectAttributes.None,
                     default(CompatibleParameters), InstrumentTypes.AllInstruments, 0, ModuleSize.Empty, ModuleSize.Empty, default(PanelCreationModes));
                 module.SetModuleState(state);
                 var form = new Form { ShowInTaskbar = false, Size = new System.Drawing.Size(900, 700) };
@@ -165,21 +163,21 @@ namespace Dalneza.Tests
             return chart;
         }
 
-        private static IList Bars(DravaRia chart)
+        private static IList Bars(Chart chart)
         {
             object view = chart.ChartControl.ChartManager.DataSourceFacade.PrimaryInstrumentView;
             return (IList)view.GetType().GetProperty("Bars", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view);
         }
 
         /// <summary>The chart's menu item for a chart type, period or study.</summary>
-        private static ToolStripMenuItem Item(DravaRia chart, object tag)
+        private static ToolStripMenuItem Item(Chart chart, object tag)
         {
             MenuStrip menu = ((Control)chart.ChartControl).Controls.OfType<MenuStrip>().Single();
             return menu.Items.OfType<ToolStripMenuItem>().SelectMany(m => m.DropDownItems.OfType<ToolStripMenuItem>()).First(i => tag.Equals(i.Tag));
         }
 
         /// <summary>The chart's settings as it saves them for its module.</summary>
-        private static ChartSettings Saved(DravaRia chart)
+        private static ChartSettings Saved(Chart chart)
         {
             var settings = new ChartSettings(System.Drawing.Color.Empty, false);
             ((ChartControl)chart.ChartControl).SaveChartSettings(settings);

@@ -13,11 +13,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.InstrumentSelection
     public class InstrumentSelectionForm : Form
     {
         private readonly InstrumentDataList _instruments;
-        private readonly DravaRia _chart;
+        private readonly Chart _chart;
         private readonly ComboBox _primary = new ComboBox { Left = 12, Top = 12, Width = 260, DropDownStyle = ComboBoxStyle.DropDownList };
         private readonly DateTimePicker _comparativePoint = new DateTimePicker { Left = 12, Top = 44, Width = 260, Format = DateTimePickerFormat.Custom };
 
-        public InstrumentSelectionForm(InstrumentDataList instruments, DravaRia chart, int comparativeInstrumentIndex, string dateTimeCustomFormat, DateTime comparativePoint)
+        public InstrumentSelectionForm(InstrumentDataList instruments, Chart chart, int comparativeInstrumentIndex, string dateTimeCustomFormat, DateTime comparativePoint)
         {
             _instruments = instruments;
             _chart = chart;

@@ -22,7 +22,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private InstrumentDataList _instruments;
         private ChartSettings _chartSettings;
-        private DravaRia _dravaRia;
+        private Chart _chart;
 
         #endregion private members
 
@@ -72,10 +72,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
         }
 
-        public CS2ChartSettings(DravaRia dravaRia)
+        public CS2ChartSettings(Chart chart)
         {
             InitializationMode = true;
-            _dravaRia = dravaRia;
+            _chart = chart;
             var forColor = ClientStation.Resources.GetColor(ColorType.Chart_HighlightColor);
             var isDarkTheme = ClientStation.Resources.ThemeStyle == ThemeStyle.Dark;
             _chartSettings = new ChartSettings(forColor, isDarkTheme);
@@ -121,9 +121,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
                 // The shell is told only when the value becomes true, so clearing the flag after a
                 // save causes no notification.
-                if (value && _dravaRia != null)
+                if (value && _chart != null)
                 {
-                    _dravaRia.Shell.Notify(_dravaRia, new NotifyEventArgs(ClientStationEvent.SetData));
+                    _chart.Shell.Notify(_chart, new NotifyEventArgs(ClientStationEvent.SetData));
                 }
             }
         }
@@ -188,7 +188,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             var il = new InstrumentDataList();
             int index = 0;
-            if (_dravaRia != null)
+            if (_chart != null)
             {
                 // Instruments are read as ChartInstrument0, ChartInstrument1 and so on until the
                 // first invalid one, with at most 256. Example: three saved entries give indexes 0
@@ -199,7 +199,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
                     var persistData = data.GetValue("ChartInstrument" + index, def);
 
-                    var instr = this._dravaRia.Shell.Instruments.GetInstrument(persistData);
+                    var instr = this._chart.Shell.Instruments.GetInstrument(persistData);
                     if (!instr.IsValid)
                     {
                         break;
@@ -277,7 +277,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 }
             }
 
-            if (_instruments != null && _dravaRia != null)
+            if (_instruments != null && _chart != null)
             {
                 int index = 0;
                 // Entries are written with no gap so the load loop, which stops at the first
@@ -297,9 +297,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         internal void SetPointsQuantity()
         {
-            if (_dravaRia != null)
+            if (_chart != null)
             {
-                IChartControl chartControl = this._dravaRia.ChartControl;
+                IChartControl chartControl = this._chart.ChartControl;
                 if (chartControl != null)
                 {
                     int quantity = chartControl.GetPointsCount();

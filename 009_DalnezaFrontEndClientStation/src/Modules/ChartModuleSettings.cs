@@ -5,7 +5,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// <summary>
     /// The chart's default settings page: the chart options new charts start from.
     /// </summary>
-    [OwnerModule(typeof(DravaRia))]
+    [OwnerModule(typeof(Chart))]
     public class ChartModuleSettings : SettingsControl
     {
         /// <summary>The stored defaults, set by the module host through reflection.</summary>

@@ -39,7 +39,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// <summary>
     /// Summary description for Chart
     /// </summary>
-	public class DravaRia : ModulePlugIn, IShow
+	public class Chart : ModulePlugIn, IShow
 	{
         #region data
         private Cs2CacheWrapper _cs2;
@@ -147,7 +147,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #region Overridable methods
 
-        public DravaRia()
+        public Chart()
         {
             try
             {
@@ -1770,12 +1770,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             AllowDrop = true;
             Font = new System.Drawing.Font("Tahoma", 8.25F);
             MinimumSize = new System.Drawing.Size(300, 200);
-            Name = "DravaRia";
+            Name = "Chart";
             Size = new System.Drawing.Size(1126, 661);
-            Enter += DravaRia_Enter;
-            DragOver += DravaRia_DragOver;
-            DragDrop += DravaRia_DragDrop;
-            DragEnter += DravaRia_DragEnter;
+            Enter += Chart_Enter;
+            DragOver += Chart_DragOver;
+            DragDrop += Chart_DragDrop;
+            DragEnter += Chart_DragEnter;
             ResumeLayout(false);
 		}
 
@@ -2392,7 +2392,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#region Chart Control-Drag and Drop
 
-		private void DravaRia_DragEnter( object sender, DragEventArgs e )
+		private void Chart_DragEnter( object sender, DragEventArgs e )
 		{
 			try
 			{
@@ -2422,7 +2422,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			}
 		}
 
-		private void DravaRia_DragOver(object sender, DragEventArgs e)
+		private void Chart_DragOver(object sender, DragEventArgs e)
 		{
 			try
 			{
@@ -2437,7 +2437,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			}
 		}
 
-		private void DravaRia_DragDrop( object sender, DragEventArgs e )
+		private void Chart_DragDrop( object sender, DragEventArgs e )
 		{
             AcceptData(e.Data, e.KeyState);
         }
@@ -2446,7 +2446,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
 		#region Events
 
-		private void DravaRia_Enter( object sender, EventArgs e )
+		private void Chart_Enter( object sender, EventArgs e )
 		{
 			// Ensure chart always gets focus
 			if (_chartControl != null)
