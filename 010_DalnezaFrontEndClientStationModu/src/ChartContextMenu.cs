@@ -182,7 +182,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				catch(Exception ex)
 				{
 					if (Util.IsCriticalException(ex)) throw;
-					ClientStation.Log.Error(string.Format("NorleVio: Error processing toggle menu action '{0}'.", menuDisplayName), ex);
+					ClientStation.Log.Error(string.Format("Chart2Module: Error processing toggle menu action '{0}'.", menuDisplayName), ex);
 					UIMessageUtils.ShowMessage(modulePlugin, Strings.ChartErrorType_UnhandledError, UIMessageUtils.MessageType.Warning);
 				}
 			};
@@ -205,7 +205,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				catch(Exception ex)
 				{
 					if (Util.IsCriticalException(ex)) throw;
-					ClientStation.Log.Error(string.Format("NorleVio: Error processing command menu action '{0}'.", menuDisplayName), ex);
+					ClientStation.Log.Error(string.Format("Chart2Module: Error processing command menu action '{0}'.", menuDisplayName), ex);
 					UIMessageUtils.ShowMessage(modulePlugin, Strings.ChartErrorType_UnhandledError, UIMessageUtils.MessageType.Warning);
 				}
 			};

@@ -76,7 +76,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2
 								  ITimeZoneProvider timeZoneProvider,
 
 								  Font fixedFont,
-								  NorleVio.ModuleProperties moduleProperties,
+								  Chart2Module.ModuleProperties moduleProperties,
 								  IShellMethods shell
 								  , bool enableOrderManagement)
 		{
@@ -182,7 +182,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2
 			// The host below is given the same 110 by 21 size as its child.
 			_instrumentSelector = new InstrumentSelectorSingle { Width = 110, Height = 21 };
 			_instrumentSelector.InstrumentSelected += InstrumentSelector_InstrumentSelected;
-			_instrumentSelector.Initialize(_shell, null, _shell.Instruments, NorleVio.SupportedTypes, 0, _shell.InstrumentDisplayMode, null);
+			_instrumentSelector.Initialize(_shell, null, _shell.Instruments, Chart2Module.SupportedTypes, 0, _shell.InstrumentDisplayMode, null);
 			_instrumentSelector.SetShowCurrentItemIcon(false);
 			_instrumentSelector.ShowItemDescription = false;
 			_instrumentSelector.SetShowDropDownButton(false);

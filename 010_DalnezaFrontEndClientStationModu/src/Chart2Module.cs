@@ -35,7 +35,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
     /// Chart module hosting a WPF chart in WinForms; it also provides messaging and default
     /// settings to the chart.
     /// </summary>
-    public class NorleVio : ModulePlugIn, IMessagingProvider, IChartDefaultSettingsProvider
+    public class Chart2Module : ModulePlugIn, IMessagingProvider, IChartDefaultSettingsProvider
     {
         
         [Flags]
@@ -103,16 +103,16 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                                                                                                ClientTypes.MakoUser,
                                                                                            };
 
-        public NorleVio() : this(((IServiceProviderExt)ClientStation.Services).GetService<IClientInformation>()) 
+        public Chart2Module() : this(((IServiceProviderExt)ClientStation.Services).GetService<IClientInformation>()) 
         {
         }
 
-        public NorleVio(IClientInformation clientInformation)
+        public Chart2Module(IClientInformation clientInformation)
         {
             _clientInformation = clientInformation;
             InitializeComponent();
             _moduleProperties = new ModuleProperties(this);
-            Disposed += NorleVio_Disposed;
+            Disposed += Chart2Module_Disposed;
             _instrumentNotifier = new ModuleLinkingNotificationHelper<InstrumentContract>(HandleInstrumentContractNotification);
         }
 
@@ -191,7 +191,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 switch (e.EventType)
                 {
                     case ClientStationEvent.Disconnected:
-                        ClientStation.Log.Debug("NorleVio.ModuleOnNotify(Disconnected) - pausing chart feed");
+                        ClientStation.Log.Debug("Chart2Module.ModuleOnNotify(Disconnected) - pausing chart feed");
                         Enabled = false;
                         _chartWithToolbar.Suspend();
                         break;
@@ -199,11 +199,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         Enabled = true;
                         if (this.ModuleIsSuspended)
                         {
-                            ClientStation.Log.Debug("NorleVio.ModuleOnNotify(Reconnected) - module is suspended, the chart feed will be paused");
+                            ClientStation.Log.Debug("Chart2Module.ModuleOnNotify(Reconnected) - module is suspended, the chart feed will be paused");
                         }
                         else
                         {
-                            ClientStation.Log.Debug("NorleVio.ModuleOnNotify(Reconnected) - resuming chart feed");
+                            ClientStation.Log.Debug("Chart2Module.ModuleOnNotify(Reconnected) - resuming chart feed");
                             _chartWithToolbar.Resume();
                         }
                         break;
@@ -260,7 +260,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         private void HideViewAndSuspendPolling()
         {
-            ClientStation.Log.Debug("NorleVio.ModuleSuspend() - pausing chart feed");
+            ClientStation.Log.Debug("Chart2Module.ModuleSuspend() - pausing chart feed");
             if (_chartWithToolbar != null)
             {
                 _chartWithToolbar.Suspend();
@@ -274,7 +274,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             // On resume the UI may not exist yet, since it is built lazily on the first client
             // refresh or resume.
             InitializeModuleUI();
-            ClientStation.Log.Debug("NorleVio.ModuleResume() - resuming chart feed");
+            ClientStation.Log.Debug("Chart2Module.ModuleResume() - resuming chart feed");
             CreateElementHost();
             if (_chartWithToolbar != null)
             {
@@ -442,7 +442,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             ShowMessage(e.Message, 305);
         }
 
-        void NorleVio_Disposed(object sender, System.EventArgs e)
+        void Chart2Module_Disposed(object sender, System.EventArgs e)
         {
             if (_chartWithToolbar != null)
             {
@@ -1019,14 +1019,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         private void InitializeComponent()
         {
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(NorleVio));
+			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Chart2Module));
 			this.SuspendLayout();
 			// 
-			// NorleVio
+			// Chart2Module
 			// 
 			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.Name = "NorleVio";
+			this.Name = "Chart2Module";
 			this.ResumeLayout(false);
 
         }
@@ -1153,7 +1153,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         throw;
                     }
 
-                    ClientStation.Log.Error("NorleVio: Error retrieving the chart state from the workspace, using default settings.", ex);
+                    ClientStation.Log.Error("Chart2Module: Error retrieving the chart state from the workspace, using default settings.", ex);
                 }
             }
 
@@ -1208,7 +1208,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                         throw;
                     }
 
-                    ClientStation.Log.Error("NorleVio: Error saving the chart state to the workspace.", ex);
+                    ClientStation.Log.Error("Chart2Module: Error saving the chart state to the workspace.", ex);
                 }
             }
             
@@ -1240,12 +1240,12 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         private class ChartModuleKeyMessageFilter : IMessageFilter
         {
-            public ChartModuleKeyMessageFilter(NorleVio module)
+            public ChartModuleKeyMessageFilter(Chart2Module module)
             {
                 _module = module;
             }
 
-            private readonly NorleVio _module;
+            private readonly Chart2Module _module;
 
             const int KeyDown = 0x100;
             const int KeyUp = 0x101;
