@@ -27,9 +27,9 @@ using AlertDefinition = Dalneza.FrontEnd.ClientStation.Services.PriceAlerter.Ale
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
     /// <summary>
-    /// Summary description for LanveFenDetails.
+    /// Summary description for PriceAlerterDetails.
     /// </summary>
-    public class LanveFenDetails : ModulePlugIn
+    public class PriceAlerterDetails : ModulePlugIn
     {
         #region Fields
         public const double InstrumentSubscriptionAmount = 0d;
@@ -95,7 +95,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #region Constructors
         /// <summary> Constructor. </summary>
-        public LanveFenDetails()
+        public PriceAlerterDetails()
         {
             // This call is required by the Windows Form Designer.
             InitializeComponent();
@@ -921,7 +921,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         /// <param name="sender">The sender's object.</param>
         /// <param name="e">The event data.</param>
-        private void LanveFenDetails_DragEnter(object sender, DragEventArgs e)
+        private void PriceAlerterDetails_DragEnter(object sender, DragEventArgs e)
         {
             e.Effect = DragDropEffects.None;
 
@@ -936,7 +936,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// </summary>
         /// <param name="sender">The sender's object.</param>
         /// <param name="e">The event data.</param>
-        private void LanveFenDetails_DragDrop(object sender, DragEventArgs e)
+        private void PriceAlerterDetails_DragDrop(object sender, DragEventArgs e)
         {
             if (UIHelper.GetInstrumentsFromDataObject(e.Data, AllowedInstrumentTypes, InstrumentOptions.None, 1, out var instruments) &&
                 instruments.Count > 0)
@@ -2069,7 +2069,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         private void InitializeComponent()
         {
             components = new System.ComponentModel.Container();
-            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LanveFenDetails));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PriceAlerterDetails));
             _lbInstrument = new System.Windows.Forms.Label();
             _lbType = new System.Windows.Forms.Label();
             _lbCondition = new System.Windows.Forms.Label();
@@ -2279,7 +2279,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             btnOk.UseVisualStyleBackColor = true;
             btnOk.Click += new System.EventHandler(btnOk_Click);
             // 
-            // LanveFenDetails
+            // PriceAlerterDetails
             // 
             AllowDrop = true;
             colorProvider.SetBackColorType(this, ColorType.Background);
@@ -2287,9 +2287,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             Controls.Add(pnlButtons);
             Controls.Add(panelMain);
             Controls.Add(pnlAccount);
-            Name = "LanveFenDetails";
-            DragDrop += new System.Windows.Forms.DragEventHandler(LanveFenDetails_DragDrop);
-            DragEnter += new System.Windows.Forms.DragEventHandler(LanveFenDetails_DragEnter);
+            Name = "PriceAlerterDetails";
+            DragDrop += new System.Windows.Forms.DragEventHandler(PriceAlerterDetails_DragDrop);
+            DragEnter += new System.Windows.Forms.DragEventHandler(PriceAlerterDetails_DragEnter);
             ((System.ComponentModel.ISupportInitialize)(eprMain)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(percentChangeUpDown)).EndInit();
             panelMain.ResumeLayout(false);
