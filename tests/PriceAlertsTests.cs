@@ -174,7 +174,7 @@ namespace Dalneza.Tests
             try
             {
                 // The popup of triggered alerts, as the alerts service makes it (an internal form).
-                Type type = typeof(LanveFenCommunication).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter.AlertConfirmationForm");
+                Type type = typeof(PriceAlerterCommunication).Assembly.GetType("Dalneza.FrontEnd.ClientStation.Modules.PriceAlerter.AlertConfirmationForm");
                 using (var popup = (System.Windows.Forms.Form)Activator.CreateInstance(type, shell))
                 {
                     var definition = Alert(21, 1.25, 601);
@@ -217,7 +217,7 @@ namespace Dalneza.Tests
             try
             {
                 // The popup of triggered alerts plays the sound once it took them.
-                typeof(LanveFenCommunication).GetMethod("PlaySound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new LanveFenCommunication(), null);
+                typeof(PriceAlerterCommunication).GetMethod("PlaySound", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new PriceAlerterCommunication(), null);
             }
             finally
             {
@@ -275,7 +275,7 @@ namespace Dalneza.Tests
             try
             {
                 var expired = new AlertTriggerInfo(new AlertDefinition { AlertDefinitionID = 7 }, 0, DateTime.UtcNow, null, "exp", false, null, null, "");
-                typeof(LanveFenCommunication).GetMethod("RefreshExpiredAlert", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new LanveFenCommunication(), new object[] { expired });
+                typeof(PriceAlerterCommunication).GetMethod("RefreshExpiredAlert", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new PriceAlerterCommunication(), new object[] { expired });
             }
             finally
             {

@@ -36,7 +36,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         private readonly object _synchronizationObject;
 
-        private LanveFenCommunication _lanveFenCommunication;
+        private Services.PriceAlerterCommunication _priceAlerterCommunicationService;
         private IPriceAlerterCommunication _priceAlerterCommunication;
         private IClientInformation _clientInformation;
 
@@ -240,11 +240,11 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         {
             get
             {
-                return LanveFenCommunication.GetLanveFenCommunication(Shell).PASystemWideVariables.LastSelectedAccount;
+                return Services.PriceAlerterCommunication.GetPriceAlerterCommunication(Shell).PASystemWideVariables.LastSelectedAccount;
             }
             set
             {
-                LanveFenCommunication.GetLanveFenCommunication(Shell).PASystemWideVariables.LastSelectedAccount = value;
+                Services.PriceAlerterCommunication.GetPriceAlerterCommunication(Shell).PASystemWideVariables.LastSelectedAccount = value;
             }
         }
 
@@ -292,9 +292,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             btnOk.Enabled = false;
             ResetPriceField();
 
-            _lanveFenCommunication = LanveFenCommunication.GetLanveFenCommunication(Shell);
+            _priceAlerterCommunicationService = Services.PriceAlerterCommunication.GetPriceAlerterCommunication(Shell);
 
-            _priceAlerterCommunication = _lanveFenCommunication.ManagementService;
+            _priceAlerterCommunication = _priceAlerterCommunicationService.ManagementService;
 
             if (_priceAlerterCommunication != null)
             {

@@ -30,7 +30,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         /// </summary>
         private const int AlertListQueryDelay = 1000;
 
-        private LanveFenCommunication _lanveFenCommunication;
+        private Services.PriceAlerterCommunication _priceAlerterCommunicationService;
         private ManagementServiceWrapper _priceAlerterCommunication;
         private readonly ModuleProperties _moduleProperties;
         private PriceAlertsList _priceAlerterList;
@@ -137,7 +137,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
         /// </summary>
         protected override void ModuleInitialize() {
 
-            _lanveFenCommunication = LanveFenCommunication.GetLanveFenCommunication(Shell);
+            _priceAlerterCommunicationService = Services.PriceAlerterCommunication.GetPriceAlerterCommunication(Shell);
             _priceAlerterList = new PriceAlertsList();
 
             // Notification is held off while saved parameters and layout are applied, so initial
@@ -219,7 +219,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules {
                 _priceAlerterCommunication.AlertIsRecurringSet -= PriceAlerterCommunication_AlertIsRecurringSet;
             }
 
-            _priceAlerterCommunication = _lanveFenCommunication.ManagementService;
+            _priceAlerterCommunication = _priceAlerterCommunicationService.ManagementService;
             _priceAlerterCommunication.AlertAdded += PriceAlerterCommunication_AlertAdded;
             _priceAlerterCommunication.AlertUpdated += PriceAlerterCommunication_AlertUpdated;
             _priceAlerterCommunication.AlertEnabled += PriceAlerterCommunication_AlertEnabled;

@@ -15,7 +15,7 @@ using System.Linq;
 namespace Dalneza.FrontEnd.ClientStation.Services
 {
     [ClientStationServiceAttribute()]
-    public class LanveFenCommunication : IClientStationService, IDisposable
+    public class PriceAlerterCommunication : IClientStationService, IDisposable
     {
         #region Private Constants
 
@@ -470,9 +470,9 @@ namespace Dalneza.FrontEnd.ClientStation.Services
             Connection_ServerEventMessageReceived(this, e);
         }
 
-        public static LanveFenCommunication GetLanveFenCommunication(IShell shell)
+        public static PriceAlerterCommunication GetPriceAlerterCommunication(IShell shell)
         {
-            return shell.Services.GetService<LanveFenCommunication>();
+            return shell.Services.GetService<PriceAlerterCommunication>();
         }
 
         private ManagementServiceWrapper _managementServiceWrapper;
