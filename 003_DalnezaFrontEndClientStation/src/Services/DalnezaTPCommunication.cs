@@ -20,7 +20,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
     {
         private class PrivateConsts
         {
-            public const string AppSettingUrlName = "LanveFen.ManagementService";
+            public const string AppSettingUrlName = "PriceAlerter.ManagementService";
         }
 
         private ManagementServiceWrapper _managementServiceWrapper;

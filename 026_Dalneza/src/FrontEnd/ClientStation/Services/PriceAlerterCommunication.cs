@@ -21,7 +21,7 @@ namespace Dalneza.FrontEnd.ClientStation.Services
 
         private static class PrivateConsts
         {
-            public const string AppSettingUrlName = "LanveFen.ManagementService";
+            public const string AppSettingUrlName = "PriceAlerter.ManagementService";
             public const int AlertsRefreshInterval = 500;
             public const int AlertConfirmationsInBatch = 200;
 

@@ -19,9 +19,9 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.SpecialSettingAttribute(global::System.Configuration.SpecialSetting.WebServiceUrl)]
         [global::System.Configuration.DefaultSettingValueAttribute("http://alerts-server.example/ManagementService.asmx")]
-        public string LanveFen_ManagementService_ManagementService {
+        public string PriceAlerter_ManagementService_ManagementService {
             get {
-                return ((string)(this["LanveFen_ManagementService_ManagementService"]));
+                return ((string)(this["PriceAlerter_ManagementService_ManagementService"]));
             }
         }
     }
