@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
     {
         public static void HandleException(Exception exception)
         {
-            ClientStation.Log.Error("LanveFen - " + exception.Message, exception);
+            ClientStation.Log.Error("PriceAlerter - " + exception.Message, exception);
         }
     }
 }

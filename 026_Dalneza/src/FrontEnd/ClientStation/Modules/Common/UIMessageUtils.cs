@@ -191,7 +191,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
                     }
                     else
                     {
-                        ClientStation.Log.ErrorFormat("LanveFen.Common - {0}", completeMessage);
+                        ClientStation.Log.ErrorFormat("PriceAlerter.Common - {0}", completeMessage);
                     }
                 }
                 else
