@@ -183,14 +183,14 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             this.fopForex.Name = "fopForex";
             this.fopForex.ToolTipProvider = this.ModuleToolTip;
             // 
-            // ZalroFen
+            // TradeMaker
             // 
             this.Controls.Add(this.splitContainer);
             resources.ApplyResources(this, "$this");
             this.MinimumSize = new System.Drawing.Size(100, 100);
             this.Name = "TradeMaker";
             this.Load += new System.EventHandler(this.TradeMaker_Load);
-            this.Resize += new System.EventHandler(this.ZalroFen_Resize);
+            this.Resize += new System.EventHandler(this.TradeMaker_Resize);
             this.splitContainer.Panel1.ResumeLayout(false);
             this.splitContainer.Panel2.ResumeLayout(false);
             this.splitContainer.ResumeLayout(false);

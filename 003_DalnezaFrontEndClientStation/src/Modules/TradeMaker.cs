@@ -1670,7 +1670,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
         #endregion
 
-        #region ZalroFen event handlers
+        #region TradeMaker event handlers
         /// <summary>
         /// Opens the selected trade idea in its own dialog when an item of the grid is double clicked.
         /// </summary>
@@ -1692,7 +1692,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
             }
         }
 
-        private void ZalroFen_Resize(object sender, EventArgs e)
+        private void TradeMaker_Resize(object sender, EventArgs e)
         {
             try
             {

@@ -131,7 +131,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Common
                 {
                     if (ClientStation.Shell != null)
                     {
-                        ClientStation.Log.ErrorFormat("ZalroFen.Common - {0}", messageDescr);
+                        ClientStation.Log.ErrorFormat("TradeMaker.Common - {0}", messageDescr);
                     }
                     else
                     {
