@@ -44,7 +44,7 @@ namespace Dalneza.Mits2.Server
 
 		private bool NetsIntraday(string account)
 		{
-			return (int?)Accounts.First(a => (string)a.Attribute("AccountID") == account).Parent.Attribute("PositionNettingMode") == 1;
+			return (int?)Accounts.First(a => (string)a.Attribute("AccountID") == account).Parent.Attribute("PositionNettingMode") == (int)PositionNettingMode.Intraday;
 		}
 
 		/// <summary>

@@ -14,12 +14,13 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const int AlertEvent = 0x1001;     // 018 NotificationMessageTypes.Alart (XmlBlobMessage + Confirmed)
+		private const int AlertEvent = (int)NotificationMessageTypes.Alart;     // XmlBlobMessage + Confirmed
 		private static readonly XNamespace AlertNs = "http://Dalneza.PriceAlerter.ManagementService/";
 		private static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
 

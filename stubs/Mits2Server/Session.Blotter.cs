@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
@@ -12,7 +13,7 @@ namespace Dalneza.Mits2.Server
 	{
 		// TradeInfoSupport.TbSubscrSubFunc
 		private const byte BlotterUnsubscribe = 2, BlotterUpdate = 4, BlotterSubscribe = 7, BlotterSnapshot = 8, BlotterRequestMore = 9, BlotterMoreData = 10;
-		private const int TradeEntity = 1, NewEvent = 1;   // TradeInfoTypes.Trades, TradeInfoEvent.New
+		private const int TradeEntity = (int)TradeInfoTypes.Trades, NewEvent = (int)TradeInfoEvent.New;
 
 		private int _blotterMask;           // 0 while not subscribed
 		private DateTime _blotterFrom;      // the oldest execution time sent so far (UTC)

@@ -10,6 +10,7 @@ using System.Security.Cryptography;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
@@ -20,7 +21,7 @@ namespace Dalneza.Mits2.Server
 		private static readonly int[] BlockSize = { 3, 6, 9, 12, 15, 18, 21, 24, 32 };
 		private static readonly int[] BlockBase = { 0, 8, 72, 584, 4680, 37448, 299592, 2396744, 19173960 };
 
-		private const int ClientResponseMessage = 0x4000;  // 018 NotificationMessageTypes.ClientResponse (JsonBlobMessage)
+		private const int ClientResponseMessage = (int)NotificationMessageTypes.ClientResponse;  // JsonBlobMessage
 
 		private DateTime _lastLogin = DateTime.Now;
 

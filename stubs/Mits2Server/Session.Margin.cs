@@ -4,23 +4,24 @@
 // margin required after a buy or a sell of the amount, from the account's positions.
 using System;
 using System.Linq;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const int MarginFieldFirst = 0x0800;   // 018 MarginInfoType.InitialNetFreeBalance; keys below it are types
+		private const int MarginFieldFirst = (int)MarginInfoType.InitialNetFreeBalance;   // keys below it are types
 
 		/// <summary>Margin types asked for become the fields: net free balance, current margin, margin after a buy (buy override types asked) and after a sell.</summary>
 		private static int[] MarginFields(int[] keys)
 		{
 			if (keys.Length == 0 || keys.Any(k => k >= MarginFieldFirst))
 				return keys;
-			var fields = new[] { 0x0800, 0x800000 }.AsEnumerable();
-			if (keys.Any(k => k == 0x10 || k == 0x20))
-				fields = fields.Concat(new[] { 0x2000000 });   // InitialBuyImpactMarginRequired
-			if (keys.Any(k => k == 0x80 || k == 0x100))
-				fields = fields.Concat(new[] { 0x8000000 });   // InitialSellmpactMarginRequired
+			var fields = new[] { (int)MarginInfoType.InitialNetFreeBalance, (int)MarginInfoType.InitialCurrentMarginRequired }.AsEnumerable();
+			if (keys.Any(k => k == (int)MarginInfoType.TypeBuyOverrideDiff || k == (int)MarginInfoType.TypeBuyOverrideMarkPrice))
+				fields = fields.Concat(new[] { (int)MarginInfoType.InitialBuyImpactMarginRequired });
+			if (keys.Any(k => k == (int)MarginInfoType.TypeSellOverrideDiff || k == (int)MarginInfoType.TypeSellOverrideMarkPrice))
+				fields = fields.Concat(new[] { (int)MarginInfoType.InitialSellmpactMarginRequired });
 			return fields.ToArray();
 		}
 

@@ -2,12 +2,13 @@
 // price the option last traded at, its walking price) and an ask no lower than the intrinsic value;
 // ContractOptionExercise requests are answered with the reject code the exercise gets from ServerData.
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte ExercisePosition = 1;   // ExerciseTypes.ExercisePosition; PartialExercise (2) names an amount
+		private const byte ExercisePosition = (byte)ExerciseTypes.ExercisePosition;   // PartialExercise (2) names an amount
 
 		/// <summary>An option's ask priced from the underlying cash (ServerData.Offer) carries that price type.</summary>
 		private void QuoteOption(TradeData trade, InstrumentData instrument)

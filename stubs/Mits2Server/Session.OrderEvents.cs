@@ -7,12 +7,13 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const int ServerEvent = 0x1000;   // 018 NotificationMessageTypes.ServerEvent (XmlBlobMessage)
+		private const int ServerEvent = (int)NotificationMessageTypes.ServerEvent;   // XmlBlobMessage
 
 		/// <summary>Hooks this session to order changes of its accounts (from ListenOnce).</summary>
 		private void ListenOrders()

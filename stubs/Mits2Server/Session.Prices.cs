@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients.PriceFeed;
 
 namespace Dalneza.Mits2.Server
 {
@@ -171,22 +172,22 @@ namespace Dalneza.Mits2.Server
 		/// <summary>The value of a PriceFeedField (018) for an instrument; null for fields the stand-in does not compute.</summary>
 		private static double? FieldValue(InstrumentData i, ushort field)
 		{
-			switch (field)
+			switch ((PriceFeedField)field)
 			{
-				case 1: return ServerData.Bid(i);                       // Bid
-				case 2: return ServerData.Ask(i);                       // Ask
-				case 3: case 6: case 381: return i.Price;               // Mid, LastTraded, LastPrice
-				case 4: case 5: case 37: return i.Seed;                 // Open, LastClose, Close
-				case 7: return i.Low;                                   // Low
-				case 8: return i.High;                                  // High
-				case 9: return DateTime.UtcNow.ToOADate();              // UpdateTime
-				case 11: return i.Decimals;                             // Decimals
-				case 22: case 57: return 1;                             // Tradeable, IsMarketOpen
-				case 26: return Math.Round(i.Price - i.Seed, i.Decimals);   // NetChange
-				case 27: return Math.Round(100 * (i.Price - i.Seed) / i.Seed, 2);   // PercentChange
-				case 56: return i.Uic;                                  // Uic
-				case 65: return 0;                                      // Delay (minutes): prices here are live
-				case 222: return 1;                                     // TradingFrozen (1: trading from the price allowed)
+				case PriceFeedField.Bid: return ServerData.Bid(i);
+				case PriceFeedField.Ask: return ServerData.Ask(i);
+				case PriceFeedField.Mid: case PriceFeedField.LastTraded: case PriceFeedField.LastPrice: return i.Price;
+				case PriceFeedField.Open: case PriceFeedField.LastClose: case PriceFeedField.Close: return i.Seed;
+				case PriceFeedField.Low: return i.Low;
+				case PriceFeedField.High: return i.High;
+				case PriceFeedField.UpdateTime: return DateTime.UtcNow.ToOADate();
+				case PriceFeedField.Decimals: return i.Decimals;
+				case PriceFeedField.Tradeable: case PriceFeedField.IsMarketOpen: return 1;
+				case PriceFeedField.NetChange: return Math.Round(i.Price - i.Seed, i.Decimals);
+				case PriceFeedField.PercentChange: return Math.Round(100 * (i.Price - i.Seed) / i.Seed, 2);
+				case PriceFeedField.Uic: return i.Uic;
+				case PriceFeedField.Delay: return 0;                        // minutes: prices here are live
+				case PriceFeedField.TradingFrozen: return 1;                // 1: trading from the price allowed
 				default: return null;
 			}
 		}

@@ -59,7 +59,7 @@ namespace Dalneza.Mits2.Server
 			var block = new MsgStream();
 			foreach (ushort field in fields)
 			{
-				double? value = rate ? (field == 3 ? Data.Convert(1, from, to) : (double?)null) : FieldValue(instrument, field);
+				double? value = rate ? (field == (ushort)TradeFeedField.Mid ? Data.Convert(1, from, to) : (double?)null) : FieldValue(instrument, field);
 				if (!value.HasValue)
 					continue;
 				block.WriteUShort(field);

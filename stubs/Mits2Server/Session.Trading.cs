@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Dalneza.Mits2.Communication;
+using Dalneza.Mits2.Communication.Clients;
 
 namespace Dalneza.Mits2.Server
 {
@@ -450,13 +451,13 @@ namespace Dalneza.Mits2.Server
 				reply.WriteInt(key);
 			foreach (int key in keys)
 			{
-				switch (key)
+				switch ((MarginInfoType)key)
 				{
-					case 0x0800: reply.WriteDouble(free); break;                       // InitialNetFreeBalance
-					case 0x020000: case 0x040000: reply.WriteDouble(free - impact); break;   // ...AfterBuy, ...AfterSell
-					case 0x800000: case 0x1000000: reply.WriteDouble(b.Margin); break;     // Initial/MaintenanceCurrentMarginRequired
-					case 0x2000000: reply.WriteDouble(MarginAfter(account, instrument, Math.Abs(amount), currency, b.Margin)); break;
-					case 0x8000000: reply.WriteDouble(MarginAfter(account, instrument, -Math.Abs(amount), currency, b.Margin)); break;
+					case MarginInfoType.InitialNetFreeBalance: reply.WriteDouble(free); break;
+					case MarginInfoType.InitialNetFreeBalanceAfterBuy: case MarginInfoType.InitialNetFreeBalanceAfterSell: reply.WriteDouble(free - impact); break;
+					case MarginInfoType.InitialCurrentMarginRequired: case MarginInfoType.MaintenanceCurrentMarginRequired: reply.WriteDouble(b.Margin); break;
+					case MarginInfoType.InitialBuyImpactMarginRequired: reply.WriteDouble(MarginAfter(account, instrument, Math.Abs(amount), currency, b.Margin)); break;
+					case MarginInfoType.InitialSellmpactMarginRequired: reply.WriteDouble(MarginAfter(account, instrument, -Math.Abs(amount), currency, b.Margin)); break;
 					default: reply.WriteDouble(impact); break;                          // buy and sell impact
 				}
 			}
