@@ -160,7 +160,7 @@ namespace Dalneza.Mits2.Communication.Clients
 		/// </summary>
 		public bool SameContractAs(ContractParameters other, InstrumentTypes instrumentType)
 		{
-			if ((object)other == null)
+			if (other == null)
 				return false;
 			if (Instrument.IsForexOption(instrumentType))
 			{
@@ -184,7 +184,7 @@ namespace Dalneza.Mits2.Communication.Clients
 		/// </summary>
 		public bool IsSimilarAs(ContractParameters other, InstrumentTypes instrumentType)
 		{
-			if ((object)other != null && !Instrument.IsForexOption(instrumentType)
+			if (other != null && !Instrument.IsForexOption(instrumentType)
 				&& (instrumentType & (InstrumentTypes.ForexSpot | InstrumentTypes.ForexForward)) != InstrumentTypes.None
 				&& _forwardDate.Type != ForwardDateType.SelectedDate)
 			{
@@ -211,7 +211,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
 		public bool Equals(ContractParameters other)
 		{
-			if ((object)other == null)
+			if (other == null)
 				return false;
 			return _forwardDate == other._forwardDate
 				&& _putCallType == other._putCallType
