@@ -677,7 +677,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                 IAlgorithmicOrderStrategyGroup group;
                 IAlgorithmicOrderBroker broker;
 
-                this._algorithmicOrderLoader.GetDefaultStrategy(this.ExchangeName, this.Instrument.Type, this.Account == null ? (AccountType)0 : this.Account.Type, out group, out broker);
+                this._algorithmicOrderLoader.GetDefaultStrategy(this.ExchangeName, this.Instrument.Type, this.Account == null ? AccountType.Normal : this.Account.Type, out group, out broker);
                 this.SetStrategy(group, broker);
             }
         }
@@ -1354,7 +1354,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
                         (strategy.SupportedInstrumentTypes & this.Instrument.Type) == this.Instrument.Type)
                     {
                         // for algo strategies that are restricted by account type, select only brokers with the strategy name that matches the level of the account.
-                        if (strategy.SupportedAccountType != null && !(strategy.SupportedAccountType == (this.Account == null ? (AccountType)0 : this.Account.Type)))
+                        if (strategy.SupportedAccountType != null && !(strategy.SupportedAccountType == (this.Account == null ? AccountType.Normal : this.Account.Type)))
                         {
                             continue;
                         }
