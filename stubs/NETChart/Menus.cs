@@ -254,8 +254,7 @@ namespace Dalneza.FrontEnd.NETChart.ChartControl.Menu.Menus
 		/// <summary>Checks the items whose tag is a panel mode in force, and the display info item when the info shows.</summary>
 		public void SynchronizeDALNEZAMenu(ChartSettings chartSettings)
 		{
-			GeneralSettings settings = chartSettings.options.GeneralSettings;
-			Synchronize(TSMI, settings);
+			Synchronize(TSMI, chartSettings.options.GeneralSettings);
 		}
 
 		private static void Synchronize(IEnumerable items, GeneralSettings settings)
