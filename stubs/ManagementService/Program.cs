@@ -16,8 +16,7 @@ namespace Dalneza.PriceAlerter.Server
 				return 2;
 			}
 
-			var endpoint = new SoapEndpoint(new AlertStore(args.Length > 1 ? args[1] : null));
-			endpoint.Start(args[0]);
+			new SoapEndpoint(new AlertStore(args.Length > 1 ? args[1] : null)).Start(args[0]);
 			Console.WriteLine("ManagementService stand-in listening on {0}", args[0]);
 			Thread.Sleep(Timeout.Infinite);
 			return 0;
