@@ -86,7 +86,7 @@ namespace Dalneza.Tests
                     MethodInfo processCmdKey = typeof(Form).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance);
                     foreach (Keys key in new[] { Keys.S, Keys.P, Keys.O })
                     {
-                        var message = Message.Create(shell.Handle, 0x100, (System.IntPtr)key, System.IntPtr.Zero);
+                        var message = Message.Create(shell.Handle, Interop.WM_KEYDOWN, (System.IntPtr)key, System.IntPtr.Zero);
                         processCmdKey.Invoke(shell, new object[] { message, Keys.Control | key });
                     }
                     Assert.Equal(ids, executed.ToArray());
@@ -131,7 +131,7 @@ namespace Dalneza.Tests
 
                     MethodInfo wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
                     foreach (Keys key in new[] { Keys.F12, Keys.A })
-                        wndProc.Invoke(box, new object[] { Message.Create(box.Handle, 0x100, (IntPtr)key, IntPtr.Zero) });
+                        wndProc.Invoke(box, new object[] { Message.Create(box.Handle, Interop.WM_KEYDOWN, (IntPtr)key, IntPtr.Zero) });
 
                     Assert.NotNull(ws.SelectedView.SearchModuleSocket(items[1]));
                     Assert.Equal(Keys.A, Assert.Single(reached));
