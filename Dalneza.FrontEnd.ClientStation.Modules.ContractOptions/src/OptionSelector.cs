@@ -23,7 +23,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         /// Bitmask of the instrument types this selector offers; it is ANDed with the accounts'
         /// legal types, so the selector never widens beyond it.
         /// </summary>
-        private const InstrumentTypes SupportedInstrumentTypes = (InstrumentTypes)0x40050;
+        private const InstrumentTypes SupportedInstrumentTypes = InstrumentTypes.ContractOptionsAll;
 
         public OptionSelector()
         {

@@ -47,7 +47,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 PriceTypePropertyName
             };
 
-        private const InstrumentTypes OptionContractTypes = (InstrumentTypes)0x40050;
+        private const InstrumentTypes OptionContractTypes = InstrumentTypes.ContractOptionsAll;
 
         private string _account;
         private double _amount;

@@ -36,7 +36,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// Instrument type mask tested in PopulateItemsToAdd: a Stock module whose compatible types
         /// all lie inside this mask is re-categorised to follow the preferred category.
         /// </summary>
-        private const InstrumentTypes StrategyTradableInstrumentTypes = (InstrumentTypes)253956;
+        private const InstrumentTypes StrategyTradableInstrumentTypes = InstrumentTypes.ForexOptionsAll;
 
         /// <summary>
         /// Modules with any of these attribute bits are always removed from the menus, whatever the

@@ -192,8 +192,8 @@ namespace Dalneza.FrontEnd.ClientStation
             {
                 return id;
             }
-            // (InstrumentTypes)(-1) sets every flag bit and is used here as "any type".
-            return GetInstrument(instrument, (InstrumentTypes)(-1), InstrumentOptions.None);
+            // InstrumentTypes.All (-1) sets every flag bit and is used here as "any type".
+            return GetInstrument(instrument, InstrumentTypes.All, InstrumentOptions.None);
         }
 
         ///<summary>Gets the instrument specified, from the current instrument cache.</summary>
@@ -215,7 +215,7 @@ namespace Dalneza.FrontEnd.ClientStation
             }
             // Both 0 and the all-bits value (-1) mean "no type restriction". The instrument's own
             // type is used instead.
-            if (types == 0 || types == (InstrumentTypes)(-1))
+            if (types == 0 || types == InstrumentTypes.All)
             {
                 types = instrument.Type;
             }
@@ -244,7 +244,7 @@ namespace Dalneza.FrontEnd.ClientStation
         ///<param name="instruments">List of instruments.</param>
         public InstrumentDataList GetInstruments(IList<Instrument> instruments)
         {
-            return GetInstruments(instruments, TradeRegion.Unknown, (InstrumentTypes)(-1), InstrumentOptions.None);
+            return GetInstruments(instruments, TradeRegion.Unknown, InstrumentTypes.All, InstrumentOptions.None);
         }
 
 
@@ -335,7 +335,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <param name="instrumentPersistData">InstrumentPersistData object.</param>
         public InstrumentData GetInstrument(InstrumentPersistData instrumentPersistData)
         {
-            return _instrumentCache.GetInstrument(instrumentPersistData, _shell.ClientTradePreferences.TradeRegion, (InstrumentTypes)(-1), InstrumentOptions.None);
+            return _instrumentCache.GetInstrument(instrumentPersistData, _shell.ClientTradePreferences.TradeRegion, InstrumentTypes.All, InstrumentOptions.None);
         }
 
         /// <summary>Get instrument with preferred tradeRegion from the current instrument cache.</summary>
@@ -351,7 +351,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <param name="instrumentPersistDataList">List with InstrumentPersistData.</param>
         public InstrumentDataList GetInstruments(IEnumerable<InstrumentPersistData> instrumentPersistDataList)
         {
-            return _instrumentCache.GetInstruments(instrumentPersistDataList, _shell.ClientTradePreferences.TradeRegion, (InstrumentTypes)(-1), InstrumentOptions.None);
+            return _instrumentCache.GetInstruments(instrumentPersistDataList, _shell.ClientTradePreferences.TradeRegion, InstrumentTypes.All, InstrumentOptions.None);
         }
 
         /// <summary>Get InstrumentDataList from list with InstrumentPersistData using given tradeRegion.</summary>
@@ -359,7 +359,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// <param name="tradeRegion">Preferred trade region.</param>
         public InstrumentDataList GetInstruments(IEnumerable<InstrumentPersistData> instrumentPersistDataList, TradeRegion tradeRegion)
         {
-            return GetInstruments(instrumentPersistDataList, tradeRegion, (InstrumentTypes)(-1), InstrumentOptions.None);
+            return GetInstruments(instrumentPersistDataList, tradeRegion, InstrumentTypes.All, InstrumentOptions.None);
         }
 
         /// <summary>Get InstrumentDataList from list with InstrumentPersistData using given tradeRegion and instrument type.</summary>

@@ -2739,7 +2739,7 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             if ((clientLegalInstruments & (InstrumentTypes)160) != 0)
             {
-                clientLegalInstruments |= (InstrumentTypes)1024;
+                clientLegalInstruments |= InstrumentTypes.Indices;
             }
 
             return (partnerLegalInstruments) & (clientLegalInstruments);

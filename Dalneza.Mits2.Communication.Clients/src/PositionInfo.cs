@@ -177,7 +177,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
 
 			string instrumentstring = row.SafeGetValue("Instrument", "");
-			var instrumentType = row.SafeGetValue("InstrumentType", (InstrumentTypes)0);
+			var instrumentType = row.SafeGetValue("InstrumentType", InstrumentTypes.None);
 			if (instrumentType == InstrumentTypes.None)
 			{
 				string contractType = row.SafeGetValue("ContractType", "");

@@ -510,10 +510,10 @@ namespace Dalneza.FrontEnd.ClientStation
                         }
                     }
                 }
-                // Falls back to the unknown region with all instrument type bits set: -1 cast to
-                // the flags enum turns on every bit. This fallback is cached, and the check above
+                // Falls back to the unknown region with all instrument type bits set: InstrumentTypes.All,
+                // which is -1, turns on every bit. This fallback is cached, and the check above
                 // retries it on the next read.
-                return _clientTradePreferences ?? (_clientTradePreferences = new ClientTradePreferences(TradeRegion.Unknown, (InstrumentTypes)(-1)));
+                return _clientTradePreferences ?? (_clientTradePreferences = new ClientTradePreferences(TradeRegion.Unknown, InstrumentTypes.All));
             }
         }
 

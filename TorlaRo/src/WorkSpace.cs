@@ -109,7 +109,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
             if (!IsLoadingDynamicWorkspaceTemplate)
             {
-                PreferredInstrumentTypes = serializationHandler.GetValue("PreferredInstrumentTypes", (InstrumentTypes)0);
+                PreferredInstrumentTypes = serializationHandler.GetValue("PreferredInstrumentTypes", InstrumentTypes.None);
                 PreferredTradeRegionId = serializationHandler.GetValue("PreferredTradeRegionID", 0);
             }
 

@@ -17,7 +17,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Chart2Migration
 	/// </summary>
 	internal static class StateMigrationExtensions
 	{
-		private const InstrumentTypes ForexInstrumentTypes = (InstrumentTypes)253959;
+		private const InstrumentTypes ForexInstrumentTypes = InstrumentTypes.ForexAll;
 
 		public static BidAskMapping ConvertChartDisplayData(this SettingsValue settingsValue)
 		{

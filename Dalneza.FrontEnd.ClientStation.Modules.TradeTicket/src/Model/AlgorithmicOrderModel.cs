@@ -496,7 +496,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
             }
 
             string exchange = GetExchangeName(instrument);
-            InstrumentTypes instrumentTypes = instrument == null ? (InstrumentTypes)0 : instrument.Type;
+            InstrumentTypes instrumentTypes = instrument == null ? InstrumentTypes.None : instrument.Type;
             AccountType accountType = 0;
             if (this.ModuleProperties != null && this.ModuleProperties.Account != null)
             {

@@ -40,7 +40,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContextMenuProcessing
         {
             // Zero until built; with no type bits set, ClauseModulePlacement would place every
             // module on root.
-            _allowedInstrumentTypes = (InstrumentTypes)0;
+            _allowedInstrumentTypes = InstrumentTypes.None;
         }
         #endregion
 
@@ -83,7 +83,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContextMenuProcessing
             if ((providedFilters != null) && providedFilters.TryGetValue(PrivateConsts.ClauseKey, out allowedInstrTypes))
             {
                 // Set the Default value to all instrument types in case the parsing fails
-                _allowedInstrumentTypes = unchecked((InstrumentTypes)(-1));
+                _allowedInstrumentTypes = InstrumentTypes.All;
 
                 // TryParse overwrites this variable even when it fails, so the -1 set just above
                 // stays only in the field.

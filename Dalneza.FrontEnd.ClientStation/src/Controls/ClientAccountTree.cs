@@ -486,7 +486,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls {
 				menu.Items,
 				menu.ImageList,
 				instrumentDic,
-				(InstrumentTypes)(-1),
+				InstrumentTypes.All,
 				true,
 				mnuModule_Click,
 				_thisItem,

@@ -21,7 +21,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 		/// <summary>
 		/// This is the default instrument type mask, shared with the designer DefaultValue below.
 		/// </summary>
-		private const InstrumentTypes DefaultInstrumentTypes = (InstrumentTypes)253959;
+		private const InstrumentTypes DefaultInstrumentTypes = InstrumentTypes.ForexAll;
 
 		private Image _dragBitmap;
 		private InstrumentTypes _instrumentTypes;

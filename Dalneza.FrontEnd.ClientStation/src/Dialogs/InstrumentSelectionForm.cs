@@ -24,7 +24,7 @@ namespace Dalneza.FrontEnd.ClientStation.Dialogs
     /// are hidden. It applies only when every requested type falls inside this mask, including when
     /// no types are requested at all.
     /// </summary>
-    private const InstrumentTypes FXIndexArrayTypes = (InstrumentTypes)253959;
+    private const InstrumentTypes FXIndexArrayTypes = InstrumentTypes.ForexAll;
 
     private static ResourceHandler Resources => ClientStation.Resources;
     private static Dalneza.FrontEnd.ClientStation.Resources.Strings Strings => ClientStation.Strings;

@@ -668,7 +668,7 @@ namespace Dalneza.Mits2.Communication.Clients.Instruments
 			PopulateUicMap(cache);
 			// Any requested type that overlaps this fixed set is searched under the whole set, so
 			// instruments stored with a combined type key can be found from a single member type.
-			const Dalneza.Mits2.Communication.InstrumentTypes widenedSearchTypes = (Dalneza.Mits2.Communication.InstrumentTypes)253959;
+			const Dalneza.Mits2.Communication.InstrumentTypes widenedSearchTypes = Dalneza.Mits2.Communication.InstrumentTypes.ForexAll;
 			Dalneza.Mits2.Communication.InstrumentTypes searchType = ((type & widenedSearchTypes) != 0) ? widenedSearchTypes : type;
 			// The widened set is masked again so the key never names a type the client cannot see.
 			searchType &= clientVisibleInstruments;

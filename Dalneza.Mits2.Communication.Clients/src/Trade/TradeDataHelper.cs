@@ -11,7 +11,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         /// <summary>
         /// All bits set, so masking with this matches any non-zero instrument type.
         /// </summary>
-        const InstrumentTypes AllInstruments = (InstrumentTypes)(-1);  // = 0xFFFF_FFFF
+        const InstrumentTypes AllInstruments = InstrumentTypes.AllInstruments;  // = 0xFFFF_FFFF
 
         const InstrumentTypes ForexSpot = InstrumentTypes.ForexSpot; // 1
         const InstrumentTypes ForexForward = InstrumentTypes.ForexForward; // 2

@@ -1249,9 +1249,9 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
 		/// These are flag masks over InstrumentTypes, tested with bitwise AND against an
 		/// instrument's type.
 		/// </summary>
-		const InstrumentTypes FxTypes = (InstrumentTypes)253956;
+		const InstrumentTypes FxTypes = InstrumentTypes.ForexOptionsAll;
 		const InstrumentTypes StockCfdAndFxTypes = InstrumentTypes.Stock | InstrumentTypes.Cfd | FxTypes;
-		const InstrumentTypes OptionTypes = (InstrumentTypes)262224;
+		const InstrumentTypes OptionTypes = InstrumentTypes.ContractOptionsAll;
 
 		#endregion
 	}

@@ -7,8 +7,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.News2Components
 {
 	public class InstrumentTranslator : IInstrumentTranslator
 	{
-		private const InstrumentTypes OptionAssetTypes = (InstrumentTypes)0x20;
-		private const InstrumentTypes DefaultAssetTypes = (InstrumentTypes)0x3E007;
+		private const InstrumentTypes OptionAssetTypes = InstrumentTypes.Shares;
+		private const InstrumentTypes DefaultAssetTypes = InstrumentTypes.ForexAll;
 
 		public InstrumentTranslator()
 		{
