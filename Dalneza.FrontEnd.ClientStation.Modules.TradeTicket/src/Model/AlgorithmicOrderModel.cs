@@ -497,7 +497,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Model
 
             string exchange = GetExchangeName(instrument);
             InstrumentTypes instrumentTypes = instrument == null ? InstrumentTypes.None : instrument.Type;
-            AccountType accountType = 0;
+            AccountType accountType = AccountType.Normal;
             if (this.ModuleProperties != null && this.ModuleProperties.Account != null)
             {
                 Account account = this.ClientInformation.GetAccount(this.ModuleProperties.Account);
