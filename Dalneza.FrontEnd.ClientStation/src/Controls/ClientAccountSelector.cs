@@ -178,15 +178,15 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
         {
             get
             {
-                // Falls back from client to account to the logged-in client info; -1 cast to the
-                // enum signals that no netting mode could be determined.
+                // Falls back from client to account to the logged-in client info; PositionNettingMode.Unknown
+                // (-1) signals that no netting mode could be determined.
                 if (SelectedClient != null && SelectedClient != Client.None)
                     return SelectedClient.NettingMode;
                 if (SelectedAccount != Account.None)
                     return SelectedAccount.NettingMode;
                 if (ClientInformation != null)
                     return ClientInformation.ClientInfo.NettingMode;
-                return (PositionNettingMode)(-1);
+                return PositionNettingMode.Unknown;
             }
         }
 
