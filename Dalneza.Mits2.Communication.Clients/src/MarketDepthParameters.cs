@@ -113,9 +113,9 @@ namespace Dalneza.Mits2.Communication.Clients
         {
             PriceTypeBid = PriceType.None;
             PriceTypeAsk = PriceType.None;
-            // -1 is cast to DataProvider so that a default PriceInfo carries a provider value
-            // distinct from any named in the enum.
-            DataProvider = (DataProvider)(-1);
+            // A default PriceInfo carries DataProvider.None (-1), a provider value
+            // distinct from any real provider in the enum.
+            DataProvider = DataProvider.None;
             DisplayExchangeId = 0;
         }
 

@@ -406,7 +406,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
         {
             InitialMargin = MaintenanceMargin = double.NaN;
             MaxInMarket = MaxFromMarket = new PriceFactors();
-            DataProvider = (DataProvider)(-1);
+            DataProvider = DataProvider.None;
             DoResetInstrumentInfo();
         }
 
