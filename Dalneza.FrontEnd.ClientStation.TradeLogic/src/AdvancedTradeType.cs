@@ -43,7 +43,7 @@ namespace Dalneza.FrontEnd.ClientStation
     LimitBreakout = SellMarket,
     StopLossBuy = BuyMarket,
     StopLossSell = SellMarket,
-    // Names the trade ticket (031) uses: the trade at the other side's price, joining a side, the
+    // Names the trade ticket (TradeTicket) uses: the trade at the other side's price, joining a side, the
     // trades at market that the stop and loss buttons make, the strategy total prices.
     Buy = BuyOffer,
     Sell = SellBid,

@@ -343,7 +343,7 @@ namespace Dalneza.FrontEnd.ClientStation
         ExecutionReport = PriceOnly,
 
         /// <summary>
-        /// The trade ticket's (031) names: the mode a new stop or stop loss starts in, the simple
+        /// The trade ticket's (TradeTicket) names: the mode a new stop or stop loss starts in, the simple
         /// trailing stop (the distance follows the order price) and the advanced one (the order
         /// price follows the distance).
         /// </summary>

@@ -10,7 +10,7 @@ namespace Dalneza.FrontEnd.ClientStation
         Changed,
         Closed,
 
-        // The name the multi-leg order ticket (022) uses for a placed order.
+        // The name the multi-leg order ticket (MultiLegOrders) uses for a placed order.
         New = Placed
     }
 }

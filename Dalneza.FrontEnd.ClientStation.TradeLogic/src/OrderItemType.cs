@@ -13,9 +13,9 @@ namespace Dalneza.FrontEnd.ClientStation
         IfDoneSlave,
         Position,
 
-        // Names the chart (010) uses: a new order's single item, and the related stop loss and take profit.
+        // Names the new chart (Chart2) uses: a new order's single item, and the related stop loss and take profit.
         Basic = Primary, StopLoss = SecondaryStopLoss, TakeProfit = SecondaryTakeProfit,
-        // The trade ticket (031) names the primary item so.
+        // The trade ticket (TradeTicket) names the primary item so.
         PrimaryOrder = Primary
     }
 }

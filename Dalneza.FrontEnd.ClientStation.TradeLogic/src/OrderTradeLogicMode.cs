@@ -10,12 +10,12 @@ namespace Dalneza.FrontEnd.ClientStation
         // Names the callers use: no related orders, and the if-done pair (take profit and stop loss).
         None = Primary, IfDone = IfDoneOco,
 
-        // Names the chart (010) uses: one order, an OCO pair, an if-done order with its pair, and orders on a position.
+        // Names the new chart (Chart2) uses: one order, an OCO pair, an if-done order with its pair, and orders on a position.
         Single = Primary, OneCancelsOther = Oco, OneTriggersOneOrOther = IfDoneOco, ClosePosition = StopLossTakeProfitOnly,
 
         // The entry with both exit orders, as a trade idea places them.
         Execute = IfDoneOco,
-        // The trade ticket's (031) name: the primary with its take profit and stop loss.
+        // The trade ticket's (TradeTicket) name: the primary with its take profit and stop loss.
         Standard = IfDoneOco
     }
 }

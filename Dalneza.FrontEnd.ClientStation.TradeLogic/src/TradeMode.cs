@@ -14,7 +14,7 @@ namespace Dalneza.FrontEnd.ClientStation
         PlaceOrder = Orders,
         SingleInstrumentWithPreviewNoTimeout = Orders,
 
-        // Names the trade ticket (031) uses: the direct spot trade is the Advanced mode.
+        // Names the trade ticket (TradeTicket) uses: the direct spot trade is the Advanced mode.
         Direct = Advanced,
         Normal = Advanced,
         // Names the futures ticket uses: the spot (market) trade and the advanced order.

@@ -305,7 +305,7 @@ namespace Dalneza.FrontEnd.ClientStation
 		ReadonlyText = ReadOnlyTextBoxBack,
 		ControlPanel = Background,
 
-		// Names part 003's order panels use: their read-only boxes and their panels.
+		// Names TradeMaker's order panels use: their read-only boxes and their panels.
 		ReadOnlyTextBoxBG = ReadOnlyTextBoxBack,
 		ColorDialog = ReadOnlyTextBoxBack,
 		ColorPanel = ContainerBackground,

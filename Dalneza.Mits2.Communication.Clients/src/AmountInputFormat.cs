@@ -14,7 +14,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Amount = 4,
         AmountInBaseCurrency = 5,
         AmountNominalValueMargin = 6,
-        // The amount list of the amount defaults (013 InstrumentDefaultsDataStoreService), which 012 InstrumentDefaultsHandler reads as base units.
+        // The amount list of the amount defaults (the Shell's InstrumentDefaultsDataStoreService), which the ClientStation framework's InstrumentDefaultsHandler reads as base units.
         AmountText = BaseUnits,
         AmountValue = 8,
         Apo = 9,
@@ -30,7 +30,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Lots = 19,
         LotsAndMoney = 20,
         Nominal = 21,
-        // A plain number (031 OptionView's raw amount; the FX option tab restores its saved amount in it): base units.
+        // A plain number (the trade ticket's OptionView's raw amount; the FX option tab restores its saved amount in it): base units.
         Normal = BaseUnits,
         NotSet = 23,
         Note = 24,

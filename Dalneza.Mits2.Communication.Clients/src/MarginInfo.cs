@@ -498,7 +498,7 @@ namespace Dalneza.Mits2.Communication.Clients
             stream.WriteDouble(cid.BidPrice);
             stream.WriteDouble(cid.AskPrice);
 
-            // The test passes if any of the listed option flags is set. 015's InstrumentTypes has
+            // The test passes if any of the listed option flags is set. Dalneza.Mits2.Communication.Common's InstrumentTypes has
             // options on futures (FuturesOptions) and on CFDs (CfdOnIndexOptions), but no members for
             // options on synthetic futures or on quoted spreads.
             if ((cid.Instrument.Type & (InstrumentTypes.FuturesOptions | InstrumentTypes.CfdOnIndexOptions)) != 0)

@@ -121,7 +121,7 @@ namespace Dalneza.Mits2.Communication
 		All = AllInstruments,
 		EnableAll = AllInstruments,
 		AllAll = AllInstruments,
-		// The types one forex entry holds: 027 PricesModuleBase converts an instrument of these types to that entry.
+		// The types one forex entry holds: the price modules' PricesModuleBase converts an instrument of these types to that entry.
 		Everything = ForexAll,
 		AllMTS2Instruments = AllInstruments,
 		VP_AllTypes = AllInstruments,
@@ -494,7 +494,7 @@ namespace Dalneza.Mits2.Communication
 		FxSynthetic = MultiLeg | ForexSpot,
 		CFDAndSynCFD = ContractsForDifference | MultiLeg,
 		CFD_AUS = ContractsForDifference | Cash,
-		// The binary call (a strike, no put/call: 030 ForexTradeValidator), 030's one-touch type for BinaryUpCall.
+		// The binary call (a strike, no put/call: the trade logic's ForexTradeValidator), the trade logic's one-touch type for BinaryUpCall.
 		Call = ForexOneTouchOption,
 		CallOption = ForexSpotOTCOptionEU,
 		Range = ForexBinaryOption | ForexKnockInOption,

@@ -11,7 +11,7 @@ using Dalneza.Mits2.Communication.Clients;
 namespace Dalneza.FrontEnd.ClientStation.Modules
 {
     /// <summary>
-    /// The combination order ticket's model: the legs and the order over 030's
+    /// The combination order ticket's model: the legs and the order over the trade logic's
     /// MultiLegOrderTradeLogic, which prices the legs together, validates them and places or
     /// changes the order through the connection's multi-leg order trade object.
     /// </summary>

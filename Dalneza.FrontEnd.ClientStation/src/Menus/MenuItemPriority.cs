@@ -12,7 +12,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         // Further members the callers use.
         RibbonTab = 15,
 
-        // The ribbon's names (028): Classic shows a small image, Middle and Top the largest available.
+        // The ribbon's names (DalnezaRibbonUI): Classic shows a small image, Middle and Top the largest available.
         Classic = Low,
         Middle = Normal,
         Top = High,

@@ -9,7 +9,7 @@ namespace Dalneza.FrontEnd.ClientStation.Menus
         Medium = 1,
         Large = 2,
 
-        // The ribbon's name (028) for the smallest size.
+        // The ribbon's name (DalnezaRibbonUI) for the smallest size.
         Classic = Small
     }
 }

@@ -72,7 +72,7 @@ namespace Dalneza.Mits2.Communication.Clients
         Firm = Indicative,   // the live price of a contract future (ContractFuturesTrade reports it as indicative, as StockTrade does for Market)
         Valid = Tradable,
         RealTime = Tradable,
-        Realtime = Indicative,   // an exchange's real-time price, live unless delayed (012 GridViewPriceColumn draws it live at delay 0): the indicative price StockTrade reports
+        Realtime = Indicative,   // an exchange's real-time price, live unless delayed (the ClientStation framework's GridViewPriceColumn draws it live at delay 0): the indicative price StockTrade reports
         Streaming = Tradable,
         Stale = OldIndicative,
         Delayed = OldIndicative,
