@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: alerts. An alert is a
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: alerts. An alert is a
 // filter saved on the server under its UID (UpdateAsync saves it, DeleteAsync removes it); while it
 // streams it delivers the stories the store publishes that match its filter and wires, first
 // backfilled with the latest matching stories already published.

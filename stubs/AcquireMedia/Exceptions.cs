@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: the errors it reports.
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: the errors it reports.
 using System;
 
 namespace AcquireMedia.NewsEdge.API.News

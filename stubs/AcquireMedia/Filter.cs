@@ -1,5 +1,5 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: filter strings as
-// part 024's FilterStringBuilder writes them. A filter is a list of clauses separated by spaces;
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: filter strings as
+// the news library's FilterStringBuilder writes them. A filter is a list of clauses separated by spaces;
 // "+x" must match, "-x" must not, and of the plain clauses at least one must match. A clause is a
 // group "( ... )" or a term: "*" (everything), "quoted text" (a phrase in the headline or body),
 // "/EXCH:SYM" (a ticker), "XC/EXCH" (any ticker on that exchange), "IS/fin.forex" (a story code or

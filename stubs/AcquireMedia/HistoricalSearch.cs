@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: historical search.
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: historical search.
 // It finds the published stories in a date range (server time) that match the filter string and
 // wires, newest first, and hands them out HeadlineLimit at a time.
 using System;

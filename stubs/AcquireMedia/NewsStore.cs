@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: the local news store
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: the local news store
 // (news.xml beside this assembly) that plays the news server. It holds wires, accounts, the stories
 // published so far and the alerts each account keeps, and publishes its live stories on a timer.
 using System;

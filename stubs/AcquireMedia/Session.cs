@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: the session, its
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: the session, its
 // connection details, server and account information, and the library's event logging.
 using System;
 using System.Collections.Generic;

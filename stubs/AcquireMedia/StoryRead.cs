@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: story reads. The
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: story reads. The
 // "XMLNEWS" style sheet returns the story as XML (resource id, wire, date, headline, codes with their
 // relevance as code#relevance#rank#count, body); a server style sheet ("run:name") returns HTML.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the AcquireMedia NewsEdge API, written from part 024's calls: wires and headlines.
+// Stand-in for the AcquireMedia NewsEdge API, written from the news library's (News) calls: wires and headlines.
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the studies' names, the
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the studies' names, the
 // names of their properties, sources and output parts, and their fixed value lines (the ids a study
 // configuration is made of).
 

@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the instrument the chart
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the instrument the chart
 // shows, the names of bar fields, and the library's log.
 
 using System;

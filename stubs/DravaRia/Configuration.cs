@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the chart's configuration
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the chart's configuration
 // options (colours, lines, switches, chart type), kept as text by name, with the host's defaults.
 
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the library-wide settings
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the library-wide settings
 // (providers of texts, formats, icons, time zone, currencies), the chart's operations and the toolbar
 // helper.
 

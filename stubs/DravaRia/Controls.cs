@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the WPF controls a chart is
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the WPF controls a chart is
 // made of. They can be placed and bound to a view model; the chart view shows the instruments and their
 // last price as text rather than drawing them.
 

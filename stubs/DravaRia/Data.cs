@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the chart's data feed. The
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the chart's data feed. The
 // data manager asks the chart server for the bars of an instrument with an HTTP GET of
 // {BaseUri}/bars?symbol=..&market=..&minutes=..&count=..&side=Bid&user=..&site=..&app=..&rg=.. (market an
 // InstrumentType name) and gets a JSON array of bars, oldest first:

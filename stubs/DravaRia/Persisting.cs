@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the chart's state as it is
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the chart's state as it is
 // saved with a workspace (instruments, studies, panels, options) and its XML serializer.
 
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: what the chart asks of its
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: what the chart asks of its
 // host (providers of orders, positions, accounts, prices, messages, settings) and the values they pass.
 
 using System;

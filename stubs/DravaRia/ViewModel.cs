@@ -1,4 +1,4 @@
-// Stand-in for the DravaRia WPF chart library, written from part 010's calls: the chart's view model. It
+// Stand-in for the DravaRia WPF chart library, written from the new chart's (Chart2) calls: the chart's view model. It
 // holds the instruments shown (asking the data manager for their bars), the panels, the accounts and
 // providers of the host, and the chart's commands; it draws nothing.
 

@@ -34,7 +34,7 @@ namespace Dalneza.Mits2.Server
 
 		/// <summary>
 		/// The amount a position is listed with: for a client netting intraday, whose list carries the day's trades
-		/// (018's cache takes the netting details off them), the amount its trade opened; else what is left of it.
+		/// (the client services' cache takes the netting details off them), the amount its trade opened; else what is left of it.
 		/// </summary>
 		public double ListedAmount(PositionData position)
 		{

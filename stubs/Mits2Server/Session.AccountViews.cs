@@ -8,7 +8,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte TradeSupCurrencyCut = 6;   // 019 MsgTradeSupportSubFunc
+		private const byte TradeSupCurrencyCut = 6;   // the client services' MsgTradeSupportSubFunc
 
 		/// <summary>Request: u8 6, i32 cut profile, ustr currency pair, ustr contract type; the reply repeats them and adds the cut (f64, %).</summary>
 		private void HandleTradeSupport(int handle, MsgStream body)

@@ -24,7 +24,7 @@ namespace Dalneza.Mits2.Server
 		private static readonly XNamespace AlertNs = "http://Dalneza.PriceAlerter.ManagementService/";
 		private static readonly XNamespace SoapNs = "http://schemas.xmlsoap.org/soap/envelope/";
 
-		/// <summary>026's alert language: "@1 Tick(#uic#type, Bid) >= 1.2", "@1 Traded(#uic#type) <= 5", "@1 PercentChange(#uic#type) >= 2".</summary>
+		/// <summary>The price alerter's alert language: "@1 Tick(#uic#type, Bid) >= 1.2", "@1 Traded(#uic#type) <= 5", "@1 PercentChange(#uic#type) >= 2".</summary>
 		private static readonly Regex AlertCondition = new Regex(@"(\w+)\(#(\d+)#\d+(?:,\s*(\w+))?\)\s*(>=|<=)\s*(\S+)");
 
 		/// <summary>Alerts whose condition was met at the last check: each triggers when it comes to be met.</summary>

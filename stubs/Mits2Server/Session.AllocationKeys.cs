@@ -10,7 +10,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte AllocationKeyList = 1, AllocationRuleList = 2, AllocationDeleteKey = 3, AllocationPositions = 4;   // 019 TradeAllocationSubFunc
+		private const byte AllocationKeyList = 1, AllocationRuleList = 2, AllocationDeleteKey = 3, AllocationPositions = 4;   // the client services' TradeAllocationSubFunc
 		private readonly List<int> _deletedAllocationKeys = new List<int>();
 
 		/// <summary>Requests: u8 sub function, i32 clientId, then u8 one chunk (lists) or i32 key id (positions, delete).</summary>

@@ -127,7 +127,7 @@ namespace Dalneza.Mits2.Server
 
 		/// <summary>
 		/// TradableInstruments (133: instrument UICs) and ContractOptionInstruments (132 with
-		/// OptionRootTradeable: option root ids) as the bitmask blob 016's decoder reads: ids sorted,
+		/// OptionRootTradeable: option root ids) as the bitmask blob the protocol library's decoder reads: ids sorted,
 		/// each the difference from the one before, written as k one-bits, a zero-bit (none when
 		/// k = 8) and the difference less BlockBase[k] in BlockSize[k] bits, most significant first.
 		/// </summary>

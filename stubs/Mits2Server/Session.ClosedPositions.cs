@@ -25,9 +25,9 @@ namespace Dalneza.Mits2.Server
 				table.Add("AccountId", n.Opening.Account, "InstrumentName", n.Opening.Instrument.Symbol, "InstrumentType", (int)n.Opening.Type,
 					"ValueDate", n.Opening.Opened.Date, "OpeningPositionId", n.Opening.Id, "OpeningExecutionTime", n.Opening.Opened,
 					"OpeningPrice", n.Opening.OpenPrice, "ClosingPositionId", n.Closing.Id, "ClosingExecutionTime", n.Closed,
-					"ClosingPrice", n.Closing.OpenPrice, "IsExplicitClose", true, "AmountClosed", n.Opening.BuySell == BuySellType.Sell ? -n.Amount : n.Amount, "ClosedProfitLoss", n.ProfitLoss,   // signed by the opening's side (025 reads it so)
+					"ClosingPrice", n.Closing.OpenPrice, "IsExplicitClose", true, "AmountClosed", n.Opening.BuySell == BuySellType.Sell ? -n.Amount : n.Amount, "ClosedProfitLoss", n.ProfitLoss,   // signed by the opening's side (the account views read it so)
 					"ClosedValue", n.Amount * ServerData.FigureSize(n.Closing.Instrument) * n.Closing.OpenPrice, "TradeDate", n.Closed.Date,
-					// 018's NettingDetails converts both sides at these (read as 0 when left out, so every P/L was 0): the rate the profit/loss was booked at;
+					// The client services' NettingDetails converts both sides at these (read as 0 when left out, so every P/L was 0): the rate the profit/loss was booked at;
 					// the expiry: an FX option's, a listed option's series', else the value date a spot settles on
 					"OpeningInstrumentToEntityCurrencyConversionRate", n.Rate, "ClosingInstrumentToEntityCurrencyConversionRate", n.Rate,
 					"ExpiryDate", n.Opening.Option?.ExpiryDate ?? (System.DateTime?)n.Opening.Instrument.Record.Element("ExpiryDate") ?? n.Opening.Opened.Date);

@@ -7,7 +7,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte TradeDataExtSubFunction = 1;   // 019 MsgTradeExtSubFunc.TradeDataExt
+		private const byte TradeDataExtSubFunction = 1;   // the client services' MsgTradeExtSubFunc.TradeDataExt
 
 		/// <summary>TradeExt (130): u8 sub function, then TradeDataExt: u8 type, u8 0, f64 initial and maintenance margin, f64 x3, i32 data provider, f64, bool, f64, bool.</summary>
 		private void SendFuturesMargins(int handle, InstrumentData instrument)

@@ -1,4 +1,4 @@
-// Stand-in for the trading server: FX options traded from the FX ticket's option tab (030 ForexTradeLogic).
+// Stand-in for the trading server: FX options traded from the FX ticket's option tab (the trade logic's ForexTradeLogic).
 // Their trade messages carry the option's premium as the dealer bid/ask, priced as the FX options board
 // prices its tiles (Garman-Kohlhagen from the spot and the cross's OptionVolatility, a fraction of the
 // base amount), and the spot as the FX spot bid/ask the ticket suggests its strike from; a market deal

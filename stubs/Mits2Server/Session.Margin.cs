@@ -1,5 +1,5 @@
 // Stand-in for the trading server: the margin check of a trade ticket. A request naming margin
-// types (018 MarginInfoType Type* flags: security, CFD, equity, buy/sell overrides) is answered with
+// types (the client services' MarginInfoType Type* flags: security, CFD, equity, buy/sell overrides) is answered with
 // the margin fields the ticket reads: net free balance, the current initial margin and the initial
 // margin required after a buy or a sell of the amount, from the account's positions.
 using System;

@@ -8,11 +8,11 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		/// <summary>TypeEquity of 018's MarginInfoType: the margin of equity (stock option) legs.</summary>
+		/// <summary>TypeEquity of the client services' MarginInfoType: the margin of equity (stock option) legs.</summary>
 		private const int MarginTypeEquity = 0x0004;
 
 		/// <summary>
-		/// Request (019 MarginInfo): i16 length, i32 session id, i32 clientId, ustr account, u8 buy/sell,
+		/// Request (the client services' MarginInfo): i16 length, i32 session id, i32 clientId, ustr account, u8 buy/sell,
 		/// f64 amount, bid, ask, i32 link id, i16 leg count; per leg i16 length, i32 type, ustr symbol,
 		/// u8 buy/sell, f64 amount, contract data; then u8 count, i32 keys. Reply as CheckMarginRequirement:
 		/// i32 session id, i32 error, u8 count, i32 keys, f64 values, i32 ask error, i32 bid error, ustr

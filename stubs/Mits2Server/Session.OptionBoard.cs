@@ -14,10 +14,10 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		// 019 OptionBoardSubFunc
+		// The client services' OptionBoardSubFunc
 		private const byte BoardActivate = 1, BoardSchema = 2, BoardDeactivate = 3, BoardChangeWindow = 4, BoardSubscribe = 5,
 			BoardPrices = 6, BoardMidPrice = 7, BoardUnsubscribe = 9, BoardClose = 12;
-		private const int BoardStrikes = 11, BoardPut = 2;   // strategy 1 = call, 2 = put (019 MapStrategyTypeToServerSideValues)
+		private const int BoardStrikes = 11, BoardPut = 2;   // strategy 1 = call, 2 = put (the client services' MapStrategyTypeToServerSideValues)
 		private static readonly int[] s_boardExpiryDays = { 7, 14, 30, 61, 91, 182 };
 
 		private sealed class BoardLayout

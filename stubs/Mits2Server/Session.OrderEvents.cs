@@ -1,6 +1,6 @@
 // Stand-in for the trading server: the open-orders server event. When an order of one of the user's
 // accounts is placed, changed or cancelled, the client gets ForceInfoExt (15) with <msg type="OO"/>,
-// on which 019's Connection refreshes the client's open orders list; and the open-orders rows name
+// on which the client services' Connection refreshes the client's open orders list; and the open-orders rows name
 // the orders related to each (an if-done master its take profit and stop loss).
 using System;
 using System.Collections.Generic;
@@ -45,7 +45,7 @@ namespace Dalneza.Mits2.Server
 		/// <summary>
 		/// The relation and related order ids of an open-order row. An order that if-done orders wait on is
 		/// their master (IfDoneOco, as the client's trade logic places one) and names its take profit (the
-		/// limit) first and its stop loss second, where 030's OrderTradeLogic.ExpectedOrderId looks for them;
+		/// limit) first and its stop loss second, where the trade logic's OrderTradeLogic.ExpectedOrderId looks for them;
 		/// any other order names the order it was placed against, or the OCO partner placed against it.
 		/// </summary>
 		private static Tuple<OpenOrderRelation, int, int> Related(OrderData order, List<OrderData> orders)

@@ -10,7 +10,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte PriceUpdate = 2, Suspend = 4, Resume = 5, DisposeFeed = 6;   // 019 SubscribeSubFunc / SendPriceFeedSubFunc
+		private const byte PriceUpdate = 2, Suspend = 4, Resume = 5, DisposeFeed = 6;   // the client services' SubscribeSubFunc / SendPriceFeedSubFunc
 
 		private sealed class PriceSubscription
 		{
@@ -141,7 +141,7 @@ namespace Dalneza.Mits2.Server
 			}
 		}
 
-		private const byte PriceFeedTrade = 8, TradeResponse = 16;   // 019 SubscribeSubFunc.Trade2, TradeMulti2
+		private const byte PriceFeedTrade = 8, TradeResponse = 16;   // the client services' SubscribeSubFunc.Trade2, TradeMulti2
 
 		/// <summary>
 		/// Trade from a price: u8 8, i32 subscription id, TradeData at the price the client saw. It is
@@ -169,7 +169,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgPriceSubscribeEx, handle, reply);
 		}
 
-		/// <summary>The value of a PriceFeedField (018) for an instrument; null for fields the stand-in does not compute.</summary>
+		/// <summary>The value of a PriceFeedField (Dalneza.Mits2.Communication.Clients) for an instrument; null for fields the stand-in does not compute.</summary>
 		private static double? FieldValue(InstrumentData i, ushort field)
 		{
 			switch ((PriceFeedField)field)

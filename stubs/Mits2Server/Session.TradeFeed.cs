@@ -10,7 +10,7 @@ namespace Dalneza.Mits2.Server
 {
 	internal sealed partial class Session
 	{
-		private const byte ExchangeRateSubscription = 0x02;   // 019 IncrementalSubscriptionFlags
+		private const byte ExchangeRateSubscription = 0x02;   // the client services' IncrementalSubscriptionFlags
 
 		private readonly Dictionary<int, ushort[]> _tradeFeedFields = new Dictionary<int, ushort[]>();
 		private readonly Dictionary<int, TradeData> _exchangeRates = new Dictionary<int, TradeData>();

@@ -120,7 +120,7 @@ namespace Dalneza.Mits2.Server
 		}
 
 		/// <summary>
-		/// TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text in the lines 014 TradeConfirmation
+		/// TradeConfirmation (13, handle 0): ustr account, i32 order id, ustr text in the lines the ClientStation framework's TradeConfirmation
 		/// splits: "Order #id Confirmation: Bought amount symbol@price", the fill time, then the body.
 		/// </summary>
 		private void OnFilled(OrderData order, PositionData position)
@@ -224,7 +224,7 @@ namespace Dalneza.Mits2.Server
 			return RejectReason.Accepted;
 		}
 
-		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (019 CfdTrade).</summary>
+		/// <summary>The order price of a request: a CFD order carries it in PlaceMarketPrice (the client services' CfdTrade).</summary>
 		private static double OrderPrice(TradeData trade)
 		{
 			return trade.PlaceCFDatMarketPrice ? trade.PlaceMarketPrice : trade.Price;
@@ -265,11 +265,11 @@ namespace Dalneza.Mits2.Server
 				trade.DealerAsk = ServerData.Ask(instrument);
 				if (trade.InstrumentType == InstrumentTypes.Cfd)
 				{
-					trade.SpotBid = trade.DealerBid;   // a CFD's underlying market prices: 019 CfdTrade reports them as the market bid and ask
+					trade.SpotBid = trade.DealerBid;   // a CFD's underlying market prices: the client services' CfdTrade reports them as the market bid and ask
 					trade.SpotAsk = trade.DealerAsk;
 				}
 				trade.PriceCurrency = instrument.Currency;
-				trade.MarketPriceToContractPrice = ServerData.FigureSize(instrument);   // 019 ContractFuturesTrade reads it as the price-to-contract factor
+				trade.MarketPriceToContractPrice = ServerData.FigureSize(instrument);   // the client services' ContractFuturesTrade reads it as the price-to-contract factor
 				trade.PriceTypeBid = trade.PriceTypeAsk = state == TradeMsgStates.AutoQuote ? Communication.Clients.PriceType.Tradable : Communication.Clients.PriceType.Indicative;   // streamed dealer quotes are tradable
 				PriceAndCosts(trade, instrument);
 				QuoteOption(trade, instrument);
@@ -282,7 +282,7 @@ namespace Dalneza.Mits2.Server
 
 		/// <summary>
 		/// The price and costs in place of the client's -1 placeholders: the order price, or the market price of
-		/// the side (019 CfdTrade reads it as the estimated CFD price); the commission of the amount as the cost
+		/// the side (the client services' CfdTrade reads it as the estimated CFD price); the commission of the amount as the cost
 		/// if filled, and of a buy and a sell where the share and CFD trades read their side costs (SwapAsk, SwapBid).
 		/// </summary>
 		private void PriceAndCosts(TradeData trade, InstrumentData instrument)
@@ -357,7 +357,7 @@ namespace Dalneza.Mits2.Server
 		/// <summary>
 		/// PositionList: request u8 list, ustr entity, i32 clientId; reply u8 list, ustr entity,
 		/// i32 error, bool columns, bool more, then OpenPositionsList (one row per fill; its OrderID
-		/// is the position id, as 018's PositionInfo reads it and as closing trades and netting details name it;
+		/// is the position id, as the client services' PositionInfo reads it and as closing trades and netting details name it;
 		/// an option's BuySell ends with its C or P, where PositionInfo reads the put/call side; Amount is unsigned,
 		/// the side is BuySell, as PositionInfo's remaining amount and the cache's netting take it: ServerData.ListedAmount) or
 		/// NetPositionsList (one row per account and instrument, amounts summed, prices averaged).
@@ -384,7 +384,7 @@ namespace Dalneza.Mits2.Server
 			}
 			else
 			{
-				// Close cost columns as 018's NetPositionInfo reads them (one left out counts -1): 0 in each row, as the stand-in charges none.
+				// Close cost columns as the client services' NetPositionInfo reads them (one left out counts -1): 0 in each row, as the stand-in charges none.
 				table = new AdoTable("NetPositionID", "", "Instrument", "", "InstrumentType", 0, "Amount", 0.0, "OpenPriceAvg", 0.0, "ValueDate", DateTime.MinValue,
 					"CloseCostCommission", 0.0, "CloseCostExchangeFee", 0.0, "CloseCostStampDuty", 0.0);
 				foreach (var net in positions.GroupBy(NetPositionId))
@@ -405,7 +405,7 @@ namespace Dalneza.Mits2.Server
 			Send(MessageTypes.msgPositionList, handle, reply);
 		}
 
-		/// <summary>Ends in the contract id (0: none), which 018's NetPositionInfo reads to keep a CFD net position a CFD.</summary>
+		/// <summary>Ends in the contract id (0: none), which the client services' NetPositionInfo reads to keep a CFD net position a CFD.</summary>
 		private static string NetPositionId(PositionData p)
 		{
 			return p.Account + "/" + p.Instrument.Symbol + "/" + (int)p.Type + " 0";
@@ -414,7 +414,7 @@ namespace Dalneza.Mits2.Server
 		/// <summary>
 		/// CheckMarginRequirement: request i32 session id, i32 clientId, ustr account, i32 type,
 		/// ustr symbol, f64 amount, bid, ask, u8 n + n bytes of contract data, u8 count, i32 keys
-		/// (018 MarginInfoType); reply i32 session id, i32 error, u8 count, i32 keys, f64 values,
+		/// (the client services' MarginInfoType); reply i32 session id, i32 error, u8 count, i32 keys, f64 values,
 		/// i32 ask error, i32 bid error, ustr currency. Values come from the account's positions
 		/// with the margin rate of each instrument.
 		/// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // chart's pane: drawing with GDI+, the mouse and keys, and the pane's context menu.
 
 using System;

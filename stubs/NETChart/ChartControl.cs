@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // WinForms chart control. It asks the chart server for the bars of its instruments (see ChartDataFeed),
 // draws them with GDI+ (ChartControl.Paint.cs) and tells its module what the user does through the
 // handler given to it.

@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // batch interface through which a module drives its chart (instrument, time scale, range, orders, images).
 
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // instrument description, the events the chart raises to its module, the module's requests to the chart and
 // the storage the chart and its module share.
 

@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // connection to the chart server and the bars it serves.
 //
 // Bars are asked for with an HTTP GET of {url}/bars?symbol=..&market=..&minutes=..&count=..&side=Bid|Ask

@@ -1,4 +1,4 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // image lists a module fills for the chart's menus, and the images a module places on the chart.
 
 using System;

@@ -1,6 +1,6 @@
-// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from part 009's calls: the
+// Stand-in for the NETChart chart library (Dalneza.FrontEnd.NETChart), written from the legacy chart's (Chart) calls: the
 // chart's settings. ChartSettings carries them as strings (the module saves its string properties): a
-// Base64 SOAP document of the options and one of the panes, with the types and fields named as part 010's
+// Base64 SOAP document of the options and one of the panes, with the types and fields named as the new chart's (Chart2)
 // migration of saved charts reads them.
 
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: a key -> object store
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: a key -> object store
 // kept in a stream, written with the framework's BinaryFormatter or as XML (XmlSerializer).
 
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the strip at an edge
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the strip at an edge
 // of the host control that holds the tabs of auto-hidden windows.
 
 using System.Collections.Generic;

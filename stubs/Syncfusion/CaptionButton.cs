@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the buttons on the
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the buttons on the
 // caption bar of a docked window.
 
 using System.Collections.ObjectModel;

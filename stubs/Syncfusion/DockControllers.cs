@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the controllers that
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the controllers that
 // place a docked window (DockHostController) or a group of tabbed windows (DockTabController) at an
 // edge of the DockingManager's host control or in a floating window.
 

@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the frame around a
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the frame around a
 // docked control, with its caption bar and caption buttons.
 
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the panel that fills
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the panel that fills
 // the part of the host control that the docked windows leave free.
 
 using System.Windows.Forms;

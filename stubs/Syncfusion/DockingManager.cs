@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: docks controls at the
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: docks controls at the
 // edges of its host control, in tab groups, in floating windows or auto-hidden at an edge strip, and
 // saves and loads that layout through an AppStateSerializer.
 

@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the window a floating
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the window a floating
 // docked control (or tab group) lies in.
 
 using System;

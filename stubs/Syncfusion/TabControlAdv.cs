@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: a tab control whose
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: a tab control whose
 // pages (TabPageAdv) are its child controls, with self-drawn headers, close buttons, hidden headers,
 // scrolling and moving of headers.
 

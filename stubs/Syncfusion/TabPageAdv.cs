@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: a page of a
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: a page of a
 // TabControlAdv, whose header can be hidden and which asks before it is closed.
 
 using System.ComponentModel;

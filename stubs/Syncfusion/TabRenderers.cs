@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the header styles a
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the header styles a
 // TabControlAdv's TabStyle names.
 
 using System.Drawing;

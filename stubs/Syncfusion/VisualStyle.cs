@@ -1,4 +1,4 @@
-// Stand-in for the Syncfusion library, written from the Shell's (part 013) calls: the visual style a
+// Stand-in for the Syncfusion library, written from the Shell's (TorlaRo) calls: the visual style a
 // DockingManager is asked to draw in. The stand-in draws one plain style.
 
 namespace Syncfusion.Windows.Forms
