@@ -19,7 +19,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
 	/// <summary>
-	/// Part 025, the account views, logged in to the server stand-in as their own client (1003), so
+	/// The account views (Accounts), logged in to the server stand-in as their own client (1003), so
 	/// that the trades here touch no other test's account. Forms: the WinForms collection; the
 	/// connection's callbacks come through this thread's message queue.
 	/// </summary>
@@ -473,7 +473,7 @@ namespace Dalneza.Tests
 			Assert.Equal(netPositionId, launched.Item2.NetPositionId);
 			Assert.Equal(account, launched.Item2.Account);
 
-			// The close ticket (020) closes it with a trade naming the position.
+			// The close ticket (Forex) closes it with a trade naming the position.
 			PlaceForexOrder(BuySellType.Buy, OrderType.Market, 17000, 0, "EURUSD", positionId, account);
 			using (var form = new Form())
 			using (var module = Shown<ClosedPositions>(form, "Account.ClosedPositions.List", account))

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The CFD ticket (part 008) against the server stand-in: trades at market, orders, and the rules they rest on.</summary>
+    /// <summary>The CFD ticket (Cfd) against the server stand-in: trades at market, orders, and the rules they rest on.</summary>
     [Collection("WinForms")]
     public class CfdTests : IClassFixture<TradeModuleHost>
     {

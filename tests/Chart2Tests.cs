@@ -27,7 +27,7 @@ using LegacyChart = Dalneza.FrontEnd.NETChart.ChartControl.ChartControl;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// The new chart (part 010) where it runs without WPF: a legacy chart's saved settings migrated to the new
+    /// The new chart (Chart2) where it runs without WPF: a legacy chart's saved settings migrated to the new
     /// chart's state, and the bars of a chart instrument through the session's data feed from the chart server.
     /// </summary>
     [Collection(StandIn.Collection)]
@@ -36,7 +36,7 @@ namespace Dalneza.Tests
         [Fact]
         public void ALegacyChartsSavedSettingsAreReadForTheMigration()
         {
-            // The legacy chart (009's NETChart) shows a stock with a moving average and saves its settings as the module does.
+            // The legacy chart (Chart, on NETChart) shows a stock with a moving average and saves its settings as the module does.
             var settings = new ChartSettings(new InstrumentInfo("AAPL:xnas", Dalneza.FrontEnd.NETChart.ChartInterfaces.ChartType.Candles, InstrumentMarketType.Stocks), null, Color.Blue);
             using (var legacy = new LegacyChart(settings, null, false, null, null, null, null, null, null))
             {

@@ -21,7 +21,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The legacy chart (part 009) against the server stand-in and its chart server.</summary>
+    /// <summary>The legacy chart (Chart) against the server stand-in and its chart server.</summary>
     [Collection("WinForms")]
     public class ChartTests : IClassFixture<PriceModuleHost>, IDisposable
     {

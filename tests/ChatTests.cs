@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The chat (part 011): received messages rendered through Chat.xsl; the history file's XML;
+    /// <summary>The chat (Chat): received messages rendered through Chat.xsl; the history file's XML;
     /// the desk's answers from the server stand-in; the Shell's chat notification.</summary>
     [Collection("WinForms")]
     public class ChatTests : IClassFixture<TradeModuleHost>

@@ -12,7 +12,7 @@ using Formatting = Dalneza.FrontEnd.ClientStation.Formatting;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Parts 012/014: price and amount texts, module parameters, validation results, string resources.</summary>
+    /// <summary>The ClientStation framework (DalnezaClientStation): price and amount texts, module parameters, validation results, string resources.</summary>
     [Collection("WinForms")]
     public class ClientStationTests
     {

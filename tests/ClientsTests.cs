@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Parts 018/019: ADO tables, the trade sub-objects on TradeBase, allocation rules, tick size schemes.</summary>
+    /// <summary>The client services (Dalneza.Mits2.Communication.Clients): ADO tables, the trade sub-objects on TradeBase, allocation rules, tick size schemes.</summary>
     [Collection(StandIn.Collection)]
     public class ClientsTests
     {

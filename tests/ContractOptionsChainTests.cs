@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The options chain (part 017) for the stand-in's AAPL option root (77): its grid, prices and the ticket its price buttons open.</summary>
+    /// <summary>The options chain (ContractOptions) for the stand-in's AAPL option root (77): its grid, prices and the ticket its price buttons open.</summary>
     [Collection("WinForms")]
     public class ContractOptionsChainTests : IClassFixture<TradeModuleHost>
     {

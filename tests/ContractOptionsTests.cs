@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The exchange-traded options ticket (part 017) against the server stand-in's AAPL options (root 77).</summary>
+    /// <summary>The exchange-traded options ticket (ContractOptions) against the server stand-in's AAPL options (root 77).</summary>
     [Collection("WinForms")]
     public class ContractOptionsTests : IClassFixture<TradeModuleHost>
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The grid framework of the order-entry controls (part 012, Controls).</summary>
+    /// <summary>The grid framework of the order-entry controls (the ClientStation framework's Controls).</summary>
     [Collection("WinForms")]
     public class ControlsTests
     {

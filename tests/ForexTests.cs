@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The forex modules (part 020): the FX ticket, the orders window and the close windows against the server stand-in.</summary>
+    /// <summary>The forex modules (Forex): the FX ticket, the orders window and the close windows against the server stand-in.</summary>
     [Collection("WinForms")]
     public class ForexTests : IClassFixture<TradeModuleHost>
     {

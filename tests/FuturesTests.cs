@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The futures ticket and orders form (part 021) against the server stand-in.</summary>
+    /// <summary>The futures ticket and orders form (Futures) against the server stand-in.</summary>
     [Collection("WinForms")]
     public class FuturesTests : IClassFixture<TradeModuleHost>
     {

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The instrument explorer (part 007) over the framework's InstrumentHandler and the stand-in's instrument files.</summary>
+    /// <summary>The instrument explorer (InstrumentExplorer) over the framework's InstrumentHandler and the stand-in's instrument files.</summary>
     [Collection("WinForms")]
     public class InstrumentExplorerTests
     {

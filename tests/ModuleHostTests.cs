@@ -24,7 +24,7 @@ namespace Dalneza.Tests
         public override void ModuleInitializeState(IPersistedDataGetter data) { Note = data.GetValue("Note", "none"); }
     }
 
-    /// <summary>ModuleSocket (part 001) loading a module and driving it through the shell's calls.</summary>
+    /// <summary>ModuleSocket (ModuleHost) loading a module and driving it through the shell's calls.</summary>
     [Collection("WinForms")]
     public class ModuleHostTests
     {

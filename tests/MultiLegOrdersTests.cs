@@ -18,7 +18,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// The combination order ticket (part 022) without its WPF view: its model over 030's
+    /// The combination order ticket (MultiLegOrders) without its WPF view: its model over the trade logic's
     /// MultiLegOrderTradeLogic, logged in to the server stand-in, prices option legs and places
     /// them as one multi-leg order.
     /// </summary>

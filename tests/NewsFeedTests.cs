@@ -11,7 +11,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
 	/// <summary>
-	/// Part 024's NewsManager over its AcquireMedia feed, logged in to the NewsEdge stand-in on this machine.
+	/// The news library's (News) NewsManager over its AcquireMedia feed, logged in to the NewsEdge stand-in on this machine.
 	/// </summary>
 	public class NewsFeedTests
 	{

@@ -24,7 +24,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
 	/// <summary>
-	/// The news module (part 023) over a news manager fed by its own AsyncNewsFeed, logged in to the
+	/// The news module (News2) over a news manager fed by its own AsyncNewsFeed, logged in to the
 	/// NewsEdge stand-in as the app settings say (127.0.0.1:8443:NONE, demo/demo).
 	/// </summary>
 	[Collection("WinForms")]

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The open orders list (part 025) learning of orders placed and cancelled through a trade logic, and the related orders an order names.</summary>
+    /// <summary>The open orders list (Accounts) learning of orders placed and cancelled through a trade logic, and the related orders an order names.</summary>
     [Collection("WinForms")]
     public class OpenOrdersTests : IClassFixture<TradeModuleHost>
     {

@@ -27,7 +27,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// The price alerter (part 026): its condition language, its ManagementService client against the
+    /// The price alerter (PriceAlerter): its condition language, its ManagementService client against the
     /// alerts service stand-in, and a triggered alert arriving as the server event the client reads.
     /// </summary>
     public class PriceAlertsTests
@@ -303,7 +303,7 @@ namespace Dalneza.Tests
                         AlertDefinitionID = 1, AccountId = "1001/EUR",
                         TriggerCondition = Language.ConstructExpression(211, (int)alertType, Language.PriceType.Bid, Language.InstrumentFunction.Tick, Language.Operator.GreaterOrEqual, 200),
                     }, instrument);
-                    // The live bid as the trade feed brings it: a stock's is priced without a dealer quote (019 StockTrade), a forex quote with one.
+                    // The live bid as the trade feed brings it: a stock's is priced without a dealer quote (the client services' StockTrade), a forex quote with one.
                     PriceType priceType = Dalneza.Mits2.Communication.Clients.Trade.PriceTypeHelper.CreatePriceType(190.45, 190.47, dealerQuote, false, RejectReason.Accepted);
                     alert.CurrentInstrumentPrice.Update(new[] { new FeedData(TradeFeedField.PriceTypeBid, (int)priceType), new FeedData(TradeFeedField.Delay, 0.0), new FeedData(TradeFeedField.Bid, 190.45) });
                     var state = column.CellStateProvider.GetButtonState(alert.CurrentValue, null);

@@ -16,7 +16,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// Hosts the price modules (part 027) as the Shell does: in a window of the test thread (the one window
+    /// Hosts the price modules (Prices) as the Shell does: in a window of the test thread (the one window
     /// thread, see WinFormsCollection), with a shell whose connection is logged in to the server stand-in as the demo user.
     /// </summary>
     public sealed class PriceModuleHost : IDisposable
@@ -173,7 +173,7 @@ namespace Dalneza.Tests
         }
     }
 
-    /// <summary>The price list, the trade board and the forex board (part 027) against the server stand-in.</summary>
+    /// <summary>The price list, the trade board and the forex board (Prices) against the server stand-in.</summary>
     [Collection("WinForms")]
     public class PricesTests : IClassFixture<PriceModuleHost>
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Part 028: the WPF ribbon that the Shell's MenuFactory loads by assembly and type name.</summary>
+    /// <summary>DalnezaRibbonUI: the WPF ribbon that the Shell's MenuFactory loads by assembly and type name.</summary>
     public class RibbonTests
     {
         [Fact]

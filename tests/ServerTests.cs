@@ -36,7 +36,7 @@ namespace Dalneza.Tests
 		});
 
 		/// <summary>
-		/// Each connection (016) watches the network from its creation to its Dispose. Mono closes its watch
+		/// Each connection (Dalneza.Mits2.Communication) watches the network from its creation to its Dispose. Mono closes its watch
 		/// socket when the last watcher goes, and a watcher coming right after can end the process ("Operation
 		/// already in progress" in LinuxNetworkChange.OnDataAvailable). One watcher for the whole run keeps it open.
 		/// </summary>
@@ -51,7 +51,7 @@ namespace Dalneza.Tests
 	}
 
 	/// <summary>
-	/// The server stand-in over TLS, read with 016's own frame and login message classes. (Through
+	/// The server stand-in over TLS, read with the protocol library's own frame and login message classes. (Through
 	/// ConnectionBase itself once its TLS transport reaches Connected and can write under Mono.)
 	/// </summary>
 	[Collection(StandIn.Collection)]

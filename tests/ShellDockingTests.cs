@@ -13,7 +13,7 @@ using Xunit;
 namespace Dalneza.Tests
 {
     /// <summary>
-    /// Part 013 docks a module onto its parent module's floating panel as a tab (FX orders onto the FX ticket).
+    /// The Shell (TorlaRo) docks a module onto its parent module's floating panel as a tab (FX orders onto the FX ticket).
     /// The crash (Mono recursing while showing a panel that grows from height 0) kills the test run, so the rule
     /// the docking stand-in keeps against it is tested: a module asking its size while the window is being laid
     /// out, or from a tab that is not shown, does not resize the floating window.

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Part 013: the Shell's menu model on the WinForms menu bar it uses when the ribbon cannot load.</summary>
+    /// <summary>TorlaRo: the Shell's menu model on the WinForms menu bar it uses when the ribbon cannot load.</summary>
     [Collection("WinForms")]
     public class ShellTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The stock modules (part 029): the ticket and the close window against the server stand-in.</summary>
+    /// <summary>The stock modules (Stocks): the ticket and the close window against the server stand-in.</summary>
     [Collection("WinForms")]
     public class StocksTests : IClassFixture<TradeModuleHost>
     {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Instrument sub types against the server's sub-type masks (part 015).</summary>
+    /// <summary>Instrument sub types against the server's sub-type masks (Dalneza.Mits2.Communication.Common).</summary>
     public class SubTypeHelperTests
     {
         [Fact]

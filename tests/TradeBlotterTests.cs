@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The trade blotter (part 002): its grid of trades, partial fills and CSV export.</summary>
+    /// <summary>The trade blotter (TradeBlotter): its grid of trades, partial fills and CSV export.</summary>
     [Collection("WinForms")]
     public class TradeBlotterTests
     {

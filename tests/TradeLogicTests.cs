@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Part 030: order validation, profit/loss and exercise rules the trading windows rest on.</summary>
+    /// <summary>The trade logic (Dalneza.FrontEnd.ClientStation.TradeLogic): order validation, profit/loss and exercise rules the trading windows rest on.</summary>
     public class TradeLogicTests
     {
         private static InstrumentData Instrument(InstrumentTypes type, bool shortDisabled = false)

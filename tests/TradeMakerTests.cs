@@ -24,7 +24,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>TradeMaker (part 003): the trade ideas the server stand-in serves, in the module's grid, read state and settings.</summary>
+    /// <summary>TradeMaker: the trade ideas the server stand-in serves, in the module's grid, read state and settings.</summary>
     [Collection(StandIn.Collection)]
     public class TradeMakerTests
     {
@@ -229,7 +229,7 @@ namespace Dalneza.Tests
         }
     }
 
-    /// <summary>TradeMaker (part 003) hosted as the Shell hosts it: orders placed from an idea's order panel, and its settings entry.</summary>
+    /// <summary>TradeMaker hosted as the Shell hosts it: orders placed from an idea's order panel, and its settings entry.</summary>
     [Collection(StandIn.Collection)]
     public class TradeMakerPanelTests : IClassFixture<TradeModuleHost>
     {

@@ -32,7 +32,7 @@ namespace Dalneza.Tests
     /// <summary>
     /// Hosts trade modules as the Shell does: in a window of the test thread, with a shell whose connection is
     /// logged in to the server stand-in as the demo user. Messages the module shows are recorded. One host
-    /// per test class (IClassFixture), made after the other classes' connections: 019's InstrumentCache keeps
+    /// per test class (IClassFixture), made after the other classes' connections: the client services' InstrumentCache keeps
     /// its tick size schemes in a static that a connection replaces when made and clears when disposed.
     /// </summary>
     public sealed class TradeModuleHost : IDisposable

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The FX trade ticket's (031) FX options tab, offered when the Shell reports the FX options feature.</summary>
+    /// <summary>The FX trade ticket's (TradeTicket) FX options tab, offered when the Shell reports the FX options feature.</summary>
     [Collection("WinForms")]
     public sealed class TradeTicketFxOptionTests : IClassFixture<PriceModuleHost>, IDisposable
     {

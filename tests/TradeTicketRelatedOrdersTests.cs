@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The trade ticket's (031) related-orders panel on its order tab.</summary>
+    /// <summary>The trade ticket's (TradeTicket) related-orders panel on its order tab.</summary>
     [Collection("WinForms")]
     public class TradeTicketRelatedOrdersTests : IClassFixture<PriceModuleHost>
     {

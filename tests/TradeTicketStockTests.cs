@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The trade ticket (031) opened with a stock as the program opens it, and its algorithmic orders tab.</summary>
+    /// <summary>The trade ticket (TradeTicket) opened with a stock as the program opens it, and its algorithmic orders tab.</summary>
     [Collection("WinForms")]
     public sealed class TradeTicketStockTests : IClassFixture<PriceModuleHost>, IDisposable
     {

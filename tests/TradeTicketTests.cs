@@ -23,7 +23,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The trade ticket (part 031) against the server stand-in, hosted as the Shell hosts it.</summary>
+    /// <summary>The trade ticket (TradeTicket) against the server stand-in, hosted as the Shell hosts it.</summary>
     [Collection("WinForms")]
     public class TradeTicketTests : IClassFixture<PriceModuleHost>
     {

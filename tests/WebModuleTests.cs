@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>The web page module (part 032): what page scripts reach through window.external.</summary>
+    /// <summary>The web page module (WebPage): what page scripts reach through window.external.</summary>
     [Collection("WinForms")]
     public class WebModuleTests
     {

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Dalneza.Tests
 {
-    /// <summary>Working-day arithmetic that order expiry dates rest on (part 005).</summary>
+    /// <summary>Working-day arithmetic that order expiry dates rest on (Dalneza.FrontEnd.Utils).</summary>
     public class WorkingDayTests
     {
         [Fact]
