@@ -437,7 +437,7 @@ namespace DravaRia.Control.ViewModel
 			InstrumentTimeSeries primary = PrimarySeriesOnDefaultPanel == null ? null : (InstrumentTimeSeries)PrimarySeriesOnDefaultPanel.AdaptedSeries;
 			Accounts.ValidAccounts = _positionsAndOrdersProvider != null && primary != null
 				? _positionsAndOrdersProvider.GetValidAccounts(primary.Instrument, Accounts.Accounts).ToList()
-				: (IEnumerable<Account>)Accounts.Accounts;
+				: Accounts.Accounts;
 		}
 
 		private void SubscribePrice(Instrument instrument)
