@@ -65,7 +65,7 @@ namespace Dalneza.Tests
                 Log = Logger.Log, DataPath = dir, ModuleList = modules, PartnerLegalInstruments = legal, ClientLegalInstruments = legal,
                 TradeableInstruments = Proxy.Of<ITradableInstruments>(c => true),
             }, new DynamicTickSizeSchemeManager());
-            return new InstrumentCache(Proxy.Of<IConnectionInternal>(c => c.MethodName.EndsWith("LegalInstruments") ? (object)legal : null), Proxy.Of<IOptionCache>(c => null), data);
+            return new InstrumentCache(Proxy.Of<IConnectionInternal>(c => c.MethodName.EndsWith("LegalInstruments") ? legal : null), Proxy.Of<IOptionCache>(c => null), data);
         }
 
         /// <summary>Opens the explorer on a shell whose instruments come from the cache and whose data store is <paramref name="store"/>.</summary>
@@ -74,13 +74,13 @@ namespace Dalneza.Tests
             InstrumentHandler handler = null;
             var shell = Proxy.Of<IShellMethods>(c =>
                 c.MethodName == "get_Instruments" ? handler
-                : c.MethodName == "get_ReadyToGetSetData" ? (object)true
+                : c.MethodName == "get_ReadyToGetSetData" ? true
                 : c.MethodName == "get_ClientTradePreferences" ? new ClientTradePreferences(default(TradeRegion), InstrumentTypes.AllInstruments)
                 : c.MethodName == "SetData" ? store[(string)c.Args[0]] = c.Args[1]
                 : c.MethodName == "GetData" ? (store.TryGetValue((string)c.Args[0], out object value) ? value : null)
                 : null);
             handler = new InstrumentHandler(shell, Proxy.Of<IInstrumentDefaultsHandler>(c => null), Cache(visible == InstrumentTypes.None ? InstrumentTypes.AllInstruments : visible),
-                Proxy.Of<IConnection>(c => c.MethodName == "get_ClientVisibleInstruments" ? (object)visible : null));
+                Proxy.Of<IConnection>(c => c.MethodName == "get_ClientVisibleInstruments" ? visible : null));
             handler.LoadFavorites();
             var explorer = new InstrumentExplorer { Shell = shell };
             explorer.ModuleInitializeState(Proxy.Of<IPersistedDataGetter>(c => (string)c.Args[0] == "Search" ? search : c.ArgCount > 1 ? c.Args[1] : null));

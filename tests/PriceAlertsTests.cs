@@ -127,14 +127,14 @@ namespace Dalneza.Tests
             {
                 var events = new BlockingCollection<ServerEventMessage>();
                 IConnectionControl connection = null;
-                ui.Invoke((Action)(() =>
+                ui.Invoke(() =>
                 {
                     connection = ConnectionFactory.GetConnection(ui);
                     connection.Connected += (s, e) => connection.InitiateLogin(new UserCredentials("demo", "demo-token", AuthenticationMethod.Sso), null);
                     connection.LoginCompleted += (s, e) => connection.ReleaseServerEventMessages();
                     connection.ServerEventMessageReceived += (s, e) => events.Add(e.Message);
                     connection.InitiateConnect(new ConnectionSettings { ConnectionType = ConnectionType.Tls, Host = "127.0.0.1", Port = server.Port, IgnoreTlsCertificateErrors = true });
-                }), null);
+                }, null);
                 try
                 {
                     // The bid is always above zero, so the alert triggers at the server's next check.
@@ -154,7 +154,7 @@ namespace Dalneza.Tests
                 }
                 finally
                 {
-                    ui.Invoke((Action)(() => connection.Dispose()), null);
+                    ui.Invoke(() => connection.Dispose(), null);
                     server.Stop();
                 }
             }

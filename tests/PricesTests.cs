@@ -424,7 +424,7 @@ namespace Dalneza.Tests
                     new Dalneza.FrontEnd.ClientStation.Instruments.InstrumentFilterPassAll(), ForexOptionStrategyTypes.None, out list);
                 return list;
             });
-            Assert.Equal("EURUSD", ((InstrumentData)Assert.Single(found)).Symbol);
+            Assert.Equal("EURUSD", Assert.Single(found).Symbol);
         }
 
         [Fact]
