@@ -2930,7 +2930,7 @@ namespace Dalneza.FrontEnd.ClientStation
         public static Color IncreaseDarknessByPercent(Color originalColor, double percent)
         {
             // percentFormula will result in a factor that will decrease the amount os the color components in the range (0.0 - 1.0)
-            double percentFormula = ((double)(100 - percent) / (double)100);
+            double percentFormula = ((double)(100 - percent) / 100);
 
             // calculate the new squashed color components by 'percent'
             byte newRed = Convert.ToByte(originalColor.R * percentFormula);

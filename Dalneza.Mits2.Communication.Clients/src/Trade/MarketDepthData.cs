@@ -100,7 +100,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
             stream.WriteInt(LastTradedAmount);
             // This reserved int is read back by the reader as a single price type applied to both
             // bid and ask.
-            stream.WriteInt((int)0);					//unused: reserved
+            stream.WriteInt(0);					//unused: reserved
             stream.WriteInt((int)PriceTypeBid);
             stream.WriteInt((int)PriceTypeAsk);
             // The error code is written twice: as one byte for older readers and as two bytes that

@@ -46,7 +46,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.MultiSelection
         protected bool ForceResetFocus { get; set; }
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-        [DefaultValue(unchecked(InstrumentTypes.All))]
+        [DefaultValue(InstrumentTypes.All)]
         public InstrumentTypes LegalInstrumentTypes { get; set; }
 
         [Browsable(true), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
