@@ -142,6 +142,16 @@ namespace Dalneza.Tests
             host.Run(() => feed.UnsubscribeAll());
         }
 
+        /// <summary>A layout pass before the view model has set a board size fills the panel with its bordered child, short of the border.</summary>
+        [Fact]
+        public void ScalingPanelFillsItselfBeforeItsBoardSizeIsKnown()
+        {
+            var child = new Panel { BorderStyle = BorderStyle.Fixed3D };
+            var panel = new Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard.DiscreteScalingPanel { Size = new System.Drawing.Size(300, 150) };
+            host.Run(() => panel.Controls.Add(child));   // the first layout pass
+            Assert.Equal(panel.DisplayRectangle.Size - (child.Size - child.DisplayRectangle.Size), child.Size);
+        }
+
         /// <summary>The FX options board opened from its module row finds the stand-in's FX option cross and lays its call tiles inside the grid's visible panel (under Mono they lay two scroll widths off it).</summary>
         [Fact]
         public void OptionsBoardShowsTheCallTilesOfTheFxOptionCross()

@@ -193,13 +193,13 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Forex.OptionsBoard
                 var paddingSize = new Size(childControl.Size.Width - childControl.DisplayRectangle.Size.Width,
                                                 childControl.Size.Height - childControl.DisplayRectangle.Size.Height);
   
-                Size displaySize = _childSize + paddingSize;
-
                 // Make sure if the container control has a non zero size, it overrides whatever we are using as a default:
                 if (_childSize == Size.Empty)
                 {
                     _childSize = containerDisplayRectangle.Size;
                 }
+
+                Size displaySize = _childSize + paddingSize;
 
                 // Set the child size differently according to our automatic scaling mode:
                 if ((_scaleDirection & ScaleDirection.Horizontal) != ScaleDirection.Horizontal)
