@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using Dalneza.Mits2.Communication;
@@ -144,6 +146,46 @@ namespace Dalneza.Tests
                 Assert.True(connection.Done.Wait(30000));
                 Assert.Equal(LoginMode.RegularMode, connection.LoggedInMode);
                 Assert.Equal(1001, connection.ClientId);
+            }
+        }
+
+        [Fact]
+        public void HttpsTransportPostsAMessageLargerThanTheSendBufferAndTheOneBehindIt()
+        {
+            var free = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            var posted = new System.Collections.Concurrent.ConcurrentQueue<byte[]>();
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url);
+                listener.Start();
+                System.Threading.Tasks.Task.Run(() =>
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        var body = new System.IO.MemoryStream();
+                        context.Request.InputStream.CopyTo(body);
+                        posted.Enqueue(body.ToArray());
+                        context.Response.Close();
+                    }
+                });
+                Assembly communication = typeof(MitsMessage).Assembly;
+                Type type = communication.GetType("Dalneza.Mits2.Communication.HttpsTransport");
+                Func<Uri> createUrl = () => new Uri(url);
+                object callback = new TradeModuleHost.Answering(communication.GetType("Dalneza.Mits2.Communication.ITransportCallback"), call => null).GetTransparentProxy();
+                using (var transport = (IDisposable)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                    new[] { new ConnectionSettings(), "test", callback, Delegate.CreateDelegate(communication.GetType("Dalneza.Mits2.Communication.CreateUrlCallback"), createUrl, "Invoke") }, null))
+                {
+                    byte[] large = MitsMessage.CreateMessage(0, MessageTypes.msgTrade, new byte[MitsMessage.SendBufferSize]);
+                    byte[] small = MitsMessage.CreateMessage(0, MessageTypes.msgTrade, new byte[4]);
+                    type.GetMethod("SendBuffer").Invoke(transport, new object[] { large, null });
+                    type.GetMethod("SendBuffer").Invoke(transport, new object[] { small, null });
+                    TradeModuleHost.WaitFor(() => posted.Count >= 2, "the two posts");
+                    Assert.Equal(new[] { large, small }, posted.Take(2));
+                }
             }
         }
 

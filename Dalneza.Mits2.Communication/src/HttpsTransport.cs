@@ -483,9 +483,9 @@ namespace Dalneza.Mits2.Communication
                     SendRequestData entry = _waitingHttpMsgs.Peek();
                     byte[] nextBuffer = entry.Buffer;
                     // Messages are never split. A batch stops before the first message that would
-                    // exceed SendBufferSize. A single message larger than that limit is never
-                    // dequeued and blocks the queue.
-                    if (buffer.Length + nextBuffer.Length > MitsMessage.SendBufferSize)
+                    // exceed SendBufferSize. A single message larger than that limit is posted
+                    // alone, as the first of its batch.
+                    if (buffer.Length > 0 && buffer.Length + nextBuffer.Length > MitsMessage.SendBufferSize)
                     {
                         // Send max data.
                         break;
@@ -499,7 +499,8 @@ namespace Dalneza.Mits2.Communication
                     int oldLength = buffer.Length;
                     int totalLength = buffer.Length + nextBuffer.Length;
                     // The buffer is resized for each message, so each batch copies the data
-                    // already gathered again. Sizes are bounded by SendBufferSize.
+                    // already gathered again. Sizes are bounded by SendBufferSize, or by the one
+                    // larger message posted alone.
                     Array.Resize(ref buffer, totalLength);
 
                     // Peeked message.
