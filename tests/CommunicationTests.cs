@@ -260,14 +260,45 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void ASubObjectRemovedOnAWorkerWhileItsHandlerRunsLeavesTheArrayToTheHandler()
+        {
+            // The handler, on the window thread, has a worker remove its sub-object (Remove then waits for
+            // the handler) and calls a member that locks the array.
+            using (var window = new System.Windows.Forms.Control())
+            {
+                window.CreateControl();
+                var subObjects = new SubObjectArray();
+                var subObject = new WindowSubObject();
+                subObjects.Add(subObject);
+                System.Threading.Thread removing = null;
+                bool arrayFree = false;
+                subObject.Treating = () =>
+                {
+                    removing = new System.Threading.Thread(() => subObjects.Remove(subObject, window));
+                    removing.Start();
+                    Assert.True(System.Threading.SpinWait.SpinUntil(() => (removing.ThreadState & System.Threading.ThreadState.WaitSleepJoin) != 0, 10000));
+                    arrayFree = System.Threading.Tasks.Task.Run(() => subObjects.GetObjectName(1)).Wait(5000);
+                };
+                var forwarded = System.Threading.Tasks.Task.Run(() => subObjects.ForwardMessageByObjectHandle(
+                    new MitsMessage(MessageTypes.msgTrade, subObject.SubObjectHandle, new byte[0]), window));
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => subObject.AsyncResult != null, 10000));
+
+                TradeModuleHost.WaitFor(() => forwarded.IsCompleted && removing != null && !removing.IsAlive, "the handler and the removal");
+                Assert.True(arrayFree);
+                Assert.Equal(0, subObject.SubObjectHandle);
+            }
+        }
+
         private sealed class WindowSubObject : IConnectionSubObject
         {
             public int Treated;
+            public Action Treating;
             public bool IgnoreDispose { get; set; }
             public int SubObjectHandle { get; set; }
             public bool RequireThreadSyncForTreatMessage { get { return true; } }
             public IAsyncResult AsyncResult { get; set; }
-            public bool TreatMessage(MitsMessage message) { Treated++; return true; }
+            public bool TreatMessage(MitsMessage message) { Treated++; Treating?.Invoke(); return true; }
             public void TreatLogInCompleted() { }
             public void TreatDisconnected() { }
             public void Dispose() { }

@@ -113,17 +113,18 @@ namespace Dalneza.Mits2.Communication
 			if(subObject == null || subObject.SubObjectHandle == 0)
 				return;
 
+			//All treatmessage calls must be fished before we remove
+			//them. Othewise we get NullSubObject exception
+			// The wait comes before the array lock, so the handler may still call members that take it.
+			// On the synchronizing object's own thread the call cannot run while this waits
+			// (Mono's EndInvoke does not run it there): it then finds the handle cleared below.
+			if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted && synchronizingObject.InvokeRequired)
+			{
+				synchronizingObject.EndInvoke(subObject.AsyncResult);
+			}
+
 			lock(_syncRoot)
 			{
-				//All treatmessage calls must be fished before we remove
-				//them. Othewise we get NullSubObject exception
-				// On the synchronizing object's own thread the call cannot run while this waits
-				// (Mono's EndInvoke does not run it there): it then finds the handle cleared below.
-				if(subObject.AsyncResult != null && !subObject.AsyncResult.IsCompleted && synchronizingObject.InvokeRequired)
-				{
-					synchronizingObject.EndInvoke(subObject.AsyncResult);
-				}
-
 				int handle = subObject.SubObjectHandle;
 				if(handle < _subObjects.Length)
 				{
