@@ -89,8 +89,8 @@ namespace Dalneza.Tests
 
         /// <summary>
         /// The chain's prices come with their price types, so they format as prices (a price of no type
-        /// paints blank), and its underlying's last price opens the expiry groups: every group is
-        /// live (none expired) and open.
+        /// paints blank), and its underlying's last price opens the expiry groups (every group is
+        /// live, none expired, and open) and puts a call in the money when its strike is below that price, a put when above.
         /// </summary>
         [Fact]
         public void ChainShowsLiveExpiriesOpenWithFormattedPrices()
@@ -100,7 +100,9 @@ namespace Dalneza.Tests
             {
                 IPrice ask = row.CallModel.InstrumentPrice.Ask;
                 Assert.Equal(Formatting.FormatPrice(ask.Value, 2), Formatting.FormatPrice(ask));
-                Assert.False(double.IsNaN(row.UnderlyingModel.LastValue));
+                double last = row.UnderlyingModel.LastValue;
+                Assert.False(double.IsNaN(last));
+                Assert.Equal(new bool?[] { row.Strike < last, row.Strike > last }, new[] { row.InTheMoney(PutCallType.Call), row.InTheMoney(PutCallType.Put) });
             });
             TradeModuleHost.WaitFor(() => host.Run(() => vm.ExpiryGridViewModel.TopLevelItems.Cast<IGridGroupItem>().All(g => !g.Collapsed)), "the expiry groups to open");
             host.Run(() => Assert.All(vm.ExpiryGridViewModel.TopLevelItems.Cast<IGridGroupItem>(),

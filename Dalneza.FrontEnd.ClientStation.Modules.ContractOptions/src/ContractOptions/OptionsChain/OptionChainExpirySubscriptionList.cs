@@ -238,10 +238,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.ContractOptions.OptionsChain
 
             if (putCallType == PutCallType.Call)
             {
-                return Strike > _underlyingModel.LastValue;
+                return Strike < _underlyingModel.LastValue;
             }
 
-            return Strike < _underlyingModel.LastValue;
+            return Strike > _underlyingModel.LastValue;
         }
 
         public OptionChainUnderlyingModelItem UnderlyingModel
