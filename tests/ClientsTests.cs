@@ -4,8 +4,10 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Threading;
+using System.Xml;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
+using Dalneza.Mits2.Communication.Clients.Authentication;
 using Dalneza.Mits2.Communication.Clients.Instruments;
 using Dalneza.Mits2.Communication.Clients.Internal;
 using Dalneza.Mits2.Communication.Clients.Trade;
@@ -160,6 +162,17 @@ namespace Dalneza.Tests
             Assert.Equal(77, placed[0].OrderId);
             Assert.Equal(OrderType.Limit, placed[0].OrderType);
             Assert.Equal(RejectReason.IllegalAmount, rejected[0].Reason);
+        }
+
+        [Fact]
+        public void SamlAuthenticationRequestWritesItsElementsInSchemaOrder()
+        {
+            var request = new SamlAuthenticationRequest { Issuer = { Name = "https://sso.example/0" }, Extensions = new SamlExtensions() };
+            var document = new XmlDocument();
+            document.LoadXml(request.ToStringXml());
+
+            // The schema's sequence: Issuer and Extensions (of every request), then NameIDPolicy.
+            Assert.Equal(new[] { "Issuer", "Extensions", "NameIDPolicy" }, document.DocumentElement.ChildNodes.Cast<XmlNode>().Select(n => n.LocalName));
         }
 
         [Fact]

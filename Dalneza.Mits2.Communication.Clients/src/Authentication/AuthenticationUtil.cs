@@ -95,10 +95,6 @@ namespace Dalneza.Mits2.Communication.Clients.Authentication
             {
                 node.SetAttribute("ProviderName", ProviderName);
             }
-            if (NameIdPolicy != null)
-            {
-                node.AppendChild(NameIdPolicy.ToXml(document));
-            }
             if (Issuer != null)
             {
                 node.AppendChild(Issuer.ToXml(document));
@@ -106,6 +102,10 @@ namespace Dalneza.Mits2.Communication.Clients.Authentication
             if (Extensions != null)
             {
                 node.AppendChild(Extensions.ToXml(document));
+            }
+            if (NameIdPolicy != null)
+            {
+                node.AppendChild(NameIdPolicy.ToXml(document));
             }
             return node;
         }
