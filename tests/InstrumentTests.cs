@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -7,6 +8,7 @@ using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Clients.Instruments;
 using Dalneza.Mits2.Communication.Clients.Internal;
+using Dalneza.Mits2.Communication.Enums;
 using Dalneza.Mits2.Communication.InstrumentBitmask;
 using Xunit;
 
@@ -118,6 +120,18 @@ namespace Dalneza.Tests
             cache = Build("InstrumentCache.Exchanges.xic", exchanges, "InstrumentCache.Stocks.xic", string.Format(stock, 211, "ABC:xnas") + "<Sto");
             Assert.True(cache.Incomplete);
             Assert.Equal("ABC:xnas", cache.Instruments.Single(i => i.Uic == 211).Symbol);
+        }
+
+        [Fact]
+        public void GeneralGroupsOfDifferentTypesHaveDifferentIds()
+        {
+            Func<InstrumentTypes, InstrumentSubTypes, InstrumentGroup> group = (type, subType) => new InstrumentGroup(new InstrumentGroupBaseData { Name = "G" },
+                type, InstrumentGroupType.General, subType, InstrumentGroup.GeneralGroupOffset, InstrumentGroup.GeneralGroupOffset, InstrumentGroupViewState.Static);
+
+            // Forex forwards (type code 17) and futures strategies (16) against groups whose codes share the low four bits.
+            Assert.NotEqual(group(InstrumentTypes.ForexSpot, InstrumentSubTypes.CfdEtf), group(InstrumentTypes.ForexForward, InstrumentSubTypes.None));
+            Assert.NotEqual(group(InstrumentTypes.None, InstrumentSubTypes.CfdEtf), group(InstrumentTypes.FuturesStrategies, InstrumentSubTypes.None));
+            Assert.Equal(unchecked((int)0x80100000), group(InstrumentTypes.ForexSpot, InstrumentSubTypes.None).Id);
         }
 
         [Fact]

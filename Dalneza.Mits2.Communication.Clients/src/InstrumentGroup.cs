@@ -295,10 +295,10 @@ namespace Dalneza.Mits2.Communication.Clients
 
         /// <summary>
         /// Packs the group's keys into one int. Bit 31 is always set and bit 30 is the exchange
-        /// flag. View state starts at bit 28, the sub type code at bit 24 and the type code at bit
-        /// 20, with the exchange or sector id in the low bits. Example: ForexAll (code 1), no sub
-        /// type, sector 5, no exchange, Static view gives 0x80000000 | 1&lt;&lt;20 | 5 =
-        /// 0x80100005.
+        /// flag. View state starts at bit 28, the sub type code at bit 24 and the low four bits of
+        /// the type code at bit 20; its fifth bit (codes 16 and up) goes to bit 19, with the
+        /// exchange or sector id in the low bits. Example: ForexAll (code 1), no sub type, sector
+        /// 5, no exchange, Static view gives 0x80000000 | 1&lt;&lt;20 | 5 = 0x80100005.
         /// </summary>
         public static int GetGeneralInstrumentGroupId(Communication.InstrumentTypes type, InstrumentSubTypes subType,
             int sectorId, int exchangeId, InstrumentGroupViewState viewState)
@@ -308,7 +308,7 @@ namespace Dalneza.Mits2.Communication.Clients
             InstrumentGroupInstrumentSubTypes instrumentSubTypesEnum = GetInstrumentGroupInstrumentSubTypes(subType);
 
             // Exchange wins over sector: when an exchange is given, the sector id is ignored. Ids
-            // are ORed in unshifted, so only values below 2^20 stay clear of the type code.
+            // are ORed in unshifted, so only values below 2^19 stay clear of the type code.
             if (exchangeId != GeneralGroupOffset)
             {
                 generalGroupId |= ExchangeFlag;
@@ -352,7 +352,7 @@ namespace Dalneza.Mits2.Communication.Clients
 
             if (instrumentTypesEnum != InstrumentGroupInstrumentTypes.None)
             {
-                int instrumentTypesEnumAdjusted = ((byte)instrumentTypesEnum) << 20;
+                int instrumentTypesEnumAdjusted = (((byte)instrumentTypesEnum & 0x0F) << 20) | (((byte)instrumentTypesEnum & 0x10) << 15);
                 generalGroupId |= instrumentTypesEnumAdjusted;
             }
 
