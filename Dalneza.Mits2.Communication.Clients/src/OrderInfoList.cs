@@ -61,7 +61,7 @@ namespace Dalneza.Mits2.Communication.Clients {
 
 	/// <summary>
 	/// Class representing a data structure (out of box implementing <see cref="IList{MultiLegOrderInfo}"/>) containing instances of <see cref="MultiLegOrderInfo"/>.
-	/// Class has additional indexing (by order id) which allows for fast retrival of targeted instance of <see cref="MultiLegOrderInfo"/>.
+	/// Class has additional indexing (by link id) which allows for fast retrival of targeted instance of <see cref="MultiLegOrderInfo"/>.
 	/// </summary>
 	/// <remarks>
 	/// As this list implements <see cref="IList{MultiLegOrderInfo}"/> it can be handled as ordinary <see cref="IList{T}"/> structure (like <see cref="List{T}"/> or <see cref="MultiLegOrderInfo[]"/>).
