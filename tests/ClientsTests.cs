@@ -165,6 +165,24 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void CfdOrderPriceUpdateCarriesTheRoundingPipSize()
+        {
+            var trade = new CfdTrade(NewConnection());
+            var updates = new List<CfdOrderPriceUpdateEventArgs>();
+            trade.OrderPriceUpdate += (sender, e) => updates.Add(e);
+            // Not logged in: nothing is sent, but the order subscription is set up.
+            trade.SetOrderInstrument("ACC1", new Instrument("ABC", InstrumentTypes.CFD, false), BuySellType.Buy, OrderType.Limit, 10, 1.5, 0);
+
+            TradeData reply = Reply(TradeMsgStates.OrderPriceUpdate, "ABC");
+            reply.InstrumentType = InstrumentTypes.CFD;
+            // The rounding pip size travels in the spot date field as an OLE date.
+            reply.SpotDate = DateTime.FromOADate(0.01);
+            trade.TreatMessage(TradeMessage(reply));
+
+            Assert.Equal(0.01, updates.Single().RoundingPipSize, 10);
+        }
+
+        [Fact]
         public void SamlAuthenticationRequestWritesItsElementsInSchemaOrder()
         {
             var request = new SamlAuthenticationRequest { Issuer = { Name = "https://sso.example/0" }, Extensions = new SamlExtensions() };

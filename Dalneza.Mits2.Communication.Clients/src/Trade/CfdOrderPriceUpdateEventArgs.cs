@@ -24,6 +24,11 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 		public double EstimatedCfdPrice { get; }
 
 		/// <summary>
+		/// Pip size to which the pricing engine apply rounding. This value will be 0.01 (since MITS 2.205), unless some exceptions shall be introduced in the configuration.
+		/// </summary>
+		public double RoundingPipSize { get; }
+
+		/// <summary>
 		/// Indicates that the market depth is supported by the instrument's price feed.
 		/// Check if this field is true before registering for market depth updates.
 		/// </summary>
@@ -56,7 +61,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 				tradeDataAttributes, initialMargin, maintenanceMargin, maxInMarket, maxFromMarket, priceInfo)
 		{
 			// upfrontCost, costIfFilled and estimatedCfdPrice follow the market prices in the
-			// signature but are kept only here; the base receives the rest. The signature opens
+			// signature but are kept only here, as is roundingPipSize. The signature opens
 			// with seven doubles in a row (four prices, then three costs), so a swapped argument
 			// compiles silently. marketDepthSupported comes after priceInfo, as the very last
 			// argument. The margins passed to the base are percentages of future value:
@@ -65,6 +70,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 			CostIfFilled = costIfFilled;
 			// A value of 0 stands for not applicable, so test for it before using this as a price.
 			EstimatedCfdPrice = estimatedCfdPrice;
+			RoundingPipSize = roundingPipSize;
 			MarketDepthSupported = marketDepthSupported;
 		}
 	}
