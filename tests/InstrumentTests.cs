@@ -123,6 +123,21 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void ASymbolLookupWithSeveralTypesFindsAnInstrumentOfOneOfThem()
+        {
+            string stock = "<Stocks><UIC>211</UIC><Symbol>ABC:xnas</Symbol><ExchangeID>1</ExchangeID><CurrencyCode>USD</CurrencyCode><LegalTradeTypes>"
+                + (int)InstrumentTypes.Shares + "</LegalTradeTypes></Stocks>";
+            InstrumentCacheData cache = Build("InstrumentCache.Exchanges.xic", "<Exchanges><ExchangeID>1</ExchangeID><ShortDescription>NASDAQ</ShortDescription></Exchanges>",
+                "InstrumentCache.Stocks.xic", stock);
+
+            InstrumentData found = CacheSymbolMapHandler.LookUpInSymbolMap("ABC:xnas", InstrumentTypes.Shares | InstrumentTypes.MutualFunds, cache, InstrumentTypes.AllInstruments);
+            Assert.Equal(211, found.Uic);
+            Assert.Equal(InstrumentTypes.Shares, found.Type);
+            Assert.Same(found, CacheSymbolMapHandler.LookUpInSymbolMap("ABC:xnas", InstrumentTypes.Shares, cache, InstrumentTypes.AllInstruments));
+            Assert.False(CacheSymbolMapHandler.LookUpInSymbolMap("ABC:xnas", InstrumentTypes.MutualFunds, cache, InstrumentTypes.AllInstruments).IsValid);
+        }
+
+        [Fact]
         public void GeneralGroupsOfDifferentTypesHaveDifferentIds()
         {
             Func<InstrumentTypes, InstrumentSubTypes, InstrumentGroup> group = (type, subType) => new InstrumentGroup(new InstrumentGroupBaseData { Name = "G" },

@@ -28,16 +28,16 @@ namespace Dalneza.Mits2.Communication.Clients
 
       // A stock and its CFD share a symbol: when the entry found is the other one, the requested type itself is looked up.
       if (cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, typeSearchMask), out var id) &&
-          ((id.Type & type) == type || cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, type), out id)))
+          ((id.Type & type) != 0 || cache.InstrumentDataCacheSymbolMap.TryGetValue(new Instrument(symbol, type), out id)))
       {
-        // The instrument found must cover every bit of the requested type; a partial match gives
-        // NoInstrument.
-        if (id != null && (id.Type & type) == type)
+        // The requested type is a mask: the instrument found must share a bit with it, and an
+        // instrument with bits outside it is narrowed to the shared ones.
+        if (id != null && (id.Type & type) != 0)
         {
-          if (id.Type == type)
+          if ((id.Type & type) == id.Type)
             return id;
           else
-            return new InstrumentData(id, type);
+            return new InstrumentData(id, id.Type & type);
         }
       }
       return InstrumentData.NoInstrument;
