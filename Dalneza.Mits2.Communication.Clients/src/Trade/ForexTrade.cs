@@ -103,6 +103,7 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 						Instrument instrument = new Instrument(TradeData.Instrument, TradeData.InstrumentType, false);
 						Double amount = TradeData.Amount;
 						ContractParameters contractParameters = TradeData.ContractParameters();
+						Int32 closePositionId = TradeData.OtherPositionId;
 
 						#endregion "save" current trade instance state end
 
@@ -114,10 +115,6 @@ namespace Dalneza.Mits2.Communication.Clients.Trade
 						{
 							if ((instrument.Type == InstrumentTypes.Forex) || (instrument.Type == InstrumentTypes.Forward) || IsForexOption(instrument.Type))
 							{
-								// The close position id is read after the reset, so it is whatever
-								// value SetNoInstrument left in the trade data, not the one saved
-								// before.
-								Int32 closePositionId = TradeData.OtherPositionId;
 								result = SetInstrument(account, instrument, contractParameters, amount, closePositionId);
 							}
 							else
