@@ -213,6 +213,17 @@ namespace Dalneza.Tests
             }
         }
 
+        [Fact]
+        public void AWorkspaceArgumentStaysWhenThePartnerOrReportSwitchFollowsWithItsValues()
+        {
+            var partner = new CommandLineArguments(new[] { "Trading.cs2", "-P", "partnerId", "7" });
+            Assert.Equal("Trading.cs2", partner.Workspace);
+            Assert.Equal(7, partner.PreferredPartnerId);
+            var report = new CommandLineArguments(new[] { "Trading.cs2", "/R", "clientId", "5", "userId", "9", "workspace", "Other.cs2" });
+            Assert.Equal("Trading.cs2", report.Workspace);
+            Assert.Equal("Other.cs2", report.ProblemReport.Workspace);
+        }
+
         public class Row
         {
             public string Name { get; set; }

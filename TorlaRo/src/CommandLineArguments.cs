@@ -6,8 +6,9 @@ using System.Text;
 namespace Dalneza.FrontEnd.ClientStation
 {
     /// <summary>
-    /// Parses start-up switches written with a leading "-" or "/". Any argument that is not a
-    /// switch is taken as the workspace, and when there are several, the last one wins.
+    /// Parses start-up switches written with a leading "-" or "/". Any argument that is neither a
+    /// switch nor a value read by a switch is taken as the workspace, and when there are several,
+    /// the last one wins.
     /// </summary>
     internal sealed class CommandLineArguments
     {
@@ -30,6 +31,7 @@ namespace Dalneza.FrontEnd.ClientStation
         };
 
         private string _workspace = String.Empty;
+        private int _valueTokensToSkip;
 
         public Boolean IsValid { get; private set; }
         public String[] Arguments { get { return _arguments; } }
@@ -101,11 +103,15 @@ namespace Dalneza.FrontEnd.ClientStation
         {
             IsValid = true;
 
-            // Value tokens that follow Report or Partner are visited here as well. Since they do
-            // not match any switch, they also overwrite the workspace, one after another.
+            // Value tokens that Report or Partner read are visited here as well and skipped, so
+            // they do not overwrite the workspace.
             foreach (string argument in arguments)
             {
-                if(IsCommandLineSwitch(argument, "EditMode"))
+                if (_valueTokensToSkip > 0)
+                {
+                    _valueTokensToSkip--;
+                }
+                else if(IsCommandLineSwitch(argument, "EditMode"))
                 {
                     EditMode = true;
                 }
@@ -192,6 +198,7 @@ namespace Dalneza.FrontEnd.ClientStation
                 if (!cmdSwitch.Values.ContainsKey(chunk.ElementAt(0)))
                 { break; }
                 cmdSwitch.Values[chunk.ElementAt(0)] = chunk.ElementAt(1);
+                _valueTokensToSkip += 2;
             }
         }
 
