@@ -224,6 +224,18 @@ namespace Dalneza.Tests
             Assert.Equal("Other.cs2", report.ProblemReport.Workspace);
         }
 
+        /// <summary>A root with another attribute (here a namespace declaration) but no trading keyboard flag keeps the flag and reads the bindings.</summary>
+        [Fact]
+        public void KeyBindingsWhoseRootHasOtherAttributesButNoTradingKeyboardFlagLoad()
+        {
+            var bindings = new SerializableKeyActionDictionary { TradingKeyboardEnabled = true };
+            string xml = "<KeyBindings xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"><KeyBinding key=\"112\" type=\"0\" action=\"5\" /></KeyBindings>";
+            using (var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(xml)))
+                Assert.True(((ISerializableKeyActionDictionary)bindings).ReadXml(reader));
+            Assert.True(bindings.TradingKeyboardEnabled);
+            Assert.Equal((SystemMenuItem)5, ((SystemKeyAction)bindings[112]).MenuItem);
+        }
+
         public class Row
         {
             public string Name { get; set; }

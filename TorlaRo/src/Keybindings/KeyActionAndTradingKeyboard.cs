@@ -176,11 +176,10 @@ namespace Dalneza.FrontEnd.ClientStation.Keybindings
         {
             // The attribute is written only when true, so if it is absent the flag keeps its
             // current value.
-            if (reader.HasAttributes)
+            var tradingKeyboardEnabled = reader.GetAttribute(XmlAttributeTradingKeyboardEnabled);
+            if (tradingKeyboardEnabled != null)
             {
-                // If the root has other attributes but not this one, bool.Parse receives null and
-                // throws.
-                TradingKeyboardEnabled = bool.Parse(reader.GetAttribute(XmlAttributeTradingKeyboardEnabled));
+                TradingKeyboardEnabled = bool.Parse(tradingKeyboardEnabled);
             }
         }
 
