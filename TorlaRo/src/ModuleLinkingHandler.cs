@@ -95,10 +95,8 @@ namespace Dalneza.FrontEnd.ClientStation
         public void Initialize()
         {
             // At this point involved Modules are aware of the Shell, so they can be notified.
-            AddMissingDefaultGroups();
-            // Set only after the defaults exist, so adding them raises no ModuleLinkingChanged
-            // notification.
             Initialized = true;
+            AddMissingDefaultGroups();
         }
 
         /// <summary>
