@@ -66,6 +66,10 @@ namespace Dalneza.Tests
             Assert.Equal(new BuySellTradeType(BuySellType.Buy, TradeType.Normal), new BuySellTradeType(BuySellType.Buy, TradeType.Normal));
             Assert.NotEqual(new BuySellTradeType(BuySellType.Buy, TradeType.Normal), new BuySellTradeType(BuySellType.Sell, TradeType.Normal));
             Assert.True(new BuySellTradeType(BuySellType.Buy, TradeType.Exercise).Equals(new BuySellTradeType(BuySellType.Sell, TradeType.Exercise)));
+            // Equal values are one key, and ==, != and Equals agree both ways.
+            Assert.Single(new HashSet<BuySellTradeType> { new BuySellTradeType(BuySellType.Buy, TradeType.Exercise), new BuySellTradeType(BuySellType.Sell, TradeType.Exercise) });
+            Assert.True(new BuySellTradeType(BuySellType.Buy, TradeType.Assigned) == new BuySellTradeType(BuySellType.Sell, TradeType.Assigned));
+            Assert.False(new BuySellTradeType(BuySellType.Buy, TradeType.Normal).Equals(new BuySellTradeType(BuySellType.Buy, TradeType.Exercise)));
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
         public override int GetHashCode()
         {
-            return BuySellType.GetHashCode() ^ TradeType.GetHashCode();
+            return (TradeType == TradeType.Normal ? BuySellType.GetHashCode() : 0) ^ TradeType.GetHashCode();
         }
 
         public static bool operator ==(BuySellTradeType b1, BuySellTradeType b2)
@@ -44,7 +44,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
                 return false;
             }
 
-            return (b1.BuySellType == b2.BuySellType) && (b1.TradeType == b2.TradeType);
+            return b1.Equals(b2);
         }
 
         public static bool operator !=(BuySellTradeType b1, BuySellTradeType b2)
@@ -53,8 +53,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
         }
 
         /// <summary>
-        /// With TradeType Normal only the sides are compared. Otherwise only the trade types are
-        /// compared, and the side is ignored.
+        /// The trade types are compared, and with TradeType Normal the sides as well. Otherwise the
+        /// side is ignored.
         /// </summary>
         public bool Equals(BuySellTradeType other)
         {
@@ -65,7 +65,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.Components
 
             if (TradeType == TradeType.Normal)
             {
-                return BuySellType == other.BuySellType;
+                return other.TradeType == TradeType.Normal && BuySellType == other.BuySellType;
             }
 
             return TradeType == other.TradeType;
