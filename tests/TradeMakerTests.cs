@@ -154,6 +154,30 @@ namespace Dalneza.Tests
             });
         }
 
+        /// <summary>A shell with no session: every member answers null.</summary>
+        private sealed class NoSession : RealProxy
+        {
+            public NoSession() : base(typeof(IShell)) { }
+
+            public override IMessage Invoke(IMessage msg)
+            {
+                return new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
+            }
+        }
+
+        /// <summary>
+        /// With no management service address the settings entry reports the failure each time, and no half-made
+        /// communication is left for the user info update every TradeMaker module's start runs.
+        /// </summary>
+        [Fact]
+        public void AFailedStartOfTheTradeMakerCommunicationLeavesNoInstanceBehind()
+        {
+            var shell = (IShell)new NoSession().GetTransparentProxy();
+            Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
+            Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
+            DalnezaTMCommunication.UpdateUserInfo(shell);
+        }
+
         /// <summary>A ManagementService address on a free port of this machine.</summary>
         private static string FreeServiceUrl()
         {

@@ -167,9 +167,10 @@ namespace Dalneza.FrontEnd.ClientStation.Services
             if (s_instance == null)
             {
                 // Only the first caller's shell is used. Later calls return this instance and
-                // ignore their shell argument.
-                s_instance = new DalnezaTMCommunication();
-                s_instance.Initialize(shell);
+                // ignore their shell argument. It is kept only once Initialize has succeeded.
+                var instance = new DalnezaTMCommunication();
+                instance.Initialize(shell);
+                s_instance = instance;
             }
 
             return s_instance;
