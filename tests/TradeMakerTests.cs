@@ -28,10 +28,10 @@ namespace Dalneza.Tests
     [Collection(StandIn.Collection)]
     public class TradeMakerTests
     {
-        /// <summary>An instrument handler that knows no instrument.</summary>
-        private sealed class NoInstruments : RealProxy
+        /// <summary>Every member answers null: an instrument handler that knows no instrument, a shell with no session.</summary>
+        private sealed class Nulls : RealProxy
         {
-            public NoInstruments() : base(typeof(IInstrumentHandler)) { }
+            public Nulls(Type type) : base(type) { }
 
             public override IMessage Invoke(IMessage msg)
             {
@@ -115,7 +115,7 @@ namespace Dalneza.Tests
             WithTradeIdeas((ui, support) =>
             {
                 TradeIdeaList ideas = Await<TradeIdeaList>(done => ui.Run(() => support.RefreshTradeIdeaList((s, e) => { if (e.List != null) done(e.List); })));
-                using (var grid = new TradeMakerGridView((IInstrumentHandler)new NoInstruments().GetTransparentProxy()))
+                using (var grid = new TradeMakerGridView((IInstrumentHandler)new Nulls(typeof(IInstrumentHandler)).GetTransparentProxy()))
                 {
                     grid.ShowIdeas(ideas);
                     Assert.Equal(new[] { 1, 2, 3, 4 }, grid.GridView.ViewModel.DisplayList.Select(i => ((TradeMakerModelItem)i.WrappedObject).Id));
@@ -154,17 +154,6 @@ namespace Dalneza.Tests
             });
         }
 
-        /// <summary>A shell with no session: every member answers null.</summary>
-        private sealed class NoSession : RealProxy
-        {
-            public NoSession() : base(typeof(IShell)) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                return new ReturnMessage(null, null, 0, null, (IMethodCallMessage)msg);
-            }
-        }
-
         /// <summary>
         /// With no management service address the settings entry reports the failure each time, and no half-made
         /// communication is left for the user info update every TradeMaker module's start runs.
@@ -172,7 +161,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AFailedStartOfTheTradeMakerCommunicationLeavesNoInstanceBehind()
         {
-            var shell = (IShell)new NoSession().GetTransparentProxy();
+            var shell = (IShell)new Nulls(typeof(IShell)).GetTransparentProxy();
             Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
             Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
             DalnezaTMCommunication.UpdateUserInfo(shell);
