@@ -301,5 +301,28 @@ namespace Dalneza.Tests
             Assert.Equal("150", price.Text);
             Assert.Equal(150, price.Price);
         }
+
+        /// <summary>Rows copied for an HTML paste say in their header where the HTML and the rows start and end (bytes of UTF-8): the header kept its placeholder markers.</summary>
+        [Fact]
+        public void CopiedRowsTellWhereTheirHtmlStartsAndEnds()
+        {
+            var control = new GridViewUserControl();
+            var viewModel = new ObjectViewModel<Row>();
+            control.GridView.ViewModel = viewModel;
+            control.GridView.Columns.Add(GridViewConfigHelper.CreateColumn("Name", "Name"));
+            viewModel.SetDatasource(new[] { new Row { Name = "Zürich" }, new Row { Name = "Genève" } });
+            viewModel.SelectedLocations = new List<GridLocationKey> { new GridLocationKey { ItemKey = viewModel.DisplayList[0].ItemKey } };
+            var data = new DataObject();
+            control.SetDataToClipboard(data);
+
+            string html = (string)data.GetData(DataFormats.Html);
+            byte[] bytes = System.Text.Encoding.UTF8.GetBytes(html);
+            Func<string, int> offset = name => int.Parse(System.Text.RegularExpressions.Regex.Match(html, name + @":(\d+)").Groups[1].Value);
+            Func<string, string, string> text = (start, end) => System.Text.Encoding.UTF8.GetString(bytes, offset(start), offset(end) - offset(start));
+            Assert.Equal(bytes.Length, offset("EndHTML"));
+            Assert.StartsWith("<!DOCTYPE", text("StartHTML", "EndHTML"));
+            Assert.Equal(control.GetGridExportViewForHTMLForCopy().GetHTMLTable(viewModel.SelectedRowItems, false), text("StartFragment", "EndFragment"));
+            Assert.Contains("Zürich", text("StartSelection", "EndSelection"));
+        }
     }
 }

@@ -186,13 +186,19 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
 			string htmlString = view.GetHTMLTable(selectedItems, false);
 
 			StringBuilder sb = new();
-			// Clipboard HTML header; the offset fields hold placeholder markers rather than
-			// computed byte offsets.
+			// Clipboard HTML header; its markers are replaced below by the UTF-8 byte offsets of the
+			// HTML and of the rows, in nine digits as long as the markers. The text before the rows
+			// is ASCII, so its length in characters is its length in bytes.
 			sb.AppendLine("Version:0.9 \r\n\t\t\t\t\t\t\t\t\tStartHTML:<<<<<<<<1 \r\n\t\t\t\t\t\t\t\t\tEndHTML:<<<<<<<<2 \r\n\t\t\t\t\t\t\t\t\tStartFragment:<<<<<<<<3 \r\n\t\t\t\t\t\t\t\t\tEndFragment:<<<<<<<<4 \r\n\t\t\t\t\t\t\t\t\tStartSelection:<<<<<<<<3 \r\n\t\t\t\t\t\t\t\t\tEndSelection:<<<<<<<<4");
+			int startHtml = sb.Length;
 			sb.AppendLine("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.0 Transitional//EN\">");
 			sb.Append("<html><body>");
+			int startFragment = sb.Length;
+			int endFragment = startFragment + Encoding.UTF8.GetByteCount(htmlString);
 			sb.Append(htmlString);
 			sb.Append("</body></html>");
+			sb.Replace("<<<<<<<<1", startHtml.ToString("D9"), 0, startHtml).Replace("<<<<<<<<2", (endFragment + "</body></html>".Length).ToString("D9"), 0, startHtml)
+				.Replace("<<<<<<<<3", startFragment.ToString("D9"), 0, startHtml).Replace("<<<<<<<<4", endFragment.ToString("D9"), 0, startHtml);
 			htmlString = sb.ToString();
 
 			clipboardData.SetData(DataFormats.CommaSeparatedValue, csvString);
