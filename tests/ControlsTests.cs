@@ -324,5 +324,16 @@ namespace Dalneza.Tests
             Assert.Equal(control.GetGridExportViewForHTMLForCopy().GetHTMLTable(viewModel.SelectedRowItems, false), text("StartFragment", "EndFragment"));
             Assert.Contains("Zürich", text("StartSelection", "EndSelection"));
         }
+
+        /// <summary>The default stop types offered tell a guaranteed trailing stop from a plain one: both showed the plain one's text.</summary>
+        [Fact]
+        public void TheDefaultStopTypesOfferedShowDifferentTexts()
+        {
+            var control = new OrderDistancesControl();
+            control.SetPriceDistanceData(new OrderSettingsControlConfig(InstrumentTypes.CFD, Dalneza.Mits2.Communication.Clients.TradeSubTypes.None, false, true, false, true, true, true, true, false,
+                new[] { OrderType.TrailingFlag | OrderType.GuaranteedStop, OrderType.TrailingFlag | OrderType.Stop }), Dalneza.FrontEnd.ClientStation.PriceDistanceData.Default);
+            var offered = (List<Dalneza.FrontEnd.ClientStation.SimpleComboItem>)((ComboBox)TradeModuleHost.Field(control, "comboBoxDefaultStopType")).DataSource;
+            Assert.Equal(2, offered.Select(i => i.Display).Distinct().Count());
+        }
     }
 }

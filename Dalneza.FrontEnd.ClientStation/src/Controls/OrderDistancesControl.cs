@@ -72,7 +72,7 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
 
         private readonly SimpleComboItem _comboBoxItemStopIfBidOffered = new SimpleComboItem(Strings.OrderTypeStopIfBidOffered, (int)OrderType.StopIfBidOffered);
 
-        private readonly SimpleComboItem _comboBoxItemTrailingStopGuaranteed = new SimpleComboItem(Strings.OrderTypeTrailingStopIfTradedShortForm, (int)(OrderType.TrailingFlag | OrderType.GuaranteedStop));
+        private readonly SimpleComboItem _comboBoxItemTrailingStopGuaranteed = new SimpleComboItem(Strings.OrderTypeTrailingGuaranteedStopShortForm, (int)(OrderType.TrailingFlag | OrderType.GuaranteedStop));
 
         private readonly SimpleComboItem _comboBoxItemTrailingStop = new SimpleComboItem(Strings.OrderTypeTrailingStopIfTradedShortForm, (int)(OrderType.TrailingFlag | OrderType.Stop));
 
