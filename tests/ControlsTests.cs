@@ -335,5 +335,13 @@ namespace Dalneza.Tests
             var offered = (List<Dalneza.FrontEnd.ClientStation.SimpleComboItem>)((ComboBox)TradeModuleHost.Field(control, "comboBoxDefaultStopType")).DataSource;
             Assert.Equal(2, offered.Select(i => i.Display).Distinct().Count());
         }
+
+        /// <summary>An account that may trade forex and FX options is granted the forex and option strategies: the options needed every option type, contract options too.</summary>
+        [Fact]
+        public void AnAccountOfForexAndFxOptionsIsGrantedBothStrategies()
+        {
+            var selector = new StrategySelector { LegalAccountInstrumentTypes = InstrumentTypes.ArgusForex | InstrumentTypes.InstrumentPairFx };
+            Assert.Equal(ForexOptionStrategyTypes.Forex | ForexOptionStrategyTypes.Option, selector.LegalAccountStrategyTypes);
+        }
     }
 }

@@ -34,13 +34,13 @@ namespace Dalneza.FrontEnd.ClientStation.Controls
             get 
             {
                 ForexOptionStrategyTypes result = ForexOptionStrategyTypes.NotConfigured;
-                // Forex is granted only when both Forex and ArgusForex bits are set; either one
-                // alone is not enough.
-                if ((LegalAccountInstrumentTypes & (InstrumentTypes.Forex | InstrumentTypes.ArgusForex)) == (InstrumentTypes.Forex | InstrumentTypes.ArgusForex))
+                // Forex is granted by either the Forex or the ArgusForex bit, and options by any
+                // option type.
+                if ((LegalAccountInstrumentTypes & (InstrumentTypes.Forex | InstrumentTypes.ArgusForex)) != 0)
                 {
                     result |= ForexOptionStrategyTypes.Forex;
                 }
-                if ((LegalAccountInstrumentTypes & InstrumentTypes.Option) == InstrumentTypes.Option)
+                if ((LegalAccountInstrumentTypes & InstrumentTypes.Option) != 0)
                 {
                     result |= ForexOptionStrategyTypes.Option;
                 }
