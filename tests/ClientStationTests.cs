@@ -153,5 +153,34 @@ namespace Dalneza.Tests
                 form.Dispose();
             }
         }
+
+        /// <summary>
+        /// A continuous future, its contracts and an instrument whose name falls between theirs sort the same from any start, the
+        /// series together at its continuous future's place: the contracts went by expiry among themselves and by name beside the other.
+        /// </summary>
+        [Fact]
+        public void AFuturesSeriesSortsTogetherFromAnyStartingOrder()
+        {
+            System.Func<int, int, string, int, Dalneza.FrontEnd.ClientStation.Controls.DynamicStoreTreeElement> element = (uic, continuousUic, symbol, expiryMonth) => new Dalneza.FrontEnd.ClientStation.Controls.DynamicStoreInstrumentTreeElement(
+                new InstrumentData(symbol, InstrumentTypes.ContractFutures, new Dalneza.Mits2.Communication.Clients.Internal.InstrumentBaseData { Uic = uic, Symbol = symbol, ContinuousUic = continuousUic, InstrumentTypes = InstrumentTypes.ContractFutures,
+                    ExpiryDate = new System.DateTime(2025, 1, 1).AddMonths(expiryMonth) }, InstrumentTypes.ContractFutures, InstrumentTypes.ContractFutures, true, null, null, null, null, null));
+            var elements = new[] { element(10, 10, "CL", 0), element(11, 10, "CLZ5", 11), element(12, 10, "CLH6", 14), element(20, -1, "CLK", 0) };
+            IShell shell = ClientStation.Shell;
+            var instruments = new TradeModuleHost.Answering(typeof(IInstrumentHandler), call => call.MethodName == "GetInstrument" && (int)call.Args[0] == 10 ? ((Dalneza.FrontEnd.ClientStation.Controls.DynamicStoreInstrumentTreeElement)elements[0]).Instrument : null).GetTransparentProxy();
+            ClientStation.Shell = (IShell)new TradeModuleHost.Answering(typeof(IShell), call => call.MethodName == "get_Instruments" ? instruments : null).GetTransparentProxy();
+            try
+            {
+                foreach (int[] start in new[] { new[] { 0, 1, 2, 3 }, new[] { 3, 2, 1, 0 }, new[] { 1, 3, 0, 2 }, new[] { 2, 0, 3, 1 } })
+                {
+                    var sorted = start.Select(i => elements[i]).ToList();
+                    sorted.Sort(new GeneralInstrumentGroupComparer());
+                    Assert.Equal(new[] { "CL", "CLZ5", "CLH6", "CLK" }, sorted.Select(e => ((Dalneza.FrontEnd.ClientStation.Controls.DynamicStoreInstrumentTreeElement)e).Instrument.Symbol));
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = shell;
+            }
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Dalneza.FrontEnd.ClientStation.Controls;
+using Dalneza.FrontEnd.ClientStation.Instruments;
 using Dalneza.Mits2.Communication;
 using Dalneza.Mits2.Communication.Clients;
 using Dalneza.Mits2.Communication.Enums;
@@ -75,6 +76,12 @@ namespace Dalneza.FrontEnd.ClientStation
 					instrumentX = extendedTreeBranchX.Instrument;
 					instrumentY = extendedTreeBranchY.Instrument;
 				}
+				// Single elements go first by the text of their series' continuous instrument, so a
+				// series stays together at that instrument's place and the order is the same from
+				// any start.
+				int seriesResult = String.Compare(GetSeriesText(x), GetSeriesText(y), StringComparison.InvariantCultureIgnoreCase);
+				if (seriesResult != 0)
+					return seriesResult;
 				//check if futures go right after related real instruments
 				if (instrumentX != null && instrumentY != null && instrumentX.ContinuousInstrumentUic != -1 && instrumentX.ContinuousInstrumentUic == instrumentY.ContinuousInstrumentUic)
 				{
@@ -185,6 +192,20 @@ namespace Dalneza.FrontEnd.ClientStation
 			if (!s_subBranchSortingOrders.TryGetValue(new InstrumentExtendedType { Type = branchInstrumentGroupType }, out result))
 				result = 0;
 			return result;
+		}
+
+		/// <summary>
+		/// The text of the continuous instrument of a future's series, found by its continuous Uic;
+		/// any other element, or a future whose continuous instrument is not found, has its own text.
+		/// </summary>
+		private static string GetSeriesText(DynamicStoreTreeElement element)
+		{
+			var instrumentElement = element as DynamicStoreInstrumentTreeElement;
+			InstrumentData instrument = instrumentElement != null ? instrumentElement.Instrument : null;
+			if (instrument == null || instrument.ContinuousInstrumentUic == -1 || instrument.Uic == instrument.ContinuousInstrumentUic || ClientStation.Shell == null)
+				return element.Text;
+			InstrumentData continuous = ClientStation.Shell.Instruments.GetInstrument(instrument.ContinuousInstrumentUic, instrument.Type);
+			return continuous != null && continuous.IsValid ? InstrumentHelper.GetInstrumentText(continuous) : element.Text;
 		}
 
 		private static bool IsSubBranchsDisplayedLast(InstrumentTypes branchInstrumentGroupType, InstrumentSubTypes branchInstrumentGroupSubType)
