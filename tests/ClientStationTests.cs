@@ -182,5 +182,32 @@ namespace Dalneza.Tests
                 ClientStation.Shell = shell;
             }
         }
+
+        private sealed class ChangedSettings : Dalneza.FrontEnd.ClientStation.SettingsStore.ISettingsStoreConsumer
+        {
+            public bool HasChanges { get { return true; } }
+            public void ReadXml(XmlReader reader) { }
+            public void WriteXml(XmlWriter writer) { writer.WriteElementString("Own", "new"); }
+        }
+
+        /// <summary>A node with child nodes whose consumer has changes keeps its children's stored settings: its whole stored element was skipped.</summary>
+        [Fact]
+        public void ChangesOfANodeWithChildNodesKeepTheirSettings()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "Settings.xml");
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Settings><CommonSettings><Own>old</Own><ClientAmounts><Amount>5</Amount></ClientAmounts></CommonSettings></Settings>");
+            var settings = new TradeModuleHost.Answering(typeof(ISettings), call => call.MethodName == "GetApplicationDataFolder" ? folder : null).GetTransparentProxy();
+            var store = new Dalneza.FrontEnd.ClientStation.SettingsStore.SettingsStoreService();
+            store.Initialize((IShell)new TradeModuleHost.Answering(typeof(IShell), call => call.MethodName == "get_Settings" ? settings : null).GetTransparentProxy());
+            store.Register(Dalneza.FrontEnd.ClientStation.SettingsStore.SettingsNode.ClientAmounts.Parent, new ChangedSettings());
+            store.WriteAll();
+
+            var written = System.Xml.Linq.XDocument.Load(file).Root.Element("CommonSettings");
+            Directory.Delete(folder, true);
+            Assert.Equal("new", (string)written.Element("Own"));
+            Assert.Equal("5", (string)written.Element("ClientAmounts")?.Element("Amount"));
+        }
     }
 }

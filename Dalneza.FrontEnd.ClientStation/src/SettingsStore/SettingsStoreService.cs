@@ -324,6 +324,9 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
                 using (XmlReader xmlReaderReference = XmlReaderCreateInMemory(settingsStoreFileName))
                 {
                     Stack<string> pathTracker = new Stack<string>();
+                    var settingsNodes = new Dictionary<string, ISettingsNode>(StringComparer.OrdinalIgnoreCase);
+                    FillPlanarPathStore(SettingsNode.RootNode, settingsNodes);
+                    bool skipStoredContent = false;
 
                     int currentDepth = int.MinValue;
                     XmlWriterSettings writerSettings = new XmlWriterSettings()
@@ -341,6 +344,16 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
                         settingsXmlWriter.WriteStartDocument();
                         while (xmlReaderReference.Read())
                         {
+                            // The stored content of an element whose consumer has just written it
+                            // anew is skipped, so it is not copied as well; the elements of child
+                            // settings nodes are not its content and are copied as any other.
+                            while (skipStoredContent && xmlReaderReference.Depth > currentDepth
+                                && !(xmlReaderReference.NodeType == XmlNodeType.Element && settingsNodes.ContainsKey(GetPathStringFromStack(pathTracker) + SettingsNode.PathSeparator + xmlReaderReference.Name)))
+                            {
+                                xmlReaderReference.Skip();
+                            }
+
+                            skipStoredContent = false;
                             switch (xmlReaderReference.NodeType)
                             {
                                 case XmlNodeType.Attribute:
@@ -370,23 +383,11 @@ namespace Dalneza.FrontEnd.ClientStation.SettingsStore
                                     settingsXmlWriter.WriteAttributes(xmlReaderReference, false);
 
                                     // A changed consumer writes its own content, and the stored
-                                    // subtree is skipped so the old content is not copied as well.
+                                    // content that follows is skipped at the top of the loop; the
+                                    // end tag is still read, so the EndElement case closes it.
                                     if (ProcessConsumer(pathTracker, settingsXmlWriter)) 
                                     {
-                                        if (!xmlReaderReference.IsEmptyElement)
-                                        {
-                                            using (var xmlSubTreeReader = xmlReaderReference.ReadSubtree())
-                                            {
-                                                // Move to the end of the element i.e. there is no point anymore to parse the source file down to the bottom
-                                                // since it'll be forcefully overwritten by the consumer.
-                                                while (xmlSubTreeReader.Read()) ;
-                                            }
-
-                                            // Closes the element here because skipping the subtree
-                                            // consumes its end tag, so the EndElement case below
-                                            // never runs for it.
-                                            settingsXmlWriter.WriteEndElement(); // encoding for: <elem1 attribute1="value"></elem1> sequence
-                                        }
+                                        skipStoredContent = !xmlReaderReference.IsEmptyElement;
                                     }
 
                                     // The reader gives no EndElement for a self-closing element,
