@@ -209,5 +209,17 @@ namespace Dalneza.Tests
             Assert.Equal("new", (string)written.Element("Own"));
             Assert.Equal("5", (string)written.Element("ClientAmounts")?.Element("Amount"));
         }
+
+        /// <summary>Trading set to enable automatically shows and returns automatic: checking the enable box on load forced the current session.</summary>
+        [Fact]
+        public void TheTradingWarningKeepsAnAutomaticSetting()
+        {
+            using (var form = new TradingDisabledWarning("Trading is disabled") { TradingEnabled = TradingEnabledSetting.Automatic })
+            {
+                form.GetType().GetMethod("OnLoad", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(form, new object[] { System.EventArgs.Empty });
+                Assert.Equal(TradingEnabledSetting.Automatic, form.TradingEnabled);
+                Assert.True(((System.Windows.Forms.RadioButton)TradeModuleHost.Field(form, "radioButtonAutomatic")).Checked);
+            }
+        }
     }
 }

@@ -106,10 +106,12 @@ namespace Dalneza.FrontEnd.ClientStation
 
             // The checkbox and radio buttons are set from the properties here rather than in the
             // constructor, so values the caller assigns after construction but before showing the
-            // dialog are reflected.
-            this.checkBoxEnable.Checked = _tradingEnabled != TradingEnabledSetting.None;
-            this.radioButtonCurrent.Checked = _tradingEnabled == TradingEnabledSetting.CurrentSession;
-            this.radioButtonAutomatic.Checked = _tradingEnabled == TradingEnabledSetting.Automatic;
+            // dialog are reflected. The setting is read first: checking the box picks the current
+            // session when no radio button is on yet.
+            TradingEnabledSetting tradingEnabled = _tradingEnabled;
+            this.checkBoxEnable.Checked = tradingEnabled != TradingEnabledSetting.None;
+            this.radioButtonCurrent.Checked = tradingEnabled == TradingEnabledSetting.CurrentSession;
+            this.radioButtonAutomatic.Checked = tradingEnabled == TradingEnabledSetting.Automatic;
             this.checkBoxDontShow.Checked = _dontShowThisAtStartup;
 			this.imageControlHelp.Icon = UIHelper.GetResourceIcon((Int32)ClientIconId.Help);
 			this.imageControlTopInfo.Icon = UIHelper.GetResourceIcon((Int32)ClientIconId.InfoTrading);
