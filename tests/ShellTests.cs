@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Windows.Forms;
 using Dalneza.FrontEnd.ClientStation;
 using Dalneza.FrontEnd.ClientStation.Controls.Grid.View;
@@ -238,30 +236,20 @@ namespace Dalneza.Tests
             Assert.Equal((SystemMenuItem)5, ((SystemKeyAction)bindings[112]).MenuItem);
         }
 
-        /// <summary>The shell as module linking sees it: the notifications it is sent are kept.</summary>
-        private sealed class NotifiedShell : RealProxy
-        {
-            public readonly List<NotifyEventArgs> Notified = new List<NotifyEventArgs>();
-
-            public NotifiedShell() : base(typeof(IShell)) { }
-
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                if (call.MethodName == "Notify")
-                    Notified.Add((NotifyEventArgs)call.Args[1]);
-                return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         [Fact]
         public void InitializingModuleLinkingTellsTheShellOfTheDefaultGroupsItAdds()
         {
-            var shell = new NotifiedShell();
+            var notified = new List<NotifyEventArgs>();
+            var shell = new TradeModuleHost.Answering(typeof(IShell), call =>
+            {
+                if (call.MethodName == "Notify")
+                    notified.Add((NotifyEventArgs)call.Args[1]);
+                return null;
+            });
             var handler = new ModuleLinkingHandler((IShell)shell.GetTransparentProxy(), ClientStationEvent.ModuleLoad);
             handler.Initialize();
             Assert.Equal(5, handler.Groups.Count());
-            Assert.Contains(shell.Notified, n => n.EventType == ClientStationEvent.ModuleLinkingChanged);
+            Assert.Contains(notified, n => n.EventType == ClientStationEvent.ModuleLinkingChanged);
         }
 
         public class Row

@@ -28,10 +28,10 @@ namespace Dalneza.Tests
     [Collection(StandIn.Collection)]
     public class TradeMakerTests
     {
-        /// <summary>Every member answers null: an instrument handler that knows no instrument, a shell with no session.</summary>
-        private sealed class Nulls : RealProxy
+        /// <summary>An instrument handler that knows no instrument.</summary>
+        private sealed class NoInstruments : RealProxy
         {
-            public Nulls(Type type) : base(type) { }
+            public NoInstruments() : base(typeof(IInstrumentHandler)) { }
 
             public override IMessage Invoke(IMessage msg)
             {
@@ -115,7 +115,7 @@ namespace Dalneza.Tests
             WithTradeIdeas((ui, support) =>
             {
                 TradeIdeaList ideas = Await<TradeIdeaList>(done => ui.Run(() => support.RefreshTradeIdeaList((s, e) => { if (e.List != null) done(e.List); })));
-                using (var grid = new TradeMakerGridView((IInstrumentHandler)new Nulls(typeof(IInstrumentHandler)).GetTransparentProxy()))
+                using (var grid = new TradeMakerGridView((IInstrumentHandler)new NoInstruments().GetTransparentProxy()))
                 {
                     grid.ShowIdeas(ideas);
                     Assert.Equal(new[] { 1, 2, 3, 4 }, grid.GridView.ViewModel.DisplayList.Select(i => ((TradeMakerModelItem)i.WrappedObject).Id));
@@ -161,7 +161,7 @@ namespace Dalneza.Tests
         [Fact]
         public void AFailedStartOfTheTradeMakerCommunicationLeavesNoInstanceBehind()
         {
-            var shell = (IShell)new Nulls(typeof(IShell)).GetTransparentProxy();
+            var shell = (IShell)new TradeModuleHost.Answering(typeof(IShell), call => null).GetTransparentProxy();
             Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
             Assert.Throws<ArgumentNullException>(() => DalnezaTMCommunication.GetDalnezaTMCommunication(shell));
             DalnezaTMCommunication.UpdateUserInfo(shell);
