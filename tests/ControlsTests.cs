@@ -343,5 +343,23 @@ namespace Dalneza.Tests
             var selector = new StrategySelector { LegalAccountInstrumentTypes = InstrumentTypes.ArgusForex | InstrumentTypes.InstrumentPairFx };
             Assert.Equal(ForexOptionStrategyTypes.Forex | ForexOptionStrategyTypes.Option, selector.LegalAccountStrategyTypes);
         }
+
+        /// <summary>A comment popup whose submit handler fails stays open and can be submitted again: it could neither submit nor abandon any more.</summary>
+        [Fact]
+        public void ACommentPopupWhoseSubmitFailedCanBeSubmittedAgain()
+        {
+            using (var form = new TextBoxPopUpForm())
+            {
+                int submits = 0;
+                form.ClosedSubmitted += (sender, e) => { if (++submits == 1) throw new InvalidOperationException("not stored"); };
+                form.Show(null, new Point(10, 10), "note", "Comment", false);
+                form.Close();
+                Assert.True(form.Visible);
+
+                form.Close();
+                Assert.Equal(2, submits);
+                Assert.False(form.Visible);
+            }
+        }
     }
 }

@@ -195,8 +195,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 try
                 {
                     // Cleared before raising the event, so the LostFocus that Hide causes, or a
-                    // re-entrant call, finds it false and does nothing. Each Show raises at most
-                    // one of ClosedSubmitted or ClosedAbandoned.
+                    // re-entrant call, finds it false and does nothing. Each Show completes at
+                    // most one of ClosedSubmitted or ClosedAbandoned.
                     _submittable = false;
                     OnClosedSubmitted(new EventArgs());
                     this.Hide();
@@ -206,6 +206,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.View
                 }
                 catch(Exception)
                 {
+                    // A failed handler leaves the form open, so it can be submitted again or abandoned.
+                    _submittable = true;
                 }
             }
         }
