@@ -344,6 +344,22 @@ namespace Dalneza.Tests
             Assert.Equal(ForexOptionStrategyTypes.Forex | ForexOptionStrategyTypes.Option, selector.LegalAccountStrategyTypes);
         }
 
+        /// <summary>An empty number of a DataTable row, read through the grid as null, can be written back: the row refused null for DBNull.</summary>
+        [Fact]
+        public void AnEmptyNumberReadFromADataTableRowCanBeWrittenBack()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Amount", typeof(double));
+            var row = table.Rows.Add(DBNull.Value);
+            var viewModel = new Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.DataTableModel.DataTableViewModel { DataTable = table };
+            var item = (IGridRowItem)viewModel.DisplayList[0];
+            object value = item["Amount"];
+
+            item["Amount"] = value;
+            Assert.Null(value);
+            Assert.Equal(DBNull.Value, row["Amount"]);
+        }
+
         /// <summary>A comment popup whose submit handler fails stays open and can be submitted again: it could neither submit nor abandon any more.</summary>
         [Fact]
         public void ACommentPopupWhoseSubmitFailedCanBeSubmittedAgain()

@@ -33,8 +33,8 @@ namespace Dalneza.FrontEnd.ClientStation.Controls.Grid.ViewModel.DataTableModel
 
         public void SetValueTyped(DataRow obj, string PropertyName, object value)
         {
-            // No DBNull conversion is done here, so the value is stored exactly as given.
-            obj[PropertyName] = value;
+            // Null becomes DBNull, the inverse of GetValueTyped, as a DataRow refuses null.
+            obj[PropertyName] = value ?? System.DBNull.Value;
         }
 
         public object GetValue(object obj, string PropertyName)
