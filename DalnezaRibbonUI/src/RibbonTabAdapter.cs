@@ -76,7 +76,16 @@ namespace Dalneza.FrontEnd.ClientStation.RibbonUI
 
             RibbonMenuItemAdapterBase childMenuItem;
 
-            // Every child that is not a separator is wrapped as a group, whatever its Type.
+            // A flow item becomes a flow button in the group added before it, not a group of its own.
+            if ((menuItem.Type == MenuItemType.CommandButtonsFlow || menuItem.Type == MenuItemType.CheckButtonsFlow)
+                && RibbonTabMenuUI.Items.Count > 0)
+            {
+                var lastGroupUI = RibbonTabMenuUI.Items[RibbonTabMenuUI.Items.Count - 1];
+                return ChildGroupAdapters.Find(groupAdapter => groupAdapter.MenuUI == lastGroupUI).AddChildFromModel(menuItem);
+            }
+
+            // Every other child that is not a separator is wrapped as a group, as is a flow item
+            // that comes before any group.
             childMenuItem = new RibbonGroupAdapter(menuItem, RibbonAdapter);
 
             AddChild(childMenuItem);
