@@ -252,6 +252,31 @@ namespace Dalneza.Tests
             Assert.Contains(notified, n => n.EventType == ClientStationEvent.ModuleLinkingChanged);
         }
 
+        /// <summary>A forwarded trading disclaimer reaches the modules as a disclaimer event with its rule: they got a ViewAdded event, which the Shell keeps to itself.</summary>
+        [Fact]
+        public void AForwardedTradingDisclaimerReachesTheModulesAsADisclaimerEvent()
+        {
+            IShell previous = ClientStation.Shell;
+            try
+            {
+                using (var shell = new Shell(new Settings()))
+                {
+                    var rule = new PreTradeDisclaimerRule(7, "risk", 1, 0, InstrumentTypes.None, default(Dalneza.Mits2.Communication.Enums.InstrumentSubTypeMask), "en", "http://127.0.0.1/disclaimer", false, 0, 0, false, null);
+                    var received = new List<NotifyEventArgs>();
+                    shell.Notification += (sender, e) => received.Add(e);
+                    shell.HandleNotify(null, new NotifyEventArgs(ClientStationEvent.TradingDisclaimerForwarded, rule));
+
+                    NotifyEventArgs forwarded = Assert.Single(received);
+                    Assert.Equal(ClientStationEvent.TradingDisclaimerForwarded, forwarded.EventType);
+                    Assert.Same(rule, forwarded.Data);
+                }
+            }
+            finally
+            {
+                ClientStation.Shell = previous;
+            }
+        }
+
         public class Row
         {
             public string Name { get; set; }

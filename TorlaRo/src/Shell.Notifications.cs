@@ -1134,9 +1134,9 @@ namespace Dalneza.FrontEnd.ClientStation
                         break;
                     case ClientStationEvent.TradingDisclaimerForwarded:
                         {
-                            // Forwarded disclaimers reach modules as ViewAdded events, with the
-                            // rule in Data.
-                            args = new NotifyEventArgs(ClientStationEvent.ViewAdded, args.Data);
+                            // Forwarded disclaimers reach modules as TradingDisclaimerForwarded
+                            // events, with the rule in Data.
+                            args = new NotifyEventArgs(ClientStationEvent.TradingDisclaimerForwarded, args.Data);
                             Notification?.Invoke(sender, args);
 
                             break;
