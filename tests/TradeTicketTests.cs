@@ -366,5 +366,24 @@ namespace Dalneza.Tests
             new AlgorithmicOrderStrategyValidator().ValidateParameters(new IAlgorithmicOrderParameterConfiguration[] { urgency }, new List<int>(), null, results);
             Assert.Empty(results);
         }
+
+        /// <summary>A timestamp parameter is held to its date-time bounds by date and time: a start the day after the last allowed day is refused, an evening start between the bounds passes.</summary>
+        [Fact]
+        public void AlgorithmicOrderHoldsATimestampParameterToItsDateTimeBounds()
+        {
+            var startTime = (DateTimeParameterConfiguration)new AlgorithmicOrderParameterConfigurationFactory().CreateParameterConfig(new AlgorithmicOrderParameterInfo(),
+                new AlgorithmicOrderMetaParameterInfo { MetaParameterId = (int)AlgorithmicOrderMetaParameter.StartTime, DataType = "UTCTIMESTAMP" },
+                new AlgorithmicOrderMetaParameterStrategyInfo { MinDateTimeValue = new DateTime(2026, 3, 2, 9, 0, 0), MaxDateTimeValue = new DateTime(2026, 3, 3, 17, 0, 0) },
+                null, new Dictionary<string, string>());
+            var results = new List<IValidationInfo>();
+            startTime.TypedValue = new DateTime(2026, 3, 4, 12, 0, 0);
+            new AlgorithmicOrderStrategyValidator().ValidateParameters(new IAlgorithmicOrderParameterConfiguration[] { startTime }, new List<int>(), null, results);
+            Assert.Equal(ValidationStatus.Error, results.Single().Status);
+
+            startTime.TypedValue = new DateTime(2026, 3, 2, 20, 0, 0);
+            results.Clear();
+            new AlgorithmicOrderStrategyValidator().ValidateParameters(new IAlgorithmicOrderParameterConfiguration[] { startTime }, new List<int>(), null, results);
+            Assert.Empty(results);
+        }
     }
 }

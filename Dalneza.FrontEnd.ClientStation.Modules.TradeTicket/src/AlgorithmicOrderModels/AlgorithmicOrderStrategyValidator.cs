@@ -142,7 +142,6 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
         {
             switch (config.DataType)
             {
-                case "UTCTIMESTAMP":
                 case "UTCTIMEONLY":
                     // For time-only types, just the time of day is compared. This makes 09:30 on
                     // any date equal to 09:30 on another. Value and bounds must both be TimeSpan,
@@ -182,6 +181,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules.AlgorithmicOrderModels
                     }
                     break;
 
+                case "UTCTIMESTAMP":
                 default:
                     // Full timestamps are compared as DateTime, so date and time both count.
                     stateInfo.MinValue = metaStrategyInfo.MinDateTimeValue;
