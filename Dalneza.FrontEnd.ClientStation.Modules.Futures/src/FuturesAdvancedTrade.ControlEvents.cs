@@ -864,26 +864,36 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				return;
 
 			// BeginChanges and EndChanges group side, order type, amount and price into one
-			// change. Side and type are set before amount and price.
+			// change. Side and type are set before amount and price. The finally block ends the
+			// batch even when a setter rejects a value.
 			_tradeLogicOrders.BeginChanges();
-			_tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
-			_tradeLogicOrders.OrderType = OrderType.Limit;
-
-			// Amount and price are taken only when the clicked depth row supplies them, so
-			// otherwise the current values are kept.
-			if (e.IsAccumulatedSizeValid)
+			try
 			{
-				_tradeLogicOrders.Amount = e.AccumulatedSize;
-			}
+				_tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
+				_tradeLogicOrders.OrderType = OrderType.Limit;
 
-			if (e.IsPriceValid)
+				// Amount and price are taken only when the clicked depth row supplies them, so
+				// otherwise the current values are kept.
+				if (e.IsAccumulatedSizeValid)
+				{
+					_tradeLogicOrders.Amount = e.AccumulatedSize;
+				}
+
+				if (e.IsPriceValid)
+				{
+					// The clicked depth price is rounded to the instrument's tick size before it
+					// becomes the limit price.
+					_tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+				}
+			}
+			catch (ArgumentException argumentException)
 			{
-                // The clicked depth price is rounded to the instrument's tick size before it
-                // becomes the limit price.
-                _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+				ShellShowMessage(argumentException.Message, MessageCodes.Error);
 			}
-
-			_tradeLogicOrders.EndChanges();
+			finally
+			{
+				_tradeLogicOrders.EndChanges();
+			}
 		}
 
 		private void maxSlippage_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
