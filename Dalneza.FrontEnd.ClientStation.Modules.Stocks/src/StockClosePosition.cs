@@ -215,10 +215,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 			switch (e.EventType)
 			{
 				case ClientStationEvent.ShellConnectedToServer:
-					Enabled = false;
+					Enabled = true;
 					break;
 				case ClientStationEvent.ShellDisconnectedFromServer:
-					Enabled = true;
+					Enabled = false;
 					break;
 				case ClientStationEvent.TradingEnabledDisabled:
 					if (_tradeLogic != null)
