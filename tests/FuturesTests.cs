@@ -42,6 +42,9 @@ namespace Dalneza.Tests
             var ticket = host.Open<FuturesAdvancedTrade>("Trade.Futures.AdvancedTrade", Parameters(2));
             var logic = (FuturesTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic");
             TradeModuleHost.WaitFor(() => host.Run(() => logic.CanQuickTrade(BuySellType.Buy) && logic.CanQuickTrade(BuySellType.Sell)), "tradable prices");
+            var ask = (PriceControl)TradeModuleHost.Field(ticket, "priceAsk");
+            var bid = (PriceControl)TradeModuleHost.Field(ticket, "priceBid");
+            TradeModuleHost.WaitFor(() => host.Run(() => ask.PriceButtonTooltip.StartsWith("Tooltip buy") && bid.PriceButtonTooltip.StartsWith("Tooltip sell")), "the buy tooltip on the ask and the sell tooltip on the bid");
             double before = Net();
 
             host.Run(() => TradeModuleHost.Call(ticket, "priceAsk_PriceButtonClicked"));

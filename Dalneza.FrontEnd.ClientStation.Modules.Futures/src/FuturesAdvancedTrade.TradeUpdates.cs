@@ -55,10 +55,10 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 					tooltipSell += source;
 				}
 
-				// The ask control carries the sell tooltip and the bid control the buy tooltip,
+				// The ask control carries the buy tooltip and the bid control the sell tooltip,
 				// mirroring the quick trade button each control shows.
-				priceAsk.PriceButtonTooltip = tooltipSell;
-				priceBid.PriceButtonTooltip = tooltipBuy;
+				priceAsk.PriceButtonTooltip = tooltipBuy;
+				priceBid.PriceButtonTooltip = tooltipSell;
 
 				OrderParameters advttp = _tradeLogic.GetAdvancedOrderTradeOrderParameters(AdvancedTradeType.JoinBid);
 
@@ -510,8 +510,8 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 				_tradeLogic.CanCancelEnableQuickTrade);
 
 			// update buttons
-			priceBid.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Buy);
-			priceAsk.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Sell);
+			priceBid.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Sell);
+			priceAsk.PriceButtonVisible = _tradeLogic.CanQuickTrade(BuySellType.Buy);
 
 			// update always needed?
 			buttonJoinBid.Enabled = _tradeLogic.CanAdvancedOrderTrade(AdvancedTradeType.JoinBid);
