@@ -777,24 +777,32 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
 
             // batch property changed to avoid intermediate validation errors
             this._tradeLogicOrders.BeginChanges();
-
-            // A click on a depth row becomes a limit order on the matching side. Amount and price
-            // are taken only when the event marks them valid, so invalid fields keep their
-            // previous values.
-            _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
-            _tradeLogicOrders.OrderType = OrderType.Limit;
-            if (e.IsAccumulatedSizeValid)
+            try
             {
-                _tradeLogicOrders.Amount = e.AccumulatedSize;
+                // A click on a depth row becomes a limit order on the matching side. Amount and price
+                // are taken only when the event marks them valid, so invalid fields keep their
+                // previous values.
+                _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
+                _tradeLogicOrders.OrderType = OrderType.Limit;
+                if (e.IsAccumulatedSizeValid)
+                {
+                    _tradeLogicOrders.Amount = e.AccumulatedSize;
+                }
+                if (e.IsPriceValid)
+                {
+                    // The price is rounded to the instrument tick size before it reaches trade logic.
+                    _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+                }
             }
-            if (e.IsPriceValid)
+            catch(ArgumentException ex)
             {
-                // The price is rounded to the instrument tick size before it reaches trade logic.
-                _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+                ShellShowMessage(ex.Message, (int)ModuleFeedback.Validation);
             }
-
-            // apply property changes and notify UI
-            this._tradeLogicOrders.EndChanges();
+            finally
+            {
+                // apply property changes and notify UI, also when a value was rejected
+                this._tradeLogicOrders.EndChanges();
+            }
         }
 
         private void maxSlippage_PropertyChanged(object sender, PropertyChangedEventArgs e)

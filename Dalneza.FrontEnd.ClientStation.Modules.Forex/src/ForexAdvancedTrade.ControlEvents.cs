@@ -593,17 +593,27 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 return;
 
             // The batch keeps side, type, amount and price from being checked one at a time
-            // against each other before all four are set.
+            // against each other before all four are set. The finally block ends it even when a
+            // setter rejects a value.
             _tradeLogicOrders.BeginChanges();
-            _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
-            _tradeLogicOrders.OrderType = OrderType.Limit;
+            try
+            {
+                _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
+                _tradeLogicOrders.OrderType = OrderType.Limit;
 
-            if (e.IsAccumulatedSizeValid)
-                _tradeLogicOrders.Amount = e.AccumulatedSize;
-            if (e.IsPriceValid)
-                _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
-
-            _tradeLogicOrders.EndChanges();
+                if (e.IsAccumulatedSizeValid)
+                    _tradeLogicOrders.Amount = e.AccumulatedSize;
+                if (e.IsPriceValid)
+                    _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+            }
+            catch (ArgumentException exc)
+            {
+                ShellShowMessage(exc.Message);
+            }
+            finally
+            {
+                _tradeLogicOrders.EndChanges();
+            }
         }
 
         void panelAccountInstrument_DoubleClick(object sender, EventArgs e)

@@ -156,22 +156,30 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 return;
 
             // BeginChanges and EndChanges bracket the side, type, amount and price edits so they
-            // apply as one batch. The early return sits before BeginChanges, so no batch is left
-            // open.
+            // apply as one batch. The early return sits before BeginChanges, and the finally block
+            // ends the batch even when a setter rejects a value, so no batch is left open.
             _tradeLogicOrders.BeginChanges();
+            try
+            {
+                _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
+                _tradeLogicOrders.OrderType = OrderType.Limit;
 
-            _tradeLogicOrders.BuySell = UIHelper.ConvertMarketSideToBuySellType(e.Side);
-            _tradeLogicOrders.OrderType = OrderType.Limit;
+                // Amount and price are taken only when the depth row flags them valid; otherwise the
+                // values already held are kept.
+                if (e.IsAccumulatedSizeValid)
+                    _tradeLogicOrders.Amount = e.AccumulatedSize;
 
-            // Amount and price are taken only when the depth row flags them valid; otherwise the
-            // values already held are kept.
-            if (e.IsAccumulatedSizeValid)
-                _tradeLogicOrders.Amount = e.AccumulatedSize;
-
-            if (e.IsPriceValid)
-                _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
-
-            _tradeLogicOrders.EndChanges();
+                if (e.IsPriceValid)
+                    _tradeLogicOrders.OrderPrice = Rounding.RoundPriceToTickSize(e.Price, _tradeLogicOrders.Instrument);
+            }
+            catch (ArgumentException Ex)
+            {
+                ShellShowMessage(Ex.Message, 304);
+            }
+            finally
+            {
+                _tradeLogicOrders.EndChanges();
+            }
         }
 
         private void maxSlippage_PropertyChanged(object sender, PropertyChangedEventArgs e)
