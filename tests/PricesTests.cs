@@ -27,6 +27,8 @@ namespace Dalneza.Tests
         public readonly IConnectionControl Connection;
         public readonly IShellMethods Shell;
         public readonly List<string> Messages = new List<string>();
+        /// <summary>The trading safety settings the shell's settings answer.</summary>
+        public TradingSafetyFlags SafetySettings;
 
         public PriceModuleHost()
         {
@@ -59,6 +61,7 @@ namespace Dalneza.Tests
                     case "get_Instruments": return _instruments ?? (_instruments = new InstrumentHandler(Shell, services));
                     case "get_IsTradingEnabled": return true;
                     case "get_ClientTradePreferences": return new ClientTradePreferences(default(TradeRegion), InstrumentTypes.AllInstruments);
+                    case "get_Settings": return new Answering(typeof(ISettings), c => c.MethodName == "get_TradingSafetySettings" ? (object)SafetySettings : null).GetTransparentProxy();
                 }
                 Type type = ((MethodInfo)call.MethodBase).ReturnType;
                 return type.IsInterface && type.Namespace.StartsWith("Dalneza") ? new Answering(type, c => null).GetTransparentProxy() : null;
@@ -327,6 +330,27 @@ namespace Dalneza.Tests
             var exposures = (ListView)typeof(DalnezaForexBoard).GetField("lstNetExposures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
             PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net))), "the net position");
             PriceModuleHost.WaitFor(() => host.Run(() => exposures.Items.Cast<ListViewItem>().Any(i => i.Text == "EUR")), "the EUR exposure");
+        }
+
+        [Fact]
+        public void ForexBoardClearsATilesAmountAfterATradeWhenClearOrderSizeAfterOkIsOn()
+        {
+            var board = host.Open<DalnezaForexBoard>("Price.Forex.Board", Account, 10000, "EURUSD");
+            PriceListInstrument eurusd = Instrument(board, "EURUSD");
+            Tile tile = host.Run(() => ((BoardDisplay)Display(board).CurrentView).GetTileForInstrument(eurusd));
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Sell)), "tradable prices");
+            double before = host.NetAmount(Account, "EURUSD");
+            host.SafetySettings = TradingSafetyFlags.ClearOrderSizeAfterOK;
+            try
+            {
+                host.Run(() => PriceModuleHost.Call(tile, "PriceBid_PriceButtonClicked", tile, EventArgs.Empty));
+                PriceModuleHost.WaitFor(() => host.NetAmount(Account, "EURUSD") == before - 10000, "the sell");
+                PriceModuleHost.WaitFor(() => host.Run(() => tile.Amount) == 0, "the amount cleared");
+            }
+            finally
+            {
+                host.SafetySettings = TradingSafetyFlags.None;
+            }
         }
 
         [Fact]

@@ -1081,8 +1081,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
         protected override void UpdateAfterTrade(PriceListInstrument one)
         {
             // Reset amount if option for trading safety settings "Clear order size after Ok" is enabled.
-            if ((this.Shell.Settings.TradingSafetySettings & (TradingSafetyFlags.ClearOrderSizeAfterOK | TradingSafetyFlags.ClearOrderSizeAfterFail)) ==
-                (TradingSafetyFlags.ClearOrderSizeAfterOK | TradingSafetyFlags.ClearOrderSizeAfterFail))
+            if ((this.Shell.Settings.TradingSafetySettings & TradingSafetyFlags.ClearOrderSizeAfterOK) != 0)
             {
                 one.Amount = 0;
             }
