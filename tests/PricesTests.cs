@@ -330,6 +330,11 @@ namespace Dalneza.Tests
             var exposures = (ListView)typeof(DalnezaForexBoard).GetField("lstNetExposures", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(board);
             PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net))), "the net position");
             PriceModuleHost.WaitFor(() => host.Run(() => exposures.Items.Cast<ListViewItem>().Any(i => i.Text == "EUR")), "the EUR exposure");
+
+            // A second sell changes the position the list already shows: its row takes the new net and stays.
+            PriceModuleHost.WaitFor(() => host.Run(() => eurusd.CanDirectTrade(BuySellType.Sell)), "tradable prices again");
+            host.Run(() => PriceModuleHost.Call(tile, "PriceBid_PriceButtonClicked", tile, EventArgs.Empty));
+            PriceModuleHost.WaitFor(() => host.Run(() => positions.Items.Cast<ListViewItem>().Any(i => i.Text == "EURUSD" && i.SubItems[1].Text == Formatting.FormatAmount(net - 10000) && ((NetPositionInstrument)i.Tag).State == NetPositionInstrumentState.Normal)), "the net position after a second sell");
         }
 
         [Fact]

@@ -1993,7 +1993,7 @@ namespace Dalneza.FrontEnd.ClientStation.Modules
                 bool found = false;
                 foreach (var netPositionInfo in rawNetPositions)
                 {
-                    if (netPositionInfo.Instrument.Type == InstrumentTypes.Forex && netPositionInstrument.Contract == netPositionInfo.Contract)
+                    if (netPositionInfo.Instrument.Type == InstrumentTypes.Forex && netPositionInstrument.Instrument.Symbol == netPositionInfo.Instrument.Symbol && Equals(netPositionInstrument.Contract, netPositionInfo.Contract))
                     {
                         found = true;
                         break;
