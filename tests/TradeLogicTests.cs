@@ -26,10 +26,10 @@ namespace Dalneza.Tests
         }
 
         private static ValidationResult ValidateOrder(BuySellType buySell, OrderType type, double price, double priceLevel2 = double.NaN,
-            OrderValidationOptions options = OrderValidationOptions.MarketPrices, bool shortDisabled = false)
+            OrderValidationOptions options = OrderValidationOptions.MarketPrices, bool shortDisabled = false, TradeValidationMarketData market = null)
         {
             var order = new OrderParameters(buySell, OpenCloseType.Undefined, type, new OrderDuration(DurationType.DayOrder), 100, 0, price, priceLevel2, double.NaN, double.NaN);
-            var market = new TradeValidationMarketData { BidPrice = 99.95, AskPrice = 100, BidPriceType = PriceType.Tradable, AskPriceType = PriceType.Tradable };
+            market = market ?? new TradeValidationMarketData { BidPrice = 99.95, AskPrice = 100, BidPriceType = PriceType.Tradable, AskPriceType = PriceType.Tradable };
             var data = new OrderValidationData
             {
                 Account = Account.None, Instrument = Instrument(InstrumentTypes.Shares, shortDisabled), SupportedInstrumentTypes = InstrumentTypes.Shares,
@@ -72,6 +72,15 @@ namespace Dalneza.Tests
             Assert.Contains("below", Entries(ValidateOrder(BuySellType.Sell, OrderType.StopLimit, 99, 99.5), "PriceLevel2").Single());
             // A buy stop under the market would trigger at once.
             Assert.Contains("above", Entries(ValidateOrder(BuySellType.Buy, OrderType.Stop, 98, 98.5), "OrderPrice").Single());
+        }
+
+        /// <summary>A zero price on the side an order rests on refuses a stop order when that side is firm, whatever the other side's price type.</summary>
+        [Fact]
+        public void ZeroPriceOfTheOrdersSideRefusesAStopOrder()
+        {
+            string zero = "Error: " + TradeModuleHost.TradeLogicString("ValidationErrorUnsupportedZeroOrderType");
+            var firmZeroBid = new TradeValidationMarketData { BidPrice = 0, AskPrice = 0.05, BidPriceType = PriceType.Tradable, AskPriceType = PriceType.Indicative };
+            Assert.Equal(new[] { zero }, Entries(ValidateOrder(BuySellType.Sell, OrderType.Stop, 0.05, market: firmZeroBid), "OrderType"));
         }
 
         /// <summary>With no position, a sale of an instrument that cannot be shorted would open a short: the side is warned of (only a long position was checked).</summary>

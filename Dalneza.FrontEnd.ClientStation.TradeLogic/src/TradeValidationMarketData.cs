@@ -44,8 +44,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         public bool HasValidBidPrice
         {
-            // HasValidPrice maps Bid to AskPriceType and Offer to BidPriceType, so this property
-            // checks the ask price type.
+            // Reads BidPriceType through the Bid case of HasValidPrice.
             get { return HasValidPrice(MarketSide.Bid); }
         }
 
@@ -76,7 +75,7 @@ namespace Dalneza.FrontEnd.ClientStation
                     break;
 
                 case MarketSide.Bid:
-                    priceType = AskPriceType;
+                    priceType = BidPriceType;
                     break;
 
                 case MarketSide.Both:
