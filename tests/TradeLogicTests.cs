@@ -81,6 +81,9 @@ namespace Dalneza.Tests
             string zero = "Error: " + TradeModuleHost.TradeLogicString("ValidationErrorUnsupportedZeroOrderType");
             var firmZeroBid = new TradeValidationMarketData { BidPrice = 0, AskPrice = 0.05, BidPriceType = PriceType.Tradable, AskPriceType = PriceType.Indicative };
             Assert.Equal(new[] { zero }, Entries(ValidateOrder(BuySellType.Sell, OrderType.Stop, 0.05, market: firmZeroBid), "OrderType"));
+            // A buy stop-limit rests on the ask (the form's list of order types here leaves it out: an error of its own).
+            var firmZeroAsk = new TradeValidationMarketData { BidPrice = 0, AskPrice = 0, BidPriceType = PriceType.Indicative, AskPriceType = PriceType.Tradable };
+            Assert.Contains(zero, Entries(ValidateOrder(BuySellType.Buy, OrderType.StopLimit, 0.05, 0.1, market: firmZeroAsk), "OrderType"));
         }
 
         /// <summary>With no position, a sale of an instrument that cannot be shorted would open a short: the side is warned of (only a long position was checked).</summary>

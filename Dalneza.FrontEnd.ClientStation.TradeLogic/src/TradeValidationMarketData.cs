@@ -53,7 +53,7 @@ namespace Dalneza.FrontEnd.ClientStation
         /// </summary>
         public bool HasValidAskPrice
         {
-            // Reads BidPriceType through the Offer case of HasValidPrice.
+            // Reads AskPriceType through the Offer case of HasValidPrice.
             get { return HasValidPrice(MarketSide.Offer); }
         }
 
@@ -71,7 +71,7 @@ namespace Dalneza.FrontEnd.ClientStation
             switch (side)
             {
                 case MarketSide.Offer:
-                    priceType = BidPriceType;
+                    priceType = AskPriceType;
                     break;
 
                 case MarketSide.Bid:
