@@ -683,8 +683,7 @@ namespace Dalneza.FrontEnd.ClientStation
 
                     _dealerBid = e.Bid;
                     _dealerAsk = e.Ask;
-                    // Here the new prices are stored before OnOrderPriceUpdate. The regular update
-                    // handler passes the previous prices instead.
+                    // Here the new prices are stored before OnOrderPriceUpdate.
                     OnOrderPriceUpdate(e.PriceTypeBid, e.PriceTypeAsk, _dealerBid, _dealerAsk);
 
                     DataProvider = e.DataProvider;
@@ -739,14 +738,12 @@ namespace Dalneza.FrontEnd.ClientStation
                 {
                     DeferChanges(true);
 
-                    // Receives the stored bid and ask from before this update. They are
-                    // overwritten just below.
+                    _dealerBid = e.Bid;
+                    _dealerAsk = e.Ask;
                     OnOrderPriceUpdate(e.PriceTypeBid, e.PriceTypeAsk, _dealerBid, _dealerAsk);
 
                     DataProvider = e.DataProvider;
                     DisplayExchangeId = e.DisplayExchangeId;
-                    _dealerBid = e.Bid;
-                    _dealerAsk = e.Ask;
                     UpdateSuggestedPrices();
                     PerformActions(Actions.AllPriceUpdateActions);
                 }
