@@ -24,13 +24,13 @@ namespace Dalneza.Tests
             this.host = host;
         }
 
-        /// <summary>Opens the ticket and selects the January 190 call in it, as a linked chain or instrument list does.</summary>
-        private ContractOptionsAdvancedTrade OpenOnCall(out OptionSelectorViewModel selector)
+        /// <summary>Opens the ticket and selects the January 190 call (or the given series) in it, as a linked chain or instrument list does.</summary>
+        private ContractOptionsAdvancedTrade OpenOnCall(out OptionSelectorViewModel selector, int uic = 770005, string symbol = "AAPL/15F27C190")
         {
             var ticket = host.Open<ContractOptionsAdvancedTrade>("Trade.ContractOptions.AdvancedTrade", new ModuleParameters { Account = "1001/USD", Amount = 2 });
             var vm = (OptionSelectorViewModel)TradeModuleHost.Field(ticket, "_optionSelectorViewModel");
-            host.Run(() => vm.SelectInstrument(ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, 770005, InstrumentTypes.StockOptions)));
-            TradeModuleHost.WaitFor(() => host.Run(() => vm.SpecificOption.Symbol == "AAPL/15F27C190" && !vm.Waiting), "the call");
+            host.Run(() => vm.SelectInstrument(ClientStation.Shell.Instruments.GetInstrumentOrOptionRoot(77, uic, InstrumentTypes.StockOptions)));
+            TradeModuleHost.WaitFor(() => host.Run(() => vm.SpecificOption.Symbol == symbol && !vm.Waiting), "the call");
             selector = vm;
             return ticket;
         }
@@ -91,6 +91,20 @@ namespace Dalneza.Tests
                 Assert.Equal("AAPL/15F27C190", logic.Instrument.Symbol);
                 Assert.InRange(logic.DealerBidPrice, 1, logic.DealerAskPrice);
             });
+        }
+
+        /// <summary>The ticket's ask shows the way the last update moved it (the January 140 call's ask, its intrinsic value, follows the underlying).</summary>
+        [Fact]
+        public void TicketShowsTheLastMoveOfTheAsk()
+        {
+            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(OpenOnCall(out _, 770015, "AAPL/15F27C140"), "_contractOptionTradeLogic");
+            var asks = new List<Tuple<double, PriceMovement>>();
+            host.Run(() => logic.TradeDataUpdated += (s, e) => asks.Add(Tuple.Create(logic.DealerAskPrice, logic.AskPriceMovement)));
+            // Each move: the ask before, the ask after and the arrow shown with it.
+            Func<Tuple<double, double, PriceMovement>[]> moves = () => host.Run(() => asks.Skip(1).Select((a, i) => Tuple.Create(asks[i].Item1, a.Item1, a.Item2))
+                .Where(m => !double.IsNaN(m.Item1) && m.Item1 != m.Item2).ToArray());
+            TradeModuleHost.WaitFor(() => moves().Select(m => m.Item2 > m.Item1).Distinct().Count() == 2, "the ask to rise and fall");
+            Assert.All(moves(), m => Assert.Equal(m.Item2 > m.Item1 ? PriceMovement.Up : PriceMovement.Down, m.Item3));
         }
 
         /// <summary>A stock or index option position (its own type, as the open positions list asks) closes and takes orders in the options windows.</summary>

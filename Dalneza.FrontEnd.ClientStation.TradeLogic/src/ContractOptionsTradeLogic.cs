@@ -915,15 +915,12 @@ namespace Dalneza.FrontEnd.ClientStation
 					// throws.
 					DeferChanges(true);
 
-					// Runs before the new bid and ask are stored, so it receives the previous
-					// dealer prices next to the new price types.
+					_dealerBid = e.Bid;
+					_dealerAsk = e.Ask;
 					OnOrderPriceUpdate(e.PriceTypeBid, e.PriceTypeAsk, _dealerBid, _dealerAsk);
 					DataProvider = e.DataProvider;
 
 					DisplayExchangeId = e.DisplayExchangeId;
-
-					_dealerBid = e.Bid;
-					_dealerAsk = e.Ask;
 
 					// A NaN boxed price in an update keeps the last known one, so
 					// GetTradeDataValid does not flip to invalid on a partial update.
