@@ -853,8 +853,8 @@ namespace Dalneza.FrontEnd.ClientStation
                     DeferChanges(true);
                     _dealerBid = e.Bid;
                     _dealerAsk = e.Ask;
-                    // Unlike the regular price update handler, the dealer prices are stored before
-                    // OnOrderPriceUpdate, so it receives the new bid and ask.
+                    // The dealer prices are stored before OnOrderPriceUpdate, so it receives the new
+                    // bid and ask.
                     OnOrderPriceUpdate(e.PriceTypeBid, e.PriceTypeAsk, _dealerBid, _dealerAsk);
 
                     DataProvider = e.DataProvider;
@@ -907,9 +907,8 @@ namespace Dalneza.FrontEnd.ClientStation
                 try
                 {
                     DeferChanges(true);
-                    // OnOrderPriceUpdate receives the dealer prices from the previous update,
-                    // because _dealerBid and _dealerAsk are only refreshed a few lines below;
-                    // moving the assignment would change what it sees.
+                    _dealerBid = e.Bid;
+                    _dealerAsk = e.Ask;
                     OnOrderPriceUpdate(e.PriceTypeBid, e.PriceTypeAsk, _dealerBid, _dealerAsk);
 
                     DataProvider = e.DataProvider;
@@ -917,8 +916,6 @@ namespace Dalneza.FrontEnd.ClientStation
 
                     // UpdateSuggestedPrices must run after the new bid and ask are stored, because
                     // it reads them directly.
-                    _dealerBid = e.Bid;
-                    _dealerAsk = e.Ask;
                     UpdateSuggestedPrices();
                     PerformActions(Actions.AllPriceUpdateActions);
                 }
