@@ -163,8 +163,7 @@ namespace Dalneza.FrontEnd.ClientStation
                         _orderSecondaryOcoUIAdapter.Dispose();
                     }
 
-                    // Built without a modifier, unlike the take-profit and stop-loss adapters.
-                    _orderSecondaryOcoUIAdapter = new OpenOrderItemUIAdapter(_orderTradeLogic.OrderSecondaryOco);
+                    _orderSecondaryOcoUIAdapter = new OpenOrderItemUIAdapter(_orderTradeLogic.OrderSecondaryOco, OrderSecondaryUIAdapterModifier);
                     _uiControlDelegation.SetupOcoUIControls(_orderSecondaryOcoUIAdapter);
                 }
                 return _orderSecondaryOcoUIAdapter;
