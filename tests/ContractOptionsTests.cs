@@ -97,14 +97,7 @@ namespace Dalneza.Tests
         [Fact]
         public void TicketShowsTheLastMoveOfTheAsk()
         {
-            var logic = (ContractOptionsTradeLogic)TradeModuleHost.Field(OpenOnCall(out _, 770015, "AAPL/15F27C140"), "_contractOptionTradeLogic");
-            var asks = new List<Tuple<double, PriceMovement>>();
-            host.Run(() => logic.TradeDataUpdated += (s, e) => asks.Add(Tuple.Create(logic.DealerAskPrice, logic.AskPriceMovement)));
-            // Each move: the ask before, the ask after and the arrow shown with it.
-            Func<Tuple<double, double, PriceMovement>[]> moves = () => host.Run(() => asks.Skip(1).Select((a, i) => Tuple.Create(asks[i].Item1, a.Item1, a.Item2))
-                .Where(m => !double.IsNaN(m.Item1) && m.Item1 != m.Item2).ToArray());
-            TradeModuleHost.WaitFor(() => moves().Select(m => m.Item2 > m.Item1).Distinct().Count() == 2, "the ask to rise and fall");
-            Assert.All(moves(), m => Assert.Equal(m.Item2 > m.Item1 ? PriceMovement.Up : PriceMovement.Down, m.Item3));
+            host.AssertTheAskArrowFollowsTheAsk((ContractOptionsTradeLogic)TradeModuleHost.Field(OpenOnCall(out _, 770015, "AAPL/15F27C140"), "_contractOptionTradeLogic"));
         }
 
         /// <summary>A stock or index option position (its own type, as the open positions list asks) closes and takes orders in the options windows.</summary>

@@ -57,6 +57,13 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void TicketShowsTheLastMoveOfTheAsk()
+        {
+            var ticket = host.Open<FuturesAdvancedTrade>("Trade.Futures.AdvancedTrade", Parameters(2));
+            host.AssertTheAskArrowFollowsTheAsk((FuturesTradeLogic)TradeModuleHost.Field(ticket, "_tradeLogic"));
+        }
+
+        [Fact]
         public void MarginSummaryShowsTheContractMarginTimesTheAmount()
         {
             var ticket = host.Open<FuturesAdvancedTrade>("Trade.Futures.AdvancedTrade", Parameters(2));

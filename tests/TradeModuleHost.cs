@@ -151,6 +151,18 @@ namespace Dalneza.Tests
             }
         }
 
+        /// <summary>Waits for a ticket's ask to rise and to fall, and checks that each move shows its own arrow.</summary>
+        public void AssertTheAskArrowFollowsTheAsk(ITradeLogic logic)
+        {
+            var asks = new List<Tuple<double, PriceMovement>>();
+            Run(() => logic.TradeDataUpdated += (s, e) => asks.Add(Tuple.Create(logic.DealerAskPrice, logic.AskPriceMovement)));
+            // Each move: the ask before, the ask after and the arrow shown with it.
+            Func<Tuple<double, double, PriceMovement>[]> moves = () => Run(() => asks.Skip(1).Select((a, i) => Tuple.Create(asks[i].Item1, a.Item1, a.Item2))
+                .Where(m => !double.IsNaN(m.Item1) && m.Item1 != m.Item2).ToArray());
+            WaitFor(() => moves().Select(m => m.Item2 > m.Item1).Distinct().Count() == 2, "the ask to rise and fall");
+            Assert.All(moves(), m => Assert.Equal(m.Item2 > m.Item1 ? PriceMovement.Up : PriceMovement.Down, m.Item3));
+        }
+
         /// <summary>A private member of the module: a field, or a handler the Designer wires to a control.</summary>
         public static object Field(object module, string name)
         {
