@@ -145,6 +145,22 @@ namespace Dalneza.Tests
         }
 
         [Fact]
+        public void CopyTradingOrdersWindowLocksTheDurationOfTheOcoOrderLikeTheOtherSecondaryOrders()
+        {
+            var parameters = Parameters(0);
+            parameters[ModuleParameters.RequestCopyTradingModeExtendedParameterName] = "true";
+            var form = host.Open("Trade.Shares.Orders", typeof(StockOrders), parameters);
+            var items = (IOrderTradeLogic)typeof(OrdersFormBase).GetProperty("OrderTradeLogic", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.OrderPrimary != null && items.TradeLogic.IsTradeDataValid), "order prices");
+            var oco = (RadioButton)TradeModuleHost.Field(form, "radioButtonRelatedOrdersOco");
+            host.Run(() => items.OrderPrimary.OrderType = OrderType.Limit);
+            TradeModuleHost.WaitFor(() => host.Run(() => oco.Enabled), "the OCO choice");
+            host.Run(() => oco.Checked = true);
+            TradeModuleHost.WaitFor(() => host.Run(() => items.Mode == OrderTradeLogicMode.Oco && items.OrderSecondaryOco != null), "the OCO order");
+            Assert.False(host.Run(() => ((Control)TradeModuleHost.Field(form, "ocoOrderDurationSelector")).Enabled));
+        }
+
+        [Fact]
         public void LimitPriceOffTheTickSizeGetsTheTradeLogicsRoundingMessage()
         {
             {
