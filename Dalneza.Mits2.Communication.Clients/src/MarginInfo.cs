@@ -511,7 +511,7 @@ namespace Dalneza.Mits2.Communication.Clients
                 stream.WriteDouble(cid.Contract.LowerBarrier);
                 stream.WriteDouble(cid.Contract.UpperBarrier);
             }
-            else if ((cid.Instrument.Type & InstrumentTypes.FuturesOptions) != 0)
+            else if ((cid.Instrument.Type & InstrumentTypes.FuturesAndForwards) != 0)
             {
                 stream.WriteByte(0x08);
                 stream.WriteDateTime(cid.Contract.ForwardDate.Date);
